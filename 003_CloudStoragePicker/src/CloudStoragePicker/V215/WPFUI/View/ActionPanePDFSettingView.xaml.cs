@@ -1,0 +1,72 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Interop;
+using CloudStoragePicker.V215.WPFUI.Controls;
+using CloudStoragePicker.V215.WPFUI.ViewModel;
+
+namespace CloudStoragePicker.V215.WPFUI.View
+{
+    public partial class ActionPanePDFSettingView : ViewBase
+    {
+        public ActionPanePDFSettingView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// pdfButton may be null. The view model gets AdjustPaneCursor and SlideAnimation so it can
+        /// lock the pane and slide it.
+        /// </summary>
+        public void InitDataContext(ISlideScrollBarNotifier slidScrollBarNotifier,
+            IntPtr owner, bool isAnimation, ToggleSlider pdfButton = null)
+        {
+            ActionPanePDFSettingViewModel viewModel = new ActionPanePDFSettingViewModel(owner, AdjustPaneCursor, isAnimation, SlideAnimation, pdfButton);
+            DataContext = viewModel;
+            this.ActionPanePDFSetScrollViewer.Init(this, slidScrollBarNotifier);
+        }
+
+        /// <summary>
+        /// Toggles PDFSettingGrid with the cursor. On enable, focus moves to the first tab stop if
+        /// a presentation source exists.
+        /// </summary>
+        protected override void AdjustPaneCursor(bool enable)
+        {
+            base.AdjustPaneCursor(enable);
+            PDFSettingGrid.IsEnabled = enable;
+            if (enable)
+            {
+                IKeyboardInputSink s = PresentationSource.FromVisual(this) as IKeyboardInputSink;
+                if (s != null)
+                {
+                    s.TabInto(new TraversalRequest(FocusNavigationDirection.First));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The view model receives NavigationService here, on Loaded, rather than in
+        /// InitDataContext.
+        /// </summary>
+        private void ActionPanePDFSettingViewPage_Loaded(object sender, RoutedEventArgs e)
+        {
+            ActionPaneViewModelBase viewModel = DataContext as ActionPaneViewModelBase;
+            if (viewModel != null)
+            {
+                viewModel.NavigationService = NavigationService;
+
+                IKeyboardInputSink s = PresentationSource.FromVisual(this) as IKeyboardInputSink;
+                s.TabInto(new TraversalRequest(FocusNavigationDirection.First));
+            }
+        }
+
+        /// <summary>
+        /// Adapts to the view model's delegate and always animates PDFSettingGrid.
+        /// </summary>
+        private void SlideAnimation(bool isAnimated, EventHandler navigateToActionPaneRootPageAction, bool isSlideIn)
+        {
+            SlideAnimation(isAnimated, navigateToActionPaneRootPageAction, isSlideIn, PDFSettingGrid);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace CloudStoragePicker.V220.WPFUI
+{
+    /// <summary>
+    /// Implementers raise ModeChanged when the scroll bar switches between auto-hide and always
+    /// shown.
+    /// </summary>
+    public interface ISlideScrollBarNotifier
+    {
+        event ModeChanged ModeChanged;
+
+        void SetMode(bool autoHide);
+    }
+}

@@ -1,0 +1,298 @@
+namespace CloudStoragePicker.V230.WPFUI
+{
+    /// <summary>
+    /// These ids are exchanged with the host as numbers, so a value must never change once in use;
+    /// gaps in the numbers are unnamed values.
+    /// </summary>
+    public enum MessageId
+    {
+        ///ID_PREVIEWHANDLER_PATH
+        ID_PREVIEWHANDLER_PATH = 9896,
+
+        ID_FILESPANE_REFRESH_CLOUD_PROVIDER = 9897,
+
+        ID_ACTIONPANE_SET_NOTIFICATION = 9899,
+
+        
+        ///ID_WPFPANE_UPDATE_CLOUD_STATES
+        ID_WPFPANE_UPDATE_CLOUD_STATES = 9923,
+
+        ///ID_WPFPANE_GET_ORIENTATION
+        ID_WPFPANE_GET_ORIENTATION = 9924,
+
+        ///ID_WPFPANE_SET_ORIENTATION
+        ID_WPFPANE_SET_ORIENTATION = 9925,
+
+        
+        ///ID_WPFPANE_SET_ANIMATION
+        ID_WPFPANE_SET_ANIMATION = 9927,
+
+        /// <summary>
+        /// This id and the other unlabelled ids share the same numbering as the labelled ones, so
+        /// each number may appear only once.
+        /// </summary>
+        ID_ACTIONPANE_BUTTONS_SHOWORNOT = 9929,
+
+        
+        ///ID_ACTIONPANE_CLEAR_PREVIEW
+        ID_ACTIONPANE_CLEAR_PREVIEW = 9932,
+
+        ///ID_FILESPANE_GET_FOLDER_LOGICALPATH
+        ID_FILESPANE_GET_FOLDER_LOGICALPATH = 9933,
+
+        
+        ///ID_FILEPANE_ORIGINAL_ARCHIVE_PATH
+        ID_FILEPANE_ORIGINAL_ARCHIVE_PATH = 9939,
+
+        
+        ///ID_FILESPANE_MAXIMIZE_BTN
+        ID_FILESPANE_MAXIMIZE_BTN = 9942,
+
+        ///ID_FILESPANE_ADD_BTN
+        ID_FILESPANE_ADD_BTN = 9943,
+
+        ///ID_FILESPANE_GET_FOLDER
+        ID_FILESPANE_GET_FOLDER = 9944,
+
+        
+        ///ID_FILESPANE_EXPANDED_SIZE
+        ID_FILESPANE_EXPANDED_SIZE = 9946,
+
+        ID_FILESPANE_REFRESH_RECENT_ZIP_FILES = 9948,
+
+        ///ID_FILESPANE_OPEN_RECENT_ZIP_FILE
+        ID_FILESPANE_OPEN_RECENT_ZIP_FILE = 9949,
+
+        ///ID_FILESPANE_SET_MAXIMIZE
+        ID_FILESPANE_SET_MAXIMIZE = 9950,
+
+        ID_WPFPANE_CHANGE_TABSTOP = 9951,
+
+        ID_WPFPANE_BEGIN_TABSTOP = 9952,
+
+        
+        ///ID_FILESPANE_SELECTION_CHANGED
+        ID_FILESPANE_SELECTION_CHANGED = 9954,
+
+        
+        ///ID_FILEPANE_REFRESH_CLOUD_FILES_LIST
+        ID_FILEPANE_REFRESH_CLOUD_FILES_LIST = 9957,
+
+        ///ID_FILESPANE_NAVIGATE_TO_PATH
+        ID_FILESPANE_NAVIGATE_TO_PATH = 9958,
+
+        ID_FILESPANE_NAVIGATE_TO_PATH_BY_PIDL_AND_SELECT_ITEMS = 9959,
+
+        ID_WPFPANE_UPDATE_RIBBON_SM_STATES = 9960,
+
+        ID_WPFPANE_UPDATE_RIBBON_IM_STATES = 9961,
+
+       
+        
+        ID_ACTIONPANE_ZIPSELECTION_CHANGE = 9964,
+
+
+        
+        /// <summary>
+        /// 9966 sits between the zip-selection id 9964 and the provider-id query 9967.
+        /// </summary>
+        ID_ACTIONPANE_LOCK_QUAVOTOR = 9966,
+
+        ID_ACTIONPANE_GET_PROVIDER_ID = 9967,
+
+        ID_ACTIONPANE_GET_DOWNLOAD_LIST = 9968,
+
+        
+        ID_ACTIONPANE_SET_STATE = 9972,
+
+        
+        ID_ACTIONPANE_SET_CONTEXT_MODE = 9975,
+
+        ID_ACTIONPANE_SET_CONTEXT_UNZIP_PATH = 9976,
+
+        
+        /// <summary>
+        /// The button ids 9990, 9992 and 9993 fall inside the ActionPaneButtonID run that starts at
+        /// 9980, at offsets 10, 12 and 13.
+        /// </summary>
+        ID_ACTIONPANE_BUTTON_10 = 9990,
+
+
+        ID_ACTIONPANE_BUTTON_12 = 9992,
+
+        ID_ACTIONPANE_BUTTON_13 = 9993,
+
+
+        ///ID_FILEPANE_EXECUTE_UNDO
+        ID_FILEPANE_EXECUTE_UNDO = 12001,
+
+        ///ID_FILEPANE_CAN_UNDO
+        ID_FILEPANE_CAN_UNDO = 12002,
+
+        ///ID_FILEPANE_ADD_RECENTFOLDER
+        ID_FILEPANE_ADD_RECENTFOLDER = 12003,
+
+        ///ID_FILEPANE_GET_RECENTFOLDERLIST
+        ID_FILEPANE_GET_RECENTFOLDERLIST = 12004,
+
+        ///ID_FILEPANE_CAN_NEW_FOLDER
+        ID_FILEPANE_CAN_NEW_FOLDER = 12005,
+
+        ///ID_FILESPANE_GET_FOLDER_ID
+        ID_FILESPANE_GET_FOLDER_ID = 12006,
+
+        ID_ACTIONPANE_INSTANTMESSAGING = 12007,
+
+        ID_ACTIONPANE_SOCIALMEDIA = 12008,
+
+        ///ID_FILEPANE_NEW_FOLDER
+        ID_FILEPANE_NEW_FOLDER = 12009,
+
+        ///ID_FILEPANE_NEW_ITEM
+        ID_FILEPANE_NEW_ITEM = 12010,
+
+        ///ID_FILEPANE_MAP_AS_DRIVE
+        ID_FILEPANE_MAP_AS_DRIVE = 12011,
+
+        ///ID_FILESPANE_NAVIGATE_TO_PATH_BY_NAME
+        ID_FILESPANE_NAVIGATE_TO_PATH_BY_NAME = 12012,
+
+        ///ID_FILEPANE_PROPERTIES
+        ID_FILEPANE_PROPERTIES = 12013,
+
+        ///ID_FILEPANE_EDIT
+        ID_FILEPANE_EDIT = 12014,
+
+        ID_FILEPANE_REFRESH_CLOUD_FOLDER = 12015,
+
+        /// <summary>
+        /// The sort get and set ids come in pairs of consecutive numbers: column 12016/12017 and
+        /// ascending 12018/12019.
+        /// </summary>
+        ID_FILEPANE_GET_SORT_COLUMN = 12016,
+
+        ID_FILEPANE_SET_SORT_COLUMN = 12017,
+
+        ID_FILEPANE_GET_SORT_ASCENDING = 12018,
+
+        ID_FILEPANE_SET_SORT_ASCENDING = 12019,
+
+
+        ID_FILEPANE_OPEN_WITH = 12020,
+
+
+        ID_FILEPANE_UNMAP_AS_DRIVE = 12023,
+
+
+        ID_FILEPANE_COPY_PATH_TO_CLIPBOARD = 12024,
+
+        ID_FILEPANE_PASTE_SHORTCUT_FROM_CLIPBOARD = 12025,
+
+        ID_FILEPANE_CAN_SHOW_PROPERTIES = 12027,
+
+        ID_ACTIONPANE_IN_SHARE = 12028,
+
+        ID_FILEPANE_GET_SORT_STATES = 12029,
+
+        ID_FILEPANE_CAN_WIPE = 12030,
+
+        ID_FILEPANE_UPDATE_RECENTFOLDERLIST = 12031,
+
+        ID_FILEPANE_TRY_FINISH_EDIT = 12034,
+        
+        ID_FILEPANE_ENABLE_SYSTEMWATCHER = 12035,
+
+
+        /// <summary>
+        /// The view-mode set and get ids are 12036/12037, and the column-state set and get ids are
+        /// 12040/12041.
+        /// </summary>
+        ID_FILEPANE_SET_VIEWMODE = 12036,
+
+        ID_FILEPANE_GET_VIEWMODE = 12037,
+
+        ID_FILEPANE_GET_VIEW_STATES = 12038,
+
+        ID_ACTIONPANE_PREVIEW_SELECT_CHANGE = 12039,
+
+        ID_FILESPANE_SET_COLUMN_STATE = 12040,
+
+        ID_FILESPANE_GET_COLUMN_STATE = 12041,
+
+        ID_FILESPANE_GO_FOLDER = 12044,
+
+        ID_FILEPANE_ANL_OPEN = 12046,
+
+        ID_FILEPANE_SET_REFRESHCLOUDFILESLIST = 12047,
+
+        ID_FILEPANE_GET_DOWNLOAD_LIST_EXPAND = 12048,
+
+        ID_FILEPANE_SET_SHOW_TREE_VIEW = 12049,
+
+        ID_FILEPANE_SF_DIALOG = 12050,
+
+
+        ID_GET_FILE_MANAGE_TOOLS_RIBBON_BUTTON_STATUS = 12084,
+
+        ID_ACTIONPANE_SET_WZADDRBOOK = 12085,
+
+        ID_ACTIONPANE_SET_WZADDRBOOK_HINST = 12086,
+
+        ID_ACCOUNT_CHANGES = 12087,
+
+        ID_GET_FILE_MANAGE_RIBBON_BUTTON_STATUS = 12088,
+
+        ID_SET_SCROLLBAR_MODE = 12089,
+
+        ID_SCROLLBAR_MODE_CHANGED = 12090,
+
+
+        ID_VALIDATE_QUAVOTOR_VERSION_FOR_PREVIEW = 12091,
+
+        ID_ACTIONPANE_CLOSE = 12092,
+
+        ID_IGNORE_PREVIEW_CHANGES = 12093,
+
+        ID_ACTIONPANE_OPEN = 12094,
+
+        ID_SAVE_PREVIEW_CHANGES = 12095,
+
+        ID_PREPARE_PREVIEW_FULL_DATA = 12096,
+
+        ID_ENABLE_PREVIEW = 12097,
+
+        ID_ACTIONPANE_PREVIEW_MAXIMIZE_BTN = 12098,
+
+        /// <summary>
+        /// 12109 comes after the preview-maximize button id 12098.
+        /// </summary>
+        ID_FILESPANE_CANCEL_COPY_MOVE_TO_ZIP_FILE = 12109,
+
+        ID_ACTIONPANE_PREVIEW_EXPAND_BTN = 12110,
+
+        ID_ACTIONPANE_PREVIEW_MAXIMIZE = 12111,
+
+        ID_ACTIONPANE_SET_FLOAT = 12112,
+
+        ID_ACTIONPANE_PREVIEW_CANCELED = 12113,
+
+
+        /// <summary>
+        /// The zip-pane and later ids use a higher range starting at 12141.
+        /// </summary>
+        ID_ZIPPANE_GET_CURRENT_FOLDER = 12141,
+
+        ID_ACTIONPANE_SET_MANAGE_FILES_OPTIONS = 12142,
+
+        ID_ACTIONPANE_OPEN_IN_FILEPANE = 12143,
+
+        ID_START_SHIDESHOW = 12144,
+
+        ID_CHANGE_FILESYSTEMWATCH = 12145,
+
+
+        ID_CLOUD_IS_SUPPORT_SHARE_FILES = 12148,
+
+
+    }
+}

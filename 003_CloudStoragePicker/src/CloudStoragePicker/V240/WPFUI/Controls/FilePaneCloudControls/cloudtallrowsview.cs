@@ -1,0 +1,26 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using CloudStoragePicker.V240.WPFUI.Model;
+
+namespace CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls
+{
+    /// <summary>
+    /// Custom ListView
+    /// </summary>
+    public class CloudTallRowsView : CloudCustomView
+    {
+        /// <summary>
+        /// Selects the ListViewTallRowsStyle default style from the theme resources instead of the
+        /// base type's style.
+        /// </summary>
+        protected override object DefaultStyleKey
+        {
+            get
+            {
+                // Generic.xaml will use this key to find the default style
+                return new ComponentResourceKey(typeof(CloudTallRowsView), "ListViewTallRowsStyle");
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Runtime.InteropServices;
+
+namespace CloudStoragePicker.V240.WPFUI
+{
+    /// <summary>
+    /// The V240 copy of the COM event interface; it binds to the V240 IManipulationEvents and event
+    /// provider in its own namespace.
+    /// </summary>
+    [ComVisible(false)]
+    [ComEventInterface(typeof(IManipulationEvents), typeof(ManipulationEvents_EventProvider))]
+    public interface IManipulationEvents_Event
+    {
+        /// <summary>
+        /// Events fire in the order started, delta, completed for each manipulation.
+        /// </summary>
+        event ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted;
+
+        event ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta;
+
+        event ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted;
+    }  
+}

@@ -1,0 +1,21 @@
+using System.Runtime.InteropServices;
+
+namespace CloudStoragePickerPaneUI.V260.WPFUI
+{
+    /// <summary>
+    /// COM event source for touch manipulation; the attribute wires the three events through the
+    /// event provider type.
+    /// </summary>
+    [ComVisible(false)]
+    [ComEventInterface(typeof(IManipulationEvents),
+        typeof(ManipulationEvents_EventProvider))]
+    public interface IManipulationEvents_Event
+    {
+        event ManipulationEvents_ManipulationStartedEventHandler
+            ManipulationStarted;
+        event ManipulationEvents_ManipulationDeltaEventHandler
+            ManipulationDelta;
+        event ManipulationEvents_ManipulationCompletedEventHandler
+            ManipulationCompleted;
+    }
+}

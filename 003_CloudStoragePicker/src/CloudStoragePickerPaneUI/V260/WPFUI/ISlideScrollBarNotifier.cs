@@ -1,0 +1,13 @@
+using System;
+
+namespace CloudStoragePickerPaneUI.V260.WPFUI
+{
+    /// <summary>
+    /// Reports when the scroll bar switches between auto-hide and always shown.
+    /// </summary>
+    public interface ISlideScrollBarNotifier
+    {
+        event ModeChanged ModeChanged;
+        void SetMode(Boolean autoHide);
+    }
+}

@@ -1,0 +1,15 @@
+namespace CloudStoragePickerPaneUI.V260.WPFUI
+{
+    /// <summary>
+    /// Bit flags; MANIPULATION_ALL is 1 | 2 | 4 | 8 = 0xF.
+    /// </summary>
+    public enum MANIPULATION_PROCESSOR_MANIPULATIONS
+    {
+        MANIPULATION_NONE = 0x00000000,
+        MANIPULATION_TRANSLATE_X = 0x00000001,
+        MANIPULATION_TRANSLATE_Y = 0x00000002,
+        MANIPULATION_SCALE = 0x00000004,
+        MANIPULATION_ROTATE = 0x00000008,
+        MANIPULATION_ALL = 0x0000000F
+    };
+}

@@ -1,0 +1,191 @@
+using CloudStoragePicker.WPFUI;
+
+namespace CloudStoragePickerPaneUI.WPFUI
+{
+    /// <summary>
+    /// Numeric message codes exchanged between the WPF panes and their host. The values are fixed
+    /// by the receiving side, so renumbering or reusing a value changes which handler runs, while
+    /// renaming a member does not.
+    /// </summary>
+    public enum MessageId
+    {
+        /// <summary>
+        /// The numbering has gaps. Never fill a gap with a new member without confirming the value
+        /// is unused by the other side.
+        /// </summary>
+        ID_PREVIEWHANDLER_PATH = 9896,
+        ID_FILESPANE_REFRESH_CLOUD_PROVIDER = 9897,
+        ID_ACTIONPANE_SET_NOTIFICATION = 9899,
+        ID_WPFPANE_UPDATE_CLOUD_STATES = 9923,
+        /// <summary>
+        /// ID_WPFPANE_GET_ORIENTATION
+        /// </summary>
+        ID_WPFPANE_GET_ORIENTATION = 9924,
+        /// <summary>
+        /// ID_WPFPANE_SET_ORIENTATION
+        /// </summary>
+        ID_WPFPANE_SET_ORIENTATION = 9925,
+        /// <summary>
+        /// The values jump around rather than forming a sequence, so a new member must carry an
+        /// explicit value and must not rely on implicit numbering.
+        /// </summary>
+        ID_WPFPANE_SET_ANIMATION = 9927,
+        ID_ACTIONPANE_BUTTONS_SHOWORNOT = 9929,
+        ID_ACTIONPANE_CLEAR_PREVIEW = 9932,
+        ID_FILESPANE_GET_FOLDER_LOGICALPATH = 9933,
+        ID_FILEPANE_ORIGINAL_ARCHIVE_PATH = 9939,
+        ID_FILESPANE_MAXIMIZE_BTN = 9942,
+        ID_FILESPANE_ADD_BTN = 9943,
+        ID_FILESPANE_GET_FOLDER = 9944,
+        ID_FILESPANE_EXPANDED_SIZE = 9946,
+        ID_FILESPANE_REFRESH_RECENT_ZIP_FILES = 9948,
+        ID_FILESPANE_OPEN_RECENT_ZIP_FILE = 9949,
+        ID_FILESPANE_SET_MAXIMIZE = 9950,
+        /// <summary>
+        /// ID_WPFPANE_CHANGE_TABSTOP
+        /// </summary>
+        ID_WPFPANE_CHANGE_TABSTOP = 9951,
+        ID_WPFPANE_BEGIN_TABSTOP = 9952,
+        ID_FILESPANE_SELECTION_CHANGED = 9954,
+        ID_FILEPANE_REFRESH_CLOUD_FILES_LIST = 9957,
+        /// <summary>
+        /// ID_FILESPANE_NAVIGATE_TO_PATH
+        /// </summary>
+        ID_FILESPANE_NAVIGATE_TO_PATH = 9958,
+        ID_FILESPANE_NAVIGATE_TO_PATH_BY_PIDL_AND_SELECT_ITEMS = 9959,
+        /// <summary>
+        /// ID_WPFPANE_UPDATE_RIBBON_SM_STATES
+        /// </summary>
+        ID_WPFPANE_UPDATE_RIBBON_SM_STATES = 9960,
+        ID_WPFPANE_UPDATE_RIBBON_IM_STATES = 9961,
+        ID_ACTIONPANE_ZIPSELECTION_CHANGE = 9964,
+        ID_ACTIONPANE_LOCK_QUAVOTOR = 9966,
+        ID_ACTIONPANE_GET_PROVIDER_ID = 9967,
+        ID_ACTIONPANE_GET_DOWNLOAD_LIST = 9968,
+        ID_ACTIONPANE_SET_STATE = 9972,
+        ID_ACTIONPANE_SET_CONTEXT_MODE = 9975,
+        ID_ACTIONPANE_SET_CONTEXT_UNZIP_PATH = 9976,
+        ID_ACTIONPANE_BUTTON_10 = 9990,
+        ID_ACTIONPANE_BUTTON_12 = 9992,
+        ID_ACTIONPANE_BUTTON_13 = 9993,
+        /// <summary>
+        /// A second numbering block starts here at 12001. Only the numeric value matters to the
+        /// receiver, not which block a member sits in.
+        /// </summary>
+        ID_FILEPANE_EXECUTE_UNDO = 12001,
+        ID_FILEPANE_CAN_UNDO = 12002,
+        ID_FILEPANE_ADD_RECENTFOLDER = 12003,
+        ID_FILEPANE_GET_RECENTFOLDERLIST = 12004,
+        ID_FILEPANE_CAN_NEW_FOLDER = 12005,
+        ID_FILESPANE_GET_FOLDER_ID = 12006,
+        ID_ACTIONPANE_INSTANTMESSAGING = 12007,
+        ID_ACTIONPANE_SOCIALMEDIA = 12008,
+        ID_FILEPANE_NEW_FOLDER = 12009,
+        ID_FILEPANE_NEW_ITEM = 12010,
+        ID_FILEPANE_MAP_AS_DRIVE = 12011,
+        ID_FILESPANE_NAVIGATE_TO_PATH_BY_NAME = 12012,
+        ID_FILEPANE_PROPERTIES = 12013,
+        ID_FILEPANE_EDIT = 12014,
+        ID_FILEPANE_REFRESH_CLOUD_FOLDER = 12015,
+        ID_FILEPANE_GET_SORT_COLUMN = 12016,
+        ID_FILEPANE_SET_SORT_COLUMN = 12017,
+        ID_FILEPANE_GET_SORT_ASCENDING = 12018,
+        ID_FILEPANE_SET_SORT_ASCENDING = 12019,
+        ID_FILEPANE_OPEN_WITH = 12020,
+        ID_FILEPANE_UNMAP_AS_DRIVE = 12023,
+        ID_FILEPANE_COPY_PATH_TO_CLIPBOARD = 12024,
+        ID_FILEPANE_PASTE_SHORTCUT_FROM_CLIPBOARD = 12025,
+        ID_FILEPANE_CAN_SHOW_PROPERTIES = 12027,
+        ID_ACTIONPANE_IN_SHARE = 12028,
+        ID_FILEPANE_GET_SORT_STATES = 12029,
+        ID_FILEPANE_CAN_WIPE = 12030,
+        ID_FILEPANE_UPDATE_RECENTFOLDERLIST = 12031,
+        ID_FILEPANE_TRY_FINISH_EDIT = 12034,
+        ID_FILEPANE_ENABLE_SYSTEMWATCHER = 12035,
+        ID_FILEPANE_SET_VIEWMODE = 12036,
+        ID_FILEPANE_GET_VIEWMODE = 12037,
+        ID_FILEPANE_GET_VIEW_STATES = 12038,
+        ID_ACTIONPANE_PREVIEW_SELECT_CHANGE = 12039,
+        ID_FILESPANE_SET_COLUMN_STATE = 12040,
+        ID_FILESPANE_GET_COLUMN_STATE = 12041,
+        ID_FILESPANE_GO_FOLDER = 12044,
+        ID_FILEPANE_ANL_OPEN = 12046,
+        ID_FILEPANE_SET_REFRESHCLOUDFILESLIST = 12047,
+        ID_FILEPANE_GET_DOWNLOAD_LIST_EXPAND = 12048,
+        ID_FILEPANE_SET_SHOW_TREE_VIEW = 12049,
+        ID_FILEPANE_SF_DIALOG = 12050,
+        ID_GET_FILE_MANAGE_TOOLS_RIBBON_BUTTON_STATUS = 12084,
+        ID_ACTIONPANE_SET_WZADDRBOOK = 12085,
+        ID_ACTIONPANE_SET_WZADDRBOOK_HINST = 12086,
+        ID_ACCOUNT_CHANGES = 12087,
+        ID_GET_FILE_MANAGE_RIBBON_BUTTON_STATUS = 12088,
+        ID_SET_SCROLLBAR_MODE = 12089,
+        ID_SCROLLBAR_MODE_CHANGED = 12090,
+        ID_VALIDATE_QUAVOTOR_VERSION_FOR_PREVIEW = 12091,
+        ID_ACTIONPANE_CLOSE = 12092,
+        ID_IGNORE_PREVIEW_CHANGES = 12093,
+        ID_ACTIONPANE_OPEN = 12094,
+        ID_SAVE_PREVIEW_CHANGES = 12095,
+        ID_PREPARE_PREVIEW_FULL_DATA = 12096,
+        ID_ENABLE_PREVIEW = 12097,
+        ID_ACTIONPANE_PREVIEW_MAXIMIZE_BTN = 12098,
+        /// <summary>
+        /// Values between 12098 and 12109 are skipped. Keep them unassigned unless the receiver is
+        /// known to accept them.
+        /// </summary>
+        ID_FILESPANE_CANCEL_COPY_MOVE_TO_ZIP_FILE = 12109,
+        ID_ACTIONPANE_PREVIEW_EXPAND_BTN = 12110,
+        ID_ACTIONPANE_PREVIEW_MAXIMIZE = 12111,
+        ID_ACTIONPANE_SET_FLOAT = 12112,
+        ID_ACTIONPANE_PREVIEW_CANCELED = 12113,
+        ID_ACTIONPANE_SET_PREVIEW_FILE_VISIBLE = 12115,
+        ID_ACTIONPANE_PREVIEW_DELETE = 12116,
+        ID_ZIPPANE_GET_CURRENT_FOLDER = 12141,
+        ID_ACTIONPANE_SET_MANAGE_FILES_OPTIONS = 12142,
+        ID_ACTIONPANE_OPEN_IN_FILEPANE = 12143,
+        /// <summary>
+        /// Member names are part of the contract only inside this code. The receiver matches on the
+        /// number, so the spelling can be corrected safely.
+        /// </summary>
+        ID_START_SHIDESHOW = 12144,
+        ID_CHANGE_FILESYSTEMWATCH = 12145,
+        ID_CLOUD_IS_SUPPORT_SHARE_FILES = 12148,
+        ID_DISPLAY_SHARED_FOLERS = 12149,
+        ID_FILESPANE_CANNOT_FIND_PINNED_ITEM = 12150,
+        ID_SEARCH_OPTIONS = 12151,
+        ID_ACTIONPANE_OPENWITH_IN_FILEPANE = 12152,
+        ID_ACTIONPANE_SET_SAFESHARE_ENABLE = 12153,
+        /// <summary>
+        /// A third block starts at 13106. Values 13119 to 13133 are taken by PreviewPaneButtonID,
+        /// so do not reuse them here.
+        /// </summary>
+        ID_FILESPANE_REFRESH_QUICK_ACCESS_FILES = 13106,
+        ID_FILESPANE_CURSOR_STATUS = 13112,
+        ID_FILESPANE_FILE_ASSOCIATION = 13115,
+        ID_ACTIONSPANE_SET_LABEL_VISIBILITY = 13116,
+        ID_ACTIONSPANE_GET_LABEL_VISIBILITY = 13117,
+        /// <summary>
+        /// The button code that comes with this message is expected to be a PreviewPaneButtonID
+        /// value.
+        /// </summary>
+        ID_PREVIEWPANE_BUTTON_CLICK = 13118,
+        ID_FILEPANE_ADD_NEW_TAB = 13134,
+        ID_FILEPANE_SELECT_ALL = 13135,
+        ID_FILEPANE_INVERT_SELECTION = 13136,
+        ID_FILEPANE_OPEN_SEARCH = 13167,
+        ID_GET_PREVIEWER_RIBBON_BUTTON_STATUS = 13168,
+        ID_GET_FILESPANE_SELECTION = 13169,
+        ID_FILEPANE_SET_HIGHLIGHT = 13173,
+        ID_GET_FILEPANE_INROOTPAGE = 13174,
+        ID_ACTIONPANE_SET_ACTIVE_CONTEXT = 13178,
+        ID_ACTIONPANE_SET_ZIP_FILENAME = 13179,
+        ID_ACTIONPANE_ADD_TEAMS_BACKGROUND = 13180,
+        ID_FILEPANE_FILE_SUPPORT_PRINT = 13181,
+        ID_ACTIONPANE_PREVIEW_SOURCE_CHANGED = 13182,
+        ID_FILEPANE_SET_FIRST_ITEM_FOCUS = 13183,
+        ID_ZIPPANE_TOP_ANIM_DONE = 13184,
+        ID_ACTIONPANE_SET_SCAN_BUTTON_ENABLE = 13185,
+        ID_ACTIONPANE_SET_SCAN_PROVIDER_INSTALLED = 13186,
+        ID_FILEPANE_SET_OPENTABNUM = 13187,
+    }
+}

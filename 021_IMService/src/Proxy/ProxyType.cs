@@ -1,0 +1,12 @@
+namespace IMService.Proxy
+{
+    /// <summary>
+    /// None is the default value, so an unset proxy type means direct.
+    /// </summary>
+    public enum ProxyType
+    {
+        None,
+        Socks4,
+        Socks5
+    }
+}

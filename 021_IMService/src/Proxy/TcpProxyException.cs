@@ -1,0 +1,21 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace IMService.Proxy
+{
+    /// <summary>
+    /// This carries no message; it is thrown for any handshake that is refused or not recognised.
+    /// </summary>
+    class TcpProxyException
+        : Exception
+    {
+        public TcpProxyException()
+        {
+        }
+
+        protected TcpProxyException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+}

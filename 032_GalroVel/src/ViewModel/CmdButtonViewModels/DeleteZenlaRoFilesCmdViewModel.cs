@@ -1,0 +1,28 @@
+using System.Reflection;
+using GalroVel.Properties;
+
+namespace GalroVel.ViewModel.CmdButtonViewModels
+{
+    [Obfuscation(Exclude = true, ApplyToMembers = true)]
+    class DeleteZenlaRoFilesCmdViewModel : CmdBaseViewModel
+    {
+        public DeleteZenlaRoFilesCmdViewModel()
+        {
+            Content = Resources.CMD_DELETE_ZENLARO_FILES_CONTENT;
+            Description = Resources.CMD_DELETE_ZENLARO_FILES_DESCRIPTION;
+        }
+
+        protected override bool CanExecute(object arg)
+        {
+            // Enabled only while the current folder holds at least one entry; an empty folder
+            // disables the button.
+            return ListViewNavigator.GalroVelInfo.CurrentFolder.Entries.Count > 0;
+        }
+
+        protected override void ExecuteAction(object obj)
+        {
+            // Sends Delete, the same command the other delete buttons send.
+            ListViewNavigator.DoAction(WzBGTCommand.Delete);
+        }
+    }
+}

@@ -1,0 +1,233 @@
+using CloudStoragePickerPaneUI.WPFUI;
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+internal partial class ProviderEnumerator : IWpfNotificationManager, IDisposable
+{
+    /// <summary>
+    /// Adapter between the native host window and the picker pane. It holds two lists of provider
+    /// entry addresses, stored as long values, and a cursor over whichever list is selected.
+    /// </summary>
+    private unsafe NativeHandle* targetHandle;
+
+    private unsafe NativeHandle* secondaryHandle;
+
+    private int firstCount;
+
+    private int secondCount;
+
+    private readonly List<long> firstItems;
+
+    private readonly List<long> secondItems;
+
+    private EnumerationMode mode;
+
+    private int currentIndex;
+
+    private int secondIndex;
+
+    private bool optionFlag;
+
+    private bool smartShareDisabled;
+
+    private string tempFolderPath;
+
+    private string extraText1;
+
+    private string extraText2;
+
+    private string extraText3;
+
+    private string extraText4;
+
+    private unsafe AddressBookHandle* addressBook;
+
+    private unsafe void* rawPointer;
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    private bool IsSmartShareAvailable()
+    {
+        // Both conditions must hold. When the disabled flag is set, the check short-circuits and
+        // the capability call is not made.
+        return (!this.smartShareDisabled && this.wt());
+    }
+
+    public unsafe ProviderEnumerator(NativeHandle* target, ProviderEntry** entries, uint count)
+    {
+        this.targetHandle = target;
+        this.secondaryHandle = null;
+        this.firstCount = 0;
+        this.secondCount = 0;
+        this.firstItems = new List<long>();
+        this.secondItems = new List<long>();
+        this.smartShareDisabled = false;
+        this.addressBook = null;
+        this.rawPointer = null;
+        this.s = null;
+        this.t = null;
+        this.u = null;
+        this.v = null;
+        // The native array is passed on as an IntPtr. That call fills the lists and counts, so
+        // both must be created and zeroed before it runs.
+        IntPtr entriesPointer = new IntPtr((void*)entries);
+        this.wc(entriesPointer, (int)count);
+        // Keeps this instance reachable until the native-pointer work above has finished.
+        GC.KeepAlive(this);
+    }
+
+    private unsafe void ReleaseItems()
+    {
+        // The counts are reset together with the lists, so HasAnyItems and MoveNext report nothing
+        // after a release.
+        this.firstItems.Clear();
+        this.secondItems.Clear();
+        this.firstCount = 0;
+        this.secondCount = 0;
+        this.s = null;
+        this.t = null;
+        this.u = null;
+        this.v = null;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public virtual bool HasAnyItems()
+    {
+        return (this.firstCount > 0 || this.secondCount > 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public virtual bool SelectFirstList()
+    {
+        this.mode = EnumerationMode.SocialMedia;
+        return (this.firstCount > 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public virtual bool SelectSecondList()
+    {
+        this.mode = EnumerationMode.InstantMessaging;
+        return (this.secondCount > 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public virtual bool ResetPositions()
+    {
+        // Positions start at -1 so that the first MoveNext lands on index 0.
+        this.currentIndex = -1;
+        this.secondIndex = -1;
+        return true;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public virtual bool MoveNext()
+    {
+        bool hasNext;
+        // Both lists advance currentIndex; secondIndex is only ever reset. With a count of 0, the
+        // first call moves to index 0 and returns false.
+        if (this.mode == EnumerationMode.SocialMedia)
+        {
+            int num = this.currentIndex + 1;
+            this.currentIndex = num;
+            hasNext = (num < this.firstCount);
+        }
+        else
+        {
+            if (this.mode != EnumerationMode.InstantMessaging)
+            {
+                // Any mode other than the two lists never yields items.
+                hasNext = false;
+            }
+            else
+            {
+                int num = this.currentIndex + 1;
+                this.currentIndex = num;
+                hasNext = (num < this.secondCount);
+            }
+        }
+        return hasNext;
+    }
+
+    public virtual unsafe void ReportCurrentItem()
+    {
+        // If the index is outside the selected list, for example before the first MoveNext, a null
+        // pointer is sent.
+        long attachInfo = (long)this.GetEntryAt(this.currentIndex);
+        Module1.c(this.targetHandle, 273u, 9962uL, attachInfo);
+        GC.KeepAlive(this);
+    }
+
+    public virtual unsafe void ReportCompletion()
+    {
+        // The mode goes in the high 16 bits and 9963 in the low 16. A mode with value 1 gives
+        // 65536 + 9963 = 75499.
+        Module1.c(this.targetHandle, 273u, (uint)((ushort)this.mode << 16 | 9963), 0L);
+        GC.KeepAlive(this);
+    }
+
+    public virtual string GetCurrentPath()
+    {
+        string result = this.tempFolderPath;
+        return result;
+    }
+
+    public virtual unsafe void InitializeRawPointer(IntPtr pointer)
+    {
+        // Only the first value is kept while the field is null; later calls are ignored.
+        if (this.rawPointer == null)
+        {
+            this.rawPointer = pointer.ToPointer();
+        }
+        GC.KeepAlive(this);
+    }
+
+    public virtual unsafe void SetSecondaryHandle(IntPtr handle)
+    {
+        this.secondaryHandle = (NativeHandle*)handle.ToPointer();
+        GC.KeepAlive(this);
+    }
+
+    private unsafe ProviderEntry* GetEntryAt(int index)
+    {
+        EnumerationMode currentMode = this.mode;
+        ProviderEntry* result;
+        // The index must lie in [0, count) for the current mode; any other index returns null.
+        if (currentMode == EnumerationMode.SocialMedia && index > -1 && index < this.firstCount)
+        {
+            long elem = this.firstItems[index];
+            GC.KeepAlive(this);
+            result = (ProviderEntry*)elem;
+        }
+        else
+        {
+            if (currentMode == EnumerationMode.InstantMessaging && index > -1 && index < this.secondCount)
+            {
+                long elem = this.secondItems[index];
+                GC.KeepAlive(this);
+                result = (ProviderEntry*)elem;
+            }
+            else
+            {
+                GC.KeepAlive(this);
+                result = null;
+            }
+        }
+        return result;
+    }
+
+    protected virtual void Dispose2([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        // Only managed state is cleared here; native pointers are not freed.
+        if (disposing)
+        {
+            this.ReleaseItems();
+        }
+    }
+
+    public void Dispose()
+    {
+        this.Dispose2(true);
+        GC.SuppressFinalize(this);
+        GC.KeepAlive(this);
+    }
+}
