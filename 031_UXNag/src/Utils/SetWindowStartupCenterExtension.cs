@@ -16,7 +16,7 @@ namespace UXNag.Utils
         /// When updatePosDirectly is false, positioning waits for SourceInitialized, since the
         /// HwndSource and DPI transform exist only once the window has a handle.
         /// </summary>
-        public static void SetWindowStartupCenter(Window window, IntPtr owner, bool updatePosDirectly = false)
+        public static void SetWindowStartupCenter(this Window window, IntPtr owner, bool updatePosDirectly = false)
         {
             var helper = new WindowInteropHelper(window);
             // Owner may be a child control; GA_ROOT takes its top-level window so both ownership
