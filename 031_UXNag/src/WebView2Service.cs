@@ -13,7 +13,7 @@ namespace UXNag
     /// <summary>
     /// Manage webview2 related nuget package.
     /// </summary>
-    static class WebView2Service
+    public static class WebView2Service
     {
         #region Fields
 
@@ -163,7 +163,7 @@ namespace UXNag
                 {
                     // If the download fails, the installer is not run, but the temp folder is
                     // still removed.
-                    client.DownloadFile("https://go.microsoft.com/fwlink/p/?LinkId=2124703", targetPath);
+                    client.DownloadFile(Utils.ServiceEndpoints.WebView2Setup + "/fwlink/p/?LinkId=2124703", targetPath);
                     downloaded = true;
                 }
                 catch (Exception)

@@ -43,6 +43,7 @@ namespace UXNag.UXNagBanner.WPFUI.View
         private bool _isRocIsSignedIn;
         private bool _isOnlyShowAvatar;
         private bool _isShowUpdateBanner;
+        private bool _isShowAvatarBanner;
         private int _periodIndex;
         private int _daysRemaining;
         private string _buyNowUrl;
@@ -102,6 +103,7 @@ namespace UXNag.UXNagBanner.WPFUI.View
 
         public void SetUserProfileAvatarBanner(string userEmail, bool isSignedIn, bool isOnlyShowAvatar)
         {
+            _isShowAvatarBanner = true;
             _userEmail = userEmail;
             _isRocIsSignedIn = isSignedIn;
             _isOnlyShowAvatar = isOnlyShowAvatar;
@@ -152,8 +154,8 @@ namespace UXNag.UXNagBanner.WPFUI.View
                                 RefreshAvatarViewToSignedOutState();
                             }
                             break;
-                        // The flag is set even before Loaded; if not loaded yet, no update page is
-                        // opened here.
+                        // The flag is set even before Loaded; if not loaded yet, Loaded opens the
+                        // update page.
                         case BannerShowUpdateCommand:
                             {
                                 _isShowUpdateBanner = true;
@@ -197,10 +199,15 @@ namespace UXNag.UXNagBanner.WPFUI.View
 
         private void NagBannerView_Loaded(object sender, RoutedEventArgs e)
         {
-            // Avatar state is reset on every Loaded, so sign-in and sign-out refreshes do nothing
-            // until a page is assigned again.
-            _userProfileAvatarPage = null;
-            AvatarBannerFrame.Visibility = Visibility.Collapsed;
+            // The avatar page exists only when the host asked for it through
+            // SetUserProfileAvatarBanner; without it sign-in and sign-out refreshes do nothing.
+            _userProfileAvatarPage = _isShowAvatarBanner ? new UserProfileAvatarPageView(_parent) : null;
+            AvatarBannerFrame.Visibility = _isShowAvatarBanner ? Visibility.Visible : Visibility.Collapsed;
+            if (_isShowAvatarBanner)
+            {
+                _userProfileAvatarPage.InitDataContext(_callback);
+                AvatarBannerFrame.Navigate(_userProfileAvatarPage);
+            }
             if (_isShowGraceBanner)
             {
                 _gracePeriodPage = new GracePeriodPageView(_parent, _callback, this);
@@ -214,6 +221,19 @@ namespace UXNag.UXNagBanner.WPFUI.View
                 // when it loads.
                 _subscribePage.InitDataContext(((HwndSource)PresentationSource.FromVisual(this)).Handle, this, (TrialPeriodMode)_periodIndex, _daysRemaining, _buyNowUrl);
                 NagBannerFrame.Navigate(_subscribePage);
+            }
+            if (_isShowAvatarBanner && _isRocIsSignedIn)
+            {
+                RefreshAvatarViewToSignedInState();
+            }
+            else if (_isOnlyShowAvatar)
+            {
+                NagBannerFrame.Visibility = Visibility.Collapsed;
+            }
+            // An update command that arrived before Loaded opens its page now.
+            if (_isShowUpdateBanner)
+            {
+                NavigateToUpdateBanner();
             }
         }
 

@@ -20,7 +20,7 @@ namespace UXNag.UXNagBanner.WPFUI.View
         /// The placeholders are filled in this order: language short name, vid, x-at, ver. Keep
         /// them matched to the string.Format call below.
         /// </summary>
-        private const string WhatsNewUrl = "https://www.vendor.example/gate.cgi?url=highlights&lang={0}&vid={1}&x-at={2}&ver={3}";
+        private static readonly string WhatsNewUrl = ServiceEndpoints.VendorWeb + "/gate.cgi?url=highlights&lang={0}&vid={1}&x-at={2}&ver={3}";
 
         private NagBannerView _parentView;
         private IWpfCallback _callback;

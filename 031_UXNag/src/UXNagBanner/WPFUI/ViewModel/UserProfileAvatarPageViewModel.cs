@@ -196,7 +196,7 @@ namespace UXNag.UXNagBanner.WPFUI.ViewModel
         private void ExecuteHelpAndResourcesCommand(object parameter)
         {
             _userProfileAvatarPageView.ForceHideLoginProfileAvatarCard();
-            Process.Start("https://www.vendor.example/support");
+            Process.Start(ServiceEndpoints.VendorWeb + "/support");
         }
 
         private void ExecuteShowProfileCardCommand(object parameter)

@@ -17,7 +17,7 @@ namespace UXNag.UXNagDialogs.WPFUI.View
     /// </summary>
     public partial class GracePeriodView : BaseWindow
     {
-        private static readonly string quavotorHelpUrl = "https://www.vendor.example/support";
+        private static readonly string quavotorHelpUrl = ServiceEndpoints.VendorWeb + "/support";
         private GracePeriodViewModel _viewModel;
 
         public GracePeriodView(IntPtr parent, bool forceShowCenterScreen = false)

@@ -26,7 +26,7 @@ namespace UXNag.UXNagDialogs.WPFUI.ViewModel
         /// installed, {5} times opened, {6} OS bits, {7} version string, {8} place id, {9} DPI,
         /// {10} trial days left. The argument order in CreateNagUrl must match these slots.
         /// </summary>
-        private const string NagUrlBase = "https://update.nagserver.example/shownag.cgi?prod=WNZP&lang={0}&vid={1}&reg=EVAL&ver={2}&mah={3}&days={4}&opened={5}&osbits={6}&reg=EVAL&wzbits=64&x-at={7}&nid={8}&win=628x340&dpi={9}&trialexpires={10}";
+        private static readonly string NagUrlBase = ServiceEndpoints.NagServer + "/shownag.cgi?prod=WNZP&lang={0}&vid={1}&reg=EVAL&ver={2}&mah={3}&days={4}&opened={5}&osbits={6}&reg=EVAL&wzbits=64&x-at={7}&nid={8}&win=628x340&dpi={9}&trialexpires={10}";
 
         private bool _isShowTrialRemainDays = true;
         /// <summary>
