@@ -16,7 +16,11 @@ namespace UXNag.UXNagBanner.WPFUI.ViewModel
         private GracePeriodMode _gracePeriod;
         private int _graceDaysRemaining;
         private string _userEmail;
-        private Dictionary<GracePeriodMode, Brush> _bgColorList;
+        /// <summary>
+        /// Holds Brush values; typed object so that the state above is usable where no WPF
+        /// assembly loads.
+        /// </summary>
+        private Dictionary<GracePeriodMode, object> _bgColorList;
 
         public GracePeriodPageViewModel(IWpfCallback callback, GracePeriodMode gracePeriod, int daysRemaining, string email)
         {
@@ -77,15 +81,15 @@ namespace UXNag.UXNagBanner.WPFUI.ViewModel
         {
             get
             {
-                Brush brush = null;
+                object brush = null;
                 _bgColorList?.TryGetValue(_gracePeriod, out brush);
-                return brush;
+                return brush as Brush;
             }
         }
 
         public void InitThemeColorList(FrameworkElement view)
         {
-            _bgColorList = new Dictionary<GracePeriodMode, Brush>();
+            _bgColorList = new Dictionary<GracePeriodMode, object>();
             _bgColorList.Add(GracePeriodMode.BlueGracePeriod, view.TryFindResource("Brush.Background.GraceBlue") as Brush);
             _bgColorList.Add(GracePeriodMode.OrangeGracePeriod, view.TryFindResource("Brush.Background.GraceOrange") as Brush);
             _bgColorList.Add(GracePeriodMode.RedGracePeriod, view.TryFindResource("Brush.Background.GraceRed") as Brush);
