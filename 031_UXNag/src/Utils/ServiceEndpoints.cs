@@ -14,6 +14,10 @@ namespace UXNag.Utils
 
         public static string VendorWeb => Get("UXNAG_VENDOR_WEB", "https://www.vendor.example");
 
+        public static string VendorKnowledgeBase => Get("UXNAG_VENDOR_KB", "https://kb.vendor.example");
+
+        public static string AccountWeb => Get("UXNAG_ACCOUNT_WEB", "https://account.vendor.example");
+
         public static string WebView2Setup => Get("UXNAG_WEBVIEW2_SETUP", "https://go.microsoft.com");
 
         private static string Get(string name, string defaultBase)

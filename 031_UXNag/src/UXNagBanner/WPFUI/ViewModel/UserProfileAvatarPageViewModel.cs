@@ -165,7 +165,7 @@ namespace UXNag.UXNagBanner.WPFUI.ViewModel
                     Process.Start("https://account.roc.dev.vendor.example");
                     break;
                 default:
-                    Process.Start("https://account.vendor.example");
+                    Process.Start(ServiceEndpoints.AccountWeb);
                     break;
             }
         }

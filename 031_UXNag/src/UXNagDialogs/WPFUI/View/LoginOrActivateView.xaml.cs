@@ -38,7 +38,7 @@ namespace UXNag.UXNagDialogs.WPFUI.View
 
         private void Help_Click(object sender, RoutedEventArgs e)
         {
-            ProcessStartInfo psi = new ProcessStartInfo("https://kb.vendor.example/en/129877");
+            ProcessStartInfo psi = new ProcessStartInfo(Utils.ServiceEndpoints.VendorKnowledgeBase + "/en/129877");
             Process.Start(psi);
         }
 
