@@ -25,10 +25,10 @@ namespace RecipientService.OAuth2
 			public string tokenType { get; set; }
 
 			[DataMember(Name = "expires_in")]
-			public long expiresIn { get; set; }
+			public int expiresIn { get; set; }
 
 			[DataMember(Name = "authed_user")]
-			public string authedUser { get; set; }
+			public AuthedUser authedUser { get; set; }
 		}
 		[DataContract]
 		private class OAuth2Secret
