@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using static PIIScanner.WPFUI.Utils.QuavoTorMethods;
+using WizQtInterop.WizRPCInterop;
 
 namespace PIIScanner.WPFUI.View
 {

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
+using WizQtInterop.WizRPCInterop;
 
 namespace PIIScanner.WPFUI.ViewModel
 {

@@ -181,7 +181,7 @@ namespace PIIScanner.WPFUI.ViewModel
         /// </summary>
         public ScanItem GetExistScanner(ScanTempFileFormat config, string tempFilePath)
         {
-            if (config.ScannerType == ScanItemType.Schedule)
+            if (config.ScannerType == ScanItemType.ScheduledScan)
             {
                 foreach (ScheduledScanItem scanItem in _pIIScannerViewModel.ScanPageViewModel.ScheduledScanList)
                 {
