@@ -30,12 +30,12 @@ namespace PIIScanner.WPFUI.Model
         #region Contructor
 
         /// <summary>
-        /// XmlSerializer needs a parameterless constructor to load saved items. This one does not
-        /// set ScanItemType; only the named constructor does.
+        /// XmlSerializer needs a parameterless constructor to load saved items. ScanItemType is not
+        /// saved, so it is set here too.
         /// </summary>
         public ScheduledScanItem()
         {
-
+            this.ScanItemType = ScanItemType.ScheduledScan;
         }
 
         /// <summary>

@@ -1,0 +1,6 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+[assembly: AssemblyTitle("PIIScanner")]
+[assembly: AssemblyProduct("PIIScanner")]
+[assembly: InternalsVisibleTo("PIIScanner.Tests")]
