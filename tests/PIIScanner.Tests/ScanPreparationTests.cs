@@ -157,14 +157,7 @@ public class ScanPreparationTests : IDisposable
         ScanItem item = Track(new ScanItem(new List<string> { Path.Combine(_root, "mail") }));
         Assert.True(item.PrepareForScan());
 
-        // As ScanItem.StartScanning runs the scanner beside the program.
-        string scanner = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WzScanner.exe");
-        using (Process process = Process.Start(new ProcessStartInfo(scanner, "/scan " + "\"" + item.ScanTempFile + "\"") { UseShellExecute = false, CreateNoWindow = true }))
-        {
-            process.WaitForExit();
-            Assert.Equal(0, process.ExitCode);
-        }
-        item.GenerateFakeScanResult();
+        RunScanner(item);
 
         ResultItem result = item.ResultItem;
         Assert.Equal(new[] { "card.csv", "contact.txt" }, result.PIIFiles.Select(f => f.FileName).OrderBy(n => n).ToArray());
@@ -172,5 +165,33 @@ public class ScanPreparationTests : IDisposable
         Assert.Equal(3, result.TotalFileCount);
         Assert.Equal(InfomationCategories.All, result.FoundCategories);
         Assert.Equal("mail", result.Name);
+    }
+
+    [Fact]
+    public void StandInScanner_FindingNothing_GivesAnEmptyResult()
+    {
+        ScanItem item = Track(new ScanItem(new List<string> { Write("clean.txt") }));
+        Assert.True(item.PrepareForScan());
+
+        RunScanner(item);
+
+        Assert.Equal(ScanItemType.SingleFileScan, item.ResultItem.ScanItemType);
+        Assert.Equal(0, item.ResultItem.FoundFileCount);
+        Assert.Equal(1, item.ResultItem.TotalFileCount);
+    }
+
+    /// <summary>
+    /// Runs the scanner as ScanItem.StartScanning does (the scanner beside the program, here
+    /// beside the tests), then reads its output back as StartScanning does.
+    /// </summary>
+    private static void RunScanner(ScanItem item)
+    {
+        string scanner = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WzScanner.exe");
+        using (Process process = Process.Start(new ProcessStartInfo(scanner, "/scan " + "\"" + item.ScanTempFile + "\"") { UseShellExecute = false, CreateNoWindow = true }))
+        {
+            process.WaitForExit();
+            Assert.Equal(0, process.ExitCode);
+        }
+        item.GenerateFakeScanResult();
     }
 }

@@ -6,8 +6,9 @@ namespace PIIScanner.WPFUI.ViewModel
 {
     /// <summary>
     /// Base of the page view models: the owner window handle for messages, the dispatcher of the
-    /// view, and Execute/ExecuteAsync that run a command with the pane disabled and hand any
-    /// exception to HandleException.
+    /// view, and Execute/ExecuteAsync that run a command and hand any exception to
+    /// HandleException. The pane is left as it is: the licence gate keeps it disabled until it
+    /// has passed (PIIScannerViewModel.SetLoadQuavotorSharedService).
     /// </summary>
     internal abstract class ViewModelBase : ObservableObject
     {
@@ -25,7 +26,6 @@ namespace PIIScanner.WPFUI.ViewModel
 
         public bool Execute(Func<bool> command)
         {
-            AdjustPaneCursor(false);
             try
             {
                 return command();
@@ -38,15 +38,10 @@ namespace PIIScanner.WPFUI.ViewModel
                 }
                 return false;
             }
-            finally
-            {
-                AdjustPaneCursor(true);
-            }
         }
 
         public async Task<bool> ExecuteAsync(Func<Task<bool>> command)
         {
-            AdjustPaneCursor(false);
             try
             {
                 return await command();
@@ -59,10 +54,6 @@ namespace PIIScanner.WPFUI.ViewModel
                 }
                 return false;
             }
-            finally
-            {
-                AdjustPaneCursor(true);
-            }
         }
 
         /// <summary>
@@ -73,7 +64,7 @@ namespace PIIScanner.WPFUI.ViewModel
             return false;
         }
 
-        private void AdjustPaneCursor(bool enable)
+        protected void AdjustPaneCursor(bool enable)
         {
             _adjustPaneCursor?.Invoke(enable);
         }
