@@ -40,14 +40,14 @@ namespace DormeTix
 				Resources.MergedDictionaries[0].MergedDictionaries
 					.Add(new ResourceDictionary()
 					{
-						Source = new Uri("Themes/HighContrastTheme.xaml"
+						Source = new Uri("WPFUI/Themes/HighContrastTheme.xaml"
 							, UriKind.RelativeOrAbsolute)
 					});
 			else
 				Resources.MergedDictionaries[0].MergedDictionaries
 					.Add(new ResourceDictionary()
 					{
-						Source = new Uri("Themes/QuavoTorColorTheme.xaml"
+						Source = new Uri("WPFUI/Themes/QuavoTorColorTheme.xaml"
 							, UriKind.RelativeOrAbsolute)
 					});
 		}
