@@ -41,11 +41,11 @@ namespace SbkupStub
             Application.Current.Resources.MergedDictionaries[0].MergedDictionaries.Clear();
             if (isHighContrastMode == true)
             {   
-                Application.Current.Resources.MergedDictionaries[0].MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("Themes/HighContrastTheme.xaml", UriKind.RelativeOrAbsolute) });
+                Application.Current.Resources.MergedDictionaries[0].MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("WPFUI/Themes/HighContrastTheme.xaml", UriKind.RelativeOrAbsolute) });
             }
             else
             {
-                Application.Current.Resources.MergedDictionaries[0].MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("Themes/QuavoTorColorTheme.xaml", UriKind.RelativeOrAbsolute) });
+                Application.Current.Resources.MergedDictionaries[0].MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("WPFUI/Themes/QuavoTorColorTheme.xaml", UriKind.RelativeOrAbsolute) });
             }
         }
 

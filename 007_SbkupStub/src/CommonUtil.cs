@@ -415,7 +415,7 @@ namespace SbkupStub
             var startInfo = new ProcessStartInfo
             {
                 FileName = stubDownloadPath,
-                Arguments = NativeMethods.GetArgv() + "/restartstubdownload"  
+                Arguments = NativeMethods.GetArgv() + " /restartstubdownload"  
             };
 
             // this will be set restart in runas StubUpDate.exe

@@ -436,7 +436,7 @@ namespace ImgUtilStub
             ProcessStartInfo info = new ProcessStartInfo()
             {
                 FileName = pathToRun,
-                Arguments = NativeMethods.GetArgv() + "/restartstubdownload"
+                Arguments = NativeMethods.GetArgv() + " /restartstubdownload"
             };
 
             if (RestartStubDownload)

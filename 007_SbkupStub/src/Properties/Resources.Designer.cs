@@ -220,6 +220,16 @@ namespace SbkupStub.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
+        /// </summary>
+        internal static System.Drawing.Icon ImgUtil {
+            get {
+                object obj = ResourceManager.GetObject("ImgUtil", resourceCulture);
+                return ((System.Drawing.Icon)(obj));
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Package check failure..
         /// </summary>
         internal static string VERIFY_PACKAGE_FAILED {
