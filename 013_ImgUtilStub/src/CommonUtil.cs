@@ -1,5 +1,5 @@
-using ImgUtilStub.Properties;
-using ImgUtilStub.WPFUI;
+using SbkupStub.Properties;
+using SbkupStub.WPFUI;
 
 using System;
 using System.Diagnostics;

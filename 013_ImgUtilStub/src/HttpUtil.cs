@@ -3,8 +3,8 @@ using System.IO;
 using System.Net;
 using System.Net.NetworkInformation;
 
-using ImgUtilStub.Properties;
-using ImgUtilStub.WPFUI;
+using SbkupStub.Properties;
+using SbkupStub.WPFUI;
 
 namespace ImgUtilStub
 {

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Threading;
 
-using ImgUtilStub.WPFUI;
+using SbkupStub.WPFUI;
 using Microsoft.Win32;
 
 namespace ImgUtilStub
