@@ -288,17 +288,26 @@ namespace SbkupStub
         private static string GetQuavoTorExecutePath(string quavoTorInstallKey, int samDesired)
         {
             IntPtr hKey;
-            if (RegOpenKeyEx(RegistryHive.LocalMachine, quavoTorInstallKey, 0, samDesired, out hKey) == 0)
+            try
             {
-                uint sizeData = 520;
-                uint type = 0;
+                if (RegOpenKeyEx(RegistryHive.LocalMachine, quavoTorInstallKey, 0, samDesired, out hKey) == 0)
+                {
+                    uint sizeData = 520;
+                    uint type = 0;
 
-                StringBuilder quavoTorPath = new StringBuilder(260);
-                RegQueryValueEx(hKey, null, 0, ref type, quavoTorPath, ref sizeData);
+                    StringBuilder quavoTorPath = new StringBuilder(260);
+                    RegQueryValueEx(hKey, null, 0, ref type, quavoTorPath, ref sizeData);
 
-                RegCloseKey(hKey);
+                    RegCloseKey(hKey);
 
-                return quavoTorPath.ToString();
+                    return quavoTorPath.ToString();
+                }
+            }
+            catch (DllNotFoundException)
+            {
+                // No advapi32 (Mono): the same default value from the managed registry, which Mono keeps in files.
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(quavoTorInstallKey))
+                    return key?.GetValue(null) as string;
             }
 
             return null;

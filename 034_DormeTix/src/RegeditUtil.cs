@@ -99,6 +99,12 @@ namespace DormeTix
 				}
 				return retval;
 			}
+			catch (DllNotFoundException)
+			{
+				// No advapi32 (Mono): the same value from the managed registry, which Mono keeps in files.
+				using (RegistryKey key = RegistryKey.OpenBaseKey(inHive == HKEY_LOCAL_MACHINE ? RegistryHive.LocalMachine : RegistryHive.CurrentUser, in32or64key == RegSAM.WOW64_64Key ? RegistryView.Registry64 : RegistryView.Registry32).OpenSubKey(inKeyName))
+					return key?.GetValue(inPropertyName)?.ToString() ?? string.Empty;
+			}
 			finally
 			{
 				//close the registry key
@@ -336,17 +342,26 @@ namespace DormeTix
 		{
 			string path;
 			IntPtr hkey;
-			if (RegOpenKeyEx(HKEY_LOCAL_MACHINE, quavoTorInstallKey, 0, samDesired, out hkey) == 0)
+			try
 			{
-				uint type = 0;
-				// dataLen is in bytes: 520 bytes equal 260 UTF-16 characters, matching the buffer
-				// capacity.
-				uint dataLen = 520;
-				var sb = new StringBuilder(260);
-				RegQueryValueEx(hkey, null, 0, ref type, sb, ref dataLen);
-				RegCloseKey(hkey);
-				path = sb.ToString();
-				return path;
+				if (RegOpenKeyEx(HKEY_LOCAL_MACHINE, quavoTorInstallKey, 0, samDesired, out hkey) == 0)
+				{
+					uint type = 0;
+					// dataLen is in bytes: 520 bytes equal 260 UTF-16 characters, matching the buffer
+					// capacity.
+					uint dataLen = 520;
+					var sb = new StringBuilder(260);
+					RegQueryValueEx(hkey, null, 0, ref type, sb, ref dataLen);
+					RegCloseKey(hkey);
+					path = sb.ToString();
+					return path;
+				}
+			}
+			catch (DllNotFoundException)
+			{
+				// No advapi32 (Mono): the same default value from the managed registry, which Mono keeps in files.
+				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(quavoTorInstallKey))
+					return key?.GetValue(null) as string;
 			}
 			return null;
 		}
