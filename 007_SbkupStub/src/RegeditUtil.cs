@@ -353,7 +353,7 @@ namespace SbkupStub
         }
         public static bool IsDIPUSUpdateEnabled()
         {
-            bool isEnabled = false;
+            bool isEnabled = true;
             String value = string.Empty;
             if (IsOS64() && !IsQuavoTor64Exe())
             {
