@@ -1,5 +1,5 @@
-using ImgUtilStub.Properties;
-using ImgUtilStub.WPFUI;
+using SbkupStub.Properties;
+using SbkupStub.WPFUI;
 
 using System;
 using System.Diagnostics;
@@ -436,7 +436,7 @@ namespace ImgUtilStub
             ProcessStartInfo info = new ProcessStartInfo()
             {
                 FileName = pathToRun,
-                Arguments = NativeMethods.GetArgv() + "/restartstubdownload"
+                Arguments = NativeMethods.GetArgv() + " /restartstubdownload"
             };
 
             if (RestartStubDownload)
