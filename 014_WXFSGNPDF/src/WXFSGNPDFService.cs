@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using WXFSGNPDF.ConvertUtil;
 using WXFSGNPDF.Properties;
-using WXFSGNPDF.SgnPDFDlg.Const;
+// using WXFSGNPDF.SgnPDFDlg.Const; (that namespace is not in the repo, and nothing here uses it)
 using WXFSGNPDF.SgnPDFDlg.Utils;
 using WXFSGNPDF.SgnPDFDlg.View;
 using Aspose.Pdf;
@@ -40,6 +40,7 @@ namespace WXFSGNPDF
         private Thread transThread;
         private TaskDialogChoice _taskDialogChoice;
         private ConversionErrorNum convErrorNum;
+        private System.Globalization.CultureInfo callerUICulture;
 
         /// <summary>
         /// Static, so the list is shared by every service instance in the process.
@@ -155,7 +156,9 @@ namespace WXFSGNPDF
                 // The work runs on its own thread so Abort has a target, but Join makes Transform
                 // block until it ends. IsBackground stops the thread from keeping the process
                 // alive.
+                callerUICulture = Thread.CurrentThread.CurrentUICulture;
                 transThread = new Thread(DoTransform) { IsBackground = true };
+                transThread.SetApartmentState(ApartmentState.STA);
                 transThread.Start(transParam);
                 transThread.Join();
             }
@@ -171,9 +174,9 @@ namespace WXFSGNPDF
 
         public void DoTransform(object param)
         {
-            // Gives this worker the WPF UI thread's language so resource strings match.
-            // Application.Current must exist.
-            Thread.CurrentThread.CurrentUICulture = System.Windows.Application.Current.Dispatcher.Thread.CurrentUICulture;
+            // Gives this worker the calling (host UI) thread's language so resource strings match;
+            // an in-process COM server has no WPF Application to take it from.
+            Thread.CurrentThread.CurrentUICulture = callerUICulture;
 
             if ((param as TransParam).ParentOwner != IntPtr.Zero)
             {
@@ -202,7 +205,7 @@ namespace WXFSGNPDF
                     return;
                 }
 
-                if (convert.Output(param as TransParam) != ConversionResult.OK)
+                if (convert.Output(param as TransParam) != OperateResult.WCPO_RESULT_SUCCESS)
                 {
                     errorNum = ErrorNum.CONVERTERROR;
                     convErrorNum = convert.GetConversionErrorNum();

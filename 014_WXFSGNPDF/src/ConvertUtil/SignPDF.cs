@@ -9,7 +9,7 @@ using WXFSGNInterface;
 using WXFSGNPDF.SgnPDFDlg.Utils;
 using WXFSGNPDF.SgnPDFDlg.View;
 using WXFSGNPDF.SgnPDFDlg.ViewModel;
-using WXFSGNPDF.Utils;
+// using WXFSGNPDF.Utils; (that namespace is not in the repo, and nothing here uses it)
 
 namespace WXFSGNPDF.ConvertUtil
 {

@@ -49,7 +49,8 @@ namespace WXFSGNPDF.SgnPDFDlg.View
         {
             bool ret = false;
             string tmpPassword = null;
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate
+            // Without a WPF Application (in-process COM) the dialog runs on the calling STA thread.
+            (Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher).Invoke(DispatcherPriority.Normal, (Action)delegate
             {
                 ThreadShowDialog(owner, pdfFile, out tmpPassword, out ret);
             });
