@@ -67,6 +67,7 @@ namespace SYRITRO
     }
 
 	// 定义元数据类型
+#if DUPLICATE_XMP_ENUMS // second copy of the four XMP enums; the build uses the one in Data.cs
     internal enum XMPXBENUM
     {
         /// <summary>
@@ -119,4 +120,5 @@ namespace SYRITRO
         Keywords = 3000,
         Producer = 3001,
     }
+#endif
 }

@@ -1,7 +1,7 @@
 using GroupDocs.Metadata.Formats.Document;
-using GroupDocs.Metadata.Formats.Document.OpenDocument;
+// using GroupDocs.Metadata.Formats.Document.OpenDocument; (nothing from it is used)
 using System;
-using static SYRITRO.Common.CommonUtility;
+// using static SYRITRO.Common.CommonUtility; (that class is not in the repo, and nothing from it is used)
 
 namespace SYRITRO.MetaDataUtil
 {
