@@ -109,6 +109,39 @@ namespace SYRITRO.Tests
         }
 
         [Fact]
+        public void PdfLosesAuthorInInfoAndXmp()
+        {
+            string pdf = Path.Combine(dir, "paper.pdf");
+            using (var doc = new PdfSharp.Pdf.PdfDocument())
+            {
+                doc.AddPage();
+                doc.Info.Author = "Jane Roe";
+                doc.Info.Title = "Paper";
+                doc.Info.Elements.SetString("/Company", "Acme");
+                var meta = new PdfSharp.Pdf.PdfDictionary(doc);
+                meta.CreateStream(Encoding.UTF8.GetBytes(Xmp));
+                doc.Internals.AddObject(meta);
+                doc.Internals.Catalog.Elements.SetReference("/Metadata", meta);
+                doc.Save(pdf);
+            }
+
+            var t = Create();
+            Assert.True(t.SetSourceFile(pdf));
+            t.SetRemoveOption(new[] { 2001, 6000, 6004 });
+            Assert.True(t.Transform(pdf));
+
+            using (var doc = PdfSharp.Pdf.IO.PdfReader.Open(pdf, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+            {
+                Assert.Equal("", doc.Info.Author);
+                Assert.Equal("Paper", doc.Info.Title);
+                Assert.False(doc.Info.Elements.ContainsKey("/Company"));
+                var meta = (PdfSharp.Pdf.PdfDictionary)doc.Internals.Catalog.Elements.GetObject("/Metadata");
+                string xmp = Encoding.UTF8.GetString(meta.Stream.UnfilteredValue);
+                Assert.DoesNotContain("Jane Roe", xmp);
+            }
+        }
+
+        [Fact]
         public void UnknownFileIsCopiedUnchangedAndMissingFileIsAnError()
         {
             string txt = Path.Combine(dir, "notes.txt"), output = Path.Combine(dir, "out.txt");

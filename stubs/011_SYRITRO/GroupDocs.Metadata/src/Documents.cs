@@ -233,6 +233,8 @@ namespace GroupDocs.Metadata.Formats.Document
                 metadata.Elements.Remove("/DecodeParms");
                 metadata.Stream.Value = XmpPackage.ToBytes();
             }
+            // PDFsharp writes its own XMP packet from the Info dictionary when it saves, so the
+            // packet kept here only matters to a reader of this package before the save.
             var output = new MemoryStream();
             document.Save(output, false);
             return output.ToArray();
