@@ -38,15 +38,15 @@ namespace MiraTia.API
 
         /// <summary>
         /// Deinit runs before DeleteWzExtensionsManager because it still uses the manager handle,
-        /// and that handle is gone once it is deleted. The static field keeps its old value
-        /// afterwards, so a later Init call returns at once without making a new manager.
+        /// and that handle is gone once it is deleted. The field is cleared afterwards, so a later
+        /// Init makes a new manager.
         /// </summary>
         public static void Deinit()
         {
             DeinitManager(manager);
 
             DeleteWzExtensionsManager(manager);
-
+            manager = IntPtr.Zero;
         }
 
         public static IntPtr GetWzExtensionManager()

@@ -14,8 +14,9 @@ namespace ZensaTro
     protected abstract OfficeDocument GetOfficeDoc();
 
     /// <summary>
-    /// Zips a copy of the document as it is now, unsaved changes included, under the name and
-    /// options chosen in the save-as-zip dialog. False when the user cancels or zipping fails.
+    /// Zips a copy of the document (of its saved file; a new document as it is now) under the
+    /// name and options chosen in the save-as-zip dialog, leaving the open document as it is.
+    /// False when the user cancels or zipping fails.
     /// </summary>
     public bool ZipDocument(IntPtr owner)
     {

@@ -6,7 +6,7 @@ namespace Extensibility
   /// <summary>
   /// The interface Office calls on a COM add-in when it loads and unloads it.
   /// </summary>
-  [ComImport, Guid("B65AD801-ABAF-11D0-BB8B-00A0C90F2744"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeIdentifier]
+  [ComImport, Guid("B65AD801-ABAF-11D0-BB8B-00A0C90F2744"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
   public interface IDTExtensibility2
   {
     [DispId(1)]
@@ -21,7 +21,6 @@ namespace Extensibility
     void OnBeginShutdown([In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_VARIANT)] ref Array custom);
   }
 
-  [TypeIdentifier("AC0714F2-3D04-11D1-AE7D-00A0C90F26F4", "Extensibility.ext_ConnectMode")]
   public enum ext_ConnectMode
   {
     ext_cm_AfterStartup = 0,
@@ -30,7 +29,6 @@ namespace Extensibility
     ext_cm_CommandLine = 3,
   }
 
-  [TypeIdentifier("AC0714F2-3D04-11D1-AE7D-00A0C90F26F4", "Extensibility.ext_DisconnectMode")]
   public enum ext_DisconnectMode
   {
     ext_dm_HostShutdown = 0,

@@ -6,10 +6,10 @@ using System.Runtime.InteropServices;
 namespace Microsoft.Office.Interop.Word
 {
   /// <summary>
-  /// Embedded interop types, declared the way Excel.cs declares Excel's: dispatch interfaces, so
-  /// calls go through IDispatch by member name; the GUIDs must match Word's.
+  /// Dispatch interfaces, so calls go through IDispatch by member name; the GUIDs must match
+  /// Word's. Unlike Excel.cs they are not embedded types, so the host example can share them.
   /// </summary>
-  [ComImport, Guid("00020970-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeIdentifier]
+  [ComImport, Guid("00020970-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
   public interface _Application
   {
     Document ActiveDocument { [return: MarshalAs(UnmanagedType.Interface)] get; }
@@ -17,7 +17,7 @@ namespace Microsoft.Office.Interop.Word
     Documents Documents { [return: MarshalAs(UnmanagedType.Interface)] get; }
   }
 
-  [ComImport, Guid("0002096B-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeIdentifier]
+  [ComImport, Guid("0002096B-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
   public interface _Document
   {
     string FullName { [return: MarshalAs(UnmanagedType.BStr)] get; }
@@ -39,12 +39,12 @@ namespace Microsoft.Office.Interop.Word
   /// <summary>
   /// The document object as Word hands it out; it carries _Document's members.
   /// </summary>
-  [ComImport, Guid("0002096B-0000-0000-C000-000000000046"), TypeIdentifier]
+  [ComImport, Guid("0002096B-0000-0000-C000-000000000046")]
   public interface Document : _Document
   {
   }
 
-  [ComImport, Guid("0002096C-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeIdentifier]
+  [ComImport, Guid("0002096C-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
   public interface Documents
   {
     [return: MarshalAs(UnmanagedType.Interface)]
@@ -58,7 +58,7 @@ namespace Microsoft.Office.Interop.Word
   /// <summary>
   /// Collection of Word's built-in dialogs, indexed by WdWordDialog.
   /// </summary>
-  [ComImport, Guid("00020910-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeIdentifier]
+  [ComImport, Guid("00020910-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
   public interface Dialogs
   {
     [IndexerName("_Default")]
@@ -66,7 +66,7 @@ namespace Microsoft.Office.Interop.Word
     Dialog this[[In] WdWordDialog Index] { [DispId(0)] [return: MarshalAs(UnmanagedType.Interface)] get; }
   }
 
-  [ComImport, Guid("000209B8-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeIdentifier]
+  [ComImport, Guid("000209B8-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
   public interface Dialog
   {
     /// <summary>
@@ -75,13 +75,11 @@ namespace Microsoft.Office.Interop.Word
     int Show([MarshalAs(UnmanagedType.Struct), Optional, In] object TimeOut);
   }
 
-  [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdWordDialog")]
   public enum WdWordDialog
   {
     wdDialogFileSaveAs = 84,
   }
 
-  [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdSaveOptions")]
   public enum WdSaveOptions
   {
     wdDoNotSaveChanges = 0,
