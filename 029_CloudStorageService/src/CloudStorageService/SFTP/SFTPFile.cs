@@ -103,7 +103,7 @@ namespace CloudStorageService.SFTP
             // call is made.
             if (name.Length > 255)
             {
-                return Task<ICloudEntry>.Factory.FaultedTask(new CloudNameTooLongException());
+                return Task<ICloudEntry>.Factory.FaultedTask(new CloudNameTooLongException(null));
             }
 
             return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>

@@ -179,7 +179,7 @@ namespace CloudStorageService.SFTP
             // Same 255-character limit as files, checked before any server call.
             if (name.Length > 255)
             {
-                return Task<ICloudEntry>.Factory.FaultedTask(new CloudNameTooLongException());
+                return Task<ICloudEntry>.Factory.FaultedTask(new CloudNameTooLongException(null));
             }
 
             return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>

@@ -69,7 +69,7 @@ namespace CloudStorageService.SFTP
                     MelveRix[] loginData = refreshToken.SplitToTokens(MelveRix.ToMelveRix("|"));
                     string ftpSite = loginData[0].ToString();
                     string username = loginData[1].ToString();
-                    MelveRix password = loginData[2];
+                    MelveRix password = loginData[2].ToBase64();
                     int port = int.Parse(loginData[3].ToString());
                     ProxyTypes proxyType = (ProxyTypes)int.Parse(loginData[4].ToString());
                     string proxyHost = loginData[5].ToString();
