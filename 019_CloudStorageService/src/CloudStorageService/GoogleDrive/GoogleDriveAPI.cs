@@ -22,11 +22,11 @@ namespace CloudStorageService.GoogleDrive {
         public const string AppsScope = "https://www.googleapis.com/auth/drive.apps";
         public const string ReadOnlyScope = "https://www.googleapis.com/auth/drive.readonly";
         public const string ReadOnlyMetadataScope = "https://www.googleapis.com/auth/drive.readonly.metadata";
-        public const string URL = "https://www.googleapis.com/drive/v3/files";
-        public const string UploadURL = "https://www.googleapis.com/upload/drive/v3/files";
+        public static readonly string URL = ServiceEndpoint.Map("GOOGLEDRIVE_BASE_URL", "https://www.googleapis.com/drive/v3/files");
+        public static readonly string UploadURL = ServiceEndpoint.Map("GOOGLEDRIVE_BASE_URL", "https://www.googleapis.com/upload/drive/v3/files");
         public const string SharedReadURL = "https://drive.google.com/open?id=";
-        public const string AboutURL = "https://www.googleapis.com/drive/v3/about";
-        public const string UserInfoURL = "https://www.googleapis.com/oauth2/v3/userinfo";
+        public static readonly string AboutURL = ServiceEndpoint.Map("GOOGLEDRIVE_BASE_URL", "https://www.googleapis.com/drive/v3/about");
+        public static readonly string UserInfoURL = ServiceEndpoint.Map("GOOGLEDRIVE_BASE_URL", "https://www.googleapis.com/oauth2/v3/userinfo");
         /// <summary>
         /// Field mask appended to single-file requests so the returned File is fully populated.
         /// List and search use narrower masks of their own.
@@ -613,7 +613,7 @@ namespace CloudStorageService.GoogleDrive {
         /// alt=media returns the file content rather than its metadata.
         /// </summary>
         public static Uri CreateDownloadURL(string id) {
-            return new Uri("https://www.googleapis.com/drive/v3/files/" + id + "?alt=media");
+            return new Uri(URL + "/" + id + "?alt=media");
         }
     }
 }

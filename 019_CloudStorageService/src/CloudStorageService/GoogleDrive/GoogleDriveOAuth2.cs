@@ -7,8 +7,8 @@ namespace CloudStorageService.GoogleDrive
 {
     static class GoogleDriveOAuth2
     {
-        private const string AuthURL = "https://accounts.google.com/o/oauth2/auth";
-        private const string TokenURL = "https://accounts.google.com/o/oauth2/token";
+        private static readonly string AuthURL = ServiceEndpoint.Map("GOOGLEDRIVE_BASE_URL", "https://accounts.google.com/o/oauth2/auth");
+        private static readonly string TokenURL = ServiceEndpoint.Map("GOOGLEDRIVE_BASE_URL", "https://accounts.google.com/o/oauth2/token");
         private const string EmailScope = "https://www.googleapis.com/auth/userinfo.email";
         private const string ProfileScope = "https://www.googleapis.com/auth/userinfo.profile";
 
@@ -39,7 +39,7 @@ namespace CloudStorageService.GoogleDrive
         {
             // The token goes into the query string, so it is escaped to survive characters such as
             // '+' or '/'.
-            HttpWebRequest req = HttpWebRequestExtension.CreateHttpWebRequestWithTimeout("https://accounts.google.com/o/oauth2/revoke?token=" + Uri.EscapeDataString(refreshToken.ToString()));
+            HttpWebRequest req = HttpWebRequestExtension.CreateHttpWebRequestWithTimeout(ServiceEndpoint.Map("GOOGLEDRIVE_BASE_URL", "https://accounts.google.com/o/oauth2/revoke") + "?token=" + Uri.EscapeDataString(refreshToken.ToString()));
             return Task.Factory.StartNewTCS(tcs =>
             {
                 // The response body is not read; only completion matters, and a failed request

@@ -255,7 +255,7 @@ namespace CloudStorageService.GoogleDrive
             string convert = null;
             var exportTypes = GetExportTypes(mineType);
             _exportConvert.TryGetValue(exportTypes[0], out convert);
-            return @"https://www.googleapis.com/drive/v3/files/" + id + "/export?mimeType=" + convert;
+            return GoogleDriveAPI.URL + "/" + id + "/export?mimeType=" + convert;
         }
 
         /// <summary>

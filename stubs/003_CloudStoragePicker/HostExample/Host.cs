@@ -1,0 +1,85 @@
+// Stands in for the native host program: it registers the cloud providers it offers (ids,
+// registry keys) with the picker core, as the host does at start, and signs accounts in. It also
+// stands in for the user's browser during sign-in (BrowserStandIn).
+using System;
+using System.Linq;
+using System.Net;
+using CloudStoragePicker;
+using CloudStoragePicker.GoogleDrive;
+using CloudStoragePicker.SFTP;
+using Microsoft.Win32;
+
+namespace CloudPickerHostExample
+{
+    public static class Host
+    {
+        public const int GoogleDriveId = 7;
+        public const int SftpId = 12;
+        public const int MaxIdLength = 64;
+        public const ulong Caps = 0;
+        public const string AuthRootKeyPath = @"Software\CloudPickerHostExample\Auth";
+
+        /// <summary>
+        /// Registers the providers under the given authorization root (the host's own key by default).
+        /// </summary>
+        public static void Start(RegistryKey authRootKey = null)
+        {
+            authRootKey = authRootKey ?? Registry.CurrentUser.CreateSubKey(AuthRootKeyPath);
+            PickerManager.Instance.AddPickerCreator(new GoogleDrivePickerCreator(authRootKey, GoogleDriveId, MaxIdLength, Caps));
+            PickerManager.Instance.AddPickerCreator(new SFTPPickerCreator(authRootKey, SftpId, MaxIdLength, Caps));
+        }
+
+        static int Main(string[] args)
+        {
+            if (args.Length == 2 && args[0] == "browse")
+                return BrowserStandIn.Follow(args[1]) ? 0 : 1;
+            Start();
+            if (args.Length == 2 && args[0] == "signin")
+            {
+                var picker = PickerManager.Instance.CreateNewAccount(int.Parse(args[1])).Result;
+                var info = picker.Service.GetAccountInfo().Result;
+                Console.WriteLine("Signed in: {0} {1} ({2})", picker.ShortDesc, info.email ?? info.userName, picker.PickerAuthId);
+                return 0;
+            }
+            foreach (var creator in PickerManager.Instance.GetPickerCreators())
+            {
+                Console.WriteLine("{0} {1} {2}", creator.Id, creator.Name, creator.ShortDesc);
+                foreach (var picker in creator.GetPickers().Where(p => p.IsAuthorized))
+                    Console.WriteLine("  account {0}", picker.PickerAuthId);
+            }
+            return 0;
+        }
+    }
+
+    /// <summary>
+    /// Stands in for the user's browser: it opens the sign-in address and follows each redirect,
+    /// as a browser does after the user agrees, until a page answers.
+    /// </summary>
+    public static class BrowserStandIn
+    {
+        public static bool Follow(string url)
+        {
+            for (int hops = 0; hops < 10; hops++)
+            {
+                var req = (HttpWebRequest)WebRequest.Create(url);
+                req.AllowAutoRedirect = false;
+                HttpWebResponse resp;
+                try { resp = (HttpWebResponse)req.GetResponse(); }
+                catch (WebException ex) when (ex.Response != null) { resp = (HttpWebResponse)ex.Response; }
+                catch (WebException) { return false; }
+                using (resp)
+                {
+                    int status = (int)resp.StatusCode;
+                    if (status < 300 || status >= 400)
+                        return status < 400;
+                    url = new Uri(new Uri(url), resp.Headers["Location"]).AbsoluteUri;
+                    // The address the sign-in sends the browser back to at last is a page of
+                    // the application's own site, which is not visited.
+                    if (url.StartsWith("https://www.vendor.example/"))
+                        return true;
+                }
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using CloudPickerHostExample;
+using CloudStorageService;
+using Xunit;
+
+namespace CloudStoragePicker.Tests
+{
+    /// <summary>
+    /// The SFTP jobs through the host → picker → service path, against OpenSSH on 127.0.0.1.
+    /// </summary>
+    public class SftpJobsTests : IClassFixture<SshdFixture>
+    {
+        readonly SshdFixture _sshd;
+        static Picker _picker;
+
+        public SftpJobsTests(SshdFixture sshd)
+        {
+            _sshd = sshd;
+            TestHost.Start();
+        }
+
+        /// <summary>
+        /// Waits for the sign-in dialog, enters the values and presses OK; returns the dialog's
+        /// error text once the try ended ("" when the dialog closed).
+        /// </summary>
+        static string EnterLogin(string site, string user, string password, int port)
+        {
+            Form form = null;
+            for (int i = 0; i < 300 && form == null; i++)
+            {
+                form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FTPLoginForm" && f.IsHandleCreated && f.Visible);
+                if (form == null) Thread.Sleep(100);
+            }
+            Assert.NotNull(form);
+            form.Invoke((Action)(() =>
+            {
+                form.Controls["textBoxSite"].Text = site;
+                form.Controls["textBoxUserName"].Text = user;
+                form.Controls["textBoxPassword"].Text = password;
+                form.Controls["textBoxPort"].Text = port.ToString();
+                form.Controls["labelErrorMessage"].Text = string.Empty;
+                ((Button)form.Controls["buttonOK"]).PerformClick();
+            }));
+            for (int i = 0; i < 900; i++)
+            {
+                Thread.Sleep(100);
+                if (form.IsDisposed || !form.Visible)
+                    return string.Empty;
+                string error = (string)form.Invoke((Func<string>)(() => form.Controls["buttonOK"].Enabled ? form.Controls["labelErrorMessage"].Text : string.Empty));
+                if (error.Length > 0)
+                    return error;
+            }
+            throw new TimeoutException();
+        }
+
+        Picker SignedIn()
+        {
+            if (_picker == null)
+            {
+                var signIn = PickerManager.Instance.CreateNewAccount(Host.SftpId);
+                Assert.Equal(string.Empty, EnterLogin("127.0.0.1", SshdFixture.User, SshdFixture.Password, _sshd.Port));
+                _picker = TestHost.Wait(signIn);
+            }
+            return _picker;
+        }
+
+        ICloudFolder Home(Picker picker)
+        {
+            return picker.Service.GetFolderById(_sshd.Home);
+        }
+
+        [Fact]
+        public void PasswordSignIn_WrongPasswordShowsError_ThenSignsInAndKeepsToken()
+        {
+            var signIn = PickerManager.Instance.CreateNewAccount(Host.SftpId);
+            string error = EnterLogin("127.0.0.1", SshdFixture.User, "wrong-password", _sshd.Port);
+            Assert.Equal("The user name or the password is wrong.", error);
+            Assert.Equal(string.Empty, EnterLogin("127.0.0.1", SshdFixture.User, SshdFixture.Password, _sshd.Port));
+            var picker = TestHost.Wait(signIn);
+            Assert.True(picker.IsAuthorized);
+            _picker = _picker ?? picker;
+
+            // The kept token signs a new picker of the same account in without the dialog.
+            var again = PickerManager.Instance.GetPicker(Host.SftpId, picker.PickerAuthId);
+            TestHost.Wait(again.Login());
+            var info = TestHost.Wait(again.Service.GetAccountInfo());
+            Assert.Equal(SshdFixture.User + "@127.0.0.1:" + _sshd.Port, info.userId);
+
+            TestHost.Wait(again.Logout());
+            Assert.False(again.IsAuthorized);
+        }
+
+        [Fact]
+        public void ListFolder()
+        {
+            var picker = SignedIn();
+            File.WriteAllText(Path.Combine(_sshd.Home, "listed.txt"), "x");
+            var entries = TestHost.Wait(Home(picker).List());
+            Assert.Contains(entries, e => e.Name == "listed.txt" && e is ICloudFile);
+        }
+
+        [Fact]
+        public void CreateFolder_Upload_Download_Rename_Move_Copy_Delete()
+        {
+            var picker = SignedIn();
+            var home = Home(picker);
+            string name = "job" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+            var folder = TestHost.Wait(home.CreateFolder(name, CancellationToken.None));
+            Assert.True(Directory.Exists(Path.Combine(_sshd.Home, name)));
+
+            var data = Encoding.UTF8.GetBytes("hello sftp " + name);
+            var file = TestHost.Wait(((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream("a.txt", data.Length,
+                (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None));
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(_sshd.Home, name, "a.txt")));
+
+            var read = new MemoryStream();
+            TestHost.Wait(((ICloudFileReadWrite)file).ReadStream((length, stream) => stream.CopyToAsync(read), 0, -1, CancellationToken.None));
+            Assert.Equal(data, read.ToArray());
+
+            var renamed = TestHost.Wait(file.Rename("b.txt"));
+            Assert.Equal("b.txt", renamed.Name);
+            Assert.True(File.Exists(Path.Combine(_sshd.Home, name, "b.txt")));
+
+            var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
+            TestHost.Wait(renamed.Copy(sub));
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(_sshd.Home, name, "sub", "b.txt")));
+
+            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
+            TestHost.Wait(renamed.Move(other));
+            Assert.False(File.Exists(Path.Combine(_sshd.Home, name, "b.txt")));
+            Assert.True(File.Exists(Path.Combine(_sshd.Home, name, "other", "b.txt")));
+
+            TestHost.Wait(folder.Delete());
+            Assert.False(Directory.Exists(Path.Combine(_sshd.Home, name)));
+        }
+
+        [Fact]
+        public void Search_FindsChildrenByNamePart()
+        {
+            var picker = SignedIn();
+            File.WriteAllText(Path.Combine(_sshd.Home, "Report-2024.txt"), "x");
+            File.WriteAllText(Path.Combine(_sshd.Home, "other.txt"), "x");
+            var found = TestHost.Wait(((ICloudFolderSearchFiles)Home(picker)).SearchFiles("report", new SearchOptions(), e => { }, CancellationToken.None));
+            Assert.Contains(found, e => e.Name == "Report-2024.txt");
+            Assert.DoesNotContain(found, e => e.Name == "other.txt");
+        }
+    }
+}
