@@ -35,6 +35,7 @@ namespace CloudStoragePicker.Tests
 
         public SshdFixture()
         {
+            TestHost.Start();
             Directory.CreateDirectory(_dir);
             Directory.CreateDirectory("/run/sshd");
             if (!File.ReadAllText("/etc/passwd").Contains("\n" + User + ":") && !File.ReadAllText("/etc/passwd").StartsWith(User + ":"))

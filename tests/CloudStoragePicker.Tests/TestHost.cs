@@ -33,8 +33,9 @@ namespace CloudStoragePicker.Tests
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cloudpicker-browser-" + Process.GetCurrentProcess().Id)).FullName;
             var script = Path.Combine(dir, "xdg-open");
             File.WriteAllText(script, "#!/bin/sh\nexec mono \"" + typeof(Host).Assembly.Location + "\" browse \"$1\"\n");
-            Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
+            // Set before the first process start: the runtime looks the browser up once.
             Environment.SetEnvironmentVariable("PATH", dir + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
         }
 
         public static int FreePort()

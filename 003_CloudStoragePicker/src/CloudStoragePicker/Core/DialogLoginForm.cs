@@ -51,25 +51,32 @@ namespace CloudStoragePicker
             _cancellation = new CancellationTokenSource();
             LoginError = null;
             OnBeginLogin();
-            var ui = SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Default;
             return _loginAction(loginData, _cancellation.Token).ContinueWith(task =>
             {
-                OnEndLogin();
-                if (task.Status == TaskStatus.RanToCompletion)
-                {
-                    SecureResult = task.Result;
-                    DialogResult = DialogResult.OK;
-                    Close();
-                }
-                else if (task.IsFaulted)
-                {
-                    LoginError = task.Exception.InnerException;
-                    if (LoginError is UnauthorizedAccessException)
-                        OnLoginUnauthorized();
-                    else
-                        OnLoginException();
-                }
-            }, ui);
+                if (IsDisposed)
+                    return;
+                // The outcome is shown on the dialog's own thread.
+                BeginInvoke((Action)(() => EndLogin(task)));
+            });
+        }
+
+        void EndLogin(Task<MelveRix> task)
+        {
+            OnEndLogin();
+            if (task.Status == TaskStatus.RanToCompletion)
+            {
+                SecureResult = task.Result;
+                DialogResult = DialogResult.OK;
+                Close();
+            }
+            else if (task.IsFaulted)
+            {
+                LoginError = task.Exception.InnerException;
+                if (LoginError is UnauthorizedAccessException)
+                    OnLoginUnauthorized();
+                else
+                    OnLoginException();
+            }
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)

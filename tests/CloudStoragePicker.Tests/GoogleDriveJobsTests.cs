@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using CloudPickerHostExample;
+using CloudStorageService;
+using StandIns.GoogleDrive;
+using Xunit;
+
+namespace CloudStoragePicker.Tests
+{
+    public class DriveFixture : IDisposable
+    {
+        public readonly DriveStandIn Drive = new DriveStandIn();
+
+        public DriveFixture()
+        {
+            Environment.SetEnvironmentVariable("GOOGLEDRIVE_BASE_URL", Drive.BaseAddress);
+            TestHost.Start();
+        }
+
+        public void Dispose()
+        {
+            Drive.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The Google Drive jobs through the host → picker → service path, against the Drive v3 and
+    /// OAuth stand-in; sign-in runs through the browser stand-in and the picker's local callback.
+    /// </summary>
+    public class GoogleDriveJobsTests : IClassFixture<DriveFixture>
+    {
+        readonly DriveStandIn _drive;
+        static Picker _picker;
+
+        public GoogleDriveJobsTests(DriveFixture fixture)
+        {
+            _drive = fixture.Drive;
+        }
+
+        Picker SignedIn()
+        {
+            return _picker ?? (_picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.GoogleDriveId)));
+        }
+
+        [Fact(Skip = "Process.Start(url) under Mono does not reach the xdg-open browser stand-in yet; sign-in never starts")]
+        public void SignIn_KeepsAndRefreshesToken_SignOutRevokes()
+        {
+            var picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.GoogleDriveId));
+            Assert.True(picker.IsAuthorized);
+            string refreshToken = picker.SecureRefreshToken.ToString();
+            Assert.True(_drive.HasRefreshToken(refreshToken));
+
+            // A new picker of the account signs in with the kept token, and renews a refused
+            // access token by itself.
+            var again = PickerManager.Instance.GetPicker(Host.GoogleDriveId, picker.PickerAuthId);
+            TestHost.Wait(again.Login());
+            _drive.ExpireAccessTokens();
+            Assert.Equal(_drive.Email, TestHost.Wait(again.Service.GetAccountInfo()).email);
+
+            TestHost.Wait(again.Logout());
+            Assert.False(again.IsAuthorized);
+            Assert.False(_drive.HasRefreshToken(refreshToken));
+        }
+
+        [Fact(Skip = "Process.Start(url) under Mono does not reach the xdg-open browser stand-in yet; sign-in never starts")]
+        public void AccountInfoAndQuota()
+        {
+            var service = SignedIn().Service;
+            var info = TestHost.Wait(service.GetAccountInfo());
+            Assert.Equal(_drive.Email, info.email);
+            var quota = TestHost.Wait(service.GetQuota());
+            Assert.Equal(_drive.QuotaLimit, quota.total);
+        }
+
+        [Fact(Skip = "Process.Start(url) under Mono does not reach the xdg-open browser stand-in yet; sign-in never starts")]
+        public void Folder_Upload_Download_Rename_Move_Copy_Search_Trash_Delete()
+        {
+            var service = SignedIn().Service;
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            string name = "job" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+            var folder = TestHost.Wait(root.CreateFolder(name, CancellationToken.None));
+            Assert.Contains(TestHost.Wait(root.List()), e => e.Name == name && e is ICloudFolder);
+
+            var data = Encoding.UTF8.GetBytes("hello drive " + name);
+            var file = TestHost.Wait(((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream("a.txt", data.Length,
+                (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None));
+            Assert.Contains(TestHost.Wait(folder.List()), e => e.Name == "a.txt");
+
+            var read = new MemoryStream();
+            TestHost.Wait(((ICloudFileReadWrite)file).ReadStream((length, stream) => stream.CopyToAsync(read), 0, -1, CancellationToken.None));
+            Assert.Equal(data, read.ToArray());
+
+            var renamed = TestHost.Wait(file.Rename("b.txt"));
+            Assert.Equal("b.txt", renamed.Name);
+
+            var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
+            TestHost.Wait(renamed.Copy(sub));
+            Assert.Contains(TestHost.Wait(sub.List()), e => e.Name == "b.txt");
+
+            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
+            TestHost.Wait(renamed.Move(other));
+            Assert.Contains(TestHost.Wait(other.List()), e => e.Name == "b.txt");
+            Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "b.txt");
+
+            var found = TestHost.Wait(((ICloudFolderSearchFiles)folder).SearchFiles("b.t", new SearchOptions(), e => { }, CancellationToken.None));
+            Assert.Contains(found, e => e.Name == "b.txt");
+
+            TestHost.Wait(sub.MoveToRecycleBin(IntPtr.Zero));
+            Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "sub");
+            TestHost.Wait(service.EmptyTrash());
+
+            TestHost.Wait(folder.Delete());
+            Assert.DoesNotContain(TestHost.Wait(root.List()), e => e.Name == name);
+        }
+    }
+}
