@@ -24,7 +24,7 @@ namespace IMService.Facebook
                 var req = oauth.CreateHttp(UserInfoURL);
                 req.ContinueWithExceptionHandlerTCS(tcs, (req_) =>
                 {
-                    var response = req_.GetJsonResponse(UserSerializer);
+                    var response = req_.GetJsonResponse<User>(UserSerializer);
                     response.CompleteWithExceptionHandlerTCS(tcs, HandleException);
                 }, HandleException);
             });

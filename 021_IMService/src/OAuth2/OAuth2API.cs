@@ -193,7 +193,7 @@ namespace IMService.OAuth2
                     {
                         // Any other HTTP error is read as a JSON error body; if it cannot be
                         // parsed, the original WebException is passed on instead.
-                        resp.GetJsonResponse(ErrorSerializer)
+                        resp.GetJsonResponse<Error>(ErrorSerializer)
                             .IgnoreExceptions()
                             .ContinueWith(task =>
                             {

@@ -10,7 +10,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Script.Serialization;
-using static IMService.SecureStringOperations;
+using SecureStringOperations;
 using static IMService.Util.Crypto;
 
 namespace IMService.Office365
@@ -40,7 +40,7 @@ namespace IMService.Office365
         var request2worker = oauth.CreateHttp(url);
         request2worker.ContinueWithExceptionHandlerTCS(tcs, (req) =>
         {
-          req.GetJsonResponse(UserSerializer).CompleteWithExceptionHandlerTCS(tcs, HandleException);
+          req.GetJsonResponse<User>(UserSerializer).CompleteWithExceptionHandlerTCS(tcs, HandleException);
         }, HandleException);
       }
       );
@@ -56,7 +56,7 @@ namespace IMService.Office365
         var request2worker = oauth.CreateHttp(url);
         request2worker.ContinueWithExceptionHandlerTCS(tcs, (req) =>
         {
-          req.GetJsonResponse(GroupsSerializer).CompleteWithExceptionHandlerTCS<OfficeGroup[], Groups>(tcs, (groups) =>
+          req.GetJsonResponse<Groups>(GroupsSerializer).CompleteWithExceptionHandlerTCS<OfficeGroup[], Groups>(tcs, (groups) =>
           {
             // Only the array inside the response wrapper is returned to the caller.
             tcs.TrySetResult(groups.groups);
@@ -121,7 +121,7 @@ namespace IMService.Office365
         var request = HttpWebRequestExtension.CreateHttpWebRequestWithTimeout(sb.ToString());
         request.Method = "POST";
         request.ContentType = "application/x-www-form-urlencoded; charset=UTF-8";
-        request.GetStringResponse().ContinueWithExceptionHandlerTCS<ZenlaRoServerInfo, string>(tcs, (stringResult) =>
+        request.GetStringResponse().ContinueWithExceptionHandlerTCS<string, ZenlaRoServerInfo>(tcs, (stringResult) =>
         {
           // Every value is read as a string. If any of the five keys below is missing, it throws
           // KeyNotFoundException and the task faults.
@@ -166,7 +166,7 @@ namespace IMService.Office365
           else
           {
             // If the error body can't be parsed, the original WebException is passed on unchanged.
-            response.GetJsonResponse(ErrorSerializer).IgnoreExceptions().ContinueWith(task =>
+            response.GetJsonResponse<Error>(ErrorSerializer).IgnoreExceptions().ContinueWith(task =>
             {
               if (task.Status == TaskStatus.RanToCompletion)
               {

@@ -1,7 +1,7 @@
 using System;
 using IMService.OAuth2;
 using IMService.Util;
-using static IMService.SecureStringOperations;
+using SecureStringOperations;
 using static IMService.Util.Crypto;
 
 namespace IMService.Office365

@@ -50,7 +50,7 @@ namespace IMService.Office365
                 // Reuses the secret stored in the current refresh token, or fetches one if it is
                 // missing or expiring.
                 GetSecretData(RefreshToken).
-                ContinueWithTCS<IMService.OAuth2.OAuth2Token, SecretData>(tcs, secretData =>
+                ContinueWithTCS<SecretData, IMService.OAuth2.OAuth2Token>(tcs, secretData =>
                 {
                     IMService.OAuth2.OAuth2API.GetAuthenticateToken(_config.tokenURL, _config.clientId, secretData.secretKey, code, callback).
                     ContinueWithTCSTask<IMService.OAuth2.OAuth2Token, IMService.OAuth2.OAuth2Token>(tcs, task =>

@@ -6,6 +6,7 @@ namespace IMService.Proxy
     public enum ProxyType
     {
         None,
+        NONE = None,
         Socks4,
         Socks5
     }

@@ -13,6 +13,11 @@ namespace IMService.Proxy
         {
         }
 
+        public TcpProxyException(Exception innerException)
+            : base(null, innerException)
+        {
+        }
+
         protected TcpProxyException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {

@@ -47,7 +47,7 @@ namespace IMService.Slack
         {
             return Task<SlackAccountInfo>.Factory.StartNewTCS<SlackAccountInfo>(tcs =>
             {
-                GetUserId(oauth).ContinueWithExceptionHandlerTCS<SlackAccountInfo, AuthTestResponse>(tcs,
+                GetUserId(oauth).ContinueWithExceptionHandlerTCS<AuthTestResponse, SlackAccountInfo>(tcs,
                     authResponse =>
                     {
                         var scopes = GetDefaultScopes();

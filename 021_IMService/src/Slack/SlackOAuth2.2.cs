@@ -38,8 +38,8 @@ namespace IMService.Slack
                 redirectUri,
                 scopes,
                 1000, 800,
-                initWithLocalServer: true,
-                creatingAccount: false);
+                external: true,
+                silent: false);
         }
         /* Slack OAuth reminders:
          * Redirect: the "Authorized callback URL" in the service registration (e.g. http://localhost:63619/SlackOAuthResponse)

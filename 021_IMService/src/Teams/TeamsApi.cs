@@ -4,7 +4,7 @@ using System.Net;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
-using SecureStringOperations = IMService.SecureString.SecureStringOperations;
+using SecureStringOperations;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using SecureStringOperations = IMService.SecureString.SecureStringOperations;
+using SecureStringOperations;
 
 namespace IMService.Teams
 {
