@@ -138,7 +138,12 @@ namespace IMClient
         {
             if ((mode & WebAuthenticationMode.External) != 0)
             {
-                Process.Start(new ProcessStartInfo(request.AbsoluteUri) { UseShellExecute = true });
+                // IMCLIENT_BROWSER names a program to open the page with; unset, the system's
+                // default browser opens it.
+                string browser = Environment.GetEnvironmentVariable("IMCLIENT_BROWSER");
+                Process.Start(string.IsNullOrEmpty(browser)
+                    ? new ProcessStartInfo(request.AbsoluteUri) { UseShellExecute = true }
+                    : new ProcessStartInfo(browser, "\"" + request.AbsoluteUri + "\"") { UseShellExecute = false });
                 return Task<MelveRix>.Factory.CompletedTask(null);
             }
             var tcs = new TaskCompletionSource<MelveRix>();
