@@ -130,13 +130,17 @@ namespace IMService.OAuth2
             {
                 Uri local;
                 var callback = new Uri(_config.localURL ?? _config.callbackURL);
+                // The callback server stops when the browser could not be shown.
+                var serverCancellation = new CancellationTokenSource();
                 Task<MelveRix> server = _config.localPort > 0
-                    ? _authHandler.RunLocalCallbackServer(callback, cancellation, out local, _config.localPort)
-                    : _authHandler.RunLocalCallbackServer(callback, cancellation, out local);
+                    ? _authHandler.RunLocalCallbackServer(callback, serverCancellation.Token, out local, _config.localPort)
+                    : _authHandler.RunLocalCallbackServer(callback, serverCancellation.Token, out local);
                 string localCallback = local.ToString();
-                _authHandler.WebAuthenticate(GetAuthenticateRequestURL(localCallback), local, _config.width, _config.height,
-                    WebAuthenticationMode.External | WebAuthenticationMode.LocalCallback, cancellation)
-                    .ContinueWithTCS(tcs, ignored =>
+                var browser = Task<MelveRix>.Factory.StartNewTCS(browserTcs =>
+                    _authHandler.WebAuthenticate(EndPoints.Resolve(GetAuthenticateRequestURL(localCallback)), local, _config.width, _config.height,
+                        WebAuthenticationMode.External | WebAuthenticationMode.LocalCallback, cancellation).TransferToTCS(browserTcs));
+                browser.ContinueWith(task => serverCancellation.Cancel(), TaskContinuationOptions.NotOnRanToCompletion);
+                browser.ContinueWithTCS(tcs, ignored =>
                     {
                         server.ContinueWithTCS(tcs, url =>
                         {
@@ -152,7 +156,7 @@ namespace IMService.OAuth2
             if (_config.silent && (modes & WebAuthenticationMode.Silent) != 0)
                 mode |= WebAuthenticationMode.Silent;
             string callbackURL = mode.HasFlag(WebAuthenticationMode.EmbedTitle) ? OAuth2Config.OOB : _config.callbackURL;
-            _authHandler.WebAuthenticate(GetAuthenticateRequestURL(callbackURL), new Uri(mode.HasFlag(WebAuthenticationMode.EmbedTitle) ? _config.oobURL : _config.callbackURL),
+            _authHandler.WebAuthenticate(EndPoints.Resolve(GetAuthenticateRequestURL(callbackURL)), new Uri(mode.HasFlag(WebAuthenticationMode.EmbedTitle) ? _config.oobURL : _config.callbackURL),
                 _config.width, _config.height, mode, cancellation)
                 .ContinueWithTCS(tcs, result =>
                 {
