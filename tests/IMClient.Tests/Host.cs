@@ -8,6 +8,8 @@ using System.Windows.Forms;
 using IMServiceStandIn;
 using Microsoft.Win32;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IMClient.Tests
 {
     /// <summary>
