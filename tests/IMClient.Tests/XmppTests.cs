@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using IMServiceStandIn;
@@ -24,16 +23,10 @@ namespace IMClient.Tests
         {
             string pem;
             var certificate = XmppStandIn.CreateCertificate(Path.Combine(Path.GetTempPath(), "imxmpp-" + Guid.NewGuid().ToString("N")), out pem);
-            var trustDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", ".mono", "new-certs", "Trust");
-            Directory.CreateDirectory(trustDir);
-            var hash = Process.Start(new ProcessStartInfo("sh", "-c \"openssl x509 -noout -subject_hash\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            hash.StandardInput.Write(pem);
-            hash.StandardInput.Close();
-            _trusted = Path.Combine(trustDir, hash.StandardOutput.ReadToEnd().Trim() + ".0");
-            File.WriteAllText(_trusted, pem);
+            _trusted = XmppStandIn.TrustForCurrentUser(pem);
 
             _xmpp = new XmppStandIn("gmail.example", certificate,
-                (mechanism, user, secret) => mechanism == "X-OAUTH2" && user == "gail@gmail.example" && _host.Http.IsValidAccessToken("google", secret));
+                (mechanism, user, secret) => mechanism == "X-OAUTH2" && user == "gail@gmail.example" && _host.Http.IsValidAccessToken("google", secret) ? user : null);
             _xmpp.Roster.Add(Tuple.Create("ann@gmail.example", "Ann"));
             _xmpp.Roster.Add(Tuple.Create("bob@gmail.example", "Bob"));
             Environment.SetEnvironmentVariable("IMSERVICE_GTALK_XMPP", "localhost:" + _xmpp.Port);

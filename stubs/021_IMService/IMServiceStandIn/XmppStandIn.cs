@@ -23,7 +23,7 @@ namespace IMServiceStandIn
     {
         readonly TcpListener _listener;
         readonly X509Certificate2 _certificate;
-        readonly Func<string, string, string, bool> _checkCredentials;   // mechanism, user, secret
+        readonly Func<string, string, string, string> _checkCredentials;   // mechanism, user, secret -> account or null
         readonly string _domain;
 
         /// <summary>Roster items: JID and name.</summary>
@@ -32,7 +32,7 @@ namespace IMServiceStandIn
         /// <summary>When false, TLS is offered through STARTTLS only; when true the client starts TLS at once.</summary>
         public bool DirectTls;
 
-        public XmppStandIn(string domain, X509Certificate2 certificate, Func<string, string, string, bool> checkCredentials)
+        public XmppStandIn(string domain, X509Certificate2 certificate, Func<string, string, string, string> checkCredentials)
         {
             _domain = domain;
             _certificate = certificate;
@@ -65,6 +65,25 @@ namespace IMServiceStandIn
                 string error = p.StandardError.ReadToEnd();
                 p.WaitForExit();
                 if (p.ExitCode != 0) throw new InvalidOperationException("openssl " + arguments + ": " + error);
+            }
+        }
+
+        /// <summary>
+        /// Has the current user trust the certificate (Mono's user store, where its TLS looks);
+        /// returns the file to delete afterwards.
+        /// </summary>
+        public static string TrustForCurrentUser(string pem)
+        {
+            var trustDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", ".mono", "new-certs", "Trust");
+            Directory.CreateDirectory(trustDir);
+            using (var hash = Process.Start(new ProcessStartInfo("openssl", "x509 -noout -subject_hash") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true }))
+            {
+                hash.StandardInput.Write(pem);
+                hash.StandardInput.Close();
+                string file = Path.Combine(trustDir, hash.StandardOutput.ReadToEnd().Trim() + ".0");
+                hash.WaitForExit();
+                File.WriteAllText(file, pem);
+                return file;
             }
         }
 
@@ -218,14 +237,14 @@ namespace IMServiceStandIn
                     if (mechanism == "X-FACEBOOK-PLATFORM")
                     {
                         var reply = HttpUtility.ParseQueryString(decoded);
-                        _user = reply["api_key"];
-                        ok = reply["nonce"] == _nonce && reply["method"] == "auth.xmpp_login" && _server._checkCredentials(mechanism, _user, reply["access_token"]);
+                        _user = reply["nonce"] == _nonce && reply["method"] == "auth.xmpp_login" ? _server._checkCredentials(mechanism, reply["api_key"], reply["access_token"]) : null;
+                        ok = _user != null;
                     }
                     else if (mechanism == "PLAIN" || mechanism == "X-OAUTH2")
                     {
                         var parts = decoded.Split('\0');
-                        _user = parts.Length == 3 ? parts[1] : null;
-                        ok = _user != null && _server._checkCredentials(mechanism, _user, parts[2]);
+                        _user = parts.Length == 3 ? _server._checkCredentials(mechanism, parts[1], parts[2]) : null;
+                        ok = _user != null;
                     }
                 }
                 catch (FormatException) { }

@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using IMService;
+using IMServiceStandIn;
+using SecureStringOperations;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IMService.Tests
+{
+    /// <summary>
+    /// Plays the host's sign-in side: the web view follows the sign-in page to its redirect, the
+    /// dialog hands in the fields it was given.
+    /// </summary>
+    class TestAuthHandler : IAuthHandler
+    {
+        public string[] DialogFields;
+
+        public WebAuthenticationMode SupportedWebAuthenticationMode { get { return WebAuthenticationMode.EmbedURL; } }
+        public MelveRix RefreshToken { get; set; }
+        public string Profile { get; set; }
+        public string Nickname { get; set; }
+        public string AuthId { get; set; }
+
+        public Task<MelveRix> WebAuthenticate(Uri request, Uri callback, int width, int height, WebAuthenticationMode mode, CancellationToken cancellationToken)
+        {
+            var req = (HttpWebRequest)WebRequest.Create(request);
+            req.AllowAutoRedirect = false;
+            using (var resp = (HttpWebResponse)req.GetResponse())
+                return Task.FromResult(MelveRix.ToMelveRix(resp.Headers[HttpResponseHeader.Location]));
+        }
+
+        public Task<MelveRix> DialogAuthenticate(Func<string[], CancellationToken, Task<MelveRix>> loginAction)
+        {
+            return loginAction(DialogFields, CancellationToken.None);
+        }
+
+        public Task<MelveRix> RunLocalCallbackServer(Uri callback, CancellationToken cancellationToken, out Uri local) { throw new NotSupportedException(); }
+        public Task<MelveRix> RunLocalCallbackServer(Uri callback, CancellationToken cancellationToken, out Uri local, int localPort) { throw new NotSupportedException(); }
+        public Task<MelveRix> RunLocalCallbackServer(Uri callback, CancellationToken cancellationToken, Uri local) { throw new NotSupportedException(); }
+        public Task<MelveRix> RunLocalCallbackServer(Uri localCallback, Uri webCallback, CancellationToken cancellationToken) { throw new NotSupportedException(); }
+    }
+
+    public class XmppServiceTests : IDisposable
+    {
+        readonly HttpStandIn _http = new HttpStandIn();
+        readonly XmppStandIn _xmpp;
+        readonly string _trusted;
+
+        public XmppServiceTests()
+        {
+            string pem;
+            var certificate = XmppStandIn.CreateCertificate(Path.Combine(Path.GetTempPath(), "imxmpp-" + Guid.NewGuid().ToString("N")), out pem);
+            _trusted = XmppStandIn.TrustForCurrentUser(pem);
+            _xmpp = new XmppStandIn("chat.example", certificate, (mechanism, user, secret) =>
+                mechanism == "PLAIN" && user == "carol" && secret == "s3cret|x" ? user
+                : mechanism == "X-FACEBOOK-PLATFORM" && _http.IsValidAccessToken("facebook", secret) ? "-" + _http.Me["facebook"].Id : null);
+            _xmpp.Roster.Add(Tuple.Create("dave@chat.example", "Dave"));
+            _http.Me["facebook"] = new Person { Id = "4242", Name = "Fay Book", Email = "fay@fb.example" };
+            Environment.SetEnvironmentVariable("IMSERVICE_FACEBOOK_BASE", _http.BaseAddress);
+            Environment.SetEnvironmentVariable("IMSERVICE_FACEBOOK_XMPP", "localhost:" + _xmpp.Port);
+        }
+
+        public void Dispose()
+        {
+            File.Delete(_trusted);
+            _xmpp.Dispose();
+            _http.Dispose();
+        }
+
+        string[] Fields(string password)
+        {
+            return new[] { "carol", password, "chat.example", "localhost", _xmpp.Port.ToString(), "desk", "", "0", "", "", "", "" };
+        }
+
+        [Fact]
+        public void Facebook_SignsInExchangesTheTokenAndChatsOverXmpp()
+        {
+            var handler = new TestAuthHandler();
+            var service = IMServiceFactory.FacebookService(handler);
+
+            service.Login().Wait();
+            service.Connect().Wait();
+            service.SendMessage(service.FriendList.Single(), service.MakeMessageText("hi", "a.txt", "https://x.example/a")).Wait();
+            var info = service.GetAccountInfo().Result;
+            service.DisConnect().Wait();
+
+            Assert.True(_http.IsValidAccessToken("facebook", handler.RefreshToken.ToString()));
+            Assert.Equal("Fay Book", info.userName);
+            var sent = Assert.Single(_xmpp.Messages);
+            Assert.Equal("dave@chat.example", sent.Target);
+            Assert.Equal("hi | a.txt | https://x.example/a", sent.Text);
+        }
+
+        [Fact]
+        public void GenericXmpp_SignsInWithPlainThroughTheDialogAndKeepsTheFieldsAsToken()
+        {
+            var handler = new TestAuthHandler { DialogFields = Fields("s3cret|x") };
+            var service = new CommonXMPP.CommonXmppService(handler);
+
+            service.Login().Wait();
+            var signedIn = new CommonXMPP.CommonXmppService(new TestAuthHandler { RefreshToken = handler.RefreshToken });
+            signedIn.Connect().Wait();
+
+            Assert.Equal(new[] { "dave@chat.example" }, signedIn.FriendList.Select(f => f.Id));
+            Assert.Equal("chat.example:localhost:carol", signedIn.GetAccountInfo().Result.id);
+        }
+
+        [Fact]
+        public void GenericXmpp_RefusedPassword_FailsTheDialogSignIn()
+        {
+            var handler = new TestAuthHandler { DialogFields = Fields("wrong") };
+            var service = new CommonXMPP.CommonXmppService(handler);
+
+            var error = Assert.Throws<AggregateException>(() => service.Login().Wait());
+
+            Assert.IsAssignableFrom<UnauthorizedAccessException>(error.Flatten().InnerExceptions.First(e => !(e is AggregateException)));
+            Assert.Null(handler.RefreshToken);
+        }
+    }
+}
