@@ -73,9 +73,9 @@ namespace IMService.Tests
             _http.Dispose();
         }
 
-        string[] Fields(string password)
+        string[] Fields(string password, string server = "localhost")
         {
-            return new[] { "carol", password, "chat.example", "localhost", _xmpp.Port.ToString(), "desk", "", "0", "", "", "", "" };
+            return new[] { "carol", password, "chat.example", server, _xmpp.Port.ToString(), "desk", "", "0", "", "", "", "" };
         }
 
         [Fact]
@@ -97,10 +97,17 @@ namespace IMService.Tests
             Assert.Equal("hi | a.txt | https://x.example/a", sent.Text);
         }
 
+        /// <summary>
+        /// The server is left empty, so it is looked up by the domain's SRV record (Dnsapi
+        /// stand-in, records from IMSERVICE_SRV_RECORDS).
+        /// </summary>
         [Fact]
         public void GenericXmpp_SignsInWithPlainThroughTheDialogAndKeepsTheFieldsAsToken()
         {
-            var handler = new TestAuthHandler { DialogFields = Fields("s3cret|x") };
+            var records = Path.GetTempFileName();
+            File.WriteAllText(records, "_xmpp-client._tcp.chat.example 20 0 1 elsewhere.invalid\n_xmpp-client._tcp.chat.example 10 5 " + _xmpp.Port + " localhost\n");
+            Environment.SetEnvironmentVariable("IMSERVICE_SRV_RECORDS", records);
+            var handler = new TestAuthHandler { DialogFields = Fields("s3cret|x", "") };
             var service = new CommonXMPP.CommonXmppService(handler);
 
             service.Login().Wait();
