@@ -168,11 +168,27 @@ namespace IMClient
         }
 
         /// <summary>
-        /// No service the clients create signs in through a dialog of fields.
+        /// Shows the XMPP account's sign-in dialog, which runs loginAction with its fields; the
+        /// task ends with what the action returned, or cancelled when the user closes it.
         /// </summary>
         public Task<MelveRix> DialogAuthenticate(Func<string[], CancellationToken, Task<MelveRix>> loginAction)
         {
-            return Task<MelveRix>.Factory.FaultedTask(new NotSupportedException());
+            var tcs = new TaskCompletionSource<MelveRix>();
+            var thread = new Thread(() =>
+            {
+                using (var form = new XmppLoginForm(loginAction))
+                {
+                    var result = _owner == IntPtr.Zero ? form.ShowDialog() : form.ShowDialog(new OwnerWindow(_owner));
+                    if (result == DialogResult.OK)
+                        tcs.TrySetResult(form.AuthData);
+                    else
+                        tcs.TrySetCanceled();
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            return tcs.Task;
         }
     }
 }

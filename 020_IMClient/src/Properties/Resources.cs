@@ -56,6 +56,16 @@ namespace IMClient.Properties
             get { return "<!DOCTYPE html><html><head><title>Signed in</title></head><body><p>The sign-in is complete. You can close this window and return to the program.</p></body></html>"; }
         }
 
+        internal static string XMPP_LOGIN_TITLE { get { return "Sign in to an XMPP account"; } }
+
+        /// <summary>
+        /// The twelve field labels of the XMPP sign-in dialog, '|' between them.
+        /// </summary>
+        internal static string XMPP_LOGIN_FIELDS
+        {
+            get { return "User name:|Password:|Domain:|Server:|Port:|Resource:|Use SSL:|Proxy type:|Proxy host:|Proxy port:|Proxy user:|Proxy password:"; }
+        }
+
         internal static Icon titlebar { get { return SystemIcons.Application; } }
     }
 }
