@@ -46,13 +46,14 @@ namespace IMServiceStandIn
 
         /// <summary>
         /// A self-signed certificate for "localhost" made by the openssl tool, in a PKCS#12 form
-        /// Mono can read; its PEM text is in pem (for a trust store).
+        /// Mono can read; its PEM text is in pem (for a trust store). Each has its own subject,
+        /// so trusting one never replaces another's trust file.
         /// </summary>
         public static X509Certificate2 CreateCertificate(string directory, out string pem)
         {
             Directory.CreateDirectory(directory);
             string key = Path.Combine(directory, "key.pem"), cert = Path.Combine(directory, "cert.pem"), pfx = Path.Combine(directory, "cert.pfx");
-            Run("req -x509 -newkey rsa:2048 -nodes -days 2 -subj \"/CN=IMService XMPP stand-in\" -addext subjectAltName=DNS:localhost -addext basicConstraints=critical,CA:TRUE -keyout \"" + key + "\" -out \"" + cert + "\"");
+            Run("req -x509 -newkey rsa:2048 -nodes -days 2 -subj \"/CN=IMService XMPP stand-in " + Guid.NewGuid().ToString("N") + "\" -addext subjectAltName=DNS:localhost -addext basicConstraints=critical,CA:TRUE -keyout \"" + key + "\" -out \"" + cert + "\"");
             Run("pkcs12 -export -inkey \"" + key + "\" -in \"" + cert + "\" -out \"" + pfx + "\" -passout pass:standin -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1");
             pem = File.ReadAllText(cert);
             return new X509Certificate2(pfx, "standin", X509KeyStorageFlags.Exportable);
