@@ -18,11 +18,12 @@ namespace IMClient.Tests
         readonly Host _host = new Host();
         readonly XmppStandIn _xmpp;
         readonly string _trusted;
+        readonly string _certificateDir = Path.Combine(Path.GetTempPath(), "imxmpp-" + Guid.NewGuid().ToString("N"));
 
         public XmppTests()
         {
             string pem;
-            var certificate = XmppStandIn.CreateCertificate(Path.Combine(Path.GetTempPath(), "imxmpp-" + Guid.NewGuid().ToString("N")), out pem);
+            var certificate = XmppStandIn.CreateCertificate(_certificateDir, out pem);
             _trusted = XmppStandIn.TrustForCurrentUser(pem);
 
             _xmpp = new XmppStandIn("gmail.example", certificate,
@@ -36,6 +37,7 @@ namespace IMClient.Tests
         {
             Registry.CurrentUser.DeleteSubKeyTree(PacingKey, false);
             File.Delete(_trusted);
+            Directory.Delete(_certificateDir, true);
             _xmpp.Dispose();
             _host.Dispose();
         }

@@ -51,11 +51,12 @@ namespace IMService.Tests
         readonly HttpStandIn _http = new HttpStandIn();
         readonly XmppStandIn _xmpp;
         readonly string _trusted;
+        readonly string _certificateDir = Path.Combine(Path.GetTempPath(), "imxmpp-" + Guid.NewGuid().ToString("N"));
 
         public XmppServiceTests()
         {
             string pem;
-            var certificate = XmppStandIn.CreateCertificate(Path.Combine(Path.GetTempPath(), "imxmpp-" + Guid.NewGuid().ToString("N")), out pem);
+            var certificate = XmppStandIn.CreateCertificate(_certificateDir, out pem);
             _trusted = XmppStandIn.TrustForCurrentUser(pem);
             _xmpp = new XmppStandIn("chat.example", certificate, (mechanism, user, secret) =>
                 mechanism == "PLAIN" && user == "carol" && secret == "s3cret|x" ? user
@@ -69,6 +70,7 @@ namespace IMService.Tests
         public void Dispose()
         {
             File.Delete(_trusted);
+            Directory.Delete(_certificateDir, true);
             _xmpp.Dispose();
             _http.Dispose();
         }
