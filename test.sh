@@ -6,7 +6,9 @@ missing=()
 command -v mono >/dev/null 2>&1 || missing+=(mono-complete)
 command -v xvfb-run >/dev/null 2>&1 || missing+=(xvfb)
 command -v xauth >/dev/null 2>&1 || missing+=(xauth)
-command -v gcc >/dev/null 2>&1 || missing+=(gcc)
+command -v gcc >/dev/null 2>&1 || missing+=(gcc libc6-dev)
+command -v openssl >/dev/null 2>&1 || missing+=(openssl)
+command -v curl >/dev/null 2>&1 || missing+=(curl)
 command -v sshd >/dev/null 2>&1 || [ -x /usr/sbin/sshd ] || missing+=(openssh-server)
 if [ ${#missing[@]} -gt 0 ]; then
   apt-get update -qq
