@@ -45,7 +45,7 @@ namespace CloudStoragePicker.Tests
             return _picker ?? (_picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.GoogleDriveId)));
         }
 
-        [Fact(Skip = "Process.Start(url) under Mono does not reach the xdg-open browser stand-in yet; sign-in never starts")]
+        [Fact]
         public void SignIn_KeepsAndRefreshesToken_SignOutRevokes()
         {
             var picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.GoogleDriveId));
@@ -65,7 +65,7 @@ namespace CloudStoragePicker.Tests
             Assert.False(_drive.HasRefreshToken(refreshToken));
         }
 
-        [Fact(Skip = "Process.Start(url) under Mono does not reach the xdg-open browser stand-in yet; sign-in never starts")]
+        [Fact]
         public void AccountInfoAndQuota()
         {
             var service = SignedIn().Service;
@@ -75,7 +75,7 @@ namespace CloudStoragePicker.Tests
             Assert.Equal(_drive.QuotaLimit, quota.total);
         }
 
-        [Fact(Skip = "Process.Start(url) under Mono does not reach the xdg-open browser stand-in yet; sign-in never starts")]
+        [Fact]
         public void Folder_Upload_Download_Rename_Move_Copy_Search_Trash_Delete()
         {
             var service = SignedIn().Service;
@@ -98,16 +98,20 @@ namespace CloudStoragePicker.Tests
             Assert.Equal("b.txt", renamed.Name);
 
             var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
-            TestHost.Wait(renamed.Copy(sub));
-            Assert.Contains(TestHost.Wait(sub.List()), e => e.Name == "b.txt");
+            var copy = TestHost.Wait(renamed.Copy(sub));
+            Assert.NotEqual(renamed.Id, copy.Id);
+            Assert.Equal(sub.Id, copy.Parent.Id);
+            Assert.Contains(TestHost.Wait(sub.List()), e => e.Id == copy.Id && e.Name == "b.txt");
 
             var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
             TestHost.Wait(renamed.Move(other));
             Assert.Contains(TestHost.Wait(other.List()), e => e.Name == "b.txt");
             Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "b.txt");
 
-            var found = TestHost.Wait(((ICloudFolderSearchFiles)folder).SearchFiles("b.t", new SearchOptions(), e => { }, CancellationToken.None));
-            Assert.Contains(found, e => e.Name == "b.txt");
+            // Pages of results reach the callback as they come; subfolders are searched too.
+            var found = new System.Collections.Generic.List<ICloudEntry>();
+            TestHost.Wait(((ICloudFolderSearchFiles)folder).SearchFiles("b.t", new SearchOptions { IsAllSubfolders = true }, found.AddRange, CancellationToken.None));
+            Assert.Equal(2, found.Count(e => e.Name == "b.txt"));
 
             TestHost.Wait(sub.MoveToRecycleBin(IntPtr.Zero));
             Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "sub");

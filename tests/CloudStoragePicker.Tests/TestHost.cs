@@ -30,10 +30,10 @@ namespace CloudStoragePicker.Tests
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\CloudPickerHostExampleTests", false);
             Host.Start(Registry.CurrentUser.CreateSubKey(@"Software\CloudPickerHostExampleTests\Auth"));
 
-            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cloudpicker-browser-" + Process.GetCurrentProcess().Id)).FullName;
+            var dir = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser")).FullName;
             var script = Path.Combine(dir, "xdg-open");
-            File.WriteAllText(script, "#!/bin/sh\nexec mono \"" + typeof(Host).Assembly.Location + "\" browse \"$1\"\n");
-            // Set before the first process start: the runtime looks the browser up once.
+            // The host example as built, beside its libraries (not the runner's shadow copy).
+            File.WriteAllText(script, "#!/bin/sh\nexec mono \"" + new Uri(typeof(Host).Assembly.CodeBase).LocalPath + "\" browse \"$1\"\n");
             Environment.SetEnvironmentVariable("PATH", dir + ":" + Environment.GetEnvironmentVariable("PATH"));
             Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
         }

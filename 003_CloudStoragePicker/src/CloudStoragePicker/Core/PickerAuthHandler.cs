@@ -164,7 +164,16 @@ namespace CloudStoragePicker
         {
             if ((mode & WebAuthenticationMode.External) == 0)
                 return Task<string>.Factory.FaultedTask(new NotSupportedException());
-            Process.Start(new ProcessStartInfo(request.AbsoluteUri) { UseShellExecute = true });
+            try
+            {
+                Process.Start(new ProcessStartInfo(request.AbsoluteUri) { UseShellExecute = true });
+            }
+            catch (System.ComponentModel.Win32Exception) when (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                // Mono's shell-execute finds the desktop's opener for an address but never runs
+                // it: hand the address to the opener as the Windows shell would.
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + request.AbsoluteUri + "\"") { UseShellExecute = false });
+            }
             var tcs = new TaskCompletionSource<string>();
             cancellationToken.Register(() => tcs.TrySetCanceled());
             return tcs.Task;

@@ -297,8 +297,7 @@ namespace CloudStorageService.GoogleDrive
                     Load().Wait();
                 GoogleDriveAPI.Copy(ItemId, _resourceKey, null, folder.Id, _oauth).ContinueWithTCS(tcs, file =>
                 {
-                    _parentFolder = (GoogleDriveFolder)folder;
-                    tcs.SetResult(this);
+                    tcs.SetResult(CreateGoogleDriveEntry(file, (GoogleDriveFolder)folder, _oauth));
                 });
             }
                 );
@@ -323,8 +322,7 @@ namespace CloudStorageService.GoogleDrive
                     Load().Wait();
                 GoogleDriveAPI.Copy(ItemId, _resourceKey, name, folder.Id, _oauth).ContinueWithTCS(tcs, file =>
                 {
-                    _parentFolder = (GoogleDriveFolder)folder;
-                    tcs.SetResult(this);
+                    tcs.SetResult(CreateGoogleDriveEntry(file, (GoogleDriveFolder)folder, _oauth));
                 });
             }
                 );
