@@ -133,7 +133,7 @@ namespace StandIns.GoogleDrive
             Match m;
             if (path == "/drive/v3/files/trash" && req.HttpMethod == "DELETE")
             {
-                foreach (var id in _items.Values.Where(i => i.trashed).Select(i => i.id).ToList()) _items.Remove(id);
+                foreach (var item in _items.Values.Where(i => i.trashed).ToList()) Remove(item);
                 Send(ctx, 204, null);
                 return;
             }

@@ -60,6 +60,11 @@ namespace CloudStoragePicker.Tests
             _drive.ExpireAccessTokens();
             Assert.Equal(_drive.Email, TestHost.Wait(again.Service.GetAccountInfo()).email);
 
+            // The RALMETIA host's factory makes a picker of the same account: it signs in with the kept token.
+            var ralmetia = Host.CreateGoogleDrivePicker(picker.RegKey);
+            TestHost.Wait(ralmetia.Login());
+            Assert.Equal(refreshToken, ralmetia.SecureRefreshToken.ToString());
+
             TestHost.Wait(again.Logout());
             Assert.False(again.IsAuthorized);
             Assert.False(_drive.HasRefreshToken(refreshToken));
@@ -115,7 +120,9 @@ namespace CloudStoragePicker.Tests
 
             TestHost.Wait(sub.MoveToRecycleBin(IntPtr.Zero));
             Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "sub");
+            long used = TestHost.Wait(service.GetQuota()).used;
             TestHost.Wait(service.EmptyTrash());
+            Assert.True(TestHost.Wait(service.GetQuota()).used < used, "the trashed copy still takes space");
 
             TestHost.Wait(folder.Delete());
             Assert.DoesNotContain(TestHost.Wait(root.List()), e => e.Name == name);

@@ -18,6 +18,7 @@ namespace CloudPickerHostExample
         public const int MaxIdLength = 64;
         public const ulong Caps = 0;
         public const string AuthRootKeyPath = @"Software\CloudPickerHostExample\Auth";
+        public const string GlobalKeyPath = @"Software\CloudPickerHostExample\Global";
 
         /// <summary>
         /// Registers the providers under the given authorization root (the host's own key by default).
@@ -27,6 +28,20 @@ namespace CloudPickerHostExample
             authRootKey = authRootKey ?? Registry.CurrentUser.CreateSubKey(AuthRootKeyPath);
             PickerManager.Instance.AddPickerCreator(new GoogleDrivePickerCreator(authRootKey, GoogleDriveId, MaxIdLength, Caps));
             PickerManager.Instance.AddPickerCreator(new SFTPPickerCreator(authRootKey, SftpId, MaxIdLength, Caps));
+        }
+
+        /// <summary>
+        /// The RALMETIA host's way: the provider's factory makes the picker of an account key, handed
+        /// the host's callback and its global key.
+        /// </summary>
+        public static CloudStoragePicker.RALMETIA.Picker CreateGoogleDrivePicker(RegistryKey accountKey)
+        {
+            return CloudStoragePicker.RALMETIA.GoogleDrive.PickerFactory.Create(accountKey, Registry.CurrentUser.CreateSubKey(GlobalKeyPath),
+                new HostCallback(), GoogleDriveId, "GOOGLEDRIVE", MaxIdLength, false, Caps);
+        }
+
+        class HostCallback : IPickerCallback
+        {
         }
 
         static int Main(string[] args)

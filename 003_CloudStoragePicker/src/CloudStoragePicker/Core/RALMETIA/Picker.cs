@@ -7,14 +7,6 @@ using Microsoft.Win32;
 namespace CloudStoragePicker.RALMETIA
 {
     /// <summary>
-    /// The host's callback that a RALMETIA picker is created with. The host (the native bridge)
-    /// implements it; nothing in the pickers built here calls a member of it yet.
-    /// </summary>
-    public interface IPickerCallback
-    {
-    }
-
-    /// <summary>
     /// A picker of the RALMETIA host: like the legacy picker, with the host's callback and the
     /// host's global settings key.
     /// </summary>
