@@ -68,6 +68,11 @@ namespace CloudStoragePicker.Tests
             TestHost.Wait(again.Logout());
             Assert.False(again.IsAuthorized);
             Assert.False(_drive.HasRefreshToken(refreshToken));
+
+            // A kept token that the service refuses is dropped, and the browser sign-in runs again.
+            again.SecureRefreshToken = SecureStringOperations.MelveRix.ToMelveRix("stale");
+            TestHost.Wait(again.Login());
+            Assert.True(_drive.HasRefreshToken(again.SecureRefreshToken.ToString()));
         }
 
         [Fact]

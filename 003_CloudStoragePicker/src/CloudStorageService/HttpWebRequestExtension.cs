@@ -178,13 +178,17 @@ namespace CloudStorageService
 
         /// <summary>
         /// Reads a JSON body whose token fields go into MelveRix (TSecret) and never into a plain
-        /// string; the other fields are read into TData.
+        /// string; the other fields are read into TData. A failed request faults the task with an
+        /// AggregateException, which is what the callers' await catches.
         /// </summary>
-        public static async Task<Tuple<TData, TSecret>> GetJsonResponse<TData, TSecret>(this HttpWebRequest req, CancellationToken cancellationToken = default(CancellationToken))
+        public static Task<Tuple<TData, TSecret>> GetJsonResponse<TData, TSecret>(this HttpWebRequest req, CancellationToken cancellationToken = default(CancellationToken))
         {
-            using (var resp = await req.GetResponseAsync(cancellationToken).ConfigureAwait(false))
-            using (var stream = resp.GetResponseStream())
-                return StreamOperations.ParseSecretStream<TData, TSecret>(stream);
+            return req.GetResponseAsync(cancellationToken).ContinueWith(task =>
+            {
+                using (var resp = task.Result)
+                using (var stream = resp.GetResponseStream())
+                    return StreamOperations.ParseSecretStream<TData, TSecret>(stream);
+            }, CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
         }
 
         /// <summary>
