@@ -182,6 +182,11 @@ namespace StandIns.GoogleDrive
                     return;
                 }
                 var content = raw.ToArray();
+                if (_items.Values.Sum(i => (long)i.content.Length) + content.Length > QuotaLimit)
+                {
+                    Send(ctx, 403, new { error = new { code = 403, message = "The user's Drive storage quota has been exceeded.", errors = new[] { new { reason = "storageQuotaExceeded" } } } });
+                    return;
+                }
                 if (req.QueryString["upload_id"] != null)
                 {
                     var meta = _uploads[req.QueryString["upload_id"]];

@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using CloudPickerHostExample;
 using CloudStorageService;
+using RecipientService;
 using StandIns.GoogleDrive;
 using Xunit;
 
@@ -131,6 +132,27 @@ namespace CloudStoragePicker.Tests
 
             TestHost.Wait(folder.Delete());
             Assert.DoesNotContain(TestHost.Wait(root.List()), e => e.Name == name);
+            Assert.IsType<CloudFileNotFoundException>(Assert.Throws<AggregateException>(() => TestHost.Wait(folder.Load())).InnerException);
+        }
+
+        [Fact]
+        public void Upload_OverQuota_FailsWithNoEnoughSpace()
+        {
+            var service = SignedIn().Service;
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            long limit = _drive.QuotaLimit;
+            _drive.QuotaLimit = TestHost.Wait(service.GetQuota()).used + 4;
+            try
+            {
+                var data = new byte[8];
+                var ex = Assert.Throws<AggregateException>(() => TestHost.Wait(((ICloudFolderCreateFileWrite)root).CreateFileWriteStream("full.bin", data.Length,
+                    (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None)));
+                Assert.IsType<CloudNoEnoughSpaceException>(ex.InnerException);
+            }
+            finally
+            {
+                _drive.QuotaLimit = limit;
+            }
         }
     }
 }
