@@ -1,7 +1,7 @@
 // Stands in for the Google Drive v3 REST service and Google's OAuth2 endpoints (authorize, token,
 // revoke, userinfo) that 019's GoogleDriveAPI and GoogleDriveOAuth2 call. It listens on 127.0.0.1,
-// keeps the files it is given in memory and answers from them; the service code reaches it through
-// the GOOGLEDRIVE_BASE_URL setting.
+// keeps the files it is given in memory and answers from them (uploads beyond QuotaLimit are refused);
+// the service code reaches it through the GOOGLEDRIVE_BASE_URL setting.
 using System;
 using System.Collections.Generic;
 using System.IO;
