@@ -524,7 +524,7 @@ namespace RecipientDirectoryDialog.ViewModel
         {
             // The address is trimmed again here, so callers may pass it untrimmed.
             email = email.Trim();
-            this._addEditRecipientList.Add(0, SourceType.Unknown, string.Empty, string.Empty, displayName, this.FirstName, this.LastName, this.Organization ?? string.Empty, string.Empty,
+            this._addEditRecipientList.Add(0, SourceType.RST_PERSONAL, string.Empty, string.Empty, displayName, this.FirstName, this.LastName, this.Organization ?? string.Empty, string.Empty,
               new EmailItem() { category = EmailCategory.Other, displayName = displayName, email = email }, new IMItem() { displayName = displayName, email = string.Empty },
               new PhoneItem() { category = PhoneCategory.None, number = string.Empty },
               new CompanyItem() { address = string.Empty, displayName = this.Organization ?? string.Empty }, defaultEmail, string.Empty);
