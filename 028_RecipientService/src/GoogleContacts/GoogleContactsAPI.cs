@@ -140,7 +140,7 @@ namespace RecipientService.GoogleContacts
 
     static class GoogleContactsAPI
     {
-        private const string AccountInfoUrl = "https://people.googleapis.com/v1/people/me?personFields=emailAddresses,names";
+        private static readonly string AccountInfoUrl = ServiceEndpoints.Rebase("https://people.googleapis.com/v1/people/me?personFields=emailAddresses,names");
         /// <summary>
         /// Serializers are built once and shared by every request of their type.
         /// </summary>
@@ -149,14 +149,14 @@ namespace RecipientService.GoogleContacts
         /// <summary>
         /// Contacts are requested 1000 per page and only from the user's own contacts source.
         /// </summary>
-        private const string ConnectionsUrl = "https://people.googleapis.com/v1/people/me/connections?pageSize=1000&personFields=addresses,emailAddresses,imClients,locations,names,organizations,phoneNumbers&sources=READ_SOURCE_TYPE_CONTACT";
+        private static readonly string ConnectionsUrl = ServiceEndpoints.Rebase("https://people.googleapis.com/v1/people/me/connections?pageSize=1000&personFields=addresses,emailAddresses,imClients,locations,names,organizations,phoneNumbers&sources=READ_SOURCE_TYPE_CONTACT");
         private static readonly System.Runtime.Serialization.Json.DataContractJsonSerializer ConnectionsSerializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(Connections));
 
         /// <summary>
         /// Other contacts are requested 500 per page with a smaller field set, so addresses,
         /// organizations and IM clients stay null for them.
         /// </summary>
-        private const string OtherContactsUrl = "https://people.googleapis.com/v1/otherContacts?pageSize=500&readMask=emailAddresses,metadata,names,phoneNumbers";
+        private static readonly string OtherContactsUrl = ServiceEndpoints.Rebase("https://people.googleapis.com/v1/otherContacts?pageSize=500&readMask=emailAddresses,metadata,names,phoneNumbers");
         private static readonly System.Runtime.Serialization.Json.DataContractJsonSerializer OtherContactsSerializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(OtherContacts));
 
         public static Task<Person> GetAccountInfo(OAuth2Service oauth, CancellationToken cancellation = default(CancellationToken))

@@ -8,8 +8,8 @@ namespace RecipientService.GoogleContacts
 {
     static class GoogleContactsOAuth2
     {
-        private const string AuthURL = "https://accounts.google.com/o/oauth2/auth";
-        private const string TokenURL = "https://accounts.google.com/o/oauth2/token";
+        private static readonly string AuthURL = ServiceEndpoints.Rebase("https://accounts.google.com/o/oauth2/auth");
+        private static readonly string TokenURL = ServiceEndpoints.Rebase("https://accounts.google.com/o/oauth2/token");
 
         private const string ContactsReadonlyScope = "https://www.googleapis.com/auth/contacts.readonly";
         private const string OtherContactsReadonlyScope = "https://www.googleapis.com/auth/contacts.other.readonly";
@@ -41,7 +41,7 @@ namespace RecipientService.GoogleContacts
         public static Task RevokeRefreshToken(MelveRix refreshToken)
         {
             // The token is escaped because it is passed in the query string.
-            var req = (HttpWebRequest)WebRequest.Create("https://accounts.google.com/o/oauth2/revoke?token=" + System.Uri.EscapeDataString(refreshToken.ToString()));
+            var req = (HttpWebRequest)WebRequest.Create(ServiceEndpoints.Rebase("https://accounts.google.com/o/oauth2/revoke?token=") + System.Uri.EscapeDataString(refreshToken.ToString()));
             return Task.Factory.StartNewTCS(tcs =>
             {
                 req.GetResponseAsync().ContinueWithTCS(tcs, (p) =>

@@ -13,8 +13,8 @@ namespace RecipientService.OutlookContacts
     /// </summary>
     static class OutlookContactsAPI
     {
-        private const string BaseURL = "https://graph.microsoft.com/v1.0/me";
-        private const string UsersURL = "https://graph.microsoft.com/v1.0/users";
+        private static readonly string BaseURL = ServiceEndpoints.Rebase("https://graph.microsoft.com/v1.0/me");
+        private static readonly string UsersURL = ServiceEndpoints.Rebase("https://graph.microsoft.com/v1.0/users");
 
         private static readonly DataContractJsonSerializer ContactsListSerializer = new DataContractJsonSerializer(typeof(ContactsList));
         private static readonly DataContractJsonSerializer AccountInfoListSerializer = new DataContractJsonSerializer(typeof(OlAccountInfo));

@@ -12,9 +12,9 @@ namespace RecipientService.OutlookContacts
     internal static class OutlookContactsOAuth2
     {
         // Oauth2 endpoint URLs
-        private const string AuthURL = "https://login.microsoftonline.com/common/oauth2/v2.0/authorize";
-        private const string TokenURL = "https://login.microsoftonline.com/common/oauth2/v2.0/token";
-        private const string OOBURL = "https://login.microsoftonline.com/common/oauth2/v2.0/authorize";
+        private static readonly string AuthURL = ServiceEndpoints.Rebase("https://login.microsoftonline.com/common/oauth2/v2.0/authorize");
+        private static readonly string TokenURL = ServiceEndpoints.Rebase("https://login.microsoftonline.com/common/oauth2/v2.0/token");
+        private static readonly string OOBURL = ServiceEndpoints.Rebase("https://login.microsoftonline.com/common/oauth2/v2.0/authorize");
 
         // The services have many different calls that they make - Email, Contacts, User Info, Folders
         // Some try to combine all of the requests together into one big token request while others just break it down into the least amount of rights possible.

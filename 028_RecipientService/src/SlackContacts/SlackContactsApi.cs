@@ -117,11 +117,11 @@ namespace RecipientService.SlackContacts
     /// </summary>
     static class SlackContactsAPI
     {        
-        private const string APIBaseUrl = "https://slack.com/api/";
+        private static readonly string APIBaseUrl = ServiceEndpoints.Rebase("https://slack.com/api/");
 
-        private const string ContactsURL = "https://slack.com/api/users.list";
-        private const string AuthTestURL = "https://slack.com/api/auth.test";
-        private const string AccountInfoURL = "https://slack.com/api/users.info";
+        private static readonly string ContactsURL = ServiceEndpoints.Rebase("https://slack.com/api/users.list");
+        private static readonly string AuthTestURL = ServiceEndpoints.Rebase("https://slack.com/api/auth.test");
+        private static readonly string AccountInfoURL = ServiceEndpoints.Rebase("https://slack.com/api/users.info");
 
         private static readonly DataContractJsonSerializer ContactsListSerializer = new DataContractJsonSerializer(typeof(ContactsList));
         private static readonly DataContractJsonSerializer AccountInfoListSerializer = new DataContractJsonSerializer(typeof(SlackAccountInfo));

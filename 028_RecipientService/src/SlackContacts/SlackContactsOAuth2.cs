@@ -26,14 +26,14 @@ namespace RecipientService.SlackContacts
             // The redirect_uri is passed through the state argument. It is empty when no callback
             // URL is given.
             string state = callbackURL == null ? string.Empty : "&redirect_uri=" + callbackURL;
-            return new OAuth2Config(AuthURL, TokenURL, OOBURL, callbackURL, successURL, localURL, clientId, secret, state, scope, FormW: 1000, FormH: 800, isOOBCopyPageTitleToken: true, useFormPost: false);
+            return new OAuth2Config(AuthURL, TokenURL, OOBURL, callbackURL, successURL, localURL, clientId, secret, state, scope, 1000, 800, true, false);
         }
 
         public static System.Threading.Tasks.Task RevokeRefreshToken(SecureStringOperations.MelveRix refreshToken)
         {
             // The token goes in the query and is escaped, since it may contain characters that are
             // reserved in URLs.
-            var req = (HttpWebRequest)WebRequest.Create("https://slack.com/api/auth.revoke?token=" + Uri.EscapeDataString(refreshToken.ToString()));
+            var req = (HttpWebRequest)WebRequest.Create(ServiceEndpoints.Rebase("https://slack.com/api/auth.revoke?token=") + Uri.EscapeDataString(refreshToken.ToString()));
             return Task.Factory.StartNewTCS(tcs =>
             {
                 req.GetResponseAsync().ContinueWithTCS(tcs, (resp) =>
@@ -45,10 +45,10 @@ namespace RecipientService.SlackContacts
             });
         }
 
-        private const string AuthURL = "https://slack.com/oauth/v2/authorize";
-        private const string TokenURL = "https://slack.com/api/oauth.v2.access";
-        private const string RevokeURL = "https://slack.com/api/auth.revoke";
-        private const string OOBURL = "https://slack.com/oauth/authorize";
+        private static readonly string AuthURL = ServiceEndpoints.Rebase("https://slack.com/oauth/v2/authorize");
+        private static readonly string TokenURL = ServiceEndpoints.Rebase("https://slack.com/api/oauth.v2.access");
+        private static readonly string RevokeURL = ServiceEndpoints.Rebase("https://slack.com/api/auth.revoke");
+        private static readonly string OOBURL = ServiceEndpoints.Rebase("https://slack.com/oauth/authorize");
         private const int LocalPort = 50002;
     }
 }

@@ -17,8 +17,8 @@ namespace RecipientService.YahooContacts
     /// </summary>
     static class YahooContactsAPI
     {
-        private const string AccountInfoURL = "https://api.login.yahoo.com/openid/v1/userinfo";
-        private const string CardDavEndPointURL = "https://carddav.address.yahoo.com";
+        private static readonly string AccountInfoURL = ServiceEndpoints.Rebase("https://api.login.yahoo.com/openid/v1/userinfo");
+        private static readonly string CardDavEndPointURL = ServiceEndpoints.Rebase("https://carddav.address.yahoo.com");
 
         private const string PropfindMethod = "PROPFIND";
         private const string ReportMethod = "REPORT";

@@ -33,8 +33,8 @@ namespace RecipientService.YahooContacts
 
     class YahooContactsOAuth2
     {
-        private const string AuthURL = "https://api.login.yahoo.com/oauth2/request_auth";
-        private const string TokenURL = "https://api.login.yahoo.com/oauth2/get_token";
+        private static readonly string AuthURL = ServiceEndpoints.Rebase("https://api.login.yahoo.com/oauth2/request_auth");
+        private static readonly string TokenURL = ServiceEndpoints.Rebase("https://api.login.yahoo.com/oauth2/get_token");
 
         /// <summary>
         /// The char[] overloads only convert the secret to a MelveRix and delegate.

@@ -1,0 +1,21 @@
+using System.Runtime.Serialization;
+
+namespace RecipientService.SlackContacts
+{
+    [DataContract]
+    class UserProfile
+    {
+        [DataMember(Name = "first_name")]
+        public string first_name;
+        [DataMember(Name = "last_name")]
+        public string last_name;
+        [DataMember(Name = "real_name")]
+        public string real_name;
+        [DataMember(Name = "display_name")]
+        public string display_name;
+        [DataMember(Name = "email")]
+        public string email;
+        [DataMember(Name = "phone")]
+        public string phone;
+    }
+}
