@@ -9,12 +9,12 @@ namespace RecipientClient.OutlookContacts
         /// This is the IExtractClient entry point. It builds a separate extract service instead of
         /// the service that CreateService returns for normal import.
         /// </summary>
-        public RecipientService.IRecipientService CreateExtractService(RecipientService.IAuthHandler handler)
+        public RecipientService.IRecipientService CreateExtractService(CloudStorageService.IAuthHandler handler)
         {
             return RecipientService.OutlookContacts.ServiceFactory.CreateExtractService(handler);
         }
 
-        protected override RecipientService.IRecipientService CreateService(RecipientService.IAuthHandler handler)
+        protected override RecipientService.IRecipientService CreateService(CloudStorageService.IAuthHandler handler)
         {
             return RecipientService.OutlookContacts.ServiceFactory.Create(handler);
         }

@@ -82,7 +82,7 @@ namespace RecipientClient.OutlookPOContacts
             return version >= 14;
         }
 
-        protected override RecipientService.IRecipientService CreateService(RecipientService.IAuthHandler handler)
+        protected override RecipientService.IRecipientService CreateService(CloudStorageService.IAuthHandler handler)
         {
             return RecipientService.OutlookPOContacts.ServiceFactory.Create(handler);
         }

@@ -8,7 +8,7 @@ namespace RecipientClient.SlackContacts
         public SlackContactsClient(int id, string name, Microsoft.Win32.RegistryKey regKey, Microsoft.Win32.RegistryKey globalKey) :
             base (id, name, Resources.SLACKCONTACTS_SHORT_DESC, Resources.SLACKCONTACTS_LONG_DESC, Resources.SLACKCONTACTS_ICO, regKey, globalKey) { }
 
-        protected override RecipientService.IRecipientService CreateService(RecipientService.IAuthHandler handler)
+        protected override RecipientService.IRecipientService CreateService(CloudStorageService.IAuthHandler handler)
         {
             return RecipientService.SlackContacts.ServiceFactory.Create(handler);
         }
