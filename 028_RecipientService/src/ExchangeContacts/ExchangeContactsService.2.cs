@@ -163,9 +163,8 @@ namespace RecipientService.ExchangeContacts
         public Task Logout()
         {
             _service = null;
-            // Clears the plain RefreshToken property; the login paths read and write
-            // SecureRefreshToken.
-            _authHandler.RefreshToken = null;
+            // Clears the stored token the login paths read and write.
+            _authHandler.SecureRefreshToken = null;
             _authHandler.Profile = null;
             return Task.Factory.CompletedTask();
         }
