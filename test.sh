@@ -16,4 +16,5 @@ if [ ${#missing[@]} -gt 0 ]; then
 fi
 export MONO_IOMAP=all
 dotnet build ClientApps.sln -nologo -v q
-xvfb-run -a dotnet test ClientApps.sln --no-build -nologo
+# A server number of its own, so that other xvfb-run users on the machine do not race for the same display.
+xvfb-run -a -n $((200 + $$ % 700)) -s "-screen 0 1280x1024x24" dotnet test ClientApps.sln --no-build -nologo
