@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SQLite;
+using SQLiteParameter = Microsoft.Data.Sqlite.SqliteParameter;
 using System.Security.Cryptography;
 using GalroVel.Model.DalModel;
 

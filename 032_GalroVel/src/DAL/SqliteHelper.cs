@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SQLite;
+using SQLiteConnection = Microsoft.Data.Sqlite.SqliteConnection;
+using SQLiteCommand = Microsoft.Data.Sqlite.SqliteCommand;
+using SQLiteParameter = Microsoft.Data.Sqlite.SqliteParameter;
+using SQLiteTransaction = Microsoft.Data.Sqlite.SqliteTransaction;
 using System.IO;
 
 namespace GalroVel.DAL
 {
     public class SqliteHelper
     {
-        private static string DataSource = "Data Source={0}; Version=3; foreign keys=true";
+        private static string DataSource = "Data Source={0}; foreign keys=true";
         private static string DbPath = @"QuavoTor\BackgroundTools\IgnoreFileList.db";
 
         static SqliteHelper()
@@ -58,12 +61,25 @@ namespace GalroVel.DAL
                     }
                 }
 
-                using (SQLiteDataAdapter adapter = new SQLiteDataAdapter(cmd))
+                using (var reader = cmd.ExecuteReader())
                 {
-                    adapter.MissingSchemaAction = MissingSchemaAction.AddWithKey;
-                    DataSet ds = new DataSet();
-                    adapter.Fill(ds);
-                    return ds.Tables[0];
+                    // Columns declared as DATETIME are read back as DateTime, the rest as stored.
+                    DataTable table = new DataTable();
+                    for (int i = 0; i < reader.FieldCount; i++)
+                    {
+                        bool isDate = reader.GetDataTypeName(i).ToUpperInvariant().Contains("DATE");
+                        table.Columns.Add(reader.GetName(i), isDate ? typeof(DateTime) : typeof(object));
+                    }
+                    while (reader.Read())
+                    {
+                        DataRow row = table.NewRow();
+                        for (int i = 0; i < reader.FieldCount; i++)
+                        {
+                            row[i] = reader.IsDBNull(i) ? DBNull.Value : (table.Columns[i].DataType == typeof(DateTime) ? reader.GetDateTime(i) : reader.GetValue(i));
+                        }
+                        table.Rows.Add(row);
+                    }
+                    return table;
                 }
             }
         }
@@ -81,6 +97,7 @@ namespace GalroVel.DAL
                 cmd.Connection = conn;
                 using (SQLiteTransaction tran = conn.BeginTransaction())
                 {
+                    cmd.Transaction = tran;
                     try
                     {
                         foreach (var item in keyValuePairs)
@@ -106,6 +123,7 @@ namespace GalroVel.DAL
             {
                 foreach (var param in parameters)
                 {
+                    param.Value = ToDBValue(param.Value);
                     cmd.Parameters.Add(param);
                 }
             }

@@ -5,7 +5,6 @@ using GalroVel.Common;
 using GalroVel.CommonUtils;
 using GalroVel.Controls;
 using GalroVel.Notifications;
-using GalroVel.Resources;
 using GalroVel.WinForms;
 using ShellAPI;
 

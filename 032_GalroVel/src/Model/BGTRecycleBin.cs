@@ -9,7 +9,7 @@ using GalroVel.CommonUtils;
 
 namespace GalroVel.Model
 {
-	using Folder = FileItemList.Folder;
+	using Folder = GalroVel.Folder;
 
 	[Obfuscation(Exclude = true, ApplyToMembers = true)]
 	class BGTRecycleBin : BGTVirtualFolder
@@ -98,7 +98,7 @@ namespace GalroVel.Model
 				// with their own spid and files.
 				if (!string.IsNullOrEmpty(folder.FullPath) && folder.IsRoot)
 				{
-					var folderInItemList = new FileItemList.Folder();
+					var folderInItemList = new Folder();
 					folderInItemList.name = folder.FullPath;
 					folderInItemList.spid = 0;
 					itemList.AddFolder(folderInItemList);
