@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using GalroVel;
+using WzUtils = GalroVel.WzUtils;
 
 namespace LordeZa
 {

@@ -108,7 +108,7 @@ namespace GalroVel.Model
 			return string.Empty;
 		}
 
-		static Dictionary<string, BitmapSource> smallIconList = new Dictionary<string, BitmapSource>();
+		static Dictionary<string, object> smallIconList = new Dictionary<string, object>(); // BitmapSource values, held as object so the class loads without WPF (see BaseBGTFile)
 		static Dictionary<string, Task<Icon>> smallIconTaskList = new Dictionary<string, Task<Icon>>();
 		/// <summary>
 		/// Uses a two-level cache keyed by extension. Finished bitmaps are reused directly, and
@@ -123,7 +123,7 @@ namespace GalroVel.Model
 			{
 				if (smallIconList.ContainsKey(extension))
 				{
-					SmallIcon = smallIconList[extension];
+					SmallIcon = (BitmapSource)smallIconList[extension];
 				}
 				else
 				{

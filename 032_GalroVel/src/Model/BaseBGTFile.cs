@@ -17,9 +17,10 @@ namespace GalroVel.Model
 
         #region Static Member
         /// <summary>
-        /// Shared by all files. It is made lazily in DefaultFileIcon and not locked.
+        /// Shared by all files. It is made lazily in DefaultFileIcon and not locked. Held as object
+        /// (a BitmapSource) so the class loads where WPF is absent (the scan runs under Mono).
         /// </summary>
-        static BitmapSource _fileIcon;
+        static object _fileIcon;
         #endregion
 
         #region Abstract Properties
@@ -68,7 +69,7 @@ namespace GalroVel.Model
                 {
                 }
 
-                return _fileIcon;
+                return (BitmapSource)_fileIcon;
             }
         }
         #endregion
@@ -147,7 +148,7 @@ namespace GalroVel.Model
                     LoadSmallIcon();
                     return DefaultFileIcon;
                 }
-                return _smallIcon;
+                return (BitmapSource)_smallIcon;
             }
             set
             {
@@ -214,7 +215,7 @@ namespace GalroVel.Model
 
         #region Fields
         private bool _enabled = true;
-        private BitmapSource _smallIcon;
+        private object _smallIcon; // a BitmapSource, see _fileIcon
         private bool _ignored;   // Ignore files in the hash catalog
         private bool _filtered;   // Position does not match keyword
         private bool _isSelected;

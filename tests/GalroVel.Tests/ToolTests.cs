@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GalroVel.DAL;
+using GalroVel.Model.DalModel;
+using Microsoft.Win32;
+using Xunit;
+
+namespace GalroVel.Tests
+{
+    public class LordeZaTests : IClassFixture<ToolMachine>
+    {
+        private const string LastAccessKey = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\FileSystem";
+        private const string SavedLastAccessKey = @"HKEY_CURRENT_USER\Software\QuavoTor Computing\QuavoTor\Tools";
+
+        [Fact]
+        public void StoreAndRestoreSwitchesSaveAndPutBackTheLastAccessSetting()
+        {
+            Registry.SetValue(LastAccessKey, "NtfsDisableLastAccessUpdate", 1, RegistryValueKind.DWord);
+
+            ToolMachine.RunLordeZa("/store");
+            Assert.Equal(0, Registry.GetValue(LastAccessKey, "NtfsDisableLastAccessUpdate", null));
+            Assert.Equal(1, Registry.GetValue(SavedLastAccessKey, "NtfsDisableLastAccessUpdate", null));
+
+            ToolMachine.RunLordeZa("/RESTORE");
+            Assert.Equal(1, Registry.GetValue(LastAccessKey, "NtfsDisableLastAccessUpdate", null));
+        }
+
+        [Fact]
+        public void ToolSettingSwitchOpensTheMainProgramsSettings()
+        {
+            ToolMachine.RunLordeZa("/toolsetting");
+
+            for (int i = 0; i < 100 && !ToolMachine.ReadLog("quavotor.log").Contains("/toolsetting"); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Contains("/toolsetting", ToolMachine.ReadLog("quavotor.log"));
+        }
+
+        [Fact]
+        public void AutomatedTempCleanerDeletesOldTempFilesThroughTheMainProgram()
+        {
+            string temp = ToolMachine.NewFolder("temp");
+            string old = ToolMachine.MakeFile(temp, "old.log", "old", accessedDaysAgo: 40);
+            string fresh = ToolMachine.MakeFile(temp, "fresh.log", "fresh", accessedDaysAgo: 1);
+            Environment.SetEnvironmentVariable("TEMP", temp);
+            Environment.SetEnvironmentVariable("TMP", temp);
+            Guid guid = Guid.NewGuid();
+            string config = ToolMachine.WriteConfig(guid, "Temporary", "Cleaner",
+                "<folder path=\"%TEMP%\"><datefilter min=\"30\" max=\"99999\"/></folder>", automate: true);
+
+            ToolMachine.RunLordeZa("/tool=" + config, "isRunNow");
+
+            Assert.False(File.Exists(old));
+            Assert.True(File.Exists(fresh));
+            string command = ToolMachine.ReadLog("quavotor.log").Split('\n').Last(l => l.Contains(guid.ToString("B")));
+            Assert.Contains("/cmd " + (int)WzBGTCommand.Delete + " ", command);
+        }
+
+        [Fact]
+        public void AutomatedOrganizerMovesPhotosIntoDatedFolders()
+        {
+            string photos = ToolMachine.NewFolder("photos");
+            string dest = ToolMachine.NewFolder("organized");
+            string photo = ToolMachine.MakeFile(photos, "img1.jpg", "jpeg");
+            DateTime created = File.GetCreationTime(photo);
+            Guid guid = Guid.NewGuid();
+            string config = ToolMachine.WriteConfig(guid, "Organizer", "Organizer",
+                "<folder path=\"" + photos + "\"/><destfolder path=\"" + dest + "\" append=\"YearMonth\"/>", automate: true);
+
+            ToolMachine.RunLordeZa("/tool=" + config);
+
+            Assert.False(File.Exists(photo));
+            Assert.True(File.Exists(Path.Combine(dest, created.ToString("yyyy"), created.ToString("MM"), "img1.jpg")));
+        }
+    }
+
+    public class ToolRunTests : IClassFixture<ToolMachine>
+    {
+        /// <summary>
+        /// Runs a tool as LordeZa's ToolManager does (Init, SetConfigData, Run) and hands it back
+        /// before Deinit, so its scan can be read.
+        /// </summary>
+        private static GalroVelEx RunTool(string config, Func<string, GalroVelEx> create)
+        {
+            BGToolConfigData data = new BGToolConfigData();
+            Assert.True(Utils.LoadConfig(config, ref data));
+            GalroVelEx tool = create(data.BgtFileName);
+            Assert.True(tool.Init());
+            tool.SetConfigData(data);
+            tool.Run();
+            return tool;
+        }
+
+        [Fact]
+        public void FileCleanerListsFilesByAgeAndNameAndStoresTheNotificationButtons()
+        {
+            string downloads = ToolMachine.NewFolder("downloads");
+            string old = ToolMachine.MakeFile(downloads, "setup.exe", "old", accessedDaysAgo: 45);
+            ToolMachine.MakeFile(downloads, "partial.tmp", "old", accessedDaysAgo: 45);
+            ToolMachine.MakeFile(downloads, "recent.pdf", "new", accessedDaysAgo: 2);
+            string sub = Directory.CreateDirectory(Path.Combine(downloads, "sub")).FullName;
+            string oldInSub = ToolMachine.MakeFile(sub, "old.zip", "old", accessedDaysAgo: 100);
+            ToolMachine.MakeFile(sub, "ancient.zip", "old", accessedDaysAgo: 400);
+            Guid guid = Guid.NewGuid();
+            string config = ToolMachine.WriteConfig(guid, "Downloads", "Cleaner",
+                "<folder path=\"" + downloads + "\"><datefilter min=\"30\" max=\"365\"/><namefilter include=\"*.*\" exclude=\"*.tmp\"/></folder>");
+
+            GalroVelEx tool = RunTool(config, f => new GalroVelFileCleaner(f));
+
+            Assert.Equal(new[] { old, oldInSub }.OrderBy(p => p), tool.CurrentFolder.GetFileList().Where(File.Exists).Where(p => p != downloads).OrderBy(p => p));
+            string[] commands = RegeditOperation.GetCommandLine(@"Software\QuavoTor Computing\QuavoTor\BGTools\{" + guid + "}");
+            Assert.Contains("/cmd " + (int)WzBGTCommand.ShowAction + " ", commands[(int)NotificationResult.TakeAction]);
+            Assert.Contains("/cmd " + (int)WzBGTCommand.Disable + " ", commands[(int)NotificationResult.Disable]);
+            Assert.Contains("feature.bgtool-used\tbgtool-used.toolid=WzBGTDownloads|bgtool-used.frequency=0|bgtool-used.location=local|bgtool-used.trigger=manual", ToolMachine.ReadLog("features.log"));
+        }
+
+        [Fact]
+        public void DuplicateFinderGroupsOnlyFilesWithTheSameContent()
+        {
+            string a = ToolMachine.NewFolder("dupa");
+            string b = ToolMachine.NewFolder("dupb");
+            ToolMachine.MakeFile(a, "report.doc", "same content");
+            ToolMachine.MakeFile(b, "report copy.doc", "same content");
+            ToolMachine.MakeFile(b, "other.doc", "diff content");
+            ToolMachine.MakeFile(a, "unique.doc", "a longer, unique content");
+            Guid guid = Guid.NewGuid();
+            string config = ToolMachine.WriteConfig(guid, "Deduper", "Deduplicator",
+                "<folder path=\"" + a + "\"/><folder path=\"" + b + "\"/>");
+
+            GalroVelEx tool = RunTool(config, f => new GalroVelDeduplicator(f));
+
+            Assert.Equal(2, tool.CurrentFolder.GetContainFileCount(true));
+        }
+
+        [Fact]
+        public void IgnoredFileIsKeptInTheDatabaseAndNoLongerCounted()
+        {
+            string folder = ToolMachine.NewFolder("ignore");
+            string ignored = ToolMachine.MakeFile(folder, "keep.iso", "old", accessedDaysAgo: 60);
+            ToolMachine.MakeFile(folder, "old.iso", "old", accessedDaysAgo: 60);
+            string gone = Path.Combine(folder, "deleted.iso");
+            new LocalIgnoredFileDAL().BatchInsert(new List<IIgnoredFile>
+            {
+                new LocalIgnoredFile { Hash = HashUtils.ComputeSha256Hash(ignored), FullPath = ignored, LastAccessDate = DateTime.Now },
+                new LocalIgnoredFile { Hash = HashUtils.ComputeSha256Hash(gone), FullPath = gone, LastAccessDate = null },
+            });
+            string config = ToolMachine.WriteConfig(Guid.NewGuid(), "Downloads", "Cleaner",
+                "<folder path=\"" + folder + "\"><datefilter min=\"30\" max=\"99999\"/></folder>");
+
+            GalroVelEx tool = RunTool(config, f => new GalroVelFileCleaner(f));
+
+            Assert.Equal(1, tool.CurrentFolder.GetContainFileCount(true));
+            Assert.Equal(2, tool.CurrentFolder.GetContainFileCount(false));
+            List<string> stored = new LocalIgnoredFileDAL().GetByLastAccessedDate(null, null).Select(f => f.FullPath).ToList();
+            Assert.Contains(ignored, stored);
+            Assert.DoesNotContain(gone, stored);
+        }
+
+        [Fact]
+        public void ConfigIsReadWithItsIidPropertiesAndFoundAgainByGuid()
+        {
+            Guid guid = Guid.NewGuid();
+            string folder = ToolMachine.NewFolder("cfg");
+            string config = ToolMachine.WriteConfig(guid, "Documents", "Cleaner", "<folder path=\"" + folder + "\"/>", props: 0x3);
+
+            GalroVelEx byGuid = new GalroVelEx(guid);
+            Assert.False(byGuid.InitOK());
+            BGToolConfigData data = new BGToolConfigData();
+            Assert.True(Utils.LoadConfig(config, ref data));
+            byGuid = new GalroVelEx(guid);
+
+            Assert.True(byGuid.InitOK());
+            Assert.True(byGuid.RequiresPro());
+            Assert.True(byGuid.SupportsDateFilter());
+            Assert.False(byGuid.SupportsFileNameFilter());
+            Assert.Equal(BGToolType.Documents, (BGToolType)byGuid.GetID());
+        }
+    }
+}
