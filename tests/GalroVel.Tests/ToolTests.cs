@@ -66,7 +66,8 @@ namespace GalroVel.Tests
             string photos = ToolMachine.NewFolder("photos");
             string dest = ToolMachine.NewFolder("organized");
             string photo = ToolMachine.MakeFile(photos, "img1.jpg", "jpeg");
-            DateTime created = File.GetCreationTime(photo);
+            // A local photo's date is the one its scan records for it (the last access time).
+            File.SetLastAccessTime(photo, new DateTime(2021, 3, 15, 12, 0, 0));
             Guid guid = Guid.NewGuid();
             string config = ToolMachine.WriteConfig(guid, "Organizer", "Organizer",
                 "<folder path=\"" + photos + "\"/><destfolder path=\"" + dest + "\" append=\"YearMonth\"/>", automate: true);
@@ -74,7 +75,7 @@ namespace GalroVel.Tests
             ToolMachine.RunLordeZa("/tool=" + config);
 
             Assert.False(File.Exists(photo));
-            Assert.True(File.Exists(Path.Combine(dest, created.ToString("yyyy"), created.ToString("MM"), "img1.jpg")));
+            Assert.True(File.Exists(Path.Combine(dest, "2021", "03", "img1.jpg")));
         }
     }
 

@@ -88,16 +88,15 @@ namespace GalroVel
     }
 
     /// <summary>
-    /// A cloud account reached through a provider that the main program registered with
-    /// Utils.LoadAllPickers. With no provider for the picker id the account is not signed in, lists
-    /// nothing and downloads nothing, and GetLastErrorDescription says why.
+    /// A cloud account reached through the provider the host registered for its picker id
+    /// (Utils.CloudProviders). With no provider the account is not signed in, lists nothing and
+    /// downloads nothing.
     /// </summary>
     public class WzBGTCustomCloud : ICustomCloud
     {
         private readonly int _spid;
         private readonly string _authId;
         private readonly ICustomCloud _provider;
-        private string _lastError = string.Empty;
 
         public WzBGTCustomCloud(int spid, string authId, ICustomCloud provider)
         {
@@ -108,12 +107,7 @@ namespace GalroVel
 
         private bool HasProvider()
         {
-            if (_provider != null)
-            {
-                return true;
-            }
-            _lastError = string.Empty;
-            return false;
+            return _provider != null;
         }
 
         public bool IsAuthorized2() => HasProvider() && _provider.IsAuthorized2();
@@ -142,7 +136,7 @@ namespace GalroVel
         public bool AnalysisPhase(CloudItemList cloudItemList, string fullPath, string itemId, string parentId) =>
             HasProvider() && _provider.AnalysisPhase(cloudItemList, fullPath, itemId, parentId);
 
-        public string GetLastErrorDescription() => _provider != null ? _provider.GetLastErrorDescription() : _lastError;
+        public string GetLastErrorDescription() => HasProvider() ? _provider.GetLastErrorDescription() : string.Empty;
 
         public ItemList GetPinnedItems() => HasProvider() ? _provider.GetPinnedItems() : new ItemList();
 

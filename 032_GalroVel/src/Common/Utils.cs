@@ -665,6 +665,10 @@ namespace GalroVel
         #endregion
 
         #region Clouds
+        /// <summary>
+        /// The cloud pickers are the host's: it registers their providers in CloudProviders before
+        /// the tools run, so there is nothing more to load here.
+        /// </summary>
         public static void LoadAllPickers()
         {
         }

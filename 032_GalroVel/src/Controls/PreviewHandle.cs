@@ -52,9 +52,21 @@ namespace GalroVel.Controls
         private readonly PreviewPanel _panel = new PreviewPanel();
         private IPreviewHandler _handler;
 
+        /// <summary>
+        /// The mouse over the preview (a WinForms surface): drag and wheel-zoom of images.
+        /// </summary>
+        public event MouseEventHandler ImageMouseDown;
+        public event MouseEventHandler ImageMouseUp;
+        public event MouseEventHandler ImageMouseMove;
+        public event MouseEventHandler ImageMouseWheel;
+
         public PreviewHandle()
         {
             Child = _panel;
+            _panel.MouseDown += (s, e) => ImageMouseDown?.Invoke(this, e);
+            _panel.MouseUp += (s, e) => ImageMouseUp?.Invoke(this, e);
+            _panel.MouseMove += (s, e) => ImageMouseMove?.Invoke(this, e);
+            _panel.MouseWheel += (s, e) => ImageMouseWheel?.Invoke(this, e);
             _panel.Resize += (s, e) =>
             {
                 if (_handler != null)
