@@ -76,6 +76,13 @@ namespace GalroVel.Tests
 
             Assert.False(File.Exists(photo));
             Assert.True(File.Exists(Path.Combine(dest, "2021", "03", "img1.jpg")));
+            // The native host reads the run back through the tool's statistics.
+            GalroVelEx tool = new GalroVelEx(guid);
+            Assert.True(tool.GetStatistics(out int used, out int dismissed, out DateTime captured));
+            Assert.Equal(1, used);
+            Assert.True(tool.ResetStatistics());
+            tool.GetStatistics(out used, out dismissed, out captured);
+            Assert.Equal(0, used);
         }
     }
 
@@ -117,6 +124,23 @@ namespace GalroVel.Tests
             Assert.Contains("/cmd " + (int)WzBGTCommand.ShowAction + " ", commands[(int)NotificationResult.TakeAction]);
             Assert.Contains("/cmd " + (int)WzBGTCommand.Disable + " ", commands[(int)NotificationResult.Disable]);
             Assert.Contains("feature.bgtool-used\tbgtool-used.toolid=WzBGTDownloads|bgtool-used.frequency=0|bgtool-used.location=local|bgtool-used.trigger=manual", ToolMachine.ReadLog("features.log"));
+        }
+
+        [Fact]
+        public void FileScheduledForDeletionIsNotListed()
+        {
+            string folder = ToolMachine.NewFolder("scheduled");
+            string scheduled = ToolMachine.MakeFile(folder, "scheduled.bin", "old", accessedDaysAgo: 50);
+            string other = ToolMachine.MakeFile(folder, "other.bin", "old", accessedDaysAgo: 50);
+            File.AppendAllText(Environment.GetEnvironmentVariable("WZ_S4DEL_LIST"), scheduled + "\n");
+            string config = ToolMachine.WriteConfig(Guid.NewGuid(), "Downloads", "Cleaner",
+                "<folder path=\"" + folder + "\"><datefilter min=\"30\" max=\"99999\"/></folder>");
+
+            GalroVelEx tool = RunTool(config, f => new GalroVelFileCleaner(f));
+
+            List<string> listed = tool.CurrentFolder.GetFileList();
+            Assert.Contains(other, listed);
+            Assert.DoesNotContain(scheduled, listed);
         }
 
         [Fact]
