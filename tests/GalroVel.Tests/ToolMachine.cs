@@ -19,9 +19,11 @@ namespace GalroVel.Tests
     {
         public ToolMachine()
         {
+            string run = Path.Combine(Path.GetTempPath(), "galrovel.tests");
             foreach (string dir in new[] { Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono"), Root })
             {
-                if (!string.IsNullOrEmpty(dir) && Directory.Exists(dir))
+                // Only this run's folders (mono-registry.runsettings) are emptied.
+                if (!string.IsNullOrEmpty(dir) && dir.StartsWith(run) && Directory.Exists(dir))
                 {
                     Directory.Delete(dir, true);
                 }
