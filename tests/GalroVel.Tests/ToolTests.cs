@@ -203,6 +203,11 @@ namespace GalroVel.Tests
             Assert.True(byGuid.SupportsDateFilter());
             Assert.False(byGuid.SupportsFileNameFilter());
             Assert.Equal(BGToolType.Documents, (BGToolType)byGuid.GetID());
+
+            // A config that cannot be read gives a tool that does not initialise, so it never runs.
+            string broken = Path.Combine(ToolMachine.Root, "broken.bgt");
+            File.WriteAllText(broken, "<bgtool guid=\"" + guid.ToString("B"));
+            Assert.False(new GalroVelFileCleaner(broken).Init());
         }
     }
 }

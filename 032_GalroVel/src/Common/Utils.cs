@@ -73,8 +73,17 @@ namespace GalroVel
                 return false;
             }
 
-            XElement root = XDocument.Load(path).Root;
-            if (root == null || root.Name.LocalName != "bgtool")
+            XElement root;
+            Guid guid;
+            try
+            {
+                root = XDocument.Load(path).Root;
+            }
+            catch (System.Xml.XmlException)
+            {
+                return false;
+            }
+            if (root == null || root.Name.LocalName != "bgtool" || !Guid.TryParse((string)root.Attribute("guid"), out guid))
             {
                 return false;
             }
@@ -82,7 +91,7 @@ namespace GalroVel
             BGToolConfigData data = new BGToolConfigData();
             data.BgtFileName = path;
             data.ConfigVer = (int?)root.Attribute("version") ?? 1;
-            data.GUID = Guid.Parse((string)root.Attribute("guid"));
+            data.GUID = guid;
             data.ToolType = ParseEnum((string)root.Attribute("type"), BGToolType.UnDefined);
             data.Class = ParseEnum((string)root.Attribute("class"), BGTClass.Canned);
             data.UICategory = ParseEnum((string)root.Attribute("category"), BGTUICategory.UnDefined);
