@@ -281,8 +281,9 @@ namespace GalroVel
         }
 
         /// <summary>
-        /// dlg.template: sections of columns of ui elements (icon/slot, spacer/fill, label/text,
-        /// controlgroup/fillgroup of controls); every attribute is kept as a name/value pair.
+        /// dlg.template: sections of columns of ui elements (icon/slot, spacer/fill, label/text, a
+        /// single control, controlgroup/fillgroup of controls); every attribute is kept as a
+        /// name/value pair.
         /// </summary>
         private static DlgTemplate ReadDlgTemplate(XElement template)
         {
@@ -324,6 +325,9 @@ namespace GalroVel
                 case "label":
                 case "text":
                     result = new DlgLabel();
+                    break;
+                case "control":
+                    result = new DlgControl();
                     break;
                 case "controlgroup":
                 case "fillgroup":
