@@ -23,10 +23,13 @@ namespace GalroVel.Controls
             _parentWnd = parentWnd;
             MainWindow = this;
             InitializeComponent();
+            WindowInteropHelper interop = new WindowInteropHelper(this);
             if (parentWnd != IntPtr.Zero)
             {
-                new WindowInteropHelper(this).Owner = parentWnd;
+                interop.Owner = parentWnd;
             }
+            // The view model takes the window handle when it is built, before the window shows.
+            interop.EnsureHandle();
         }
 
         /// <summary>
