@@ -31,7 +31,7 @@ namespace CloudStorageService.OneDrive {
 
         public static readonly string SHARED2MEFOLDERNAME = CloudStoragePicker.Properties.Resources.CLOUDFOLDER_SHARED;
 
-        public const string BaseURL = "https://graph.microsoft.com/v1.0/me";
+        public static readonly string BaseURL = ServiceEndpoint.Map("ONEDRIVE_BASE_URL", "https://graph.microsoft.com/v1.0/me");
 
         static readonly DataContractJsonSerializer DriveSerializer = new DataContractJsonSerializer(typeof(Drive));
         static readonly DataContractJsonSerializer ItemSerializer = new DataContractJsonSerializer(typeof(Item));
@@ -50,13 +50,13 @@ namespace CloudStorageService.OneDrive {
 
         public static Task<User> User(OAuth2Service oauth) {
             return oauth.HttpExecute<User>(BaseURL + "/drive", (tcs, req) => {
-                req.GetJsonResponse(DriveSerializer)
+                req.GetJsonResponse<Drive>(DriveSerializer)
                     .ContinueWithExceptionHandlerTCS(tcs, drive => tcs.TrySetResult(drive.owner.user), (task, exception) => HandleException(tcs, exception));
             });
         }
         public static Task<Drive> Drive(OAuth2Service oauth) {
             return oauth.HttpExecute<Drive>(BaseURL + "/drive", (tcs, req) => {
-                req.GetJsonResponse(DriveSerializer)
+                req.GetJsonResponse<Drive>(DriveSerializer)
                     .ContinueWithExceptionHandlerTCS(tcs, drive => tcs.TrySetResult(drive), (task, exception) => HandleException(tcs, exception));
             });
         }
@@ -67,7 +67,7 @@ namespace CloudStorageService.OneDrive {
 
         public static Task<Item> Get(string id, OAuth2Service oauth, CancellationToken cancellationToken = default(CancellationToken)) {
             return oauth.HttpExecute<Item>(BaseURL + GetProperUrl(id), (tcs, req) => {
-                req.GetJsonResponse(ItemSerializer, cancellationToken)
+                req.GetJsonResponse<Item>(ItemSerializer, cancellationToken)
                     .CompleteWithExceptionHandlerTCS(tcs, (task, exception) => HandleException(tcs, exception));
             });
         }
@@ -87,7 +87,7 @@ namespace CloudStorageService.OneDrive {
 
         static Task<Item> GetSpecialItem(string folderName, OAuth2Service oauth) {
             return oauth.HttpExecute<Item>(BaseURL + "/drive/special/" + folderName, (tcs, req) => {
-                req.GetJsonResponse(ItemSerializer)
+                req.GetJsonResponse<Item>(ItemSerializer)
                     .CompleteWithExceptionHandlerTCS(tcs, (task, exception) => HandleException(tcs, exception));
             });
         }
@@ -100,7 +100,7 @@ namespace CloudStorageService.OneDrive {
                 url += "?$skiptoken=" + skiptoken;
             }
             return oauth.HttpExecute<Children>(url, (tcs, req) => {
-                req.GetJsonResponse(ChildrenSerializer, cancellationToken)
+                req.GetJsonResponse<Children>(ChildrenSerializer, cancellationToken)
                     .CompleteWithExceptionHandlerTCS(tcs, (task, exception) => HandleException(tcs, exception));
             });
         }
@@ -111,7 +111,7 @@ namespace CloudStorageService.OneDrive {
                 url += "?$skiptoken=" + skiptoken;
             }
             return oauth.HttpExecute<Children>(url, (tcs, req) => {
-                req.GetJsonResponse(ChildrenSerializer, cancellationToken)
+                req.GetJsonResponse<Children>(ChildrenSerializer, cancellationToken)
                     .CompleteWithExceptionHandlerTCS(tcs, (task, exception) => HandleException(tcs, exception));
             });
         }
@@ -124,19 +124,19 @@ namespace CloudStorageService.OneDrive {
                 url += "?$skiptoken=" + skiptoken;
             }
             return oauth.HttpExecute<Children>(url, (tcs, req) => {
-                req.GetJsonResponse(ChildrenSerializer, cancellationToken)
+                req.GetJsonResponse<Children>(ChildrenSerializer, cancellationToken)
                     .CompleteWithExceptionHandlerTCS(tcs, (task, exception) => HandleException(tcs, exception));
             });
         }
 
         public static Task<Children> SearchForAllFiles(string searchName, SearchOptions searchOptions, OAuth2Service oauth, string skiptoken, CancellationToken cancellationToken = default(CancellationToken)) {
             // Searches the whole drive rather than one folder.
-            string url = "https://graph.microsoft.com/v1.0/me/drive/search(q='" + Uri.EscapeDataString(searchName) + "')";
+            string url = BaseURL + "/drive/search(q='" + Uri.EscapeDataString(searchName) + "')";
             if (!string.IsNullOrEmpty(skiptoken)) {
                 url += "?$skiptoken=" + skiptoken;
             }
             return oauth.HttpExecute<Children>(url, (tcs, req) => {
-                req.GetJsonResponse(ChildrenSerializer, cancellationToken)
+                req.GetJsonResponse<Children>(ChildrenSerializer, cancellationToken)
                     .CompleteWithExceptionHandlerTCS(tcs, (task, exception) => HandleException(tcs, exception));
             });
         }
@@ -150,7 +150,7 @@ namespace CloudStorageService.OneDrive {
                 // HandleException.
                 req.SetStringBody("{\"name\":\"" + EscapeJsonString(name) + "\",\"folder\":{}}", cancellationToken)
                     .ContinueWithExceptionHandlerTCS(tcs,
-                        () => req.GetJsonResponse(ItemSerializer, cancellationToken)
+                        () => req.GetJsonResponse<Item>(ItemSerializer, cancellationToken)
                             .CompleteWithExceptionHandlerTCS(tcs, (task, exception) => HandleException(tcs, exception)),
                         (task, exception) => HandleException(tcs, exception));
             });
@@ -188,13 +188,13 @@ namespace CloudStorageService.OneDrive {
                 
                 req.SetStringBody(jsonStr.ToString())
                     .ContinueWithExceptionHandlerTCS(tcs,
-                        () => req.GetJsonResponse(ItemSerializer)
+                        () => req.GetJsonResponse<Item>(ItemSerializer)
                             .CompleteWithExceptionHandlerTCS(tcs, (task, exception) => HandleException(tcs, exception)),
                         (task, exception) => HandleException(tcs, exception));
             });
         }
 
-        public static Task<Item> Copy(string id, string newName, string parentId, OAuth2Service oauth, CancellationToken cancellationToken) {
+        public static Task<Item> Copy(string id, string newName, string parentId, OAuth2Service oauth, CancellationToken cancellationToken = default(CancellationToken)) {
             return oauth.HttpExecute<Item>(BaseURL + GetProperUrl(id) + "/copy", (tcs, req) => {
                 req.Method = "POST";
                 string json = "{\"parentReference\":{\"id\":\"" + parentId + "\"},\"name\":\"" + newName + "\"}";
@@ -215,7 +215,7 @@ namespace CloudStorageService.OneDrive {
 
         public static Task<Permissions> GetPermissions(string id, OAuth2Service oauth, CancellationToken cancellationToken = default(CancellationToken)) {
             return oauth.HttpExecute<Permissions>(BaseURL + GetProperUrl(id) + "/permissions", (tcs, req) => {
-                req.GetJsonResponse(PermissionSerializer, cancellationToken)
+                req.GetJsonResponse<Permissions>(PermissionSerializer, cancellationToken)
                     .CompleteWithExceptionHandlerTCS(tcs, (task, exception) => HandleException(tcs, exception));
             });
         }
@@ -335,7 +335,7 @@ namespace CloudStorageService.OneDrive {
                 // An explicit zero length is required for a POST that has no body.
                 req.ContentLength = 0; // must explicit set to 0 after .NET 4.6.2
                 req.ContentType = "application/json"; // GD has this, but OD maybe not
-                req.GetJsonResponse(UploadSessionSerializer)
+                req.GetJsonResponse<UploadSession>(UploadSessionSerializer)
                     .CompleteWithExceptionHandlerTCS(tcs, (task, exception) => HandleException(tcs, exception));
             });
         }
@@ -345,7 +345,7 @@ namespace CloudStorageService.OneDrive {
                 // The method here is the mixed-case "Get".
                 req.Method = "Get";
                 req.ContentLength = 0;
-                req.GetJsonResponse(UploadSessionSerializer, cancellationToken)
+                req.GetJsonResponse<UploadSession>(UploadSessionSerializer, cancellationToken)
                     .ContinueWithExceptionHandlerTCS(tcs, session => {
                         // Only the first outstanding range is returned, so a resumed upload fills
                         // gaps one range at a time.
@@ -448,7 +448,7 @@ namespace CloudStorageService.OneDrive {
                 req.ContentType = "application/json";
                 req.SetStringBody("{\"type\":\"view\", \"scope\":\"anonymous\"}")
                     .ContinueWithExceptionHandlerTCS(tcs,
-                        () => req.GetJsonResponse(ShareLinkSerializer)
+                        () => req.GetJsonResponse<ShareLink>(ShareLinkSerializer)
                             .ContinueWithExceptionHandlerTCS(tcs, shareLink => tcs.TrySetResult(new Uri(shareLink.link.webUrl)), (task, exception) => HandleException(tcs, exception)),
                         (task, exception) => HandleException(tcs, exception));
             });
@@ -456,7 +456,7 @@ namespace CloudStorageService.OneDrive {
 
         public static Task<Quota> Quota(OAuth2Service oauth) {
             return oauth.HttpExecute<Quota>(BaseURL + "/drive", (tcs, req) => {
-                req.GetJsonResponse(DriveSerializer)
+                req.GetJsonResponse<Drive>(DriveSerializer)
                     .ContinueWithExceptionHandlerTCS(tcs, drive => tcs.TrySetResult(drive.quota), (task, exception) => HandleException(tcs, exception));
             });
         }
@@ -482,7 +482,7 @@ namespace CloudStorageService.OneDrive {
                 if ((errorResponse = webException.Response as HttpWebResponse) != null) {
                     statusCode = errorResponse.StatusCode;
                     errorResponse
-                        .GetJsonResponse(WebErrorSerializer)
+                        .GetJsonResponse<WebError>(WebErrorSerializer)
                         .ContinueWith(task => {
                             if (task.Status == TaskStatus.RanToCompletion) {
                                 WebError errorObject = task.Result;

@@ -5,8 +5,8 @@ namespace CloudStorageService.OneDrive
     internal static class OneDriveOAuth2
     {
 
-        private const string AuthURL = "https://login.microsoftonline.com/common/oauth2/v2.0/authorize";
-        private const string TokenURL = "https://login.microsoftonline.com/common/oauth2/v2.0/token";
+        private static readonly string AuthURL = ServiceEndpoint.Map("ONEDRIVE_BASE_URL", "https://login.microsoftonline.com/common/oauth2/v2.0/authorize");
+        private static readonly string TokenURL = ServiceEndpoint.Map("ONEDRIVE_BASE_URL", "https://login.microsoftonline.com/common/oauth2/v2.0/token");
         /// <summary>
         /// Default return address used by the two-argument overload.
         /// </summary>

@@ -11,7 +11,7 @@ namespace CloudStorageService
     /// What the host may hand the services: the thread that COM work runs on and the objects that
     /// carry out downloads and uploads. Where the host hands nothing, the services' own requests do it.
     /// </summary>
-    public static class ExternalManager
+    public static partial class ExternalManager
     {
         public static class ExternalThread
         {
@@ -27,7 +27,7 @@ namespace CloudStorageService
             }
         }
 
-        public static class ExternalTransfer
+        public static partial class ExternalTransfer
         {
             /// <summary>
             /// Set by a host that carries out the transfers itself.

@@ -8,7 +8,7 @@ namespace CloudStorageService.OAuth2
     /// third address is the one the base calls oobURL, and the two numbers after the scopes are the
     /// sign-in window's width and height.
     /// </summary>
-    public class OAuth2Config : RecipientService.OAuth2.OAuth2Config
+    public partial class OAuth2Config : RecipientService.OAuth2.OAuth2Config
     {
         public OAuth2Config(string authTokenURL, string authAccessTokenURL, string authLogoutURL, string callbackURL,
             string clientId, MelveRix clientSecret, string[] scopes,
