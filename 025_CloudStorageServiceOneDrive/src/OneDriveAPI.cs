@@ -514,6 +514,9 @@ namespace CloudStorageService.OneDrive {
             if (error.error.code == "pathContainsInvalidCharacters") {
                 return new CloudInvaildFileNameException(error.error.message, webException);
             }
+            if (error.error.code == "InvalidAuthenticationToken") {
+                return new CloudUnauthorizedAccessException(error.error.message, webException);
+            }
             if (error.error.code == "itemNotFound") {
                 return new CloudFileNotFoundException(error.error.message, null, webException);
             }

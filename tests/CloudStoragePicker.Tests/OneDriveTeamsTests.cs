@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using CloudStorageService;
+using Microsoft.Win32;
+using StandIns.Graph;
+using Xunit;
+
+namespace CloudStoragePicker.Tests
+{
+    /// <summary>
+    /// OneDrive and Teams files have no picker: the host makes their services with each part's
+    /// ServiceFactory.Create(IAuthHandler), handing in an account handler of the picker core.
+    /// </summary>
+    public class GraphFixture : IDisposable
+    {
+        public const string AccountsKey = @"Software\CloudPickerGraphTests";
+        public readonly GraphStandIn Graph = new GraphStandIn();
+        public readonly string TeamId;
+
+        public GraphFixture()
+        {
+            Environment.SetEnvironmentVariable("ONEDRIVE_BASE_URL", Graph.BaseAddress);
+            Environment.SetEnvironmentVariable("TEAMSSHAREPOINT_BASE_URL", Graph.BaseAddress);
+            Registry.CurrentUser.DeleteSubKeyTree(AccountsKey, false);
+            TeamId = Graph.AddTeam("Project X", "General", "Design");
+        }
+
+        public static AccountHandler Account(string name)
+        {
+            return new AccountHandler(Registry.CurrentUser.CreateSubKey(AccountsKey + @"\" + name));
+        }
+
+        public void Dispose()
+        {
+            Graph.Dispose();
+            Registry.CurrentUser.DeleteSubKeyTree(AccountsKey, false);
+        }
+    }
+
+    public class OneDriveTeamsTests : IClassFixture<GraphFixture>
+    {
+        readonly GraphStandIn _graph;
+        static ICloudService _oneDrive, _teams;
+
+        public OneDriveTeamsTests(GraphFixture fixture)
+        {
+            _graph = fixture.Graph;
+        }
+
+        static ICloudService OneDrive()
+        {
+            if (_oneDrive == null)
+            {
+                var service = CloudStorageService.OneDrive.ServiceFactory.Create(GraphFixture.Account("onedrive"));
+                TestHost.Wait(service.Login());
+                _oneDrive = service;
+            }
+            return _oneDrive;
+        }
+
+        static ICloudService Teams()
+        {
+            if (_teams == null)
+            {
+                var service = CloudStorageService.TeamsSharePoint.ServiceFactory.Create(GraphFixture.Account("teams"));
+                TestHost.Wait(service.Login());
+                _teams = service;
+            }
+            return _teams;
+        }
+
+        static string NewName()
+        {
+            return "job" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        static ICloudFile Upload(ICloudFolder folder, string name, byte[] data)
+        {
+            return TestHost.Wait(((ICloudFolderCreateFileUpload)folder).CreateFileUpload(name, new MemoryStream(data), CancellationToken.None, p => { }));
+        }
+
+        static byte[] Download(ICloudFile file)
+        {
+            var read = new MemoryStream();
+            TestHost.Wait(((ICloudFileDownloadUpload)file).Download(0, -1, read, CancellationToken.None, p => { }));
+            return read.ToArray();
+        }
+
+        [Fact]
+        public void OneDrive_SignIn_KeepsAndRefreshesToken_SignOut()
+        {
+            var handler = GraphFixture.Account("onedrive-signin");
+            var service = CloudStorageService.OneDrive.ServiceFactory.Create(handler);
+            TestHost.Wait(service.Login());
+            Assert.True(handler.IsAuthorized);
+            string refreshToken = handler.SecureRefreshToken.ToString();
+            Assert.True(_graph.HasRefreshToken(refreshToken));
+            Assert.Contains("prompt=select_account", _graph.LastAuthorizeQuery);
+
+            // A new service of the account signs in with the kept token, without the browser,
+            // and renews a refused access token by itself.
+            _graph.LastAuthorizeQuery = null;
+            var again = CloudStorageService.OneDrive.ServiceFactory.Create(GraphFixture.Account("onedrive-signin"));
+            TestHost.Wait(again.Login());
+            Assert.Null(_graph.LastAuthorizeQuery);
+            _graph.ExpireAccessTokens();
+            Assert.Equal(_graph.Email, TestHost.Wait(again.GetAccountInfo()).email);
+
+            TestHost.Wait(again.Logout());
+            Assert.False(handler.IsAuthorized);
+        }
+
+        [Fact]
+        public void OneDrive_AccountInfoAndQuota()
+        {
+            var service = OneDrive();
+            var info = TestHost.Wait(service.GetAccountInfo());
+            Assert.Equal(_graph.Email, info.email);
+            Assert.Equal(_graph.DisplayName, info.userName);
+            var quota = TestHost.Wait(service.GetQuota());
+            Assert.Equal(_graph.QuotaTotal, quota.total);
+            Assert.Equal(quota.total - quota.used, quota.available);
+        }
+
+        [Fact]
+        public void OneDrive_Folder_Upload_Download_Rename_Move_Copy_Search_Delete()
+        {
+            var service = OneDrive();
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            string name = NewName();
+
+            var folder = TestHost.Wait(root.CreateFolder(name, CancellationToken.None));
+            Assert.Contains(TestHost.Wait(root.List()), e => e.Name == name && e is ICloudFolder);
+
+            var data = Encoding.UTF8.GetBytes("hello onedrive " + name);
+            var file = Upload(folder, "a.txt", data);
+            Assert.Equal(data.Length, file.FileSize);
+            Assert.Equal(data, Download(file));
+
+            var renamed = TestHost.Wait(file.Rename("b.txt"));
+            Assert.Equal("b.txt", renamed.Name);
+
+            var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
+            var copy = TestHost.Wait(renamed.Copy(sub));
+            Assert.Equal(data, Download((ICloudFile)copy));
+
+            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
+            TestHost.Wait(renamed.Move(other));
+            Assert.Contains(TestHost.Wait(other.List()), e => e.Name == "b.txt");
+            Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "b.txt");
+
+            var found = TestHost.Wait(((ICloudFolderSearchFiles)folder).SearchFiles("b.t", new SearchOptions(), null, CancellationToken.None));
+            Assert.Equal(2, found.Count(e => e.Name == "b.txt"));
+
+            TestHost.Wait(folder.Delete());
+            Assert.DoesNotContain(TestHost.Wait(root.List()), e => e.Name == name);
+        }
+
+        [Fact]
+        public void Teams_ListTeamsChannelsFiles_AccountAndQuota()
+        {
+            var service = Teams();
+            Assert.Equal(_graph.Email, TestHost.Wait(service.GetAccountInfo()).email);
+            Assert.Equal(_graph.QuotaTotal, TestHost.Wait(service.GetQuota()).total);
+
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            var team = (ICloudFolder)Assert.Single(TestHost.Wait(root.List()), e => e.Name == "Project X");
+            var channels = TestHost.Wait(team.List());
+            Assert.Equal(new[] { "Design", "General" }, channels.Select(c => c.Name).OrderBy(n => n));
+
+            var general = (ICloudFolder)channels.Single(c => c.Name == "General");
+            string name = NewName() + ".txt";
+            Upload(general, name, Encoding.UTF8.GetBytes("channel file"));
+            Assert.Contains(TestHost.Wait(general.List()), e => e.Name == name && e is ICloudFile);
+        }
+
+        [Fact]
+        public void Teams_Folder_Upload_Download_Rename_Move_Copy_Search_Delete()
+        {
+            var service = Teams();
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            var team = (ICloudFolder)TestHost.Wait(root.List()).Single(e => e.Name == "Project X");
+            var design = (ICloudFolder)TestHost.Wait(team.List()).Single(c => c.Name == "Design");
+            string name = NewName();
+
+            var folder = TestHost.Wait(design.CreateFolder(name, CancellationToken.None));
+            Assert.Contains(TestHost.Wait(design.List()), e => e.Name == name && e is ICloudFolder);
+
+            var data = Encoding.UTF8.GetBytes("hello teams " + name);
+            var file = Upload(folder, "a.txt", data);
+            Assert.Equal(data, Download(file));
+
+            var renamed = TestHost.Wait(file.Rename(name + ".txt"));
+            Assert.Equal(name + ".txt", renamed.Name);
+
+            var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
+            var copy = TestHost.Wait(renamed.Copy(sub));
+            Assert.Equal(data, Download((ICloudFile)copy));
+
+            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
+            TestHost.Wait(renamed.Move(other));
+            Assert.Contains(TestHost.Wait(other.List()), e => e.Name == name + ".txt");
+            Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == name + ".txt");
+
+            // The team's search reaches every channel's files.
+            var found = TestHost.Wait(((ICloudFolderSearchFiles)team).SearchFiles(name, new SearchOptions(), null, CancellationToken.None));
+            Assert.Equal(2, found.Count(e => e.Name == name + ".txt"));
+
+            TestHost.Wait(folder.Delete());
+            Assert.DoesNotContain(TestHost.Wait(design.List()), e => e.Name == name);
+        }
+    }
+}
