@@ -50,6 +50,7 @@ namespace StandIns.Graph
         readonly HashSet<string> _accessTokens = new HashSet<string>();
         readonly Dictionary<string, Upload> _uploads = new Dictionary<string, Upload>();
         readonly Dictionary<string, string> _monitors = new Dictionary<string, string>();
+        readonly HashSet<string> _denied = new HashSet<string>();
         readonly JavaScriptSerializer _json = new JavaScriptSerializer();
         int _next;
 
@@ -88,6 +89,16 @@ namespace StandIns.Graph
                 }
                 _teams.Add(team);
                 return team.id;
+            }
+        }
+
+        /// <summary>A channel whose files the user may not open (a private channel he is not in).</summary>
+        public void DenyChannel(string teamId, string channelName)
+        {
+            lock (this)
+            {
+                var team = _teams.First(t => t.id == teamId);
+                _denied.Add(team.channels.Select(c => c.Value).First(id => Find(id).name == channelName));
             }
         }
 
@@ -226,6 +237,7 @@ namespace StandIns.Graph
                 var team = _teams.FirstOrDefault(t => t.id == m.Groups[1].Value);
                 var channel = team == null ? default(KeyValuePair<string, string>) : team.channels.FirstOrDefault(c => c.Key == m.Groups[2].Value);
                 if (channel.Value == null) { Error(ctx, 404, "NotFound", "No such channel"); return; }
+                if (_denied.Contains(channel.Value)) { Error(ctx, 403, "accessDenied", "The caller is not a member of the channel"); return; }
                 Send(ctx, 200, Json(Find(channel.Value)));
                 return;
             }

@@ -25,7 +25,8 @@ namespace CloudStoragePicker.Tests
             Environment.SetEnvironmentVariable("ONEDRIVE_BASE_URL", Graph.BaseAddress);
             Environment.SetEnvironmentVariable("TEAMSSHAREPOINT_BASE_URL", Graph.BaseAddress);
             Registry.CurrentUser.DeleteSubKeyTree(AccountsKey, false);
-            TeamId = Graph.AddTeam("Project X", "General", "Design");
+            TeamId = Graph.AddTeam("Project X", "General", "Design", "Private");
+            Graph.DenyChannel(TeamId, "Private");
         }
 
         public static AccountHandler Account(string name)
@@ -160,6 +161,45 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void OneDrive_UploadGoesInParts_SameNameRefused_LocalCopyFound()
+        {
+            var service = OneDrive();
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            string name = NewName();
+            var folder = TestHost.Wait(root.CreateFolder(name, CancellationToken.None));
+
+            // Beyond one 4 MiB part, each part starts where the session says it expects the next bytes.
+            var data = new byte[9000000];
+            new Random(1).NextBytes(data);
+            var file = Upload(folder, "big.bin", data);
+            Assert.Equal(data, Download(file));
+
+            var ex = Assert.Throws<AggregateException>(() => TestHost.Wait(root.CreateFolder(name, CancellationToken.None)));
+            Assert.IsType<CloudDuplicateFileNameException>(ex.InnerException);
+
+            // The desktop client of the same account keeps the drive in its synced folder.
+            var synced = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), NewName()));
+            Directory.CreateDirectory(Path.Combine(synced.FullName, name));
+            System.IO.File.WriteAllBytes(Path.Combine(synced.FullName, name, "big.bin"), new byte[1]);
+            using (var account = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\OneDrive\Accounts\CloudPickerTests"))
+            {
+                account.SetValue("UserEmail", _graph.Email);
+                account.SetValue("UserFolder", synced.FullName);
+            }
+            try
+            {
+                Assert.Equal(Path.Combine(synced.FullName, name, "big.bin"), TestHost.Wait(((ICloudFileLocalCache)file).GetLocalCachePath(CancellationToken.None)));
+                Directory.Delete(Path.Combine(synced.FullName, name), true);
+                Assert.Null(TestHost.Wait(((ICloudFileLocalCache)file).GetLocalCachePath(CancellationToken.None)));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\OneDrive\Accounts\CloudPickerTests", false);
+                if (synced.Exists) Directory.Delete(synced.FullName, true);
+            }
+        }
+
+        [Fact]
         public void Teams_ListTeamsChannelsFiles_AccountAndQuota()
         {
             var service = Teams();
@@ -168,6 +208,7 @@ namespace CloudStoragePicker.Tests
 
             var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
             var team = (ICloudFolder)Assert.Single(TestHost.Wait(root.List()), e => e.Name == "Project X");
+            // A channel the user may not open is left out; the others are listed.
             var channels = TestHost.Wait(team.List());
             Assert.Equal(new[] { "Design", "General" }, channels.Select(c => c.Name).OrderBy(n => n));
 
@@ -193,6 +234,8 @@ namespace CloudStoragePicker.Tests
             var file = Upload(folder, "a.txt", data);
             Assert.Equal(data, Download(file));
 
+            var same = Assert.Throws<AggregateException>(() => TestHost.Wait(file.Rename("A.TXT")));
+            Assert.IsType<CloudDuplicateFileNameException>(same.InnerException);
             var renamed = TestHost.Wait(file.Rename(name + ".txt"));
             Assert.Equal(name + ".txt", renamed.Name);
 
