@@ -31,7 +31,7 @@ namespace RecipientService
         }
     }
 
-    public class CloudNameTooLongException : IOException, ICloudException
+    public partial class CloudNameTooLongException : IOException, ICloudException
     {
         public CloudNameTooLongException(string message, Exception innerException) :
             base(message, innerException)
