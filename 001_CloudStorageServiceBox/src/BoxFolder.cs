@@ -10,7 +10,7 @@ namespace CloudStorageService.Box
     /// Remote folder; all network calls go through BoxService methods, unlike BoxFile, which calls
     /// BoxAPI directly.
     /// </summary>
-    internal class BoxFolder : BoxEntry, ICloudFolder
+    internal partial class BoxFolder : BoxEntry, ICloudFolder
     {
         // internal use only
         internal const string API_FOLDER_ID = "0";

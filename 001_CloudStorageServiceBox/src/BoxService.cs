@@ -8,7 +8,7 @@ using CloudStorageService.OAuth2;
 
 namespace CloudStorageService.Box
 {
-    class BoxService : OAuth2Service, ICloudService, IEDPService
+    partial class BoxService : OAuth2Service, ICloudService, IEDPService
     {
         public BoxService(IAuthHandler authHandler, OAuth2Config config)
             : base(authHandler, config)

@@ -117,7 +117,7 @@ namespace CloudStorageService
         Root = 1 << 0,
         Default = Root,
         REGULAR = Root,
-        Toplevel = Root,
+        Toplevel = 1 << 17, // Box answers it apart from Root
         UserRoot = Root,
         Mine = Root,
         Home = Root,
