@@ -90,11 +90,18 @@ namespace CloudStoragePicker.Tests
     class TestAccount : PickerAuthHandler
     {
         readonly bool _ftpDialog;
+        readonly bool _browser;
 
-        public TestAccount(string provider, bool ftpDialog = false)
+        public TestAccount(string provider, bool ftpDialog = false, bool browser = true)
             : base(Registry.CurrentUser.CreateSubKey(@"Software\CloudPickerHostExampleTests\" + provider + @"\" + Guid.NewGuid().ToString("N")))
         {
             _ftpDialog = ftpDialog;
+            _browser = browser;
+        }
+
+        public override WebAuthenticationMode SupportedWebAuthenticationMode
+        {
+            get { return _browser ? base.SupportedWebAuthenticationMode : WebAuthenticationMode.None; }
         }
 
         public RegistryKey Key { get { return _regKey; } }
@@ -224,6 +231,145 @@ namespace CloudStoragePicker.Tests
 
             TestHost.Wait(folder.Delete());
             Assert.False(Directory.Exists(Path.Combine(_ftp.Home, name)));
+        }
+    }
+}
+
+namespace CloudStoragePicker.Tests
+{
+    /// <summary>
+    /// The Box stand-in (stubs/001_CloudStorageServiceBox), built with Mono's mcs and run as a
+    /// program of its own on a free loopback port; BOX_BASE_URL points the service at it.
+    /// </summary>
+    public class BoxFixture : IDisposable
+    {
+        readonly Process _standIn;
+
+        public BoxFixture()
+        {
+            TestHost.Start();
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cloudpicker-box-" + Guid.NewGuid().ToString("N"))).FullName;
+            var source = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(BoxFixture).Assembly.CodeBase).LocalPath), "../../../../../stubs/001_CloudStorageServiceBox/BoxStandIn.cs"));
+            using (var mcs = Process.Start(new ProcessStartInfo("mcs", "-out:\"" + dir + "/BoxStandIn.exe\" -r:System.Web.Extensions \"" + source + "\"") { UseShellExecute = false }))
+                mcs.WaitForExit();
+            _standIn = Process.Start(new ProcessStartInfo("mono", "\"" + dir + "/BoxStandIn.exe\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            Environment.SetEnvironmentVariable("BOX_BASE_URL", _standIn.StandardOutput.ReadLine());
+        }
+
+        public void Dispose()
+        {
+            try { _standIn.StandardInput.Close(); _standIn.WaitForExit(5000); } catch { }
+            try { _standIn.Kill(); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// The Box jobs from CloudStorageService.Box.ServiceFactory.Create(IAuthHandler) (Box has no
+    /// picker), against the Box stand-in; sign-in runs through the browser stand-in and the
+    /// account's local callback.
+    /// </summary>
+    public class BoxJobsTests : IClassFixture<BoxFixture>
+    {
+        static ICloudService _service;
+
+        public BoxJobsTests(BoxFixture fixture)
+        {
+        }
+
+        static ICloudService SignedIn()
+        {
+            if (_service == null)
+            {
+                var service = CloudStorageService.Box.ServiceFactory.Create(new TestAccount("Box"));
+                TestHost.Wait(service.Login());
+                _service = service;
+            }
+            return _service;
+        }
+
+        [Fact]
+        public void SignIn_KeepsAndRenewsToken_SignOutRevokes()
+        {
+            var account = new TestAccount("Box");
+            TestHost.Wait(CloudStorageService.Box.ServiceFactory.Create(account).Login());
+            Assert.True(account.IsAuthorized);
+            string first = account.SecureRefreshToken.ToString();
+
+            // A new service of the account signs in with the kept token; Box renews it on use.
+            var again = CloudStorageService.Box.ServiceFactory.Create(account);
+            TestHost.Wait(again.Login());
+            string renewed = account.SecureRefreshToken.ToString();
+            Assert.NotEqual(first, renewed);
+            Assert.Equal("box.user@example.test", TestHost.Wait(again.GetAccountInfo()).email);
+
+            TestHost.Wait(again.Logout());
+            Assert.False(account.IsAuthorized);
+
+            // The revoked token signs in no more (an account without a browser gets no further).
+            var revoked = new TestAccount("Box", browser: false) { SecureRefreshToken = MelveRix.ToMelveRix(renewed) };
+            var login = CloudStorageService.Box.ServiceFactory.Create(revoked).Login();
+            Assert.Throws<AggregateException>(() => login.Wait(TimeSpan.FromSeconds(60)));
+        }
+
+        [Fact]
+        public void AccountInfoAndQuota()
+        {
+            var service = SignedIn();
+            var info = TestHost.Wait(service.GetAccountInfo());
+            Assert.Equal("box.user@example.test", info.email);
+            Assert.Equal("Box User", info.userName);
+            var quota = TestHost.Wait(service.GetQuota());
+            Assert.Equal(10L * 1024 * 1024 * 1024, quota.total);
+            Assert.Equal(quota.total - quota.used, quota.available);
+            Assert.Equal(2147483648L, TestHost.Wait(service.GetMaxUploadSize()));
+        }
+
+        [Fact]
+        public void Folder_Upload_Download_Rename_Move_Copy_Share_Trash_Restore_Delete()
+        {
+            var service = SignedIn();
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            string name = "job" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(root.CreateFolder(name, CancellationToken.None));
+            Assert.Contains(TestHost.Wait(root.List()), e => e.Id == folder.Id && e.Name == name && e is ICloudFolder);
+
+            var data = Encoding.UTF8.GetBytes("hello box " + name);
+            var created = TestHost.Wait(folder.CreateFile("a.txt", CancellationToken.None));
+            var file = TestHost.Wait(((ICloudFileReadWrite)created).WriteStream(data.Length, (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None));
+            Assert.Contains(TestHost.Wait(folder.List()), e => e.Name == "a.txt" && ((ICloudFile)e).FileSize == data.Length);
+
+            var read = new MemoryStream();
+            TestHost.Wait(((ICloudFileReadWrite)service.GetFileById(file.Id)).ReadStream((length, stream) => stream.CopyToAsync(read), 0, -1, CancellationToken.None));
+            Assert.Equal(data, read.ToArray());
+
+            var renamed = TestHost.Wait(file.Rename("b.txt"));
+            Assert.Equal("b.txt", renamed.Name);
+            var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
+            var copy = TestHost.Wait(renamed.Copy(sub));
+            Assert.NotEqual(renamed.Id, copy.Id);
+            Assert.Equal(sub.Id, copy.Parent.Id);
+            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
+            var moved = TestHost.Wait(renamed.Move(other));
+            Assert.Contains(TestHost.Wait(other.List()), e => e.Id == moved.Id);
+            Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "b.txt");
+            Assert.Contains(moved.Id, TestHost.Wait(moved.GetSharedLink()).AbsoluteUri);
+
+            // Delete moves to the trash, Restore brings back, TrashDelete ends it for good.
+            TestHost.Wait(moved.Delete());
+            Assert.Contains(TestHost.Wait(service.GetTrashedItems()), e => e.Id == moved.Id);
+            TestHost.Wait(moved.Restore());
+            Assert.Contains(TestHost.Wait(other.List()), e => e.Id == moved.Id);
+            TestHost.Wait(moved.Delete());
+            TestHost.Wait(TestHost.Wait(service.GetTrashedItems()).First(e => e.Id == moved.Id).TrashDelete());
+            Assert.DoesNotContain(TestHost.Wait(service.GetTrashedItems()), e => e.Id == moved.Id);
+
+            // An emptied folder goes to the trash too, and emptying the trash ends it.
+            TestHost.Wait(other.Delete());
+            Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Id == other.Id);
+            TestHost.Wait(service.EmptyTrash());
+            for (int i = 0; i < 50 && TestHost.Wait(service.GetTrashedItems()).Length > 0; i++)
+                Thread.Sleep(100);
+            Assert.Empty(TestHost.Wait(service.GetTrashedItems()));
         }
     }
 }
