@@ -47,7 +47,10 @@ namespace CloudStoragePicker.Tests
         {
             TestHost.Start();
             if (!File.Exists("/usr/sbin/vsftpd"))
+            {
+                Run("/usr/bin/apt-get", "update -qq");
                 Run("/usr/bin/apt-get", "install -y -qq vsftpd");
+            }
             Directory.CreateDirectory(_dir);
             Directory.CreateDirectory("/var/run/vsftpd/empty");
             if (!File.ReadAllLines("/etc/passwd").Any(l => l.StartsWith(User + ":")))
@@ -215,6 +218,10 @@ namespace CloudStoragePicker.Tests
             var read = new MemoryStream();
             TestHost.Wait(((ICloudFileReadWrite)file).ReadStream((length, stream) => stream.CopyToAsync(read), 0, -1, CancellationToken.None));
             Assert.Equal(data, read.ToArray());
+            // A range: 3 bytes from offset 6 ("ftp").
+            var part = new MemoryStream();
+            TestHost.Wait(((ICloudFileReadWrite)file).ReadStream((length, stream) => Utils.DownloadAction(part, CancellationToken.None, null, length)(length, stream), 6, 3, CancellationToken.None));
+            Assert.Equal("ftp", Encoding.UTF8.GetString(part.ToArray()));
 
             var renamed = TestHost.Wait(file.Rename("b.txt"));
             Assert.Equal("b.txt", renamed.Name);
@@ -244,11 +251,12 @@ namespace CloudStoragePicker.Tests
     public class BoxFixture : IDisposable
     {
         readonly Process _standIn;
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "cloudpicker-box-" + Guid.NewGuid().ToString("N"));
 
         public BoxFixture()
         {
             TestHost.Start();
-            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cloudpicker-box-" + Guid.NewGuid().ToString("N"))).FullName;
+            var dir = Directory.CreateDirectory(_dir).FullName;
             var source = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(BoxFixture).Assembly.CodeBase).LocalPath), "../../../../../stubs/001_CloudStorageServiceBox/BoxStandIn.cs"));
             using (var mcs = Process.Start(new ProcessStartInfo("mcs", "-out:\"" + dir + "/BoxStandIn.exe\" -r:System.Web.Extensions \"" + source + "\"") { UseShellExecute = false }))
                 mcs.WaitForExit();
@@ -260,6 +268,7 @@ namespace CloudStoragePicker.Tests
         {
             try { _standIn.StandardInput.Close(); _standIn.WaitForExit(5000); } catch { }
             try { _standIn.Kill(); } catch { }
+            try { Directory.Delete(_dir, true); } catch { }
         }
     }
 
