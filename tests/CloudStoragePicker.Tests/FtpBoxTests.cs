@@ -235,6 +235,9 @@ namespace CloudStoragePicker.Tests
             TestHost.Wait(renamed.Move(other));
             Assert.False(File.Exists(Path.Combine(_ftp.Home, name, "b.txt")));
             Assert.True(File.Exists(Path.Combine(_ftp.Home, name, "other", "b.txt")));
+            // A folder copy rebuilds the folder and its files at the destination.
+            TestHost.Wait(sub.Copy(other));
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(_ftp.Home, name, "other", "sub", "b.txt")));
 
             TestHost.Wait(folder.Delete());
             Assert.False(Directory.Exists(Path.Combine(_ftp.Home, name)));
@@ -361,6 +364,8 @@ namespace CloudStoragePicker.Tests
             var moved = TestHost.Wait(renamed.Move(other));
             Assert.Contains(TestHost.Wait(other.List()), e => e.Id == moved.Id);
             Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "b.txt");
+            var subCopy = TestHost.Wait(sub.Copy(folder, "sub2"));
+            Assert.Contains(TestHost.Wait(((ICloudFolder)subCopy).List()), e => e.Name == "b.txt" && e.Id != copy.Id);
             Assert.Contains(moved.Id, TestHost.Wait(moved.GetSharedLink()).AbsoluteUri);
 
             // Delete moves to the trash, Restore brings back, TrashDelete ends it for good.
