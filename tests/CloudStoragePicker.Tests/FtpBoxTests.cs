@@ -385,5 +385,28 @@ namespace CloudStoragePicker.Tests
                 Thread.Sleep(100);
             Assert.Empty(TestHost.Wait(service.GetTrashedItems()));
         }
+
+        [Fact]
+        public void StaleWriteReloadsAndWrites_DuplicateNameRefused()
+        {
+            var service = SignedIn();
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            string name = "stale" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var file = TestHost.Wait(root.CreateFile(name + ".txt", CancellationToken.None));
+            var stale = service.GetFileById(file.Id);
+            TestHost.Wait(stale.Load());
+
+            // The other handle changes the file; the stale one is refused (412), reloads and writes.
+            var first = Encoding.UTF8.GetBytes("first");
+            TestHost.Wait(((ICloudFileReadWrite)file).WriteStream(first.Length, (l, s) => s.WriteAsync(first, 0, first.Length), CancellationToken.None));
+            var second = Encoding.UTF8.GetBytes("second!");
+            TestHost.Wait(((ICloudFileReadWrite)stale).WriteStream(second.Length, (l, s) => s.WriteAsync(second, 0, second.Length), CancellationToken.None));
+            var read = new MemoryStream();
+            TestHost.Wait(((ICloudFileReadWrite)file).ReadStream((l, s) => s.CopyToAsync(read), 0, -1, CancellationToken.None));
+            Assert.Equal(second, read.ToArray());
+
+            var ex = Assert.Throws<AggregateException>(() => root.CreateFile(name + ".txt", CancellationToken.None).Wait(TimeSpan.FromSeconds(60)));
+            Assert.IsType<CloudDuplicateFileNameException>(ex.InnerException);
+        }
     }
 }
