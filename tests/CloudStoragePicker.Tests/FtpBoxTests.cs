@@ -1,0 +1,412 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using CloudStorageService;
+using Microsoft.Win32;
+using SecureStringOperations;
+using Xunit;
+
+namespace CloudStoragePicker.Tests
+{
+    /// <summary>
+    /// Debian's vsftpd on a free loopback port with a config of its own (installed when missing;
+    /// the tests run as root), and a local user that signs in with a password; the user's home is
+    /// the FTP root.
+    /// </summary>
+    public class VsftpdFixture : IDisposable
+    {
+        public const string User = "cloudftptest";
+        public const string Password = "Ftp-Test-Pass1";
+        public readonly int Port = TestHost.FreePort();
+        public readonly string Home = "/home/" + User;
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "cloudpicker-vsftpd-" + Guid.NewGuid().ToString("N"));
+        readonly Process _vsftpd;
+
+        static void Run(string file, string args, string input = null)
+        {
+            var psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardInput = input != null };
+            psi.EnvironmentVariables["DEBIAN_FRONTEND"] = "noninteractive";
+            using (var p = Process.Start(psi))
+            {
+                if (input != null)
+                {
+                    p.StandardInput.Write(input);
+                    p.StandardInput.Close();
+                }
+                p.WaitForExit();
+            }
+        }
+
+        public VsftpdFixture()
+        {
+            TestHost.Start();
+            if (!File.Exists("/usr/sbin/vsftpd"))
+            {
+                Run("/usr/bin/apt-get", "update -qq");
+                Run("/usr/bin/apt-get", "install -y -qq vsftpd");
+            }
+            Directory.CreateDirectory(_dir);
+            Directory.CreateDirectory("/var/run/vsftpd/empty");
+            if (!File.ReadAllLines("/etc/passwd").Any(l => l.StartsWith(User + ":")))
+                Run("/usr/sbin/useradd", "-m -s /bin/sh " + User);
+            Run("/usr/sbin/chpasswd", "", User + ":" + Password + "\n");
+            File.WriteAllText(_dir + "/vsftpd.conf",
+                "listen=YES\nlisten_ipv6=NO\nlisten_address=127.0.0.1\nlisten_port=" + Port + "\nbackground=NO\n" +
+                "anonymous_enable=NO\nlocal_enable=YES\nwrite_enable=YES\nlocal_umask=022\npam_service_name=vsftpd\n" +
+                "chroot_local_user=YES\nallow_writeable_chroot=YES\nsecure_chroot_dir=/var/run/vsftpd/empty\n" +
+                "seccomp_sandbox=NO\nisolate=NO\nisolate_network=NO\npasv_enable=YES\npasv_address=127.0.0.1\n" +
+                "xferlog_enable=NO\nvsftpd_log_file=" + _dir + "/log\n");
+            _vsftpd = Process.Start(new ProcessStartInfo("/usr/sbin/vsftpd", _dir + "/vsftpd.conf") { UseShellExecute = false });
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", Port))
+                        return;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            throw new InvalidOperationException("vsftpd did not start");
+        }
+
+        public void Dispose()
+        {
+            try { _vsftpd.Kill(); } catch { }
+            try { Directory.Delete(_dir, true); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// An account as the program's pickers keep it (PickerAuthHandler on a registry key of its own);
+    /// FTP has no picker, so its credential dialog is the FTP login form that the FTP and SFTP
+    /// pickers share.
+    /// </summary>
+    class TestAccount : PickerAuthHandler
+    {
+        readonly bool _ftpDialog;
+        readonly bool _browser;
+
+        public TestAccount(string provider, bool ftpDialog = false, bool browser = true)
+            : base(Registry.CurrentUser.CreateSubKey(@"Software\CloudPickerHostExampleTests\" + provider + @"\" + Guid.NewGuid().ToString("N")))
+        {
+            _ftpDialog = ftpDialog;
+            _browser = browser;
+        }
+
+        public override WebAuthenticationMode SupportedWebAuthenticationMode
+        {
+            get { return _browser ? base.SupportedWebAuthenticationMode : WebAuthenticationMode.None; }
+        }
+
+        public RegistryKey Key { get { return _regKey; } }
+
+        protected override DialogLoginForm CreateDialogLoginFormSecure(Func<MelveRix[], CancellationToken, Task<MelveRix>> loginAction)
+        {
+            if (!_ftpDialog)
+                return null;
+            var type = typeof(PickerAuthHandler).Assembly.GetType("CloudStoragePicker.FTPLoginForm");
+            return (DialogLoginForm)Activator.CreateInstance(type, new object[] { loginAction });
+        }
+
+        /// <summary>
+        /// Waits for the FTP login form, fills it in and presses OK; returns the form's error text
+        /// once the try ended ("" when the form closed).
+        /// </summary>
+        public static string EnterLogin(string site, string user, string password, int port)
+        {
+            Form form = null;
+            for (int i = 0; i < 300 && form == null; i++)
+            {
+                form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FTPLoginForm" && f.IsHandleCreated && f.Visible);
+                if (form == null) Thread.Sleep(100);
+            }
+            Assert.NotNull(form);
+            form.Invoke((Action)(() =>
+            {
+                form.Controls["textBoxSite"].Text = site;
+                form.Controls["textBoxUserName"].Text = user;
+                form.Controls["textBoxPassword"].Text = password;
+                form.Controls["textBoxPort"].Text = port.ToString();
+                form.Controls["labelErrorMessage"].Text = string.Empty;
+                ((Button)form.Controls["buttonOK"]).PerformClick();
+            }));
+            for (int i = 0; i < 900; i++)
+            {
+                Thread.Sleep(100);
+                if (form.IsDisposed || !form.Visible)
+                    return string.Empty;
+                string error = (string)form.Invoke((Func<string>)(() => form.Controls["buttonOK"].Enabled ? form.Controls["labelErrorMessage"].Text : string.Empty));
+                if (error.Length > 0)
+                    return error;
+            }
+            throw new TimeoutException();
+        }
+    }
+
+    /// <summary>
+    /// The FTP jobs from CloudStorageService.FTP.ServiceFactory.Create(IAuthHandler), against vsftpd.
+    /// </summary>
+    public class FtpJobsTests : IClassFixture<VsftpdFixture>
+    {
+        readonly VsftpdFixture _ftp;
+        static ICloudService _service;
+
+        public FtpJobsTests(VsftpdFixture ftp)
+        {
+            _ftp = ftp;
+        }
+
+        ICloudService SignedIn()
+        {
+            if (_service == null)
+            {
+                var account = new TestAccount("FTP", true);
+                var service = CloudStorageService.FTP.ServiceFactory.Create(account);
+                var login = service.Login();
+                Assert.Equal(string.Empty, TestAccount.EnterLogin("127.0.0.1", VsftpdFixture.User, VsftpdFixture.Password, _ftp.Port));
+                TestHost.Wait(login);
+                _service = service;
+            }
+            return _service;
+        }
+
+        [Fact]
+        public void PasswordSignIn_WrongPasswordShowsError_ThenSignsInAndKeepsToken()
+        {
+            var account = new TestAccount("FTP", true);
+            var login = CloudStorageService.FTP.ServiceFactory.Create(account).Login();
+            Assert.Equal("The user name or the password is wrong.", TestAccount.EnterLogin("127.0.0.1", VsftpdFixture.User, "wrong-password", _ftp.Port));
+            Assert.Equal(string.Empty, TestAccount.EnterLogin("127.0.0.1", VsftpdFixture.User, VsftpdFixture.Password, _ftp.Port));
+            TestHost.Wait(login);
+            Assert.True(account.IsAuthorized);
+
+            // A new service of the account signs in with the kept token, without the dialog.
+            var again = CloudStorageService.FTP.ServiceFactory.Create(account);
+            TestHost.Wait(again.Login());
+            Assert.Equal(VsftpdFixture.User + "@127.0.0.1:" + _ftp.Port, TestHost.Wait(again.GetAccountInfo()).userId);
+
+            TestHost.Wait(again.Logout());
+            Assert.False(account.IsAuthorized);
+        }
+
+        [Fact]
+        public void List_CreateFolder_Upload_Download_Rename_Move_Copy_Delete()
+        {
+            var service = SignedIn();
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            File.WriteAllText(Path.Combine(_ftp.Home, "listed.txt"), "listed");
+            Assert.Contains(TestHost.Wait(root.List()), e => e.Name == "listed.txt" && e is ICloudFile && ((ICloudFile)e).FileSize == 6);
+
+            string name = "job" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(root.CreateFolder(name, CancellationToken.None));
+            Assert.True(Directory.Exists(Path.Combine(_ftp.Home, name)));
+
+            var data = Encoding.UTF8.GetBytes("hello ftp " + name);
+            var file = TestHost.Wait(((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream("a.txt", data.Length,
+                (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None));
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(_ftp.Home, name, "a.txt")));
+
+            var read = new MemoryStream();
+            TestHost.Wait(((ICloudFileReadWrite)file).ReadStream((length, stream) => stream.CopyToAsync(read), 0, -1, CancellationToken.None));
+            Assert.Equal(data, read.ToArray());
+            // A range: 3 bytes from offset 6 ("ftp").
+            var part = new MemoryStream();
+            TestHost.Wait(((ICloudFileReadWrite)file).ReadStream((length, stream) => Utils.DownloadAction(part, CancellationToken.None, null, length)(length, stream), 6, 3, CancellationToken.None));
+            Assert.Equal("ftp", Encoding.UTF8.GetString(part.ToArray()));
+
+            var renamed = TestHost.Wait(file.Rename("b.txt"));
+            Assert.Equal("b.txt", renamed.Name);
+            Assert.True(File.Exists(Path.Combine(_ftp.Home, name, "b.txt")));
+
+            var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
+            TestHost.Wait(renamed.Copy(sub));
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(_ftp.Home, name, "sub", "b.txt")));
+
+            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
+            TestHost.Wait(renamed.Move(other));
+            Assert.False(File.Exists(Path.Combine(_ftp.Home, name, "b.txt")));
+            Assert.True(File.Exists(Path.Combine(_ftp.Home, name, "other", "b.txt")));
+            // A folder copy rebuilds the folder and its files at the destination.
+            TestHost.Wait(sub.Copy(other));
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(_ftp.Home, name, "other", "sub", "b.txt")));
+
+            TestHost.Wait(folder.Delete());
+            Assert.False(Directory.Exists(Path.Combine(_ftp.Home, name)));
+        }
+    }
+}
+
+namespace CloudStoragePicker.Tests
+{
+    /// <summary>
+    /// The Box stand-in (stubs/001_CloudStorageServiceBox), built with Mono's mcs and run as a
+    /// program of its own on a free loopback port; BOX_BASE_URL points the service at it.
+    /// </summary>
+    public class BoxFixture : IDisposable
+    {
+        readonly Process _standIn;
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "cloudpicker-box-" + Guid.NewGuid().ToString("N"));
+
+        public BoxFixture()
+        {
+            TestHost.Start();
+            var dir = Directory.CreateDirectory(_dir).FullName;
+            var source = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(BoxFixture).Assembly.CodeBase).LocalPath), "../../../../../stubs/001_CloudStorageServiceBox/BoxStandIn.cs"));
+            using (var mcs = Process.Start(new ProcessStartInfo("mcs", "-out:\"" + dir + "/BoxStandIn.exe\" -r:System.Web.Extensions \"" + source + "\"") { UseShellExecute = false }))
+                mcs.WaitForExit();
+            _standIn = Process.Start(new ProcessStartInfo("mono", "\"" + dir + "/BoxStandIn.exe\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            Environment.SetEnvironmentVariable("BOX_BASE_URL", _standIn.StandardOutput.ReadLine());
+        }
+
+        public void Dispose()
+        {
+            try { _standIn.StandardInput.Close(); _standIn.WaitForExit(5000); } catch { }
+            try { _standIn.Kill(); } catch { }
+            try { Directory.Delete(_dir, true); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// The Box jobs from CloudStorageService.Box.ServiceFactory.Create(IAuthHandler) (Box has no
+    /// picker), against the Box stand-in; sign-in runs through the browser stand-in and the
+    /// account's local callback.
+    /// </summary>
+    public class BoxJobsTests : IClassFixture<BoxFixture>
+    {
+        static ICloudService _service;
+
+        public BoxJobsTests(BoxFixture fixture)
+        {
+        }
+
+        static ICloudService SignedIn()
+        {
+            if (_service == null)
+            {
+                var service = CloudStorageService.Box.ServiceFactory.Create(new TestAccount("Box"));
+                TestHost.Wait(service.Login());
+                _service = service;
+            }
+            return _service;
+        }
+
+        [Fact]
+        public void SignIn_KeepsAndRenewsToken_SignOutRevokes()
+        {
+            var account = new TestAccount("Box");
+            TestHost.Wait(CloudStorageService.Box.ServiceFactory.Create(account).Login());
+            Assert.True(account.IsAuthorized);
+            string first = account.SecureRefreshToken.ToString();
+
+            // A new service of the account signs in with the kept token; Box renews it on use.
+            var again = CloudStorageService.Box.ServiceFactory.Create(account);
+            TestHost.Wait(again.Login());
+            string renewed = account.SecureRefreshToken.ToString();
+            Assert.NotEqual(first, renewed);
+            Assert.Equal("box.user@example.test", TestHost.Wait(again.GetAccountInfo()).email);
+
+            TestHost.Wait(again.Logout());
+            Assert.False(account.IsAuthorized);
+
+            // The revoked token signs in no more (an account without a browser gets no further).
+            var revoked = new TestAccount("Box", browser: false) { SecureRefreshToken = MelveRix.ToMelveRix(renewed) };
+            var login = CloudStorageService.Box.ServiceFactory.Create(revoked).Login();
+            Assert.Throws<AggregateException>(() => login.Wait(TimeSpan.FromSeconds(60)));
+        }
+
+        [Fact]
+        public void AccountInfoAndQuota()
+        {
+            var service = SignedIn();
+            var info = TestHost.Wait(service.GetAccountInfo());
+            Assert.Equal("box.user@example.test", info.email);
+            Assert.Equal("Box User", info.userName);
+            var quota = TestHost.Wait(service.GetQuota());
+            Assert.Equal(10L * 1024 * 1024 * 1024, quota.total);
+            Assert.Equal(quota.total - quota.used, quota.available);
+            Assert.Equal(2147483648L, TestHost.Wait(service.GetMaxUploadSize()));
+        }
+
+        [Fact]
+        public void Folder_Upload_Download_Rename_Move_Copy_Share_Trash_Restore_Delete()
+        {
+            var service = SignedIn();
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            string name = "job" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(root.CreateFolder(name, CancellationToken.None));
+            Assert.Contains(TestHost.Wait(root.List()), e => e.Id == folder.Id && e.Name == name && e is ICloudFolder);
+
+            var data = Encoding.UTF8.GetBytes("hello box " + name);
+            var created = TestHost.Wait(folder.CreateFile("a.txt", CancellationToken.None));
+            var file = TestHost.Wait(((ICloudFileReadWrite)created).WriteStream(data.Length, (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None));
+            Assert.Contains(TestHost.Wait(folder.List()), e => e.Name == "a.txt" && ((ICloudFile)e).FileSize == data.Length);
+
+            var read = new MemoryStream();
+            TestHost.Wait(((ICloudFileReadWrite)service.GetFileById(file.Id)).ReadStream((length, stream) => stream.CopyToAsync(read), 0, -1, CancellationToken.None));
+            Assert.Equal(data, read.ToArray());
+
+            var renamed = TestHost.Wait(file.Rename("b.txt"));
+            Assert.Equal("b.txt", renamed.Name);
+            var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
+            var copy = TestHost.Wait(renamed.Copy(sub));
+            Assert.NotEqual(renamed.Id, copy.Id);
+            Assert.Equal(sub.Id, copy.Parent.Id);
+            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
+            var moved = TestHost.Wait(renamed.Move(other));
+            Assert.Contains(TestHost.Wait(other.List()), e => e.Id == moved.Id);
+            Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "b.txt");
+            var subCopy = TestHost.Wait(sub.Copy(folder, "sub2"));
+            Assert.Contains(TestHost.Wait(((ICloudFolder)subCopy).List()), e => e.Name == "b.txt" && e.Id != copy.Id);
+            Assert.Contains(moved.Id, TestHost.Wait(moved.GetSharedLink()).AbsoluteUri);
+
+            // Delete moves to the trash, Restore brings back, TrashDelete ends it for good.
+            TestHost.Wait(moved.Delete());
+            Assert.Contains(TestHost.Wait(service.GetTrashedItems()), e => e.Id == moved.Id);
+            TestHost.Wait(moved.Restore());
+            Assert.Contains(TestHost.Wait(other.List()), e => e.Id == moved.Id);
+            TestHost.Wait(moved.Delete());
+            TestHost.Wait(TestHost.Wait(service.GetTrashedItems()).First(e => e.Id == moved.Id).TrashDelete());
+            Assert.DoesNotContain(TestHost.Wait(service.GetTrashedItems()), e => e.Id == moved.Id);
+
+            // An emptied folder goes to the trash too, and emptying the trash ends it.
+            TestHost.Wait(other.Delete());
+            Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Id == other.Id);
+            TestHost.Wait(service.EmptyTrash());
+            for (int i = 0; i < 50 && TestHost.Wait(service.GetTrashedItems()).Length > 0; i++)
+                Thread.Sleep(100);
+            Assert.Empty(TestHost.Wait(service.GetTrashedItems()));
+        }
+
+        [Fact]
+        public void StaleWriteReloadsAndWrites_DuplicateNameRefused()
+        {
+            var service = SignedIn();
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            string name = "stale" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var file = TestHost.Wait(root.CreateFile(name + ".txt", CancellationToken.None));
+            var stale = service.GetFileById(file.Id);
+            TestHost.Wait(stale.Load());
+
+            // The other handle changes the file; the stale one is refused (412), reloads and writes.
+            var first = Encoding.UTF8.GetBytes("first");
+            TestHost.Wait(((ICloudFileReadWrite)file).WriteStream(first.Length, (l, s) => s.WriteAsync(first, 0, first.Length), CancellationToken.None));
+            var second = Encoding.UTF8.GetBytes("second!");
+            TestHost.Wait(((ICloudFileReadWrite)stale).WriteStream(second.Length, (l, s) => s.WriteAsync(second, 0, second.Length), CancellationToken.None));
+            var read = new MemoryStream();
+            TestHost.Wait(((ICloudFileReadWrite)file).ReadStream((l, s) => s.CopyToAsync(read), 0, -1, CancellationToken.None));
+            Assert.Equal(second, read.ToArray());
+
+            var ex = Assert.Throws<AggregateException>(() => root.CreateFile(name + ".txt", CancellationToken.None).Wait(TimeSpan.FromSeconds(60)));
+            Assert.IsType<CloudDuplicateFileNameException>(ex.InnerException);
+        }
+    }
+}
