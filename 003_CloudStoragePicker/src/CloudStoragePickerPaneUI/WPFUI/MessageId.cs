@@ -1,4 +1,3 @@
-using CloudStoragePicker.WPFUI;
 
 namespace CloudStoragePickerPaneUI.WPFUI
 {

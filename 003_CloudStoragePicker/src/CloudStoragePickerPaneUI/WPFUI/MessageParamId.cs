@@ -1,4 +1,3 @@
-using CloudStoragePicker.WPFUI;
 using Microsoft.Win32;
 
 namespace CloudStoragePickerPaneUI.WPFUI

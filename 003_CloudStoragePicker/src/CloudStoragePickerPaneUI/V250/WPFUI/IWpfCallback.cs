@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using CloudStoragePicker;
-using CloudStoragePicker.WPFUI;
 using CloudStoragePicker.V240.WPFUI.ViewModel.FilePane;
 using CloudStoragePicker.PickerEntry;
 

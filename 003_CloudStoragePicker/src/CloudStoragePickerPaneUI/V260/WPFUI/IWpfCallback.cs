@@ -1,5 +1,4 @@
 using CloudStoragePicker;
-using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V260.WPFUI.Model;
 using System;
 using System.Linq;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
-using CloudStoragePickerPaneUI.Extensions;
 
 namespace CloudStoragePickerPaneUI.WPFUI.Controls
 {

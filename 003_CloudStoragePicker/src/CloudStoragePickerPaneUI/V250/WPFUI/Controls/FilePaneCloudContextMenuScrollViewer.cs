@@ -3,7 +3,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
     using System.Windows;
     using System.Windows.Input;
     using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
-    using StorageCore;
 
     public class FilePaneCloudContextMenuScrollViewer : AdornedScrollViewer
     {

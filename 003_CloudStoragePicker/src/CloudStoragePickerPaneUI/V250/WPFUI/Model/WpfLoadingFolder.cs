@@ -1,4 +1,3 @@
-using CloudStoragePicker.Model;
 using CloudStoragePickerPaneUI.V250;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;

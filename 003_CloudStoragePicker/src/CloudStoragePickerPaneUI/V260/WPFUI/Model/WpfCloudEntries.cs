@@ -2,9 +2,6 @@ using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using CloudStoragePicker;
 using CloudStorageService;
-using CloudStorageService.Exception;
-using CloudStorageServiceInterface;
-using CloudStorageServiceInterface.Exception;
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI.Model
 {

@@ -6,9 +6,6 @@ using System.Threading.Tasks;
 using CloudStoragePicker;
 using CloudStoragePicker.PickerEntry;
 using CloudStorageService;
-using CloudStorageService.Exception;
-using CloudStorageServiceInterface;
-using CloudStorageServiceInterface.Exception;
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI.Model
 {

@@ -1,6 +1,5 @@
 using CloudStorageService;
 using CloudStoragePicker;
-using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.WPFUI.Controls;

@@ -1,4 +1,3 @@
-using CloudStoragePicker.WPFUI;
 using CloudStorageService;
 using CloudStoragePickerPaneUI.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;

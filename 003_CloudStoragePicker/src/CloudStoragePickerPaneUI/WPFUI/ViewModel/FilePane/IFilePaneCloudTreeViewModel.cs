@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using CloudStoragePickerPaneUI.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.WPFUI.Model;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
-using CloudStoragePickerPaneUI.WPFUI.Helper;
 using EM = CloudStoragePickerPaneUI.WPFUI.ViewModel.EventManager;
 using CloudStoragePickerPaneUI.WPFUI.Win32;
 using System.Collections.Generic;

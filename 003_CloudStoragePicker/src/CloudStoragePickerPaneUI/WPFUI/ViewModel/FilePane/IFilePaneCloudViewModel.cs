@@ -8,7 +8,6 @@ using CloudStoragePicker;
 using CloudStoragePickerPaneUI.WPFUI.Controls;
 using CloudStoragePickerPaneUI.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
-using CloudStoragePickerPaneUI.WPFUI.Helper;
 using CloudStoragePickerPaneUI.WPFUI.Model;
 using CloudStoragePickerPaneUI.WPFUI.View.FilePane;
 using LM = CloudStoragePickerPaneUI.WPFUI.Log.LogManager;

@@ -1,5 +1,4 @@
 using CloudStorageService;
-using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.WPFUI.Controls;

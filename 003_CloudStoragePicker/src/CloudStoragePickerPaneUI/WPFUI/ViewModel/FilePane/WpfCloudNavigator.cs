@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using CloudStoragePicker;
 using CloudStoragePickerPaneUI.Properties;
-using CloudStoragePickerPaneUI.WPFUI.Log;
 using CloudStoragePickerPaneUI.WPFUI.Model;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane

@@ -15,7 +15,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
     using CloudStoragePicker;
     using Button = System.Windows.Controls.Button;
     using CloudStoragePicker.PickerEntry;
-    using CloudStoragePicker.Sdk.CloudService;
     using System.Threading.Tasks;
     using CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane.DataGrid;
 

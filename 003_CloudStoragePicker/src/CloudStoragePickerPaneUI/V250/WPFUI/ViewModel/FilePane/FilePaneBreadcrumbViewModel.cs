@@ -2,7 +2,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 {
     using CloudStoragePicker;
     using CloudStoragePicker.PickerEntry;
-    using CloudStoragePicker.Sdk.CloudService;
     using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
     using CloudStoragePickerPaneUI.V250.WPFUI.Model;
     using CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane;

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using CloudStoragePickerPaneUI.Mgr;
-using CloudStorageInterop;
 using CloudStoragePicker;
-using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls.FilePaneCloudControls;
@@ -16,7 +13,6 @@ using System.Windows;
 using System.Threading.Tasks;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls.Convert;
 using MessageBox = System.Windows.MessageBox;
-using CloudStoragePickerPaneUI.IMExportService;
 using Convert = CloudStoragePicker.Convert;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane

@@ -1,8 +1,5 @@
 using System.Windows.Controls;
-using CloudStorageInterop;
 using CloudStoragePicker;
-using CloudStoragePicker.WPFUI;
-using CloudStoragePickerPaneUI.Mgr;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 

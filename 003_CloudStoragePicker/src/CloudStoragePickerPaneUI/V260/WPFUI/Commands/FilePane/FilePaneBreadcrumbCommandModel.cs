@@ -1,5 +1,3 @@
-using CloudStoragePicker.V2022.Enums;
-using CloudStoragePicker.V2022.Structures;
 using CloudStoragePickerPaneUI.V260.WPFUI.Model;
 using CloudStoragePickerPaneUI.V260.WPFUI.Utilities;
 using CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane;
