@@ -1,0 +1,12 @@
+using System;
+
+namespace CloudStoragePickerPaneUI.WPFUI
+{
+    /// <summary>
+    /// Arguments of the action pane's check for unsaved preview changes (CheckPreviewChanges);
+    /// no raiser reads more than the sender yet.
+    /// </summary>
+    public class PreviewChangesEventArgs : EventArgs
+    {
+    }
+}
