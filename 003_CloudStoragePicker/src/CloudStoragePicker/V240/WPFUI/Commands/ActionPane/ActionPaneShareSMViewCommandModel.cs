@@ -1,4 +1,3 @@
-using CloudStoragePicker.V240.WPFUI.Command;
 using CloudStoragePicker.V240.WPFUI.ViewModel;
 using System.Reflection;
 using CloudStoragePicker.V240.WPFUI.ViewModel.ActionPane;
