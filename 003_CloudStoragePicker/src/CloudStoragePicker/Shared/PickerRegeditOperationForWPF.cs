@@ -3,33 +3,35 @@ using Microsoft.Win32;
 namespace CloudStoragePicker
 {
     /// <summary>
-    /// The WPF panes' settings in the user's registry (HKCU\Software\QuavoTor Computing\QuavoTor\WPF).
-    /// Partial, so each part can declare the settings it reads.
+    /// The WPF panes' settings in the user's registry (the host's key, subkey WPF). Where a setting
+    /// is also read through PickerRegeditOperation, this forwards to it. Partial, so each part
+    /// can declare the settings it reads.
     /// </summary>
     public static partial class PickerRegeditOperationForWPF
     {
-        internal const string WpfKey = @"Software\QuavoTor Computing\QuavoTor\WPF";
-
-        internal static object GetWpfValue(string name)
+        static object GetWpfValue(string globalKey, string name)
         {
-            using (var key = Registry.CurrentUser.OpenSubKey(WpfKey))
+            using (var key = Registry.CurrentUser.OpenSubKey(globalKey + "\\" + PickerRegeditOperation.WpfSubKey, false))
                 return key == null ? null : key.GetValue(name);
         }
 
-        internal static void SetWpfValue(string name, object value, RegistryValueKind kind)
-        {
-            using (var key = Registry.CurrentUser.CreateSubKey(WpfKey))
-                key.SetValue(name, value, kind);
-        }
-
         /// <summary>
-        /// Whether the panes' scroll bars slide in only while used (value SlideScroll, 1 = on;
-        /// off when unset).
+        /// Whether the panes' scroll bars slide in only while used.
         /// </summary>
         public static bool IsSlideScroll()
         {
-            var value = GetWpfValue("SlideScroll");
-            return value is int && (int)value != 0;
+            return PickerRegeditOperation.IsSlideScroll();
+        }
+
+        /// <summary>
+        /// The action pane's saved view (value ActionPaneDefaultView: 0 buttons with text, 1 icons
+        /// only); the given view stays when unset.
+        /// </summary>
+        public static void GetActionPaneDefaultViewProperty(ref int view, string globalKey)
+        {
+            var value = GetWpfValue(globalKey, "ActionPaneDefaultView");
+            if (value is int)
+                view = (int)value;
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using SystemIcons = CloudStoragePickerPaneUI.WPFUI.Controls.SystemIcons;
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
 {
