@@ -1,3 +1,4 @@
+using CloudStoragePicker.WPFUI;
 
 namespace CloudStoragePickerPaneUI.WPFUI
 {

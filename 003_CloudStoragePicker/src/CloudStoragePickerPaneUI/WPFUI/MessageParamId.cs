@@ -1,3 +1,4 @@
+using CloudStoragePicker.WPFUI;
 using Microsoft.Win32;
 
 namespace CloudStoragePickerPaneUI.WPFUI

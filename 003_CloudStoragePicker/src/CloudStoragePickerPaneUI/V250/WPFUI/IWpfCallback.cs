@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using CloudStoragePicker;
-using CloudStoragePicker.V240.WPFUI.ViewModel.FilePane;
+using CloudStoragePicker.WPFUI;
 using CloudStoragePicker.PickerEntry;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI

@@ -1,4 +1,5 @@
 using CloudStoragePicker;
+using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V260.WPFUI.Model;
 using System;
 using System.Linq;

@@ -1,5 +1,6 @@
 using CloudStorageService;
 using CloudStoragePicker;
+using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.WPFUI.Controls;

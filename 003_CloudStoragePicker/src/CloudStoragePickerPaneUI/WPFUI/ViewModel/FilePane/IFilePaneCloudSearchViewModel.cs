@@ -1,3 +1,4 @@
+using CloudStoragePicker.WPFUI;
 using CloudStorageService;
 using CloudStoragePickerPaneUI.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;

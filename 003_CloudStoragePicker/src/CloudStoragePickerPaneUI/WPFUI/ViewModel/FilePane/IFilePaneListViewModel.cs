@@ -1,4 +1,5 @@
 using CloudStorageService;
+using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.WPFUI.Controls;

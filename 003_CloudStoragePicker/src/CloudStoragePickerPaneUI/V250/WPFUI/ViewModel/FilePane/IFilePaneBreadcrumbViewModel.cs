@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using CloudStoragePicker;
+using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
 using Action = CloudStoragePicker.Action;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls.FilePaneCloudControls;

@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using CloudStoragePicker;
+using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 

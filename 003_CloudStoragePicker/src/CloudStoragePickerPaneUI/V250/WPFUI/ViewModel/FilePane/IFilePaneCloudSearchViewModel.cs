@@ -5,6 +5,7 @@ using CloudStoragePickerPaneUI.V250.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using System.Windows.Threading;
+using CloudStoragePicker.WPFUI;
 using CloudStorageService;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane

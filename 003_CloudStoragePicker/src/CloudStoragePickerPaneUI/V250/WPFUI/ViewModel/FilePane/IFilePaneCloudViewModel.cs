@@ -1,4 +1,5 @@
 using CloudStoragePicker;
+using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
