@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using CloudStoragePickerPaneUI.V250.WPFUI;
+using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane;
+using Xunit;
+
+namespace CloudStoragePicker.Tests
+{
+    /// <summary>
+    /// The WPF panes' jobs that run without WPF: the action pane's buttons, driven through the
+    /// command model the pane's buttons bind, reach the host's callback.
+    /// </summary>
+    public class PaneUITests
+    {
+        /// <summary>
+        /// Stands in for the native host's callback: records each call (name and arguments).
+        /// </summary>
+        class RecordingHost<T> : RealProxy
+        {
+            public readonly List<KeyValuePair<string, object[]>> Calls = new List<KeyValuePair<string, object[]>>();
+
+            public RecordingHost() : base(typeof(T)) { }
+
+            public T Callback { get { return (T)GetTransparentProxy(); } }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                Calls.Add(new KeyValuePair<string, object[]>(call.MethodName, call.Args));
+                var returnType = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
+                object result = returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void V250ActionPane_ButtonCommandsHandTheirJobToTheHost()
+        {
+            var host = new RecordingHost<IWpfCallback>();
+            var viewModel = new ActionPaneRootViewModel(IntPtr.Zero, host.Callback, null, false, null);
+            var commands = viewModel.ViewModelCommands;
+
+            commands.ClickUnzipToButtonCommand.Execute(null);
+            commands.ClickDeleteButtonCommand.Execute(null);
+            commands.ClickSignPDFMenuItemCommand.Execute(null);
+            commands.ClickHideActionPaneButtonCommand.Execute(null);
+            commands.ClickGoForwardCommand.Execute(null);
+            commands.ClickGoBackwardCommand.Execute(null);
+
+            Assert.Equal(new[] { "OnActionButtonClick", "OnActionButtonClick", "OnActionButtonClick", "OnActionPaneHideButton",
+                "OnActionPanePreviewSelectChange", "OnActionPanePreviewSelectChange" }, host.Calls.ConvertAll(c => c.Key));
+            Assert.Equal(ActionPaneButtonID.UnzipButton, host.Calls[0].Value[0]);
+            Assert.Equal(ActionPaneButtonID.DeleteButton, host.Calls[1].Value[0]);
+            Assert.Equal(ActionPaneButtonID.SignPDFButton, host.Calls[2].Value[0]);
+            Assert.Equal(1, host.Calls[4].Value[0]);
+            Assert.Equal(0, host.Calls[5].Value[0]);
+        }
+
+        [Fact]
+        public void V250ActionPane_MoreTogglesConvertGroup_UnzipToDropdownFollowsHostState()
+        {
+            var viewModel = new ActionPaneRootViewModel(IntPtr.Zero, new RecordingHost<IWpfCallback>().Callback, null, false, null);
+            var commands = viewModel.ViewModelCommands;
+
+            commands.ClickMoreButtonCommand.Execute(null);
+            Assert.True(viewModel.ShowAllConvert);
+            commands.ClickMoreButtonCommand.Execute(null);
+            Assert.False(viewModel.ShowAllConvert);
+
+            Assert.True(commands.ClickUnzipToDropdownButtonCommand.CanExecute(null));
+            viewModel.CanExecuteClickUnzipToDropdownAction = false;
+            Assert.False(commands.ClickUnzipToDropdownButtonCommand.CanExecute(null));
+        }
+    }
+}
