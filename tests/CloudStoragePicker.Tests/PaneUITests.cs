@@ -4,6 +4,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using CloudStoragePickerPaneUI.V250.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane;
+using V260 = CloudStoragePickerPaneUI.V260.WPFUI;
 using Xunit;
 
 namespace CloudStoragePicker.Tests
@@ -72,6 +73,19 @@ namespace CloudStoragePicker.Tests
             Assert.True(commands.ClickUnzipToDropdownButtonCommand.CanExecute(null));
             viewModel.CanExecuteClickUnzipToDropdownAction = false;
             Assert.False(commands.ClickUnzipToDropdownButtonCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void V260ActionPane_NewAndOpenButtonsHandTheirJobToTheHost()
+        {
+            var host = new RecordingHost<V260.IWpfCallback>();
+            var commands = new V260.ViewModel.ActionPane.ActionPaneRootViewModel(IntPtr.Zero, host.Callback, null, false, null).ViewModelCommands;
+
+            commands.ClickNewZipXButtonCommand.Execute(null);
+            commands.ClickOpenBackupButtonCommand.Execute(null);
+
+            Assert.Equal(V260.ActionPaneButtonID.NewZipXButton, host.Calls[0].Value[0]);
+            Assert.Equal(V260.ActionPaneButtonID.OpenBackupButton, host.Calls[1].Value[0]);
         }
     }
 }

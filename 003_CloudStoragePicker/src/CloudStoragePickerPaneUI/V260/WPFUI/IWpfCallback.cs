@@ -1,5 +1,6 @@
 using CloudStoragePicker;
 using CloudStoragePicker.WPFUI;
+using PickerEntry = CloudStoragePicker.PickerEntry;
 using CloudStoragePickerPaneUI.V260.WPFUI.Model;
 using System;
 using System.Linq;
