@@ -3,7 +3,7 @@ namespace CloudStoragePicker.Properties
     /// <summary>
     /// Texts the picker library shares between the services and the panes (code-behind data).
     /// </summary>
-    internal static class Resources
+    internal static partial class Resources
     {
         /// <summary>
         /// Name of the virtual folder that holds what others shared with the user.

@@ -10,7 +10,6 @@ using System.Windows.Interop;
 using System.Windows.Input;
 using System.Windows.Controls;
 using CloudStoragePicker.V215.WPFUI.Model;
-using CloudStoragePicker.V214.WPFUI;
 using CloudStoragePicker;
 using CloudStoragePicker.V215.WPFUI.ViewModel;
 

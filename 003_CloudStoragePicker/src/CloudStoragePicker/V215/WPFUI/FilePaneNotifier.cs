@@ -1,4 +1,3 @@
-using CloudStoragePicker.V215.Models;
 using CloudStoragePicker.V215.WPFUI;
 
 namespace CloudStoragePicker.V215.WPFUI

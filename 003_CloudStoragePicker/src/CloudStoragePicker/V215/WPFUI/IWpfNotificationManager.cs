@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
-using CloudStorage.Contacts;
 
 namespace CloudStoragePicker.V215.WPFUI
 {

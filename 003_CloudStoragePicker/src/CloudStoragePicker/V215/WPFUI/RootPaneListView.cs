@@ -8,7 +8,6 @@ using CloudStoragePicker.V215.WPFUI.Model;
 using CloudStorageService;
 using CloudStoragePicker.V215.WPFUI;
 using CloudStoragePicker.V215.WPFUI.ViewModel;
-using CloudStoragePicker.V214.WPFUI;
 
 namespace CloudStoragePicker.V215.WPFUI
 {

@@ -1,4 +1,3 @@
-using CloudStoragePicker.Resources;
 using System;
 using System.Reflection;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Reflection;
-using CloudStoragePicker.Resources;
 
 namespace CloudStoragePicker.V215.WPFUI.Model
 {

@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using CloudStoragePicker.Resources;
 
 namespace CloudStoragePicker.V215.WPFUI.Model
 {
     using CloudStorageService;
 
     using CloudStoragePicker.PickerEntry;
-    using CloudStoragePicker.Settings;
-    using CloudStoragePicker.Utils;
-    using CloudStoragePicker.Utils.PickerEntry;
 
     /// <summary>
     /// Builds the root entries of the file pane from the available pickers.

@@ -12,7 +12,6 @@ using CloudStoragePicker.V215.WPFUI.Model;
 using CloudStoragePicker.V215.WPFUI.Commands;
 using System.Windows;
 using System.Windows.Controls;
-using CloudStoragePicker.V215.WPFUI.Utils;
 
 namespace CloudStoragePicker.V215.WPFUI.ViewModel
 {

@@ -6,7 +6,6 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
     using CloudStoragePicker.V215.WPFUI.Commands;
     using CloudStoragePicker.V215.WPFUI.Controls;
     using CloudStoragePicker.V215.WPFUI.Controls.FilePropertiesMessageBox;
-    using CloudStoragePicker.V215.WPFUI.Helpers;
     using CloudStoragePicker.V215.WPFUI.Model;
     using CloudStorageService;
     using Microsoft.Win32;

@@ -1,8 +1,6 @@
 namespace CloudStoragePicker.V220.WPFUI.Commands
 {
-    using CloudStoragePicker.V220.WPFUI.Common;
     using CloudStoragePicker.V220.WPFUI.Commands;
-    using CloudStoragePicker.V220.WPFUI.Data;
     using CloudStoragePicker.V220.WPFUI.Model;
     using CloudStoragePicker.V220.WPFUI.View;
     using CloudStoragePicker.V220.WPFUI.ViewModel;

@@ -7,7 +7,6 @@ namespace CloudStoragePicker.V220.WPFUI.Controls
     using System.Windows.Documents;
     using System.Windows.Media;
     using CloudStoragePicker.V220.WPFUI.Controls.FilePaneCloudControls;
-    using CloudStoragePicker.V220.WPFUI.Utils;
     using Microsoft.Win32;
 
     /// <summary>

@@ -6,7 +6,6 @@ namespace CloudStoragePicker.V220.WPFUI.Controls
     using System.Windows.Threading;
     using CloudStoragePicker.V220.WPFUI.Controls.FilePaneCloudControls;
     using CloudStoragePicker.V220.WPFUI.Model;
-    using CloudStoragePicker.V220.WPFUI.Utils;
     using CloudStoragePicker.V220.WPFUI.View;
     using CloudStoragePicker.V220.WPFUI.ViewModel;
     using Microsoft.Win32;

@@ -3,7 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using CloudStoragePicker.V220.UI;
 
 namespace CloudStoragePicker.V220.WPFUI.Controls
 {

@@ -1,5 +1,3 @@
-using CloudStoragePicker.V220.Localization;
-using CloudStoragePicker.V220.WPFUI.Helper;
 using CloudStorageService;
 using Microsoft.Win32;
 using System;

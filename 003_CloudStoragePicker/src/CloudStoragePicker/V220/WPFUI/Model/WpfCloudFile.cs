@@ -1,4 +1,3 @@
-using CloudStoragePicker.V220.WPFUI.Helper;
 using CloudStorageService;
 using System;
 using System.Runtime.InteropServices;

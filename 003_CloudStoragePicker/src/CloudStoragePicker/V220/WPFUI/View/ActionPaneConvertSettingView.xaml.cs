@@ -10,7 +10,6 @@ namespace CloudStoragePicker.V220.WPFUI.View
     using System.Windows.Navigation;
     using System.Windows.Threading;
 
-    using CloudStoragePicker.V220.WPFUI.Common;
     using CloudStoragePicker.V220.WPFUI.Controls;
     using CloudStoragePicker.V220.WPFUI.ViewModel;
 

@@ -8,7 +8,6 @@ namespace CloudStoragePicker.V220.WPFUI.View
     using System.Windows.Interop;
     using System.Windows.Navigation;
 
-    using CloudStoragePicker.V220.WPFUI.Common;
     using CloudStoragePicker.V220.WPFUI.Controls;
     using CloudStoragePicker.V220.WPFUI.ViewModel;
 

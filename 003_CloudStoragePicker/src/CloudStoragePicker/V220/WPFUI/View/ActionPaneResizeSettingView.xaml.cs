@@ -6,7 +6,6 @@ namespace CloudStoragePicker.V220.WPFUI.View
     using System.Windows.Input;
     using System.Windows.Interop;
 
-    using CloudStoragePicker.V220.WPFUI.Common;
     using CloudStoragePicker.V220.WPFUI.Controls;
     using CloudStoragePicker.V220.WPFUI.ViewModel;
 

@@ -16,7 +16,6 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
     using System.Threading.Tasks;
     using Microsoft.Win32;
     using CloudStoragePicker;
-    using CloudStoragePicker.IO;
     using CloudStoragePicker.V220;
     using CloudStoragePicker.V220.WPFUI;
     using CloudStoragePicker.Properties;

@@ -1,4 +1,3 @@
-using PeldaTia.BasicWinUtility;
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing;
@@ -14,19 +13,12 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using CloudStoragePicker;
-using CloudStoragePicker.Channels;
-using CloudStoragePicker.Channels.CloudPackage;
-using CloudStoragePicker.Channels.CloudPackage.Requests;
 using CloudStoragePicker.PickerEntry;
-using CloudStoragePicker.V220.ExpModel;
 using CloudStoragePicker.V220.WPFUI.Commands;
 using CloudStoragePicker.V220.WPFUI.Controls;
 using CloudStoragePicker.V220.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePicker.V220.WPFUI.Controls.FilePaneControls;
-using CloudStoragePicker.V220.WPFUI.Management;
 using CloudStoragePicker.V220.WPFUI.Model;
-using CloudStoragePickerBase.BaseCommon;
-using CloudStorageService.VirtualFSA;
 using Res = CloudStoragePicker.Properties.Resources;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
