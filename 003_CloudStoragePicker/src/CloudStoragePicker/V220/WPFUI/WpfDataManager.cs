@@ -236,7 +236,7 @@ namespace CloudStoragePicker.V220.WPFUI
         private void FilePane_OnRenamedHandler(WpfRenamedEventArgs wpfRenamedEventArgs)
         {
             WpfCloudEntry parentEntry = wpfRenamedEventArgs.ParentEntry;
-            int oldEntryId = wpfRenamedEventArgs.OldEntryId;
+            string oldEntryId = wpfRenamedEventArgs.OldEntryId;
             WpfCloudEntry newEntry = wpfRenamedEventArgs.NewEntry;
 
             //Update the treeview data
