@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using CloudStoragePicker.V215.WPFUI.Controls.FilePaneCloudControls;
 
 namespace CloudStoragePicker.V215.WPFUI.Controls
 {

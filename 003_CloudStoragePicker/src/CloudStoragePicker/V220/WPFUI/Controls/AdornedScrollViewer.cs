@@ -6,7 +6,6 @@ namespace CloudStoragePicker.V220.WPFUI.Controls
     using System.Windows.Controls.Primitives;
     using System.Windows.Documents;
     using System.Windows.Media;
-    using CloudStoragePicker.V220.WPFUI.Controls.FilePaneCloudControls;
     using Microsoft.Win32;
 
     /// <summary>
