@@ -145,7 +145,7 @@ namespace CloudStorageService
     /// <summary>
     /// Hands the outcome of a task on to a TaskCompletionSource.
     /// </summary>
-    public static class TaskExtension
+    public static partial class TaskExtension
     {
         public static void SetResult(this TaskCompletionSource<VoidTaskResult> tcs)
         {

@@ -1,0 +1,67 @@
+using System.Reflection;
+using CloudStoragePicker.V230.WPFUI.ViewModel;
+
+namespace CloudStoragePicker.V230.WPFUI.Commands
+{
+    /// <summary>
+    /// Member names must stay as written because the view binds to these command properties by
+    /// name.
+    /// </summary>
+    [Obfuscation(Exclude = true, ApplyToMembers = true)]
+    internal class ActionPaneResizeSettingViewCommandModel : CommandModelBase
+    {
+        private ModelCommand _clickCancelButtonCommand = null;
+
+        private ModelCommand _clickSaveButtonCommand = null;
+
+        /// <summary>
+        /// The view model must be an ActionPaneResizeSettingViewModel; any other type makes the
+        /// handlers throw on the null cast result.
+        /// </summary>
+        public ActionPaneResizeSettingViewCommandModel(ViewModelBase viewModel)
+            : base(viewModel)
+        {
+            // Both commands are built once, so bindings always see the same instances.
+            _clickCancelButtonCommand = new ModelCommand(ExecuteClickCancelButton, CanExecuteClickCancelButton);
+            _clickSaveButtonCommand = new ModelCommand(ExecuteClickSaveButton, CanExecuteClickSaveButton);
+        }
+
+        [Obfuscation(Exclude = true)]
+        public ModelCommand ClickCancelButtonCommand
+        {
+            get { return _clickCancelButtonCommand; }
+        }
+
+        /// <summary>
+        /// Always enabled.
+        /// </summary>
+        private bool CanExecuteClickCancelButton(object parameter)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Cancel runs the view model's back action, so cancel and back behave the same.
+        /// </summary>
+        private void ExecuteClickCancelButton(object parameter)
+        {
+            (_viewModel as ActionPaneResizeSettingViewModel).ClickBackButtonAction();
+        }
+
+        [Obfuscation(Exclude = true)]
+        public ModelCommand ClickSaveButtonCommand
+        {
+            get { return _clickSaveButtonCommand; }
+        }
+
+        private bool CanExecuteClickSaveButton(object parameter)
+        {
+            return true;
+        }
+
+        private void ExecuteClickSaveButton(object parameter)
+        {
+            (_viewModel as ActionPaneResizeSettingViewModel).ClickSaveButtonAction();
+        }
+    }
+}
