@@ -8,11 +8,11 @@ namespace CloudStoragePicker
     /// <summary>
     /// Runs the pane view models' jobs: the job is started again after a fault, as the strategy
     /// says, as long as the fault is no cancellation and no refusal by the user. The returned task
-    /// ends as the last run ended.
+    /// ends as the last run ended. The view models hold Invoke as their _executor delegate.
     /// </summary>
-    public class RetryExecutor
+    public static class RetryExecutor
     {
-        public Task Invoke(Func<Task> job, RetryStrategy strategy)
+        public static Task Invoke(Func<Task> job, RetryStrategy strategy)
         {
             var tcs = new TaskCompletionSource<VoidTaskResult>();
             var context = strategy.ContinueOnCapturedContext ? SynchronizationContext.Current : null;

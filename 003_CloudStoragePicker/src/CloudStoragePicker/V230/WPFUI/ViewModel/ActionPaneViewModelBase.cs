@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows.Navigation;
 
 namespace CloudStoragePicker.V230.WPFUI.ViewModel
@@ -15,7 +16,7 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
         protected readonly IWpfCallback _callback;
         protected readonly Action<bool> _adjustPaneCursor;
         protected readonly IWpfNotificationManager _ntfMgr;
-        protected readonly RetryExecutor _executor = new RetryExecutor();
+        protected readonly Func<Func<Task>, RetryStrategy, Task> _executor = RetryExecutor.Invoke;
         private readonly bool _isAnimated;
 
         public ActionPaneViewModelBase(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, IWpfNotificationManager ntfMgr)

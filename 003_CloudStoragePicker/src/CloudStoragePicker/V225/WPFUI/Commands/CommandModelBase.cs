@@ -1,0 +1,19 @@
+namespace CloudStoragePicker.V225.WPFUI.Commands
+{
+    /// <summary>
+    /// Base of the command models: holds the view model whose actions the commands run.
+    /// </summary>
+    [global::System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
+    public class CommandModelBase
+    {
+        /// <summary>
+        /// Derived classes cast this field to their own view model type.
+        /// </summary>
+        protected ViewModel.ViewModelBase _viewModel;
+
+        internal CommandModelBase(ViewModel.ViewModelBase viewModel)
+        {
+            _viewModel = viewModel;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls.Primitives;
+
+namespace CloudStoragePicker.V225.WPFUI.Controls
+{
+    /// <summary>
+    /// The on/off switch of an action-pane transform (encrypt, resize, convert to PDF ...); its
+    /// settings page turns it on when the settings are saved.
+    /// </summary>
+    public class ToggleSlider : ToggleButton
+    {
+    }
+}

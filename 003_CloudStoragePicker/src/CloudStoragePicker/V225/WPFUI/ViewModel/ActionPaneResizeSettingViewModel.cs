@@ -1,0 +1,62 @@
+using System;
+using System.Reflection;
+using CloudStoragePicker.V225.WPFUI.Commands;
+using CloudStoragePicker.V225.WPFUI.Controls;
+
+namespace CloudStoragePicker.V225.WPFUI.ViewModel
+{
+    /// <summary>
+    /// The settings page of the Resize switch: it slides in when made; Save turns the switch on and Back leaves
+    /// it as it was, both sliding back to the page the pane came from.
+    /// </summary>
+    [Obfuscation(Exclude = true, ApplyToMembers = true)]
+    class ActionPaneResizeSettingViewModel : ActionPaneViewModelBase
+    {
+        private ActionPaneResizeSettingViewCommandModel _viewModelCommands;
+        private readonly Action<bool, EventHandler, bool> _slideAnimation;
+        private readonly ToggleSlider _resizeButton;
+
+        public ActionPaneResizeSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, ToggleSlider resizeButton)
+            : base(owner, null, adjustPaneCursor, isAnimation, null)
+        {
+            _slideAnimation = slideAnimation;
+            _resizeButton = resizeButton;
+            _slideAnimation(isAnimation, null, true);
+        }
+
+        [Obfuscation(Exclude = true)]
+        public ActionPaneResizeSettingViewCommandModel ViewModelCommands
+        {
+            get
+            {
+                if (_viewModelCommands == null)
+                    _viewModelCommands = new ActionPaneResizeSettingViewCommandModel(this);
+                return _viewModelCommands;
+            }
+        }
+
+        public override void ClickBackButtonAction()
+        {
+            BackToRoot();
+        }
+
+        public void ClickSaveButtonAction()
+        {
+            if (_resizeButton != null)
+                _resizeButton.IsChecked = true;
+            BackToRoot();
+        }
+
+        private void BackToRoot()
+        {
+            if (NavigationService != null)
+            {
+                _slideAnimation(IsAnimated, delegate (object sender, EventArgs e)
+                {
+                    if (NavigationService.CanGoBack)
+                        NavigationService.GoBack();
+                }, false);
+            }
+        }
+    }
+}
