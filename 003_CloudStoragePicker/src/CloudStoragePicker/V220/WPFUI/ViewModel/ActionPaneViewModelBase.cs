@@ -83,7 +83,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         private Task Execute(Func<Task> job, RetryStrategy strategy)
         {
             AdjustPaneCursor(false);
-            return new RetryExecutor().Invoke(job, strategy).ContinueWith(task =>
+            return RetryExecutor.Invoke(job, strategy).ContinueWith(task =>
             {
                 AdjustPaneCursor(true);
                 if (task.IsFaulted && !(task.Exception.GetBaseException() is CloudOperationIgnoredByUserException))
