@@ -1,7 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
 using System.IO.Compression;
-using CloudStoragePicker.V240.WPFUI.Commands.ActionPane;
 using CloudStoragePicker.WPFUI;
 
 namespace CloudStoragePicker.V240.WPFUI.ViewModel.ActionPane
