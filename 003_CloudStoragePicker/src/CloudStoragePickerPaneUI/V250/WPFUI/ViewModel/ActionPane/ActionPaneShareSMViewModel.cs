@@ -13,6 +13,7 @@ using CloudStoragePicker;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.ActionPane;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using CloudStorageService;
+using SocialMediaService = CloudStoragePicker.V240.WPFUI.Model.SocialMediaService;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
 {
