@@ -34,5 +34,15 @@ namespace CloudStoragePicker.Properties
         {
             get { return "If you change a file name extension, the file might become unusable. Are you sure you want to change it?"; }
         }
+
+        internal static string WARNING_NO_SM_SERVICE_SELECTED
+        {
+            get { return "Please select at least one social media service."; }
+        }
+
+        internal static string WARNING_NO_SM_SERVICE_MESSAGE
+        {
+            get { return "Please enter a message to share."; }
+        }
     }
 }

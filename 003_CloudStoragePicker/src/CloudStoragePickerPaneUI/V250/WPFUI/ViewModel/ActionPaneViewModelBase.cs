@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows.Navigation;
 using CloudStoragePicker;
 
@@ -6,8 +7,8 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel
 {
     /// <summary>
     /// Base of the action-pane pages' view models: the host window and callback, the notification
-    /// manager of the share pages, and the page's navigation service (handed in when the page has
-    /// loaded).
+    /// manager of the share pages, the job executor, and the page's navigation service (handed in
+    /// when the page has loaded).
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public class ActionPaneViewModelBase : ViewModelBase
@@ -16,6 +17,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel
         protected readonly IWpfCallback _callback;
         protected readonly Action<bool> _adjustPaneCursor;
         protected readonly IWpfNotificationManager _ntfMgr;
+        protected readonly Func<Func<Task>, RetryStrategy, Task> _executor = RetryExecutor.Invoke;
         private readonly bool _isAnimated;
         // Kept untyped so the view model loads where the WPF framework assembly is absent (tests).
         private object _navigationService;

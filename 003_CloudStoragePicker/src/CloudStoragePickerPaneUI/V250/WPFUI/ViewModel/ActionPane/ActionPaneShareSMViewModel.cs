@@ -14,6 +14,7 @@ using CloudStoragePickerPaneUI.V250.WPFUI.Commands.ActionPane;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using CloudStorageService;
 using SocialMediaService = CloudStoragePicker.V240.WPFUI.Model.SocialMediaService;
+using SMGroup = CloudStoragePicker.V240.WPFUI.Model.SMGroup;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
 {
