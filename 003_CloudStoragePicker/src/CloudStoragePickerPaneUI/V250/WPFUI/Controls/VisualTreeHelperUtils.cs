@@ -11,12 +11,12 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
     /// </summary>
     public static class VisualTreeHelperUtils
     {
-        public static T FindAncestor<T>(this DependencyObject element) where T : DependencyObject
+        public static T FindAncestor<T>(DependencyObject element) where T : DependencyObject
         {
             return element == null ? null : FindSelfOrAncestor<T>(Parent(element));
         }
 
-        public static T FindSelfOrAncestor<T>(this DependencyObject element) where T : DependencyObject
+        public static T FindSelfOrAncestor<T>(DependencyObject element) where T : DependencyObject
         {
             while (element != null)
             {
@@ -32,7 +32,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
         /// Breadth first, so the matching descendant nearest the element wins; a null test takes
         /// any descendant of the type.
         /// </summary>
-        public static T FindVisualChild<T>(this DependencyObject element, Func<T, bool> predicate = null) where T : DependencyObject
+        public static T FindVisualChild<T>(DependencyObject element, Func<T, bool> predicate = null) where T : DependencyObject
         {
             if (element == null)
                 return null;
