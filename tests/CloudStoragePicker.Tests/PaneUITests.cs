@@ -87,5 +87,14 @@ namespace CloudStoragePicker.Tests
             Assert.Equal(V260.ActionPaneButtonID.NewZipXButton, host.Calls[0].Value[0]);
             Assert.Equal(V260.ActionPaneButtonID.OpenBackupButton, host.Calls[1].Value[0]);
         }
+
+        [Fact]
+        public void PaneTexts_AndIcons_ComeFromTheEmbeddedResources()
+        {
+            Assert.Equal("Shared files", CloudStoragePickerPaneUI.Properties.Resources.ROOT_NODE_SHAREDFILES);
+            // The tool tips are formats the panes fill with name, type, size, date and path.
+            string.Format(CloudStoragePickerPaneUI.Properties.Resources.TOOLTIP_INFORMATION, "a.zip", "Zip", "1 KB", "today", "C:\\a.zip");
+            Assert.Equal(16, CloudStoragePickerPaneUI.Properties.Resources.SharedFiles.Width);
+        }
     }
 }
