@@ -1,0 +1,31 @@
+using System.Runtime.InteropServices;
+
+namespace CloudStoragePickerPaneUI.WPFUI
+{
+    /// <summary>
+    /// What the action pane hands the host to preview (IWpfCallback.PreviewHandlerPath); the host
+    /// copies it from the marshalled block. No WPFUI code fills it yet.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public class PreviewData
+    {
+    }
+
+    /// <summary>
+    /// What the action pane hands the host to save the preview's changes
+    /// (IWpfCallback.OnSavePreviewChanges), marshalled as a block. No WPFUI code fills it yet.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public class PreviewSaveData
+    {
+    }
+
+    /// <summary>
+    /// The search options the pane hands the host (IWpfCallback.SetSearhOptions), marshalled as a
+    /// block. No WPFUI code fills it yet.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public class SearchMsgData
+    {
+    }
+}

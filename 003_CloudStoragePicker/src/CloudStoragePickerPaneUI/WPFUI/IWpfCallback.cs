@@ -1,0 +1,92 @@
+using System;
+using CloudStoragePicker;
+using CloudStoragePicker.WPFUI;
+
+namespace CloudStoragePickerPaneUI.WPFUI
+{
+    /// <summary>
+    /// Callbacks from the WPF panes into the host application; the host's bridge implements it
+    /// (each call becomes a command message to the host window). The members are the ones the
+    /// bridge implements.
+    /// </summary>
+    public interface IWpfCallback
+    {
+        void OnFilePaneAddButton(MenuItemOperation operation, DownloadList list);
+        bool OnFilePaneOpenByQuickAccess(MenuItemOperation operation, DownloadList list);
+        void OnFilePaneMaximizeButton(bool expand);
+        void OnFilePaneHideButton();
+        void OnFilePaneCloseButton();
+        void OnFilePaneDivideWidth(bool divide);
+        void OnFilePaneSelectionChanged(int selectedItemsCount);
+        void PreviewHandlerPath(PreviewData previewData);
+        void OnPreparePreviewFullData();
+        void OnSavePreviewChanges(PreviewSaveData saveData);
+        void OnIgnorePreviewChanges();
+        void OnActionPaneOpen();
+        void OnActionButtonClick(ActionPaneButtonID id);
+        bool OnOptionButtonClick(ActionPaneButtonID id, bool shareFromFilePane);
+        void OnPaneTabStops(int wparam, int lparam);
+        void OnPaneGetOrientation();
+        bool OnCreateDownloadList();
+        void OnPaneUpdateRibbonCloudStates();
+        void OnPaneUpdateRibbonSMStates();
+        void OnPaneUpdateRibbonIMStates();
+        void OnSetContextView(bool isExpand, ManageFilePanelStatus status);
+        void OnSetRibbonShareTab(bool disableSmartShare, bool disableZipAndShare);
+        bool OnPaneCheckNotificationRestrictions(int lparam);
+        void OnActionConvertFilePaneDownloadList(DownloadList list, IntPtr lparam);
+        void OnActionLockQuavoTor(bool isLock);
+        void OnActionGetNoftification();
+        void OnActionPaneHideButton();
+        void OnActionPaneCloseButton();
+        void OnUndoExecute(bool canUndo);
+        void OnActionPreviewButton(bool expand);
+        void OnExpandPreviewButton(bool expand);
+        void OnFilePaneSortColumnExecute(int sortColumn);
+        void OnFilePaneSetViewExecute(int viewProperty);
+        void OnFilePaneSortAscendingExecute();
+        void OnFilePaneSortyDescendingExecute();
+        void OnFilePaneTransform(int spid);
+        bool ValidateQuavoTorVersionForPreview();
+        void SetScrollbarShowOrHidden(bool isShow);
+        void OnActionPanePreviewSelectChange(int next);
+        void OnActionPanePreviewDelete();
+        void OnFilePaneMoreFMOptions();
+        void OnZipAndShareExecute();
+        void OnCreateAQuavoTorJobExecute();
+        int CheckShareCloudLinkMethods();
+        bool CheckShareWindowsCharmsSupport();
+        void ShareCloudLinkToEmail();
+        void ShareCloudLinkToIM();
+        void ShareCloudLinkToSM();
+        void ShareCloudLinkToWC();
+        void ShareCloudLinkToClipboard();
+        void OnAddChangeScheduleDeletionExecute(DownloadList list, bool isAdd);
+        bool IsScheduleDeletionSupport();
+        void OnAccountChanges();
+        void ReplaceFilesWithZippedFiles(bool isReplaceZipsWithFileContent);
+        bool ShowSharedFilesDialog();
+        void SetZipPaneUnzipToFolder(bool isShowUnzipToFolder);
+        void FilePaneLoadComplete();
+        void ActionPaneLoadComplete();
+        void ActionPaneLoadAlready(bool isLoadAlready);
+        void SetActionPanePreviewFileVisible();
+        bool IsDeletionScheduleEntry(DownloadList list);
+        bool RemoveDeletionScheduleEntry(DownloadList list);
+        bool UpdateDeletionScheduleEntry(DownloadList list);
+        void SetManageFilesOptions(int opts);
+        bool IsMoveCopyToZipFileCanceled();
+        void OnSlideshowButtonPressed();
+        void SetDeletionScheduleFlag(int flag);
+        void OnFilePaneSetColumnsExecute();
+        void OnFilePaneShareWithWindowsCharm(DownloadList list);
+        void SetSearhOptions(SearchMsgData searchMsgData);
+        void SetCurrentFolderStatus(bool fEnabled);
+        void SetAllSubfoldersStatus(bool fEnabled);
+        void OperationIndideFileForSearch(SearchInsideZipFileOperation operation, DownloadList list);
+        void SetZipPaneFocus(bool isFocus);
+        void SetFilePaneActive(bool isActive);
+        void OnPreviewToolButtonUpdate();
+        void SetZipPaneHighlight(bool isHighlight);
+    }
+}
