@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using CloudStoragePicker;
 using CloudStoragePicker.WPFUI;
-using CloudStoragePicker.V240.WPFUI.ViewModel.FilePane;
 using CloudStoragePicker.PickerEntry;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using CloudStorageInterop;
 using CloudStoragePicker;
 using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;

@@ -6,7 +6,6 @@ using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using System.Windows.Threading;
 using CloudStoragePicker.WPFUI;
-using CloudStorageInterop;
 using CloudStorageService;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
