@@ -5,21 +5,6 @@ using System.Threading.Tasks;
 
 namespace IMService.Utilities
 {
-    /// <summary>
-    /// Wraps an action so it runs on the synchronization context current at wrapping time (the
-    /// UI thread of a sign-in), or directly where there is none.
-    /// </summary>
-    static class SynchronizationContextDispatcher
-    {
-        public static Action<T> CreateAction<T>(Action<T> action)
-        {
-            var context = SynchronizationContext.Current;
-            if (context == null)
-                return action;
-            return arg => context.Post(state => action((T)state), arg);
-        }
-    }
-
     static class TaskExceptionHandler
     {
         /// <summary>

@@ -1,0 +1,36 @@
+using System;
+using System.Threading;
+
+namespace CloudStorageService
+{
+    /// <summary>
+    /// Wraps an action so it runs on the synchronization context current at wrapping time (the UI
+    /// thread that started a sign-in or a listing), or directly where there is none.
+    /// </summary>
+    public static class SynchronizationContextDispatcher
+    {
+        public static Action<T> CreateAction<T>(Action<T> action)
+        {
+            var context = SynchronizationContext.Current;
+            if (context == null)
+                return action;
+            return arg => context.Post(state => action(arg), null);
+        }
+
+        public static Action<T1, T2, T3> CreateAction<T1, T2, T3>(Action<T1, T2, T3> action)
+        {
+            var context = SynchronizationContext.Current;
+            if (context == null)
+                return action;
+            return (arg1, arg2, arg3) => context.Post(state => action(arg1, arg2, arg3), null);
+        }
+
+        public static Action<T1, T2, T3, T4> CreateAction<T1, T2, T3, T4>(Action<T1, T2, T3, T4> action)
+        {
+            var context = SynchronizationContext.Current;
+            if (context == null)
+                return action;
+            return (arg1, arg2, arg3, arg4) => context.Post(state => action(arg1, arg2, arg3, arg4), null);
+        }
+    }
+}
