@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 using System.Threading.Tasks;
-using CloudStorageService.Utils;
+using static CloudStorageService.Utils;
 using SecureStringOperations;
 using System.Threading;
 

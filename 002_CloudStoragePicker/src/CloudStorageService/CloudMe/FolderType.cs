@@ -1,6 +1,6 @@
 using System;
 using CloudStorageService.Error;
-using CloudStorageService.Utils;
+using static CloudStorageService.Utils;
 using CloudStorageService.Util;
 
 namespace CloudStorageService.CloudMe

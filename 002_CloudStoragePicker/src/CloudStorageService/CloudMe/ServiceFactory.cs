@@ -1,0 +1,10 @@
+namespace CloudStorageService.CloudMe
+{
+    public static class ServiceFactory
+    {
+        public static ICloudService Create(IAuthHandler authHandler)
+        {
+            return new CloudMeService(authHandler);
+        }
+    }
+}
