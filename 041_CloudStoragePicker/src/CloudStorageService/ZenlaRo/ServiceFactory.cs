@@ -1,0 +1,10 @@
+namespace CloudStorageService.ZenlaRo
+{
+    public static class ServiceFactory
+    {
+        public static ICloudService Create(IAuthHandler authHandler)
+        {
+            return new ZenlaRoService(authHandler);
+        }
+    }
+}
