@@ -5,8 +5,11 @@ using System;
 using System.Linq;
 using System.Net;
 using CloudStoragePicker;
+using CloudStoragePicker.CloudMe;
 using CloudStoragePicker.GoogleDrive;
+using CloudStoragePicker.MediaFire;
 using CloudStoragePicker.SFTP;
+using CloudStoragePicker.ZenlaRo;
 using Microsoft.Win32;
 
 namespace CloudPickerHostExample
@@ -15,6 +18,9 @@ namespace CloudPickerHostExample
     {
         public const int GoogleDriveId = 7;
         public const int SftpId = 12;
+        public const int CloudMeId = 2;
+        public const int MediaFireId = 23;
+        public const int ZenlaRoId = 41;
         public const int MaxIdLength = 64;
         public const ulong Caps = 0;
         public const string AuthRootKeyPath = @"Software\CloudPickerHostExample\Auth";
@@ -28,6 +34,9 @@ namespace CloudPickerHostExample
             authRootKey = authRootKey ?? Registry.CurrentUser.CreateSubKey(AuthRootKeyPath);
             PickerManager.Instance.AddPickerCreator(new GoogleDrivePickerCreator(authRootKey, GoogleDriveId, MaxIdLength, Caps));
             PickerManager.Instance.AddPickerCreator(new SFTPPickerCreator(authRootKey, SftpId, MaxIdLength, Caps));
+            PickerManager.Instance.AddPickerCreator(new CloudMePickerCreator(authRootKey, CloudMeId, MaxIdLength, Caps));
+            PickerManager.Instance.AddPickerCreator(new MediaFirePickerCreator(authRootKey, MediaFireId, MaxIdLength, Caps));
+            PickerManager.Instance.AddPickerCreator(new ZenlaRoPickerCreator(authRootKey, ZenlaRoId, MaxIdLength, Caps));
         }
 
         /// <summary>
@@ -38,6 +47,18 @@ namespace CloudPickerHostExample
         {
             return CloudStoragePicker.RALMETIA.GoogleDrive.PickerFactory.Create(accountKey, Registry.CurrentUser.CreateSubKey(GlobalKeyPath),
                 new HostCallback(), GoogleDriveId, "GOOGLEDRIVE", MaxIdLength, false, Caps);
+        }
+
+        public static CloudStoragePicker.RALMETIA.Picker CreateCloudMePicker(RegistryKey accountKey)
+        {
+            return CloudStoragePicker.RALMETIA.CloudMe.PickerFactory.Create(accountKey, Registry.CurrentUser.CreateSubKey(GlobalKeyPath),
+                new HostCallback(), CloudMeId, "CLOUDME", MaxIdLength, false, Caps);
+        }
+
+        public static CloudStoragePicker.RALMETIA.Picker CreateMediaFirePicker(RegistryKey accountKey)
+        {
+            return CloudStoragePicker.RALMETIA.MediaFire.PickerFactory.Create(accountKey, Registry.CurrentUser.CreateSubKey(GlobalKeyPath),
+                new HostCallback(), MediaFireId, "MEDIAFIRE", MaxIdLength, false, Caps);
         }
 
         class HostCallback : IPickerCallback

@@ -231,7 +231,7 @@ namespace CloudStoragePicker
         {
             return DialogAuthenticateSecure((data, cancellationToken) =>
                     loginAction(Array.ConvertAll(data, d => d == null ? null : d.ToString()), cancellationToken)
-                        .ContinueWith(task => MelveRix.ToMelveRix(task.Result), TaskContinuationOptions.OnlyOnRanToCompletion))
+                        .ContinueWith(task => MelveRix.ToMelveRix(task.GetAwaiter().GetResult())))
                 .ContinueWith(task => task.Result.ToString(), TaskContinuationOptions.OnlyOnRanToCompletion);
         }
 
