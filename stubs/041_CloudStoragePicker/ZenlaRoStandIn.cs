@@ -26,6 +26,8 @@ namespace StandIns.ZenlaRo
         public readonly List<JoinedService> Services = new List<JoinedService>();
         public readonly List<Dictionary<string, object>> TrackedShares = new List<Dictionary<string, object>>();
         public string LastAppVersion;
+        public TimeSpan TokenLifetime = TimeSpan.FromHours(1);
+        public int Logins;
 
         public class JoinedService
         {
@@ -34,7 +36,7 @@ namespace StandIns.ZenlaRo
             public long totalSpace, usedSpace;
         }
 
-        readonly HashSet<string> _tokens = new HashSet<string>();
+        readonly Dictionary<string, DateTime> _tokens = new Dictionary<string, DateTime>();
         readonly Dictionary<string, string> _links = new Dictionary<string, string>();
 
         public ZenlaRoStandIn()
@@ -106,13 +108,15 @@ namespace StandIns.ZenlaRo
                     || (authKey != AuthKey((string)login["src"], minute) && authKey != AuthKey((string)login["src"], minute.AddMinutes(-1))))
                     throw new Refusal(401, "wrong e-mail or password");
                 LastAppVersion = login["appVersion"] as string;
+                Logins++;
                 string token = Guid.NewGuid().ToString("N");
-                _tokens.Add(token);
-                SendJson(ctx, new { accessToken = token, expiresTimestamp = DateTime.UtcNow.AddHours(1).ToString("o") });
+                _tokens[token] = DateTime.UtcNow + TokenLifetime;
+                SendJson(ctx, new { accessToken = token, expiresTimestamp = _tokens[token].ToString("o") });
                 return;
             }
             string auth = ctx.Request.Headers["Authorization"] ?? string.Empty;
-            if (!auth.StartsWith("Bearer ") || !_tokens.Contains(auth.Substring(7)))
+            DateTime expires;
+            if (!auth.StartsWith("Bearer ") || !_tokens.TryGetValue(auth.Substring(7), out expires) || expires < DateTime.UtcNow)
                 throw new Refusal(401, "no valid access token");
             switch (method + " " + string.Join("/", call.Select((part, i) => i == 1 && call[0] == "folder" ? "{id}" : part)))
             {

@@ -215,6 +215,29 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void CloudMe_FullQuota_ReportsNoSpaceAndRefusesUpload_SameFolderNameRefused()
+        {
+            var service = CloudMe().Service;
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            string name = "full" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            TestHost.Wait(root.CreateFolder(name, CancellationToken.None));
+            Assert.IsType<CloudDuplicateFileNameException>(Fault(root.CreateFolder(name, CancellationToken.None)));
+
+            long limit = _f.CloudMe.QuotaLimit;
+            _f.CloudMe.QuotaLimit = _f.CloudMe.UsedBytes() - 1;
+            try
+            {
+                var quota = TestHost.Wait(service.GetQuota());
+                Assert.Equal(0, quota.available);
+                Assert.IsType<CloudNoEnoughSpaceException>(Fault(((ICloudFolderCreateFileUpload)root).CreateFileUpload("big.bin", new MemoryStream(new byte[8]), CancellationToken.None, null)));
+            }
+            finally
+            {
+                _f.CloudMe.QuotaLimit = limit;
+            }
+        }
+
+        [Fact]
         public void MediaFire_KeptCredentialsSignIn_RalmetiaFactory_WrongPasswordRefused_SignOut()
         {
             var picker = MediaFireAccount(_f.MediaFire.Password);
@@ -284,6 +307,25 @@ namespace CloudStoragePicker.Tests
             TestHost.Wait(again.Logout());
             Assert.False(again.IsAuthorized);
             Assert.IsType<CloudUnauthorizedAccessException>(Fault(again.Service.GetAccountInfo()));
+        }
+
+        [Fact]
+        public void ZenlaRo_RunOutAccessToken_RenewedFromKeptToken()
+        {
+            var again = PickerManager.Instance.GetPicker(Host.ZenlaRoId, ZenlaRo().PickerAuthId);
+            _f.ZenlaRo.TokenLifetime = TimeSpan.FromSeconds(2);
+            try
+            {
+                TestHost.Wait(again.Login());
+            }
+            finally
+            {
+                _f.ZenlaRo.TokenLifetime = TimeSpan.FromHours(1);
+            }
+            int logins = _f.ZenlaRo.Logins;
+            Thread.Sleep(2500);
+            Assert.Equal(_f.ZenlaRo.Email, TestHost.Wait(again.Service.GetAccountInfo()).email);
+            Assert.Equal(logins + 1, _f.ZenlaRo.Logins);
         }
 
         [Fact]
