@@ -15,10 +15,11 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
     {
         private ActionPaneEncryptSettingViewCommandModel _viewModelCommands;
         private readonly Action<bool, EventHandler, bool> _slideAnimation;
-        private readonly ToggleSlider _encryptButton;
+        // The page's switch, kept untyped so the view model loads where WPF is absent (tests).
+        private readonly object _encryptButton;
         private int _encryptionMethod;
 
-        public ActionPaneEncryptSettingViewModel(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, ToggleSlider encryptButton)
+        public ActionPaneEncryptSettingViewModel(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, object encryptButton)
             : base(owner, callback, adjustPaneCursor, isAnimation, null)
         {
             _slideAnimation = slideAnimation;
@@ -60,20 +61,19 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
             if (_callback != null)
                 _callback.OnActionEncryptionMethodChange(ActionPaneButtonID.EncryptionMethodSaveButton, _encryptionMethod);
             if (_encryptButton != null)
-                _encryptButton.IsChecked = true;
+                TurnOn(_encryptButton);
             BackToRoot();
+        }
+
+        private static void TurnOn(object toggle)
+        {
+            ((ToggleSlider)toggle).IsChecked = true;
         }
 
         private void BackToRoot()
         {
-            if (NavigationService != null)
-            {
-                _slideAnimation(IsAnimated, delegate (object sender, EventArgs e)
-                {
-                    if (NavigationService.CanGoBack)
-                        NavigationService.GoBack();
-                }, false);
-            }
+            if (HasNavigationService)
+                _slideAnimation(IsAnimated, GoBack, false);
         }
     }
 }

@@ -14,9 +14,10 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
     {
         private ActionPanePDFSettingViewCommandModel _viewModelCommands;
         private readonly Action<bool, EventHandler, bool> _slideAnimation;
-        private readonly ToggleSlider _pdfButton;
+        // The page's switch, kept untyped so the view model loads where WPF is absent (tests).
+        private readonly object _pdfButton;
 
-        public ActionPanePDFSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, ToggleSlider pdfButton)
+        public ActionPanePDFSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, object pdfButton)
             : base(owner, null, adjustPaneCursor, isAnimation, null)
         {
             _slideAnimation = slideAnimation;
@@ -43,20 +44,19 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
         public void ClickSaveButtonAction()
         {
             if (_pdfButton != null)
-                _pdfButton.IsChecked = true;
+                TurnOn(_pdfButton);
             BackToRoot();
+        }
+
+        private static void TurnOn(object toggle)
+        {
+            ((ToggleSlider)toggle).IsChecked = true;
         }
 
         private void BackToRoot()
         {
-            if (NavigationService != null)
-            {
-                _slideAnimation(IsAnimated, delegate (object sender, EventArgs e)
-                {
-                    if (NavigationService.CanGoBack)
-                        NavigationService.GoBack();
-                }, false);
-            }
+            if (HasNavigationService)
+                _slideAnimation(IsAnimated, GoBack, false);
         }
     }
 }

@@ -101,14 +101,8 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
 
         private void BackToRoot()
         {
-            if (NavigationService != null)
-            {
-                _slideAnimation(IsAnimated, delegate (object sender, EventArgs e)
-                {
-                    if (NavigationService.CanGoBack)
-                        NavigationService.GoBack();
-                }, false);
-            }
+            if (HasNavigationService)
+                _slideAnimation(IsAnimated, GoBack, false);
         }
 
         /// <summary>

@@ -18,6 +18,8 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
         protected readonly IWpfNotificationManager _ntfMgr;
         protected readonly Func<Func<Task>, RetryStrategy, Task> _executor = RetryExecutor.Invoke;
         private readonly bool _isAnimated;
+        // Kept untyped so the view model loads where the WPF framework assembly is absent (tests).
+        private object _navigationService;
 
         public ActionPaneViewModelBase(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, IWpfNotificationManager ntfMgr)
         {
@@ -28,7 +30,28 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
             _ntfMgr = ntfMgr;
         }
 
-        public NavigationService NavigationService { get; set; }
+        public NavigationService NavigationService
+        {
+            get { return (NavigationService)_navigationService; }
+            set { _navigationService = value; }
+        }
+
+        /// <summary>
+        /// Whether the page has loaded and handed its navigation service in.
+        /// </summary>
+        protected bool HasNavigationService
+        {
+            get { return _navigationService != null; }
+        }
+
+        /// <summary>
+        /// Goes back to the page the pane came from; the handler the slide-out animation ends with.
+        /// </summary>
+        protected void GoBack(object sender, EventArgs e)
+        {
+            if (NavigationService.CanGoBack)
+                NavigationService.GoBack();
+        }
 
         public bool IsAnimated
         {
