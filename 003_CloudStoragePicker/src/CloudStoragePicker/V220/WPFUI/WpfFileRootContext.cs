@@ -1,0 +1,63 @@
+using System;
+
+namespace CloudStoragePicker.V220.WPFUI
+{
+    /// <summary>
+    /// What the file pane's pages share: the host's window and callbacks, the pane's state
+    /// (expanded, orientation) and the list settings (sort, view, table columns).
+    /// </summary>
+    public class WpfFileRootContext
+    {
+        private bool _loadingProgress;
+
+        public WpfFileRootContext(IntPtr owner, IWpfCallback callback)
+        {
+            Owner = owner;
+            Callback = callback;
+            IsLandscape = true;
+            IsAscendingSort = true;
+            SortPropertyName = SortPropertyName.Name;
+            ViewPropertyName = ViewPropertyName.TallRows;
+            ColumnsPropertyName = TableViewColumnsPropertyName.Column_CheckBox | TableViewColumnsPropertyName.Column_Name
+                | TableViewColumnsPropertyName.Column_Type | TableViewColumnsPropertyName.Column_Modified | TableViewColumnsPropertyName.Column_Size;
+        }
+
+        public IntPtr Owner { get; private set; }
+
+        public IWpfCallback Callback { get; private set; }
+
+        /// <summary>
+        /// Whether the file pane is maximized over the host's window.
+        /// </summary>
+        public bool IsExpand { get; set; }
+
+        public bool IsLandscape { get; set; }
+
+        public SortPropertyName SortPropertyName { get; set; }
+
+        public bool IsAscendingSort { get; set; }
+
+        public ViewPropertyName ViewPropertyName { get; set; }
+
+        public TableViewColumnsPropertyName ColumnsPropertyName { get; set; }
+
+        /// <summary>
+        /// Whether the pane is still loading its places; OnLoadingComplete is raised when it ends.
+        /// </summary>
+        public bool LoadingProgress
+        {
+            get { return _loadingProgress; }
+            set
+            {
+                if (_loadingProgress == value)
+                    return;
+                _loadingProgress = value;
+                var handler = OnLoadingComplete;
+                if (!value && handler != null)
+                    handler();
+            }
+        }
+
+        public event Action OnLoadingComplete;
+    }
+}
