@@ -1,0 +1,61 @@
+using System;
+using Microsoft.Win32;
+using Xunit;
+
+namespace CloudStoragePicker.Tests
+{
+    /// <summary>
+    /// The settings the 2.15/2.20 panes keep in the registry (no WPF type): which places show on
+    /// the file pane, how many recent archives the root page lists, the IM services last shared to.
+    /// </summary>
+    public class PaneV215Tests : IDisposable
+    {
+        readonly string _oldGlobalKey = HostApp.GlobalKey;
+        readonly string _testKey = @"Software\CloudStoragePickerTests\" + Guid.NewGuid().ToString("N");
+
+        public PaneV215Tests()
+        {
+            HostApp.GlobalKey = _testKey;
+        }
+
+        public void Dispose()
+        {
+            HostApp.GlobalKey = _oldGlobalKey;
+            Registry.CurrentUser.DeleteSubKeyTree(_testKey, false);
+        }
+
+        [Fact]
+        public void AccountShowsOnFilePaneUntilHidden()
+        {
+            using (var account = Registry.CurrentUser.CreateSubKey(_testKey + @"\Accounts\1"))
+            {
+                Assert.True(PickerRegeditOperation.GetShowOnFilePane(account));
+                PickerRegeditOperation.SetShowOnFilePane(false, account);
+                Assert.False(PickerRegeditOperation.GetShowOnFilePane(account));
+            }
+        }
+
+        [Fact]
+        public void MaxRecentArchivesKeepDefaultsUntilSet()
+        {
+            int landscape = 8, portrait = 4;
+            PickerRegeditOperation.GetWPFMaxMRU(ref landscape, ref portrait, HostApp.GlobalKey);
+            Assert.Equal(8, landscape);
+            Assert.Equal(4, portrait);
+
+            using (var key = Registry.CurrentUser.CreateSubKey(_testKey + @"\WPF"))
+                key.SetValue("WPFMaxMRULandscape", 12, RegistryValueKind.DWord);
+            PickerRegeditOperation.GetWPFMaxMRU(ref landscape, ref portrait, HostApp.GlobalKey);
+            Assert.Equal(12, landscape);
+            Assert.Equal(4, portrait);
+        }
+
+        [Fact]
+        public void DefaultShareServicesRoundTrip()
+        {
+            Assert.Equal(string.Empty, PickerRegeditOperation.GetWpfDefaultShareService("DefaultIMShareService"));
+            PickerRegeditOperation.SetWpfDefaultShareService("DefaultIMShareService", "Chat|Mail");
+            Assert.Equal(new[] { "Chat", "Mail" }, PickerRegeditOperation.GetWpfDefaultShareService("DefaultIMShareService").Split('|'));
+        }
+    }
+}
