@@ -1,0 +1,16 @@
+using System;
+using System.Windows;
+
+namespace CloudStoragePicker.V215.WPFUI.Controls
+{
+    /// <summary>
+    /// Centres a window over the owner's top-level window (the one copy is the pane UI's V260).
+    /// </summary>
+    public static class SetWindowStartupCenterExtension
+    {
+        public static void SetWindowStartupCenter(this Window window, IntPtr owner)
+        {
+            CloudStoragePickerPaneUI.V260.WPFUI.Controls.SetWindowStartupCenterExtension.SetWindowStartupCenter(window, owner);
+        }
+    }
+}
