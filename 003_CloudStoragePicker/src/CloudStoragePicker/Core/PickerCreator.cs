@@ -10,7 +10,7 @@ namespace CloudStoragePicker
     /// provider's key under the host's authorization root (authRootKey\NAME\n); the picker keeps
     /// the account's tokens and nickname there.
     /// </summary>
-    public abstract class PickerCreator
+    public abstract partial class PickerCreator
     {
         protected readonly RegistryKey _authRootKey;
         protected readonly int _id;
