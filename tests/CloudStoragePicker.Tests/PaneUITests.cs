@@ -4,6 +4,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using CloudStoragePickerPaneUI.V250.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane;
+using V260 = CloudStoragePickerPaneUI.V260.WPFUI;
 using Xunit;
 
 namespace CloudStoragePicker.Tests
@@ -72,6 +73,28 @@ namespace CloudStoragePicker.Tests
             Assert.True(commands.ClickUnzipToDropdownButtonCommand.CanExecute(null));
             viewModel.CanExecuteClickUnzipToDropdownAction = false;
             Assert.False(commands.ClickUnzipToDropdownButtonCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void V260ActionPane_NewAndOpenButtonsHandTheirJobToTheHost()
+        {
+            var host = new RecordingHost<V260.IWpfCallback>();
+            var commands = new V260.ViewModel.ActionPane.ActionPaneRootViewModel(IntPtr.Zero, host.Callback, null, false, null).ViewModelCommands;
+
+            commands.ClickNewZipXButtonCommand.Execute(null);
+            commands.ClickOpenBackupButtonCommand.Execute(null);
+
+            Assert.Equal(V260.ActionPaneButtonID.NewZipXButton, host.Calls[0].Value[0]);
+            Assert.Equal(V260.ActionPaneButtonID.OpenBackupButton, host.Calls[1].Value[0]);
+        }
+
+        [Fact]
+        public void PaneTexts_AndIcons_ComeFromTheEmbeddedResources()
+        {
+            Assert.Equal("Shared files", CloudStoragePickerPaneUI.Properties.Resources.ROOT_NODE_SHAREDFILES);
+            // The tool tips are formats the panes fill with name, type, size, date and path.
+            string.Format(CloudStoragePickerPaneUI.Properties.Resources.TOOLTIP_INFORMATION, "a.zip", "Zip", "1 KB", "today", "C:\\a.zip");
+            Assert.Equal(16, CloudStoragePickerPaneUI.Properties.Resources.SharedFiles.Width);
         }
     }
 }
