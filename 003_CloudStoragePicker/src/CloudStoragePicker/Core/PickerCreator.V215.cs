@@ -5,6 +5,14 @@ namespace CloudStoragePicker
     public abstract partial class PickerCreator
     {
         /// <summary>
+        /// Whether the provider keeps more than one account (each account has its own key).
+        /// </summary>
+        public virtual bool SupportMultiAccount
+        {
+            get { return true; }
+        }
+
+        /// <summary>
         /// The kind of storage the provider's pickers show (its first account's; a cloud when it
         /// has none yet).
         /// </summary>
