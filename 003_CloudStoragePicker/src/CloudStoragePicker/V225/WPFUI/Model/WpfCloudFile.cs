@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
-using CloudStoragePicker.Utility;
 using CloudStorageService;
 
 namespace CloudStoragePicker.V225.WPFUI.Model

@@ -3,7 +3,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-using CloudStoragePicker.V211.Cloud;
 
 
 namespace CloudStoragePicker.V225.WPFUI.Model

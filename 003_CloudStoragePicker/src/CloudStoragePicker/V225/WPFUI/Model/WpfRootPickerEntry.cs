@@ -10,7 +10,6 @@ using System.Windows.Interop;
 using System.Windows;
 using CloudStoragePicker.PickerEntry;
 using CloudStorageService;
-using CloudStoragePicker.V225.UILibrary;
 
 namespace CloudStoragePicker.V225.WPFUI.Model
 {
