@@ -23,3 +23,13 @@ namespace CloudStoragePicker.V225.WPFUI
         VirtualSharedFolder = 2
     }
 }
+
+namespace CloudStoragePicker.V225.WPFUI.ViewModel
+{
+    internal enum FolderListActionEnum
+    { 
+        GotoFolder,
+        Refresh,
+        BacktoHistory
+    }
+}
