@@ -257,9 +257,9 @@ namespace CloudStoragePicker.V230.WPFUI
 
         public WpfRootPickerEntry GetFrequentFoldersEntry()
         {
-            // First throws InvalidOperationException when the frequent-folders root was not added
-            // at the last build.
-            return GetRootPickerFolders(false).First(folder => folder.PickerEntry is VirtualFrequentPickerFolder);
+            // Null when the frequent-folders root was not added at the last build; the callers then
+            // fall back to the root page.
+            return GetRootPickerFolders(false).FirstOrDefault(folder => folder.PickerEntry is VirtualFrequentPickerFolder);
         }
 
         private List<FrequentFolder> GetFrequentFolderFromQuavoTor()
@@ -316,9 +316,9 @@ namespace CloudStoragePicker.V230.WPFUI
 
         public WpfRootPickerEntry GetSharedFilesEntry()
         {
-            // First throws InvalidOperationException when the shared-files root was not added at
-            // the last build.
-            return GetRootPickerFolders(false).First(folder => folder.PickerEntry is VirtualSharedFilesFolder);
+            // Null when the shared-files root was not added at the last build; the callers then fall
+            // back to the root page.
+            return GetRootPickerFolders(false).FirstOrDefault(folder => folder.PickerEntry is VirtualSharedFilesFolder);
         }
 
         private bool ShowSharedFilesDlg(VirtualSharedFilesFolder sharedFilesFolder)
