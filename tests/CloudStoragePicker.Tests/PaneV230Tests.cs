@@ -95,5 +95,20 @@ namespace CloudStoragePicker.Tests
             Assert.Throws<AggregateException>(() => cancelled.Wait(5000));
             Assert.Equal(1, cancelledRuns);
         }
+
+        [Fact]
+        public void ShareSteps_ContinueOnlyAfterTheStepBeforeSucceeded()
+        {
+            var shared = new TaskCompletionSource<VoidTaskResult>();
+            var ran = new List<bool>();
+            Task<bool>.Factory.FaultedTask(new System.IO.IOException("prepare failed")).ContinueWithTCSInContext(shared, ok => ran.Add(ok));
+            Assert.Throws<AggregateException>(() => shared.Task.Wait(5000));
+            Assert.IsType<System.IO.IOException>(shared.Task.Exception.GetBaseException());
+
+            var done = new TaskCompletionSource<VoidTaskResult>();
+            Task.FromResult(true).ContinueWithTCSInContext(done, ok => { ran.Add(ok); done.TrySetResult(); });
+            Assert.True(done.Task.Wait(5000));
+            Assert.Equal(new[] { true }, ran);
+        }
     }
 }
