@@ -18,4 +18,4 @@ fi
 export MONO_IOMAP=all
 dotnet build ClientApps.sln -nologo -v q
 # A server number of its own, so that other xvfb-run users on the machine do not race for the same display.
-xvfb-run -a -n $((200 + $$ % 700)) -s "-screen 0 1280x1024x24 -maxclients 512" dotnet test ClientApps.sln --no-build -nologo
+xvfb-run -a -n $((200 + $$ % 700)) -s "-screen 0 1280x1024x24 -maxclients 512 -ac" dotnet test ClientApps.sln --no-build -nologo
