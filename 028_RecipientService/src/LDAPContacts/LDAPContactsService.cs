@@ -34,8 +34,7 @@ namespace RecipientService.LDAPContacts
                 string refreshToken = _authHandler.RefreshToken;
                 if (refreshToken != null)
                 {
-                    // Split on ':' means a field containing a colon shifts every later index.
-                    string[] loginData = refreshToken.Split(new[] { ':' });
+                    string[] loginData = SplitToken(refreshToken);
                     ConnectLDAP(loginData).ContinueWithTCSTask(tcs, connectTask =>
                     {
                         switch (connectTask.Status)
@@ -241,7 +240,7 @@ namespace RecipientService.LDAPContacts
 
             return Task.Factory.StartNewTCS(tcs =>
             {
-                string[] loginData = refreshToken.Split(new[] { ':' });
+                string[] loginData = SplitToken(refreshToken);
                 ConnectLDAP(loginData).ContinueWithTCS(tcs, connection =>
                 {
                     _connection = connection;
@@ -249,6 +248,16 @@ namespace RecipientService.LDAPContacts
                     CompleteLogin(tcs, refreshToken);
                 });
             });
+        }
+
+        /// <summary>
+        /// Splits the stored "server:domain:user:password"; a server given with its port
+        /// ("host:389") keeps its colon.
+        /// </summary>
+        static string[] SplitToken(string token)
+        {
+            string[] parts = token.Split(':');
+            return parts.Length <= 4 ? parts : new[] { string.Join(":", parts, 0, parts.Length - 3), parts[parts.Length - 3], parts[parts.Length - 2], parts[parts.Length - 1] };
         }
 
         /// <summary>
