@@ -78,7 +78,7 @@ namespace RecipientClient
         {
             try
             {
-                service.Login().Wait();
+                service.Login().WaitWithMsgPump();
                 return true;
             }
             catch (AggregateException exception)
@@ -106,7 +106,7 @@ namespace RecipientClient
         public AccountInfo GetAccountInfo(string profile)
         {
             var service = CreateService(new AuthHandler(this, _owner, OpenProfile(profile)));
-            service.Login().Wait();
+            service.Login().WaitWithMsgPump();
             return service.GetAccountInfo().Result;
         }
 

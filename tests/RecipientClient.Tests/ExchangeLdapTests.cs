@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using ContactsStandIn;
+using Microsoft.Win32;
+using Xunit;
+
+namespace RecipientClient.Tests
+{
+    public class ExchangeLdapTests : IDisposable
+    {
+        readonly string _keyPath = @"Software\RecipientClientTests\" + Guid.NewGuid().ToString("N");
+        readonly EwsServer _ews = new EwsServer();
+
+        public ExchangeLdapTests()
+        {
+            Environment.SetEnvironmentVariable("RECIPIENTS_EXCHANGE_AUTODISCOVER_URL", _ews.BaseUrl);
+        }
+
+        public void Dispose()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(_keyPath, false);
+            _ews.Dispose();
+        }
+
+        RegistryKey Key(string name) => Registry.CurrentUser.CreateSubKey(_keyPath + @"\" + name);
+
+        [Fact]
+        public void Exchange_SignsInListsContactsOfEveryFolderAndGroupAndSignsOut()
+        {
+            _ews.Folders[0].Contacts.Add(new EwsContact { Id = "c1", GivenName = "Ann", Surname = "Lee", CompanyName = "Acme", Emails = new[] { "ann@acme.com" } });
+            _ews.Folders[0].Groups.Add(new EwsGroup { Id = "g1", DisplayName = "Team", MemberIds = new[] { "c2" } });
+            _ews.Folders.Add(new EwsFolder { Id = "f1", DisplayName = "Partners", ParentId = "contacts" });
+            _ews.Folders.Add(new EwsFolder { Id = "f2", DisplayName = "Globex", ParentId = "f1" });
+            _ews.Folders[2].Contacts.Add(new EwsContact { Id = "c2", GivenName = "Bob", Surname = "Stone", Emails = new[] { "bob@globex.com", "bob@globex.com" } });
+            var client = ExchangeContacts.ClientFactory.Create(Key("Exchange"), Key("Global"), 5, "Exchange");
+
+            string profile = null;
+            var dialog = AnswerSignIn(_ews.Mailbox, _ews.Password, "");
+            Assert.True(OnUiThread(() => client.Login(IntPtr.Zero, ref profile)));
+            Assert.Null(dialog.Result);
+            Assert.Equal(_ews.Mailbox, profile);
+
+            var entries = client.GetRecipientList(profile);
+            Assert.Equal(new[] { "ann@acme.com", "bob@globex.com", "bob@globex.com" }, entries.Select(e => e.EmailItem.email));
+            Assert.Equal("Lee, Ann", entries[0].DisplayName);
+
+            client.Logout(profile);
+            Assert.Empty(client.Profiles);
+        }
+
+        [Fact]
+        public void Exchange_WrongPasswordIsToldInTheDialogAndNothingIsStored()
+        {
+            var client = ExchangeContacts.ClientFactory.Create(Key("Exchange"), Key("Global"), 5, "Exchange");
+            string profile = null;
+            var dialog = AnswerSignIn(_ews.Mailbox, "wrong", "");
+            Assert.False(OnUiThread(() => client.Login(IntPtr.Zero, ref profile)));
+            Assert.Equal("The user name or password is incorrect.", dialog.Result);
+            Assert.Null(profile);
+            Assert.Empty(client.Profiles);
+        }
+
+        [Fact]
+        public void Ldap_SignsInAtServerWithPortAndListsContactsWithTheStoredSignIn()
+        {
+            using (var slapd = new Slapd())
+            {
+                var client = LDAPContacts.ClientFactory.Create(Key("LDAP"), Key("Global"), 6, "LDAP");
+                string profile = null;
+                var dialog = AnswerSignIn(slapd.Server, "example.test", "jdoe", "secret");
+                Assert.True(OnUiThread(() => client.Login(IntPtr.Zero, ref profile)));
+                Assert.Null(dialog.Result);
+                Assert.Equal("jdoe@example.test", profile);
+
+                var entries = client.GetRecipientList(profile);
+                Assert.Equal(new[] { "ann@acme.test", "bob@globex.test", "bob.stone@globex.test" }, entries.Select(e => e.EmailItem.email));
+                Assert.Contains(entries, e => e.DisplayName == "Lee, Ann");
+            }
+        }
+
+        /// <summary>
+        /// The host's UI thread: sign-ins run on this one thread, as in the program (Mono's
+        /// WinForms hands posted work to the first thread that made a window).
+        /// </summary>
+        static readonly BlockingCollection<Action> UiThread = StartUiThread();
+
+        static BlockingCollection<Action> StartUiThread()
+        {
+            var work = new BlockingCollection<Action>();
+            var thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return work;
+        }
+
+        static T OnUiThread<T>(Func<T> call)
+        {
+            var result = new TaskCompletionSource<T>();
+            UiThread.Add(() =>
+            {
+                try { result.SetResult(call()); }
+                catch (Exception exception) { result.SetException(exception); }
+            });
+            return result.Task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Answers the next sign-in dialog as its user would: types the values and presses OK; when
+        /// the dialog tells an error instead of closing, the user reads it (returned) and cancels.
+        /// </summary>
+        static Task<string> AnswerSignIn(params string[] values)
+        {
+            return Task.Run(() =>
+            {
+                DialogLoginForm form = null;
+                for (int i = 0; i < 600 && form == null; i++)
+                {
+                    Thread.Sleep(50);
+                    form = Application.OpenForms.OfType<DialogLoginForm>().FirstOrDefault(f => f.IsHandleCreated && f.Visible);
+                }
+                Label error = null;
+                form.Invoke((Action)(() =>
+                {
+                    var boxes = form.Controls.OfType<TextBox>().ToArray();
+                    for (int i = 0; i < values.Length; i++)
+                        boxes[i].Text = values[i];
+                    error = form.Controls.OfType<Label>().Single(label => label.ForeColor == Color.Red);
+                    ((Button)form.AcceptButton).PerformClick();
+                }));
+                for (int i = 0; i < 600; i++)
+                {
+                    Thread.Sleep(50);
+                    string text = null;
+                    try
+                    {
+                        form.Invoke((Action)(() => text = form.Enabled ? error.Text : null));
+                    }
+                    catch (Exception)
+                    {
+                        return null;    // closed: signed in
+                    }
+                    if (!string.IsNullOrEmpty(text))
+                    {
+                        form.Invoke((Action)(() => ((Button)form.CancelButton).PerformClick()));
+                        return text;
+                    }
+                }
+                return "the dialog neither closed nor told an error";
+            });
+        }
+
+        /// <summary>
+        /// An OpenLDAP server on a loopback port over a directory of its own: an account (jdoe,
+        /// password secret) and contacts, with the directory attributes the source searches by.
+        /// </summary>
+        sealed class Slapd : IDisposable
+        {
+            readonly string _dir = Path.Combine(Path.GetTempPath(), "slapd-" + Guid.NewGuid().ToString("N"));
+            readonly Process _process;
+
+            public Slapd()
+            {
+                Directory.CreateDirectory(Path.Combine(_dir, "db"));
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                Server = "127.0.0.1:" + port;
+                File.WriteAllText(Path.Combine(_dir, "test.schema"), string.Join("\n",
+                    "attributetype ( 1.3.6.1.4.1.4203.666.11.99.1 NAME 'sAMAccountName' EQUALITY caseIgnoreMatch SYNTAX 1.3.6.1.4.1.1466.115.121.1.15 SINGLE-VALUE )",
+                    "attributetype ( 1.3.6.1.4.1.4203.666.11.99.2 NAME 'objectCategory' EQUALITY caseIgnoreMatch SYNTAX 1.3.6.1.4.1.1466.115.121.1.15 )",
+                    "attributetype ( 1.3.6.1.4.1.4203.666.11.99.3 NAME 'company' EQUALITY caseIgnoreMatch SYNTAX 1.3.6.1.4.1.1466.115.121.1.15 )",
+                    "objectclass ( 1.3.6.1.4.1.4203.666.11.99.4 NAME 'user' SUP inetOrgPerson STRUCTURAL MAY ( sAMAccountName $ objectCategory ) )",
+                    "objectclass ( 1.3.6.1.4.1.4203.666.11.99.5 NAME 'contact' SUP inetOrgPerson STRUCTURAL MAY ( objectCategory $ company ) )", ""));
+                File.WriteAllText(Path.Combine(_dir, "slapd.conf"), string.Join("\n",
+                    "include /etc/ldap/schema/core.schema", "include /etc/ldap/schema/cosine.schema", "include /etc/ldap/schema/inetorgperson.schema",
+                    "include " + Path.Combine(_dir, "test.schema"), "pidfile " + Path.Combine(_dir, "slapd.pid"),
+                    "modulepath /usr/lib/ldap", "moduleload back_mdb", "database mdb", "suffix \"dc=example,dc=test\"",
+                    "directory " + Path.Combine(_dir, "db"), "access to attrs=userPassword by anonymous auth by * none", "access to * by * read", ""));
+                File.WriteAllText(Path.Combine(_dir, "data.ldif"), string.Join("\n",
+                    "dn: dc=example,dc=test", "objectClass: dcObject", "objectClass: organization", "o: Example", "dc: example", "",
+                    "dn: cn=John Doe,dc=example,dc=test", "objectClass: user", "cn: John Doe", "sn: Doe", "givenName: John", "displayName: John Doe",
+                    "mail: jdoe@example.test", "sAMAccountName: jdoe", "objectCategory: person", "userPassword: secret", "",
+                    "dn: cn=Ann Lee,dc=example,dc=test", "objectClass: contact", "cn: Ann Lee", "sn: Lee", "givenName: Ann", "mail: ann@acme.test",
+                    "company: Acme", "objectCategory: contact", "",
+                    "dn: cn=Bob Stone,dc=example,dc=test", "objectClass: contact", "cn: Bob Stone", "sn: Stone", "mail: bob@globex.test",
+                    "mail: bob.stone@globex.test", "objectCategory: contact", ""));
+                Run("/usr/sbin/slapadd", "-f slapd.conf -l data.ldif").WaitForExit();
+                _process = Run("/usr/sbin/slapd", "-f slapd.conf -h ldap://" + Server + "/ -d 0");
+                for (int i = 0; i < 100; i++)
+                {
+                    try
+                    {
+                        using (new TcpClient("127.0.0.1", port))
+                            return;
+                    }
+                    catch (SocketException)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+            }
+
+            public string Server { get; private set; }
+
+            Process Run(string program, string arguments)
+            {
+                return Process.Start(new ProcessStartInfo(program, arguments) { WorkingDirectory = _dir, UseShellExecute = false, RedirectStandardError = true });
+            }
+
+            public void Dispose()
+            {
+                _process.Kill();
+                _process.WaitForExit();
+                Directory.Delete(_dir, true);
+            }
+        }
+    }
+}
