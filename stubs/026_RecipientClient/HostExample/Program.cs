@@ -1,7 +1,7 @@
 // Does the native host's part for the contact sources: creates a source through its public
 // ClientFactory.Create with the host's registry keys, signs in a profile (system browser and
 // loopback callback) and prints the profile's recipients.
-// Usage: mono RecipientHostExample.exe google|outlook|outlookpo [profile]
+// Usage: mono RecipientHostExample.exe google|outlook|outlookpo|exchange|ldap [profile]
 using System;
 using Microsoft.Win32;
 
@@ -19,6 +19,8 @@ namespace RecipientHostExample
             RecipientClient.Client client =
                 source == "outlook" ? RecipientClient.OutlookContacts.ClientFactory.Create(regKey, globalKey, 2, source)
                 : source == "outlookpo" ? RecipientClient.OutlookPOContacts.ClientFactory.Create(regKey, globalKey, 4, source)
+                : source == "exchange" ? RecipientClient.ExchangeContacts.ClientFactory.Create(regKey, globalKey, 5, source)
+                : source == "ldap" ? RecipientClient.LDAPContacts.ClientFactory.Create(regKey, globalKey, 6, source)
                 : RecipientClient.GoogleContacts.ClientFactory.Create(regKey, globalKey, 1, source);
             if (profile == null && !client.Login(IntPtr.Zero, ref profile))
                 return 1;
