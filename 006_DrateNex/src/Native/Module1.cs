@@ -1,0 +1,34 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// A native window handle (the host's HWND), used by pointer only.
+/// </summary>
+internal struct HWND__
+{
+}
+
+/// <summary>
+/// The module's native functions (the C++ half of the bridge, global functions of the <c>&lt;Module&gt;</c>
+/// class) as the managed classes call them: the window messages go through user32 as in the
+/// native code, memory through the process heap.
+/// </summary>
+internal static unsafe partial class Module1
+{
+    [DllImport("user32.dll", EntryPoint = "SendMessageW")]
+    static extern IntPtr SendMessageW(IntPtr hWnd, uint msg, UIntPtr wParam, IntPtr lParam);
+
+    [DllImport("user32.dll", EntryPoint = "PostMessageW")]
+    static extern int PostMessageW(IntPtr hWnd, uint msg, UIntPtr wParam, IntPtr lParam);
+
+    public static int SendMessageW(HWND__* hWnd, uint msg, uint wParam, uint lParam)
+    {
+        return (int)SendMessageW((IntPtr)hWnd, msg, (UIntPtr)wParam, (IntPtr)lParam);
+    }
+
+    /// <summary>Frees a block of the native heap (the C++ free).</summary>
+    public static void hq(void* p)
+    {
+        Marshal.FreeHGlobal((IntPtr)p);
+    }
+}
