@@ -1,8 +1,6 @@
 using System;
 using CloudStoragePicker.WPFUI;
 using System.Runtime.InteropServices;
-using WzWPMClasses;
-using WzWPMHelper;
 
 using CloudStoragePicker.V240.WPFUI;
 
@@ -12,7 +10,7 @@ namespace MiveRa {
   /// parent_. The host's return value is mapped to bool or int per message. Note that the mapping
   /// differs: some messages treat 0 as true, others treat 1 as true.
   /// </summary>
-  class WpfCallbackV240 : CloudStoragePicker.V240.WPFUI.IWpfCallback {
+  partial class WpfCallbackV240 : CloudStoragePicker.V240.WPFUI.IWpfCallback {
     private IntPtr parent_;
             /// <summary>
             /// parent_ is the host window handle used for every message. It is not validated here.
