@@ -1,12 +1,63 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization.Json;
 using System.Text;
+using CloudStoragePicker.V220.WPFUI;
+using CloudStoragePicker.V220.WPFUI.ViewModel;
 using Microsoft.Win32;
 using Xunit;
 
 namespace CloudStoragePicker.Tests
 {
+    /// <summary>
+    /// The 2.20 action pane's root page: its buttons, bound to its command model, reach the host.
+    /// </summary>
+    public class PaneV220ActionPaneTests
+    {
+        /// <summary>
+        /// The host's callback, recording each call (name and arguments).
+        /// </summary>
+        class RecordingHost : RealProxy
+        {
+            public readonly List<KeyValuePair<string, object[]>> Calls = new List<KeyValuePair<string, object[]>>();
+
+            public RecordingHost() : base(typeof(IWpfCallback)) { }
+
+            public IWpfCallback Callback { get { return (IWpfCallback)GetTransparentProxy(); } }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                Calls.Add(new KeyValuePair<string, object[]>(call.MethodName, call.Args));
+                return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void ButtonsAndOptionItemsHandTheirJobToTheHost()
+        {
+            var host = new RecordingHost();
+            var commands = new ActionPaneRootViewModel(IntPtr.Zero, host.Callback, null, false, null).ViewModelCommands;
+
+            commands.ClickUnzipToButtonCommand.Execute(null);
+            commands.ClickEncryptMenuItemCommand.Execute(null);
+            commands.ClickRemoveMenuItemCommand.Execute(null);
+            commands.ClickGoForwardCommand.Execute(null);
+            commands.ClickMaxmizePreiviewButtonCommand.Execute("expand");
+
+            Assert.Equal(new[] { "OnActionButtonClick", "OnActionButtonClick", "OnActionButtonClick", "OnActionPanePreviewSelectChange", "OnActionPreviewButton" },
+                host.Calls.ConvertAll(c => c.Key));
+            Assert.Equal(ActionPaneButtonID.UnzipButton, host.Calls[0].Value[0]);
+            Assert.Equal(ActionPaneButtonID.EncryptButton, host.Calls[1].Value[0]);
+            Assert.Equal(ActionPaneButtonID.RemovePeronalDataButton, host.Calls[2].Value[0]);
+            Assert.Equal(true, host.Calls[3].Value[0]);
+            Assert.Equal(true, host.Calls[4].Value[0]);
+        }
+    }
+
     /// <summary>
     /// The file pane's pinned tabs (2.15/2.20 FilePaneTabControlViewModel.SaveTabDatas): they are
     /// kept in the host's key and read back whole.

@@ -45,10 +45,17 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
             get { return _isAnimation; }
         }
 
+        // Kept as object, so the class loads where no WPF is (only the accessors name the type).
+        private object _navigationService;
+
         /// <summary>
         /// The page's navigation; the page hands it over once it is hosted.
         /// </summary>
-        public NavigationService NavigationService { get; set; }
+        public NavigationService NavigationService
+        {
+            get { return (NavigationService)_navigationService; }
+            set { _navigationService = value; }
+        }
 
         /// <summary>
         /// Whether the page keeps the host locked (a share in progress); no lock by default.
