@@ -1,0 +1,47 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using CloudStoragePicker.V220.WPFUI.Controls;
+
+namespace CloudStoragePicker.V220.WPFUI.ViewModel
+{
+    /// <summary>
+    /// The action pane's watermark settings page: the font of the watermark's text, picked in the
+    /// font dialog.
+    /// </summary>
+    [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
+    public class ActionPaneWatermarkSettingViewModel : ActionPaneSettingViewModelBase
+    {
+        private Font _font = SystemFonts.DefaultFont;
+
+        public ActionPaneWatermarkSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, ToggleSlider toggleButton)
+            : base(owner, null, adjustPaneCursor, isAnimation, slideAnimation, toggleButton)
+        {
+        }
+
+        public Font Font
+        {
+            get { return _font; }
+            private set
+            {
+                _font = value;
+                Notify("Font");
+            }
+        }
+
+        public void ClickFontButtonAction()
+        {
+            using (var dialog = new FontDialog { Font = _font })
+            {
+                if (dialog.ShowDialog(new OwnerWindow(_owner)) == DialogResult.OK)
+                    Font = dialog.Font;
+            }
+        }
+
+        private sealed class OwnerWindow : IWin32Window
+        {
+            public OwnerWindow(IntPtr handle) { Handle = handle; }
+            public IntPtr Handle { get; private set; }
+        }
+    }
+}
