@@ -11,7 +11,6 @@ using LPARAM = System.IntPtr;
 using WXFDownloadList = System.IntPtr;
 using DownloadListBytes = System.IntPtr;
 using System.Runtime.InteropServices;
-using IWpfPalette = CloudStoragePicker.V215.WPFUI.IWpfPalette;
 
 #region "MiveRa Method Extern"
 
@@ -118,7 +117,7 @@ internal enum PickerCommandID : uint
 /// Turns picker UI events into WM_COMMAND messages to the host window parent_. Flags travel as 0 or
 /// 1, and packed pairs put the secondary value in the high word.
 /// </summary>
-internal class WpfCallbackV215 : IWpfCallback
+internal partial class WpfCallbackV215 : IWpfCallback
 {
     /// <summary>
     /// Native handle of the host window that receives every message. It is stored as given and

@@ -12,7 +12,6 @@ using LPARAM = System.IntPtr;
 using WXFDownloadList = System.IntPtr;
 using DownloadListBytes = System.IntPtr;
 using System.Runtime.InteropServices;
-using IWpfPalette = CloudStoragePicker.V220.WPFUI.IWpfPalette;
 
 
 #region "IWpfCallbackV220 Implementation"
@@ -20,7 +19,7 @@ using IWpfPalette = CloudStoragePicker.V220.WPFUI.IWpfPalette;
 /// Same host message protocol as WpfCallbackV215. The difference is that download-list pointers
 /// handed to the host point 4 bytes into the native object.
 /// </summary>
-internal class WpfCallbackV220 : IWpfCallback
+internal partial class WpfCallbackV220 : IWpfCallback
 {
     private HWND parent_;
 

@@ -8,7 +8,7 @@ using Microsoft.VisualC;
 /// command ID in the low word of wParam. Calls that use SendMessageW block until the window has
 /// handled them.
 /// </summary>
-internal class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallback
+internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallback
 {
     private const uint WM_COMMAND = 0x0111;
 
@@ -93,7 +93,7 @@ internal class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallback
     {
         // Twelve bytes are allocated; the code then reads a handle at offset 8 and hands out the
         // address at offset 4, so the layout from Construct must match this 12-byte shape.
-        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)EldaRex.@new(12u);
+        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new(12u);
         data = data != null ? EldaRex.CloudDownloadList.Construct(data) : null;
 
         // The host receives the address 4 bytes into the block rather than its start. For example,
@@ -386,7 +386,7 @@ internal class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallback
     {
         // This builds the same host-owned wrapper as OnFilePaneAddButton. The structure is never
         // freed here, so ownership passes to the window.
-        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)EldaRex.@new(12u);
+        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new(12u);
         data = data != null ? EldaRex.CloudDownloadList.Construct(data) : null;
 
         EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + 4) : null;
@@ -430,7 +430,7 @@ internal class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallback
     }
     public unsafe virtual bool IsDeletionScheduleEntry(DownloadList list)
     {
-        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)EldaRex.@new(12u);
+        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new(12u);
         data = data != null ? EldaRex.CloudDownloadList.Construct(data) : null;
 
         EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + 4) : null;
@@ -444,7 +444,7 @@ internal class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallback
     }
     public unsafe virtual bool RemoveDeletionScheduleEntry(DownloadList list)
     {
-        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)EldaRex.@new(12u);
+        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new(12u);
         data = data != null ? EldaRex.CloudDownloadList.Construct(data) : null;
 
         EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + 4) : null;
@@ -457,7 +457,7 @@ internal class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallback
     }
     public unsafe virtual bool UpdateDeletionScheduleEntry(DownloadList list)
     {
-        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)EldaRex.@new(12u);
+        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new(12u);
         data = data != null ? EldaRex.CloudDownloadList.Construct(data) : null;
 
         EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + 4) : null;

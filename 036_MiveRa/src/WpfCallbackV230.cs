@@ -10,7 +10,7 @@ using lparam = System.Int32;
 // This is a private interop class used to contain methods that are provided by the main
 // window to the Windows Picker.  These functions are wrapped by the C++ IWpfCallback interface.
 // We should never provide dependency on Windows Forms library, or similar.
-class WpfCallbackV230 : IWpfCallback
+partial class WpfCallbackV230 : IWpfCallback
 {
     /// <summary>
     /// Raw handle of the main window; every message in this class goes to it. The class holds it

@@ -2,7 +2,7 @@
 /// Forwards each pane callback to the parent window as a WM_COMMAND (273). The low word of wParam
 /// is the command id and the high word carries an operation or button id where one is needed.
 /// </summary>
-internal class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWpfCallback {
+internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWpfCallback {
     /// <summary>
     /// Window that receives every message. It is stored once and never re-validated, so it must
     /// stay alive as long as the panes can call back.
@@ -129,7 +129,7 @@ internal class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWpfCallbac
     /// A null previewData still sends 9896, with lParam 0. The host must treat a zero lParam as "no
     /// preview".
     /// </summary>
-    public virtual unsafe void PreviewHandlerPath(CloudStoragePickerPaneUI.V250.WPFUI.PreviewData previewData) {
+    public virtual unsafe void PreviewHandlerPath(CloudStoragePickerPaneUI.V250.WPFUI.Model.PreviewData previewData) {
         if (previewData == null) {
             Module1.SendMessageW(parent_, 273u, 9896u, 0);
             return;

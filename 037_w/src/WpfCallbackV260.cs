@@ -1,4 +1,5 @@
 using CloudStoragePickerPaneUI.V260.WPFUI;
+using CloudStoragePickerPaneUI.V260.WPFUI.Model;
 using System;
 using System.Runtime.InteropServices;
 
@@ -6,7 +7,7 @@ using System.Runtime.InteropServices;
 /// Forwards picker pane events to the host window as WM_COMMAND (273) messages, with the command ID
 /// in wParam and an argument in lParam.
 /// </summary>
-class WpfCallbackV260 : IWpfCallback
+partial class WpfCallbackV260 : IWpfCallback
 {
     /// <summary>
     /// The handle is stored as given and used for every later send or post, so it must stay a valid

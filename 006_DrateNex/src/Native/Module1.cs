@@ -16,14 +16,29 @@ internal struct HWND__
 internal static unsafe partial class Module1
 {
     [DllImport("user32.dll", EntryPoint = "SendMessageW")]
-    static extern IntPtr SendMessageW(IntPtr hWnd, uint msg, UIntPtr wParam, IntPtr lParam);
+    static extern IntPtr User32SendMessageW(IntPtr hWnd, uint msg, UIntPtr wParam, IntPtr lParam);
 
     [DllImport("user32.dll", EntryPoint = "PostMessageW")]
-    static extern int PostMessageW(IntPtr hWnd, uint msg, UIntPtr wParam, IntPtr lParam);
+    static extern int User32PostMessageW(IntPtr hWnd, uint msg, UIntPtr wParam, IntPtr lParam);
 
     public static int SendMessageW(HWND__* hWnd, uint msg, uint wParam, uint lParam)
     {
-        return (int)SendMessageW((IntPtr)hWnd, msg, (UIntPtr)wParam, (IntPtr)lParam);
+        return (int)User32SendMessageW((IntPtr)hWnd, msg, (UIntPtr)wParam, (IntPtr)lParam);
+    }
+
+    public static int SendMessageW(HWND__* hWnd, uint msg, uint wParam, int lParam)
+    {
+        return (int)User32SendMessageW((IntPtr)hWnd, msg, (UIntPtr)wParam, (IntPtr)lParam);
+    }
+
+    public static int SendMessageW(HWND__* hWnd, uint msg, uint wParam, void* lParam)
+    {
+        return (int)User32SendMessageW((IntPtr)hWnd, msg, (UIntPtr)wParam, (IntPtr)lParam);
+    }
+
+    public static int PostMessageW(HWND__* hWnd, uint msg, uint wParam, int lParam)
+    {
+        return User32PostMessageW((IntPtr)hWnd, msg, (UIntPtr)wParam, (IntPtr)lParam);
     }
 
     /// <summary>Frees a block of the native heap (the C++ free).</summary>
