@@ -47,3 +47,15 @@ internal static unsafe partial class Module1
         Marshal.FreeHGlobal((IntPtr)p);
     }
 }
+
+/// <summary>
+/// The module's message helper as the MiveRa notification managers call it (the same user32 send
+/// as Module1.SendMessageW).
+/// </summary>
+internal static unsafe class Common
+{
+    public static IntPtr SendMessage(HWND__* hWnd, uint msg, IntPtr wParam, IntPtr lParam)
+    {
+        return (IntPtr)Module1.SendMessageW(hWnd, msg, (uint)(long)wParam, (void*)lParam);
+    }
+}

@@ -14,7 +14,9 @@ namespace EldaRex
         /// not a member; the switches in the manager classes send 0 to their default branch.
         /// </summary>
         IM_PROVIDER = 1,
-        SM_PROVIDER
+        SM_PROVIDER,
+        IM = IM_PROVIDER, TYPE_IM = IM_PROVIDER,
+        SocialMedia = SM_PROVIDER, TYPE_SOCIALMEDIASERVICE = SM_PROVIDER
     } 
 
     internal partial class WpfNotificationManagerV220 : CloudStoragePicker.V220.WPFUI.IWpfNotificationManager, IDisposable

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using CloudStoragePicker.V215.WPFUI;
 
-using NotificationProviderType = DrateNex.NotificationProviderType;
+using NotificationProviderType = EldaRex.NotificationProviderType;
 
 
 namespace MiveRa
@@ -55,7 +55,7 @@ namespace MiveRa
         /// <summary>
         /// The lists are created before SetProviders fills them from the pNum entries at pisp.
         /// </summary>
-        public unsafe WpfNotificationManagerV215(HWND__* parent, DrateNex.IWzNotificationSvcProvider** pisp, UInt32 pNum)
+        public unsafe WpfNotificationManagerV215(HWND__* parent, EldaRex.IWzNotificationSvcProvider** pisp, UInt32 pNum)
         {
             _parent = parent;
             _numberOfSMProvider = 0;
@@ -185,20 +185,20 @@ namespace MiveRa
         /// <summary>
         /// Returns null for any index outside the selected list, including -1 after a reset.
         /// </summary>
-        unsafe DrateNex.IWzNotificationSvcProvider* GetSelectedproviderFromList(Int32 index)
+        unsafe EldaRex.IWzNotificationSvcProvider* GetSelectedproviderFromList(Int32 index)
         {
             switch (_catchNotificationType)
             {
                 case NotificationProviderType.TYPE_SOCIALMEDIASERVICE:
                     {
                         if (index > -1 && index < _numberOfSMProvider)
-                            return (DrateNex.IWzNotificationSvcProvider*)(_SMProviders[index]);
+                            return (EldaRex.IWzNotificationSvcProvider*)(_SMProviders[index]);
                         break;
                     }
                 case NotificationProviderType.TYPE_IM:
                     {
                         if (index > -1 && index < _numberOfIMProvider)
-                            return (DrateNex.IWzNotificationSvcProvider*)(_IMProviders[index]);
+                            return (EldaRex.IWzNotificationSvcProvider*)(_IMProviders[index]);
                         break;
                     }
             }
