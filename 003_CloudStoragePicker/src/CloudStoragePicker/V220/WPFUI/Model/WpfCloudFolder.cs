@@ -87,7 +87,7 @@ namespace CloudStoragePicker.V220.WPFUI.Model {
         /// </summary>
         public Task ListAsync(CancellationToken cancellationToken) {
             return Task.Factory.StartNewTCS(tcs => {
-                _pickerFolder.List(cancellationToken).ContinueWithTCSTaskInContext(tcs, task => {
+                _pickerFolder.List(IntPtr.Zero, null, cancellationToken).ContinueWithTCSTaskInContext(tcs, task => {
                     switch (task.Status) {
                         case TaskStatus.RanToCompletion:
                             Entries.Clear();

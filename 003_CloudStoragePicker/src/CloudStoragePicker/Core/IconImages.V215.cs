@@ -2,11 +2,7 @@ using System.Drawing;
 
 namespace CloudStoragePicker
 {
-    /// <summary>
-    /// The icons the picker's entries and the panes draw. An instance is handed to the entries a
-    /// pane makes; the pin icons are the providers' own.
-    /// </summary>
-    public class IconImages
+    public partial class IconImages
     {
         /// <summary>
         /// The icon of a pin to a place of the provider (its picker creator's icon; the
