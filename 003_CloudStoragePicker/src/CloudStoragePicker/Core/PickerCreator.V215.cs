@@ -4,6 +4,11 @@ namespace CloudStoragePicker
 {
     public abstract partial class PickerCreator
     {
+        public ulong Caps
+        {
+            get { return _caps; }
+        }
+
         /// <summary>
         /// Whether the provider keeps more than one account (each account has its own key).
         /// </summary>

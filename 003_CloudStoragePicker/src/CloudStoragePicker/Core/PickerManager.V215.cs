@@ -38,6 +38,23 @@ namespace CloudStoragePicker
             return GetPickers().Where(p => (p.Caps & caps) != 0).ToArray();
         }
 
+        /// <summary>
+        /// The first account whose picker shows the kind of storage (the local computer's picker for
+        /// PickerType.LOCAL); null when no provider has one.
+        /// </summary>
+        public Picker GetLocalPicker(PickerType type)
+        {
+            return GetPickerCreators().SelectMany(c => c.GetPickers()).FirstOrDefault(p => p.Type == type);
+        }
+
+        /// <summary>
+        /// The cloud providers with any of the capability bits that keep more than one account.
+        /// </summary>
+        public PickerCreator[] FilterMultiAccountSupportCloudPickerCreator(ulong caps)
+        {
+            return GetPickerCreators().Where(c => (c.Caps & caps) != 0 && c.SupportMultiAccount && c.PickerType == PickerType.Cloud).ToArray();
+        }
+
         public bool IsAuthorized(string authId)
         {
             var picker = GetPicker(authId);
