@@ -27,6 +27,21 @@ namespace CloudStoragePicker.V215.WPFUI
         public IWpfCallback Callback { get; private set; }
 
         /// <summary>
+        /// The icons the pane's entries draw.
+        /// </summary>
+        public IconImages IconImages { get; set; }
+
+        /// <summary>
+        /// Where the pane shows its places (which local roots it folds together).
+        /// </summary>
+        public PickerDisplayLocations PickerDisplayLocations { get; set; }
+
+        /// <summary>
+        /// The capability bits of the providers the pane lists.
+        /// </summary>
+        public ulong PickerCapability { get; set; }
+
+        /// <summary>
         /// Whether the file pane is maximized over the host's window.
         /// </summary>
         public bool IsExpand { get; set; }
