@@ -51,6 +51,30 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void PinsListInPinOrderAndUnpinRemovesOnlyThatPin()
+        {
+            foreach (var pin in new[] { new { Key = "10", Name = "b.zip", Auth = "2" }, new { Key = "2", Name = "a.zip", Auth = "" } })
+                using (var key = Registry.CurrentUser.CreateSubKey(_testKey + @"\WPF\Pins\" + pin.Key))
+                {
+                    key.SetValue("Name", pin.Name);
+                    key.SetValue("PickerCreatorId", 7, RegistryValueKind.DWord);
+                    key.SetValue("PickerAuthId", pin.Auth);
+                    key.SetValue("IsFile", 1, RegistryValueKind.DWord);
+                }
+
+            var pins = PinManager.GetPinnedInfos();
+            Assert.Equal(new[] { "a.zip", "b.zip" }, Array.ConvertAll(pins, p => p.Name));
+            Assert.True(pins[0].IsFile);
+            Assert.Equal(7, pins[0].PickerCreatorId);
+            // A pin kept before accounts had ids is not usable while its provider has no account.
+            Assert.False(pins[0].TransformLegacyData(IntPtr.Zero));
+            Assert.True(pins[1].TransformLegacyData(IntPtr.Zero));
+
+            PinManager.UnPinFile(pins[0]);
+            Assert.Equal(new[] { "b.zip" }, Array.ConvertAll(PinManager.GetPinnedInfos(), p => p.Name));
+        }
+
+        [Fact]
         public void DefaultShareServicesRoundTrip()
         {
             Assert.Equal(string.Empty, PickerRegeditOperation.GetWpfDefaultShareService("DefaultIMShareService"));
