@@ -1,4 +1,7 @@
 using System;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using CloudStorageService;
 using Microsoft.Win32;
 using Xunit;
 
@@ -72,6 +75,44 @@ namespace CloudStoragePicker.Tests
 
             PinManager.UnPinFile(pins[0]);
             Assert.Equal(new[] { "b.zip" }, Array.ConvertAll(PinManager.GetPinnedInfos(), p => p.Name));
+        }
+
+        /// <summary>
+        /// A picker entry that has only a display name and a sort group.
+        /// </summary>
+        class NamedEntry : RealProxy
+        {
+            readonly string _name;
+            readonly SortGroup _group;
+
+            NamedEntry(string name, SortGroup group) : base(typeof(IPickerEntry)) { _name = name; _group = group; }
+
+            public static IPickerEntry Of(string name, SortGroup group = SortGroup.Files)
+            {
+                return (IPickerEntry)new NamedEntry(name, group).GetTransparentProxy();
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result = call.MethodName == "get_SortGroup" ? (object)_group : _name;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void EntriesSortByGroupThenByNameWithNumbersAsNumbers()
+        {
+            var folder = NamedEntry.Of("zeta", SortGroup.Folder);
+            Assert.True(PickerEntryComparer.CompareGroup(folder, NamedEntry.Of("alpha.txt")) < 0);
+
+            var names = new[] { "file10.zip", "File2.zip", "file1.zip", "file02b.zip" };
+            var entries = Array.ConvertAll(names, n => NamedEntry.Of(n));
+            Array.Sort(entries, (a, b) => PickerEntryComparer.CompareName(a, b, true));
+            Assert.Equal(new[] { "file1.zip", "File2.zip", "file02b.zip", "file10.zip" }, Array.ConvertAll(entries, e => e.Name));
+
+            Array.Sort(entries, (a, b) => PickerEntryComparer.CompareName(a, b, false));
+            Assert.Equal("file10.zip", entries[0].Name);
         }
 
         [Fact]
