@@ -1,15 +1,138 @@
+using System;
+using System.Linq;
+
 namespace CloudStoragePicker
 {
     /// <summary>
-    /// The kind of storage a picker shows. The names the pickers use for one kind share a value.
+    /// The kind of storage a picker shows. The names the pickers and the pane versions use for one
+    /// kind share a value: the cloud accounts; the local computer's picker, which the panes fold
+    /// into one combined local root; the search root, made without a service folder; the shared
+    /// files root; the frequent folders.
     /// </summary>
     public enum PickerType
     {
         Internal = 0,
         Cloud = 1,
         CLOUD = Cloud,
+        PT_CLOUD = Cloud,
+        PT_Cloud = Cloud,
+        ExternalCloud = Cloud,
         NetShare = 2,
         DAEMON = 3,
         PortableDevice = 4,
+        Local = 5,
+        LOCAL = Local,
+        LocalPicker = Local,
+        LocalDrive = Local,
+        OneDriveConnect = Local,
+        MultiSearch = 6,
+        Custom = MultiSearch,
+        CloudPicker = MultiSearch,
+        ToolBar = MultiSearch,
+        Sharefile = MultiSearch,
+        SharedFiles = 7,
+        SharedFilesRoot = SharedFiles,
+        SharedArchiveFiles = SharedFiles,
+        WindowsShared = SharedFiles,
+        Shared = SharedFiles,
+        SharePoint = SharedFiles,
+        Mobile = SharedFiles,
+        PictureLibrary = SharedFiles,
+        Frequent = 8,
+        Frequents = Frequent,
+        Virtual = Frequent,
+        AfbSharedFolder = 9,
+        Application = 10,
+        Both = 11,
+        Box = 12,
+        BuildIn = 13,
+        CloudRoot = 14,
+        CloudService = 15,
+        CloudStorage = 16,
+        CloudUpDownLoadPicker = 17,
+        Computer = 18,
+        Documents = 19,
+        DocumentsLibrary = 20,
+        Downloads = 21,
+        DriveApi = 22,
+        EnterpriseStorage = 23,
+        External = 24,
+        FTPWinDrag = 25,
+        FileOpenPicker = 26,
+        FileSave = 27,
+        FileShareFiles = 28,
+        FileSync = 29,
+        FileSystem = 30,
+        FileSystemType = 31,
+        FixedDrive = 32,
+        Folder = 33,
+        FolderType = 34,
+        FrequentPicker = 35,
+        HKCR = 36,
+        HardDrive = 37,
+        Idea = 38,
+        Intelligent = 39,
+        Invalid = 40,
+        LanManShare = 41,
+        LibraryFile = 42,
+        LocalAppdata = 43,
+        LocalComputer = 44,
+        LocalData = 45,
+        LocalDevice = 46,
+        LocalDisk = 47,
+        LocalFile = 48,
+        LocalFolder = 49,
+        LocalType = 50,
+        ManageDevice = 51,
+        Me = 52,
+        MusicLibrary = 53,
+        Native = 54,
+        Network = 55,
+        NetworkDrive = 56,
+        NetworkPicker = 57,
+        OneBox = 58,
+        OneDrive = 59,
+        OneDriveForBusiness = 60,
+        OnlyOpen = 61,
+        Open = 62,
+        PasteTo = 63,
+        PersonalStorageCenter = 64,
+        Picker = 65,
+        RamDrive = 66,
+        Recent = 67,
+        RecentFiles = 68,
+        Recycle = 69,
+        RecycleBin = 70,
+        Remote = 71,
+        SaveFile = 72,
+        SearchPicker = 73,
+        SelectPathPicker = 74,
+        Share = 75,
+        SkyDrive = 76,
+        SpViewRoot = 77,
+        SyncEnginePlugin = 78,
+        SystemPickerProvider64 = 79,
+        Temporary = 80,
+        Unknow = 81,
+        UnknownDrive = 82,
+        Upload = 83,
+        VideoLibrary = 84,
+        VirtualCloud = 85,
+        VirtualDrive = 86,
+        WPF = 87,
+        WPFDropBox = 88,
+        Web = 89,
+        ZipFolder = 90,
+    }
+
+    public static class PickerTypeHelper
+    {
+        /// <summary>
+        /// Every kind once (the names that share a value give one kind).
+        /// </summary>
+        public static PickerType[] GetValues()
+        {
+            return Enum.GetValues(typeof(PickerType)).Cast<PickerType>().Distinct().ToArray();
+        }
     }
 }
