@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Threading.Tasks;
 using CloudStorageService;
+using CloudStoragePicker.PickerEntry;
 using Microsoft.Win32;
 
 namespace CloudStoragePicker
@@ -98,6 +99,35 @@ namespace CloudStoragePicker
         }
 
         public ICloudService ServiceInternal { get { return Service; } }
+
+        /// <summary>
+        /// Whether the panes fold this picker's root into the combined local root.
+        /// </summary>
+        public virtual bool NeedCombine { get { return false; } }
+
+        /// <summary>
+        /// The account's root for the panes. Without a folder the root asks the service for the
+        /// account's top folder on first use.
+        /// </summary>
+        public virtual BaseRootPickerFolder CreateRootFolder(ICloudFolder cloudFolder, IPickerFolder parent, string sortIndex, IconImages iconImages, bool forcedExpanded = false)
+        {
+            var imageIndex = iconImages == null || _icon == null ? -1 : iconImages.RegisterCustomIcon(_icon);
+            return new CloudRootPickerFolder(Service, this, cloudFolder, _shortDesc, parent, iconImages, imageIndex, _highPriority)
+            {
+                SortIndex = sortIndex,
+                ForcedExpanded = forcedExpanded,
+            };
+        }
+
+        public virtual BasePickerFolder CreatePickerFolder(ICloudFolder cloudFolder, IPickerFolder parent, IconImages iconImages)
+        {
+            return new CloudPickerFolder(_shortDesc, this, cloudFolder, parent, iconImages);
+        }
+
+        public virtual BasePickerFile CreatePickerFile(ICloudFile cloudFile, IPickerFolder parent, IconImages iconImages = null)
+        {
+            return new CloudPickerFile(_shortDesc, this, cloudFile, parent, iconImages);
+        }
 
         public Task Login()
         {
