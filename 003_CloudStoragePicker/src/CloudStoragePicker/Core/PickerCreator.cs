@@ -48,6 +48,26 @@ namespace CloudStoragePicker
         public bool HighPriority { get { return _highPriority; } }
 
         /// <summary>
+        /// The kind of the provider's pickers, read from a picker made on the provider's key (a
+        /// picker does nothing when made).
+        /// </summary>
+        public PickerType PickerType
+        {
+            get
+            {
+                using (var root = RootKey)
+                    return Create(root).Type;
+            }
+        }
+
+        /// <summary>
+        /// Whether the provider keeps more than one account (each in a numbered subkey).
+        /// </summary>
+        public virtual bool SupportMultiAccount { get { return true; } }
+
+        public ulong Caps { get { return _caps; } }
+
+        /// <summary>
         /// The provider's key, holding one subkey per account.
         /// </summary>
         public RegistryKey RootKey

@@ -10,7 +10,7 @@ namespace CloudStoragePicker
     /// The pickers the host offers: one creator per provider, registered by the host at start,
     /// and the signed-in accounts each creator keeps.
     /// </summary>
-    public class PickerManager
+    public partial class PickerManager
     {
         static readonly PickerManager _instance = new PickerManager();
 
