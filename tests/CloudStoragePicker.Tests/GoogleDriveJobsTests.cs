@@ -13,7 +13,9 @@ namespace CloudStoragePicker.Tests
 {
     public class DriveFixture : IDisposable
     {
-        public readonly DriveStandIn Drive = new DriveStandIn();
+        // One stand-in for every test class: the service reads its base address once a process.
+        static readonly DriveStandIn Shared = new DriveStandIn();
+        public readonly DriveStandIn Drive = Shared;
 
         public DriveFixture()
         {
@@ -23,7 +25,6 @@ namespace CloudStoragePicker.Tests
 
         public void Dispose()
         {
-            Drive.Dispose();
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -229,23 +230,30 @@ namespace CloudStoragePicker.PickerEntry
                         tcs.TrySetException(new NotSupportedException());
                         return;
                     }
+                    // A service that hands its results to a batch action may return none at the end.
+                    var handedOver = new List<IPickerEntry>();
                     Action<ICloudEntry[]> batchAction = null;
                     if (enumAction != null)
-                        batchAction = batch => HandOver(batch.Select(e => WrapFound(e)).ToArray(), (entries, batchTcs, ct) => enumAction(entries, batchTcs, false, ct), cancellationToken).Wait();
+                        batchAction = batch =>
+                        {
+                            var entries = batch.Select(e => WrapFound(e)).ToArray();
+                            lock (handedOver)
+                                handedOver.AddRange(entries);
+                            HandOver(entries, (b, batchTcs, ct) => enumAction(b, batchTcs, false, ct), cancellationToken).Wait();
+                        };
                     search.SearchFiles(name, searchOptions, batchAction, cancellationToken).ContinueWithTCS(tcs, found =>
                     {
-                        var entries = found.Select(e => WrapFound(e)).ToArray();
+                        var all = handedOver.Concat(found.Where(e => !handedOver.Any(h => h.Id == e.Id)).Select(e => WrapFound(e))).ToArray();
                         if (enumAction == null)
-                            tcs.TrySetResult(entries);
+                            tcs.TrySetResult(all);
                         else
-                            HandOver(entries, (all, batchTcs, ct) => enumAction(all, batchTcs, true, ct), cancellationToken).TransferToTCS(tcs);
+                            HandOver(all, (b, batchTcs, ct) => enumAction(b, batchTcs, true, ct), cancellationToken).TransferToTCS(tcs);
                     });
                 }));
         }
 
         /// <summary>
-        /// A found entry's parent is its own folder, which is this folder only for the entries
-        /// found directly in it.
+        /// A found entry's parent is its own folder where the service knows it, else this folder.
         /// </summary>
         IPickerEntry WrapFound(ICloudEntry entry)
         {
