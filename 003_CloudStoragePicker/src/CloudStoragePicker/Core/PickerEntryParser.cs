@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace CloudStoragePicker
@@ -15,6 +15,26 @@ namespace CloudStoragePicker
     }
 
     /// <summary>
+    /// One root the parser asks.
+    /// </summary>
+    public class Parser
+    {
+        readonly IParserRootFolderCluster _rootFolderCluster;
+
+        public Parser(IParserRootFolderCluster rootFolderCluster)
+        {
+            _rootFolderCluster = rootFolderCluster;
+        }
+
+        public IParserRootFolderCluster RootFolderCluster { get { return _rootFolderCluster; } }
+
+        public Task<IPickerEntry> Parse(IntPtr owner, string path)
+        {
+            return _rootFolderCluster.Parse(owner, path);
+        }
+    }
+
+    /// <summary>
     /// Finds picker entries by path among the roots a pane shows: each root the pane lists is
     /// added, and the first root that holds a path answers for it.
     /// </summary>
@@ -22,30 +42,42 @@ namespace CloudStoragePicker
     {
         public static readonly PickerEntryParser WpfParser = new PickerEntryParser();
 
-        readonly List<IParserRootFolderCluster> _clusters = new List<IParserRootFolderCluster>();
+        readonly List<Parser> _parsers = new List<Parser>();
 
         /// <summary>
-        /// A root that is no cluster (null) is not added.
+        /// The roots' parsers, in the order the roots were added.
+        /// </summary>
+        public Parser[] Parsers
+        {
+            get
+            {
+                lock (_parsers)
+                    return _parsers.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// A root that is no cluster (null) is not added, nor one added before.
         /// </summary>
         public void AddParser(IParserRootFolderCluster cluster)
         {
             if (cluster == null)
                 return;
-            lock (_clusters)
-                if (!_clusters.Contains(cluster))
-                    _clusters.Add(cluster);
+            lock (_parsers)
+                if (!_parsers.Any(p => p.RootFolderCluster == cluster))
+                    _parsers.Add(new Parser(cluster));
         }
 
         public void RemoveParser(IParserRootFolderCluster cluster)
         {
-            lock (_clusters)
-                _clusters.Remove(cluster);
+            lock (_parsers)
+                _parsers.RemoveAll(p => p.RootFolderCluster == cluster);
         }
 
         public void ClearParsers()
         {
-            lock (_clusters)
-                _clusters.Clear();
+            lock (_parsers)
+                _parsers.Clear();
         }
 
         /// <summary>
@@ -61,25 +93,23 @@ namespace CloudStoragePicker
         /// </summary>
         public Task<IPickerEntry> Parse(IntPtr owner, string path)
         {
-            IParserRootFolderCluster[] clusters;
-            lock (_clusters)
-                clusters = _clusters.ToArray();
-            return Task<IPickerEntry>.Factory.StartNewTCS(tcs => ParseFrom(clusters, 0, owner, path, tcs));
+            var parsers = Parsers;
+            return Task<IPickerEntry>.Factory.StartNewTCS(tcs => ParseFrom(parsers, 0, owner, path, tcs));
         }
 
-        static void ParseFrom(IParserRootFolderCluster[] clusters, int index, IntPtr owner, string path, TaskCompletionSource<IPickerEntry> tcs)
+        static void ParseFrom(Parser[] parsers, int index, IntPtr owner, string path, TaskCompletionSource<IPickerEntry> tcs)
         {
-            if (string.IsNullOrEmpty(path) || index == clusters.Length)
+            if (string.IsNullOrEmpty(path) || index == parsers.Length)
             {
                 tcs.TrySetException(new CloudFileNotFoundException(path));
                 return;
             }
-            clusters[index].Parse(owner, path).ContinueWithTCS(tcs, entry =>
+            parsers[index].Parse(owner, path).ContinueWithTCS(tcs, entry =>
             {
                 if (entry != null)
                     tcs.TrySetResult(entry);
                 else
-                    ParseFrom(clusters, index + 1, owner, path, tcs);
+                    ParseFrom(parsers, index + 1, owner, path, tcs);
             });
         }
     }

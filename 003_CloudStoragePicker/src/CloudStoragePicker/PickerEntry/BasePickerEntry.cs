@@ -211,12 +211,22 @@ namespace CloudStoragePicker.PickerEntry
             if (children != null && !refresh)
                 return HandOver(children, enumAction, cancellationToken);
             return Task<IPickerEntry[]>.Factory.StartNewTCS(tcs =>
+                ListChildren(cancellationToken).ContinueWithTCS(tcs, entries =>
+                {
+                    _children = entries;
+                    HandOver(_children, enumAction, cancellationToken).TransferToTCS(tcs);
+                }));
+        }
+
+        /// <summary>
+        /// The folder's children as the service lists them.
+        /// </summary>
+        protected virtual Task<IPickerEntry[]> ListChildren(CancellationToken cancellationToken)
+        {
+            return Task<IPickerEntry[]>.Factory.StartNewTCS(tcs =>
                 GetFolder().ContinueWithTCS(tcs, folder =>
                     folder.List(cancellationToken).ContinueWithTCS(tcs, entries =>
-                    {
-                        _children = entries.Select(e => Wrap(e, this)).ToArray();
-                        HandOver(_children, enumAction, cancellationToken).TransferToTCS(tcs);
-                    })));
+                        tcs.TrySetResult(entries.Select(e => Wrap(e, this)).ToArray()))));
         }
 
         public Task<IPickerEntry[]> SearchFiles(string name, SearchOptions searchOptions, Action<IPickerEntry[], TaskCompletionSource<IPickerEntry[]>, bool, CancellationToken> enumAction, CancellationToken cancellationToken)
