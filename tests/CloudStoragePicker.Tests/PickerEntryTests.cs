@@ -99,5 +99,25 @@ namespace CloudStoragePicker.Tests
             Assert.Equal("c.txt", Assert.Single(List(emptyTarget)).Name);
             Assert.Empty(List(source));
         }
+        [Fact]
+        public void FolderContent_ExpandedWithPaths_ThenFilteredByPatterns()
+        {
+            var picker = SignedIn();
+            var root = picker.CreateRootFolder(null, null, string.Empty, new IconImages());
+            string name = "fx" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = NewFolder(root, name, "a.txt", "b.txt", "c.log");
+            NewFolder(folder, "sub", "d.txt");
+
+            var items = TestHost.Wait(FolderExpand.ExpandContent(folder, "dest"));
+            Assert.Equal(new[] { "a.txt:dest", "b.txt:dest", "c.log:dest", "d.txt:" + Path.Combine("dest", "sub") },
+                items.Select(i => i.entry.Name + ":" + i.path).OrderBy(n => n));
+
+            var kept = PickerManager.Filter(new DownloadList(items), new[] { "*.TXT" }, new[] { "b?txt" }, true);
+            Assert.Equal(new[] { "a.txt", "d.txt" }, Enumerable.Range(0, kept.Count).Select(i => kept[i].entry.Name).OrderBy(n => n));
+
+            // Unexpanded, a folder passes the patterns: its files are filtered once expanded.
+            var listed = new DownloadList(List(root).Where(e => e.Name == name).Select(e => new DownloadItem(picker, e.Entry, string.Empty)).ToArray());
+            Assert.Equal(1, PickerManager.Filter(listed, new[] { "*.txt" }, null, false).Count);
+        }
     }
 }

@@ -219,6 +219,32 @@ namespace CloudStoragePicker
             return true;
         }
 
+        /// <summary>
+        /// The items whose names match one of the include patterns (all where none is given) and
+        /// none of the exclude patterns (wildcards * and ?, case ignored). Folders are filtered
+        /// only where filterFolders is set; else they pass, their files being filtered once
+        /// expanded.
+        /// </summary>
+        public static DownloadList Filter(DownloadList list, string[] includes, string[] excludes, bool filterFolders)
+        {
+            var result = new DownloadList();
+            for (int i = 0; i < list.Count; i++)
+            {
+                var item = list[i];
+                var name = item.entry.Name;
+                if ((!filterFolders && item.entry is ICloudFolder)
+                    || ((includes == null || includes.Length == 0 || includes.Any(p => WildcardMatch(p, name))) && (excludes == null || !excludes.Any(p => WildcardMatch(p, name)))))
+                    result.Add(item);
+            }
+            return result;
+        }
+
+        static bool WildcardMatch(string pattern, string name)
+        {
+            var regex = "^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
+            return System.Text.RegularExpressions.Regex.IsMatch(name, regex, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+        }
+
         static string FreeName(string name, HashSet<string> taken)
         {
             var stem = Path.GetFileNameWithoutExtension(name);
