@@ -30,6 +30,9 @@ namespace CloudStoragePicker
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool GlobalUnlock(IntPtr hMem);
 
+        [DllImport("kernel32.dll")]
+        public static extern UIntPtr GlobalSize(IntPtr hMem);
+
         [DllImport("ole32.dll")]
         public static extern void ReleaseStgMedium(ref STGMEDIUM medium);
 

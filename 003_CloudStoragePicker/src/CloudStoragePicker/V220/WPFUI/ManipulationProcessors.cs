@@ -22,12 +22,12 @@ namespace CloudStoragePicker.V220.WPFUI
         float get_PivotRadius();
         void put_PivotRadius(float pivotRadius);
         void CompleteManipulation();
-        void ProcessDown(uint manipulatorId, float x, float y);
-        void ProcessMove(uint manipulatorId, float x, float y);
-        void ProcessUp(uint manipulatorId, float x, float y);
-        void ProcessDownWithTime(uint manipulatorId, float x, float y, uint timestamp);
-        void ProcessMoveWithTime(uint manipulatorId, float x, float y, uint timestamp);
-        void ProcessUpWithTime(uint manipulatorId, float x, float y, uint timestamp);
+        void ProcessDown(int manipulatorId, float x, float y);
+        void ProcessMove(int manipulatorId, float x, float y);
+        void ProcessUp(int manipulatorId, float x, float y);
+        void ProcessDownWithTime(int manipulatorId, float x, float y, uint timestamp);
+        void ProcessMoveWithTime(int manipulatorId, float x, float y, uint timestamp);
+        void ProcessUpWithTime(int manipulatorId, float x, float y, uint timestamp);
         float GetVelocityX();
         float GetVelocityY();
         float GetExpansionVelocity();
@@ -50,8 +50,53 @@ namespace CloudStoragePicker.V220.WPFUI
     [Guid("597D4FB0-47FD-4AFF-89B9-C6CFAE8CF08E")]
     [ClassInterface(ClassInterfaceType.None)]
     [ComSourceInterfaces(typeof(IManipulationEvents))]
-    public class ManipulationProcessorClass
+    public class ManipulationProcessorClass : IManipulationProcessor
     {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern MANIPULATION_PROCESSOR_MANIPULATIONS get_SupportedManipulations();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_SupportedManipulations(MANIPULATION_PROCESSOR_MANIPULATIONS manipulations);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_PivotPointX();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_PivotPointX(float pivotPointX);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_PivotPointY();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_PivotPointY(float pivotPointY);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_PivotRadius();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_PivotRadius(float pivotRadius);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void CompleteManipulation();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessDown(int manipulatorId, float x, float y);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessMove(int manipulatorId, float x, float y);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessUp(int manipulatorId, float x, float y);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessDownWithTime(int manipulatorId, float x, float y, uint timestamp);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessMoveWithTime(int manipulatorId, float x, float y, uint timestamp);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessUpWithTime(int manipulatorId, float x, float y, uint timestamp);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float GetVelocityX();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float GetVelocityY();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float GetExpansionVelocity();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float GetAngularVelocity();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_MinimumScaleRotateRadius();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_MinimumScaleRotateRadius(float minRadius);
+        public virtual extern event ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted;
+        public virtual extern event ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta;
+        public virtual extern event ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted;
     }
 
     /// <summary>
@@ -127,7 +172,110 @@ namespace CloudStoragePicker.V220.WPFUI
     [Guid("ABB27087-4CE0-4E58-A0CB-E24DF96814BE")]
     [ClassInterface(ClassInterfaceType.None)]
     [ComSourceInterfaces(typeof(IManipulationEvents))]
-    public class InertiaProcessorClass
+    public class InertiaProcessorClass : IInertiaProcessor
     {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_InitialOriginX();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_InitialOriginX(float x);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_InitialOriginY();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_InitialOriginY(float y);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_InitialVelocityX();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_InitialVelocityX(float x);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_InitialVelocityY();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_InitialVelocityY(float y);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_InitialAngularVelocity();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_InitialAngularVelocity(float velocity);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_InitialExpansionVelocity();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_InitialExpansionVelocity(float velocity);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_InitialRadius();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_InitialRadius(float radius);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_BoundaryLeft();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_BoundaryLeft(float left);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_BoundaryTop();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_BoundaryTop(float top);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_BoundaryRight();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_BoundaryRight(float right);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_BoundaryBottom();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_BoundaryBottom(float bottom);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_ElasticMarginLeft();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_ElasticMarginLeft(float left);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_ElasticMarginTop();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_ElasticMarginTop(float top);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_ElasticMarginRight();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_ElasticMarginRight(float right);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_ElasticMarginBottom();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_ElasticMarginBottom(float bottom);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_DesiredDisplacement();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_DesiredDisplacement(float displacement);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_DesiredRotation();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_DesiredRotation(float rotation);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_DesiredExpansion();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_DesiredExpansion(float expansion);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_DesiredDeceleration();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_DesiredDeceleration(float deceleration);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_DesiredAngularDeceleration();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_DesiredAngularDeceleration(float deceleration);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float get_DesiredExpansionDeceleration();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_DesiredExpansionDeceleration(float deceleration);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern uint get_InitialTimestamp();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void put_InitialTimestamp(uint timestamp);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void Reset();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public virtual extern bool Process();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public virtual extern bool ProcessTime(uint timestamp);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void Complete();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void CompleteTime(uint timestamp);
+        public virtual extern event ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted;
+        public virtual extern event ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta;
+        public virtual extern event ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted;
     }
 }

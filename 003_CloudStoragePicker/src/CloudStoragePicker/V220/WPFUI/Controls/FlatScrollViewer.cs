@@ -1,9 +1,10 @@
 namespace CloudStoragePicker.V220.WPFUI.Controls
 {
     /// <summary>
-    /// The pane's flat scroll viewer (slide-mode bars); its viewers keep their own notifier.
+    /// The pane's flat scroll viewer, holding the slide-mode notifier its viewers subscribe to.
     /// </summary>
     public class FlatScrollViewer : CloudStoragePickerPaneUI.FlatScrollViewerBase
     {
+        protected ISlideScrollBarNotifier _notifier;
     }
 }

@@ -67,6 +67,18 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         }
 
         /// <summary>
+        /// A sideways flick on a list expands (true) or restores (false) the file pane over the
+        /// host's window.
+        /// </summary>
+        public void ExpandFilePaneExecuteAction(bool expand)
+        {
+            if (RootContext.IsExpand == expand)
+                return;
+            RootContext.IsExpand = expand;
+            RootContext.Callback.OnFilePaneMaximizeButton(expand);
+        }
+
+        /// <summary>
         /// Files dropped on the pane from outside are added to the open zip by the host.
         /// </summary>
         public void AddToZipForDropItemsExecuteAction(string[] paths)
