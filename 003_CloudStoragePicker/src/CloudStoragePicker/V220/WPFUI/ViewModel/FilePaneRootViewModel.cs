@@ -20,7 +20,6 @@ using CloudStoragePicker.V220.WPFUI;
 using System.Linq;
 using CloudStoragePicker.Properties;
 using System.Runtime.CompilerServices;
-using CloudStoragePicker.V220.WPFUI.Controls.MessageBox;
 using System.Data;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
