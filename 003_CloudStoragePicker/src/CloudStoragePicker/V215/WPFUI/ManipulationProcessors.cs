@@ -13,14 +13,10 @@ namespace CloudStoragePicker.V215.WPFUI
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IManipulationProcessorMethods
     {
-        MANIPULATION_PROCESSOR_MANIPULATIONS get_SupportedManipulations();
-        void put_SupportedManipulations(MANIPULATION_PROCESSOR_MANIPULATIONS manipulations);
-        float get_PivotPointX();
-        void put_PivotPointX(float pivotPointX);
-        float get_PivotPointY();
-        void put_PivotPointY(float pivotPointY);
-        float get_PivotRadius();
-        void put_PivotRadius(float pivotRadius);
+        MANIPULATION_PROCESSOR_MANIPULATIONS SupportedManipulations { get; set; }
+        float PivotPointX { get; set; }
+        float PivotPointY { get; set; }
+        float PivotRadius { get; set; }
         void CompleteManipulation();
         void ProcessDown(int manipulatorId, float x, float y);
         void ProcessMove(int manipulatorId, float x, float y);
@@ -32,8 +28,7 @@ namespace CloudStoragePicker.V215.WPFUI
         float GetVelocityY();
         float GetExpansionVelocity();
         float GetAngularVelocity();
-        float get_MinimumScaleRotateRadius();
-        void put_MinimumScaleRotateRadius(float minRadius);
+        float MinimumScaleRotateRadius { get; set; }
     }
 
     /// <summary>
@@ -52,22 +47,10 @@ namespace CloudStoragePicker.V215.WPFUI
     [ComSourceInterfaces(typeof(IManipulationEvents))]
     public class ManipulationProcessorClass : IManipulationProcessor
     {
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern MANIPULATION_PROCESSOR_MANIPULATIONS get_SupportedManipulations();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_SupportedManipulations(MANIPULATION_PROCESSOR_MANIPULATIONS manipulations);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_PivotPointX();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_PivotPointX(float pivotPointX);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_PivotPointY();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_PivotPointY(float pivotPointY);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_PivotRadius();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_PivotRadius(float pivotRadius);
+        public virtual extern MANIPULATION_PROCESSOR_MANIPULATIONS SupportedManipulations { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float PivotPointX { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float PivotPointY { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float PivotRadius { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void CompleteManipulation();
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -90,10 +73,7 @@ namespace CloudStoragePicker.V215.WPFUI
         public virtual extern float GetExpansionVelocity();
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern float GetAngularVelocity();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_MinimumScaleRotateRadius();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_MinimumScaleRotateRadius(float minRadius);
+        public virtual extern float MinimumScaleRotateRadius { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
         public virtual extern event ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted;
         public virtual extern event ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta;
         public virtual extern event ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted;
@@ -108,50 +88,28 @@ namespace CloudStoragePicker.V215.WPFUI
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IInertiaProcessorMethods
     {
-        float get_InitialOriginX();
-        void put_InitialOriginX(float x);
-        float get_InitialOriginY();
-        void put_InitialOriginY(float y);
-        float get_InitialVelocityX();
-        void put_InitialVelocityX(float x);
-        float get_InitialVelocityY();
-        void put_InitialVelocityY(float y);
-        float get_InitialAngularVelocity();
-        void put_InitialAngularVelocity(float velocity);
-        float get_InitialExpansionVelocity();
-        void put_InitialExpansionVelocity(float velocity);
-        float get_InitialRadius();
-        void put_InitialRadius(float radius);
-        float get_BoundaryLeft();
-        void put_BoundaryLeft(float left);
-        float get_BoundaryTop();
-        void put_BoundaryTop(float top);
-        float get_BoundaryRight();
-        void put_BoundaryRight(float right);
-        float get_BoundaryBottom();
-        void put_BoundaryBottom(float bottom);
-        float get_ElasticMarginLeft();
-        void put_ElasticMarginLeft(float left);
-        float get_ElasticMarginTop();
-        void put_ElasticMarginTop(float top);
-        float get_ElasticMarginRight();
-        void put_ElasticMarginRight(float right);
-        float get_ElasticMarginBottom();
-        void put_ElasticMarginBottom(float bottom);
-        float get_DesiredDisplacement();
-        void put_DesiredDisplacement(float displacement);
-        float get_DesiredRotation();
-        void put_DesiredRotation(float rotation);
-        float get_DesiredExpansion();
-        void put_DesiredExpansion(float expansion);
-        float get_DesiredDeceleration();
-        void put_DesiredDeceleration(float deceleration);
-        float get_DesiredAngularDeceleration();
-        void put_DesiredAngularDeceleration(float deceleration);
-        float get_DesiredExpansionDeceleration();
-        void put_DesiredExpansionDeceleration(float deceleration);
-        uint get_InitialTimestamp();
-        void put_InitialTimestamp(uint timestamp);
+        float InitialOriginX { get; set; }
+        float InitialOriginY { get; set; }
+        float InitialVelocityX { get; set; }
+        float InitialVelocityY { get; set; }
+        float InitialAngularVelocity { get; set; }
+        float InitialExpansionVelocity { get; set; }
+        float InitialRadius { get; set; }
+        float BoundaryLeft { get; set; }
+        float BoundaryTop { get; set; }
+        float BoundaryRight { get; set; }
+        float BoundaryBottom { get; set; }
+        float ElasticMarginLeft { get; set; }
+        float ElasticMarginTop { get; set; }
+        float ElasticMarginRight { get; set; }
+        float ElasticMarginBottom { get; set; }
+        float DesiredDisplacement { get; set; }
+        float DesiredRotation { get; set; }
+        float DesiredExpansion { get; set; }
+        float DesiredDeceleration { get; set; }
+        float DesiredAngularDeceleration { get; set; }
+        float DesiredExpansionDeceleration { get; set; }
+        uint InitialTimestamp { get; set; }
         void Reset();
         [return: MarshalAs(UnmanagedType.Bool)]
         bool Process();
@@ -174,94 +132,28 @@ namespace CloudStoragePicker.V215.WPFUI
     [ComSourceInterfaces(typeof(IManipulationEvents))]
     public class InertiaProcessorClass : IInertiaProcessor
     {
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_InitialOriginX();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_InitialOriginX(float x);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_InitialOriginY();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_InitialOriginY(float y);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_InitialVelocityX();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_InitialVelocityX(float x);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_InitialVelocityY();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_InitialVelocityY(float y);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_InitialAngularVelocity();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_InitialAngularVelocity(float velocity);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_InitialExpansionVelocity();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_InitialExpansionVelocity(float velocity);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_InitialRadius();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_InitialRadius(float radius);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_BoundaryLeft();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_BoundaryLeft(float left);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_BoundaryTop();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_BoundaryTop(float top);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_BoundaryRight();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_BoundaryRight(float right);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_BoundaryBottom();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_BoundaryBottom(float bottom);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_ElasticMarginLeft();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_ElasticMarginLeft(float left);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_ElasticMarginTop();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_ElasticMarginTop(float top);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_ElasticMarginRight();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_ElasticMarginRight(float right);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_ElasticMarginBottom();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_ElasticMarginBottom(float bottom);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_DesiredDisplacement();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_DesiredDisplacement(float displacement);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_DesiredRotation();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_DesiredRotation(float rotation);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_DesiredExpansion();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_DesiredExpansion(float expansion);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_DesiredDeceleration();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_DesiredDeceleration(float deceleration);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_DesiredAngularDeceleration();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_DesiredAngularDeceleration(float deceleration);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern float get_DesiredExpansionDeceleration();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_DesiredExpansionDeceleration(float deceleration);
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern uint get_InitialTimestamp();
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        public virtual extern void put_InitialTimestamp(uint timestamp);
+        public virtual extern float InitialOriginX { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialOriginY { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialVelocityX { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialVelocityY { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialAngularVelocity { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialExpansionVelocity { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialRadius { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float BoundaryLeft { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float BoundaryTop { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float BoundaryRight { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float BoundaryBottom { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float ElasticMarginLeft { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float ElasticMarginTop { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float ElasticMarginRight { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float ElasticMarginBottom { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredDisplacement { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredRotation { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredExpansion { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredDeceleration { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredAngularDeceleration { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredExpansionDeceleration { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern uint InitialTimestamp { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void Reset();
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
