@@ -1,4 +1,5 @@
 using System;
+using CloudStoragePicker.V220.WPFUI.Commands;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,8 +10,23 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
     /// user may pick for removal, and which of them are picked.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class ActionPaneRemoveSettingViewModel : ActionPaneSettingViewModelBase
+    internal class ActionPaneRemoveSettingViewModel : ActionPaneSettingViewModelBase
     {
+        private ActionPaneRemoveSettingViewCommandModel _viewModelCommands;
+
+        /// <summary>
+        /// The page's commands (Back, Save...) its buttons bind.
+        /// </summary>
+        public ActionPaneRemoveSettingViewCommandModel ViewModelCommands
+        {
+            get
+            {
+                if (_viewModelCommands == null)
+                    _viewModelCommands = new ActionPaneRemoveSettingViewCommandModel(this);
+                return _viewModelCommands;
+            }
+        }
+
         private readonly HashSet<int> _selected = new HashSet<int>();
 
         public ActionPaneRemoveSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, List<KeyValuePair<string, int>> propertyList)

@@ -1,4 +1,5 @@
 using System;
+using CloudStoragePicker.V220.WPFUI.Commands;
 using CloudStoragePicker.V220.WPFUI.Controls;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
@@ -7,8 +8,23 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
     /// The action pane's Resize settings page.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class ActionPaneResizeSettingViewModel : ActionPaneSettingViewModelBase
+    internal class ActionPaneResizeSettingViewModel : ActionPaneSettingViewModelBase
     {
+        private ActionPaneResizeSettingViewCommandModel _viewModelCommands;
+
+        /// <summary>
+        /// The page's commands (Back, Save...) its buttons bind.
+        /// </summary>
+        public ActionPaneResizeSettingViewCommandModel ViewModelCommands
+        {
+            get
+            {
+                if (_viewModelCommands == null)
+                    _viewModelCommands = new ActionPaneResizeSettingViewCommandModel(this);
+                return _viewModelCommands;
+            }
+        }
+
         public ActionPaneResizeSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, ToggleSlider toggleButton)
             : base(owner, null, adjustPaneCursor, isAnimation, slideAnimation, toggleButton)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using CloudStoragePicker.V220.WPFUI.Commands;
 using CloudStoragePicker.V220.WPFUI.Controls;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
@@ -10,8 +11,23 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
     /// font dialog.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class ActionPaneWatermarkSettingViewModel : ActionPaneSettingViewModelBase
+    internal class ActionPaneWatermarkSettingViewModel : ActionPaneSettingViewModelBase
     {
+        private ActionPaneWatermarkSettingViewCommandModel _viewModelCommands;
+
+        /// <summary>
+        /// The page's commands (Back, Save...) its buttons bind.
+        /// </summary>
+        public ActionPaneWatermarkSettingViewCommandModel ViewModelCommands
+        {
+            get
+            {
+                if (_viewModelCommands == null)
+                    _viewModelCommands = new ActionPaneWatermarkSettingViewCommandModel(this);
+                return _viewModelCommands;
+            }
+        }
+
         private Font _font = SystemFonts.DefaultFont;
 
         public ActionPaneWatermarkSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, ToggleSlider toggleButton)
