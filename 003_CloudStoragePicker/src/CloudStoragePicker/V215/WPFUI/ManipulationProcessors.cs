@@ -13,27 +13,22 @@ namespace CloudStoragePicker.V215.WPFUI
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IManipulationProcessorMethods
     {
-        MANIPULATION_PROCESSOR_MANIPULATIONS get_SupportedManipulations();
-        void put_SupportedManipulations(MANIPULATION_PROCESSOR_MANIPULATIONS manipulations);
-        float get_PivotPointX();
-        void put_PivotPointX(float pivotPointX);
-        float get_PivotPointY();
-        void put_PivotPointY(float pivotPointY);
-        float get_PivotRadius();
-        void put_PivotRadius(float pivotRadius);
+        MANIPULATION_PROCESSOR_MANIPULATIONS SupportedManipulations { get; set; }
+        float PivotPointX { get; set; }
+        float PivotPointY { get; set; }
+        float PivotRadius { get; set; }
         void CompleteManipulation();
-        void ProcessDown(uint manipulatorId, float x, float y);
-        void ProcessMove(uint manipulatorId, float x, float y);
-        void ProcessUp(uint manipulatorId, float x, float y);
-        void ProcessDownWithTime(uint manipulatorId, float x, float y, uint timestamp);
-        void ProcessMoveWithTime(uint manipulatorId, float x, float y, uint timestamp);
-        void ProcessUpWithTime(uint manipulatorId, float x, float y, uint timestamp);
+        void ProcessDown(int manipulatorId, float x, float y);
+        void ProcessMove(int manipulatorId, float x, float y);
+        void ProcessUp(int manipulatorId, float x, float y);
+        void ProcessDownWithTime(int manipulatorId, float x, float y, uint timestamp);
+        void ProcessMoveWithTime(int manipulatorId, float x, float y, uint timestamp);
+        void ProcessUpWithTime(int manipulatorId, float x, float y, uint timestamp);
         float GetVelocityX();
         float GetVelocityY();
         float GetExpansionVelocity();
         float GetAngularVelocity();
-        float get_MinimumScaleRotateRadius();
-        void put_MinimumScaleRotateRadius(float minRadius);
+        float MinimumScaleRotateRadius { get; set; }
     }
 
     /// <summary>
@@ -50,8 +45,38 @@ namespace CloudStoragePicker.V215.WPFUI
     [Guid("597D4FB0-47FD-4AFF-89B9-C6CFAE8CF08E")]
     [ClassInterface(ClassInterfaceType.None)]
     [ComSourceInterfaces(typeof(IManipulationEvents))]
-    public class ManipulationProcessorClass
+    public class ManipulationProcessorClass : IManipulationProcessor
     {
+        public virtual extern MANIPULATION_PROCESSOR_MANIPULATIONS SupportedManipulations { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float PivotPointX { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float PivotPointY { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float PivotRadius { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void CompleteManipulation();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessDown(int manipulatorId, float x, float y);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessMove(int manipulatorId, float x, float y);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessUp(int manipulatorId, float x, float y);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessDownWithTime(int manipulatorId, float x, float y, uint timestamp);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessMoveWithTime(int manipulatorId, float x, float y, uint timestamp);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void ProcessUpWithTime(int manipulatorId, float x, float y, uint timestamp);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float GetVelocityX();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float GetVelocityY();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float GetExpansionVelocity();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern float GetAngularVelocity();
+        public virtual extern float MinimumScaleRotateRadius { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern event ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted;
+        public virtual extern event ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta;
+        public virtual extern event ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted;
     }
 
     /// <summary>
@@ -63,50 +88,28 @@ namespace CloudStoragePicker.V215.WPFUI
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IInertiaProcessorMethods
     {
-        float get_InitialOriginX();
-        void put_InitialOriginX(float x);
-        float get_InitialOriginY();
-        void put_InitialOriginY(float y);
-        float get_InitialVelocityX();
-        void put_InitialVelocityX(float x);
-        float get_InitialVelocityY();
-        void put_InitialVelocityY(float y);
-        float get_InitialAngularVelocity();
-        void put_InitialAngularVelocity(float velocity);
-        float get_InitialExpansionVelocity();
-        void put_InitialExpansionVelocity(float velocity);
-        float get_InitialRadius();
-        void put_InitialRadius(float radius);
-        float get_BoundaryLeft();
-        void put_BoundaryLeft(float left);
-        float get_BoundaryTop();
-        void put_BoundaryTop(float top);
-        float get_BoundaryRight();
-        void put_BoundaryRight(float right);
-        float get_BoundaryBottom();
-        void put_BoundaryBottom(float bottom);
-        float get_ElasticMarginLeft();
-        void put_ElasticMarginLeft(float left);
-        float get_ElasticMarginTop();
-        void put_ElasticMarginTop(float top);
-        float get_ElasticMarginRight();
-        void put_ElasticMarginRight(float right);
-        float get_ElasticMarginBottom();
-        void put_ElasticMarginBottom(float bottom);
-        float get_DesiredDisplacement();
-        void put_DesiredDisplacement(float displacement);
-        float get_DesiredRotation();
-        void put_DesiredRotation(float rotation);
-        float get_DesiredExpansion();
-        void put_DesiredExpansion(float expansion);
-        float get_DesiredDeceleration();
-        void put_DesiredDeceleration(float deceleration);
-        float get_DesiredAngularDeceleration();
-        void put_DesiredAngularDeceleration(float deceleration);
-        float get_DesiredExpansionDeceleration();
-        void put_DesiredExpansionDeceleration(float deceleration);
-        uint get_InitialTimestamp();
-        void put_InitialTimestamp(uint timestamp);
+        float InitialOriginX { get; set; }
+        float InitialOriginY { get; set; }
+        float InitialVelocityX { get; set; }
+        float InitialVelocityY { get; set; }
+        float InitialAngularVelocity { get; set; }
+        float InitialExpansionVelocity { get; set; }
+        float InitialRadius { get; set; }
+        float BoundaryLeft { get; set; }
+        float BoundaryTop { get; set; }
+        float BoundaryRight { get; set; }
+        float BoundaryBottom { get; set; }
+        float ElasticMarginLeft { get; set; }
+        float ElasticMarginTop { get; set; }
+        float ElasticMarginRight { get; set; }
+        float ElasticMarginBottom { get; set; }
+        float DesiredDisplacement { get; set; }
+        float DesiredRotation { get; set; }
+        float DesiredExpansion { get; set; }
+        float DesiredDeceleration { get; set; }
+        float DesiredAngularDeceleration { get; set; }
+        float DesiredExpansionDeceleration { get; set; }
+        uint InitialTimestamp { get; set; }
         void Reset();
         [return: MarshalAs(UnmanagedType.Bool)]
         bool Process();
@@ -127,7 +130,44 @@ namespace CloudStoragePicker.V215.WPFUI
     [Guid("ABB27087-4CE0-4E58-A0CB-E24DF96814BE")]
     [ClassInterface(ClassInterfaceType.None)]
     [ComSourceInterfaces(typeof(IManipulationEvents))]
-    public class InertiaProcessorClass
+    public class InertiaProcessorClass : IInertiaProcessor
     {
+        public virtual extern float InitialOriginX { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialOriginY { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialVelocityX { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialVelocityY { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialAngularVelocity { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialExpansionVelocity { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float InitialRadius { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float BoundaryLeft { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float BoundaryTop { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float BoundaryRight { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float BoundaryBottom { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float ElasticMarginLeft { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float ElasticMarginTop { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float ElasticMarginRight { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float ElasticMarginBottom { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredDisplacement { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredRotation { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredExpansion { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredDeceleration { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredAngularDeceleration { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern float DesiredExpansionDeceleration { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        public virtual extern uint InitialTimestamp { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void Reset();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public virtual extern bool Process();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public virtual extern bool ProcessTime(uint timestamp);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void Complete();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void CompleteTime(uint timestamp);
+        public virtual extern event ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted;
+        public virtual extern event ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta;
+        public virtual extern event ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted;
     }
 }
