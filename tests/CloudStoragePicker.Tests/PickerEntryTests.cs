@@ -62,11 +62,6 @@ namespace CloudStoragePicker.Tests
             Assert.Equal("work" + Sep + name + Sep + name + ".txt", file.FullPath);
             Assert.Equal(name.Length + 4, file.FileSize);
 
-            // The pane's parser finds the entry again by the path the user reads.
-            PickerEntryParser.WpfParser.AddParser(root);
-            Assert.Equal(file.Id, TestHost.Wait(PickerEntryParser.WpfParser.Parse(IntPtr.Zero, file.GenerateReadblePath())).Id);
-            PickerEntryParser.WpfParser.RemoveParser(root);
-
             // Found entries come batch by batch (the service then returns none), and the action
             // hears at last that the search is done.
             bool done = false;

@@ -33,15 +33,6 @@ namespace CloudStoragePicker
             }
         }
 
-        /// <summary>
-        /// The icon a pinned entry shows: its provider's.
-        /// </summary>
-        public static Icon GetPinnedIconFromPickerId(int pickerCreatorId)
-        {
-            var creator = PickerManager.Instance.GetPickerCreator(pickerCreatorId);
-            return creator == null ? null : creator.Icon;
-        }
-
         public IntPtr GetSysSmallBmp(int iconIndex, int overlayIndex = -1)
         {
             return GetBmp(iconIndex, SysSmallSize);

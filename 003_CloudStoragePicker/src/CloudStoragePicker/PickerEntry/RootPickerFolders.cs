@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using CloudStorageService;
 
@@ -11,10 +8,9 @@ namespace CloudStoragePicker.PickerEntry
     /// The top folder of one account, as the panes list it among their roots. It may be made
     /// before the account's top folder is known (a root made at sign-in): it then asks the
     /// service for it on first use. Its name is the account's nickname where one is set, else the
-    /// account's name once read; renaming it sets the nickname. It finds the entries below it by
-    /// their readable path for the pane's parser.
+    /// account's name once read; renaming it sets the nickname.
     /// </summary>
-    public abstract class BaseRootPickerFolder : BasePickerFolder, IParserRootFolderCluster
+    public abstract class BaseRootPickerFolder : BasePickerFolder
     {
         protected readonly int _imageIndex;
         protected readonly bool _highPriority;
@@ -61,38 +57,6 @@ namespace CloudStoragePicker.PickerEntry
                     return nickName;
                 return string.IsNullOrEmpty(_accountName) ? Name : _accountName;
             }
-        }
-
-        /// <summary>
-        /// The entry at a readable path below this root (this root's display name, then the
-        /// names down to the entry); null for a path that is not below it or names no entry.
-        /// </summary>
-        public Task<IPickerEntry> Parse(IntPtr owner, string path)
-        {
-            var separators = new[] { '\\', '/' };
-            var names = path.Split(separators, StringSplitOptions.RemoveEmptyEntries);
-            var own = FullPath.Split(separators, StringSplitOptions.RemoveEmptyEntries);
-            if (names.Length < own.Length || !own.SequenceEqual(names.Take(own.Length), StringComparer.OrdinalIgnoreCase))
-                return Task<IPickerEntry>.Factory.CompletedTask(null);
-            return Task<IPickerEntry>.Factory.StartNewTCS(tcs => Walk(this, names, own.Length, owner, tcs));
-        }
-
-        static void Walk(IPickerEntry entry, string[] names, int index, IntPtr owner, TaskCompletionSource<IPickerEntry> tcs)
-        {
-            var folder = entry as IPickerFolder;
-            if (index == names.Length || folder == null)
-            {
-                tcs.TrySetResult(index == names.Length ? entry : null);
-                return;
-            }
-            folder.List(owner, null, CancellationToken.None).ContinueWithTCS(tcs, children =>
-            {
-                var child = children.FirstOrDefault(c => string.Equals(c.Name, names[index], StringComparison.OrdinalIgnoreCase));
-                if (child == null)
-                    tcs.TrySetResult(null);
-                else
-                    Walk(child, names, index + 1, owner, tcs);
-            });
         }
 
         public override string FullPath { get { return DisplayName; } }
