@@ -228,4 +228,13 @@ namespace CloudStorageService
         AuthenticationBrokerRedirect = LocalCallback,
         Silent = 1 << 4,
     }
+
+    /// <summary>
+    /// How a search of the pane ended: it found what there was, or it failed.
+    /// </summary>
+    public enum SearchResult
+    {
+        Success,
+        Falid,
+    }
 }

@@ -105,6 +105,16 @@ namespace CloudStorageService
             return factory.StartNewTaskOnlyInSTA<VoidTaskResult>(() => { action(); return default(VoidTaskResult); });
         }
 
+        public static Task<T> StartNewTaskInSTA<T>(this TaskFactory factory, Func<T> action)
+        {
+            return factory.StartNewTaskOnlyInSTA(action);
+        }
+
+        public static Task StartNewTaskInSTA(this TaskFactory factory, Action action)
+        {
+            return factory.StartNewTaskOnlyInSTA(action);
+        }
+
         /// <summary>
         /// When any task ends, action gets it; an exception thrown by action faults tcs.
         /// </summary>

@@ -17,6 +17,11 @@ namespace CloudStorageService
         /// and the shared-with-me folder itself.
         /// </summary>
         public const string CLDID_SHAREDITEM = "SHAREDITEM";
+        /// <summary>
+        /// The shell's parsing name of the computer folder ("This PC"), the id the local picker
+        /// gives it.
+        /// </summary>
+        public const string CLSID_MY_COMPUTER = "::{20D04FE0-3AEA-1069-A2D8-08002B30309D}";
         public const string CLDID_SHARED2MEFOLDER = "SHARED2MEFOLDER";
         public const char SPLITTERCHAR = '<';
 

@@ -46,7 +46,7 @@ namespace CloudStoragePicker
 
         Task Load();
         Task LoadIcon(CancellationToken cancellationToken = default(CancellationToken));
-        Task LoadDateTaken(CancellationToken cancellationToken = default(CancellationToken));
+        Task<DateTime?> LoadDateTaken(CancellationToken cancellationToken = default(CancellationToken));
         Task<IPickerEntry> Rename(string newName);
         Task<IPickerEntry> Rename(IntPtr owner, string newName);
         Task Move(IPickerFolder folder);

@@ -110,16 +110,16 @@ namespace CloudStoragePicker.PickerEntry
             return Task.Factory.CompletedTask();
         }
 
-        public Task LoadDateTaken(CancellationToken cancellationToken = default(CancellationToken))
+        public Task<DateTime?> LoadDateTaken(CancellationToken cancellationToken = default(CancellationToken))
         {
             var dateTaken = _entry as ICloudFileImageDateTaken;
             if (dateTaken == null || DateTaken != null)
-                return Task.Factory.CompletedTask();
-            return Task.Factory.StartNewTCS(tcs =>
+                return Task<DateTime?>.Factory.CompletedTask(DateTaken);
+            return Task<DateTime?>.Factory.StartNewTCS(tcs =>
                 dateTaken.GetImageDateTaken(cancellationToken).ContinueWithTCS(tcs, date =>
                 {
                     DateTaken = date;
-                    tcs.TrySetResult();
+                    tcs.TrySetResult(date);
                 }));
         }
 

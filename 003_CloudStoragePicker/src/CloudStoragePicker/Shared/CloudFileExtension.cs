@@ -8,6 +8,14 @@ namespace CloudStoragePicker
     public static partial class CloudFileExtension
     {
         /// <summary>
+        /// Loads the entry, then each of its ancestors up to the top, so its whole path is known.
+        /// </summary>
+        public static System.Threading.Tasks.Task LoadWithAllParent(this ICloudEntry entry)
+        {
+            return CloudStorageService.GoogleDrive.GoogleDriveEntryExtension.LoadWithAllParent(entry);
+        }
+
+        /// <summary>
         /// Whether the entry allows the action (every bit of capability).
         /// </summary>
         public static bool GetCapability(this ICloudEntry entry, EntryCapability capability)

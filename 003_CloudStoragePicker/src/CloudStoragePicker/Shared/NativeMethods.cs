@@ -51,6 +51,16 @@ namespace CloudStoragePicker
             public int bottom;
         }
 
+        public const uint SHGFI_LARGEICON = 0x000000000;
+        public const uint SHGFI_SMALLICON = 0x000000001;
+        public const uint SHGFI_USEFILEATTRIBUTES = 0x000000010;
+        public const uint SHGFI_ICON = 0x000000100;
+        public const uint SHGFI_DISPLAYNAME = 0x000000200;
+        public const uint SHGFI_TYPENAME = 0x000000400;
+        public const uint SHGFI_SYSICONINDEX = 0x000004000;
+        public const uint FILE_ATTRIBUTE_DIRECTORY = 0x10;
+        public const uint FILE_ATTRIBUTE_NORMAL = 0x80;
+
         [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
         public static extern IntPtr SHGetFileInfo(string path, uint fileAttributes, out SHFILEINFO psfi, int cbFileInfo, uint flags);
 

@@ -33,5 +33,15 @@ namespace CloudStoragePicker
             if (value is int)
                 view = (int)value;
         }
+
+        /// <summary>
+        /// Whether the file pane shows the Frequent Folders root: shown unless the policy
+        /// DisableFreqFolders (HKLM ...\Policies) is "1".
+        /// </summary>
+        public static bool IsShowFrequentFolder()
+        {
+            using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(PickerRegeditOperation.PoliciesKey, false))
+                return key == null || key.GetValue("DisableFreqFolders") as string != "1";
+        }
     }
 }

@@ -11,6 +11,14 @@ namespace CloudStoragePicker
         static readonly bool _isWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
         /// <summary>
+        /// Windows Vista (6.0) or later.
+        /// </summary>
+        public static bool VistaOSVersion
+        {
+            get { return _isWindows && _version.Major >= 6; }
+        }
+
+        /// <summary>
         /// Windows 7 (6.1) or later: touch manipulation and inertia, panning feedback.
         /// </summary>
         public static bool Win7Feature

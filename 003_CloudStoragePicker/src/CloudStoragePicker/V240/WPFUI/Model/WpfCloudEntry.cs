@@ -12,7 +12,6 @@ using static CloudStoragePicker.PickerEntryExtension;
 
 
 using CloudStorageService;
-using CloudStorageService.Log;
 
 namespace CloudStoragePicker.V240.WPFUI.Model
 {

@@ -8,7 +8,6 @@ using static CloudStoragePicker.PickerEntryExtension;
 
 using CloudStoragePicker;
 using CloudStorageService;
-using CloudStorageService.Log;
 
 namespace CloudStoragePicker.V240.WPFUI.Model
 {
