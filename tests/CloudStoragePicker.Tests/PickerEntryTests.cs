@@ -100,15 +100,15 @@ namespace CloudStoragePicker.Tests
             var picker = SignedIn();
             var root = picker.CreateRootFolder(null, null, string.Empty, new IconImages());
             string name = "fx" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var folder = NewFolder(root, name, "a.txt", "b.txt", "c.log");
-            NewFolder(folder, "sub", "d.txt");
+            var folder = NewFolder(root, name, "x.txt", "y.txt", "z.log");
+            NewFolder(folder, "sub", "w.txt");
 
             var items = TestHost.Wait(FolderExpand.ExpandContent(folder, "dest"));
-            Assert.Equal(new[] { "a.txt:dest", "b.txt:dest", "c.log:dest", "d.txt:" + Path.Combine("dest", "sub") },
+            Assert.Equal(new[] { "w.txt:" + Path.Combine("dest", "sub"), "x.txt:dest", "y.txt:dest", "z.log:dest" },
                 items.Select(i => i.entry.Name + ":" + i.path).OrderBy(n => n));
 
-            var kept = PickerManager.Filter(new DownloadList(items), new[] { "*.TXT" }, new[] { "b?txt" }, true);
-            Assert.Equal(new[] { "a.txt", "d.txt" }, Enumerable.Range(0, kept.Count).Select(i => kept[i].entry.Name).OrderBy(n => n));
+            var kept = PickerManager.Filter(new DownloadList(items), new[] { "*.TXT" }, new[] { "y?txt" }, true);
+            Assert.Equal(new[] { "w.txt", "x.txt" }, Enumerable.Range(0, kept.Count).Select(i => kept[i].entry.Name).OrderBy(n => n));
 
             // Unexpanded, a folder passes the patterns: its files are filtered once expanded.
             var listed = new DownloadList(List(root).Where(e => e.Name == name).Select(e => new DownloadItem(picker, e.Entry, string.Empty)).ToArray());
