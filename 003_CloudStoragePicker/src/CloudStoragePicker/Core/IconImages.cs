@@ -33,6 +33,16 @@ namespace CloudStoragePicker
             }
         }
 
+        /// <summary>
+        /// The icon a pinned entry shows: its provider's (the application icon for an unknown
+        /// provider or one without an icon).
+        /// </summary>
+        public static Icon GetPinnedIconFromPickerId(int pickerCreatorId)
+        {
+            var creator = PickerManager.Instance.GetPickerCreator(pickerCreatorId);
+            return creator != null && creator.Icon != null ? creator.Icon : SystemIcons.Application;
+        }
+
         public IntPtr GetSysSmallBmp(int iconIndex, int overlayIndex = -1)
         {
             return GetBmp(iconIndex, SysSmallSize);

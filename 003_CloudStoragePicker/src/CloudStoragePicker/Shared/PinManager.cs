@@ -34,17 +34,14 @@ namespace CloudStoragePicker
                 {
                     using (var key = root.OpenSubKey(name, false))
                     {
-                        pins.Add(new PinFileInfo
-                        {
-                            Key = name,
-                            Name = key.GetValue("Name") as string ?? string.Empty,
-                            PickerCreatorId = key.GetValue("PickerCreatorId") is int ? (int)key.GetValue("PickerCreatorId") : 0,
-                            PickerAuthId = key.GetValue("PickerAuthId") as string ?? string.Empty,
-                            AuthNickName = key.GetValue("AuthNickName") as string ?? string.Empty,
-                            EntryId = key.GetValue("EntryId") as string ?? string.Empty,
-                            ParsePath = key.GetValue("ParsePath") as string ?? string.Empty,
-                            IsFile = key.GetValue("IsFile") is int && (int)key.GetValue("IsFile") != 0,
-                        });
+                        pins.Add(new PinFileInfo(
+                            key.GetValue("Name") as string ?? string.Empty,
+                            key.GetValue("PickerCreatorId") is int ? (int)key.GetValue("PickerCreatorId") : 0,
+                            key.GetValue("PickerAuthId") as string ?? string.Empty,
+                            key.GetValue("AuthNickName") as string ?? string.Empty,
+                            key.GetValue("EntryId") as string ?? string.Empty,
+                            key.GetValue("ParsePath") as string ?? string.Empty,
+                            key.GetValue("IsFile") is int && (int)key.GetValue("IsFile") != 0) { Key = name });
                     }
                 }
             }
