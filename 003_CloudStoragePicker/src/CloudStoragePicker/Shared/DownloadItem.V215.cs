@@ -7,14 +7,26 @@ namespace CloudStoragePicker
         /// <summary>
         /// An item known by its account's ids (a recent archive whose service entry is not
         /// loaded): the account is looked up, and the ids are kept for the host.
+        /// The 2.15 pane also names the part of the file to hand over (from rangeOffset,
+        /// rangeSize bytes; -1 for all of it) and the item's own data for the host.
         /// </summary>
-        public DownloadItem(int pickerCreatorId, string pickerAuthId, string authNickName, ICloudEntry entry, string path, string readablePath, bool folderContent)
+        public DownloadItem(int pickerCreatorId, string pickerAuthId, string authNickName, ICloudEntry entry, string path, string readablePath, bool folderContent,
+            long rangeOffset = 0, long rangeSize = -1, object userData = null)
             : this(PickerManager.Instance.GetPicker(pickerCreatorId, pickerAuthId), entry, path, readablePath, folderContent)
         {
             PickerCreatorId = pickerCreatorId;
             PickerAuthId = pickerAuthId;
             AuthNickName = authNickName;
+            RangeOffset = rangeOffset;
+            RangeSize = rangeSize;
+            UserData = userData;
         }
+
+        public long RangeOffset { get; private set; }
+
+        public long RangeSize { get; private set; }
+
+        public object UserData { get; private set; }
 
         public int PickerCreatorId { get; private set; }
 

@@ -8,5 +8,10 @@ namespace CloudStorageService
     {
         bool IsHidden { get; }
         bool IsSystem { get; }
+
+        /// <summary>
+        /// The entry's path in the file system.
+        /// </summary>
+        string PhysicalPath { get; }
     }
 }

@@ -21,7 +21,7 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
     using System.Windows.Input;
 
     [Obfuscation(Exclude=true, ApplyToMembers=true)]
-    internal class FilePaneRootViewModel : FilePaneViewModelBase
+    internal partial class FilePaneRootViewModel : FilePaneViewModelBase
     {
         private bool _isRecentFilesEnter;
         private FilePanePickerEntryComparer _filePanePickerEntryComparer = new FilePanePickerEntryComparer();

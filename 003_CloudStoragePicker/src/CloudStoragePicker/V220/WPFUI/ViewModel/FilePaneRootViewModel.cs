@@ -25,7 +25,7 @@ using System.Data;
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {    
     [Obfuscation(Exclude=true, ApplyToMembers=true)]
-    internal class FilePaneRootViewModel : FilePaneViewModelBase
+    internal partial class FilePaneRootViewModel : FilePaneViewModelBase
     {
         const string WzMRUKey = @"Software\QuavoTor Computing\QuavoTor\mru\archives";
         const string WzMRUListKey = "MRUList";
@@ -258,8 +258,8 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         {
             _isRecentFilesEnter = false;
             PickerRegeditOperation.GetWPFMaxMRU(
-                out _landscapeMaxRecentFiles,
-                out _portraitMaxRecentFiles, 
+                ref _landscapeMaxRecentFiles,
+                ref _portraitMaxRecentFiles, 
                 HostApp.GlobalKey);
 
             // Picks which of the two limits just read applies to the current orientation.

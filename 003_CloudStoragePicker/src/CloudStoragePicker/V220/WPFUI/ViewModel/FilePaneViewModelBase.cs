@@ -67,6 +67,31 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         }
 
         /// <summary>
+        /// Lets the user pick the destination folder of a copy or move (a folder of this
+        /// computer, through the local place); null when cancelled or when no local place exists.
+        /// The action is left as given.
+        /// </summary>
+        public IPickerEntry SelectFolderPicker(Picker sourcePicker, ref SavePickerAction action)
+        {
+            using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
+            {
+                if (dialog.ShowDialog(new OwnerWindow(Owner)) != System.Windows.Forms.DialogResult.OK)
+                    return null;
+                var localPicker = PickerManager.Instance.GetLocalPicker(PickerType.Local);
+                if (localPicker == null)
+                    return null;
+                var folder = localPicker.ServiceInternal.GetFolderById(dialog.SelectedPath, null);
+                return folder == null ? null : localPicker.CreatePickerFolder(folder, null, RootContext.IconImages);
+            }
+        }
+
+        private sealed class OwnerWindow : System.Windows.Forms.IWin32Window
+        {
+            public OwnerWindow(IntPtr handle) { Handle = handle; }
+            public IntPtr Handle { get; private set; }
+        }
+
+        /// <summary>
         /// A sideways flick on a list expands (true) or restores (false) the file pane over the
         /// host's window.
         /// </summary>
