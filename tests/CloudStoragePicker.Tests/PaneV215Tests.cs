@@ -116,6 +116,16 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void DeviceNamesAreReservedWithOrWithoutExtension()
+        {
+            Assert.True(FilesOpUtils.IsReservedName("CON"));
+            Assert.True(FilesOpUtils.IsReservedName("nul.txt"));
+            Assert.True(FilesOpUtils.IsReservedName("Com1.zip"));
+            Assert.False(FilesOpUtils.IsReservedName("console.zip"));
+            Assert.False(FilesOpUtils.IsReservedName("COM10"));
+        }
+
+        [Fact]
         public void DefaultShareServicesRoundTrip()
         {
             Assert.Equal(string.Empty, PickerRegeditOperation.GetWpfDefaultShareService("DefaultIMShareService"));

@@ -5,6 +5,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization.Json;
 using System.Text;
+using System.Threading.Tasks;
 using CloudStoragePicker.V220.WPFUI;
 using CloudStoragePicker.V220.WPFUI.ViewModel;
 using Microsoft.Win32;
@@ -55,6 +56,49 @@ namespace CloudStoragePicker.Tests
             Assert.Equal(ActionPaneButtonID.RemovePeronalDataButton, host.Calls[2].Value[0]);
             Assert.Equal(true, host.Calls[3].Value[0]);
             Assert.Equal(true, host.Calls[4].Value[0]);
+        }
+    }
+
+    /// <summary>
+    /// The undo list the root page's rename of a recent archive adds to (2.15/2.20
+    /// FilePaneRootViewModel): the last action is undone first, its steps last first, each step
+    /// handed the entries the steps before it replaced.
+    /// </summary>
+    public class PaneV220UndoTests
+    {
+        [Fact]
+        public void LastActionUndoesFirstWithItsStepsInReverse()
+        {
+            while (UndoContext.CanUndo)
+                UndoContext.UndoLast().Wait();
+            var ran = new List<string>();
+            var rename = new UndoContext("Rename");
+            rename.AddUndoAction(list => { ran.Add("first step, sees " + (list.Find("a", "old") == null ? "nothing" : "new")); return Task.FromResult(list); });
+            rename.AddUndoAction(list => { ran.Add("second step"); list.Replace("a", "old", null); return Task.FromResult(list); });
+            var earlier = new UndoContext("Move");
+            earlier.AddUndoAction(list => { ran.Add("earlier action"); return Task.FromResult(list); });
+            UndoContext.AddUndo(earlier);
+            UndoContext.AddUndo(rename, false);
+
+            UndoContext.UndoLast().Wait();
+            Assert.Equal(new[] { "second step", "first step, sees nothing" }, ran);
+            Assert.True(UndoContext.CanUndo);
+            UndoContext.UndoLast().Wait();
+            Assert.Equal("earlier action", ran[2]);
+            Assert.False(UndoContext.CanUndo);
+        }
+
+        [Fact]
+        public void FailedStepStopsTheStepsBeforeIt()
+        {
+            var ran = new List<string>();
+            var rename = new UndoContext("Rename");
+            rename.AddUndoAction(list => { ran.Add("first"); return Task.FromResult(list); });
+            rename.AddUndoAction(list => { var tcs = new TaskCompletionSource<CloudEntryReplaceList>(); tcs.SetException(new InvalidOperationException()); return tcs.Task; });
+            UndoContext.AddUndo(rename);
+
+            Assert.Throws<AggregateException>(() => UndoContext.UndoLast().Wait());
+            Assert.Empty(ran);
         }
     }
 
