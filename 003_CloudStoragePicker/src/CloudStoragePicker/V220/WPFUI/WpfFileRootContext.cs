@@ -48,6 +48,11 @@ namespace CloudStoragePicker.V220.WPFUI
 
         public bool IsLandscape { get; set; }
 
+        /// <summary>
+        /// Whether the pane's pages slide in and out (animations on).
+        /// </summary>
+        public bool IsAnimation { get; set; }
+
         public SortPropertyName SortPropertyName { get; set; }
 
         public bool IsAscendingSort { get; set; }
