@@ -1,7 +1,7 @@
 // Stands in for the Google Drive v3 REST service and Google's OAuth2 endpoints (authorize, token,
 // revoke, userinfo) that 019's GoogleDriveAPI and GoogleDriveOAuth2 call. It listens on 127.0.0.1,
-// keeps the files it is given in memory and answers from them; the service code reaches it through
-// the GOOGLEDRIVE_BASE_URL setting.
+// keeps the files it is given in memory and answers from them (uploads beyond QuotaLimit are refused);
+// the service code reaches it through the GOOGLEDRIVE_BASE_URL setting.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -133,7 +133,7 @@ namespace StandIns.GoogleDrive
             Match m;
             if (path == "/drive/v3/files/trash" && req.HttpMethod == "DELETE")
             {
-                foreach (var id in _items.Values.Where(i => i.trashed).Select(i => i.id).ToList()) _items.Remove(id);
+                foreach (var item in _items.Values.Where(i => i.trashed).ToList()) Remove(item);
                 Send(ctx, 204, null);
                 return;
             }
@@ -182,6 +182,11 @@ namespace StandIns.GoogleDrive
                     return;
                 }
                 var content = raw.ToArray();
+                if (_items.Values.Sum(i => (long)i.content.Length) + content.Length > QuotaLimit)
+                {
+                    Send(ctx, 403, new { error = new { code = 403, message = "The user's Drive storage quota has been exceeded.", errors = new[] { new { reason = "storageQuotaExceeded" } } } });
+                    return;
+                }
                 if (req.QueryString["upload_id"] != null)
                 {
                     var meta = _uploads[req.QueryString["upload_id"]];

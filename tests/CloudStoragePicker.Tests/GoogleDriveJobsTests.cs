@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using CloudPickerHostExample;
 using CloudStorageService;
+using RecipientService;
 using StandIns.GoogleDrive;
 using Xunit;
 
@@ -12,7 +13,9 @@ namespace CloudStoragePicker.Tests
 {
     public class DriveFixture : IDisposable
     {
-        public readonly DriveStandIn Drive = new DriveStandIn();
+        // One stand-in for every test class: the service reads its base address once a process.
+        static readonly DriveStandIn Shared = new DriveStandIn();
+        public readonly DriveStandIn Drive = Shared;
 
         public DriveFixture()
         {
@@ -22,7 +25,6 @@ namespace CloudStoragePicker.Tests
 
         public void Dispose()
         {
-            Drive.Dispose();
         }
     }
 
@@ -45,7 +47,7 @@ namespace CloudStoragePicker.Tests
             return _picker ?? (_picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.GoogleDriveId)));
         }
 
-        [Fact(Skip = "Process.Start(url) under Mono does not reach the xdg-open browser stand-in yet; sign-in never starts")]
+        [Fact]
         public void SignIn_KeepsAndRefreshesToken_SignOutRevokes()
         {
             var picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.GoogleDriveId));
@@ -60,12 +62,22 @@ namespace CloudStoragePicker.Tests
             _drive.ExpireAccessTokens();
             Assert.Equal(_drive.Email, TestHost.Wait(again.Service.GetAccountInfo()).email);
 
+            // The RALMETIA host's factory makes a picker of the same account: it signs in with the kept token.
+            var ralmetia = Host.CreateGoogleDrivePicker(picker.RegKey);
+            TestHost.Wait(ralmetia.Login());
+            Assert.Equal(refreshToken, ralmetia.SecureRefreshToken.ToString());
+
             TestHost.Wait(again.Logout());
             Assert.False(again.IsAuthorized);
             Assert.False(_drive.HasRefreshToken(refreshToken));
+
+            // A kept token that the service refuses is dropped, and the browser sign-in runs again.
+            again.SecureRefreshToken = SecureStringOperations.MelveRix.ToMelveRix("stale");
+            TestHost.Wait(again.Login());
+            Assert.True(_drive.HasRefreshToken(again.SecureRefreshToken.ToString()));
         }
 
-        [Fact(Skip = "Process.Start(url) under Mono does not reach the xdg-open browser stand-in yet; sign-in never starts")]
+        [Fact]
         public void AccountInfoAndQuota()
         {
             var service = SignedIn().Service;
@@ -75,7 +87,7 @@ namespace CloudStoragePicker.Tests
             Assert.Equal(_drive.QuotaLimit, quota.total);
         }
 
-        [Fact(Skip = "Process.Start(url) under Mono does not reach the xdg-open browser stand-in yet; sign-in never starts")]
+        [Fact]
         public void Folder_Upload_Download_Rename_Move_Copy_Search_Trash_Delete()
         {
             var service = SignedIn().Service;
@@ -98,23 +110,50 @@ namespace CloudStoragePicker.Tests
             Assert.Equal("b.txt", renamed.Name);
 
             var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
-            TestHost.Wait(renamed.Copy(sub));
-            Assert.Contains(TestHost.Wait(sub.List()), e => e.Name == "b.txt");
+            var copy = TestHost.Wait(renamed.Copy(sub));
+            Assert.NotEqual(renamed.Id, copy.Id);
+            Assert.Equal(sub.Id, copy.Parent.Id);
+            Assert.Contains(TestHost.Wait(sub.List()), e => e.Id == copy.Id && e.Name == "b.txt");
 
             var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
             TestHost.Wait(renamed.Move(other));
             Assert.Contains(TestHost.Wait(other.List()), e => e.Name == "b.txt");
             Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "b.txt");
 
-            var found = TestHost.Wait(((ICloudFolderSearchFiles)folder).SearchFiles("b.t", new SearchOptions(), e => { }, CancellationToken.None));
-            Assert.Contains(found, e => e.Name == "b.txt");
+            // Pages of results reach the callback as they come; subfolders are searched too.
+            var found = new System.Collections.Generic.List<ICloudEntry>();
+            TestHost.Wait(((ICloudFolderSearchFiles)folder).SearchFiles("b.t", new SearchOptions { IsAllSubfolders = true }, found.AddRange, CancellationToken.None));
+            Assert.Equal(2, found.Count(e => e.Name == "b.txt"));
 
             TestHost.Wait(sub.MoveToRecycleBin(IntPtr.Zero));
             Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "sub");
+            long used = TestHost.Wait(service.GetQuota()).used;
             TestHost.Wait(service.EmptyTrash());
+            Assert.True(TestHost.Wait(service.GetQuota()).used < used, "the trashed copy still takes space");
 
             TestHost.Wait(folder.Delete());
             Assert.DoesNotContain(TestHost.Wait(root.List()), e => e.Name == name);
+            Assert.IsType<CloudFileNotFoundException>(Assert.Throws<AggregateException>(() => TestHost.Wait(folder.Load())).InnerException);
+        }
+
+        [Fact]
+        public void Upload_OverQuota_FailsWithNoEnoughSpace()
+        {
+            var service = SignedIn().Service;
+            var root = TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root));
+            long limit = _drive.QuotaLimit;
+            _drive.QuotaLimit = TestHost.Wait(service.GetQuota()).used + 4;
+            try
+            {
+                var data = new byte[8];
+                var ex = Assert.Throws<AggregateException>(() => TestHost.Wait(((ICloudFolderCreateFileWrite)root).CreateFileWriteStream("full.bin", data.Length,
+                    (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None)));
+                Assert.IsType<CloudNoEnoughSpaceException>(ex.InnerException);
+            }
+            finally
+            {
+                _drive.QuotaLimit = limit;
+            }
         }
     }
 }

@@ -7,8 +7,8 @@ namespace CloudStoragePicker.PickerEntry
     /// <summary>
     /// The top folder of one account, as the panes list it among their roots. It may be made
     /// before the account's top folder is known (a root made at sign-in): it then asks the
-    /// service for it on first use. Its name is the account's nickname where one is set; renaming
-    /// it sets the nickname.
+    /// service for it on first use. Its name is the account's nickname where one is set, else the
+    /// account's name once read; renaming it sets the nickname.
     /// </summary>
     public abstract class BaseRootPickerFolder : BasePickerFolder
     {
@@ -43,12 +43,19 @@ namespace CloudStoragePicker.PickerEntry
 
         public override string Name { get { return _serviceName; } }
 
+        /// <summary>
+        /// The account's own name, once read from the service.
+        /// </summary>
+        protected string _accountName;
+
         public override string DisplayName
         {
             get
             {
                 var nickName = _picker == null ? null : _picker.AuthNickName;
-                return string.IsNullOrEmpty(nickName) ? Name : nickName;
+                if (!string.IsNullOrEmpty(nickName))
+                    return nickName;
+                return string.IsNullOrEmpty(_accountName) ? Name : _accountName;
             }
         }
 
@@ -121,6 +128,21 @@ namespace CloudStoragePicker.PickerEntry
         }
 
         public ICloudService Service { get { return _service; } }
+
+        /// <summary>
+        /// Reads the account's name from the service again (after a sign-in); the root shows it
+        /// where the account has no nickname.
+        /// </summary>
+        public void RefreshDisplayInfo()
+        {
+            _service.GetAccountInfo().ContinueWith(task =>
+            {
+                if (task.Status != TaskStatus.RanToCompletion)
+                    return;
+                var info = task.Result;
+                _accountName = info.email ?? info.userName ?? info.displayName;
+            }, TaskContinuationOptions.ExecuteSynchronously);
+        }
     }
 
     /// <summary>
