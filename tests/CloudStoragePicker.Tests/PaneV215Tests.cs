@@ -60,7 +60,7 @@ namespace CloudStoragePicker.Tests
                 using (var key = Registry.CurrentUser.CreateSubKey(_testKey + @"\WPF\Pins\" + pin.Key))
                 {
                     key.SetValue("Name", pin.Name);
-                    key.SetValue("PickerCreatorId", 7, RegistryValueKind.DWord);
+                    key.SetValue("PickerCreatorId", 9907, RegistryValueKind.DWord);
                     key.SetValue("PickerAuthId", pin.Auth);
                     key.SetValue("IsFile", 1, RegistryValueKind.DWord);
                 }
@@ -68,7 +68,7 @@ namespace CloudStoragePicker.Tests
             var pins = PinManager.GetPinnedInfos();
             Assert.Equal(new[] { "a.zip", "b.zip" }, Array.ConvertAll(pins, p => p.Name));
             Assert.True(pins[0].IsFile);
-            Assert.Equal(7, pins[0].PickerCreatorId);
+            Assert.Equal(9907, pins[0].PickerCreatorId);
             // A pin kept before accounts had ids is not usable while its provider has no account.
             Assert.False(pins[0].TransformLegacyData(IntPtr.Zero));
             Assert.True(pins[1].TransformLegacyData(IntPtr.Zero));
