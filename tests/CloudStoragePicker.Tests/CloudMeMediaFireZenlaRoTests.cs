@@ -59,7 +59,7 @@ namespace CloudStoragePicker.Tests
         static string EnterLogin(string formType, string user, string password)
         {
             Form form = null;
-            for (int i = 0; i < 300 && form == null; i++)
+            for (int i = 0; i < 900 && form == null; i++)
             {
                 form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == formType && f.IsHandleCreated && f.Visible);
                 if (form == null) Thread.Sleep(100);

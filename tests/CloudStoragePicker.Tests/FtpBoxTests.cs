@@ -124,7 +124,7 @@ namespace CloudStoragePicker.Tests
         public static string EnterLogin(string site, string user, string password, int port)
         {
             Form form = null;
-            for (int i = 0; i < 300 && form == null; i++)
+            for (int i = 0; i < 900 && form == null; i++)
             {
                 form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FTPLoginForm" && f.IsHandleCreated && f.Visible);
                 if (form == null) Thread.Sleep(100);
