@@ -17,6 +17,7 @@ namespace CloudStoragePicker
         ConfirmOverwrite = 1 << 1,
         ConfirmFileDuplicationOverwrite = ConfirmOverwrite,
         OverwriteNoDialog = 1 << 2,
+        NO_OVERWRITE_PROMPT = OverwriteNoDialog,
         DuplicatedNameReplacePolicy = 1 << 3,
         DragNDrop = 1 << 4,
         CaptureUndoAction = 1 << 5,
