@@ -3,7 +3,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using CloudStorageService;
-using CloudStoragePicker.Microdata;
+using CloudStoragePicker.V240.WPFUI;
 using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.V230.WPFUI;
 using CloudStoragePicker.V240.WPFUI.Model;
