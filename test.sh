@@ -18,5 +18,17 @@ if [ ${#missing[@]} -gt 0 ]; then
 fi
 export MONO_IOMAP=all
 dotnet build ClientApps.sln -nologo -v q
+# Each test project runs on its own, with a Mono registry of its own (HKLM under MONO_REGISTRY_PATH, HKCU under
+# $HOME/.mono), so that projects do not see each other's keys; dotnet keeps its own state in the real home.
 # A server number of its own, so that other xvfb-run users on the machine do not race for the same display.
-xvfb-run -a -n $((200 + $$ % 700)) -s "-screen 0 1280x1024x24 -maxclients 512 -ac" dotnet test ClientApps.sln --no-build -nologo
+export DOTNET_CLI_HOME="${DOTNET_CLI_HOME:-$HOME}" NUGET_PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
+rm -rf /tmp/clientapps-registry
+failed=0
+for proj in tests/*/*.Tests.csproj; do
+  name=$(basename "$proj" .csproj)
+  mkdir -p /tmp/clientapps-registry/$name/home
+  HOME=/tmp/clientapps-registry/$name/home MONO_REGISTRY_PATH=/tmp/clientapps-registry/$name/hklm \
+    xvfb-run -a -n $((200 + $$ % 700)) -s "-screen 0 1280x1024x24 -maxclients 512 -ac" \
+    dotnet test "$proj" --no-build -nologo || failed=1
+done
+exit $failed
