@@ -77,7 +77,7 @@ namespace CloudStoragePicker.V225.WPFUI.Model
         {
             return Task.Factory.StartNewTCS(tcs =>
             {
-                _pickerFolder.List(cancellationToken).ContinueWithTCSInContext(tcs, entries =>
+                _pickerFolder.List(owner, null, cancellationToken).ContinueWithTCSInContext(tcs, entries =>
                 {
                     var list = new UIObjects();
                     foreach (var entry in entries)

@@ -120,7 +120,7 @@ namespace CloudStoragePicker.V225.WPFUI.Model
             return TaskFactoryExtension.StartNewTCS<WpfRootPickerEntry>(Task<WpfRootPickerEntry>.Factory, tcs =>
             {
                 PickerManager.Instance.CreateNewAccount(owner, _rootPickerFolder.GetPickerCreatorId(), null)
-                    .ContinueWithTCS<WpfRootPickerEntry, Picker>(tcs, picker =>
+                    .ContinueWithTCS<Picker, WpfRootPickerEntry>(tcs, picker =>
                     {
                         BaseRootPickerFolder pickerInstance = picker.CreateRootFolder(null, null, string.Empty, _rootPickerFolder.IconImages);
                         PickerEntryParser.WpfParser.AddParser(pickerInstance as IParserRootFolderCluster);
