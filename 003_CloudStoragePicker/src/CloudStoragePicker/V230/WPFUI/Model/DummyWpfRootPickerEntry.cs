@@ -1,4 +1,3 @@
-using CloudStoragePicker.Common;
 using System;
 using System.Reflection;
 

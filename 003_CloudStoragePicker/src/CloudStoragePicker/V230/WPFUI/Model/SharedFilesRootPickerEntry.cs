@@ -1,5 +1,4 @@
 using CloudStorageService;
-using CloudStoragePicker.Common;
 using System;
 using System.Threading.Tasks;
 

@@ -14,10 +14,7 @@ namespace CloudStoragePicker.V230.WPFUI.Model
     using System.IO;
     using System.Drawing.Imaging;
     using System.Drawing;
-    using ShellProvider;
     using System.Collections.Concurrent;
-    using CloudStoragePicker.V230.Properties;
-    using CloudStoragePicker.V230.FilePaneUI;
     using System.Reflection;
 
     /// <summary>
@@ -477,7 +474,7 @@ namespace CloudStoragePicker.V230.WPFUI.Model
             }
             // Maps the system image-list index into this image set, taking the shield overlay flag
             // into account.
-            info.iconIndex = iconImages.TransferSystemIndex(info.iconIndex, info.shield, null);
+            info.iconIndex = iconImages.TransferSystemIndex(info.iconIndex, info.shield);
             switch (viewPropertyName)
             {
                 case ViewPropertyName.Icon:

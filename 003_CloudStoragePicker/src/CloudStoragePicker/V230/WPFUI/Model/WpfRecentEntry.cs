@@ -305,7 +305,7 @@ namespace CloudStoragePicker.V230.WPFUI.Model
                 return Entry.MoveToRecycleBin(owner);
             }
 
-            return Task.Factory.FaultedTask(new CloudStorageService.CloudFileNotFoundException(FullName));
+            return Task.Factory.FaultedTask(new CloudFileNotFoundException(FullName));
         }
 
         public Task Rename(string newName)
@@ -338,7 +338,7 @@ namespace CloudStoragePicker.V230.WPFUI.Model
                 });
             }
 
-            return Task.Factory.FaultedTask(new CloudStorageService.CloudFileNotFoundException(FullName));
+            return Task.Factory.FaultedTask(new CloudFileNotFoundException(FullName));
         }
 
         private void LoadAsync(string name)

@@ -1,4 +1,3 @@
-using CloudStoragePicker.Common;
 using CloudStoragePicker.V230.WPFUI.Model;
 using Microsoft.Win32;
 using System;
