@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CloudStorageHelper;
 using CloudStoragePicker.PickerEntry;
 
 namespace CloudStoragePicker.V230.WPFUI.Model
