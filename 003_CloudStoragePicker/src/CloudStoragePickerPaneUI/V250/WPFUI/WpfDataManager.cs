@@ -8,7 +8,7 @@ using CloudStoragePicker;
 using System.Windows;
 using CloudStoragePicker.PickerEntry;
 using CloudStoragePickerPaneUI.Properties;
-using CloudStoragePicker.PickerEntryParser;
+using static CloudStoragePicker.PickerEntryParser;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI
 {

@@ -11,6 +11,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using CloudStorageService;
 using CloudStoragePicker;
+using PickerEntry = CloudStoragePicker.PickerEntry;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
 {
@@ -609,7 +610,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
             }
             // Maps the system icon index into this image list's index space before the bitmaps are
             // fetched.
-            displayInfo.iconIndex = iconImages.TransferSystemIndex(displayInfo.iconIndex, displayInfo.shield, null);
+            displayInfo.iconIndex = iconImages.TransferSystemIndex(displayInfo.iconIndex, displayInfo.shield);
             switch (viewPropertyName)
             {
                 case ViewPropertyName.Icon:

@@ -280,7 +280,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
                         }
                         return entries;
                     }
-                    tcs.TransferToTCS(task);
+                    task.TransferToTCS(tcs);
                     return null;
                 }), CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default).ContinueWithTCSTaskInContext(tcs, new Action<Task<UIObjects>>(cloudEntries =>
                 {
@@ -430,7 +430,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
                         }
                         return entries;
                     }
-                    tcs.TransferToTCS(task);
+                    task.TransferToTCS(tcs);
                     return null;
                 }), CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default).ContinueWithTCSTaskInContext(tcs, new Action<Task<UIObjects>>(cloudEntries =>
                 {
