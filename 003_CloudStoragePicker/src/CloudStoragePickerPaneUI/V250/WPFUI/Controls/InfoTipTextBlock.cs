@@ -6,6 +6,8 @@ using CloudStorageService;
 using CloudStoragePickerPaneUI.Properties;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using System;
+using ToolTipTextBlock = CloudStoragePickerPaneUI.V260.WPFUI.Controls.ToolTipTextBlock;
+using PickerEntry = CloudStoragePicker.PickerEntry;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
 {
@@ -53,14 +55,14 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
                             : null;
                         if (isSearchFolder)
                         {
-                            _infoTip = _infoTip + "\n" + Resources.TOOLTIP_PATH + entry.FullPath;
+                            _infoTip = _infoTip + "\n" + Properties.Resources.TOOLTIP_PATH + entry.FullPath;
                         }
                     }
                     else
                     {
                         if (entry is WpfCloudFile file)
                         {
-                            _infoTip = string.Format(Resources.TOOLTIP_INFORMATION,
+                            _infoTip = string.Format(Properties.Resources.TOOLTIP_INFORMATION,
                                 entry.Name,
                                 entry.Type,
                                 StrFormatByteSize(file.Size),
@@ -89,12 +91,12 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
                 {
                     if (entry is WpfCloudFile file)
                     {
-                        _infoTip = string.Format(Resources.TOOLTIP_INFORMATION, entry.Name, entry.Type,
+                        _infoTip = string.Format(Properties.Resources.TOOLTIP_INFORMATION, entry.Name, entry.Type,
                             StrFormatByteSize(file.Size), entry.Time, entry.FullPath);
                     }
                     else if (entry is WpfCloudFolder)
                     {
-                        _infoTip = string.Format(Resources.TOOLTIP_FOLDER_INFORMATION, entry.Name, entry.FullPath);
+                        _infoTip = string.Format(Properties.Resources.TOOLTIP_FOLDER_INFORMATION, entry.Name, entry.FullPath);
                     }
                 }
 
