@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane;
 using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 

@@ -1,6 +1,4 @@
 using CloudStoragePicker.WPFUI;
-using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
-using CloudStoragePickerPaneUI.V250.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using System;
 using System.Collections.Generic;
