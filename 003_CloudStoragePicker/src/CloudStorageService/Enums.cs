@@ -120,7 +120,7 @@ namespace CloudStorageService
         Toplevel = Root,
         UserRoot = Root,
         Mine = Root,
-        Home = Root,
+        Home = 1 << 17,
         InternalRootFolder = Root,
 
         Shared2MeFolder = 1 << 1,

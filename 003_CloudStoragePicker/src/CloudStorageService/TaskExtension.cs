@@ -9,7 +9,7 @@ namespace CloudStorageService
     /// <summary>
     /// Starts work that completes a TaskCompletionSource, and makes finished tasks.
     /// </summary>
-    public static class TaskFactoryExtension
+    public static partial class TaskFactoryExtension
     {
         /// <summary>
         /// Runs action at once with a new source and returns its task; an exception thrown by

@@ -14,6 +14,8 @@ using CloudStorageService.OAuth2;
 
 using Path = System.IO.Path;
 using SecureStringOperations;
+using OAuth2Data = RecipientService.OAuth2.OAuth2Data;
+using OAuth2Secret = RecipientService.OAuth2.OAuth2Secret;
 
 namespace CloudStorageService.NASCloud {
     /// <summary>

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using OAuth2API = RecipientService.OAuth2.OAuth2API;
 
 namespace CloudStorageService.NASCloud
 {
