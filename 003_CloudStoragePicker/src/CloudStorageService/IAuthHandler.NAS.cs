@@ -12,11 +12,29 @@ namespace CloudStorageService
     {
         /// <summary>
         /// Runs action with the account's shared data (taken under the exclusive lock when asked);
-        /// a failure to get it, or one thrown by action, ends tcs.
+        /// a failure to get it, or one thrown by action, ends tcs. The lock is taken, used and
+        /// given back on the calling thread: a mutex belongs to the thread that took it.
         /// </summary>
         public static void AcquireShareDataTCS<T>(this IAuthHandler handler, bool lockExclusive, TaskCompletionSource<T> tcs, Action<IShareData> action)
         {
-            handler.AcquireShareData(lockExclusive).ContinueWithTCS(tcs, action);
+            IShareData shareData;
+            try
+            {
+                shareData = handler.AcquireShareData(lockExclusive).Result;
+            }
+            catch (AggregateException ex)
+            {
+                tcs.TrySetException(ex.InnerExceptions);
+                return;
+            }
+            try
+            {
+                action(shareData);
+            }
+            catch (Exception ex)
+            {
+                tcs.TrySetException(ex);
+            }
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ namespace CloudPickerHostExample
 {
     public static class Host
     {
+        public const int NasCloudId = 24;
         public const int GoogleDriveId = 7;
         public const int SftpId = 12;
         public const int MaxIdLength = 64;
@@ -26,6 +27,7 @@ namespace CloudPickerHostExample
         public static void Start(RegistryKey authRootKey = null)
         {
             authRootKey = authRootKey ?? Registry.CurrentUser.CreateSubKey(AuthRootKeyPath);
+            PickerManager.Instance.AddPickerCreator(new CloudStoragePicker.NASCloud.NASCloudPickerCreator(authRootKey, NasCloudId, MaxIdLength, Caps));
             PickerManager.Instance.AddPickerCreator(new GoogleDrivePickerCreator(authRootKey, GoogleDriveId, MaxIdLength, Caps));
             PickerManager.Instance.AddPickerCreator(new SFTPPickerCreator(authRootKey, SftpId, MaxIdLength, Caps));
         }
@@ -90,7 +92,7 @@ namespace CloudPickerHostExample
                     url = new Uri(new Uri(url), resp.Headers["Location"]).AbsoluteUri;
                     // The address the sign-in sends the browser back to at last is a page of
                     // the application's own site, which is not visited.
-                    if (url.StartsWith("https://www.vendor.example/"))
+                    if (url.StartsWith("https://www.vendor.example/") || url.StartsWith("https://www.callback-host.example/"))
                         return true;
                 }
             }

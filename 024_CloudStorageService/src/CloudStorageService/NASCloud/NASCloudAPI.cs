@@ -85,7 +85,7 @@ namespace CloudStorageService.NASCloud {
         /// Loads the data from the config url.
         /// </summary>
         public static Task<ConfigData> LoadConfigData() {
-            HttpWebRequest req = HttpWebRequestExtension.CreateHttpWebRequestWithTimeout("https://config.mycloud.com/config/v1/config");
+            HttpWebRequest req = HttpWebRequestExtension.CreateHttpWebRequestWithTimeout(ServiceEndpoint.Map("NASCLOUD_BASE_URL", "https://config.mycloud.com/config/v1/config"));
             return Task<ConfigData>.Factory.StartNewTCS(tcs => 
                 req.GetJsonResponse<ConfigData>(ConfigDataSerializer)
                     .ContinueWithTCSTask(tcs, task1 => 

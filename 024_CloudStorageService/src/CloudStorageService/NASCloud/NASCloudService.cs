@@ -120,18 +120,16 @@ namespace CloudStorageService.NASCloud
 		{
 			string code = OAuth2API.ParseAuthenticateRedirectURL(url);
 
-			NASCloudAPI.GetAccessToken(this, _config.tokenURL, code, _config.clientId, _config.secret, callback).ContinueWith(task =>
+			NASCloudAPI.GetAccessToken(this, _config.tokenURL, code, _config.clientId, _config.secret, callback).ContinueWithTCS(tcs, accessToken =>
 			{
-				var accessToken = task.Result;
 				_authHandler.AcquireShareDataTCS(true, tcs, shareData =>
 				{
 					SecureRefreshToken = accessToken.refreshToken;
 					_accessToken = accessToken.accessToken;
-					_tokenValidStart = Environment.TickCount;
+					_tokenValidStart = Now;
 					// Expiry is moved 300 seconds earlier so the token is treated as stale before
-					// the server rejects it; with expireTime 3600 the window is 3300000 ms of
-					// TickCount.
-					_tokenValidEnd = _tokenValidStart + (accessToken.expireTime - 300) * 1000;
+					// the server rejects it; with expireTime 3600 the window is 3300 seconds.
+					_tokenValidEnd = _tokenValidStart + (accessToken.expireTime - 300);
 
 					shareData.Write(_accessToken, _tokenValidStart, _tokenValidEnd);
 					// The share data is released right after the token is written.
@@ -149,9 +147,7 @@ namespace CloudStorageService.NASCloud
 
 		public ICloudFile GetFileById(string fileId, string filename)
 		{
-			// This reads the field, not IsMultiDevices, so before Devices has been loaded it is
-			// false and the single-device branch runs.
-			if (_isMultiDevices)
+			if (IsMultiDevices)
 			{
 				// For several devices only the part before the first '>' is sent to the device
 				// lookup as the file id.
@@ -175,15 +171,14 @@ namespace CloudStorageService.NASCloud
 		public ICloudFolder GetFolderById(string folderId, string foldername)
 		{
 			string[] arr = folderId.Split(new char[] { '>' });
-			if (_isMultiDevices)
+			if (IsMultiDevices)
 			{
 				if (NASCloudMultiDeviceRootFolder.MultiDeviceRootId == arr[0])
 				{
 					return new NASCloudMultiDeviceRootFolder(this);
 				}
 
-				// Unlike files, folders are looked up on each device with the full id.
-				var device = FindItemDevice(folderId, foldername).Result;
+				var device = FindItemDevice(arr[0], foldername).Result;
 				if (null != device)
 				{
 					// A second '>' segment of "device" marks a device root, which is served from
@@ -223,7 +218,7 @@ namespace CloudStorageService.NASCloud
 				{
 					case KnownFolderKey.Root:
 					case KnownFolderKey.Home:
-						if (_isMultiDevices)
+						if (IsMultiDevices)
 						{
 							tcs.TrySetResult( new NASCloudMultiDeviceRootFolder(this));
 						}
@@ -248,10 +243,6 @@ namespace CloudStorageService.NASCloud
 				{
 					NASCloudAPI.GetItemInfo(this, device.netWork.proxyURL, itemId).ContinueWithTCSTask(tcs, task =>
 					{
-						// The counter is shared by every device callback, so it is bumped
-						// atomically; only a failed lookup on the last device to answer resolves
-						// null.
-						Interlocked.Increment(ref count);
 						if (TaskStatus.RanToCompletion == task.Status)
 						{
 							// A device owns the item only when it knows the id and reports the
@@ -261,12 +252,12 @@ namespace CloudStorageService.NASCloud
 								tcs.TrySetResult(device);
 							}
 						}
-						else
+						// The counter is shared by every device callback, so it is bumped
+						// atomically; once the last device has answered without a match, the
+						// result is null.
+						if (Devices.Length == Interlocked.Increment(ref count))
 						{
-							if (Devices.Length == count)
-							{
-								tcs.TrySetResult(null);
-							}
+							tcs.TrySetResult(null);
 						}
 					});
 				}
