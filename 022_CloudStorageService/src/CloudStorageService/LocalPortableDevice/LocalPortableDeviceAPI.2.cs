@@ -29,7 +29,7 @@ namespace CloudStorageService.LocalPortableDevice
         public LocalPortableDeviceService()
         {
             _folderGuid = ShellAPI.KnownFolderID.ComputerFolder;
-            if (ExternalManager.ExternalThread != null)
+            if (ExternalManager.ExternalThread.STATaskScheduler != null)
                 _taskScheduler = ExternalManager.ExternalThread.STATaskScheduler;
 
             Task.Factory.StartNewTaskOnlyInSTA( () =>

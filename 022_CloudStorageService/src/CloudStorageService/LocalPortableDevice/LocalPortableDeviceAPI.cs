@@ -250,7 +250,7 @@ namespace CloudStorageService.LocalPortableDevice
                     Marshal.StructureToPtr(newObject, result, false);
 
                     PropVariant returnObject = (PropVariant)Marshal.PtrToStructure(result, typeof(PropVariant));
-                    var returnObjectId = Convert.ToString(returnObject.pointerValue);
+                    var returnObjectId = Marshal.PtrToStringUni(returnObject.pointerValue);
                     Marshal.FreeHGlobal(result);
                     return returnObjectId;
                 }

@@ -1,0 +1,3 @@
+// Namespaces the portable-device part names in using directives; their members live elsewhere.
+namespace IOUriBackport { }
+namespace PickerUI { }
