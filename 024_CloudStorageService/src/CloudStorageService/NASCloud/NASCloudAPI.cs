@@ -14,6 +14,8 @@ using CloudStorageService.OAuth2;
 
 using Path = System.IO.Path;
 using SecureStringOperations;
+using OAuth2Data = RecipientService.OAuth2.OAuth2Data;
+using OAuth2Secret = RecipientService.OAuth2.OAuth2Secret;
 
 namespace CloudStorageService.NASCloud {
     /// <summary>
@@ -83,7 +85,7 @@ namespace CloudStorageService.NASCloud {
         /// Loads the data from the config url.
         /// </summary>
         public static Task<ConfigData> LoadConfigData() {
-            HttpWebRequest req = HttpWebRequestExtension.CreateHttpWebRequestWithTimeout("https://config.mycloud.com/config/v1/config");
+            HttpWebRequest req = HttpWebRequestExtension.CreateHttpWebRequestWithTimeout(ServiceEndpoint.Map("NASCLOUD_BASE_URL", "https://config.mycloud.com/config/v1/config"));
             return Task<ConfigData>.Factory.StartNewTCS(tcs => 
                 req.GetJsonResponse<ConfigData>(ConfigDataSerializer)
                     .ContinueWithTCSTask(tcs, task1 => 
