@@ -1,17 +1,11 @@
 using System;
 using CloudStoragePicker.V220.WPFUI;
 
-// The interface members this copy of the glue predates. No host command id for them stands in any
+// The interface members this copy of the glue predates (those the same in every
+// version are DrateNex.DeclinedPaneCallbacks'). No host command id for them stands in any
 // copy of the module, so no message is sent: each call is declined, as the glue's own
 // DrateNex.CloudCallback.OnPickerRecentFilesAction declines the recent-files action.
-internal partial class WpfCallbackV220
+internal partial class WpfCallbackV220 : DeclinedPaneCallbacks
 {
     public void OnFilePaneRecentFilesAction(MenuItemOperation operation, string mruItemName) { }
-    public void OnFilePaneOpenWith(CloudStoragePicker.DownloadList list, string command) { }
-    public string OnFilePaneQueryOpenWith(string fileName) { return null; }
-    public string OnFileGetOriginalArchivePath() { return null; }
-    public bool OnFilePaneGetFrequentFolder(int index, out CloudStoragePicker.PickerEntry.FrequentFolder folder) { folder = null; return false; }
-    public void FilePaneAddRecentFolder(string folderId, string displayName, IntPtr pidl, int spId, string authId, string nickName) { }
-    public void FilePaneRemoveRecentFolder(string folderId, string displayName, IntPtr pidl, int spId, string authId, string nickName) { }
-    public void FilePaneMissingRecentFolder(string folderId, string displayName, IntPtr pidl, int spId, string authId, string nickName) { }
 }

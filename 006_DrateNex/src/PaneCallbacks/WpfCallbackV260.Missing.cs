@@ -7,7 +7,7 @@ using CloudStoragePickerPaneUI.V260.WPFUI;
 // PaneUI WpfCallback, the list handed over as EldaRex.WXFDownloadList4 as in MiveRa.WpfCallbackV240);
 // the others have no id in any copy, so no message is sent and each call is declined, as the glue's
 // own DrateNex.CloudCallback.OnPickerRecentFilesAction declines the recent-files action.
-partial class WpfCallbackV260
+partial class WpfCallbackV260 : DeclinedPaneCallbacks
 {
     public virtual void OnFilePaneAddButton(MenuItemOperation operation, CloudStoragePicker.DownloadList list)
     {
@@ -70,13 +70,6 @@ partial class WpfCallbackV260
     }
 
     public void OnFilePaneRecentFilesAction(MenuItemOperation operation, string mruItemName) { }
-    public void OnFilePaneOpenWith(CloudStoragePicker.DownloadList list, string command) { }
-    public string OnFilePaneQueryOpenWith(string fileName) { return null; }
-    public string OnFileGetOriginalArchivePath() { return null; }
-    public bool OnFilePaneGetFrequentFolder(int index, out CloudStoragePicker.PickerEntry.FrequentFolder folder) { folder = null; return false; }
-    public void FilePaneAddRecentFolder(string folderId, string displayName, IntPtr pidl, int spId, string authId, string nickName) { }
-    public void FilePaneRemoveRecentFolder(string folderId, string displayName, IntPtr pidl, int spId, string authId, string nickName) { }
-    public void FilePaneMissingRecentFolder(string folderId, string displayName, IntPtr pidl, int spId, string authId, string nickName) { }
     public void OnActionPaneOpenInFilePane(string path) { }
     public bool OnFilePaneGroupRename(RenameList list) { return false; }
     public void OnPickerCopyLink(string url) { }
