@@ -58,29 +58,11 @@ namespace CloudStoragePicker.Tests
         /// </summary>
         static string EnterLogin(string formType, string user, string password)
         {
-            Form form = null;
-            for (int i = 0; i < 900 && form == null; i++)
-            {
-                form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == formType && f.IsHandleCreated && f.Visible);
-                if (form == null) Thread.Sleep(100);
-            }
-            Assert.NotNull(form);
-            form.Invoke((Action)(() =>
+            return TestHost.SubmitDialog(formType, "buttonLogin", form =>
             {
                 form.Controls["textBoxUsername"].Text = user;
                 form.Controls["textBoxPassword"].Text = password;
-                ((Button)form.Controls["buttonLogin"]).PerformClick();
-            }));
-            for (int i = 0; i < 900; i++)
-            {
-                Thread.Sleep(100);
-                if (form.IsDisposed || !form.Visible)
-                    return string.Empty;
-                string error = (string)form.Invoke((Func<string>)(() => form.Controls["buttonLogin"].Enabled ? form.Controls["labelErrorMessage"].Text : string.Empty));
-                if (error.Length > 0)
-                    return error;
-            }
-            throw new TimeoutException();
+            });
         }
 
         Picker SignIn(int creatorId, string formType, string user, string password)

@@ -123,32 +123,14 @@ namespace CloudStoragePicker.Tests
         /// </summary>
         public static string EnterLogin(string site, string user, string password, int port)
         {
-            Form form = null;
-            for (int i = 0; i < 900 && form == null; i++)
-            {
-                form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FTPLoginForm" && f.IsHandleCreated && f.Visible);
-                if (form == null) Thread.Sleep(100);
-            }
-            Assert.NotNull(form);
-            form.Invoke((Action)(() =>
+            return TestHost.SubmitDialog("FTPLoginForm", "buttonOK", form =>
             {
                 form.Controls["textBoxSite"].Text = site;
                 form.Controls["textBoxUserName"].Text = user;
                 form.Controls["textBoxPassword"].Text = password;
                 form.Controls["textBoxPort"].Text = port.ToString();
                 form.Controls["labelErrorMessage"].Text = string.Empty;
-                ((Button)form.Controls["buttonOK"]).PerformClick();
-            }));
-            for (int i = 0; i < 900; i++)
-            {
-                Thread.Sleep(100);
-                if (form.IsDisposed || !form.Visible)
-                    return string.Empty;
-                string error = (string)form.Invoke((Func<string>)(() => form.Controls["buttonOK"].Enabled ? form.Controls["labelErrorMessage"].Text : string.Empty));
-                if (error.Length > 0)
-                    return error;
-            }
-            throw new TimeoutException();
+            });
         }
     }
 

@@ -25,46 +25,12 @@ namespace CloudStoragePicker.Tests
             TestHost.Start();
         }
 
-        /// <summary>
-        /// Waits for the sign-in dialog, enters the values and presses OK; returns the dialog's
-        /// error text once the try ended ("" when the dialog closed).
-        /// </summary>
-        static string EnterLogin(string site, string user, string password, int port)
-        {
-            Form form = null;
-            for (int i = 0; i < 900 && form == null; i++)
-            {
-                form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FTPLoginForm" && f.IsHandleCreated && f.Visible);
-                if (form == null) Thread.Sleep(100);
-            }
-            Assert.NotNull(form);
-            form.Invoke((Action)(() =>
-            {
-                form.Controls["textBoxSite"].Text = site;
-                form.Controls["textBoxUserName"].Text = user;
-                form.Controls["textBoxPassword"].Text = password;
-                form.Controls["textBoxPort"].Text = port.ToString();
-                form.Controls["labelErrorMessage"].Text = string.Empty;
-                ((Button)form.Controls["buttonOK"]).PerformClick();
-            }));
-            for (int i = 0; i < 900; i++)
-            {
-                Thread.Sleep(100);
-                if (form.IsDisposed || !form.Visible)
-                    return string.Empty;
-                string error = (string)form.Invoke((Func<string>)(() => form.Controls["buttonOK"].Enabled ? form.Controls["labelErrorMessage"].Text : string.Empty));
-                if (error.Length > 0)
-                    return error;
-            }
-            throw new TimeoutException();
-        }
-
         Picker SignedIn()
         {
             if (_picker == null)
             {
                 var signIn = PickerManager.Instance.CreateNewAccount(Host.SftpId);
-                Assert.Equal(string.Empty, EnterLogin("127.0.0.1", SshdFixture.User, SshdFixture.Password, _sshd.Port));
+                Assert.Equal(string.Empty, TestAccount.EnterLogin("127.0.0.1", SshdFixture.User, SshdFixture.Password, _sshd.Port));
                 _picker = TestHost.Wait(signIn);
             }
             return _picker;
@@ -79,9 +45,9 @@ namespace CloudStoragePicker.Tests
         public void PasswordSignIn_WrongPasswordShowsError_ThenSignsInAndKeepsToken()
         {
             var signIn = PickerManager.Instance.CreateNewAccount(Host.SftpId);
-            string error = EnterLogin("127.0.0.1", SshdFixture.User, "wrong-password", _sshd.Port);
+            string error = TestAccount.EnterLogin("127.0.0.1", SshdFixture.User, "wrong-password", _sshd.Port);
             Assert.Equal("The user name or the password is wrong.", error);
-            Assert.Equal(string.Empty, EnterLogin("127.0.0.1", SshdFixture.User, SshdFixture.Password, _sshd.Port));
+            Assert.Equal(string.Empty, TestAccount.EnterLogin("127.0.0.1", SshdFixture.User, SshdFixture.Password, _sshd.Port));
             var picker = TestHost.Wait(signIn);
             Assert.True(picker.IsAuthorized);
             _picker = _picker ?? picker;

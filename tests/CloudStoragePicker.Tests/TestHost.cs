@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Windows.Forms;
 using CloudPickerHostExample;
 using CloudStoragePicker;
 using Microsoft.Win32;
@@ -21,6 +22,36 @@ namespace CloudStoragePicker.Tests
     static class TestHost
     {
         static bool _started;
+
+        /// <summary>
+        /// Waits for the sign-in dialog of the given type, fills it in and presses its OK button;
+        /// returns the dialog's error text once the try ended ("" when the dialog closed).
+        /// </summary>
+        public static string SubmitDialog(string formType, string okButton, Action<Form> fill)
+        {
+            Form form = null;
+            for (int i = 0; i < 900 && form == null; i++)
+            {
+                form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == formType && f.IsHandleCreated && f.Visible);
+                if (form == null) Thread.Sleep(100);
+            }
+            Assert.NotNull(form);
+            form.Invoke((Action)(() =>
+            {
+                fill(form);
+                ((Button)form.Controls[okButton]).PerformClick();
+            }));
+            for (int i = 0; i < 900; i++)
+            {
+                Thread.Sleep(100);
+                if (form.IsDisposed || !form.Visible)
+                    return string.Empty;
+                string error = (string)form.Invoke((Func<string>)(() => form.Controls[okButton].Enabled ? form.Controls["labelErrorMessage"].Text : string.Empty));
+                if (error.Length > 0)
+                    return error;
+            }
+            throw new TimeoutException();
+        }
 
         public static void Start()
         {
