@@ -28,34 +28,17 @@ namespace CloudStoragePicker.Tests
         readonly string _dir = Path.Combine(Path.GetTempPath(), "cloudpicker-vsftpd-" + Guid.NewGuid().ToString("N"));
         readonly Process _vsftpd;
 
-        static void Run(string file, string args, string input = null)
-        {
-            var psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardInput = input != null };
-            psi.EnvironmentVariables["DEBIAN_FRONTEND"] = "noninteractive";
-            using (var p = Process.Start(psi))
-            {
-                if (input != null)
-                {
-                    p.StandardInput.Write(input);
-                    p.StandardInput.Close();
-                }
-                p.WaitForExit();
-            }
-        }
-
         public VsftpdFixture()
         {
             TestHost.Start();
             if (!File.Exists("/usr/sbin/vsftpd"))
             {
-                Run("/usr/bin/apt-get", "update -qq");
-                Run("/usr/bin/apt-get", "install -y -qq vsftpd");
+                SshdFixture.Run("/usr/bin/apt-get", "update -qq");
+                SshdFixture.Run("/usr/bin/apt-get", "install -y -qq vsftpd");
             }
             Directory.CreateDirectory(_dir);
             Directory.CreateDirectory("/var/run/vsftpd/empty");
-            if (!File.ReadAllLines("/etc/passwd").Any(l => l.StartsWith(User + ":")))
-                Run("/usr/sbin/useradd", "-m -s /bin/sh " + User);
-            Run("/usr/sbin/chpasswd", "", User + ":" + Password + "\n");
+            SshdFixture.EnsureLocalUser(User, Password);
             File.WriteAllText(_dir + "/vsftpd.conf",
                 "listen=YES\nlisten_ipv6=NO\nlisten_address=127.0.0.1\nlisten_port=" + Port + "\nbackground=NO\n" +
                 "anonymous_enable=NO\nlocal_enable=YES\nwrite_enable=YES\nlocal_umask=022\npam_service_name=vsftpd\n" +
@@ -63,19 +46,7 @@ namespace CloudStoragePicker.Tests
                 "seccomp_sandbox=NO\nisolate=NO\nisolate_network=NO\npasv_enable=YES\npasv_address=127.0.0.1\n" +
                 "xferlog_enable=NO\nvsftpd_log_file=" + _dir + "/log\n");
             _vsftpd = Process.Start(new ProcessStartInfo("/usr/sbin/vsftpd", _dir + "/vsftpd.conf") { UseShellExecute = false });
-            for (int i = 0; i < 100; i++)
-            {
-                try
-                {
-                    using (new TcpClient("127.0.0.1", Port))
-                        return;
-                }
-                catch (SocketException)
-                {
-                    Thread.Sleep(100);
-                }
-            }
-            throw new InvalidOperationException("vsftpd did not start");
+            SshdFixture.WaitForPort(Port, "vsftpd");
         }
 
         public void Dispose()
