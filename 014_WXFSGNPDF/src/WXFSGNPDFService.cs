@@ -74,8 +74,6 @@ namespace WXFSGNPDF
 
         public string GetErrorDescription()
         {
-            // CERTIFICATEERROR and PASSWORDERROR have no case of their own and reach the default
-            // text.
             switch (errorNum)
             {
                 case ErrorNum.INITERROR:
@@ -98,6 +96,10 @@ namespace WXFSGNPDF
                     }
                 case ErrorNum.FILELESSNUMERROR:
                     return Resource.ERROR_ALL_FILES_INVALID;
+                case ErrorNum.CERTIFICATEERROR:
+                    return Resource.ERROR_NO_CERTIFICATE_SELECTED;
+                case ErrorNum.PASSWORDERROR:
+                    return Resource.ERROR_PASSWORD_INCORRECT;
                 default:
                     return Resource.ERROR_UNKNOWN;
             }

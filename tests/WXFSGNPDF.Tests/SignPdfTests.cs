@@ -108,6 +108,7 @@ namespace WXFSGNPDF.Tests
             var signer = Create();
             Assert.False(signer.VerfiyPassword(pfx, "wrong"));
             Assert.Equal(7, signer.GetErrorCode());
+            Assert.Equal("The password is incorrect.", signer.GetErrorDescription());
             signer.SetCertFile(pfx, null, null, null, false);
             Assert.True(signer.SetSourceFile(IntPtr.Zero, pdf));
             Assert.False(signer.Transform("wrong", "r", "l"));
@@ -128,11 +129,15 @@ namespace WXFSGNPDF.Tests
             Assert.Equal(3, signer.GetErrorCode());
             Assert.False(signer.CheckCertificateExists(false, Path.Combine(dir, "none.pfx"), null, null, null));
             Assert.Equal(6, signer.GetErrorCode());
+            Assert.Equal("No certificate is selected.", signer.GetErrorDescription());
         }
 
         [Fact]
         public void LicenceIsRefusedWithoutAKey()
         {
+            // The licence text is read from the assembly's StringManager resources before the
+            // library is asked; the library then refuses the empty one.
+            Assert.Contains("WXFSGNPDF.StringManager.resources", typeof(WXFSGNPDFService).Assembly.GetManifestResourceNames());
             var signer = Create();
             Assert.False(signer.InitLicense());
             Assert.Equal(1, signer.GetErrorCode());
