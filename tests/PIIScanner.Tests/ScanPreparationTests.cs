@@ -99,6 +99,7 @@ public class ScanPreparationTests : IDisposable
         ScanItem item = Track(new ScanItem(files));
 
         Assert.Equal(ScanItemType.MultiFileQuickScan, item.ScanItemType);
+        Assert.Equal("2 files", item.Name);
         Assert.False(item.PrepareForScan());
         Assert.Null(item.ScanTempFile);
         Assert.Empty(tempFolders().Except(before));
