@@ -151,7 +151,8 @@ namespace DormeTix.Tests
             Assert.False(new ProcessCommand().DoCheckForUpdate(ref error));
             // The file came and its digest was fetched; the check ends there, before the ACL step.
             Assert.Equal(new[] { "/dipus/QuavoTor_app.xml", "/dipus/QuavoTor_app.xml.sha256" }, _machine.Server.Requests.Skip(_machine.Server.Requests.Count - 2));
-            Assert.NotEmpty(error);
+            // The message names the rejected file.
+            Assert.Contains(Path.Combine(_machine.DipusFolder, "QuavoTor_app.xml"), error);
             Assert.DoesNotContain("HRESULT", error);
         }
 
