@@ -9,7 +9,8 @@
  * by MIRATIA_DIALOG_INPUT, one "key=value" per line ("action=cancel" or no file is Cancel).
  * Keys: folder, name, zip, password, path, file (repeatable), encryption, compression,
  * namefromdate, conversion, controls.
- * Licence state answers unpaid: not registered, evaluation expired, nags end without purchase.
+ * Licence state answers unpaid: not registered, evaluation expired, nags end without purchase,
+ * Pro refused. Only a test's own call to StandInSetPaid (no setting, no start) makes it registered.
  * The installed program's version is read from MIRATIA_QUAVOTOR_VERSION ("major.minor").
  * Zip writes stored (uncompressed) entries; encryption is not done here, so Zip fails when asked.
  */
@@ -315,15 +316,20 @@ int Zip(void *hwnd, ZipContext *c)
 /* Unzipping is not done by this stand-in. */
 int UnZip(void *hwnd, ZipContext *c) { return 1; }
 int GetFile(void *hwnd, ZipContext *c, wch *file, int loaded) { if (file) file[0] = 0; return 1; }
-int ResultsNag(void *hwnd, ZipContext *c) { return 1; }
 int GetPublicKeyResult(wch *publicKey, int size) { return 0; }
 
 /* ---------- licence, trial, purchase: unpaid ---------- */
 
+static int paid;
+/* For the tests alone: a registered (paid) copy. */
+void StandInSetPaid(int value) { paid = value; }
+
 int IsEvalExpired(void) { return 1; }
-int IsRegistered(void) { return 0; }
+int IsRegistered(void) { return paid; }
 int IsEnterprise(void) { return 0; }
-int CheckRequirePro(void *hwnd) { return 0; }
+int CheckRequirePro(void *hwnd) { return paid; }
+/* The results nag is due for an unregistered copy. */
+int ResultsNag(void *hwnd, ZipContext *c) { return !paid; }
 int Nag(void *hwnd) { return 0; }
 int NagWithContinue(void *hwnd) { return 0; }
 int NagNoEvalDialog(void *hwnd) { return 0; }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Extensibility;
 using Microsoft.Win32;
 using OfficeHost;
@@ -24,14 +25,20 @@ namespace ZensaTro.Tests
         {
             Directory.CreateDirectory(dir);
             InstalledVersion("a-20.1");
+            StandInSetPaid(true);
         }
 
         public void Dispose()
         {
+            StandInSetPaid(false);
             Environment.SetEnvironmentVariable("MIRATIA_DIALOG_INPUT", null);
             Registry.CurrentUser.DeleteSubKeyTree(WinIni, false);
             Directory.Delete(dir, true);
         }
+
+        // The libapi stand-in answers unpaid unless a test says otherwise.
+        [DllImport("libapi64.dll")]
+        private static extern void StandInSetPaid(bool paid);
 
         private static void InstalledVersion(string version)
         {
@@ -94,7 +101,7 @@ namespace ZensaTro.Tests
             WordApplication.Document doc = OpenDocument("report.docx", "saved text");
             UserEnters("name=chosen.zip");
 
-            Assert.True(Program.RunCommand(word, "zip"));
+            Assert.Equal(CommandResult.Done, Program.RunCommand(word, "zip"));
 
             string[] entries = ZipEntry(Path.Combine(dir, "chosen.zip"), out string text);
             Assert.Equal(new[] { "report.docx" }, entries);
@@ -113,7 +120,7 @@ namespace ZensaTro.Tests
             word.SaveAsChoice = Path.Combine(dir, "final.docx");
             UserEnters("password=");
 
-            Assert.True(Program.RunCommand(word, "save-and-zip"));
+            Assert.Equal(CommandResult.Done, Program.RunCommand(word, "save-and-zip"));
 
             Assert.Equal(word.SaveAsChoice, doc.FullName);
             Assert.Equal("edited", File.ReadAllText(word.SaveAsChoice));
@@ -129,8 +136,35 @@ namespace ZensaTro.Tests
             word.SaveAsChoice = null;
             UserEnters("name=draft.zip");
 
-            Assert.False(Program.RunCommand(word, "save-and-zip"));
+            Assert.Equal(CommandResult.Canceled, Program.RunCommand(word, "save-and-zip"));
             Assert.False(File.Exists(Path.Combine(dir, "draft.zip")));
+        }
+
+        [Fact]
+        public void Commands_Unregistered_AreRefusedByTheNagBeforeAnyDialog()
+        {
+            StandInSetPaid(false);
+            WordApplication.Document doc = OpenDocument("draft.docx", "old");
+            doc.Saved = false;
+            word.SaveAsChoice = Path.Combine(dir, "final.docx");
+            UserEnters("name=chosen.zip");
+
+            Assert.Equal(CommandResult.Refused, Program.RunCommand(word, "zip"));
+            Assert.Equal(CommandResult.Refused, Program.RunCommand(word, "save-and-zip"));
+
+            Assert.False(File.Exists(word.SaveAsChoice));
+            Assert.Empty(Directory.GetFiles(dir, "*.zip"));
+        }
+
+        [Fact]
+        public void Zip_FailedZipIsToldApartFromACanceledDialog()
+        {
+            OpenDocument("report.docx", "saved text");
+            UserEnters("folder=" + Path.Combine(dir, "no such folder"), "name=chosen.zip");
+            Assert.Equal(CommandResult.Failed, Program.RunCommand(word, "zip"));
+
+            UserEnters("action=cancel");
+            Assert.Equal(CommandResult.Canceled, Program.RunCommand(word, "zip"));
         }
     }
 }

@@ -64,12 +64,12 @@ namespace ZensaTro
       return addin == null ? null : RibbonXml;
     }
 
-    public bool OnZipDocument(IRibbonControl control)
+    public CommandResult OnZipDocument(IRibbonControl control)
     {
       return addin.ZipDocument(Process.GetCurrentProcess().MainWindowHandle);
     }
 
-    public bool OnSaveAndZipDocument(IRibbonControl control)
+    public CommandResult OnSaveAndZipDocument(IRibbonControl control)
     {
       return addin.SaveAndZipDocument(Process.GetCurrentProcess().MainWindowHandle);
     }

@@ -21,16 +21,20 @@ namespace OfficeHost
       WordApplication word = new WordApplication();
       word.Open(args[0]);
       word.SaveAsChoice = args.Length > 2 ? args[2] : null;
-      bool? done = RunCommand(word, args.Length > 1 ? args[1] : "zip");
-      Console.WriteLine(done == null ? "add-in not started: no supported QuavoTor installation" : done.Value ? "done" : "canceled");
-      return done == true ? 0 : 1;
+      CommandResult? result = RunCommand(word, args.Length > 1 ? args[1] : "zip");
+      Console.WriteLine(result == null ? "add-in not started: no supported QuavoTor installation"
+        : result == CommandResult.Done ? "done"
+        : result == CommandResult.Canceled ? "canceled"
+        : result == CommandResult.Failed ? "zip failed"
+        : "refused by the licence check (not registered)");
+      return result == CommandResult.Done ? 0 : 1;
     }
 
     /// <summary>
     /// Loads the add-in into word, runs the ribbon command and unloads it; null when the add-in
     /// did not start (no ribbon).
     /// </summary>
-    public static bool? RunCommand(WordApplication word, string command)
+    public static CommandResult? RunCommand(WordApplication word, string command)
     {
       Connect addin = new Connect();
       Array custom = new object[0];
