@@ -1,6 +1,7 @@
 // Stands in for Word (the Office host of the add-in): open documents with their text, saved to
 // and read from files; the Documents collection; the Save As dialog, where the user's choice is
-// SaveAsChoice (null: the user cancels).
+// SaveAsChoice (null: the user cancels); comparing documents into tracked revisions, which
+// RejectAllRevisions takes back.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +31,10 @@ namespace OfficeHost
       public string Text;
       public bool Saved;
       public bool Visible = true;
+      /// <summary>
+      /// The text before the tracked revisions (what rejecting them all gives); null when none.
+      /// </summary>
+      public string Original;
     }
 
     readonly List<Document> documents = new List<Document>();
@@ -79,15 +84,46 @@ namespace OfficeHost
     Document NewDocument(string fullName, string text)
     {
       Document doc = new Document { FullName = fullName, Text = text };
-      doc.Native = NativeComObject.Create<Word.Document>(
+      Dictionary<string, Func<Variant[], int>> byName = new Dictionary<string, Func<Variant[], int>>
+      {
+        { "Compare", args => Compare(doc, args) },
+      };
+      doc.Native = NativeComObject.Create<Word.Document>(byName,
         new GetPtrFn((IntPtr self, out IntPtr ret) => { ret = Marshal.StringToBSTR(doc.FullName); return 0; }),
         new GetShortFn((IntPtr self, out short ret) => { ret = (short)(doc.Saved ? -1 : 0); return 0; }),
         new GetIntFn((IntPtr self, out int ret) => { ret = wdFormatDocumentDefault; return 0; }),
         new Call5Fn((self, fileName, fileFormat, lockComments, password, addToRecent) => SaveAs(doc, fileName.AsString())),
-        new CallFn(self => 0),
+        new CallFn(self => RejectAllRevisions(doc)),
         new Call3Fn((self, saveChanges, originalFormat, route) => { documents.Remove(doc); return 0; }));
       documents.Add(doc);
       return doc;
+    }
+
+    /// <summary>
+    /// Document.Compare(Name, AuthorName, CompareTarget, ...): doc is the original, the document
+    /// named Name the revised one. The target (0: the named document, 1: doc) then shows the
+    /// revised text as revisions of the original.
+    /// </summary>
+    int Compare(Document doc, Variant[] args)
+    {
+      string name = args.Length > 0 ? args[0].AsString() : null;
+      Document revised = documents.Find(d => d.FullName == name);
+      int? target = args.Length > 2 ? args[2].AsInt() : null;
+      if (revised == null || (target ?? 0) > 1)
+        return unchecked((int)0x80070057);
+      Document marked = target == 1 ? doc : revised;
+      string original = doc.Text;
+      marked.Text = revised.Text;
+      marked.Original = original;
+      return 0;
+    }
+
+    int RejectAllRevisions(Document doc)
+    {
+      if (doc.Original != null)
+        doc.Text = doc.Original;
+      doc.Original = null;
+      return 0;
     }
 
     int SaveAs(Document doc, string fileName)
