@@ -46,7 +46,7 @@ namespace GalroVel
         public static IntPtr S4delManagerForAnalysis = IntPtr.Zero;
 
         /// <summary>
-        /// Cloud providers by picker id; the host that loads the pickers fills it.
+        /// Cloud providers by picker id; LoadAllPickers fills it.
         /// </summary>
         public static readonly Dictionary<int, Func<string, ICustomCloud>> CloudProviders = new Dictionary<int, Func<string, ICustomCloud>>();
 
@@ -678,12 +678,40 @@ namespace GalroVel
         #endregion
 
         #region Clouds
+        private const string LoadPickersSwitch = "/pickers";
+        private static bool _pickersLoaded;
+
         /// <summary>
-        /// The cloud pickers are the host's: it registers their providers in CloudProviders before
-        /// the tools run, so there is nothing more to load here.
+        /// Registers a provider over the picker core for each cloud provider the main program
+        /// offers, and for the tools' own id (the pinned items). The main program, found through
+        /// App Paths, registers the providers it offers with the picker core when its entry point
+        /// runs with /pickers in this process; a main program that is no .NET assembly offers none.
         /// </summary>
         public static void LoadAllPickers()
         {
+            lock (CloudProviders)
+            {
+                if (_pickersLoaded)
+                {
+                    return;
+                }
+                _pickersLoaded = true;
+                string mainProgram = GetQuavoTorExecutePath();
+                if (File.Exists(mainProgram))
+                {
+                    try
+                    {
+                        Assembly.LoadFrom(mainProgram).EntryPoint?.Invoke(null, new object[] { new[] { LoadPickersSwitch } });
+                    }
+                    catch (BadImageFormatException)
+                    {
+                    }
+                }
+                foreach (int spid in PickerCustomCloud.GetProviderIds().Concat(new[] { (int)PickerId.WzBGT }))
+                {
+                    CloudProviders[spid] = authId => new PickerCustomCloud(spid, authId);
+                }
+            }
         }
 
         public static void ReleaseProviders()
@@ -699,6 +727,7 @@ namespace GalroVel
         /// </summary>
         public static ICustomCloud GetWzBGTcustomcloud(int spid, string authId)
         {
+            LoadAllPickers();
             string key = spid + SPLIT_GUID + authId;
             lock (_clouds)
             {

@@ -3,7 +3,9 @@
 // they name: delete, recycle, wipe, move, zip, schedule for deletion and organize photos by date,
 // then writes the per-item results and the space saved back into the list. ShowAction opens the
 // tool's action window as the real program's bridge does (unlicensed). /toolsetting, /signin and
-// /selectpicker only open windows in the real program; here they are logged.
+// /selectpicker only open windows in the real program; here they are logged. /pickers, called in a
+// background tool's own process, registers the cloud providers the program offers (the cloud
+// picker host example's Host.Start).
 // Every command line received is appended to the file named by QUAVOTOR_STANDIN_LOG, if set.
 using System;
 using System.Collections.Generic;
@@ -26,6 +28,13 @@ namespace QuavoTorMain
             }
 
             Dictionary<string, string> options = ParseArgs(args);
+            if (options.ContainsKey("/pickers"))
+            {
+                // Run in a background tool's process (GalroVel's Utils.LoadAllPickers): registers
+                // the cloud providers the main program offers with the picker core there.
+                CloudPickerHostExample.Host.Start();
+                return 0;
+            }
             string guidText, list, cmdText;
             if (!options.TryGetValue("/bgt", out guidText) || !options.TryGetValue("/cmd", out cmdText) || !options.TryGetValue("/list", out list))
             {
