@@ -92,7 +92,7 @@ namespace GalroVel.Tests
         /// Runs a tool as LordeZa's ToolManager does (Init, SetConfigData, Run) and hands it back
         /// before Deinit, so its scan can be read.
         /// </summary>
-        private static GalroVelEx RunTool(string config, Func<string, GalroVelEx> create)
+        internal static GalroVelEx RunTool(string config, Func<string, GalroVelEx> create)
         {
             BGToolConfigData data = new BGToolConfigData();
             Assert.True(Utils.LoadConfig(config, ref data));

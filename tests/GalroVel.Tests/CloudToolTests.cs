@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using CloudPickerHostExample;
+using CloudStoragePicker;
+using CloudStorageService;
+using GalroVel.Model;
+using SecureStringOperations;
+using StandIns.GoogleDrive;
+using Xunit;
+
+namespace GalroVel.Tests
+{
+    /// <summary>
+    /// Cloud-folder tools over the picker core: the providers come from the main program (its
+    /// stand-in registers the cloud host example's), the Google Drive account from the Drive stand-in.
+    /// </summary>
+    public class CloudToolTests : IClassFixture<ToolMachine>
+    {
+        // The service reads its base address once a process.
+        private static readonly DriveStandIn Drive = StartDrive();
+
+        private static DriveStandIn StartDrive()
+        {
+            DriveStandIn drive = new DriveStandIn();
+            Environment.SetEnvironmentVariable("GOOGLEDRIVE_BASE_URL", drive.BaseAddress);
+            return drive;
+        }
+
+        /// <summary>
+        /// A refresh token of the stand-in, got as the browser sign-in gets it.
+        /// </summary>
+        private static string SignInAtDrive()
+        {
+            string callback = "http://127.0.0.1:1/";
+            HttpWebRequest authorize = (HttpWebRequest)WebRequest.Create(Drive.BaseAddress + "/o/oauth2/auth?redirect_uri=" + Uri.EscapeDataString(callback));
+            authorize.AllowAutoRedirect = false;
+            string code;
+            using (WebResponse response = authorize.GetResponse())
+            {
+                code = Regex.Match(response.Headers["Location"], "code=([^&]+)").Groups[1].Value;
+            }
+            using (WebClient client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                string token = client.UploadString(Drive.BaseAddress + "/o/oauth2/token", "grant_type=authorization_code&code=" + code + "&redirect_uri=" + Uri.EscapeDataString(callback));
+                return Regex.Match(token, "\"refresh_token\":\"([^\"]+)\"").Groups[1].Value;
+            }
+        }
+
+        private static string CloudFolderConfig(Guid guid, string authId, string itemId, string parentId)
+        {
+            return ToolMachine.WriteConfig(guid, "CustomCloud", "Cleaner",
+                "<folder cloud=\"true\" spid=\"" + Host.GoogleDriveId + "\" authId=\"" + authId + "\" itemId=\"" + itemId + "\" parentId=\"" + parentId +
+                "\" nickName=\"work\" path=\"\\tool folder\"/>");
+        }
+
+        [Fact]
+        public void CloudFolderToolListsTheDriveFolderAndDownloadsAListedFile()
+        {
+            Utils.LoadAllPickers();
+            Picker account = PickerManager.Instance.GetPickerCreator(Host.GoogleDriveId).CreateNewAccount();
+            account.SecureRefreshToken = MelveRix.ToMelveRix(SignInAtDrive());
+            ICloudFolder root = account.Service.GetKnownFolder(KnownFolderKey.Root).Result;
+            ICloudFolder folder = root.CreateFolder("tool folder", CancellationToken.None).Result;
+            foreach (string name in new[] { "notes.txt", "report.doc" })
+            {
+                byte[] data = Encoding.UTF8.GetBytes("content of " + name);
+                ((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream(name, data.Length, (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None).Wait();
+            }
+            Guid guid = Guid.NewGuid();
+
+            GalroVelEx tool = ToolRunTests.RunTool(CloudFolderConfig(guid, account.PickerAuthId, folder.Id, root.Id), f => new GalroVelFileCleaner(f));
+
+            List<BGTCloudFile> listed = tool.CurrentFolder.Entries.OfType<BGTCloudFile>().OrderBy(f => f.Name).ToList();
+            Assert.Equal(new[] { "notes.txt", "report.doc" }, listed.Select(f => f.Name));
+            Assert.Equal(new long[] { 20, 21 }, listed.Select(f => f.Size));
+            Assert.All(listed, f => Assert.Equal(folder.Id, f.ParentId));
+            Assert.All(listed, f => Assert.True(DateTime.Now - f.LastAccessDate.Value < TimeSpan.FromHours(1)));
+            Assert.Equal(folder.List().Result.Single(e => e.Name == "report.doc").Id, listed[1].Id);
+            string[] commands = RegeditOperation.GetCommandLine(@"Software\QuavoTor Computing\QuavoTor\BGTools\{" + guid + "}");
+            Assert.Contains("/cmd " + (int)WzBGTCommand.ShowAction + " ", commands[(int)NotificationResult.TakeAction]);
+
+            // The action window's preview downloads a listed file by the ids the scan gave it.
+            string target = ToolMachine.NewFolder("download");
+            ICustomCloud cloud = Utils.GetWzBGTcustomcloud(Host.GoogleDriveId, account.PickerAuthId);
+            Assert.True(cloud.DownloadCloudItemSilent(Utils.BGTEntryListToCloudItemList(new List<IBGTEntry> { listed[1] }), target));
+            Assert.Equal(new[] { Path.Combine(target, "report.doc") }, Directory.GetFiles(target));
+            Assert.Equal("content of report.doc", File.ReadAllText(Path.Combine(target, "report.doc")));
+        }
+
+        [Fact]
+        public void CloudFolderOfAnAccountNotSignedInOnlyOffersToSignIn()
+        {
+            Utils.LoadAllPickers();
+            Picker account = PickerManager.Instance.GetPickerCreator(Host.GoogleDriveId).CreateNewAccount();
+            Guid guid = Guid.NewGuid();
+
+            GalroVelEx tool = ToolRunTests.RunTool(CloudFolderConfig(guid, account.PickerAuthId, "folder1", DriveStandIn.RootId), f => new GalroVelFileCleaner(f));
+
+            Assert.Empty(tool.CurrentFolder.Entries);
+            string[] commands = RegeditOperation.GetCommandLine(@"Software\QuavoTor Computing\QuavoTor\BGTools\{" + guid + "}");
+            Assert.Equal("/bgt " + guid.ToString("B") + " /signin", commands[(int)NotificationResult.TakeAction]);
+        }
+    }
+}
