@@ -1,27 +1,9 @@
-using System.ComponentModel;
-using System.Windows.Threading;
-
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {
     /// <summary>
-    /// Base of the pane view models: property change notices and the Dispatcher of the view.
+    /// The shared view-model base under this version's name: its files name it in their own namespace.
     /// </summary>
-    public class ViewModelBase : INotifyPropertyChanged
+    public class ViewModelBase : global::CloudStoragePickerPaneUI.ViewModelBase
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void Notify(string propertyName)
-        {
-            PropertyChangedEventHandler handler = PropertyChanged;
-            if (handler != null)
-            {
-                handler(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
-
-        /// <summary>
-        /// Not set here; whoever creates the view model assigns it.
-        /// </summary>
-        public Dispatcher Dispatcher { get; set; }
     }
 }

@@ -1,7 +1,7 @@
-namespace CloudStoragePicker.V240.WPFUI.Commands
+namespace CloudStoragePickerPaneUI
 {
     /// <summary>
-    /// Base for every command model: holds the view model the commands forward to.
+    /// Base of the command models: holds the view model whose actions the commands run.
     /// </summary>
     [global::System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public class CommandModelBase
@@ -9,9 +9,9 @@ namespace CloudStoragePicker.V240.WPFUI.Commands
         /// <summary>
         /// Derived classes cast this field to their own view model type.
         /// </summary>
-        protected ViewModel.ViewModelBase _viewModel;
+        protected ViewModelBase _viewModel;
 
-        internal CommandModelBase(ViewModel.ViewModelBase viewModel)
+        internal CommandModelBase(ViewModelBase viewModel)
         {
             _viewModel = viewModel;
         }

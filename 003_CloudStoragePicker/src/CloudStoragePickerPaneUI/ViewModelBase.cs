@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Threading;
 
-namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel
+namespace CloudStoragePickerPaneUI
 {
     /// <summary>
     /// Base of the pane view models: property change notices and the Dispatcher of the view.
@@ -14,7 +14,9 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel
         {
             PropertyChangedEventHandler handler = PropertyChanged;
             if (handler != null)
+            {
                 handler(this, new PropertyChangedEventArgs(propertyName));
+            }
         }
 
         /// <summary>
