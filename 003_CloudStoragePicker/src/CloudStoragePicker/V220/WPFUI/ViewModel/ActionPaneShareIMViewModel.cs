@@ -8,6 +8,10 @@ using CloudStorageService;
 using CloudStoragePicker.V220.WPFUI.Commands;
 using CloudStoragePicker.V220.WPFUI.Model;
 using CloudStoragePicker.Properties;
+using IMFriend = CloudStoragePicker.V215.WPFUI.Model.IMFriend;
+using InstantMessaginService = CloudStoragePicker.V215.WPFUI.Model.InstantMessaginService;
+using WpfContacts = CloudStoragePicker.V215.WPFUI.Model.WpfContacts;
+using WpfIMServices = CloudStoragePicker.V215.WPFUI.Model.WpfIMServices;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {

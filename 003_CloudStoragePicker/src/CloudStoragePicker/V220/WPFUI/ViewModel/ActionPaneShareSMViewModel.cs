@@ -6,6 +6,8 @@ using System.Windows.Controls;
 using CloudStoragePicker.Properties;
 using CloudStoragePicker.V220.WPFUI.Commands;
 using CloudStoragePicker.V220.WPFUI.Model;
+using SocialMediaService = CloudStoragePicker.V215.WPFUI.Model.SocialMediaService;
+using SMGroup = CloudStoragePicker.V215.WPFUI.Model.SMGroup;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {

@@ -12,6 +12,10 @@ using CloudStoragePicker.V225.WPFUI.Model;
 using WpfPickerUI = CloudStoragePicker.V225.WPFUI;
 using System.Reflection;
 using CloudStorageService;
+using IMFriend = CloudStoragePicker.V240.WPFUI.Model.IMFriend;
+using InstantMessaginService = CloudStoragePicker.V240.WPFUI.Model.InstantMessaginService;
+using WpfContacts = CloudStoragePicker.V240.WPFUI.Model.WpfContacts;
+using WpfIMServices = CloudStoragePicker.V240.WPFUI.Model.WpfIMServices;
 
 namespace CloudStoragePicker.V225.WPFUI.ViewModel
 {

@@ -12,6 +12,10 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.IO;
+using IMFriend = CloudStoragePicker.V240.WPFUI.Model.IMFriend;
+using InstantMessaginService = CloudStoragePicker.V240.WPFUI.Model.InstantMessaginService;
+using WpfContacts = CloudStoragePicker.V240.WPFUI.Model.WpfContacts;
+using WpfIMServices = CloudStoragePicker.V240.WPFUI.Model.WpfIMServices;
 
 namespace CloudStoragePicker.V230.WPFUI.ViewModel
 {

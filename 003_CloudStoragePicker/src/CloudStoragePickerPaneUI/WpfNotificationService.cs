@@ -1,7 +1,7 @@
 using System.Reflection;
 using System.Windows.Media;
 
-namespace CloudStoragePicker.V230.WPFUI.Model
+namespace CloudStoragePickerPaneUI
 {
     /// <summary>
     /// Base for sharing-service rows; each setter raises its change notice only when the value

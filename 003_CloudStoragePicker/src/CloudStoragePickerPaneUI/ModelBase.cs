@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace CloudStoragePicker.V215.WPFUI.Model
+namespace CloudStoragePickerPaneUI
 {
     /// <summary>
     /// Base for the pane's bindable models: raises PropertyChanged for the named property.
