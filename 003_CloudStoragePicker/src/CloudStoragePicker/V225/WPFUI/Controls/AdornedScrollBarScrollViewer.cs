@@ -6,6 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Media;
+using FlatHiddenHorizontalScrollBarScrollViewer = CloudStoragePicker.V230.WPFUI.Controls.FlatHiddenHorizontalScrollBarScrollViewer;
+using ISlideScrollBarNotifier = CloudStoragePicker.V230.WPFUI.ISlideScrollBarNotifier;
 
 namespace CloudStoragePicker.V225.WPFUI.Controls
 {

@@ -6,6 +6,7 @@ using CloudStoragePicker.V225.WPFUI.ViewModel;
 using System.Windows.Navigation;
 using System.Windows.Input;
 using System.Windows.Interop;
+using ISlideScrollBarNotifier = CloudStoragePicker.V230.WPFUI.ISlideScrollBarNotifier;
 
 namespace CloudStoragePicker.V225.WPFUI.View
 {

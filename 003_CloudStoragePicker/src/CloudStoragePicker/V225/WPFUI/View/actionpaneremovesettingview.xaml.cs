@@ -7,6 +7,7 @@ using System.Windows.Interop;
 using System.Windows.Navigation;
 using System.Collections.Generic;
 using System.Linq;
+using ISlideScrollBarNotifier = CloudStoragePicker.V230.WPFUI.ISlideScrollBarNotifier;
 
 namespace CloudStoragePicker.V225.WPFUI.View
 {
