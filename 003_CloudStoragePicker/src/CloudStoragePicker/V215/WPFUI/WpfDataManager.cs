@@ -7,6 +7,7 @@ using CloudStoragePicker.Properties;
 using CloudStoragePicker.V215.WPFUI.Model;
 using CloudStoragePickerPaneUI.Properties;
 using Microsoft.Win32;
+using UIObject = CloudStoragePicker.V225.WPFUI.Model.UIObject;
 
 namespace CloudStoragePicker.V215.WPFUI
 {

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CloudStoragePicker.V220.WPFUI.Model;
+using WpfRecentEntry = CloudStoragePicker.V215.WPFUI.Model.WpfRecentEntry;
 
 namespace CloudStoragePicker.V220.WPFUI
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using CloudStorageService;
 using CloudStoragePicker.V220.WPFUI.Model;
 using CloudStoragePicker.V220.WPFUI.ViewModel;
+using WpfRecentEntry = CloudStoragePicker.V215.WPFUI.Model.WpfRecentEntry;
 
 namespace CloudStoragePicker.V220.WPFUI
 {

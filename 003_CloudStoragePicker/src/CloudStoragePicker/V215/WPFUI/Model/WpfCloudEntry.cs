@@ -1,3 +1,5 @@
+using UIObject = CloudStoragePicker.V225.WPFUI.Model.UIObject;
+
 namespace CloudStoragePicker.V215.WPFUI.Model {
     using System;
     using CloudStorageService;

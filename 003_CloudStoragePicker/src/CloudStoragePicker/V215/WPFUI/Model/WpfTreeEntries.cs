@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using CloudStorageService;
+using UIObject = CloudStoragePicker.V225.WPFUI.Model.UIObject;
 
 namespace CloudStoragePicker.V215.WPFUI.Model
 {

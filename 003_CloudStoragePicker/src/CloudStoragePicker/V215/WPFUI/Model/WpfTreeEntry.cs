@@ -1,4 +1,5 @@
 using System.Reflection;
+using UIObject = CloudStoragePicker.V225.WPFUI.Model.UIObject;
 
 namespace CloudStoragePicker.V215.WPFUI.Model
 {

@@ -1,6 +1,8 @@
 using System.Windows.Controls;
 using CloudStoragePicker.V220.WPFUI.Model;
 using CloudStoragePicker.V220.WPFUI.ViewModel;
+using WpfPinEntry = CloudStoragePicker.V215.WPFUI.Model.WpfPinEntry;
+using WpfRecentEntry = CloudStoragePicker.V215.WPFUI.Model.WpfRecentEntry;
 
 namespace CloudStoragePicker.V220.WPFUI.Commands
 {

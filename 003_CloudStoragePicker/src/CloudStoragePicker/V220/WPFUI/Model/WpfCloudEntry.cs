@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using UIObject = CloudStoragePicker.V225.WPFUI.Model.UIObject;
 
 namespace CloudStoragePicker.V220.WPFUI.Model
 {

@@ -1,3 +1,5 @@
+using UIObjects = CloudStoragePicker.V225.WPFUI.Model.UIObjects;
+
 namespace CloudStoragePicker.V220.WPFUI.Model {
     using System;
     using System.Threading;

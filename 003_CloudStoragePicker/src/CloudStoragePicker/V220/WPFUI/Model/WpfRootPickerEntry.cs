@@ -9,6 +9,7 @@ using CloudStorageService;
 using CloudStoragePicker;
 using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.V220.WPFUI;
+using UIObject = CloudStoragePicker.V225.WPFUI.Model.UIObject;
 
 namespace CloudStoragePicker.V220.WPFUI.Model
 {

@@ -21,6 +21,10 @@ using System.Linq;
 using CloudStoragePicker.Properties;
 using System.Runtime.CompilerServices;
 using System.Data;
+using WpfPinEntry = CloudStoragePicker.V215.WPFUI.Model.WpfPinEntry;
+using WpfPinEntries = CloudStoragePicker.V215.WPFUI.Model.WpfPinEntries;
+using WpfRecentEntry = CloudStoragePicker.V215.WPFUI.Model.WpfRecentEntry;
+using WpfRecentEntries = CloudStoragePicker.V215.WPFUI.Model.WpfRecentEntries;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {    
