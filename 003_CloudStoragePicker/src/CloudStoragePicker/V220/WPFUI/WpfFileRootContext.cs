@@ -1,4 +1,7 @@
 using System;
+using SortPropertyName = CloudStoragePicker.V215.WPFUI.SortPropertyName;
+using ViewPropertyName = CloudStoragePicker.V215.WPFUI.ViewPropertyName;
+using TableViewColumnsPropertyName = CloudStoragePicker.V215.WPFUI.TableViewColumnsPropertyName;
 
 namespace CloudStoragePicker.V220.WPFUI
 {

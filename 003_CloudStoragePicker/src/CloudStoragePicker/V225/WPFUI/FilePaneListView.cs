@@ -13,6 +13,7 @@ using CloudStorageService;
 using CloudStoragePicker;
 using CloudStoragePicker.V225.WPFUI.Model;
 using CloudStoragePicker.V225.WPFUI.ViewModel;
+using MANIPULATION_PROCESSOR_MANIPULATIONS = CloudStoragePicker.V230.WPFUI.MANIPULATION_PROCESSOR_MANIPULATIONS;
 
 namespace CloudStoragePicker.V225.WPFUI
 {

@@ -8,6 +8,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using UIObject = CloudStoragePicker.V225.WPFUI.Model.UIObject;
+using ViewPropertyName = CloudStoragePicker.V215.WPFUI.ViewPropertyName;
 
 namespace CloudStoragePicker.V220.WPFUI.Model
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Controls;
 using CloudStoragePicker.V220.WPFUI.ViewModel;
+using ViewPage = CloudStoragePicker.V215.WPFUI.ViewPage;
 
 namespace CloudStoragePicker.V220.WPFUI.View
 {

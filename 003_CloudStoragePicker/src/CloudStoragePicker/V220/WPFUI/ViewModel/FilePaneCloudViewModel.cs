@@ -20,6 +20,9 @@ using CloudStoragePicker.V220.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePicker.V220.WPFUI.Controls.FilePaneControls;
 using CloudStoragePicker.V220.WPFUI.Model;
 using Res = CloudStoragePicker.Properties.Resources;
+using SortPropertyName = CloudStoragePicker.V215.WPFUI.SortPropertyName;
+using ViewPropertyName = CloudStoragePicker.V215.WPFUI.ViewPropertyName;
+using TableViewColumnsPropertyName = CloudStoragePicker.V215.WPFUI.TableViewColumnsPropertyName;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {

@@ -14,6 +14,8 @@ using CloudStoragePicker.V220.WPFUI.Controls;
 using CloudStoragePicker.V220.WPFUI.Model;
 using CloudStoragePicker.V220.WPFUI.View;
 using CloudStorageService;
+using VirtualSpecialFolder = CloudStoragePicker.V215.WPFUI.VirtualSpecialFolder;
+using ViewPage = CloudStoragePicker.V215.WPFUI.ViewPage;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {

@@ -1,5 +1,6 @@
 using System;
 using CloudStorageService;
+using ViewPage = CloudStoragePicker.V215.WPFUI.ViewPage;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {

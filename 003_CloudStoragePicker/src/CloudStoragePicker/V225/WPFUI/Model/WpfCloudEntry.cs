@@ -9,6 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows;
 using CloudStorageService;
+using ViewPropertyName = CloudStoragePicker.V230.WPFUI.ViewPropertyName;
 
 namespace CloudStoragePicker.V225.WPFUI.Model
 {

@@ -1,3 +1,7 @@
+using SortPropertyName = CloudStoragePicker.V230.WPFUI.SortPropertyName;
+using ViewPropertyName = CloudStoragePicker.V230.WPFUI.ViewPropertyName;
+using TableViewColumnsPropertyName = CloudStoragePicker.V230.WPFUI.TableViewColumnsPropertyName;
+
   namespace CloudStoragePicker.V225.WPFUI.ViewModel
   {
     using System;
