@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
+using ModeChanged = CloudStoragePicker.V215.WPFUI.ModeChanged;
 
 namespace CloudStoragePicker.V220.WPFUI
 {

@@ -1,4 +1,5 @@
 using System;
+using ModeChanged = CloudStoragePickerPaneUI.V250.WPFUI.ModeChanged;
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI
 {
