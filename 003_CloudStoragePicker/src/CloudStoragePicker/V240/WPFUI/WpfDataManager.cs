@@ -1,3 +1,6 @@
+using UIObject = CloudStoragePickerPaneUI.UIObject;
+using UIObjects = CloudStoragePickerPaneUI.UIObjects;
+
 namespace CloudStoragePicker.V240.WPFUI {
     using CloudStoragePicker.PickerEntry;
     using CloudStoragePicker.Properties;

@@ -12,6 +12,7 @@ using static CloudStoragePicker.PickerEntryExtension;
 
 
 using CloudStorageService;
+using UIObject = CloudStoragePickerPaneUI.UIObject;
 
 namespace CloudStoragePicker.V240.WPFUI.Model
 {

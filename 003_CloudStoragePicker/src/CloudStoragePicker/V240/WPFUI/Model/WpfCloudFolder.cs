@@ -12,6 +12,8 @@ using CloudStorageService;
 using System.Windows;
 using System.Windows.Interop;
 using System.ComponentModel;
+using UIObject = CloudStoragePickerPaneUI.UIObject;
+using UIObjects = CloudStoragePickerPaneUI.UIObjects;
 
 namespace CloudStoragePicker.V240.WPFUI.Model
 {

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using CloudStorageService;
+using UIObject = CloudStoragePickerPaneUI.UIObject;
 
 namespace CloudStoragePicker.V240.WPFUI.Model
 {

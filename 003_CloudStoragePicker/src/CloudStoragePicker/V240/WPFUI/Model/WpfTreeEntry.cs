@@ -1,3 +1,5 @@
+using UIObject = CloudStoragePickerPaneUI.UIObject;
+
 namespace CloudStoragePicker.V240.WPFUI.Model
 {
     using System.Reflection;

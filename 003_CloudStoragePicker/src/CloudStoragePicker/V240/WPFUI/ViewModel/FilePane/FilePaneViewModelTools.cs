@@ -9,6 +9,7 @@ using CloudStoragePicker.Properties;
 using System.Windows.Controls;
 using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
+using UIObjects = CloudStoragePickerPaneUI.UIObjects;
 
 namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
 {

@@ -5,6 +5,7 @@ using CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePicker.V240.WPFUI.Commands.FilePane;
 using CloudStoragePicker.V240.WPFUI.Model;
 using System.Windows.Controls;
+using UIObject = CloudStoragePickerPaneUI.UIObject;
 
 
 namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
+namespace CloudStoragePickerPaneUI
 {
     /// <summary>
     /// Observable collection of pane items; ToArray&lt;T&gt; pulls out only the items of one kind.

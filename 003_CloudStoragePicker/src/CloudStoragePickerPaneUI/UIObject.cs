@@ -1,6 +1,6 @@
 using System.Windows.Media;
 
-namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
+namespace CloudStoragePickerPaneUI
 {
     /// <summary>
     /// Base of the items the file pane shows (cloud entries, roots, the loading placeholder);
