@@ -118,9 +118,9 @@ internal class WpfCallback : IWpfCallback {
     // Creates a native download list and returns its WXFDownloadList4 part
     private static unsafe EldaRex.WXFDownloadList4 *CreateWXFDownloadList4View()
     {
-        // The 12-byte block follows the layout the pointer arithmetic below relies on: the
-        // WXFDownloadList4 part starts at byte 4, and a GCHandle value is stored at byte 8.
-        EldaRex.CloudDownloadList *memory = (EldaRex.CloudDownloadList *)NativeHelpers.New(12);
+        // The block follows the layout the pointer arithmetic below relies on: the
+        // WXFDownloadList4 part starts one pointer in, and a GCHandle value is stored two in.
+        EldaRex.CloudDownloadList *memory = (EldaRex.CloudDownloadList *)NativeHelpers.New((uint)sizeof(EldaRex.CloudDownloadList));
         EldaRex.CloudDownloadList *created = null;
         bool constructed = false;
         try
@@ -137,10 +137,10 @@ internal class WpfCallback : IWpfCallback {
             if (!constructed)
                 NativeHelpers.Delete(memory);
         }
-        // Callers get a pointer to the interface part, 4 bytes into the object, rather than to its
-        // start. Every caller subtracts 4 to get back to the object, so both offsets must change
-        // together.
-        return created != null ? (EldaRex.WXFDownloadList4 *)((byte *)created + 4) : null;
+        // Callers get a pointer to the interface part, one pointer into the object, rather than to
+        // its start. Every caller steps back one pointer to get back to the object, so both offsets
+        // must change together.
+        return created != null ? (EldaRex.WXFDownloadList4 *)((byte *)created + sizeof(IntPtr)) : null;
     }
 
     public virtual unsafe void OnFilePaneAddButton(CloudStoragePicker.WPFUI.MenuItemOperation operation, CloudStoragePicker.DownloadList list)
@@ -148,12 +148,12 @@ internal class WpfCallback : IWpfCallback {
         EldaRex.WXFDownloadList4 *p;
         EldaRex.CloudDownloadList *q;
         p = CreateWXFDownloadList4View();
-        // This undoes the +4 from CreateWXFDownloadList4View to reach the start of the
+        // This undoes the step from CreateWXFDownloadList4View to reach the start of the
         // CloudDownloadList.
-        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - 4) : null;
-        // The int at byte 8 of the object is read as a GCHandle value. Replacing its Target hands
+        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - sizeof(IntPtr)) : null;
+        // The slot two pointers into the object is read as a GCHandle value. Replacing its Target hands
         // the managed list to the native side without copying it.
-        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(*(int *)((byte *)q + 8)));
+        GCHandle gch = GCHandle.FromIntPtr(*(IntPtr *)((byte *)q + 2 * sizeof(IntPtr)));
         gch.Target = list;
 
         // The operation is packed into the high word and the command id into the low word. For
@@ -167,8 +167,8 @@ internal class WpfCallback : IWpfCallback {
         EldaRex.WXFDownloadList4 *p;
         EldaRex.CloudDownloadList *q;
         p = CreateWXFDownloadList4View();
-        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - 4) : null;
-        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(*(int *)((byte *)q + 8)));
+        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - sizeof(IntPtr)) : null;
+        GCHandle gch = GCHandle.FromIntPtr(*(IntPtr *)((byte *)q + 2 * sizeof(IntPtr)));
         gch.Target = list;
 
         // The host signals success with 0, so any nonzero reply becomes false.
@@ -324,14 +324,14 @@ internal class WpfCallback : IWpfCallback {
     public virtual unsafe void OnActionConvertFilePaneDownloadList(CloudStoragePicker.DownloadList list, IntPtr lparam)
     {
         // lparam points at the WXFDownloadList4 part of an existing native list, with the same
-        // layout CreateWXFDownloadList4View produces. Stepping back one int (4 bytes) reaches the
-        // object start.
+        // layout CreateWXFDownloadList4View produces. Stepping back one pointer reaches the object
+        // start.
         void *p = (void *)lparam;
         if (p != null)
-            p = (void *)((int *)lparam - 1);
-        // Int index 2 is byte 8 from the object start, where the GCHandle value is stored. Only
-        // the handle's Target changes; no message is sent.
-        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(*((int *)p + 2))); // gch.Target = list
+            p = (void *)((IntPtr *)lparam - 1);
+        // Pointer index 2 from the object start is where the GCHandle value is stored. Only the
+        // handle's Target changes; no message is sent.
+        GCHandle gch = GCHandle.FromIntPtr(*((IntPtr *)p + 2)); // gch.Target = list
         gch.Target = list;
     }
 
@@ -502,8 +502,8 @@ internal class WpfCallback : IWpfCallback {
         // A fresh native list is built for each call, and the managed list is attached through its
         // stored handle.
         p = CreateWXFDownloadList4View();
-        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - 4) : null;
-        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(*(int *)((byte *)q + 8)));
+        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - sizeof(IntPtr)) : null;
+        GCHandle gch = GCHandle.FromIntPtr(*(IntPtr *)((byte *)q + 2 * sizeof(IntPtr)));
         gch.Target = list;
 
         // Both branches pass the same list pointer. Only the command id differs between adding and
@@ -570,8 +570,8 @@ internal class WpfCallback : IWpfCallback {
         EldaRex.WXFDownloadList4 *p;
         EldaRex.CloudDownloadList *q;
         p = CreateWXFDownloadList4View();
-        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - 4) : null;
-        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(*(int *)((byte *)q + 8)));
+        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - sizeof(IntPtr)) : null;
+        GCHandle gch = GCHandle.FromIntPtr(*(IntPtr *)((byte *)q + 2 * sizeof(IntPtr)));
         gch.Target = list;
 
         // The reply is 0 when the list is a deletion-schedule entry.
@@ -583,8 +583,8 @@ internal class WpfCallback : IWpfCallback {
         EldaRex.WXFDownloadList4 *p;
         EldaRex.CloudDownloadList *q;
         p = CreateWXFDownloadList4View();
-        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - 4) : null;
-        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(*(int *)((byte *)q + 8)));
+        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - sizeof(IntPtr)) : null;
+        GCHandle gch = GCHandle.FromIntPtr(*(IntPtr *)((byte *)q + 2 * sizeof(IntPtr)));
         gch.Target = list;
 
         // A reply of 0 counts as success. UpdateDeletionScheduleEntry uses the same convention.
@@ -596,8 +596,8 @@ internal class WpfCallback : IWpfCallback {
         EldaRex.WXFDownloadList4 *p;
         EldaRex.CloudDownloadList *q;
         p = CreateWXFDownloadList4View();
-        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - 4) : null;
-        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(*(int *)((byte *)q + 8)));
+        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - sizeof(IntPtr)) : null;
+        GCHandle gch = GCHandle.FromIntPtr(*(IntPtr *)((byte *)q + 2 * sizeof(IntPtr)));
         gch.Target = list;
 
         return User32.SendMessage(parent_, WM_SINK_PANECMD, SPID_UPDT_ITEM, p) == 0;
@@ -634,8 +634,8 @@ internal class WpfCallback : IWpfCallback {
         EldaRex.WXFDownloadList4 *p;
         EldaRex.CloudDownloadList *q;
         p = CreateWXFDownloadList4View();
-        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - 4) : null;
-        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(*(int *)((byte *)q + 8)));
+        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - sizeof(IntPtr)) : null;
+        GCHandle gch = GCHandle.FromIntPtr(*(IntPtr *)((byte *)q + 2 * sizeof(IntPtr)));
         gch.Target = list;
 
         User32.SendMessage(parent_, WM_SINK_PANECMD, SPID_SHRE_WNDS, p);
@@ -673,8 +673,8 @@ internal class WpfCallback : IWpfCallback {
         EldaRex.WXFDownloadList4 *p;
         EldaRex.CloudDownloadList *q;
         p = CreateWXFDownloadList4View();
-        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - 4) : null;
-        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(*(int *)((byte *)q + 8)));
+        q = p != null ? (EldaRex.CloudDownloadList *)((byte *)p - sizeof(IntPtr)) : null;
+        GCHandle gch = GCHandle.FromIntPtr(*(IntPtr *)((byte *)q + 2 * sizeof(IntPtr)));
         gch.Target = list;
 
         // The search operation goes in the high word of wParam, the same packing used by

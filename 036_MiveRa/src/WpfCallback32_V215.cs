@@ -131,14 +131,14 @@ internal partial class WpfCallbackV215 : IWpfCallback
     }
 
     /// <summary>
-    /// Allocates a 12-byte native download list and runs its native constructor. The constructed
+    /// Allocates a native download list (three pointer-sized slots) and runs its native constructor. The constructed
     /// flag is set only after the constructor returns. If the constructor throws, the finally block
     /// releases the raw memory, so the caller never sees a half-built object. If allocation returns
     /// null, this returns null.
     /// </summary>
     private static unsafe byte* AllocCloudDownloadList()
     {
-        void* memory = NativeMethods.operator_new(12);
+        void* memory = NativeMethods.operator_new((UInt32)sizeof(EldaRex.CloudDownloadList));
         byte* cdlist = null;
         Boolean constructed = false;
         try
@@ -169,9 +169,8 @@ internal partial class WpfCallbackV215 : IWpfCallback
     public virtual unsafe void OnFilePaneAddButton(MenuItemOperation operation, CloudStoragePicker.DownloadList list)
     {
         byte* cdlist = AllocCloudDownloadList();
-        // The third 32-bit field, at byte offset 8, holds a GCHandle as a 32-bit value. Reading it
-        // through int* assumes a 32-bit process.
-        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)(cdlist + 2 * sizeof(UInt32))));
+        // The third pointer-sized field holds a GCHandle.
+        GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)(cdlist + 2 * sizeof(IntPtr)));
         // Setting Target on the handle that came from the native object changes what the native
         // side sees, without allocating a new handle.
         handle.Target = list;
@@ -354,13 +353,13 @@ internal partial class WpfCallbackV215 : IWpfCallback
 
     /// <summary>
     /// lparam must point to a native download list laid out like the one AllocCloudDownloadList
-    /// builds. The GCHandle is read at offset 8 and gets list as its target. Nothing is sent.
+    /// builds. The GCHandle is read two pointers in and gets list as its target. Nothing is sent.
     /// </summary>
     public virtual unsafe void OnActionConvertFilePaneDownloadList(CloudStoragePicker.DownloadList list, IntPtr lparam)
     {
         byte* list62result = (byte*)lparam.ToPointer();
-        UInt32* ptr = (UInt32*)(list62result + 2 * sizeof(UInt32));
-        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)ptr));
+        IntPtr* ptr = (IntPtr*)(list62result + 2 * sizeof(IntPtr));
+        GCHandle handle = GCHandle.FromIntPtr(*ptr);
         handle.Target = list;
     }
 

@@ -17,7 +17,7 @@ using System.Runtime.InteropServices;
 #region "IWpfCallbackV220 Implementation"
 /// <summary>
 /// Same host message protocol as WpfCallbackV215. The difference is that download-list pointers
-/// handed to the host point 4 bytes into the native object.
+/// handed to the host point one pointer into the native object.
 /// </summary>
 internal partial class WpfCallbackV220 : IWpfCallback
 {
@@ -29,13 +29,13 @@ internal partial class WpfCallbackV220 : IWpfCallback
     }
 
     /// <summary>
-    /// Allocates a 12-byte block with the same C++ runtime operator new and runs the V220 native
+    /// Allocates a native download list block with the same C++ runtime operator new and runs the V220 native
     /// constructor. If the constructor throws, the raw memory is released in finally, and a failed
     /// allocation returns null.
     /// </summary>
     private static unsafe byte* AllocCloudDownloadList()
     {
-        void* memory = NativeMethods.operator_new(12);
+        void* memory = NativeMethods.operator_new((UInt32)sizeof(EldaRex.CloudDownloadList));
         byte* cdlist = null;
         Boolean constructed = false;
         try
@@ -59,17 +59,16 @@ internal partial class WpfCallbackV220 : IWpfCallback
     public virtual unsafe void OnFilePaneAddButton(MenuItemOperation operation, CloudStoragePicker.DownloadList list)
     {
         byte* cdlist = AllocCloudDownloadList();
-        // The host receives the address 4 bytes past the object start. Null stays null instead of
-        // becoming address 4.
-        byte* wxf = cdlist == null ? null : cdlist + sizeof(UInt32);
-        // Steps back to the object start, so the handle below is read from offset 8 of the full
+        // The host receives the address one pointer past the object start. Null stays null instead
+        // of becoming a small address.
+        byte* wxf = cdlist == null ? null : cdlist + sizeof(IntPtr);
+        // Steps back to the object start, so the handle below is read two pointers into the full
         // object.
-        byte* downlist = wxf == null ? null : wxf - sizeof(UInt32);
-        // The GCHandle is read as a 32-bit value, so this assumes a 32-bit process.
-        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)(downlist + 2 * sizeof(UInt32))));
+        byte* downlist = wxf == null ? null : wxf - sizeof(IntPtr);
+        GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)(downlist + 2 * sizeof(IntPtr)));
         handle.Target = list;
         // Sends wxf, not the object start. The host's handler expects the interior pointer that
-        // begins at offset 4.
+        // begins one pointer in.
         NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND,
             ((((UInt32)operation) << 16) | ((UInt32)PickerCommandID.CPMSG_FILEPANE_ADD_BUTTON)), wxf);
     }
@@ -222,8 +221,8 @@ internal partial class WpfCallbackV220 : IWpfCallback
     }
 
     /// <summary>
-    /// The host passes the interior pointer at offset 4, so this steps back 4 bytes to the object
-    /// start before reading the handle at offset 8. That mirrors the adjustment in
+    /// The host passes the interior pointer one pointer in, so this steps back one pointer to the
+    /// object start before reading the handle two pointers in. That mirrors the adjustment in
     /// OnFilePaneAddButton.
     /// </summary>
     public virtual unsafe void OnActionConvertFilePaneDownloadList(CloudStoragePicker.DownloadList list, IntPtr lparam)
@@ -231,9 +230,9 @@ internal partial class WpfCallbackV220 : IWpfCallback
         void* list62result = lparam.ToPointer();
         // A null lparam keeps downlistptr null rather than turning it into an address just below
         // zero.
-        void* downlistptr = list62result == null ? null : (byte*)list62result - sizeof(UInt32);
-        UInt32* ptr = (UInt32*)((byte*)downlistptr + 2 * sizeof(UInt32));
-        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)ptr));
+        void* downlistptr = list62result == null ? null : (byte*)list62result - sizeof(IntPtr);
+        IntPtr* ptr = (IntPtr*)((byte*)downlistptr + 2 * sizeof(IntPtr));
+        GCHandle handle = GCHandle.FromIntPtr(*ptr);
         handle.Target = list;
     }
 

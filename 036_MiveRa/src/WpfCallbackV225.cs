@@ -91,21 +91,21 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     public unsafe virtual void OnFilePaneAddButton(CloudStoragePicker.V225.WPFUI.MenuItemOperation operation,
                                               DownloadList list)
     {
-        // Twelve bytes are allocated; the code then reads a handle at offset 8 and hands out the
-        // address at offset 4, so the layout from Construct must match this 12-byte shape.
-        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        // Three pointer-sized slots are allocated; the code then reads a handle two pointers in and
+        // hands out the address one pointer in, so the layout from Construct must match this shape.
+        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         data = data != null ? EldaRex.CloudDownloadList.Construct(data) : null;
 
-        // The host receives the address 4 bytes into the block rather than its start. For example,
-        // if data is at 0x1000 the host is given 0x1004.
-        EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + 4) : null;
-        // Stepping back 4 undoes the offset above, so dataPtr equals data. When data is null this
-        // stays null, and the read below then dereferences address 8.
-        byte* dataPtr = wxfdownloadLst != null ? (byte*)wxfdownloadLst - 4 : null;
-        // The int at offset 8 is taken as a GCHandle that Construct is expected to have allocated.
+        // The host receives the address one pointer into the block rather than its start. For
+        // example, if data is at 0x1000 a 32-bit host is given 0x1004.
+        EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + sizeof(IntPtr)) : null;
+        // Stepping back one pointer undoes the offset above, so dataPtr equals data. When data is
+        // null this stays null, and the read below then dereferences a small address.
+        byte* dataPtr = wxfdownloadLst != null ? (byte*)wxfdownloadLst - sizeof(IntPtr) : null;
+        // The slot two pointers in is taken as a GCHandle that Construct is expected to have allocated.
         // Setting Target reuses that handle instead of allocating a second one, so the native side
         // keeps its own reference.
-        GCHandle dataHLst = (GCHandle)new IntPtr(*(int*)(dataPtr + 8));
+        GCHandle dataHLst = (GCHandle)(*(IntPtr*)(dataPtr + 2 * sizeof(IntPtr)));
         // Nothing here frees the block or the handle after the send, so ownership of both passes
         // to the receiving window.
         dataHLst.Target = list;
@@ -154,9 +154,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
             IntPtr ptrImageHWND = Marshal.AllocHGlobal(Marshal.SizeOf(previewData));
             nativeData = ptrImageHWND;
             Marshal.StructureToPtr(previewData, ptrImageHWND, false);
-            // The pointer is cut down to int for the lParam. This assumes a 32-bit process, which
-            // the project path also suggests.
-            int IparamPreviewData = (int)nativeData.ToPointer();
+            void* IparamPreviewData = nativeData.ToPointer();
             SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPreview_Path, IparamPreviewData);
 
             // DestroyStructure releases any nested unmanaged fields that StructureToPtr allocated,
@@ -179,7 +177,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
             IntPtr ptrImageHWND = Marshal.AllocHGlobal(Marshal.SizeOf(saveData));
             nativeData = ptrImageHWND;
             Marshal.StructureToPtr(saveData, ptrImageHWND, false);
-            int IparamSave = (int)nativeData.ToPointer();
+            void* IparamSave = nativeData.ToPointer();
             SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPreview_SaveChanges, IparamSave);
 
             Marshal.DestroyStructure(nativeData, saveData.GetType());
@@ -260,11 +258,11 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     /// </summary>
     public unsafe virtual void OnActionConvertFilePaneDownloadList(DownloadList list, IntPtr lparam)
     {
-        // lparam is a pointer the host made earlier, already 4 bytes into its block. Subtracting 4
-        // gets back to the base, and the handle is at base+8. A zero lparam gives null, and the
-        // read that follows then dereferences address 8.
-        byte* wxftDownload = lparam != IntPtr.Zero ? (byte*)lparam.ToPointer() - 4 : null;
-        GCHandle itemDatdownloadListHWND = (GCHandle)new IntPtr(*(int*)(wxftDownload + 8));
+        // lparam is a pointer the host made earlier, already one pointer into its block. Stepping
+        // back one pointer gets back to the base, and the handle is two pointers past it. A zero
+        // lparam gives null, and the read that follows then dereferences a small address.
+        byte* wxftDownload = lparam != IntPtr.Zero ? (byte*)lparam.ToPointer() - sizeof(IntPtr) : null;
+        GCHandle itemDatdownloadListHWND = (GCHandle)(*(IntPtr*)(wxftDownload + 2 * sizeof(IntPtr)));
         itemDatdownloadListHWND.Target = list;
     }
     public unsafe virtual void OnActionLockQuavoTor(bool isLock)
@@ -386,12 +384,12 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     {
         // This builds the same host-owned wrapper as OnFilePaneAddButton. The structure is never
         // freed here, so ownership passes to the window.
-        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         data = data != null ? EldaRex.CloudDownloadList.Construct(data) : null;
 
-        EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + 4) : null;
-        byte* dataPtr = wxfdownloadLst != null ? (byte*)wxfdownloadLst - 4 : null;
-        GCHandle dataHLst = (GCHandle)new IntPtr(*(int*)(dataPtr + 8));
+        EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + sizeof(IntPtr)) : null;
+        byte* dataPtr = wxfdownloadLst != null ? (byte*)wxfdownloadLst - sizeof(IntPtr) : null;
+        GCHandle dataHLst = (GCHandle)(*(IntPtr*)(dataPtr + 2 * sizeof(IntPtr)));
         dataHLst.Target = list;
 
         // isAdd selects between two command IDs. The payload is the same either way.
@@ -430,12 +428,12 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool IsDeletionScheduleEntry(DownloadList list)
     {
-        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         data = data != null ? EldaRex.CloudDownloadList.Construct(data) : null;
 
-        EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + 4) : null;
-        byte* dataPtr = wxfdownloadLst != null ? (byte*)wxfdownloadLst - 4 : null;
-        GCHandle dataHLst = (GCHandle)new IntPtr(*(int*)(dataPtr + 8));
+        EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + sizeof(IntPtr)) : null;
+        byte* dataPtr = wxfdownloadLst != null ? (byte*)wxfdownloadLst - sizeof(IntPtr) : null;
+        GCHandle dataHLst = (GCHandle)(*(IntPtr*)(dataPtr + 2 * sizeof(IntPtr)));
         dataHLst.Target = list;
 
         // A zero reply maps to true, which is the opposite of the "!= 1" convention used by the
@@ -444,12 +442,12 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool RemoveDeletionScheduleEntry(DownloadList list)
     {
-        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         data = data != null ? EldaRex.CloudDownloadList.Construct(data) : null;
 
-        EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + 4) : null;
-        byte* dataPtr = wxfdownloadLst != null ? (byte*)wxfdownloadLst - 4 : null;
-        GCHandle dataHLst = (GCHandle)new IntPtr(*(int*)(dataPtr + 8));
+        EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + sizeof(IntPtr)) : null;
+        byte* dataPtr = wxfdownloadLst != null ? (byte*)wxfdownloadLst - sizeof(IntPtr) : null;
+        GCHandle dataHLst = (GCHandle)(*(IntPtr*)(dataPtr + 2 * sizeof(IntPtr)));
         dataHLst.Target = list;
 
         // As with IsDeletionScheduleEntry, a host reply of 0 means success.
@@ -457,12 +455,12 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool UpdateDeletionScheduleEntry(DownloadList list)
     {
-        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* data = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         data = data != null ? EldaRex.CloudDownloadList.Construct(data) : null;
 
-        EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + 4) : null;
-        byte* dataPtr = wxfdownloadLst != null ? (byte*)wxfdownloadLst - 4 : null;
-        GCHandle dataHLst = (GCHandle)new IntPtr(*(int*)(dataPtr + 8));
+        EldaRex.WXFDownloadList4* wxfdownloadLst = data != null ? (EldaRex.WXFDownloadList4*)((byte*)data + sizeof(IntPtr)) : null;
+        byte* dataPtr = wxfdownloadLst != null ? (byte*)wxfdownloadLst - sizeof(IntPtr) : null;
+        GCHandle dataHLst = (GCHandle)(*(IntPtr*)(dataPtr + 2 * sizeof(IntPtr)));
         dataHLst.Target = list;
 
         // A host reply of 0 is reported as true.

@@ -30,25 +30,24 @@ partial class WpfCallbackV230 : IWpfCallback
         // wParam. The ushort casts drop anything above 16 bits, so an operation of 0x10001 arrives
         // as 1.
         wparam w = (wparam)(((uint)((ushort)operation) << 16) | (ushort)MessageCode.WM_ONADD);
-        // Each call asks the native module for a new list. The window receives a pointer 4 bytes
-        // into it, and the object at that offset is what it reads.
+        // Each call asks the native module for a new list. The window receives a pointer one
+        // pointer into it, and the object at that offset is what it reads.
         CloudDownloadList* pList = NativeModule.CreateCloudDownloadList();
-        WXFDownloadList4* downloadContainer = (pList != null) ? (WXFDownloadList4*)((byte*)pList + 4) : null;
+        WXFDownloadList4* downloadContainer = (pList != null) ? (WXFDownloadList4*)((byte*)pList + sizeof(IntPtr)) : null;
 
-        // Steps back the same 4 bytes to the start of the list. When the container is null this
-        // stays null, and the read on the next line then dereferences address 8.
-        CloudDownloadList* l = (downloadContainer != null) ? (CloudDownloadList*)((byte*)downloadContainer - 4) : null;
+        // Steps back the same pointer to the start of the list. When the container is null this
+        // stays null, and the read on the next line then dereferences a small address.
+        CloudDownloadList* l = (downloadContainer != null) ? (CloudDownloadList*)((byte*)downloadContainer - sizeof(IntPtr)) : null;
 
-        // The 32-bit value 8 bytes into the list is taken as a GCHandle. Reading it through int*
-        // assumes pointers are 4 bytes wide, which the int lParam also requires.
-        System.IntPtr p = new System.IntPtr(*(int*)((byte*)l + 8));
+        // The pointer-sized value two pointers into the list is taken as a GCHandle.
+        System.IntPtr p = *(System.IntPtr*)((byte*)l + 2 * sizeof(IntPtr));
         GCHandle gchd = GCHandle.FromIntPtr(p);
         // The managed list is stored in the handle's target before the message goes out, so the
         // window can reach it while it handles the message.
         gchd.Target = (CloudStoragePicker.DownloadList)list;
-        // The container pointer is narrowed to a 32-bit lParam. SendMessage does not return until
-        // the window has handled it.
-        PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, w, (lparam)downloadContainer);
+        // The container pointer goes whole in lParam. SendMessage does not return until the window
+        // has handled it.
+        PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, w, downloadContainer);
     }
 
     public unsafe void OnFilePaneMaximizeButton(bool expand)
@@ -114,7 +113,7 @@ partial class WpfCallbackV230 : IWpfCallback
             // copied into it before the window reads it.
             IntPtr previewDataBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(previewData));
             Marshal.StructureToPtr(previewData, previewDataBuffer, false);
-            int param = (int)previewDataBuffer.ToPointer();
+            void* param = previewDataBuffer.ToPointer();
             PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, (uint)MessageCode.WM_GETPREVIEWHANDLE, param);
             // This release is only safe because SendMessage is synchronous and the window is done
             // with the buffer by now. Switching to PostMessage would leave the window a freed
@@ -142,7 +141,7 @@ partial class WpfCallbackV230 : IWpfCallback
         {
             IntPtr saveDataBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(saveData));
             Marshal.StructureToPtr(saveData, saveDataBuffer, false);
-            int param = (int)saveDataBuffer.ToPointer();
+            void* param = saveDataBuffer.ToPointer();
 
             PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, (uint)MessageCode.WM_ONSAVEPREVIEW, param);
 
@@ -296,17 +295,17 @@ partial class WpfCallbackV230 : IWpfCallback
 
     /// <summary>
     /// This receives a container pointer such as the one sent in OnFilePaneAddButton, which points
-    /// 4 bytes into a CloudDownloadList. It stores the list back into that list's GCHandle and
+    /// one pointer into a CloudDownloadList. It stores the list back into that list's GCHandle and
     /// sends no message.
     /// </summary>
     public unsafe void OnActionConvertFilePaneDownloadList(DownloadList list, System.IntPtr lparam)
     {
         void* param = lparam.ToPointer();
-        // A null lParam leaves pList null, and the read on the next line then dereferences address
-        // 8.
-        CloudDownloadList* pList = (param != null) ? (CloudDownloadList*)((byte*)param - 4) : null;
+        // A null lParam leaves pList null, and the read on the next line then dereferences a small
+        // address.
+        CloudDownloadList* pList = (param != null) ? (CloudDownloadList*)((byte*)param - sizeof(IntPtr)) : null;
 
-        System.IntPtr p = new System.IntPtr(*(int*)((byte*)pList + 8));
+        System.IntPtr p = *(System.IntPtr*)((byte*)pList + 2 * sizeof(IntPtr));
         // This explicit conversion is equivalent to GCHandle.FromIntPtr, which the other methods
         // use.
         System.Runtime.InteropServices.GCHandle gchd = (System.Runtime.InteropServices.GCHandle)p;
@@ -521,21 +520,21 @@ partial class WpfCallbackV230 : IWpfCallback
         // Builds the list the same way as OnFilePaneAddButton. The only difference is that isAdd
         // picks which of the two schedule commands is sent.
         CloudDownloadList* pList = NativeModule.CreateCloudDownloadList();
-        WXFDownloadList4* downloadContainer = (pList != null) ? (WXFDownloadList4*)((byte*)pList + 4) : null;
+        WXFDownloadList4* downloadContainer = (pList != null) ? (WXFDownloadList4*)((byte*)pList + sizeof(IntPtr)) : null;
 
-        CloudDownloadList* l = (downloadContainer != null) ? (CloudDownloadList*)((byte*)downloadContainer - 4) : null;
+        CloudDownloadList* l = (downloadContainer != null) ? (CloudDownloadList*)((byte*)downloadContainer - sizeof(IntPtr)) : null;
 
-        System.IntPtr p = new System.IntPtr(*(int*)((byte*)l + 8));
+        System.IntPtr p = *(System.IntPtr*)((byte*)l + 2 * sizeof(IntPtr));
         GCHandle gchd = GCHandle.FromIntPtr(p);
         gchd.Target = (CloudStoragePicker.DownloadList)list;
 
         if (isAdd)
         {
-            PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, (uint)MessageCode.WM_SECOND_DELETION_SCHEDULE_ADD, (lparam)downloadContainer);
+            PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, (uint)MessageCode.WM_SECOND_DELETION_SCHEDULE_ADD, downloadContainer);
         }
         else
         {
-            PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, (uint)MessageCode.WM_SECOND_DELETION_SCHEDULE_REMOVE, (lparam)downloadContainer);
+            PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, (uint)MessageCode.WM_SECOND_DELETION_SCHEDULE_REMOVE, downloadContainer);
         }
     }
 
@@ -597,49 +596,49 @@ partial class WpfCallbackV230 : IWpfCallback
         w |= (uint)MessageCode.WM_SECOND_ISSCHEDULEDELETIONENTRY;
 
         CloudDownloadList* pList = NativeModule.CreateCloudDownloadList();
-        WXFDownloadList4* downloadContainer = (pList != null) ? (WXFDownloadList4*)((byte*)pList + 4) : null;
+        WXFDownloadList4* downloadContainer = (pList != null) ? (WXFDownloadList4*)((byte*)pList + sizeof(IntPtr)) : null;
 
-        CloudDownloadList* l = (downloadContainer != null) ? (CloudDownloadList*)((byte*)downloadContainer - 4) : null;
+        CloudDownloadList* l = (downloadContainer != null) ? (CloudDownloadList*)((byte*)downloadContainer - sizeof(IntPtr)) : null;
 
-        System.IntPtr p = new System.IntPtr(*(int*)((byte*)l + 8));
+        System.IntPtr p = *(System.IntPtr*)((byte*)l + 2 * sizeof(IntPtr));
         GCHandle gchd = GCHandle.FromIntPtr(p);
         gchd.Target = (CloudStoragePicker.DownloadList)list;
 
         // A reply of 0 means the list is a schedule entry. A new native list is created on every
         // call.
-        return ((int)PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, w, (lparam)downloadContainer)) == 0;
+        return ((int)PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, w, downloadContainer)) == 0;
     }
 
     public unsafe bool RemoveDeletionScheduleEntry(DownloadList list)
     {
         wparam w = 0;
         CloudDownloadList* pList = NativeModule.CreateCloudDownloadList();
-        WXFDownloadList4* downloadContainer = (pList != null) ? (WXFDownloadList4*)((byte*)pList + 4) : null;
+        WXFDownloadList4* downloadContainer = (pList != null) ? (WXFDownloadList4*)((byte*)pList + sizeof(IntPtr)) : null;
 
-        CloudDownloadList* l = (downloadContainer != null) ? (CloudDownloadList*)((byte*)downloadContainer - 4) : null;
+        CloudDownloadList* l = (downloadContainer != null) ? (CloudDownloadList*)((byte*)downloadContainer - sizeof(IntPtr)) : null;
 
-        System.IntPtr p = new System.IntPtr(*(int*)((byte*)l + 8));
+        System.IntPtr p = *(System.IntPtr*)((byte*)l + 2 * sizeof(IntPtr));
         GCHandle gchd = GCHandle.FromIntPtr(p);
         gchd.Target = (CloudStoragePicker.DownloadList)list;
         // The command code is set only after the handle has been filled. The order does not
         // matter, because nothing is sent until the next line.
         w |= (uint)MessageCode.WM_SECOND_NOTIFICATIONAREAREMOVEFILESCHEDULEFINISHED;
-        return ((int)PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, w, (lparam)downloadContainer)) == 0;
+        return ((int)PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, w, downloadContainer)) == 0;
     }
 
     public unsafe bool UpdateDeletionScheduleEntry(DownloadList list)
     {
         wparam w = 0;
         CloudDownloadList* pList = NativeModule.CreateCloudDownloadList();
-        WXFDownloadList4* downloadContainer = (pList != null) ? (WXFDownloadList4*)((byte*)pList + 4) : null;
+        WXFDownloadList4* downloadContainer = (pList != null) ? (WXFDownloadList4*)((byte*)pList + sizeof(IntPtr)) : null;
 
-        CloudDownloadList* l = (downloadContainer != null) ? (CloudDownloadList*)((byte*)downloadContainer - 4) : null;
+        CloudDownloadList* l = (downloadContainer != null) ? (CloudDownloadList*)((byte*)downloadContainer - sizeof(IntPtr)) : null;
 
-        System.IntPtr p = new System.IntPtr(*(int*)((byte*)l + 8));
+        System.IntPtr p = *(System.IntPtr*)((byte*)l + 2 * sizeof(IntPtr));
         GCHandle gchd = GCHandle.FromIntPtr(p);
         gchd.Target = (CloudStoragePicker.DownloadList)list;
         w |= (uint)MessageCode.WM_SECOND_NOTIFICATIONAREAUPDATEDELETIONFILESCHEDULEENTRY;
-        return ((int)PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, w, (lparam)downloadContainer)) == 0;
+        return ((int)PInvoke.SendMessage(parent_, (uint)PI.WM_COMMAND, w, downloadContainer)) == 0;
     }
     public unsafe void SetManageFilesOptions(int opts)
     {
@@ -758,13 +757,15 @@ partial class WpfCallbackV230 : IWpfCallback
     }
 
     /// <summary>
-    /// The int lParam and int result fix the message payload at 32 bits, so pointers passed through
-    /// lParam must fit in 32 bits.
+    /// The int lParam overload carries values; the pointer overload carries addresses whole.
     /// </summary>
     private static class PInvoke
     {
         [DllImport("user32.dll", EntryPoint = "SendMessageW")]
         public static extern unsafe int SendMessage(HWND__* hWnd, uint msg, uint wParam, int lParam);
+
+        [DllImport("user32.dll", EntryPoint = "SendMessageW")]
+        public static extern unsafe int SendMessage(HWND__* hWnd, uint msg, uint wParam, void* lParam);
 
         [DllImport("user32.dll", EntryPoint = "PostMessageW")]
         public static extern unsafe int PostMessage(HWND__* hWnd, uint msg, uint wParam, int lParam);

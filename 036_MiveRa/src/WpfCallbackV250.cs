@@ -19,9 +19,9 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
     public virtual unsafe void OnFilePaneAddButton(CloudStoragePicker.WPFUI.MenuItemOperation operation, CloudStoragePicker.DownloadList list) {
         EldaRex.WXFDownloadList4* downloadList;
         EldaRex.CloudDownloadList* cloudList;
-        // Raw 12-byte block for the native list. amm constructs it in place, so this size must
-        // match that type's layout.
-        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        // Raw block for the native list. amm constructs it in place, so this size must match that
+        // type's layout.
+        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         bool constructed = false;
         // If construction throws, constructed stays false and the finally block frees the raw
         // block before the exception propagates. Once construction succeeds, this method never
@@ -41,23 +41,23 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
             }
         }
         if (cloudList != null) {
-            // The pointer sent to the host is 4 bytes into the object, at its WXFDownloadList4
-            // part, not at the start of the allocation.
-            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + 4);
+            // The pointer sent to the host is one pointer into the object, at its
+            // WXFDownloadList4 part, not at the start of the allocation.
+            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + sizeof(nint));
         } else {
             downloadList = null;
         }
         EldaRex.WXFDownloadList4* listBase;
         if (downloadList != null) {
-            // Steps back the same 4 bytes to the start of the object. The slot at offset 8 below
-            // is measured from here.
-            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - 4);
+            // Steps back the same pointer to the start of the object. The slot two pointers in
+            // below is measured from here.
+            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - sizeof(nint));
         } else {
             listBase = null;
         }
-        // The int at offset 8 is read as a GCHandle. This relies on 32-bit pointers and on amm
-        // having stored an allocated handle there.
-        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)new System.IntPtr(*(int*)((nint)listBase + 8));
+        // The slot two pointers in is read as a GCHandle. This relies on amm having stored an
+        // allocated handle there.
+        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)(*(System.IntPtr*)((nint)listBase + 2 * sizeof(nint)));
         // The managed list is attached through the handle, so the host can reach it while the
         // synchronous SendMessageW is running.
         handle.Target = list;
@@ -71,7 +71,7 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
     public virtual unsafe bool OnFilePaneOpenByQuickAccess(CloudStoragePicker.WPFUI.MenuItemOperation operation, CloudStoragePicker.DownloadList list) {
         EldaRex.WXFDownloadList4* downloadList;
         EldaRex.CloudDownloadList* cloudList;
-        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         bool constructed = false;
         try {
             if (memory != null) {
@@ -88,17 +88,17 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
             }
         }
         if (cloudList != null) {
-            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + 4);
+            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + sizeof(nint));
         } else {
             downloadList = null;
         }
         EldaRex.WXFDownloadList4* listBase;
         if (downloadList != null) {
-            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - 4);
+            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - sizeof(nint));
         } else {
             listBase = null;
         }
-        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)new System.IntPtr(*(int*)((nint)listBase + 8));
+        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)(*(System.IntPtr*)((nint)listBase + 2 * sizeof(nint)));
         handle.Target = list;
         return Module1.SendMessageW(parent_, 273u, ((uint)operation << 16) | 9941u, (void*)downloadList) == 0;
     }
@@ -249,11 +249,11 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
         void* downloadList = lparam.ToPointer();
         void* listBase;
         if (downloadList != null) {
-            listBase = (void*)((nint)downloadList - 4);
+            listBase = (void*)((nint)downloadList - sizeof(nint));
         } else {
             listBase = null;
         }
-        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)new System.IntPtr(*(int*)((nint)listBase + 8));
+        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)(*(System.IntPtr*)((nint)listBase + 2 * sizeof(nint)));
         handle.Target = list;
     }
 
@@ -385,7 +385,7 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
     public virtual unsafe void OnAddChangeScheduleDeletionExecute(CloudStoragePicker.DownloadList list, bool isAdd) {
         EldaRex.WXFDownloadList4* downloadList;
         EldaRex.CloudDownloadList* cloudList;
-        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         bool constructed = false;
         try {
             if (memory != null) {
@@ -402,17 +402,17 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
             }
         }
         if (cloudList != null) {
-            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + 4);
+            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + sizeof(nint));
         } else {
             downloadList = null;
         }
         EldaRex.WXFDownloadList4* listBase;
         if (downloadList != null) {
-            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - 4);
+            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - sizeof(nint));
         } else {
             listBase = null;
         }
-        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)new System.IntPtr(*(int*)((nint)listBase + 8));
+        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)(*(System.IntPtr*)((nint)listBase + 2 * sizeof(nint)));
         handle.Target = list;
 
         if (isAdd) {
@@ -467,7 +467,7 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
     public virtual unsafe bool IsDeletionScheduleEntry(CloudStoragePicker.DownloadList list) {
         EldaRex.WXFDownloadList4* downloadList;
         EldaRex.CloudDownloadList* cloudList;
-        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         bool constructed = false;
         try {
             if (memory != null) {
@@ -484,17 +484,17 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
             }
         }
         if (cloudList != null) {
-            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + 4);
+            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + sizeof(nint));
         } else {
             downloadList = null;
         }
         EldaRex.WXFDownloadList4* listBase;
         if (downloadList != null) {
-            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - 4);
+            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - sizeof(nint));
         } else {
             listBase = null;
         }
-        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)new System.IntPtr(*(int*)((nint)listBase + 8));
+        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)(*(System.IntPtr*)((nint)listBase + 2 * sizeof(nint)));
         handle.Target = list;
         return Module1.SendMessageW(parent_, 273u, 12051u, (void*)downloadList) == 0;
     }
@@ -505,7 +505,7 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
     public virtual unsafe bool RemoveDeletionScheduleEntry(CloudStoragePicker.DownloadList list) {
         EldaRex.WXFDownloadList4* downloadList;
         EldaRex.CloudDownloadList* cloudList;
-        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         bool constructed = false;
         try {
             if (memory != null) {
@@ -522,17 +522,17 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
             }
         }
         if (cloudList != null) {
-            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + 4);
+            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + sizeof(nint));
         } else {
             downloadList = null;
         }
         EldaRex.WXFDownloadList4* listBase;
         if (downloadList != null) {
-            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - 4);
+            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - sizeof(nint));
         } else {
             listBase = null;
         }
-        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)new System.IntPtr(*(int*)((nint)listBase + 8));
+        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)(*(System.IntPtr*)((nint)listBase + 2 * sizeof(nint)));
         handle.Target = list;
         return Module1.SendMessageW(parent_, 273u, 12123u, (void*)downloadList) == 0;
     }
@@ -543,7 +543,7 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
     public virtual unsafe bool UpdateDeletionScheduleEntry(CloudStoragePicker.DownloadList list) {
         EldaRex.WXFDownloadList4* downloadList;
         EldaRex.CloudDownloadList* cloudList;
-        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         bool constructed = false;
         try {
             if (memory != null) {
@@ -560,17 +560,17 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
             }
         }
         if (cloudList != null) {
-            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + 4);
+            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + sizeof(nint));
         } else {
             downloadList = null;
         }
         EldaRex.WXFDownloadList4* listBase;
         if (downloadList != null) {
-            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - 4);
+            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - sizeof(nint));
         } else {
             listBase = null;
         }
-        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)new System.IntPtr(*(int*)((nint)listBase + 8));
+        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)(*(System.IntPtr*)((nint)listBase + 2 * sizeof(nint)));
         handle.Target = list;
         return Module1.SendMessageW(parent_, 273u, 12124u, (void*)downloadList) == 0;
     }
@@ -602,7 +602,7 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
     public virtual unsafe void OnFilePaneShareWithWindowsCharm(CloudStoragePicker.DownloadList list) {
         EldaRex.WXFDownloadList4* downloadList;
         EldaRex.CloudDownloadList* cloudList;
-        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         bool constructed = false;
         try {
             if (memory != null) {
@@ -619,17 +619,17 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
             }
         }
         if (cloudList != null) {
-            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + 4);
+            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + sizeof(nint));
         } else {
             downloadList = null;
         }
         EldaRex.WXFDownloadList4* listBase;
         if (downloadList != null) {
-            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - 4);
+            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - sizeof(nint));
         } else {
             listBase = null;
         }
-        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)new System.IntPtr(*(int*)((nint)listBase + 8));
+        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)(*(System.IntPtr*)((nint)listBase + 2 * sizeof(nint)));
         handle.Target = list;
         Module1.SendMessageW(parent_, 273u, 13108u, (void*)downloadList);
     }
@@ -663,7 +663,7 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
     public virtual unsafe void OperationIndideFileForSearch(CloudStoragePicker.WPFUI.SearchInsideZipFileOperation operation, CloudStoragePicker.DownloadList list) {
         EldaRex.WXFDownloadList4* downloadList;
         EldaRex.CloudDownloadList* cloudList;
-        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new(12u);
+        EldaRex.CloudDownloadList* memory = (EldaRex.CloudDownloadList*)Module1.@new((uint)sizeof(EldaRex.CloudDownloadList));
         bool constructed = false;
         try {
             if (memory != null) {
@@ -680,17 +680,17 @@ internal partial class WpfCallbackV250 : CloudStoragePickerPaneUI.V250.WPFUI.IWp
             }
         }
         if (cloudList != null) {
-            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + 4);
+            downloadList = (EldaRex.WXFDownloadList4*)((nint)cloudList + sizeof(nint));
         } else {
             downloadList = null;
         }
         EldaRex.WXFDownloadList4* listBase;
         if (downloadList != null) {
-            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - 4);
+            listBase = (EldaRex.WXFDownloadList4*)((nint)downloadList - sizeof(nint));
         } else {
             listBase = null;
         }
-        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)new System.IntPtr(*(int*)((nint)listBase + 8));
+        System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)(*(System.IntPtr*)((nint)listBase + 2 * sizeof(nint)));
         handle.Target = list;
         Module1.SendMessageW(parent_, 273u, ((uint)operation << 16) | 13113u, (void*)downloadList);
     }

@@ -4,15 +4,16 @@ using System.Runtime.InteropServices;
 namespace EldaRex
 {
     /// <summary>
-    /// The native download list object a pane hands the host (12 bytes, the x86 layout the callers
-    /// read: its vtable slot, then its WXFDownloadList4 part at offset 4, whose GCHandle is at
-    /// offset 8). The pane sets the handle's target to its managed list and sends the address of the
-    /// WXFDownloadList4 part; the host takes the object over and frees the handle and the block.
+    /// The native download list object a pane hands the host (three pointer-sized slots: its vtable,
+    /// then its WXFDownloadList4 part one pointer in, whose GCHandle is two pointers in; 12 bytes in
+    /// a 32-bit process, 24 in a 64-bit one). The pane sets the handle's target to its managed list
+    /// and sends the address of the WXFDownloadList4 part (V215: of the object); the host takes the
+    /// object over and frees the handle and the block.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     internal unsafe struct CloudDownloadList
     {
-        int vtable_;
+        IntPtr vtable_;
         WXFDownloadList4 list_;
 
         /// <summary>
@@ -21,7 +22,7 @@ namespace EldaRex
         public static CloudDownloadList* Construct(CloudDownloadList* memory)
         {
             CloudStoragePicker.DownloadList none = null;
-            memory->vtable_ = 0;
+            memory->vtable_ = IntPtr.Zero;
             memory->list_ = new WXFDownloadList4(ref none);
             return memory;
         }

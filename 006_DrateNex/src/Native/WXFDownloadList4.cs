@@ -5,20 +5,20 @@ namespace EldaRex
 {
     /// <summary>
     /// The native download list (WXF API 4) a pane hands the host: its vtable slot and a GCHandle of
-    /// the managed CloudStoragePicker.DownloadList (the x86 layout the callers read: the handle at
-    /// offset 4). The host reads the list through the handle, takes it over and frees the handle
-    /// and the block.
+    /// the managed CloudStoragePicker.DownloadList, both pointer-sized (the handle one pointer in, at
+    /// offset 4 in a 32-bit process and 8 in a 64-bit one). The host reads the list through the
+    /// handle, takes it over and frees the handle and the block.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     internal struct WXFDownloadList4
     {
-        int vtable_;
-        int handle_;
+        IntPtr vtable_;
+        IntPtr handle_;
 
         public WXFDownloadList4(ref CloudStoragePicker.DownloadList list)
         {
-            vtable_ = 0;
-            handle_ = (int)GCHandle.ToIntPtr(GCHandle.Alloc(list));
+            vtable_ = IntPtr.Zero;
+            handle_ = GCHandle.ToIntPtr(GCHandle.Alloc(list));
         }
 
         /// <summary>

@@ -21,9 +21,9 @@ partial class WpfCallbackV260 : DeclinedPaneCallbacks
 
     public virtual void OnActionConvertFilePaneDownloadList(CloudStoragePicker.DownloadList list, IntPtr lparam)
     {
-        // lparam is the host's native list: the GCHandle it holds (at offset 4) gets the list.
+        // lparam is the host's native list: the GCHandle it holds (one pointer in) gets the list.
         System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.FromIntPtr(
-            new IntPtr(System.Runtime.InteropServices.Marshal.ReadInt32(lparam, 4)));
+            System.Runtime.InteropServices.Marshal.ReadIntPtr(lparam, IntPtr.Size));
         handle.Target = list;
     }
 

@@ -183,9 +183,8 @@ namespace MiveRa {
 
     public void OnActionConvertFilePaneDownloadList(CloudStoragePicker.DownloadList list, IntPtr lparam)
     {
-      // The host passes a structure whose 32-bit field at offset 4 is a GCHandle value. Reading
-      // only 4 bytes ties this to a 32-bit process.
-      GCHandle handle = GCHandle.FromIntPtr(new IntPtr(Marshal.ReadInt32(lparam, 4)));
+      // The host passes a structure whose pointer-sized field one pointer in is a GCHandle value.
+      GCHandle handle = GCHandle.FromIntPtr(Marshal.ReadIntPtr(lparam, IntPtr.Size));
       // Setting Target makes the list reachable through the handle the host owns. The host reads
       // it there after this call returns.
       handle.Target = list;

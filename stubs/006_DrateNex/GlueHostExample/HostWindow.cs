@@ -1,8 +1,10 @@
 // Stands in for the native host program's main window: the window procedure that receives the
 // panes' WM_COMMAND messages (through user32, or its stand-in stubs/006_DrateNex/User32 here). It
 // answers each command as the host does (the reply per command id is the host's to give; unset ids
-// answer 0) and takes over the download lists the panes hand it: the list's GCHandle sits in its
-// WXFDownloadList4 part at offset 4; the host reads the managed list and frees the handle.
+// answer 0) and takes over the download lists the panes hand it: the list's GCHandle sits one
+// pointer into its WXFDownloadList4 part (V215 hands the whole object: two pointers in); the host
+// reads the managed list and frees the handle. Other blocks a command's lParam points to are read
+// as the host reads them (Readers), while the pane's send lasts.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -42,6 +44,12 @@ namespace GlueHostExample
         /// <summary>What the host answers per command id.</summary>
         public readonly Dictionary<uint, int> Replies = new Dictionary<uint, int>();
 
+        /// <summary>What the host reads from the block a command's lParam points to, per command id.</summary>
+        public readonly Dictionary<uint, Func<IntPtr, object>> Readers = new Dictionary<uint, Func<IntPtr, object>>();
+
+        /// <summary>Where a handed list keeps its GCHandle, in pointers from lParam: 1, or 2 for V215.</summary>
+        public int ListHandleSlot = 1;
+
         public HostWindow(IntPtr handle)
         {
             Handle = handle;
@@ -56,12 +64,15 @@ namespace GlueHostExample
             uint w = (uint)wParam.ToUInt64();
             uint id = w & 0xFFFF;
             object list = null;
+            Func<IntPtr, object> read;
             if (ListCommands.Contains(id) && lParam != IntPtr.Zero)
             {
-                GCHandle handle = GCHandle.FromIntPtr(new IntPtr(Marshal.ReadInt32(lParam, 4)));
+                GCHandle handle = GCHandle.FromIntPtr(Marshal.ReadIntPtr(lParam, IntPtr.Size * ListHandleSlot));
                 list = handle.Target;
                 handle.Free();
             }
+            else if (Readers.TryGetValue(id, out read) && lParam != IntPtr.Zero)
+                list = read(lParam);
             Commands.Add(Tuple.Create(id, w >> 16, (long)lParam, list));
             int reply;
             return new IntPtr(Replies.TryGetValue(id, out reply) ? reply : 0);
