@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using CloudStoragePicker;
 using GlueHostExample;
@@ -112,6 +113,77 @@ namespace DrateNex.Tests
             v230.OnSavePreviewChanges(new CloudStoragePicker.V230.WPFUI.PreviewSaveData { fileId = "entry-230" });
 
             Assert.Equal(new object[] { "entry-225", "entry-230" }, new[] { window.Commands[0].Item4, window.Commands[1].Item4 });
+        }
+
+        /// <summary>The host's provider behind a native provider object: a name and a type.</summary>
+        sealed class HostProvider : EldaRex.INotificationSvcProvider
+        {
+            public HostProvider(int type, string name) { ProviderType = type; Name = name; }
+            public int ProviderType { get; }
+            public string Name { get; }
+            public string ShortDescription => Name;
+            public string LongDescription => Name;
+            public object Icon => null;
+            public int ID => ProviderType;
+            public int MaximumMessageLength => 0;
+            public bool IsAuthorized() => false;
+            public bool Authorize() => false;
+            public bool HasGroup() => false;
+            public List<string> GetGroupList() => new List<string>();
+            public List<string> GetContactList() => new List<string>();
+            public bool IsSupportSmartShare() => false;
+            public bool SupportShare() => false;
+            public bool Share(string filePath, string uri, string message, string groupId, List<string> contactList) => false;
+        }
+
+        static object Manager(string version, HWND__* parent, EldaRex.IWzNotificationSvcProvider** providers, uint count)
+        {
+            switch (version)
+            {
+                case "V215": return new MiveRa.WpfNotificationManagerV215(parent, providers, count);
+                case "V220": return new WpfNotificationManagerV220(parent, providers, count);
+                case "V225": return new WpfNotificationManagerV225(parent, providers, count);
+                case "V230": return new WpfNotificationManagerV230(parent, providers, count);
+                case "V240": return new WpfNotificationManagerV240(parent, providers, count);
+                case "V250": return new WpfNotificationManagerV250(parent, providers, count);
+                default: return new WpfNotificationManagerV260((IntPtr)parent, (IntPtr)providers, count);
+            }
+        }
+
+        static object Call(object o, string member)
+        {
+            return o.GetType().GetMethod(member, Type.EmptyTypes).Invoke(o, null);
+        }
+
+        [Theory]
+        [InlineData("V215")]
+        [InlineData("V220")]
+        [InlineData("V225")]
+        [InlineData("V230")]
+        [InlineData("V240")]
+        [InlineData("V250")]
+        [InlineData("V260")]
+        public void NotificationManagerKeepsTheHostsProvidersWhole(string version)
+        {
+            HostWindow window = HighWindow();
+            IntPtr chat = NativeObject(new HostProvider(1, "Chat"), 1);
+            IntPtr social = NativeObject(new HostProvider(2, "Social"), 1);
+            IntPtr providers = HostBlock(2);
+            Marshal.WriteIntPtr(providers, 0, chat);
+            Marshal.WriteIntPtr(providers, IntPtr.Size, social);
+            object manager = Manager(version, (HWND__*)window.Handle, (EldaRex.IWzNotificationSvcProvider**)providers, 2);
+
+            Assert.True((bool)Call(manager, "CatchSocialMediaProviders"));
+            Call(manager, "EnumProvidersReset");
+            Assert.True((bool)Call(manager, "EnumProvider"));
+            Assert.Equal("Social", Call(manager, "GetName"));
+            Call(manager, "SetupShareErrorInfo");
+            Assert.Equal(Tuple.Create(9962u, (long)social), Tuple.Create(window.Commands[0].Item1, window.Commands[0].Item3));
+
+            Assert.True((bool)Call(manager, "CatchIMProviders"));
+            Call(manager, "EnumProvidersReset");
+            Call(manager, "EnumProvider");
+            Assert.Equal("Chat", Call(manager, "GetName"));
         }
     }
 }

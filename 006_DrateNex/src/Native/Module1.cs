@@ -36,6 +36,12 @@ internal static unsafe partial class Module1
         return (int)User32SendMessageW((IntPtr)hWnd, msg, (UIntPtr)wParam, (IntPtr)lParam);
     }
 
+    /// <summary>The send with the message's full widths (037's x64 notification managers).</summary>
+    public static long SendMessage(HWND__* hWnd, uint msg, ulong wParam, long lParam)
+    {
+        return (long)User32SendMessageW((IntPtr)hWnd, msg, (UIntPtr)wParam, (IntPtr)lParam);
+    }
+
     public static int PostMessageW(HWND__* hWnd, uint msg, uint wParam, int lParam)
     {
         return User32PostMessageW((IntPtr)hWnd, msg, (UIntPtr)wParam, (IntPtr)lParam);

@@ -20,32 +20,17 @@ namespace EldaRex
     [StructLayout(LayoutKind.Sequential)]
     internal unsafe struct IWzNotificationSvcProvider
     {
-        int vtable_;
-        int handle_;
+        IntPtr vtable_;
+        IntPtr handle_;
 
         internal static INotificationSvcProvider Of(IWzNotificationSvcProvider* provider)
         {
-            return provider == null ? null : (INotificationSvcProvider)GCHandle.FromIntPtr(new IntPtr(provider->handle_)).Target;
+            return provider == null ? null : (INotificationSvcProvider)GCHandle.FromIntPtr(provider->handle_).Target;
         }
 
         internal static INotificationSvcProvider Of(IntPtr provider)
         {
             return Of((IWzNotificationSvcProvider*)provider);
-        }
-
-        /// <summary>A native provider object over a managed provider (the host's part).</summary>
-        public static IntPtr Create(INotificationSvcProvider provider)
-        {
-            var p = (IWzNotificationSvcProvider*)Marshal.AllocHGlobal(sizeof(IWzNotificationSvcProvider));
-            p->vtable_ = 0;
-            p->handle_ = (int)GCHandle.ToIntPtr(GCHandle.Alloc(provider));
-            return (IntPtr)p;
-        }
-
-        public static void Delete(IntPtr provider)
-        {
-            GCHandle.FromIntPtr(new IntPtr(((IWzNotificationSvcProvider*)provider)->handle_)).Free();
-            Marshal.FreeHGlobal(provider);
         }
     }
 

@@ -16,8 +16,8 @@ namespace MiveRa
 
         protected override void AddProvider(IntPtr provider, bool socialMedia)
         {
-            if (socialMedia) { _SMProviders.Add((int)(long)provider); _numberOfSMProvider++; }
-            else { _IMProviders.Add((int)(long)provider); _numberOfIMProvider++; }
+            if (socialMedia) { _SMProviders.Add(provider); _numberOfSMProvider++; }
+            else { _IMProviders.Add(provider); _numberOfIMProvider++; }
         }
 
         public virtual void SetWzAddrBookHinst(IntPtr wzAddrBookHinst) { _hinstAddrBook = (HINSTANCE__*)wzAddrBookHinst; }

@@ -19,6 +19,7 @@ namespace EldaRex
         SocialMedia = SM_PROVIDER, TYPE_SOCIALMEDIASERVICE = SM_PROVIDER
     } 
 
+#if DUPLICATE_NOTIFICATION_MANAGERS // the x86 copies of the V220-V250 managers; 037's are built (README)
     internal partial class WpfNotificationManagerV220 : CloudStoragePicker.V220.WPFUI.IWpfNotificationManager, IDisposable
     {
         #region Members
@@ -1425,6 +1426,7 @@ namespace EldaRex
 
         #endregion Dispose
     }
+#endif
 }
 #pragma warning restore 0672 // warning CS0672: Member 'CloudStoragePicker.V240.WPFUI.WpfNotificationManagerV240.ShareSucess()' overrides obsolete member 'CloudStoragePicker.V240.WPFUI.IWpfNotificationManager.ShareSucess()'. Add the Obsolete attribute to 'CloudStoragePicker.V240.WPFUI.WpfNotificationManagerV240.ShareSucess()'
 #pragma warning restore 0618 // warning CS0618: 'CloudStoragePicker.V240.WPFUI.IWpfNotificationManager.ShareSucess()' is obsolete: 'Please set the V250.WPFUI.IWpfNotificationManager.UnknownTraffic to Enum.MessageType.ShareSucess. Support was removed in version V240.'

@@ -11,14 +11,13 @@ namespace MiveRa
     unsafe partial class WpfNotificationManagerV215 : IWpfNotificationManager, IDisposable
     {
         /// <summary>
-        /// Provider handles are kept as Int32 values and cast back to pointers, which relies on
-        /// 32-bit pointers.
+        /// Provider handles are kept as IntPtr values and cast back to pointers.
         /// </summary>
         unsafe HWND__* _parent;
         Int32 _numberOfSMProvider;
         Int32 _numberOfIMProvider;
-        readonly List<Int32> _SMProviders;
-        readonly List<Int32> _IMProviders;
+        readonly List<IntPtr> _SMProviders;
+        readonly List<IntPtr> _IMProviders;
 
         /// <summary>
         /// This field chooses whether the enumeration and lookups use the social media list or the
@@ -60,8 +59,8 @@ namespace MiveRa
             _parent = parent;
             _numberOfSMProvider = 0;
             _numberOfIMProvider = 0;
-            _SMProviders = new List<Int32>();
-            _IMProviders = new List<Int32>();
+            _SMProviders = new List<IntPtr>();
+            _IMProviders = new List<IntPtr>();
             _skipSmartShare = false;
 
             _hinstAddrBook = null;
@@ -151,7 +150,7 @@ namespace MiveRa
         /// </summary>
         public virtual unsafe void SetupShareErrorInfo()
         {
-            Int32 provider = (Int32)GetSelectedproviderFromList(_selectedIndex);
+            IntPtr provider = (IntPtr)GetSelectedproviderFromList(_selectedIndex);
             Common.SendMessage(_parent, ShareCommands.WM_COMMAND, (IntPtr)ShareCommands.PM_PROVIDERNAME, (IntPtr)provider);
         }
 
