@@ -202,9 +202,8 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool OnOptionButtonClick(CloudStoragePicker.V225.WPFUI.ActionPaneButtonID id)
     {
-        // The result is true for any reply except 1, so a window that does not handle the command
-        // (and returns 0) counts as true.
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufAction_ButtonClick, (int)((uint)(int)id << 16)) != 1 ? true : false;
+        // Only a reply of exactly 1 counts as true.
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufAction_ButtonClick, (int)((uint)(int)id << 16)) == 1 ? true : false;
     }
     public unsafe virtual void OnActionEncryptionMethodChange(CloudStoragePicker.V225.WPFUI.ActionPaneButtonID id, int state)
     {
@@ -228,7 +227,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool OnCreateDownloadList()
     {
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CreateDownloadList, 0) != 1 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CreateDownloadList, 0) == 1 ? true : false;
     }
     public unsafe virtual void OnPaneUpdateRibbonCloudStates()
     {
@@ -251,7 +250,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool OnPaneCheckNotificationRestrictions(int lparam)
     {
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CheckNotificationRestrictions, lparam) != 1 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CheckNotificationRestrictions, lparam) == 1 ? true : false;
     }
     /// <summary>
     /// This sends nothing. It only attaches list to a download-list structure the host owns.
@@ -330,7 +329,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool ValidateQuavoTorVersionForPreview()
     {
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPreview_ValidateQuavoTorVersionForPreview, 0) != 1 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPreview_ValidateQuavoTorVersionForPreview, 0) == 1 ? true : false;
     }
     public unsafe virtual void SetScrollbarShowOrHidden(bool isShow)
     {
@@ -356,9 +355,8 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool CheckShareWindowsCharmsSupport()
     {
-        // Here any nonzero reply means supported. This differs from the "!= 1" checks used
-        // elsewhere.
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CheckShareWindowsCharmsSupport, 0) != 0 ? true : false;
+        // Here a reply of 0 means supported. This differs from the "== 1" checks used elsewhere.
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CheckShareWindowsCharmsSupport, 0) == 0 ? true : false;
     }
     public unsafe virtual void ShareCloudLinkToEmail()
     {
@@ -400,7 +398,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool IsScheduleDeletionSupport()
     {
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_IsScheduleDeletionSupport, 0) != 0 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_IsScheduleDeletionSupport, 0) == 0 ? true : false;
     }
     public unsafe virtual void OnAccountChanges()
     {
@@ -412,7 +410,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool ShowSharedFilesDialog()
     {
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPreview_ShowSharedFilesDialog, 0) != 0 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPreview_ShowSharedFilesDialog, 0) == 0 ? true : false;
     }
     public unsafe virtual void SetZipPaneUnzipToFolder(bool isShowUnzipToFolder)
     {
@@ -436,7 +434,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
         GCHandle dataHLst = (GCHandle)(*(IntPtr*)(dataPtr + 2 * sizeof(IntPtr)));
         dataHLst.Target = list;
 
-        // A zero reply maps to true, which is the opposite of the "!= 1" convention used by the
+        // A zero reply maps to true, which is the opposite of the "== 1" convention used by the
         // other boolean queries.
         return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_IsDeletionScheduleEntry, wxfdownloadLst) == 0 ? true : false;
     }

@@ -95,6 +95,19 @@ namespace DrateNex.Tests
         }
 
         [Fact]
+        public void V225ReadsTheHostsRepliesAsItsOtherBuildsDo()
+        {
+            HostWindow window = NewWindow();
+            CloudStoragePicker.V225.WPFUI.IWpfCallback pane = new WpfCallbackV225((HWND__*)window.Handle);
+
+            // 9969 answers 1 for yes; 12122 answers 0 for yes.
+            window.Replies[9969] = 1;
+            window.Replies[12122] = 1;
+            Assert.True(pane.OnPaneCheckNotificationRestrictions(4));
+            Assert.False(pane.IsScheduleDeletionSupport());
+        }
+
+        [Fact]
         public void V240HandsTheHostAMarshalledList()
         {
             HostWindow window = NewWindow();
