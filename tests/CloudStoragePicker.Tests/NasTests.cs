@@ -1,10 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
 using CloudPickerHostExample;
 using CloudStorageService;
+using Microsoft.Win32;
 using RecipientService;
 using StandIns.NASCloud;
 using Xunit;
@@ -76,6 +78,48 @@ namespace CloudStoragePicker.Tests
 
             TestHost.Wait(again.Logout());
             Assert.False(again.IsAuthorized);
+        }
+
+        [Fact]
+        public void AccountInfoAfterSignOut_FailsAtOnce()
+        {
+            var picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.NasCloudId));
+            TestHost.Wait(picker.Logout());
+            // A new picker of the account: its service has not read the user yet.
+            var again = PickerManager.Instance.GetPicker(Host.NasCloudId, picker.PickerAuthId);
+            Assert.Throws<AggregateException>(() => TestHost.Wait(again.Service.GetAccountInfo()));
+        }
+
+        /// <summary>
+        /// The host example lists its accounts while the NAS cloud's config service answers
+        /// nothing: the NAS service is made only when the account is used.
+        /// </summary>
+        [Fact]
+        public void HostExampleListsAccounts_NasUnreachable()
+        {
+            foreach (var account in new[] { @"\NASCLOUD\1", @"\GOOGLEDRIVE\1" })
+                using (var key = Registry.CurrentUser.CreateSubKey(Host.AuthRootKeyPath + account))
+                {
+                    key.SetValue("RefreshToken", "kept");
+                    key.Flush();
+                }
+            try
+            {
+                var start = new ProcessStartInfo("mono", "\"" + new Uri(typeof(Host).Assembly.CodeBase).LocalPath + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+                start.EnvironmentVariables["NASCLOUD_BASE_URL"] = "http://127.0.0.1:" + TestHost.FreePort();
+                using (var host = Process.Start(start))
+                {
+                    string listed = host.StandardOutput.ReadToEnd();
+                    host.WaitForExit();
+                    Assert.Equal(0, host.ExitCode);
+                    Assert.Contains("account NASCLOUD\\1", listed);
+                    Assert.Contains("account GOOGLEDRIVE\\1", listed);
+                }
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(Host.AuthRootKeyPath, false);
+            }
         }
 
         [Fact]

@@ -99,6 +99,31 @@ namespace CloudStoragePicker.Tests
             Assert.Equal("c.txt", Assert.Single(List(emptyTarget)).Name);
             Assert.Empty(List(source));
         }
+        /// <summary>
+        /// The panes sign an account out by its auth id alone (WpfRootPickerEntry): the account of
+        /// another provider kept under the same key name stays signed in.
+        /// </summary>
+        [Fact]
+        public void SignOutByAuthId_LeavesTheOtherProvidersAccount()
+        {
+            var picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.GoogleDriveId));
+            string keyName = picker.RegKey.Name.Substring(picker.RegKey.Name.LastIndexOf('\\') + 1);
+            using (var cloudMe = PickerManager.Instance.GetPickerCreator(Host.CloudMeId).RootKey)
+                cloudMe.CreateSubKey(keyName).SetValue("RefreshToken", "kept");
+            try
+            {
+                Assert.Same(picker.GetType(), PickerManager.Instance.GetPicker(picker.PickerAuthId).GetType());
+                TestHost.Wait(PickerManager.Instance.Logout(picker.PickerAuthId));
+                Assert.False(picker.IsAuthorized);
+                Assert.True(PickerManager.Instance.GetPickers(Host.CloudMeId).Any(p => p.RegKey.Name.EndsWith("\\" + keyName)));
+            }
+            finally
+            {
+                using (var cloudMe = PickerManager.Instance.GetPickerCreator(Host.CloudMeId).RootKey)
+                    cloudMe.DeleteSubKeyTree(keyName, false);
+            }
+        }
+
         [Fact]
         public void FolderContent_ExpandedWithPaths_ThenFilteredByPatterns()
         {

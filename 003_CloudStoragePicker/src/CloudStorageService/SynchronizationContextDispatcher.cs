@@ -14,7 +14,11 @@ namespace CloudStorageService
             var context = SynchronizationContext.Current;
             if (context == null)
                 return action;
-            return arg => context.Post(state => action(arg), null);
+            return arg =>
+            {
+                TaskExtension.HandOn();
+                context.Post(state => action(arg), null);
+            };
         }
 
         public static Action<T1, T2, T3> CreateAction<T1, T2, T3>(Action<T1, T2, T3> action)
@@ -22,7 +26,11 @@ namespace CloudStorageService
             var context = SynchronizationContext.Current;
             if (context == null)
                 return action;
-            return (arg1, arg2, arg3) => context.Post(state => action(arg1, arg2, arg3), null);
+            return (arg1, arg2, arg3) =>
+            {
+                TaskExtension.HandOn();
+                context.Post(state => action(arg1, arg2, arg3), null);
+            };
         }
 
         public static Action<T1, T2, T3, T4> CreateAction<T1, T2, T3, T4>(Action<T1, T2, T3, T4> action)
@@ -30,7 +38,11 @@ namespace CloudStorageService
             var context = SynchronizationContext.Current;
             if (context == null)
                 return action;
-            return (arg1, arg2, arg3, arg4) => context.Post(state => action(arg1, arg2, arg3, arg4), null);
+            return (arg1, arg2, arg3, arg4) =>
+            {
+                TaskExtension.HandOn();
+                context.Post(state => action(arg1, arg2, arg3, arg4), null);
+            };
         }
     }
 }

@@ -120,6 +120,7 @@ namespace CloudStorageService
         /// </summary>
         public static void ContinueWhenAnyTCSTask<TR, T>(this TaskFactory factory, Task<TR>[] tasks, TaskCompletionSource<T> tcs, Action<Task<TR>> action)
         {
+            TaskExtension.HandOn(tcs);
             factory.ContinueWhenAny(tasks, task => RunTCSAction(tcs, () => action(task)),
                 CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
         }
@@ -129,12 +130,14 @@ namespace CloudStorageService
         /// </summary>
         public static void ContinueWhenAllTCSTask<T>(this TaskFactory factory, Task[] tasks, TaskCompletionSource<T> tcs, Action<Task[]> action)
         {
+            TaskExtension.HandOn(tcs);
             factory.ContinueWhenAll(tasks, all => RunTCSAction(tcs, () => action(all)),
                 CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
         }
 
         public static void ContinueWhenAllTCSTask<TR, T>(this TaskFactory factory, Task<TR>[] tasks, TaskCompletionSource<T> tcs, Action<Task<TR>[]> action)
         {
+            TaskExtension.HandOn(tcs);
             factory.ContinueWhenAll(tasks, all => RunTCSAction(tcs, () => action(all)),
                 CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
         }
@@ -185,9 +188,50 @@ namespace CloudStorageService
             return false;
         }
 
-        static Task Continue(Task task, Action<Task> action)
+        /// <summary>
+        /// The source whose ContinueWithTCSTask continuation runs on this thread, and whether the
+        /// continuation has handed it on (to a helper of this class, a delay or a posted action).
+        /// </summary>
+        [ThreadStatic] static object _continuing;
+        [ThreadStatic] static bool _handedOn;
+
+        /// <summary>
+        /// Marks the running continuation's source as handed on to work that ends it later; with
+        /// no source given, whatever the continuation starts counts (a delay, a posted action).
+        /// </summary>
+        internal static void HandOn(object tcs = null)
         {
+            if (_continuing != null && (tcs == null || tcs == _continuing))
+                _handedOn = true;
+        }
+
+        static Task Continue<T>(Task task, TaskCompletionSource<T> tcs, Action<Task> action)
+        {
+            HandOn(tcs);
             return task.ContinueWith(action, CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
+        }
+
+        /// <summary>
+        /// Runs action on the ended task; where task faulted or was cancelled and action neither
+        /// ended tcs nor handed it on, the fault or cancellation ends tcs.
+        /// </summary>
+        static void RunEndingTCS<T>(Task task, TaskCompletionSource<T> tcs, Action action)
+        {
+            var outer = _continuing;
+            var outerHandedOn = _handedOn;
+            _continuing = tcs;
+            _handedOn = false;
+            try
+            {
+                TaskFactoryExtension.RunTCSAction(tcs, action);
+                if (!_handedOn && !tcs.Task.IsCompleted)
+                    TransferFault(task, tcs);
+            }
+            finally
+            {
+                _continuing = outer;
+                _handedOn = outerHandedOn;
+            }
         }
 
         /// <summary>
@@ -195,7 +239,7 @@ namespace CloudStorageService
         /// </summary>
         public static void ContinueWithTCS<T>(this Task task, TaskCompletionSource<T> tcs, Action action)
         {
-            Continue(task, t =>
+            Continue(task, tcs, t =>
             {
                 if (!TransferFault(t, tcs))
                     TaskFactoryExtension.RunTCSAction(tcs, action);
@@ -204,7 +248,7 @@ namespace CloudStorageService
 
         public static void ContinueWithTCS<TR, T>(this Task<TR> task, TaskCompletionSource<T> tcs, Action<TR> action)
         {
-            Continue(task, t =>
+            Continue(task, tcs, t =>
             {
                 if (!TransferFault(t, tcs))
                     TaskFactoryExtension.RunTCSAction(tcs, () => action(task.Result));
@@ -212,16 +256,17 @@ namespace CloudStorageService
         }
 
         /// <summary>
-        /// action gets the task whatever its outcome; an exception it throws faults tcs.
+        /// action gets the task whatever its outcome; an exception it throws faults tcs, and a
+        /// fault or cancellation that action leaves tcs unset by ends tcs.
         /// </summary>
         public static void ContinueWithTCSTask<T>(this Task task, TaskCompletionSource<T> tcs, Action<Task> action)
         {
-            Continue(task, t => TaskFactoryExtension.RunTCSAction(tcs, () => action(t)));
+            Continue(task, tcs, t => RunEndingTCS(t, tcs, () => action(t)));
         }
 
         public static void ContinueWithTCSTask<TR, T>(this Task<TR> task, TaskCompletionSource<T> tcs, Action<Task<TR>> action)
         {
-            Continue(task, t => TaskFactoryExtension.RunTCSAction(tcs, () => action(task)));
+            Continue(task, tcs, t => RunEndingTCS(t, tcs, () => action(task)));
         }
 
         /// <summary>
@@ -230,12 +275,12 @@ namespace CloudStorageService
         /// </summary>
         public static void ContinueWithExceptionHandlerTCS<T>(this Task task, TaskCompletionSource<T> tcs, Action action, Action<TaskCompletionSource<T>, AggregateException> exceptionHandler = null)
         {
-            Continue(task, t => HandleOutcome(t, tcs, action, exceptionHandler));
+            Continue(task, tcs, t => HandleOutcome(t, tcs, action, exceptionHandler));
         }
 
         public static void ContinueWithExceptionHandlerTCS<TR, T>(this Task<TR> task, TaskCompletionSource<T> tcs, Action<TR> action, Action<TaskCompletionSource<T>, AggregateException> exceptionHandler = null)
         {
-            Continue(task, t => HandleOutcome(t, tcs, () => action(task.Result), exceptionHandler));
+            Continue(task, tcs, t => HandleOutcome(t, tcs, () => action(task.Result), exceptionHandler));
         }
 
         /// <summary>
@@ -243,12 +288,12 @@ namespace CloudStorageService
         /// </summary>
         public static void ContinueWithExceptionHandlerTCS<T, TState>(this Task task, TaskCompletionSource<T> tcs, Action action, Action<TaskCompletionSource<T>, AggregateException, TState> exceptionHandler, TState state)
         {
-            Continue(task, t => HandleOutcome(t, tcs, action, (s, e) => exceptionHandler(s, e, state)));
+            Continue(task, tcs, t => HandleOutcome(t, tcs, action, (s, e) => exceptionHandler(s, e, state)));
         }
 
         public static void ContinueWithExceptionHandlerTCS<TR, T, TState>(this Task<TR> task, TaskCompletionSource<T> tcs, Action<TR> action, Action<TaskCompletionSource<T>, AggregateException, TState> exceptionHandler, TState state)
         {
-            Continue(task, t => HandleOutcome(t, tcs, () => action(task.Result), (s, e) => exceptionHandler(s, e, state)));
+            Continue(task, tcs, t => HandleOutcome(t, tcs, () => action(task.Result), (s, e) => exceptionHandler(s, e, state)));
         }
 
         static void HandleOutcome<T>(Task task, TaskCompletionSource<T> tcs, Action action, Action<TaskCompletionSource<T>, AggregateException> exceptionHandler)
@@ -296,7 +341,7 @@ namespace CloudStorageService
         /// </summary>
         public static void TransferToTCS<T>(this Task<T> task, TaskCompletionSource<T> tcs)
         {
-            Continue(task, t =>
+            Continue(task, tcs, t =>
             {
                 if (!TransferFault(t, tcs))
                     tcs.TrySetResult(task.Result);
@@ -308,7 +353,7 @@ namespace CloudStorageService
         /// </summary>
         public static void TransferToTCS<T>(this Task task, TaskCompletionSource<T> tcs)
         {
-            Continue(task, t =>
+            Continue(task, tcs, t =>
             {
                 if (!TransferFault(t, tcs))
                     tcs.TrySetResult(default(T));

@@ -30,6 +30,7 @@ namespace CloudStorageService
         /// </summary>
         public static void DelayExecute(int millisecondsDelay, CancellationToken cancellationToken, Action action, Action cancelAction = null)
         {
+            TaskExtension.HandOn();
             Task.Delay(millisecondsDelay, cancellationToken).ContinueWith(task =>
             {
                 if (task.IsCanceled)

@@ -74,13 +74,22 @@ namespace CloudStoragePicker
         /// <summary>
         /// The account's key name, unique among the provider's accounts.
         /// </summary>
-        public string PickerAuthId
+        internal string AccountKeyName
         {
             get
             {
                 var name = _regKey.Name;
                 return name.Substring(name.LastIndexOf('\\') + 1);
             }
+        }
+
+        /// <summary>
+        /// The account's id among the accounts of every provider (the panes keep and look up
+        /// accounts by it alone): the provider's name and the account's key name.
+        /// </summary>
+        public string PickerAuthId
+        {
+            get { return _name + "\\" + AccountKeyName; }
         }
 
         public string AuthNickName

@@ -127,13 +127,16 @@ namespace CloudStoragePicker
         public void RemoveAccount(Picker picker)
         {
             using (var root = RootKey)
-                root.DeleteSubKeyTree(picker.PickerAuthId, false);
+                root.DeleteSubKeyTree(picker.AccountKeyName, false);
         }
 
+        /// <summary>
+        /// The picker of an account; its service is made on first use, so that listing the
+        /// accounts reaches no server.
+        /// </summary>
         Picker InitPicker(Picker picker)
         {
             picker.PickerCreatorId = _id;
-            picker.Init();
             return picker;
         }
     }
