@@ -30,7 +30,7 @@ namespace CloudStoragePicker.Tests
             if (_picker == null)
             {
                 var signIn = PickerManager.Instance.CreateNewAccount(Host.SftpId);
-                Assert.Equal(string.Empty, TestAccount.EnterLogin("127.0.0.1", SshdFixture.User, SshdFixture.Password, _sshd.Port));
+                Assert.Equal(string.Empty, TestHost.EnterFtpLogin("127.0.0.1", SshdFixture.User, SshdFixture.Password, _sshd.Port));
                 _picker = TestHost.Wait(signIn);
             }
             return _picker;
@@ -45,9 +45,9 @@ namespace CloudStoragePicker.Tests
         public void PasswordSignIn_WrongPasswordShowsError_ThenSignsInAndKeepsToken()
         {
             var signIn = PickerManager.Instance.CreateNewAccount(Host.SftpId);
-            string error = TestAccount.EnterLogin("127.0.0.1", SshdFixture.User, "wrong-password", _sshd.Port);
+            string error = TestHost.EnterFtpLogin("127.0.0.1", SshdFixture.User, "wrong-password", _sshd.Port);
             Assert.Equal("The user name or the password is wrong.", error);
-            Assert.Equal(string.Empty, TestAccount.EnterLogin("127.0.0.1", SshdFixture.User, SshdFixture.Password, _sshd.Port));
+            Assert.Equal(string.Empty, TestHost.EnterFtpLogin("127.0.0.1", SshdFixture.User, SshdFixture.Password, _sshd.Port));
             var picker = TestHost.Wait(signIn);
             Assert.True(picker.IsAuthorized);
             _picker = _picker ?? picker;
@@ -105,6 +105,28 @@ namespace CloudStoragePicker.Tests
 
             TestHost.Wait(folder.Delete());
             Assert.False(Directory.Exists(Path.Combine(_sshd.Home, name)));
+        }
+
+        [Fact]
+        public void RootCreatesFolderInHome_MoveCopyFileThroughThePickerManager()
+        {
+            var picker = SignedIn();
+            var root = TestHost.Wait(picker.Service.GetKnownFolder(KnownFolderKey.Root));
+            string name = "root" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(root.CreateFolder(name, CancellationToken.None));
+            Assert.True(Directory.Exists(Path.Combine(_sshd.Home, name)));
+
+            File.WriteAllText(Path.Combine(_sshd.Home, name, "c.txt"), "c");
+            var file = TestHost.Wait(folder.List()).Single(e => e.Name == "c.txt");
+            var target = picker.CreatePickerFolder(TestHost.Wait(folder.CreateFolder("to", CancellationToken.None)), null, null);
+            File.WriteAllText(Path.Combine(_sshd.Home, name, "to", "c.txt"), "taken");
+            string[] names;
+            Assert.True(PickerManager.Instance.MoveCopyFile(IntPtr.Zero, new DownloadList(new DownloadItem(picker, file, string.Empty)), target, false, MoveCopyOptions.AutoRename, out names));
+            Assert.Equal("c", File.ReadAllText(Path.Combine(_sshd.Home, name, "to", "c (2).txt")));
+            Assert.True(PickerManager.Instance.MoveCopyFile(IntPtr.Zero, new DownloadList(new DownloadItem(picker, file, string.Empty)), target, true, MoveCopyOptions.AutoRename, out names));
+            Assert.Equal("c", File.ReadAllText(Path.Combine(_sshd.Home, name, "to", "c (3).txt")));
+            Assert.False(File.Exists(Path.Combine(_sshd.Home, name, "c.txt")));
+            TestHost.Wait(folder.Delete());
         }
 
         [Fact]

@@ -53,6 +53,23 @@ namespace CloudStoragePicker.Tests
             throw new TimeoutException();
         }
 
+        /// <summary>
+        /// Fills the FTP and SFTP pickers' login form and presses OK (seen gets the form as it was
+        /// offered); returns the form's error text once the try ended ("" when the form closed).
+        /// </summary>
+        public static string EnterFtpLogin(string site, string user, string password, int port, Action<Form> seen = null)
+        {
+            return SubmitDialog("FTPLoginForm", "buttonOK", form =>
+            {
+                seen?.Invoke(form);
+                form.Controls["textBoxSite"].Text = site;
+                form.Controls["textBoxUserName"].Text = user;
+                form.Controls["textBoxPassword"].Text = password;
+                form.Controls["textBoxPort"].Text = port.ToString();
+                form.Controls["labelErrorMessage"].Text = string.Empty;
+            });
+        }
+
         public static void Start()
         {
             if (_started)

@@ -139,14 +139,17 @@ namespace CloudStorageService.SFTP
 			throw new NotSupportedException();
 		}
 
+		/// <summary>
+		/// The files do this in the form that takes a cancellation token.
+		/// </summary>
 		public virtual Task<ICloudEntry> Move(ICloudFolder folder, string name)
 		{
-			throw new NotSupportedException();
+			return Move(folder, name, CancellationToken.None);
 		}
 
 		public virtual Task<ICloudEntry> Copy(ICloudFolder folder, string name)
 		{
-			throw new NotSupportedException();
+			return Copy(folder, name, CancellationToken.None);
 		}
 
 		public virtual Task Delete(CancellationToken cancellationToken = default(CancellationToken))

@@ -141,7 +141,8 @@ namespace CloudStorageService.SFTP
         {
             return Task<ICloudFolder>.Factory.StartNewTCS(tcs =>
             {
-                var subId = this._id + "/" + name;
+                // At the root (empty id) the name is used alone, as CreateFileWriteStream does.
+                var subId = (this._id.Length == 0) ? name : this._id + "/" + name;
                 SFTPAPI.Createfolder(subId, this._service).ContinueWithTCS(tcs, () =>
                 {
                     ICloudFolder folder = new SFTPFolder(subId, this._service);
