@@ -258,6 +258,21 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void MediaFire_CopyIntoAFolderHoldingTheName_TakesAFreeName()
+        {
+            var picker = MediaFire();
+            var root = TestHost.Wait(picker.Service.GetKnownFolder(KnownFolderKey.Root));
+            var folder = TestHost.Wait(root.CreateFolder("mc" + Guid.NewGuid().ToString("N").Substring(0, 8), CancellationToken.None));
+            var data = Encoding.UTF8.GetBytes("copied");
+            var file = Upload(folder, "c.txt", data);
+            string[] names;
+            Assert.True(PickerManager.Instance.MoveCopyFile(IntPtr.Zero, new DownloadList(new DownloadItem(picker, file, string.Empty)),
+                picker.CreatePickerFolder(folder, null, null), false, MoveCopyOptions.AutoRename, out names));
+            Assert.Equal(data, Download(TestHost.Wait(folder.List()).Single(e => e.Name == "c (2).txt")));
+            Assert.Equal(2, TestHost.Wait(folder.List()).Length);
+        }
+
+        [Fact]
         public void MediaFire_RecycleBinKeepsSpaceUntilEmptied()
         {
             var service = MediaFire().Service;
@@ -333,9 +348,12 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
-        public void ZenlaRo_Folder_Upload_Download_Rename_Copy_Move_Delete()
+        public void ZenlaRo_AccountRoot_Folder_Upload_Download_Rename_Copy_Move_Delete()
         {
-            FolderJobs(TestHost.Wait(ZenlaRo().Service.GetKnownFolder(KnownFolderKey.Documents)));
+            // The pane's root of the account, made without its folder, opens the account's folder.
+            var root = ZenlaRo().CreateRootFolder(null, null, string.Empty, new IconImages());
+            TestHost.Wait(root.Load());
+            FolderJobs((ICloudFolder)root.Entry);
         }
 
         [Fact]

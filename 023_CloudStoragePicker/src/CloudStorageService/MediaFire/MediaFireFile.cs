@@ -29,10 +29,20 @@ namespace CloudStorageService.MediaFire
             get { return base.Capability | EntryCapability.Copy | EntryCapability.Download | EntryCapability.Upload; }
         }
 
+        /// <summary>
+        /// The server copies under the file's own name, which the folder may hold already: a copy
+        /// under another name is the content sent anew under that name.
+        /// </summary>
         public override async Task<ICloudEntry> Copy(ICloudFolder folder, String name)
         {
-            var copy = Create(await MediaFireAPI.CopyFile(_service, _id, folder.Id).ConfigureAwait(false), folder);
-            return name == null || name == copy.Name ? copy : await copy.Rename(name).ConfigureAwait(false);
+            if (name == null || name == _name)
+                return Create(await MediaFireAPI.CopyFile(_service, _id, folder.Id).ConfigureAwait(false), folder);
+            using (var content = new FileStream(Path.GetTempFileName(), FileMode.Open, FileAccess.ReadWrite, FileShare.None, 81920, FileOptions.DeleteOnClose))
+            {
+                await Download(0, -1, content, CancellationToken.None, null).ConfigureAwait(false);
+                content.Position = 0;
+                return Create(await MediaFireAPI.Upload(_service, folder.Id, name, false, content, CancellationToken.None, null).ConfigureAwait(false), folder);
+            }
         }
 
         /// <summary>

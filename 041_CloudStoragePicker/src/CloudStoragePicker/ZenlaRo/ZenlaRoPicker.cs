@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Threading;
 using System.Threading.Tasks;
 using CloudStorageService;
+using CloudStoragePicker.PickerEntry;
 using Microsoft.Win32;
 using SecureStringOperations;
 
@@ -33,6 +34,15 @@ namespace CloudStoragePicker.ZenlaRo
         protected override ICloudService CreateService(IAuthHandler handler)
         {
             return CloudStorageService.ZenlaRo.ServiceFactory.Create(handler);
+        }
+
+        /// <summary>
+        /// The service answers the account's folder as Documents (or Other), not as Root: without
+        /// a folder the account's root is that one.
+        /// </summary>
+        public override BaseRootPickerFolder CreateRootFolder(ICloudFolder cloudFolder, IPickerFolder parent, string sortIndex, IconImages iconImages, bool forcedExpanded = false)
+        {
+            return base.CreateRootFolder(cloudFolder ?? Service.GetKnownFolder(KnownFolderKey.Documents).Result, parent, sortIndex, iconImages, forcedExpanded);
         }
     }
 }
