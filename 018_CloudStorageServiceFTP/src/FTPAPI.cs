@@ -140,13 +140,29 @@ namespace CloudStorageService.FTP
 
         /// <summary>
         /// newName is a name in the same folder, or a path from the login folder starting with "/".
+        /// A name the folder holds already is refused (the server would replace that entry), as
+        /// the other services refuse it.
         /// </summary>
         public static Task Rename(string oldname, string newName, FTPService service)
         {
-            return Run<VoidTaskResult>(service, oldname, WebRequestMethods.Ftp.Rename, CancellationToken.None, req =>
+            string target = newName.StartsWith("/") ? newName.TrimStart('/') : oldname.Substring(0, oldname.LastIndexOf('/') + 1) + newName;
+            int slash = target.LastIndexOf('/');
+            string folderId = slash < 0 ? string.Empty : target.Substring(0, slash);
+            return Task.Factory.StartNewTCS(tcs =>
             {
-                req.RenameTo = newName;
-                return GetVoidResponse(req);
+                ListDetails(folderId, service).ContinueWithTCS(tcs, entries =>
+                {
+                    if (target != oldname && Array.Exists(entries, e => e.Id == target))
+                    {
+                        tcs.TrySetException(new CloudDuplicateFileNameException());
+                        return;
+                    }
+                    Run<VoidTaskResult>(service, oldname, WebRequestMethods.Ftp.Rename, CancellationToken.None, req =>
+                    {
+                        req.RenameTo = newName;
+                        return GetVoidResponse(req);
+                    }).CompleteWithTCS(tcs);
+                });
             });
         }
 

@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using CloudPickerHostExample;
 using CloudStorageService;
 using Microsoft.Win32;
 using SecureStringOperations;
@@ -57,61 +58,13 @@ namespace CloudStoragePicker.Tests
     }
 
     /// <summary>
-    /// An account as the program's pickers keep it (PickerAuthHandler on a registry key of its own);
-    /// FTP has no picker, so its credential dialog is the FTP login form that the FTP and SFTP
-    /// pickers share.
-    /// </summary>
-    class TestAccount : PickerAuthHandler
-    {
-        readonly bool _ftpDialog;
-        readonly bool _browser;
-
-        public TestAccount(string provider, bool ftpDialog = false, bool browser = true)
-            : base(Registry.CurrentUser.CreateSubKey(@"Software\CloudPickerHostExampleTests\" + provider + @"\" + Guid.NewGuid().ToString("N")))
-        {
-            _ftpDialog = ftpDialog;
-            _browser = browser;
-        }
-
-        public override WebAuthenticationMode SupportedWebAuthenticationMode
-        {
-            get { return _browser ? base.SupportedWebAuthenticationMode : WebAuthenticationMode.None; }
-        }
-
-        public RegistryKey Key { get { return _regKey; } }
-
-        protected override DialogLoginForm CreateDialogLoginFormSecure(Func<MelveRix[], CancellationToken, Task<MelveRix>> loginAction)
-        {
-            if (!_ftpDialog)
-                return null;
-            var type = typeof(PickerAuthHandler).Assembly.GetType("CloudStoragePicker.FTPLoginForm");
-            return (DialogLoginForm)Activator.CreateInstance(type, new object[] { loginAction });
-        }
-
-        /// <summary>
-        /// Waits for the FTP login form, fills it in and presses OK; returns the form's error text
-        /// once the try ended ("" when the form closed).
-        /// </summary>
-        public static string EnterLogin(string site, string user, string password, int port)
-        {
-            return TestHost.SubmitDialog("FTPLoginForm", "buttonOK", form =>
-            {
-                form.Controls["textBoxSite"].Text = site;
-                form.Controls["textBoxUserName"].Text = user;
-                form.Controls["textBoxPassword"].Text = password;
-                form.Controls["textBoxPort"].Text = port.ToString();
-                form.Controls["labelErrorMessage"].Text = string.Empty;
-            });
-        }
-    }
-
-    /// <summary>
-    /// The FTP jobs from CloudStorageService.FTP.ServiceFactory.Create(IAuthHandler), against vsftpd.
+    /// The FTP jobs through the host → picker (FTPPickerCreator) → service path, against vsftpd;
+    /// sign-in runs through the FTP login form.
     /// </summary>
     public class FtpJobsTests : IClassFixture<VsftpdFixture>
     {
         readonly VsftpdFixture _ftp;
-        static ICloudService _service;
+        static Picker _picker;
 
         public FtpJobsTests(VsftpdFixture ftp)
         {
@@ -120,35 +73,55 @@ namespace CloudStoragePicker.Tests
 
         ICloudService SignedIn()
         {
-            if (_service == null)
+            if (_picker == null)
             {
-                var account = new TestAccount("FTP", true);
-                var service = CloudStorageService.FTP.ServiceFactory.Create(account);
-                var login = service.Login();
-                Assert.Equal(string.Empty, TestAccount.EnterLogin("127.0.0.1", VsftpdFixture.User, VsftpdFixture.Password, _ftp.Port));
-                TestHost.Wait(login);
-                _service = service;
+                var signIn = PickerManager.Instance.CreateNewAccount(Host.FtpId);
+                Assert.Equal(string.Empty, TestHost.EnterFtpLogin("127.0.0.1", VsftpdFixture.User, VsftpdFixture.Password, _ftp.Port));
+                _picker = TestHost.Wait(signIn);
             }
-            return _service;
+            return _picker.Service;
         }
 
         [Fact]
-        public void PasswordSignIn_WrongPasswordShowsError_ThenSignsInAndKeepsToken()
+        public void PasswordSignIn_FtpPortOffered_WrongPasswordShowsError_ThenSignsInAndKeepsToken()
         {
-            var account = new TestAccount("FTP", true);
-            var login = CloudStorageService.FTP.ServiceFactory.Create(account).Login();
-            Assert.Equal("The user name or the password is wrong.", TestAccount.EnterLogin("127.0.0.1", VsftpdFixture.User, "wrong-password", _ftp.Port));
-            Assert.Equal(string.Empty, TestAccount.EnterLogin("127.0.0.1", VsftpdFixture.User, VsftpdFixture.Password, _ftp.Port));
-            TestHost.Wait(login);
-            Assert.True(account.IsAuthorized);
+            var signIn = PickerManager.Instance.CreateNewAccount(Host.FtpId);
+            string offeredPort = null;
+            Assert.Equal("The user name or the password is wrong.", TestHost.EnterFtpLogin("127.0.0.1", VsftpdFixture.User, "wrong-password", _ftp.Port,
+                form => offeredPort = form.Controls["textBoxPort"].Text));
+            Assert.Equal("21", offeredPort);
+            Assert.Equal(string.Empty, TestHost.EnterFtpLogin("127.0.0.1", VsftpdFixture.User, VsftpdFixture.Password, _ftp.Port));
+            var picker = TestHost.Wait(signIn);
+            Assert.True(picker.IsAuthorized);
 
-            // A new service of the account signs in with the kept token, without the dialog.
-            var again = CloudStorageService.FTP.ServiceFactory.Create(account);
+            // A new picker of the account signs in with the kept token, without the dialog.
+            var again = PickerManager.Instance.GetPicker(Host.FtpId, picker.PickerAuthId);
             TestHost.Wait(again.Login());
-            Assert.Equal(VsftpdFixture.User + "@127.0.0.1:" + _ftp.Port, TestHost.Wait(again.GetAccountInfo()).userId);
+            Assert.Equal(VsftpdFixture.User + "@127.0.0.1:" + _ftp.Port, TestHost.Wait(again.Service.GetAccountInfo()).userId);
 
             TestHost.Wait(again.Logout());
-            Assert.False(account.IsAuthorized);
+            Assert.False(picker.IsAuthorized);
+        }
+
+        [Fact]
+        public void RenameOrMoveOntoATakenName_Refused()
+        {
+            var root = TestHost.Wait(SignedIn().GetKnownFolder(KnownFolderKey.Root));
+            string name = "taken" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(root.CreateFolder(name, CancellationToken.None));
+            var data = Encoding.UTF8.GetBytes("mine");
+            var file = TestHost.Wait(((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream("a.txt", data.Length,
+                (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None));
+            File.WriteAllText(Path.Combine(_ftp.Home, name, "b.txt"), "kept");
+            var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
+            File.WriteAllText(Path.Combine(_ftp.Home, name, "sub", "a.txt"), "kept");
+
+            Assert.IsType<CloudDuplicateFileNameException>(Assert.Throws<AggregateException>(() => TestHost.Wait(file.Rename("b.txt"))).InnerException);
+            Assert.IsType<CloudDuplicateFileNameException>(Assert.Throws<AggregateException>(() => TestHost.Wait(file.Move(sub))).InnerException);
+            Assert.Equal("kept", File.ReadAllText(Path.Combine(_ftp.Home, name, "b.txt")));
+            Assert.Equal("kept", File.ReadAllText(Path.Combine(_ftp.Home, name, "sub", "a.txt")));
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(_ftp.Home, name, "a.txt")));
+            TestHost.Wait(folder.Delete());
         }
 
         [Fact]
@@ -229,9 +202,23 @@ namespace CloudStoragePicker.Tests
     }
 
     /// <summary>
-    /// The Box jobs from CloudStorageService.Box.ServiceFactory.Create(IAuthHandler) (Box has no
-    /// picker), against the Box stand-in; sign-in runs through the browser stand-in and the
-    /// account's local callback.
+    /// An account whose host offers no browser: its sign-in ends where the kept token is refused.
+    /// </summary>
+    class NoBrowserAccount : PickerAuthHandler
+    {
+        public NoBrowserAccount() : base(Registry.CurrentUser.CreateSubKey(@"Software\CloudPickerHostExampleTests\NoBrowser\" + Guid.NewGuid().ToString("N")))
+        {
+        }
+
+        public override WebAuthenticationMode SupportedWebAuthenticationMode
+        {
+            get { return WebAuthenticationMode.None; }
+        }
+    }
+
+    /// <summary>
+    /// The Box jobs through the host → picker (BoxPickerCreator) → service path, against the Box
+    /// stand-in; sign-in runs through the browser stand-in and the account's local callback.
     /// </summary>
     public class BoxJobsTests : IClassFixture<BoxFixture>
     {
@@ -243,35 +230,28 @@ namespace CloudStoragePicker.Tests
 
         static ICloudService SignedIn()
         {
-            if (_service == null)
-            {
-                var service = CloudStorageService.Box.ServiceFactory.Create(new TestAccount("Box"));
-                TestHost.Wait(service.Login());
-                _service = service;
-            }
-            return _service;
+            return _service ?? (_service = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.BoxId)).Service);
         }
 
         [Fact]
         public void SignIn_KeepsAndRenewsToken_SignOutRevokes()
         {
-            var account = new TestAccount("Box");
-            TestHost.Wait(CloudStorageService.Box.ServiceFactory.Create(account).Login());
-            Assert.True(account.IsAuthorized);
-            string first = account.SecureRefreshToken.ToString();
+            var picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.BoxId));
+            Assert.True(picker.IsAuthorized);
+            string first = picker.SecureRefreshToken.ToString();
 
-            // A new service of the account signs in with the kept token; Box renews it on use.
-            var again = CloudStorageService.Box.ServiceFactory.Create(account);
+            // A new picker of the account signs in with the kept token; Box renews it on use.
+            var again = PickerManager.Instance.GetPicker(Host.BoxId, picker.PickerAuthId);
             TestHost.Wait(again.Login());
-            string renewed = account.SecureRefreshToken.ToString();
+            string renewed = picker.SecureRefreshToken.ToString();
             Assert.NotEqual(first, renewed);
-            Assert.Equal("box.user@example.test", TestHost.Wait(again.GetAccountInfo()).email);
+            Assert.Equal("box.user@example.test", TestHost.Wait(again.Service.GetAccountInfo()).email);
 
             TestHost.Wait(again.Logout());
-            Assert.False(account.IsAuthorized);
+            Assert.False(picker.IsAuthorized);
 
-            // The revoked token signs in no more (an account without a browser gets no further).
-            var revoked = new TestAccount("Box", browser: false) { SecureRefreshToken = MelveRix.ToMelveRix(renewed) };
+            // The revoked token signs in no more.
+            var revoked = new NoBrowserAccount { SecureRefreshToken = MelveRix.ToMelveRix(renewed) };
             var login = CloudStorageService.Box.ServiceFactory.Create(revoked).Login();
             Assert.Throws<AggregateException>(() => login.Wait(TimeSpan.FromSeconds(60)));
         }

@@ -5,18 +5,18 @@ using System.Text;
 using System.Threading;
 using CloudStorageService;
 using Microsoft.Win32;
+using CloudPickerHostExample;
 using StandIns.Graph;
 using Xunit;
 
 namespace CloudStoragePicker.Tests
 {
     /// <summary>
-    /// OneDrive and Teams files have no picker: the host makes their services with each part's
-    /// ServiceFactory.Create(IAuthHandler), handing in an account handler of the picker core.
+    /// The Graph stand-in for the OneDrive and Teams files pickers of the host example; sign-in
+    /// runs through the browser stand-in and the account's local callback.
     /// </summary>
     public class GraphFixture : IDisposable
     {
-        public const string AccountsKey = @"Software\CloudPickerGraphTests";
         public readonly GraphStandIn Graph = new GraphStandIn();
         public readonly string TeamId;
 
@@ -24,20 +24,14 @@ namespace CloudStoragePicker.Tests
         {
             Environment.SetEnvironmentVariable("ONEDRIVE_BASE_URL", Graph.BaseAddress);
             Environment.SetEnvironmentVariable("TEAMSSHAREPOINT_BASE_URL", Graph.BaseAddress);
-            Registry.CurrentUser.DeleteSubKeyTree(AccountsKey, false);
+            TestHost.Start();
             TeamId = Graph.AddTeam("Project X", "General", "Design", "Private");
             Graph.DenyChannel(TeamId, "Private");
-        }
-
-        public static AccountHandler Account(string name)
-        {
-            return new AccountHandler(Registry.CurrentUser.CreateSubKey(AccountsKey + @"\" + name));
         }
 
         public void Dispose()
         {
             Graph.Dispose();
-            Registry.CurrentUser.DeleteSubKeyTree(AccountsKey, false);
         }
     }
 
@@ -55,9 +49,7 @@ namespace CloudStoragePicker.Tests
         {
             if (_oneDrive == null)
             {
-                var service = CloudStorageService.OneDrive.ServiceFactory.Create(GraphFixture.Account("onedrive"));
-                TestHost.Wait(service.Login());
-                _oneDrive = service;
+                _oneDrive = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.OneDriveId)).Service;
             }
             return _oneDrive;
         }
@@ -66,9 +58,7 @@ namespace CloudStoragePicker.Tests
         {
             if (_teams == null)
             {
-                var service = CloudStorageService.TeamsSharePoint.ServiceFactory.Create(GraphFixture.Account("teams"));
-                TestHost.Wait(service.Login());
-                _teams = service;
+                _teams = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.TeamsSharePointId)).Service;
             }
             return _teams;
         }
@@ -93,25 +83,23 @@ namespace CloudStoragePicker.Tests
         [Fact]
         public void OneDrive_SignIn_KeepsAndRefreshesToken_SignOut()
         {
-            var handler = GraphFixture.Account("onedrive-signin");
-            var service = CloudStorageService.OneDrive.ServiceFactory.Create(handler);
-            TestHost.Wait(service.Login());
-            Assert.True(handler.IsAuthorized);
-            string refreshToken = handler.SecureRefreshToken.ToString();
+            var picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.OneDriveId));
+            Assert.True(picker.IsAuthorized);
+            string refreshToken = picker.SecureRefreshToken.ToString();
             Assert.True(_graph.HasRefreshToken(refreshToken));
             Assert.Contains("prompt=select_account", _graph.LastAuthorizeQuery);
 
-            // A new service of the account signs in with the kept token, without the browser,
+            // A new picker of the account signs in with the kept token, without the browser,
             // and renews a refused access token by itself.
             _graph.LastAuthorizeQuery = null;
-            var again = CloudStorageService.OneDrive.ServiceFactory.Create(GraphFixture.Account("onedrive-signin"));
+            var again = PickerManager.Instance.GetPicker(Host.OneDriveId, picker.PickerAuthId);
             TestHost.Wait(again.Login());
             Assert.Null(_graph.LastAuthorizeQuery);
             _graph.ExpireAccessTokens();
-            Assert.Equal(_graph.Email, TestHost.Wait(again.GetAccountInfo()).email);
+            Assert.Equal(_graph.Email, TestHost.Wait(again.Service.GetAccountInfo()).email);
 
             TestHost.Wait(again.Logout());
-            Assert.False(handler.IsAuthorized);
+            Assert.False(picker.IsAuthorized);
         }
 
         [Fact]

@@ -5,10 +5,14 @@ using System;
 using System.Linq;
 using System.Net;
 using CloudStoragePicker;
+using CloudStoragePicker.Box;
 using CloudStoragePicker.CloudMe;
+using CloudStoragePicker.FTP;
 using CloudStoragePicker.GoogleDrive;
 using CloudStoragePicker.MediaFire;
+using CloudStoragePicker.OneDrive;
 using CloudStoragePicker.SFTP;
+using CloudStoragePicker.TeamsSharePoint;
 using CloudStoragePicker.ZenlaRo;
 using Microsoft.Win32;
 
@@ -22,6 +26,10 @@ namespace CloudPickerHostExample
         public const int CloudMeId = 2;
         public const int MediaFireId = 23;
         public const int ZenlaRoId = 41;
+        public const int BoxId = 1;
+        public const int FtpId = 18;
+        public const int OneDriveId = 25;
+        public const int TeamsSharePointId = 30;
         public const int MaxIdLength = 64;
         public const ulong Caps = 0;
         public const string AuthRootKeyPath = @"Software\CloudPickerHostExample\Auth";
@@ -39,6 +47,10 @@ namespace CloudPickerHostExample
             PickerManager.Instance.AddPickerCreator(new CloudMePickerCreator(authRootKey, CloudMeId, MaxIdLength, Caps));
             PickerManager.Instance.AddPickerCreator(new MediaFirePickerCreator(authRootKey, MediaFireId, MaxIdLength, Caps));
             PickerManager.Instance.AddPickerCreator(new ZenlaRoPickerCreator(authRootKey, ZenlaRoId, MaxIdLength, Caps));
+            PickerManager.Instance.AddPickerCreator(new BoxPickerCreator(authRootKey, BoxId, MaxIdLength, Caps));
+            PickerManager.Instance.AddPickerCreator(new FTPPickerCreator(authRootKey, FtpId, MaxIdLength, Caps));
+            PickerManager.Instance.AddPickerCreator(new OneDrivePickerCreator(authRootKey, OneDriveId, MaxIdLength, Caps));
+            PickerManager.Instance.AddPickerCreator(new TeamsSharePointPickerCreator(authRootKey, TeamsSharePointId, MaxIdLength, Caps));
         }
 
         /// <summary>
@@ -110,11 +122,12 @@ namespace CloudPickerHostExample
                     int status = (int)resp.StatusCode;
                     if (status < 300 || status >= 400)
                         return status < 400;
-                    url = new Uri(new Uri(url), resp.Headers["Location"]).AbsoluteUri;
+                    var next = new Uri(new Uri(url), resp.Headers["Location"]);
                     // The address the sign-in sends the browser back to at last is a page of
-                    // the application's own site, which is not visited.
-                    if (url.StartsWith("https://www.vendor.example/") || url.StartsWith("https://www.callback-host.example/"))
+                    // the application's own site, off this computer, which is not visited.
+                    if (!next.IsLoopback)
                         return true;
+                    url = next.AbsoluteUri;
                 }
             }
             return false;
