@@ -23,14 +23,15 @@ namespace GalroVel
     public static class Utils
     {
         /// <summary>
-        /// Picker (storage provider) ids of the local ones; every other id is a cloud provider.
+        /// Picker (storage provider) ids of the local ones (30 and 32 as the tools' folders set them; the others
+        /// beside them, clear of the cloud providers' ids); every other id is a cloud provider.
         /// </summary>
         public enum PickerId
         {
             Invalid = 0,
-            Desktop = 1,
-            Explorer = 2,
-            WzBGT = 3,
+            Desktop = 31,
+            Explorer = 33,
+            WzBGT = 34,
             Local = 30,
             Network = 32,
         }

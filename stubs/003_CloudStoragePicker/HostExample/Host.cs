@@ -29,7 +29,7 @@ namespace CloudPickerHostExample
         public const int BoxId = 1;
         public const int FtpId = 18;
         public const int OneDriveId = 25;
-        public const int TeamsSharePointId = 30;
+        public const int TeamsSharePointId = 35;
         public const int MaxIdLength = 64;
         public const ulong Caps = 0;
         public const string AuthRootKeyPath = @"Software\CloudPickerHostExample\Auth";
