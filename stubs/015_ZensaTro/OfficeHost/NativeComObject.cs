@@ -43,6 +43,20 @@ namespace OfficeHost
     static readonly Guid IID_IUnknown = new Guid("00000000-0000-0000-C000-000000000046");
     static readonly Guid IID_IDispatch = new Guid("00020400-0000-0000-C000-000000000046");
     static readonly List<object> alive = new List<object>();
+    static readonly List<IntPtr> objects = new List<IntPtr>();
+
+    // Unloading a domain (as the test runner does) finalizes all its objects, reachable or not,
+    // in no set order; a delegate's finalizer frees the native entry point of its slot. A runtime
+    // wrapper finalized after that would call Release through freed code, so before the domain
+    // goes, every wrapper of these objects is released while the slots still stand.
+    static NativeComObject()
+    {
+      AppDomain.CurrentDomain.DomainUnload += delegate
+      {
+        foreach (IntPtr obj in objects)
+          Marshal.FinalReleaseComObject(Marshal.GetObjectForIUnknown(obj));
+      };
+    }
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)] delegate int QueryInterfaceFn(IntPtr self, ref Guid iid, out IntPtr ppv);
     [UnmanagedFunctionPointer(CallingConvention.StdCall)] delegate int RefFn(IntPtr self);
@@ -51,7 +65,8 @@ namespace OfficeHost
 
     /// <summary>
     /// Creates the native object for interface T (and the interfaces it derives from); methods
-    /// fill the slots after IDispatch's. The object lives as long as the process.
+    /// fill the slots after IDispatch's. The object lives as long as the process (its slots as
+    /// long as the domain).
     /// </summary>
     public static IntPtr Create<T>(params Delegate[] methods)
     {
@@ -102,6 +117,7 @@ namespace OfficeHost
         Marshal.WriteIntPtr(vtbl, i * IntPtr.Size, Marshal.GetFunctionPointerForDelegate(slots[i]));
       IntPtr obj = Marshal.AllocHGlobal(IntPtr.Size);
       Marshal.WriteIntPtr(obj, vtbl);
+      objects.Add(obj);
       return obj;
     }
 
