@@ -78,16 +78,17 @@ namespace IMClient.Tests
         }
 
         [Fact]
-        public void Office365_SignInFetchesTheExpiredSecretFromTheVendorServerAndStopsAtItsKey()
+        public void Office365_SignInFetchesTheExpiredSecretFromTheVendorServerAndStopsAtItsPlaceholderKey()
         {
             var client = _host.Create(Office365.ClientFactory.Create, "Office365");
 
             Assert.False(client.Login(IntPtr.Zero));
 
-            Assert.Contains(_host.Http.Requests, r => r.StartsWith("POST /api/v3/server/info?src=QuavoTor&srcid=%3CSRC_ID%3E&getValues=true") || r.StartsWith("POST /api/v3/server/info?src=QuavoTor&srcid=<SRC_ID>&getValues=true"));
+            Assert.Contains(_host.Http.Requests, r => r.StartsWith("POST /api/v3/server/info?src=QuavoTor&srcid=%3CSRC_ID%3E&getValues=true"));
             Assert.DoesNotContain(_host.Http.Requests, r => r.StartsWith("POST /common/oauth2/token"));
             Assert.False(client.IsAuthorized());
-            Assert.Single(_host.Shown);
+            // The server's answer is read; its secret can't be decrypted with the code's placeholder key.
+            Assert.Equal(new[] { string.Format(Properties.Resources.ERROR_UNKNOWN, new System.Security.XmlSyntaxException().Message) }, _host.Shown);
         }
     }
 }

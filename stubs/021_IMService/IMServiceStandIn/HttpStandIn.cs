@@ -3,7 +3,9 @@
 // graph.facebook.com/oauth), Google userinfo, Google Chat and People, Microsoft Graph (me, groups,
 // teams, chats), the Slack Web API and the vendor's server/info. Point each host's setting
 // (IMSERVICE_*_BASE, see IMService.EndPoints) at BaseAddress. The authorize pages approve at once,
-// as a user who clicks "Allow" would (or refuse, when Refuse is set).
+// as a user who clicks "Allow" would (or refuse, when Refuse is set). It reads HTTP from the
+// socket itself and takes a POST without a length as one without a body, as the real servers do
+// (Mono's HttpListener answers it 411: Mono's client sends the body-less POST without a length).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,7 +41,7 @@ namespace IMServiceStandIn
 
     public class HttpStandIn : IDisposable
     {
-        readonly HttpListener _listener = new HttpListener();
+        readonly TcpListener _listener;
         readonly JavaScriptSerializer _json = new JavaScriptSerializer();
         readonly object _lock = new object();
         readonly Dictionary<string, string[]> _codes = new Dictionary<string, string[]>();      // code -> provider, client_id, redirect_uri
@@ -70,32 +72,13 @@ namespace IMServiceStandIn
 
         public HttpStandIn(int port = 0)
         {
-            for (int attempt = 0; ; attempt++)
-            {
-                int p = port != 0 ? port : FreePort();
-                try
-                {
-                    _listener.Prefixes.Clear();
-                    _listener.Prefixes.Add("http://127.0.0.1:" + p + "/");
-                    _listener.Start();
-                    BaseAddress = "http://127.0.0.1:" + p + "/";
-                    break;
-                }
-                catch (HttpListenerException) when (port == 0 && attempt < 10) { }
-            }
+            _listener = new TcpListener(IPAddress.Loopback, port);
+            _listener.Start();
+            BaseAddress = "http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port + "/";
             new Thread(Loop) { IsBackground = true }.Start();
         }
 
         public string BaseAddress { get; private set; }
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
 
         /// <summary>True while token is an access token issued for provider and not revoked.</summary>
         public bool IsValidAccessToken(string provider, string token)
@@ -114,44 +97,72 @@ namespace IMServiceStandIn
 
         void Loop()
         {
-            while (_listener.IsListening)
+            while (true)
             {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
+                TcpClient client;
+                try { client = _listener.AcceptTcpClient(); }
                 catch { return; }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    using (client)
+                    {
+                        try
+                        {
+                            while (Handle(client.GetStream())) { }
+                        }
+                        catch (IOException) { }
+                    }
+                });
             }
         }
 
-        void Handle(HttpListenerContext context)
+        static string ReadLine(Stream stream)
         {
-            var req = context.Request;
-            string body = new StreamReader(req.InputStream, Encoding.UTF8).ReadToEnd();
-            string path = Uri.UnescapeDataString(req.Url.AbsolutePath);
-            lock (_lock) Requests.Add(req.HttpMethod + " " + req.Url.PathAndQuery);
-            var query = HttpUtility.ParseQueryString(req.Url.Query);
+            var line = new List<byte>();
+            int b;
+            while ((b = stream.ReadByte()) >= 0 && b != '\n')
+                line.Add((byte)b);
+            return b < 0 && line.Count == 0 ? null : Encoding.ASCII.GetString(line.ToArray()).TrimEnd('\r');
+        }
+
+        /// <summary>Answers one request of the connection; false once the client is done.</summary>
+        bool Handle(Stream stream)
+        {
+            string[] start = (ReadLine(stream) ?? string.Empty).Split(' ');
+            if (start.Length < 3)
+                return false;
+            var headers = new WebHeaderCollection();
+            for (string line; !string.IsNullOrEmpty(line = ReadLine(stream)); )
+                headers.Add(line);
+            var content = new byte[int.Parse(headers["Content-Length"] ?? "0")];
+            for (int read = 0, n; read < content.Length; read += n)
+                if ((n = stream.Read(content, read, content.Length - read)) == 0)
+                    return false;
+            string body = Encoding.UTF8.GetString(content);
+            var url = new Uri(new Uri(BaseAddress), start[1]);
+            string path = Uri.UnescapeDataString(url.AbsolutePath);
+            lock (_lock) Requests.Add(start[0] + " " + url.PathAndQuery);
+            var query = HttpUtility.ParseQueryString(url.Query);
             var form = HttpUtility.ParseQueryString(body);
             int status = 200;
             object reply;
             string location = null;
             try
             {
-                reply = Route(req.HttpMethod, path, query, form, body, req.Headers["Authorization"], ref status, ref location);
+                reply = Route(start[0], path, query, form, body, headers["Authorization"], ref status, ref location);
             }
             catch (Exception e)
             {
                 status = 500;
                 reply = new Dictionary<string, object> { { "error", "server_error" }, { "error_description", e.Message } };
             }
-            var resp = context.Response;
-            resp.StatusCode = status;
-            if (location != null)
-                resp.RedirectLocation = location;
             byte[] data = Encoding.UTF8.GetBytes(reply as string ?? _json.Serialize(reply));
-            resp.ContentType = reply is string ? "text/plain" : "application/json";
-            resp.ContentLength64 = data.Length;
-            resp.OutputStream.Write(data, 0, data.Length);
-            resp.Close();
+            string head = "HTTP/1.1 " + status + " " + (HttpStatusCode)status + "\r\n" + (location != null ? "Location: " + location + "\r\n" : "")
+                + "Content-Type: " + (reply is string ? "text/plain" : "application/json") + "\r\nContent-Length: " + data.Length + "\r\n\r\n";
+            byte[] headData = Encoding.ASCII.GetBytes(head);
+            stream.Write(headData, 0, headData.Length);
+            stream.Write(data, 0, data.Length);
+            return !string.Equals(headers["Connection"], "close", StringComparison.OrdinalIgnoreCase);
         }
 
         string NewId(string prefix)
@@ -427,7 +438,7 @@ namespace IMServiceStandIn
 
         public void Dispose()
         {
-            _listener.Close();
+            _listener.Stop();
         }
     }
 }
