@@ -54,7 +54,9 @@ namespace IMService
             EndPoints.Register();
             var config = new OAuth2.OAuth2Config(GTalkAuthURL, GTalkTokenURL, GTalkAuthURL, GoogleCallbackURL, GoogleClientId,
                 MelveRix.ToMelveRix(GoogleClientSecret), new string[] { GTalkScope, GTalkEmailScope }, "", 630, 470, true, false);
-            return new GTalk.GTalkService(handler, config, CreateXmppConfig("IMSERVICE_GTALK_XMPP", GTalkXmppServer, GTalkXmppDomain));
+            var service = new GTalk.GTalkService(handler, config, CreateXmppConfig("IMSERVICE_GTALK_XMPP", GTalkXmppServer, GTalkXmppDomain));
+            service.RevokeRefreshToken = GoogleChat.GoogleChatOAuth2.RevokeRefreshToken;
+            return service;
         }
 
         public static IIMService GoogleChatService(IAuthHandler handler)

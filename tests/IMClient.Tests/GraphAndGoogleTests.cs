@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using IMServiceStandIn;
+using Microsoft.Win32;
 using Xunit;
 
 namespace IMClient.Tests
@@ -43,10 +44,12 @@ namespace IMClient.Tests
             }, Contacts(contacts));
         }
 
-        [Fact]
-        public void GoogleChat_SignOutRevokesTheRefreshToken()
+        [Theory]
+        [InlineData("GoogleChat")]
+        [InlineData("GTalk")]
+        public void Google_SignOutRevokesTheRefreshToken(string provider)
         {
-            var client = _host.Create(GoogleChat.ClientFactory.Create, "GoogleChat");
+            var client = _host.Create(provider == "GTalk" ? (Func<RegistryKey, RegistryKey, int, string, Client>)GTalk.ClientFactory.Create : GoogleChat.ClientFactory.Create, provider);
             Assert.True(client.Login(IntPtr.Zero), string.Join("; ", _host.Shown));
             var refreshToken = client.Options.GetRefreshToken("gail@gmail.example").ToString();
 

@@ -32,6 +32,15 @@ namespace IMService.GTalk
             _loginService = new GTalkOAuth2Service(handler, oauth2Config);
         }
 
+        /// <summary>
+        /// Revokes the Google token at sign-out (the same Google OAuth as Google Chat).
+        /// </summary>
+        public Func<string, Task> RevokeRefreshToken
+        {
+            get { return _loginService.RevokeRefreshToken; }
+            set { _loginService.RevokeRefreshToken = value; }
+        }
+
         public Task Login()
         {
             return _loginService.Login();
