@@ -70,7 +70,7 @@ namespace RecipientClient.Tests
         }
 
         [Fact]
-        public void Ldap_SignsInAtServerWithPortAndListsContactsWithTheStoredSignIn()
+        public void Ldap_SignsInAtServerWithPortListsContactsAndTellsTheAccountWithTheStoredSignIn()
         {
             using (var slapd = new Slapd())
             {
@@ -84,6 +84,7 @@ namespace RecipientClient.Tests
                 var entries = client.GetRecipientList(profile);
                 Assert.Equal(new[] { "ann@acme.test", "bob@globex.test", "bob.stone@globex.test" }, entries.Select(e => e.EmailItem.email));
                 Assert.Contains(entries, e => e.DisplayName == "Lee, Ann");
+                Assert.Equal("jdoe@example.test", client.GetAccountInfo(profile).email);
             }
         }
 

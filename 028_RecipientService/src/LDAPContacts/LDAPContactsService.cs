@@ -40,12 +40,10 @@ namespace RecipientService.LDAPContacts
                         switch (connectTask.Status)
                         {
                             case TaskStatus.RanToCompletion:
+                                _connection = connectTask.Result;
+                                _distinguishedName = GetTargetDistinguishedName(loginData[1]);
                                 GetAccountInfoInternal(loginData[2]).ContinueWithTCS(tcs, accountInfo =>
                                 {
-                                    // The connection and base DN are kept only after the account
-                                    // lookup succeeds.
-                                    _connection = connectTask.Result;
-                                    _distinguishedName = GetTargetDistinguishedName(loginData[1]);
                                     _authHandler.Profile = accountInfo.email;
                                     tcs.TrySetResult();
                                 });
