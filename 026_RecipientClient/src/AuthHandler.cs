@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -97,7 +96,7 @@ namespace RecipientClient
                 throw new NotSupportedException();
             var tcs = new TaskCompletionSource<string>();
             cancellationToken.Register(() => tcs.TrySetCanceled());
-            Process.Start(new ProcessStartInfo(request.AbsoluteUri) { UseShellExecute = true });
+            CloudStoragePicker.PickerAuthHandler.OpenInBrowser(request);
             return tcs.Task;
         }
 

@@ -159,7 +159,10 @@ namespace RecipientClient
 
         protected static void DisplayErrorMessage(IntPtr owner, string message)
         {
-            MessageBox.Show(new OwnerWindow(owner), message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            if (owner == IntPtr.Zero)
+                MessageBox.Show(message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            else
+                MessageBox.Show(new OwnerWindow(owner), message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -46,6 +48,30 @@ namespace RecipientClient.Tests
             Assert.True(_server.IsRevoked(refreshToken));
             Assert.Empty(client.Profiles);
             Assert.Null(regKey.OpenSubKey(@"Profiles\owner@example.org"));
+        }
+
+        [Fact]
+        public void Outlook_AFailedBrowserOpenIsToldAndFreesTheCallbackPortForTheBrowserSignIn()
+        {
+            var client = OutlookContacts.ClientFactory.Create(Registry.CurrentUser.CreateSubKey(_keyPath + @"\Outlook"), Registry.CurrentUser.CreateSubKey(_keyPath + @"\Global"), 2, "Outlook");
+            string browser = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser");
+            string path = Environment.GetEnvironmentVariable("PATH");
+            string profile = null;
+
+            using (var boxes = new ExchangeLdapTests.MessageBoxes())
+            {
+                // No browser can be opened: the sign-in ends and says so in a box with no owner window.
+                Environment.SetEnvironmentVariable("PATH", Path.Combine(browser, "none"));
+                Assert.False(ExchangeLdapTests.OnUiThread(() => client.Login(IntPtr.Zero, ref profile)));
+
+                // The browser (xdg-open) follows the sign-in back to Outlook's fixed callback port, free again.
+                Process.Start("/bin/chmod", "+x \"" + Path.Combine(browser, "xdg-open") + "\"").WaitForExit();
+                Environment.SetEnvironmentVariable("PATH", browser + ":" + path);
+                Assert.True(ExchangeLdapTests.OnUiThread(() => client.Login(IntPtr.Zero, ref profile)), string.Join("; ", boxes.Shown));
+                Assert.StartsWith("Sign-in failed: ", Assert.Single(boxes.Shown));
+            }
+            Assert.Equal("owner@example.org", profile);
+            Assert.Equal("owner@example.org", client.GetAccountInfo(profile).email);
         }
     }
 }

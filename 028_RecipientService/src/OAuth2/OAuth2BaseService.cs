@@ -161,7 +161,17 @@ namespace RecipientService.OAuth2
             Uri url = GetAuthenticateRequestURL(_config.authURL, _config.clientId, _config.scope, localURL.AbsoluteUri);
             // The external browser task shares cts with the listener, so cancelling in the
             // continuation stops whichever task is still running.
-            var authTask = _authHandler.WebAuthenticate(url, callbackURL, _config.width, _config.height, WebAuthenticationMode.External, cts.Token);
+            Task<string> authTask;
+            try
+            {
+                authTask = _authHandler.WebAuthenticate(url, callbackURL, _config.width, _config.height, WebAuthenticationMode.External, cts.Token);
+            }
+            catch
+            {
+                // A browser that can't be opened ends the sign-in, and the listener with it.
+                cts.Cancel();
+                throw;
+            }
             
             // Whichever finishes first decides the outcome; a result from either one is treated as
             // the redirect URL.

@@ -164,6 +164,17 @@ namespace CloudStoragePicker
         {
             if ((mode & WebAuthenticationMode.External) == 0)
                 return Task<string>.Factory.FaultedTask(new NotSupportedException());
+            OpenInBrowser(request);
+            var tcs = new TaskCompletionSource<string>();
+            cancellationToken.Register(() => tcs.TrySetCanceled());
+            return tcs.Task;
+        }
+
+        /// <summary>
+        /// Opens the address in the user's browser (also for the program's other sign-ins).
+        /// </summary>
+        public static void OpenInBrowser(Uri request)
+        {
             try
             {
                 Process.Start(new ProcessStartInfo(request.AbsoluteUri) { UseShellExecute = true });
@@ -174,9 +185,6 @@ namespace CloudStoragePicker
                 // it: hand the address to the opener as the Windows shell would.
                 Process.Start(new ProcessStartInfo("xdg-open", "\"" + request.AbsoluteUri + "\"") { UseShellExecute = false });
             }
-            var tcs = new TaskCompletionSource<string>();
-            cancellationToken.Register(() => tcs.TrySetCanceled());
-            return tcs.Task;
         }
 
         /// <summary>
