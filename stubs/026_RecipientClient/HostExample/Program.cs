@@ -1,6 +1,6 @@
 // Does the native host's part for the contact sources: creates a source through its public
 // ClientFactory.Create with the host's registry keys, signs in a profile (system browser and
-// loopback callback) and prints the profile's recipients.
+// loopback callback) and prints the profile's account and recipients.
 // Usage: mono RecipientHostExample.exe google|outlook|outlookpo|exchange|ldap [profile]
 using System;
 using Microsoft.Win32;
@@ -24,6 +24,8 @@ namespace RecipientHostExample
                 : RecipientClient.GoogleContacts.ClientFactory.Create(regKey, globalKey, 1, source);
             if (profile == null && !client.Login(IntPtr.Zero, ref profile))
                 return 1;
+            var account = client.GetAccountInfo(profile);
+            Console.WriteLine("{0}: {1} <{2}>", profile, account.userName, account.email);
             foreach (var entry in client.GetRecipientList(profile))
                 Console.WriteLine("{0} <{1}> {2}", entry.DisplayName, entry.EmailItem.email, entry.Organization);
             return 0;
