@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using IMServiceStandIn;
+using Microsoft.Win32;
 using Xunit;
 
 namespace IMClient.Tests
@@ -43,10 +44,12 @@ namespace IMClient.Tests
             }, Contacts(contacts));
         }
 
-        [Fact]
-        public void GoogleChat_SignOutRevokesTheRefreshToken()
+        [Theory]
+        [InlineData("GoogleChat")]
+        [InlineData("GTalk")]
+        public void Google_SignOutRevokesTheRefreshToken(string provider)
         {
-            var client = _host.Create(GoogleChat.ClientFactory.Create, "GoogleChat");
+            var client = _host.Create(provider == "GTalk" ? (Func<RegistryKey, RegistryKey, int, string, Client>)GTalk.ClientFactory.Create : GoogleChat.ClientFactory.Create, provider);
             Assert.True(client.Login(IntPtr.Zero), string.Join("; ", _host.Shown));
             var refreshToken = client.Options.GetRefreshToken("gail@gmail.example").ToString();
 
@@ -78,16 +81,17 @@ namespace IMClient.Tests
         }
 
         [Fact]
-        public void Office365_SignInFetchesTheExpiredSecretFromTheVendorServerAndStopsAtItsKey()
+        public void Office365_SignInFetchesTheExpiredSecretFromTheVendorServerAndStopsAtItsPlaceholderKey()
         {
             var client = _host.Create(Office365.ClientFactory.Create, "Office365");
 
             Assert.False(client.Login(IntPtr.Zero));
 
-            Assert.Contains(_host.Http.Requests, r => r.StartsWith("POST /api/v3/server/info?src=QuavoTor&srcid=%3CSRC_ID%3E&getValues=true") || r.StartsWith("POST /api/v3/server/info?src=QuavoTor&srcid=<SRC_ID>&getValues=true"));
+            Assert.Contains(_host.Http.Requests, r => r.StartsWith("POST /api/v3/server/info?src=QuavoTor&srcid=%3CSRC_ID%3E&getValues=true"));
             Assert.DoesNotContain(_host.Http.Requests, r => r.StartsWith("POST /common/oauth2/token"));
             Assert.False(client.IsAuthorized());
-            Assert.Single(_host.Shown);
+            // The server's answer is read; its secret can't be decrypted with the code's placeholder key.
+            Assert.Equal(new[] { string.Format(Properties.Resources.ERROR_UNKNOWN, new System.Security.XmlSyntaxException().Message) }, _host.Shown);
         }
     }
 }
