@@ -1,3 +1,4 @@
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePicker.V220.WPFUI.Model.WpfCloudFolder>;
 namespace CloudStoragePicker.V220.WPFUI.Commands
 {
     using CloudStoragePicker.V220.WPFUI.Commands;

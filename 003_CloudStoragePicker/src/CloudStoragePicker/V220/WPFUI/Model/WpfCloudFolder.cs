@@ -1,7 +1,10 @@
 using UIObjects = CloudStoragePicker.V225.WPFUI.Model.UIObjects;
+using ViewPropertyName = CloudStoragePicker.V215.WPFUI.ViewPropertyName;
 
 namespace CloudStoragePicker.V220.WPFUI.Model {
     using System;
+    using System.Collections.Generic;
+    using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
     using CloudStorageService;
@@ -19,6 +22,13 @@ namespace CloudStoragePicker.V220.WPFUI.Model {
             IsListed = false;
             Name = folderName;
             SortGroup = SortGroup.Folder;
+        }
+
+        /// <summary>
+        /// A new folder being named on the cloud page (the icons and view are the pane's).
+        /// </summary>
+        public WpfCloudFolder(string folderName, IconImages iconImages, ViewPropertyName viewPropertyName)
+            : this(folderName) {
         }
 
         public WpfCloudFolder(IPickerFolder pickerFolder, CancellationToken cancellationToken = default(CancellationToken)) {
@@ -88,8 +98,16 @@ namespace CloudStoragePicker.V220.WPFUI.Model {
         /// the place gives them. Runs its continuation on the caller's (UI) context.
         /// </summary>
         public Task ListAsync(CancellationToken cancellationToken) {
+            return ListAsync(IntPtr.Zero, cancellationToken);
+        }
+
+        /// <summary>
+        /// As ListAsync, a sign-in the place asks for owned by the window given; the subfolders
+        /// know this folder as their Parent.
+        /// </summary>
+        public Task ListAsync(IntPtr owner, CancellationToken cancellationToken) {
             return Task.Factory.StartNewTCS(tcs => {
-                _pickerFolder.List(IntPtr.Zero, null, cancellationToken).ContinueWithTCSTaskInContext(tcs, task => {
+                _pickerFolder.List(owner, null, cancellationToken).ContinueWithTCSTaskInContext(tcs, task => {
                     switch (task.Status) {
                         case TaskStatus.RanToCompletion:
                             Entries.Clear();
@@ -97,7 +115,7 @@ namespace CloudStoragePicker.V220.WPFUI.Model {
                                 if (entry is IPickerFile) {
                                     Entries.Add(new WpfCloudFile(entry as IPickerFile, cancellationToken));
                                 } else if (entry is IPickerFolder) {
-                                    Entries.Add(new WpfCloudFolder(entry as IPickerFolder, cancellationToken));
+                                    Entries.Add(new WpfCloudFolder(entry as IPickerFolder, cancellationToken) { Parent = this });
                                 }
                             }
                             IsListed = true;
@@ -146,6 +164,29 @@ namespace CloudStoragePicker.V220.WPFUI.Model {
 
         public override Task Move(WpfCloudFolder folder) {
             return _pickerFolder.SupportMove ? _pickerFolder.Move(folder.PickerFolder) : Task.Factory.FaultedTask(new CloudMoveNotSupportException());
+        }
+
+        /// <summary>
+        /// The folder this one was listed in (null for a place's root and a folder opened alone).
+        /// </summary>
+        public WpfCloudFolder Parent { get; internal set; }
+
+        /// <summary>
+        /// The folder's name in a path from the place's root, which is "/".
+        /// </summary>
+        public string MName => Parent == null ? "/" : Name;
+
+        public IList<WpfCloudFolder> ChildFolders => Entries.OfType<WpfCloudFolder>().ToList();
+
+        /// <summary>
+        /// The folders from the root given (or the topmost one known) down to this one.
+        /// </summary>
+        public List<WpfCloudFolder> GetParent(WpfCloudFolder root) {
+            var chain = new List<WpfCloudFolder>();
+            for (var folder = this; folder != null; folder = folder == root ? null : folder.Parent) {
+                chain.Insert(0, folder);
+            }
+            return chain;
         }
 
         IPickerFolder _pickerFolder;

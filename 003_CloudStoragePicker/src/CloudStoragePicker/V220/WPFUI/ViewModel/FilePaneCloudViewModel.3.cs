@@ -4,17 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using CloudStorageService.Code.CSService;
 using System.Windows;
-using static CloudStorageService.Code.CSService.CSBrowserConstants;
 using CloudStorageService;
-using CloudStorageService.Code;
 using Microsoft.Win32;
 using CloudStoragePicker.V220.WPFUI.View;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using ABCategory = CloudStorageService.Code.CSService.BrowseLocationCategory;
-using CSCategory = CloudStorageService.Code.CSService.CSBrowserConstants.BrowseLocationCategory;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {

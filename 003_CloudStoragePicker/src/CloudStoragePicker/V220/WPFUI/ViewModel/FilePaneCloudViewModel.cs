@@ -1,3 +1,6 @@
+using SystemWatcherManager = CloudStoragePicker.V230.WPFUI.SystemWatcherManager;
+using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
+using WpfNavigateEntries = CloudStoragePicker.WpfNavigateEntries<CloudStoragePicker.V220.WPFUI.Model.WpfCloudFolder>;
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing;
@@ -17,7 +20,6 @@ using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.V220.WPFUI.Commands;
 using CloudStoragePicker.V220.WPFUI.Controls;
 using CloudStoragePicker.V220.WPFUI.Controls.FilePaneCloudControls;
-using CloudStoragePicker.V220.WPFUI.Controls.FilePaneControls;
 using CloudStoragePicker.V220.WPFUI.Model;
 using Res = CloudStoragePicker.Properties.Resources;
 using SortPropertyName = CloudStoragePicker.V215.WPFUI.SortPropertyName;
