@@ -264,48 +264,49 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         /// </summary>
         public void FilesSortListBoxSelectionChanged(ListBox listBox)
         {
-            var selected = SelectedEntries;
-            SelectedItemsCount = selected.Length;
-            HasItemSelected = selected.Length > 0;
-            IsSingleSelected = selected.Length == 1;
-            FolderSelected = selected.Any(entry => entry is WpfCloudFolder);
-            IsSingleZipSelected = IsSingleSelected && IsZipFile(selected[0]);
-            bool files = HasItemSelected && !FolderSelected;
-            bool local = HasItemSelected && selected.All(entry => !string.IsNullOrEmpty(entry.SystemPath));
-            IsShowOpenMenuItem = HasItemSelected;
-            IsDefaultOpenItem = IsSingleSelected;
-            IsShowOpenAsZipFileMenuItem = IsSingleZipSelected;
-            IsShowOpenWithMenuItem = IsSingleSelected && files && ((WpfCloudFile)selected[0]).SupportOpenWith;
-            IsShowEditMenuItem = IsSingleSelected && files && selected[0].supportEdit;
-            IsShowPrintMenuItem = IsSingleSelected && files && selected[0].SupportPrint;
-            IsShowAddToZipMenuItem = HasItemSelected;
-            IsShowAddTargetToZipMenuItem = IsSingleSelected && selected[0].Entry is IPickerFile && !string.IsNullOrEmpty(((IPickerFile)selected[0].Entry).TargetSystemPath);
-            IsShowReplaceFilesWithZippedFilesMenuItem = local && !selected.Any(IsZipFile);
-            IsShowReplaceZipsWithFileContentMenuItem = local && selected.All(IsZipFile);
-            IsShowZipAndShareMenuItem = HasItemSelected;
-            int shareMethods = HasItemSelected && selected.All(entry => entry.SupportShareLink) ? RootContext.Callback.CheckShareCloudLinkMethods() : 0;
-            IsShowShareCloudLinkMenuItem = shareMethods != 0;
-            IsShowShareCloudLinkToEmailMenuItem = (shareMethods & (int)ShareCloudLinkMethods.Email) != 0;
-            IsShowShareCloudLinkToIMMenuItem = (shareMethods & (int)ShareCloudLinkMethods.InstantMessaging) != 0;
-            IsShowShareCloudLinkToSMMenuItem = (shareMethods & (int)ShareCloudLinkMethods.SocialMedia) != 0;
-            IsShowCopyCloudLinkToClipboardMenuItem = (shareMethods & (int)ShareCloudLinkMethods.Clipboard) != 0;
-            IsShowCopyMoveToMenuItem = CanExecuteMoveCopyAction();
-            IsShowRenameMenuItem = CanExecuteRenameActionWithListView();
-            IsShowDeleteMenuItem = CanExecuteDeleteActionWithListView();
+            var entries = SelectedEntries;
+            var single = entries.Length == 1 ? entries[0] : null;
+            var selection = new FilePaneCloudSelection(CurrentFolder.Entry, SelectedPickerEntries,
+                name => ZipFileTypes.Contains(System.IO.Path.GetExtension(name), StringComparer.OrdinalIgnoreCase),
+                RootContext.Callback.CheckShareCloudLinkMethods, single != null && single.supportEdit, single != null && single.SupportPrint);
+            SelectedItemsCount = entries.Length;
+            HasItemSelected = selection.HasItemSelected;
+            IsSingleSelected = selection.IsSingleSelected;
+            FolderSelected = selection.FolderSelected;
+            IsSingleZipSelected = selection.IsSingleZipSelected;
+            IsShowOpenMenuItem = selection.Open;
+            IsDefaultOpenItem = selection.IsSingleSelected;
+            IsShowOpenAsZipFileMenuItem = selection.OpenAsZip;
+            IsShowOpenWithMenuItem = selection.OpenWith;
+            IsShowEditMenuItem = selection.Edit;
+            IsShowPrintMenuItem = selection.Print;
+            IsShowAddToZipMenuItem = selection.AddToZip;
+            IsShowAddTargetToZipMenuItem = selection.AddTargetToZip;
+            IsShowReplaceFilesWithZippedFilesMenuItem = selection.ReplaceFilesWithZippedFiles;
+            IsShowReplaceZipsWithFileContentMenuItem = selection.ReplaceZipsWithFileContent;
+            IsShowZipAndShareMenuItem = selection.ZipAndShare;
+            IsShowShareCloudLinkMenuItem = selection.ShareCloudLink;
+            IsShowShareCloudLinkToEmailMenuItem = selection.ShareCloudLinkToEmail;
+            IsShowShareCloudLinkToIMMenuItem = selection.ShareCloudLinkToIM;
+            IsShowShareCloudLinkToSMMenuItem = selection.ShareCloudLinkToSM;
+            IsShowCopyCloudLinkToClipboardMenuItem = selection.CopyCloudLinkToClipboard;
+            IsShowCopyMoveToMenuItem = selection.CopyMoveTo;
+            IsShowRenameMenuItem = selection.Rename;
+            IsShowDeleteMenuItem = selection.Delete;
             DeleteHeader = Res.ACTION_NAME_DELETE;
-            IsShowRemoveFromFrequentFoldersMenuItem = HasItemSelected && CurrentFolder.Entry is VirtualFrequentPickerFolder;
-            IsShowPinToRootMenuItem = IsSingleSelected && selected[0].SupportPin;
-            IsShowMapAsDriveMenuItem = IsSingleSelected && FolderSelected && !string.IsNullOrEmpty(selected[0].SystemPath);
-            IsShowUnmapAsDriveMenuItem = IsShowMapAsDriveMenuItem && MappedDrive(selected[0].SystemPath) != null;
-            IsShowNewFolderMenuItem = !HasItemSelected && CurrentFolder.PickerFolder != null && CurrentFolder.PickerFolder.SupportCreateFolder;
-            IsShowPropertiesMenuItem = IsSingleSelected || !HasItemSelected;
+            IsShowRemoveFromFrequentFoldersMenuItem = selection.RemoveFromFrequentFolders;
+            IsShowPinToRootMenuItem = selection.PinToRoot;
+            IsShowMapAsDriveMenuItem = selection.MapAsDrive;
+            IsShowUnmapAsDriveMenuItem = selection.UnmapAsDrive;
+            IsShowNewFolderMenuItem = selection.NewFolder;
+            IsShowPropertiesMenuItem = selection.Properties;
             IsShowUndoMenuItem = UndoContext.CanUndo;
             UndoHeader = UndoContext.CanUndo ? UndoContext.Last.ActionName : string.Empty;
-            IsShowConvertToPDFMenuItem = files;
-            IsShowResizePhotosMenuItem = files;
-            IsShowConvertPhotosMenuItem = files;
-            IsShowRemovePersonalDataMenuItem = files;
-            RootContext.Callback.OnFilePaneSelectionChanged(selected.Length);
+            IsShowConvertToPDFMenuItem = selection.ConvertToPDF;
+            IsShowResizePhotosMenuItem = selection.ResizePhotos;
+            IsShowConvertPhotosMenuItem = selection.ConvertPhotos;
+            IsShowRemovePersonalDataMenuItem = selection.RemovePersonalData;
+            RootContext.Callback.OnFilePaneSelectionChanged(entries.Length);
             RootViewModel.ResetPreviewItem();
         }
 
@@ -526,14 +527,9 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         public void ContextMenuUnmapAsDriveExecuteAction()
         {
             var folder = SelectedEntries.FirstOrDefault();
-            var drive = folder == null ? null : MappedDrive(folder.SystemPath);
+            var drive = folder == null ? null : FilePaneCloudSelection.MappedDrive(folder.SystemPath);
             if (drive != null)
                 DriveMapper.UnmapDrive(drive);
-        }
-
-        private static string MappedDrive(string path)
-        {
-            return DriveMapper.AllDrives.FirstOrDefault(drive => string.Equals(DriveMapper.MappedFolder(drive), path, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
@@ -605,8 +601,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
 
         public bool CanExecuteRenameActionWithListView()
         {
-            var selected = SelectedEntries;
-            return selected.Length == 1 && selected[0].SupportRename;
+            return IsShowRenameMenuItem;
         }
 
         public bool CanExecuteRenameActionWithTreeView(TreeViewItem item)
@@ -737,8 +732,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
 
         public bool CanExecuteDeleteActionWithListView()
         {
-            var selected = SelectedEntries;
-            return selected.Length > 0 && selected.All(entry => entry.SupportDelete || entry.SupportMoveToRecycleBin);
+            return IsShowDeleteMenuItem;
         }
 
         public bool CanExecuteDeleteActionWithTreeView(TreeViewItem item)
@@ -789,8 +783,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
 
         public bool CanExecuteMoveCopyAction()
         {
-            var selected = SelectedEntries;
-            return selected.Length > 0 && selected.All(entry => entry.SupportCopy || entry.SupportMove);
+            return IsShowCopyMoveToMenuItem;
         }
 
         /// <summary>
