@@ -22,7 +22,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
     /// menu, and the actions on the selected entries (the work on the place's entries is
     /// FilePaneCloudOperations', the host's part goes through the pane's callback).
     /// </summary>
-    public partial class FilePaneCloudViewModel
+    public partial class FilePaneCloudViewModel : IFilePaneCloudPage
     {
         #region Folder and navigation
 
@@ -854,6 +854,76 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         {
             if (folder != null && FilePaneDropTarget.Drop(Owner, e, folder.PickerFolder) && folder == CurrentFolder)
                 RefreshExecuteAction();
+        }
+
+        #endregion
+
+        #region Input of the page's view (IFilePaneCloudPage), through the command model
+
+        void IFilePaneCloudPage.ListSelectionChanged()
+        {
+            FilesSortListBoxSelectionChanged(FilesSortListBox);
+        }
+
+        void IFilePaneCloudPage.OpenSelection()
+        {
+            Execute(ViewModelCommands.FilesListBoxEnterCommand, null);
+        }
+
+        void IFilePaneCloudPage.EndRename(TextBox editNameTextBox, bool keep)
+        {
+            var treeEntry = editNameTextBox.DataContext as WpfTreeEntry;
+            if (keep)
+                Execute(ViewModelCommands.EditTextBoxReturnCommand, new DataResource { BindingTarget = editNameTextBox.DataContext });
+            else if (treeEntry == null)
+                Execute(ViewModelCommands.EditTextBoxEscapeCommand, new DataResource { BindingTarget = editNameTextBox });
+            else
+            {
+                treeEntry.IsEditingNameMode = false;
+                var folder = treeEntry.InnerUIObject as WpfCloudFolder;
+                if (folder != null && folder.Entry != null)
+                    folder.Name = folder.Entry.Name;
+            }
+        }
+
+        void IFilePaneCloudPage.OpenTreeRow(TreeViewItem item)
+        {
+            Execute(ViewModelCommands.TreeViewEnterCommand, item);
+        }
+
+        void IFilePaneCloudPage.ExpandTreeRow(object treeRow)
+        {
+            ExpandTreeEntry(treeRow as WpfTreeEntry);
+        }
+
+        bool IFilePaneCloudPage.IsCurrentFolderRow(object treeRow)
+        {
+            var treeEntry = treeRow as WpfTreeEntry;
+            return treeEntry != null && treeEntry.InnerUIObject == CurrentFolder;
+        }
+
+        void IFilePaneCloudPage.PasteShortcut()
+        {
+            PasteShortcutFromClipboard();
+        }
+
+        void IFilePaneCloudPage.DragOver(object row, DragEventArgs e)
+        {
+            var folder = row as WpfCloudFolder ?? CurrentFolder;
+            e.Effects = FilePaneDropTarget.Effects(e, folder == null ? null : folder.PickerFolder);
+            e.Handled = true;
+        }
+
+        void IFilePaneCloudPage.Drop(object row, DragEventArgs e)
+        {
+            DropToFolder(row as WpfCloudFolder ?? CurrentFolder, e);
+            e.Handled = true;
+        }
+
+        private static void Execute(System.Windows.Input.ICommand command, object parameter)
+        {
+            if (command.CanExecute(parameter))
+                command.Execute(parameter);
         }
 
         #endregion
