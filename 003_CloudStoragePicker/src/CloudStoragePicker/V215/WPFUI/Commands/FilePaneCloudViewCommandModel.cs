@@ -1,3 +1,4 @@
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePicker.V215.WPFUI.Model.WpfCloudFolder>;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -97,7 +97,7 @@ namespace CloudStoragePicker.V215.WPFUI.Model {
                                 if (entry is IPickerFile) {
                                     Entries.Add(new WpfCloudFile(entry as IPickerFile, cancellationToken));
                                 } else if (entry is IPickerFolder) {
-                                    Entries.Add(new WpfCloudFolder(entry as IPickerFolder, cancellationToken));
+                                    Entries.Add(new WpfCloudFolder(entry as IPickerFolder, cancellationToken) { Parent = this });
                                 }
                             }
                             IsListed = true;
@@ -147,6 +147,11 @@ namespace CloudStoragePicker.V215.WPFUI.Model {
         public override Task Move(WpfCloudFolder folder) {
             return _pickerFolder.SupportMove ? _pickerFolder.Move(folder.PickerFolder) : Task.Factory.FaultedTask(new CloudMoveNotSupportException());
         }
+
+        /// <summary>
+        /// The folder this one was listed in (null for a place's root and a folder opened alone).
+        /// </summary>
+        public WpfCloudFolder Parent { get; internal set; }
 
         IPickerFolder _pickerFolder;
         UIObjects _entries = new UIObjects();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using CloudStorageService;
 
 namespace CloudStoragePicker.V215.WPFUI.ViewModel
@@ -41,6 +42,25 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
         /// Raised with the page to show; the page host (the tab's frame) navigates to it.
         /// </summary>
         public event EventHandler NavigationRequested;
+
+        /// <summary>
+        /// The pane's tabs (each with the frame of its pages); set by the pane's view.
+        /// </summary>
+        public FilePaneTabControlViewModel TabControlViewModel { get; set; }
+
+        /// <summary>
+        /// The tab whose frame shows the page of the view model; null when none does.
+        /// </summary>
+        public Model.WpfTabItem GetRelatedTabItem(object pageViewModel)
+        {
+            return TabControlViewModel == null ? null : TabControlViewModel.Tabs.FirstOrDefault(tab =>
+                (TabControlViewModel.GetFrameFromTabItem(tab)?.Content as System.Windows.FrameworkElement)?.DataContext == pageViewModel);
+        }
+
+        /// <summary>
+        /// The host's preview shows nothing until an entry is chosen again.
+        /// </summary>
+        public void ResetPreviewItem() => RootContext.Callback.PreviewHandlerPath(null);
 
         /// <summary>
         /// Asks the host to split its width between the file pane and the rest (divide) or to
