@@ -113,6 +113,19 @@ namespace CloudStoragePicker.V215.WPFUI.View
             this.previewView.TabIntoPreviewHandlerView();
         }
 
+        /// <summary>
+        /// The share buttons: instant messages open the share page (the notification manager's
+        /// services and contacts); e-mail, social media and the clipboard are the host's.
+        /// </summary>
+        private void Share_Click(object sender, RoutedEventArgs e)
+        {
+            ((ActionPaneRootViewModel)DataContext).ClickShareButton(
+                sender == EmailButton ? ActionPaneButtonID.EmailButton
+                : sender == InstantMessageButton ? ActionPaneButtonID.InstantMessageButton
+                : sender == SocialMediaButton ? ActionPaneButtonID.SocialMediaButton
+                : ActionPaneButtonID.ShareViaClipboardButton);
+        }
+
         private void MyContactsMenuButton_Click(object sender, RoutedEventArgs e)
         {
 

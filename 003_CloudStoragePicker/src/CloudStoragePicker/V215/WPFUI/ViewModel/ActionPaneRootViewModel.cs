@@ -85,16 +85,27 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
         /// </summary>
         private ToggleSlider Join(ToggleSlider button, ActionPaneButtonID id, Action openSetting)
         {
-            if (button == null)
-                return null;
-            button.Checked += (sender, e) =>
+            return ActionPaneSwitch.Join(button, state => _callback.OnActionButtonStateChange(id, state), () =>
             {
-                _callback.OnActionButtonStateChange(id, true);
                 if (openSetting != null && NavigationService != null)
                     openSetting();
-            };
-            button.Unchecked += (sender, e) => _callback.OnActionButtonStateChange(id, false);
-            return button;
+            });
+        }
+
+        /// <summary>
+        /// A share button: by instant message the share page opens (its services and contacts are
+        /// the notification manager's); the other ways are the host's.
+        /// </summary>
+        public void ClickShareButton(ActionPaneButtonID id)
+        {
+            if (id != ActionPaneButtonID.InstantMessageButton || NavigationService == null)
+            {
+                _callback.OnActionButtonClick(id);
+                return;
+            }
+            var page = new ActionPaneShareIMView();
+            page.InitDataContext(_owner, _callback, IsAnimated, _ntfMgr);
+            NavigationService.Navigate(page);
         }
 
         private void OpenEncryptSetting()

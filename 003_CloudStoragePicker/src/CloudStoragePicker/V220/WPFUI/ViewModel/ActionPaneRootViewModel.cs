@@ -2,6 +2,8 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using CloudStoragePicker.V220.WPFUI.Commands;
+using CloudStoragePicker.V220.WPFUI.Controls;
+using CloudStoragePicker.V220.WPFUI.View;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {
@@ -49,6 +51,68 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
             _callback.OnActionButtonClick(id);
         }
 
+        /// <summary>
+        /// Handed on to the setting pages' scroll viewers.
+        /// </summary>
+        public ISlideScrollBarNotifier SlideScrollBarNotifier { get; set; }
+
+        public ToggleSlider EncryptButton
+        {
+            set { Join(value, ActionPaneButtonID.EncryptButton, button => Page(new ActionPaneEncryptSettingView(), page => page.InitDataContext(SlideScrollBarNotifier, _owner, _callback, IsAnimated, button))); }
+        }
+
+        public ToggleSlider PDFButton
+        {
+            set { Join(value, ActionPaneButtonID.PDFButton, button => Page(new ActionPanePDFSettingView(), page => page.InitDataContext(SlideScrollBarNotifier, _owner, IsAnimated, button))); }
+        }
+
+        public ToggleSlider ResizeButton
+        {
+            set { Join(value, ActionPaneButtonID.ResizeButton, button => Page(new ActionPaneResizeSettingView(), page => page.InitDataContext(SlideScrollBarNotifier, _owner, IsAnimated, button))); }
+        }
+
+        public ToggleSlider ConvertButton
+        {
+            set { Join(value, ActionPaneButtonID.ConvertPhotosButton, button => Page(new ActionPaneConvertSettingView(), page => page.InitDataContext(SlideScrollBarNotifier, _owner, IsAnimated, button))); }
+        }
+
+        public ToggleSlider RemoveButton
+        {
+            set { Join(value, ActionPaneButtonID.RemovePeronalDataButton, button => Page(new ActionPaneRemoveSettingView(), page => page.InitDataContext(SlideScrollBarNotifier, _owner, IsAnimated, button))); }
+        }
+
+        /// <summary>
+        /// This version has no watermark setting page: the switch only tells the host.
+        /// </summary>
+        public ToggleSlider WatermarkButton
+        {
+            set { ActionPaneSwitch.Join(value, state => _callback.OnActionButtonStateChange(ActionPaneButtonID.WatermarkButton, state), null); }
+        }
+
+        /// <summary>
+        /// A switch tells the host its new state; switching one on opens its setting page (made
+        /// for the switch).
+        /// </summary>
+        private void Join(ToggleSlider button, ActionPaneButtonID id, Func<ToggleSlider, Page> makeSetting)
+        {
+            ActionPaneSwitch.Join(button, state => _callback.OnActionButtonStateChange(id, state), () => Navigate(() => makeSetting(button)));
+        }
+
+        /// <summary>
+        /// Opens a page of the pane (when the pane is shown in a frame).
+        /// </summary>
+        private void Navigate(Func<Page> makePage)
+        {
+            if (NavigationService != null)
+                NavigationService.Navigate(makePage());
+        }
+
+        private static T Page<T>(T page, Action<T> init) where T : Page
+        {
+            init(page);
+            return page;
+        }
+
         public void ClickUnzipToButtonAction() { Click(ActionPaneButtonID.UnzipButton); }
 
         public void ClickUnzipToDropdownButtonAction() { Click(ActionPaneButtonID.UnzipToDropdownButton); }
@@ -65,9 +129,21 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
 
         public void ClickEmailButtonAction() { Click(ActionPaneButtonID.EmailButton); }
 
-        public void ClickInstantMessageButtonAction(object parameter) { Click(ActionPaneButtonID.InstantMessageButton); }
+        /// <summary>
+        /// The share page opens: the notification manager's instant message services and contacts.
+        /// </summary>
+        public void ClickInstantMessageButtonAction(object parameter)
+        {
+            Navigate(() => Page(new ActionPaneShareIMView(), page => page.InitDataContext(_owner, _callback, IsAnimated, _ntfMgr)));
+        }
 
-        public void ClickSocialMediaButtonAction(object parameter) { Click(ActionPaneButtonID.SocialMediaButton); }
+        /// <summary>
+        /// The share page opens: the notification manager's social media services.
+        /// </summary>
+        public void ClickSocialMediaButtonAction(object parameter)
+        {
+            Navigate(() => Page(new ActionPaneShareSMView(), page => page.InitDataContext(_owner, _callback, IsAnimated, _ntfMgr)));
+        }
 
         public void ClickShareViaClipboardButtonAction() { Click(ActionPaneButtonID.ShareViaClipboardButton); }
 
