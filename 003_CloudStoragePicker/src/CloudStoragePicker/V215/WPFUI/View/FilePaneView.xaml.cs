@@ -31,7 +31,7 @@ namespace CloudStoragePicker.V215.WPFUI.View
             _viewModel.TabControlViewModel = tabs;
             _viewModel.NavigationRequested += (sender, e) => Show(tabs.CurrentFrame);
             tabs.InitTabItemFrameMap();
-            tabs.InitStoredTabs(new QuavoTorFilePaneTabs());
+            tabs.InitStoredTabs(StoreFilePaneTabsDataHelper.LoadFilePaneTabsData());
             Unloaded += (sender, e) =>
             {
                 if (tabs.Tabs.Count > 0)

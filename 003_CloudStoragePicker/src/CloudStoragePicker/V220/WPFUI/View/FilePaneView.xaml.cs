@@ -34,7 +34,7 @@ namespace CloudStoragePicker.V220.WPFUI.View
             _tabs = (FilePaneTabControlViewModel)FilePaneTabs.DataContext;
             _viewModel.TabControlViewModel = _tabs;
             _tabs.InitTabItemFrameMap();
-            _tabs.InitStoredTabs(new QuavoTorFilePaneTabs());
+            _tabs.InitStoredTabs(StoreFilePaneTabsDataHelper.LoadFilePaneTabsData());
             Unloaded += (sender, e) =>
             {
                 if (_tabs.Tabs.Count > 0)
