@@ -186,6 +186,26 @@ namespace CloudStoragePicker
         }
 
         /// <summary>
+        /// Maps the folder of this computer as the last free drive letter; false when no letter
+        /// is free or the system refuses.
+        /// </summary>
+        public static bool MapAsDrive(string path)
+        {
+            var drive = DriveMapper.AllDrives.LastOrDefault(letter => !DriveMapper.IsDriveMapped(letter));
+            return drive != null && DriveMapper.MapDrive(drive, path);
+        }
+
+        /// <summary>
+        /// Removes the drive the folder is mapped as (if it is).
+        /// </summary>
+        public static void UnmapAsDrive(string path)
+        {
+            var drive = FilePaneCloudSelection.MappedDrive(path);
+            if (drive != null)
+                DriveMapper.UnmapDrive(drive);
+        }
+
+        /// <summary>
         /// Pins the entry to the file pane's root page (PinManager's list).
         /// </summary>
         public static PinFileInfo Pin(IPickerEntry entry)

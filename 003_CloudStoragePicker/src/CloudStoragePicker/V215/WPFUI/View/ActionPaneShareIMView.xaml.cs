@@ -10,30 +10,32 @@ namespace CloudStoragePicker.V215.WPFUI.View
     /// </summary>
     public partial class ActionPaneShareIMView : ViewBase
     {
+        private ActionPaneShareIMViewModel _viewModel;
+
         public ActionPaneShareIMView()
         {
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The page's view model slides the page in and, once the page is shown, lists the
+        /// services (signing in to the default one).
+        /// </summary>
         public void InitDataContext(IntPtr owner, IWpfCallback callback, bool isAnimation, IWpfNotificationManager ntfMgr)
         {
-            DataContext = new ActionPaneShareIMViewModel(owner, callback, AdjustPaneCursor, isAnimation, ntfMgr,
-                (animated, next, isSlideIn) => SlideAnimation(animated, next ?? delegate { }, isSlideIn, ShareIMGrid), false, null)
-            {
-                ContactListBox = ContactListBox,
-            };
+            EventHandler none = delegate { };
+            DataContext = _viewModel = new ActionPaneShareIMViewModel(owner, callback, AdjustPaneCursor, isAnimation, ntfMgr,
+                (animated, next, isSlideIn) => SlideAnimation(animated, next ?? none, isSlideIn, ShareIMGrid), false, null);
+            _viewModel.ContactListBox = ContactListBox;
         }
 
         private void ActionPaneShareIMViewPage_Loaded(object sender, RoutedEventArgs e)
         {
-            var viewModel = (ActionPaneShareIMViewModel)DataContext;
-            viewModel.NavigationService = NavigationService;
-            viewModel.InitIMServiceSource();
+            _viewModel.NavigationService = NavigationService;
+            _viewModel.InitIMServiceSource();
         }
 
-        private void ServiceCheckBox_Click(object sender, RoutedEventArgs e)
-        {
-            ((ActionPaneShareIMViewModel)DataContext).ViewModelCommands.ChangeServiceCheckBoxCommand.Execute(new[] { sender, ServiceListBox });
-        }
+        private void ServiceCheckBox_Click(object sender, RoutedEventArgs e) =>
+            _viewModel.ViewModelCommands.ChangeServiceCheckBoxCommand.Execute(new[] { sender, ServiceListBox });
     }
 }

@@ -442,19 +442,11 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
 
         public void MapAsDriveExecuteAction()
         {
-            var folder = Selected.FirstOrDefault();
-            var drive = folder == null ? null : DriveMapper.AllDrives.LastOrDefault(letter => !DriveMapper.IsDriveMapped(letter));
-            if (drive != null && !DriveMapper.MapDrive(drive, folder.SystemPath))
+            if (Selection.MapAsDrive && !FilePaneCloudOperations.MapAsDrive(Selection.Selected[0].SystemPath))
                 FlatMessageWindows.DisplayErrorMessage(Owner, Res.WARNING_MAP_AS_DRIVE_FAULT);
         }
 
-        public void ContextMenuUnmapAsDriveExecuteAction()
-        {
-            var folder = Selected.FirstOrDefault();
-            var drive = folder == null ? null : FilePaneCloudSelection.MappedDrive(folder.SystemPath);
-            if (drive != null)
-                DriveMapper.UnmapDrive(drive);
-        }
+        public void ContextMenuUnmapAsDriveExecuteAction() => FilePaneCloudOperations.UnmapAsDrive(Selected.FirstOrDefault()?.SystemPath);
 
         /// <summary>
         /// The properties of the tree's folder given, else of the selected entry, else of the

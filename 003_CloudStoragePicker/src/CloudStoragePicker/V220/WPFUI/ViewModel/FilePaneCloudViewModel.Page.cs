@@ -519,17 +519,15 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         public void MapAsDriveExecuteAction()
         {
             var folder = SelectedEntries.FirstOrDefault();
-            var drive = folder == null ? null : DriveMapper.AllDrives.LastOrDefault(letter => !DriveMapper.IsDriveMapped(letter));
-            if (drive != null && !DriveMapper.MapDrive(drive, folder.SystemPath))
+            if (folder != null && !FilePaneCloudOperations.MapAsDrive(folder.SystemPath))
                 FlatMessageWindows.DisplayErrorMessage(Owner, Res.WARNING_MAP_AS_DRIVE_FAULT);
         }
 
         public void ContextMenuUnmapAsDriveExecuteAction()
         {
             var folder = SelectedEntries.FirstOrDefault();
-            var drive = folder == null ? null : FilePaneCloudSelection.MappedDrive(folder.SystemPath);
-            if (drive != null)
-                DriveMapper.UnmapDrive(drive);
+            if (folder != null)
+                FilePaneCloudOperations.UnmapAsDrive(folder.SystemPath);
         }
 
         /// <summary>
