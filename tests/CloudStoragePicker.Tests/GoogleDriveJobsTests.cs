@@ -120,10 +120,11 @@ namespace CloudStoragePicker.Tests
             Assert.Contains(TestHost.Wait(other.List()), e => e.Name == "b.txt");
             Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "b.txt");
 
-            // Pages of results reach the callback as they come; subfolders are searched too.
+            // Pages of results reach the callback as they come; subfolders are searched too (the
+            // whole drive, which other tests' files share: count this test's two).
             var found = new System.Collections.Generic.List<ICloudEntry>();
             TestHost.Wait(((ICloudFolderSearchFiles)folder).SearchFiles("b.t", new SearchOptions { IsAllSubfolders = true }, found.AddRange, CancellationToken.None));
-            Assert.Equal(2, found.Count(e => e.Name == "b.txt"));
+            Assert.Equal(2, found.Count(e => e.Name == "b.txt" && (e.Id == copy.Id || e.Id == renamed.Id)));
 
             TestHost.Wait(sub.MoveToRecycleBin(IntPtr.Zero));
             Assert.DoesNotContain(TestHost.Wait(folder.List()), e => e.Name == "sub");
