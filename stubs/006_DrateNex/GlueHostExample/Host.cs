@@ -2,7 +2,8 @@
 // glue's classes and hands them on. "cloud": a native cloud callback (EldaRexCloudCallback: its
 // vtable slot, then the WXF API version it speaks) is registered with EldaRex.CloudCallback, which
 // goes to the Google Drive picker factory. "pane": the PaneUI callback is created over the host's
-// window, the pane's events arrive there as WM_COMMAND.
+// window, the pane's events arrive there as WM_COMMAND. "panes240": the 2.40 panes are made over the
+// host's window through their entry (WPF: Windows only).
 using System;
 using System.Runtime.InteropServices;
 using CloudStoragePicker;
@@ -28,6 +29,22 @@ namespace GlueHostExample
         internal static CloudStoragePicker.RALMETIA.Picker CreateGoogleDrivePicker(EldaRex.CloudCallback callback, RegistryKey accountKey, RegistryKey globalKey)
         {
             return CloudStoragePicker.RALMETIA.GoogleDrive.PickerFactory.Create(accountKey, globalKey, callback, GoogleDriveId, "GOOGLEDRIVE", 64, false, 0);
+        }
+
+        /// <summary>
+        /// The 2.40 panes as the host makes them: the glue's callback and notification manager
+        /// over the host's window, handed to the panes' entry. The panes are WPF (Windows only).
+        /// </summary>
+        static int ShowPanes240(HostWindow window)
+        {
+            var callback = new MiveRa.WpfCallbackV240(window.Handle);
+            var notifications = new EldaRex.WpfNotificationManagerV240((HWND__*)window.Handle, null, 0);
+            using (var panes = CloudStoragePicker.V240.WPFUI.WpfPaneHost.Create(window.Handle, callback, notifications))
+            {
+                window.Pump();
+                Console.WriteLine("file pane {0:x}, action pane {1:x}, {2} commands", (long)panes.FilePaneHandle, (long)panes.ActionPaneHandle, window.Commands.Count);
+            }
+            return 0;
         }
 
         static int Main(string[] args)
@@ -59,7 +76,9 @@ namespace GlueHostExample
                         c.Item4 is DownloadList ? " list of " + ((DownloadList)c.Item4).Count : "");
                 return 0;
             }
-            Console.Error.WriteLine("usage: GlueHostExample.exe [cloud|pane]");
+            if (what == "panes240")
+                return ShowPanes240(new HostWindow(new IntPtr(0x10020)));
+            Console.Error.WriteLine("usage: GlueHostExample.exe [cloud|pane|panes240]");
             return 2;
         }
     }

@@ -1,0 +1,43 @@
+using System;
+
+namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
+{
+    /// <summary>
+    /// The 2.40 file pane as a whole: the context its pages share and the pane's layout calls to
+    /// the host.
+    /// </summary>
+    [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
+    public partial class FilePaneViewModel : ViewModelBase
+    {
+        private bool _isShowUnzipToFolderButton;
+
+        public FilePaneViewModel(WpfFileRootContext rootContext)
+        {
+            RootContext = rootContext;
+        }
+
+        public WpfFileRootContext RootContext { get; private set; }
+
+        /// <summary>
+        /// Whether the host's zip pane offers Unzip to this folder (the folder page can unzip there).
+        /// </summary>
+        public bool IsShowUnzipToFolderButton
+        {
+            get { return _isShowUnzipToFolderButton; }
+            set
+            {
+                _isShowUnzipToFolderButton = value;
+                RootContext.Callback.SetZipPaneUnzipToFolder(value);
+                Notify("IsShowUnzipToFolderButton");
+            }
+        }
+
+        /// <summary>
+        /// Tells the host whether its manage-files panel is off (no item of the pane is chosen).
+        /// </summary>
+        public void SetManageFilePanel(bool disable)
+        {
+            RootContext.Callback.OnSetContextView(RootContext.IsExpand, disable);
+        }
+    }
+}
