@@ -3,20 +3,18 @@ using System;
 namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
 {
     /// <summary>
-    /// The 2.40 file pane as a whole: the context its pages share and the pane's layout calls to
-    /// the host.
+    /// The 2.40 file pane as a whole (see FilePaneViewModelCore: its context and the moves
+    /// between its pages) and the pane's layout calls to the host.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public partial class FilePaneViewModel : ViewModelBase
+    public partial class FilePaneViewModel : CloudStoragePickerPaneUI.FilePaneViewModelCore<WpfFileRootContext>
     {
         private bool _isShowUnzipToFolderButton;
 
         public FilePaneViewModel(WpfFileRootContext rootContext)
+            : base(rootContext)
         {
-            RootContext = rootContext;
         }
-
-        public WpfFileRootContext RootContext { get; private set; }
 
         /// <summary>
         /// Whether the host's zip pane offers Unzip to this folder (the folder page can unzip there).
