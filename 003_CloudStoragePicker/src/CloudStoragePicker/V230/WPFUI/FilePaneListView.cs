@@ -398,7 +398,7 @@ namespace CloudStoragePicker.V230.WPFUI
                                     // Show warning message
                                     FlatMessageWindows.DisplayWarningMessage(
                                         cloudViewModel.Owner, 
-                                        string.Format(Resources.WARNING_CLOUD_LOGED_OUT, cloudName)
+                                        string.Format(CloudStoragePickerPaneUI.Properties.Resources.WARNING_CLOUD_LOGED_OUT, cloudName)
                                         );
 
                                     //Back to file pane root
