@@ -23,9 +23,33 @@ namespace CloudStorageService
     }
 
     /// <summary>
-    /// The host's picker ids; ZenlaRo hands them on to its server as numbers.
+    /// The host's picker ids; ZenlaRo hands them on to its server as numbers. The panes name a
+    /// few: the zip archive picker (21, which the older panes test as a number), the local and
+    /// network-share pickers (30 and 32, the recent archives' fallbacks).
     /// </summary>
     public enum PickerId
     {
+        Zip = 21,
+        PI_Local = 30,
+        PI_ShareFolder = 32,
+        // V240's providers: the host example's numbers where it names them (CloudMe 2, Google
+        // Drive 7), CloudApp is the zip/shared-files account (21, VirtualSharedFilesFolder's), free
+        // numbers of the example's range for the others.
+        pidCloudMe = 2,
+        pidDropbox = 3,
+        pidBox = 4,
+        pidOneDrive = 5,
+        pidOneDriveBusiness = 6,
+        pidGoogleDrive = 7,
+        pidSharePoint = 8,
+        pidEgnyte = 9,
+        pidAmazonCloudDrive = 10,
+        pidCloudMeCN = 11,
+        pidCloudMeJP = 13,
+        pidCandy = 14,
+        pidNemo = 15,
+        pidDrive = 16,
+        pidGSuiteDrive = 17,
+        pidCloudApp = 21,
     }
 }

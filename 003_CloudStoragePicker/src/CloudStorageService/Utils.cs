@@ -22,6 +22,9 @@ namespace CloudStorageService
         /// gives it.
         /// </summary>
         public const string CLSID_MY_COMPUTER = "::{20D04FE0-3AEA-1069-A2D8-08002B30309D}";
+        public const string CLSID_NETWORK = "::{F02C1A0D-BE21-4350-88B0-7367FC96EF3C}";
+        public const string CLSID_HOMEGROUP = "::{B4FB3F98-C1EA-428D-A78A-D1F5659CBA93}";
+        public const string CLSID_FAVORITES = "::{323CA680-C24D-4099-B94D-446DD2D7249E}";
         public const string CLDID_SHARED2MEFOLDER = "SHARED2MEFOLDER";
         public const char SPLITTERCHAR = '<';
 

@@ -180,7 +180,7 @@ namespace CloudStoragePicker.V230.WPFUI
                         xPosition += element.DesiredSize.Width;
 
                         // Every child must be a ListBoxItem, or these casts fail.
-                        if ((element as ListBoxItem).Content as WpfNavigateEntry != WpfNavigateEntry.CollapsedEntry)
+                        if ((element as ListBoxItem).Content != CollapsedEntry)
                         {
                             _effectiveEntry.Add(element);
                         }
@@ -188,6 +188,14 @@ namespace CloudStoragePicker.V230.WPFUI
                 }
             }
             return arrangeSize;
+        }
+
+        /// <summary>
+        /// The "..." entry of the bar's version (V230's here; a version with its own entry type overrides it).
+        /// </summary>
+        protected virtual object CollapsedEntry
+        {
+            get { return WpfNavigateEntry.CollapsedEntry; }
         }
 
         private double CaculateTotalDesiredWidth(UIElementCollection internalChildren)
@@ -205,7 +213,7 @@ namespace CloudStoragePicker.V230.WPFUI
         {
             for (int index = 0; index < internalChildren.Count; index++)
             {
-                if ((internalChildren[index] as ListBoxItem).Content as WpfNavigateEntry == WpfNavigateEntry.CollapsedEntry)
+                if ((internalChildren[index] as ListBoxItem).Content == CollapsedEntry)
                 {
                     return index;
                 }
