@@ -291,7 +291,7 @@ namespace CloudStoragePicker.V240.WPFUI
                             var vm = this.PageViewModel as CloudStoragePicker.V240.WPFUI.ViewModel.FilePane.IFilePaneCloudViewModel;
                             if (vm != null)
                             {
-                                FlatMessageWindows.DipsplayExceptionMessage(vm.RootContext.Owner, new CloudStorageService.CloudFileNotFoundException(wpfCloudEntry.Entry.Entry.Name), false);
+                                FlatMessageWindows.DipsplayExceptionMessage(vm.RootContext.Owner, new CloudFileNotFoundException(wpfCloudEntry.Entry.Entry.Name), false);
                                 var wpfCloudEntries = new List<WpfCloudEntry>();
                                 wpfCloudEntries.Add(wpfCloudEntry);
                                 // Sharing is stopped only when the failure is not a connect error
@@ -702,7 +702,7 @@ namespace CloudStoragePicker.V240.WPFUI
             {
                 if (_scrollViewer == null)
                 {
-                    _scrollViewer = CloudStoragePicker.V240.WPFUI.VisualTreeHelperUtils.FindAncestor<ScrollViewer>(this);
+                    _scrollViewer = VisualTreeHelperUtils.FindAncestor<ScrollViewer>(this);
                 }
                 return _scrollViewer;
             }

@@ -31,6 +31,12 @@ namespace CloudStoragePicker.V240.WPFUI
                     // wParam points at the ScrollingMode; no scrolling mode means the bars hide.
                     FilePane.SetMode((ScrollingMode)Marshal.ReadInt32(wParam) == ScrollingMode.None);
                     break;
+                case MessageId.ID_ACTIONPANE_INSTANTMESSAGING:
+                case MessageId.ID_ACTIONPANE_SOCIALMEDIA:
+                    // lParam: the file to share (the host's), as a string.
+                    ActionPane.ViewModel.ShowSharePage((MessageId)msg == MessageId.ID_ACTIONPANE_SOCIALMEDIA,
+                        lParam == IntPtr.Zero ? null : Marshal.PtrToStringUni(lParam));
+                    break;
                 case MessageId.ID_ACTIONPANE_SET_WZADDRBOOK:
                     _notificationManager?.SetWzAddrBook(lParam);
                     break;

@@ -11,6 +11,7 @@ using CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePicker.V240.WPFUI.Model;
 using CloudStoragePicker.V240.WPFUI.View.FilePane;
 using CloudStoragePicker.V240.WPFUI.ViewModel.FilePane;
+using PaneTabControlAutomationPeer = CloudStoragePickerPaneUI.V250.WPFUI.Controls.PaneTabControlAutomationPeer;
 
 namespace CloudStoragePicker.V240.WPFUI.Controls
 {

@@ -4,6 +4,7 @@ using System.Windows.Threading;
 
 using CloudStoragePicker.V240.WPFUI.Model;
 using CloudStoragePicker.V240.WPFUI.ViewModel.FilePane;
+using BreadcrumbBarRoutedEventArgs = CloudStoragePicker.V230.WPFUI.BreadcrumbBarRoutedEventArgs;
 
 namespace CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls
 {

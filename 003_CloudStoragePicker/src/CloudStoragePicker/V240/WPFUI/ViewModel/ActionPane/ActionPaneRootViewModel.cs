@@ -2,6 +2,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using CloudStoragePicker.V240.WPFUI.Commands.ActionPane;
+using CloudStoragePicker.V240.WPFUI.View.ActionPane;
 
 namespace CloudStoragePicker.V240.WPFUI.ViewModel.ActionPane
 {
@@ -12,7 +13,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.ActionPane
     /// The preview buttons and the pane's hide button have callbacks of their own.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal partial class ActionPaneRootViewModel : ActionPaneViewModelBase
+    internal class ActionPaneRootViewModel : ActionPaneViewModelBase
     {
         private ActionPaneRootViewCommandModel _viewModelCommands;
         private bool _canExecuteClickUnzipToDropdownAction = true;
@@ -105,6 +106,21 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.ActionPane
                 OpenSetting(id);
         }
 
-        partial void OpenSetting(ActionPaneButtonID id);
+        private void OpenSetting(ActionPaneButtonID id)
+        {
+            var page = ActionPanePageView.Setting(id, _owner, _callback, IsAnimated);
+            if (page != null)
+                NavigationService.Navigate(page);
+        }
+
+        /// <summary>
+        /// Shows the share page of the host's file (to social media or instant messaging), when
+        /// the notification manager is there and enabled.
+        /// </summary>
+        public void ShowSharePage(bool socialMedia, string shareFilePath)
+        {
+            if (NavigationService != null && _ntfMgr != null && _ntfMgr.IsEnable())
+                NavigationService.Navigate(ActionPanePageView.Share(socialMedia, _owner, _callback, IsAnimated, _ntfMgr, shareFilePath));
+        }
     }
 }

@@ -9,19 +9,18 @@ using System.Windows.Data;
 using System.IO;
 using System.Windows.Threading;
 using CloudStoragePicker.V240.WPFUI.Model;
-using CloudStoragePicker.V240.WPFUI.Command;
 using CloudStoragePicker.V240.WPFUI.Commands.FilePane;
 using CloudStorageService;
 using CloudStoragePicker;
 using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.Properties;
-using CloudStoragePicker.ExceptionHandler;
 using System.Diagnostics;
 using Media = System.Windows.Media;
 using WF = System.Windows.Forms;
 using System.Threading;
 using CloudStoragePicker.WPFUI;
 using CloudStoragePicker.V240.WPFUI.Controls;
+using FilePropertiesMessageBox = CloudStoragePicker.V230.WPFUI.Controls.FilePropertiesMessageBox;
 
 namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
 {

@@ -63,7 +63,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
             }
             else if (entries != null)
             {
-                foreach (var item in entries)
+                foreach (WpfCloudEntry item in entries)
                 {
                     // Entries that do not wrap a cloud entry are compared by their own Name.
                     if (NewName.Equals(item.Entry == null ? item.Name : item.Entry.Name, StringComparison.OrdinalIgnoreCase))
@@ -100,7 +100,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
             List<WpfRenameEntry> artificials = new List<WpfRenameEntry>();
 
             // Copied to an array so the comparison loop does not enumerate the live collection.
-            WpfCloudEntry[] entryArray = entries.ToArray();
+            WpfCloudEntry[] entryArray = entries.Cast<WpfCloudEntry>().ToArray();
             int pickerCreateId = 0;
             for (int i = renameEntries.Count - 1; i >= 0; --i)
             {

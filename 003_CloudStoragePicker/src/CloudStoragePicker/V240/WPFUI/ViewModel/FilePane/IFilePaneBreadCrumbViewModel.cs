@@ -1,8 +1,6 @@
 using CloudStoragePicker.V240.WPFUI.Commands.FilePane;
-using CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls.Interface;
 using CloudStoragePicker.V240.WPFUI.Model;
 using CloudStoragePicker.WPFUI;
-using SDSSCloud;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;

@@ -2,7 +2,6 @@ using CloudStoragePicker.V240.WPFUI.Commands.FilePane;
 using CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePicker.V240.WPFUI.Model;
 using CloudStoragePicker.WPFUI;
-using SDSSCloud;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -11,7 +10,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using CloudStoragePicker.V240.WPFUI.Framework.Common;
 using System.Security.Cryptography;
 
 namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane

@@ -1,9 +1,5 @@
-using CloudStoragePicker.V240.WPFUI.Common;
-using CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls.Interface;
-using CloudStoragePicker.V240.WPFUI.Dialog.Progress;
 using CloudStoragePicker.V240.WPFUI.Model;
 using CloudStoragePicker.WPFUI;
-using SDSSCloud;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows;

@@ -6,10 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using CloudStoragePicker.V240.WPFUI.Commands.FilePane;
 using CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls;
-using CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls.Breadcrumbs;
 using CloudStoragePicker.V240.WPFUI.Model;
-using CloudStoragePicker.V240.WPFUI.Model.CurrentFolder;
-using CloudStoragePicker.V240.WPFUI.Utils;
 using CloudStorageService;
 using CloudStoragePickerPaneUI.V250.WPFUI;
 
