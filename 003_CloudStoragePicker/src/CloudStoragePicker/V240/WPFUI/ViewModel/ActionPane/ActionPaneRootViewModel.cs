@@ -102,14 +102,14 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.ActionPane
         /// </summary>
         private void Transform(ActionPaneButtonID id)
         {
-            if (_callback.OnOptionButtonClick(id) && NavigationService != null)
+            if (_callback.OnOptionButtonClick(id))
                 OpenSetting(id);
         }
 
         private void OpenSetting(ActionPaneButtonID id)
         {
             var page = ActionPanePageView.Setting(id, _owner, _callback, IsAnimated);
-            if (page != null)
+            if (page != null && NavigationService != null)
                 NavigationService.Navigate(page);
         }
 

@@ -36,7 +36,14 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.ActionPane
                 _slideAnimation(isAnimation, null, true);
         }
 
-        public NavigationService NavigationService { get; set; }
+        // Kept untyped so the view model loads where WPF is absent (tests).
+        private object _navigationService;
+
+        public NavigationService NavigationService
+        {
+            get { return (NavigationService)_navigationService; }
+            set { _navigationService = value; }
+        }
 
         public bool IsAnimated { get; private set; }
 
