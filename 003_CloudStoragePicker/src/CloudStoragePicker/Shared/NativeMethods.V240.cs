@@ -35,9 +35,10 @@ namespace ShellAPI
 {
     public static partial class NativeMethods
     {
-        [DllImport("user32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        public static extern bool SetForegroundWindow(IntPtr hWnd);
+        public static bool SetForegroundWindow(IntPtr hWnd)
+        {
+            return CloudStoragePicker.NativeMethods.SetForegroundWindow(hWnd);
+        }
 
         public static IntPtr GetAncestor(IntPtr hwnd, uint flags)
         {

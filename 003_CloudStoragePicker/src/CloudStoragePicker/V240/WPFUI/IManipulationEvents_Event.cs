@@ -1,11 +1,11 @@
 using System.Runtime.InteropServices;
-using IManipulationEvents = CloudStoragePicker.V230.WPFUI.IManipulationEvents;
+using IManipulationEvents = CloudStoragePicker.V220.WPFUI.IManipulationEvents;
 
 namespace CloudStoragePicker.V240.WPFUI
 {
     /// <summary>
     /// The V240 copy of the COM event interface; it binds to the processors' IManipulationEvents
-    /// (declared once, in V230) and the V240 event provider in its own namespace.
+    /// (declared once, in V220) and the V240 event provider in its own namespace.
     /// </summary>
     [ComVisible(false)]
     [ComEventInterface(typeof(IManipulationEvents), typeof(ManipulationEvents_EventProvider))]

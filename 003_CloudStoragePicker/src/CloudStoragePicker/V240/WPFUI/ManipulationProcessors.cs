@@ -1,9 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
-using IInertiaProcessorMethods = CloudStoragePicker.V230.WPFUI.IInertiaProcessorMethods;
-using IManipulationEvents = CloudStoragePicker.V230.WPFUI.IManipulationEvents;
-using IManipulationProcessorMethods = CloudStoragePicker.V230.WPFUI.IManipulationProcessorMethods;
+using IInertiaProcessorMethods = CloudStoragePicker.V220.WPFUI.IInertiaProcessorMethods;
+using IManipulationEvents = CloudStoragePicker.V220.WPFUI.IManipulationEvents;
+using IManipulationProcessorMethods = CloudStoragePicker.V220.WPFUI.IManipulationProcessorMethods;
 
 namespace CloudStoragePicker.V240.WPFUI
 {
@@ -11,7 +11,7 @@ namespace CloudStoragePicker.V240.WPFUI
     /// The Windows Touch manipulation and inertia processors (manipulations.h), as the 2.40 lists
     /// call them: properties as their put_ methods, the events through this version's
     /// IManipulationEvents_Event. The classes make the processor object and hand the calls on
-    /// through V230's declarations of its COM interfaces, and the events from its IManipulationEvents.
+    /// through V220's declarations of its COM interfaces, and the events from its IManipulationEvents.
     /// </summary>
     public interface IManipulationProcessor : IManipulationEvents_Event
     {
@@ -38,7 +38,7 @@ namespace CloudStoragePicker.V240.WPFUI
             _processor = processor;
         }
 
-        public void put_SupportedManipulations(MANIPULATION_PROCESSOR_MANIPULATIONS manipulations) => _processor.put_SupportedManipulations((V230.WPFUI.MANIPULATION_PROCESSOR_MANIPULATIONS)manipulations);
+        public void put_SupportedManipulations(MANIPULATION_PROCESSOR_MANIPULATIONS manipulations) => _processor.put_SupportedManipulations((V220.WPFUI.MANIPULATION_PROCESSOR_MANIPULATIONS)manipulations);
         public void ProcessDown(int manipulatorId, float x, float y) => _processor.ProcessDown(manipulatorId, x, y);
         public void ProcessMove(int manipulatorId, float x, float y) => _processor.ProcessMove(manipulatorId, x, y);
         public void ProcessUp(int manipulatorId, float x, float y) => _processor.ProcessUp(manipulatorId, x, y);
