@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using CloudStoragePicker.V230.WPFUI.Model;
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePicker.V230.WPFUI.Model.WpfCloudFolder>;
 
 
 namespace CloudStoragePicker.V230.WPFUI
@@ -179,7 +180,7 @@ namespace CloudStoragePicker.V230.WPFUI
                         xPosition += element.DesiredSize.Width;
 
                         // Every child must be a ListBoxItem, or these casts fail.
-                        if ((element as ListBoxItem).Content as WpfNavigateEntry != WpfNavigateEntry.CollapsedEntry)
+                        if ((element as ListBoxItem).Content != CollapsedEntry)
                         {
                             _effectiveEntry.Add(element);
                         }
@@ -187,6 +188,14 @@ namespace CloudStoragePicker.V230.WPFUI
                 }
             }
             return arrangeSize;
+        }
+
+        /// <summary>
+        /// The "..." entry of the bar's version (V230's here; a version with its own entry type overrides it).
+        /// </summary>
+        protected virtual object CollapsedEntry
+        {
+            get { return WpfNavigateEntry.CollapsedEntry; }
         }
 
         private double CaculateTotalDesiredWidth(UIElementCollection internalChildren)
@@ -204,7 +213,7 @@ namespace CloudStoragePicker.V230.WPFUI
         {
             for (int index = 0; index < internalChildren.Count; index++)
             {
-                if ((internalChildren[index] as ListBoxItem).Content as WpfNavigateEntry == WpfNavigateEntry.CollapsedEntry)
+                if ((internalChildren[index] as ListBoxItem).Content == CollapsedEntry)
                 {
                     return index;
                 }
