@@ -38,7 +38,7 @@ namespace GlueHostExample
         static int ShowPanes240(HostWindow window)
         {
             var callback = new MiveRa.WpfCallbackV240(window.Handle);
-            var notifications = new EldaRex.WpfNotificationManagerV240((HWND__*)window.Handle, null, 0);
+            var notifications = new WpfNotificationManagerV240((HWND__*)window.Handle, null, 0);
             using (var panes = CloudStoragePicker.V240.WPFUI.WpfPaneHost.Create(window.Handle, callback, notifications))
             {
                 window.Pump();

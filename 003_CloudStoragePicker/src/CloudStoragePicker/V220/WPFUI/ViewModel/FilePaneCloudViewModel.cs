@@ -1,4 +1,3 @@
-using SystemWatcherManager = CloudStoragePicker.V230.WPFUI.SystemWatcherManager;
 using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
 using WpfNavigateEntries = CloudStoragePicker.WpfNavigateEntries<CloudStoragePicker.V220.WPFUI.Model.WpfCloudFolder>;
 using System;

@@ -15,7 +15,6 @@ using CloudStoragePickerPaneUI.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.WPFUI.Model;
 using CloudStorageService;
 using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
-using SystemWatcherManager = CloudStoragePicker.V230.WPFUI.SystemWatcherManager;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 {

@@ -13,7 +13,6 @@ using CloudStoragePickerPaneUI.WPFUI.View.FilePane;
 using Microsoft.Win32;
 using CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane;
 using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
-using SystemWatcherManager = CloudStoragePicker.V230.WPFUI.SystemWatcherManager;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 {
