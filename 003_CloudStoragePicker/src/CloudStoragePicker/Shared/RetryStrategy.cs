@@ -33,5 +33,14 @@ namespace CloudStoragePicker
                 throw new ArgumentOutOfRangeException("interval");
             return new RetryStrategy(continueOnCapturedContext, retryCount, interval);
         }
+
+        /// <summary>
+        /// The 2.40 pane's spelling: the interval named retryInterval, and a job that runs once
+        /// when no count is given.
+        /// </summary>
+        public static RetryStrategy Create(bool continueOnCapturedContext, uint retryCount = 0, int retryInterval = 500)
+        {
+            return Create(continueOnCapturedContext, (int)retryCount, retryInterval);
+        }
     }
 }
