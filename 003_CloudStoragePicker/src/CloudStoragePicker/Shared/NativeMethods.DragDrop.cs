@@ -21,7 +21,7 @@ namespace CloudStoragePicker
         public static extern uint RegisterClipboardFormat(string format);
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        public static extern uint RegisterWindowMessage(string message);
+        public static extern int RegisterWindowMessage(string message);
 
         [DllImport("kernel32.dll")]
         public static extern IntPtr GlobalLock(IntPtr hMem);

@@ -7,6 +7,7 @@ using CloudStoragePicker.V240.WPFUI;
 using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.V230.WPFUI;
 using CloudStoragePicker.V240.WPFUI.Model;
+using WpfFileRootContext = CloudStoragePicker.V240.WPFUI.WpfFileRootContext;
 namespace CloudStoragePicker.WPFUI
 {
     internal static class WPFPinManager

@@ -3,7 +3,6 @@ using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.Properties;
 using CloudStoragePicker.V230.WPFUI.Model;
 using CloudStorageService;
-using CloudStorageService.Win10Interop;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

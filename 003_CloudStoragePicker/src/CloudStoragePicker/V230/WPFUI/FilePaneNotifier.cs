@@ -1,4 +1,3 @@
-using CloudStoragePicker.V230.DataStruct;
 
 namespace CloudStoragePicker.V230.WPFUI
 {

@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
-using CloudStoragePicker.V225.WPFUI;
+using WpfPinEntry = CloudStoragePicker.V215.WPFUI.Model.WpfPinEntry;
 using CloudStoragePicker.V230.WPFUI.Model;
 using CloudStoragePicker.V230.WPFUI.ViewModel;
 using System.Reflection;

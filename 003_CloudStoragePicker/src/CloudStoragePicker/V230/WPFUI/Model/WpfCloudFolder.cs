@@ -47,7 +47,24 @@ namespace CloudStoragePicker.V230.WPFUI.Model
             get { return true; }
         }
 
-        private void LoadAsync(bool refresh)
+        /// <summary>
+        /// Whether the folder lists no files of its own but the frequent folders (kept in their
+        /// own order).
+        /// </summary>
+        public bool IsNotModifiedFile
+        {
+            get { return _pickerFolder is PickerEntry.VirtualFrequentPickerFolder || _pickerFolder is PickerEntry.FrequentPickerFolder; }
+        }
+
+        /// <summary>
+        /// Whether a folder can be made in it.
+        /// </summary>
+        public bool SupportNewFolder
+        {
+            get { return _pickerFolder != null && _pickerFolder.SupportCreateFolder; }
+        }
+
+        internal void LoadAsync(bool refresh)
         {
             if (refresh || !_pickerFolder.Loaded)
             {

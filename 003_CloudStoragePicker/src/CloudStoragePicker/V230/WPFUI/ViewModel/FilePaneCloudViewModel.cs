@@ -3,6 +3,8 @@ using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.V230.WPFUI;
 using CloudStoragePicker.V230.WPFUI.Model;
 using CloudStorageService;
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePicker.V230.WPFUI.Model.WpfCloudFolder>;
+using WpfNavigateEntries = CloudStoragePicker.WpfNavigateEntries<CloudStoragePicker.V230.WPFUI.Model.WpfCloudFolder>;
 using CloudStoragePicker.Properties;
 using System;
 using System.Collections.Generic;
@@ -14,12 +16,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using WPFUI.Core;
-using WPFUI.Common;
-using WPFUI.Common.Views;
 using System.Text.RegularExpressions;
-using CloudStoragePicker.V230.WPFUI.Rcs;
-using WindowsCommon;
 #pragma warning disable CS0169      // The field 'xxx' is never used
 #pragma warning disable CS0414      // The private field 'xxx' is assigned but its value is never used
 #pragma warning disable CS0618      // ‘xxx’ is obsolete: ‘xxx’

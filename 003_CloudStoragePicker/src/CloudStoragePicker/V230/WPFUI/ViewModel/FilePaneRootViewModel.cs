@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using CloudStoragePicker.PickerEntry;
 
 using FilePropertiesMessageBox = CloudStoragePicker.V230.WPFUI.Controls.FilePropertiesMessageBox;
+using WpfPinEntry = CloudStoragePicker.V215.WPFUI.Model.WpfPinEntry;
+using WpfPinEntries = CloudStoragePicker.V215.WPFUI.Model.WpfPinEntries;
 using CloudStoragePicker.Properties;
 using CloudStoragePicker.V230.WPFUI.Commands;
 using CloudStoragePicker.V230.WPFUI.Controls;

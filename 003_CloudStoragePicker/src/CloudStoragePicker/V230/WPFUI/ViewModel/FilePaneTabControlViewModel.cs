@@ -1,7 +1,5 @@
-using CloudStorageService.View.Util;
 using CloudStoragePicker;
 using CloudStoragePicker.V230.WPFUI;
-using CloudStoragePicker.V230.WPFUI.Helpers;
 using CloudStoragePicker.V230.WPFUI.Commands;
 using CloudStoragePicker.V230.WPFUI.Controls;
 using CloudStoragePicker.V230.WPFUI.Model;
