@@ -10,7 +10,7 @@ namespace CloudStoragePicker
         /// The 2.15 pane also names the part of the file to hand over (from rangeOffset,
         /// rangeSize bytes; -1 for all of it) and the item's own data for the host.
         /// </summary>
-        public DownloadItem(int pickerCreatorId, string pickerAuthId, string authNickName, ICloudEntry entry, string path, string readablePath, bool folderContent,
+        public DownloadItem(int pickerCreatorId, string pickerAuthId, string authNickName, ICloudEntry entry, string path, string readablePath, bool folderContent = false,
             long rangeOffset = 0, long rangeSize = -1, object userData = null)
             : this(PickerManager.Instance.GetPicker(pickerCreatorId, pickerAuthId), entry, path, readablePath, folderContent)
         {
@@ -33,6 +33,25 @@ namespace CloudStoragePicker
         public string PickerAuthId { get; private set; }
 
         public string AuthNickName { get; private set; }
+
+        /// <summary>
+        /// The account's ids under the names the 2.50 pane reads (the picker's when the item was
+        /// made from it).
+        /// </summary>
+        public int pickerCreatorId
+        {
+            get { return Picker != null ? Picker.PickerCreatorId : PickerCreatorId; }
+        }
+
+        public string pickerAuthId
+        {
+            get { return Picker != null ? Picker.PickerAuthId : PickerAuthId; }
+        }
+
+        public string authNickName
+        {
+            get { return Picker != null ? Picker.AuthNickName : AuthNickName; }
+        }
 
         /// <summary>
         /// The kind of storage the item comes from (its picker's).

@@ -13,16 +13,24 @@ using CloudStorageService;
 using CloudStoragePicker;
 using CloudStoragePicker.V225.WPFUI.Model;
 using CloudStoragePicker.V225.WPFUI.ViewModel;
-using MANIPULATION_PROCESSOR_MANIPULATIONS = CloudStoragePicker.V230.WPFUI.MANIPULATION_PROCESSOR_MANIPULATIONS;
+using System.Threading.Tasks;
+using MANIPULATION_PROCESSOR_MANIPULATIONS = CloudStoragePicker.V220.WPFUI.MANIPULATION_PROCESSOR_MANIPULATIONS;
+using IManipulationProcessor = CloudStoragePicker.V220.WPFUI.IManipulationProcessor;
+using IInertiaProcessor = CloudStoragePicker.V220.WPFUI.IInertiaProcessor;
+using ManipulationProcessorClass = CloudStoragePicker.V220.WPFUI.ManipulationProcessorClass;
+using InertiaProcessorClass = CloudStoragePicker.V220.WPFUI.InertiaProcessorClass;
+using FilePaneListViewItem = CloudStoragePicker.V230.WPFUI.FilePaneListViewItem;
 
 namespace CloudStoragePicker.V225.WPFUI
 {
     /// <summary>
+    /// This version's list view base, its model left to FilePaneListView below; V230's lists stand
+    /// on it too, their rows are V230's FilePaneListViewItem.
     /// Base list pane for the picker. Touch input goes through the manipulation and inertia
     /// processors when they can be created, and a horizontal move on an item starts a drag of the
     /// selection.
     /// </summary>
-    public abstract class FilePaneListView : ListView, IWPFDragSource
+    public abstract class FilePaneListViewCore : ListView
     {
         public const int DragImageSize = 96;
         /// <summary>
@@ -63,24 +71,6 @@ namespace CloudStoragePicker.V225.WPFUI
         public DownloadList DragItems
         {
             get { return _downloadList; }
-        }
-
-        public WpfCloudFolder DragItemsParent
-        {
-            get
-            {
-                // The 'as' cast yields null rather than throwing when the DataContext is not a
-                // WpfCloudFolder.
-                try
-                {
-                    WpfCloudFolder folder = this.DataContext as WpfCloudFolder;
-                    return folder;
-                }
-                catch
-                {
-                    return null;
-                }
-            }
         }
 
         public bool Dropped
@@ -134,7 +124,7 @@ namespace CloudStoragePicker.V225.WPFUI
         {
             try
             {
-                ((this.PageViewModel as FilePaneCloudViewModel).PrepareDragDrop()).WaitWithMsgPump();
+                PrepareDragDrop().WaitWithMsgPump();
             }
             catch
             {
@@ -154,7 +144,7 @@ namespace CloudStoragePicker.V225.WPFUI
                 Directory.CreateDirectory(tempPath);
 
                 _downloadList = downloadList;
-                WPFDataObject dataObject = _dataObject = new WPFDataObject(hwndSource.Handle, tempPath, this);
+                WPFDataObject dataObject = _dataObject = CreateDragDataObject(hwndSource.Handle, tempPath);
 
                 try
                 {
@@ -484,9 +474,8 @@ namespace CloudStoragePicker.V225.WPFUI
                 return true;
             }
 
-            else if (PageViewModel != null && _expandingMode && Math.Abs(deltaX) > Math.Abs(deltaY))
+            else if (_expandingMode && Math.Abs(deltaX) > Math.Abs(deltaY) && ExpandFilePane(deltaX > 0))
             {
-                PageViewModel.ExpandFilePaneExecuteAction(deltaX > 0);
                 _expandingMode = true;
                 return true;
             }
@@ -516,12 +505,25 @@ namespace CloudStoragePicker.V225.WPFUI
             base.OnStylusSystemGesture(e as StylusSystemGestureEventArgs);
         }
 
-        protected virtual FilePaneViewModelBase PageViewModel
+        /// <summary>
+        /// The page's preparation of the selection before a drag out.
+        /// </summary>
+        protected abstract Task PrepareDragDrop();
+
+        protected abstract WPFDataObject CreateDragDataObject(IntPtr owner, string tempPath);
+
+        /// <summary>
+        /// Widens (or narrows) the pane through the page; false when there is no page.
+        /// </summary>
+        protected abstract bool ExpandFilePane(bool expand);
+
+        /// <summary>
+        /// Whether the selected row's name is being edited (a mouse drag on a row starts only when
+        /// it is not); null where this list's rows start no mouse drag.
+        /// </summary>
+        internal virtual bool? SelectedItemEditing
         {
-            get
-            {
-                return this.DataContext as FilePaneViewModelBase;
-            }
+            get { return null; }
         }
 
         protected override void OnStylusLeave(StylusEventArgs e)
@@ -604,7 +606,21 @@ namespace CloudStoragePicker.V225.WPFUI
             }
         }
         #endregion
+    }
 
-        Dispatcher IWPFDragSource.Dispatcher { get { return this.Dispatcher; } }
+    public abstract class FilePaneListView : FilePaneListViewCore, IWPFDragSource
+    {
+        public WpfCloudFolder DragItemsParent => DataContext as WpfCloudFolder;
+        protected virtual FilePaneViewModelBase PageViewModel => DataContext as FilePaneViewModelBase;
+        protected override Task PrepareDragDrop() => (PageViewModel as FilePaneCloudViewModel).PrepareDragDrop();
+        protected override WPFDataObject CreateDragDataObject(IntPtr owner, string tempPath) => new WPFDataObject(owner, tempPath, this);
+        protected override bool ExpandFilePane(bool expand)
+        {
+            var page = PageViewModel;
+            if (page != null)
+                page.ExpandFilePaneExecuteAction(expand);
+            return page != null;
+        }
+        Dispatcher IWPFDragSource.Dispatcher => Dispatcher;
     }
 }

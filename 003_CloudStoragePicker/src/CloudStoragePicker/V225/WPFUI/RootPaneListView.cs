@@ -1,3 +1,4 @@
+using WpfRecentEntry = CloudStoragePicker.V230.WPFUI.Model.WpfRecentEntry;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -19,6 +20,8 @@ namespace CloudStoragePicker.V225.WPFUI
     /// </summary>
     public class RootPaneListView : FilePaneListView
     {
+        internal override bool? SelectedItemEditing => (SelectedItem as WpfRecentEntry)?.IsEditingNameMode ?? false;
+
         public override DownloadList CreateDownloadListForSelectedEntries()
         {
             object[] items = GetSelectedEntries();

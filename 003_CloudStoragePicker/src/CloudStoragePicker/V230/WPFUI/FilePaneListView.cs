@@ -671,9 +671,9 @@ namespace CloudStoragePicker.V230.WPFUI
         private bool _mouseLeftButtonDownWithCtrl;
         private bool _mouseLeftButtonDownAndSelected;
 
-        private FilePaneListView _parentListBox;
+        private V225.WPFUI.FilePaneListViewCore _parentListBox;
 
-        public FilePaneListViewItem(FilePaneListView parentListBox)
+        public FilePaneListViewItem(V225.WPFUI.FilePaneListViewCore parentListBox)
         {
             // The property is always null in a new instance, so the parent passed in is always
             // stored.
@@ -699,7 +699,7 @@ namespace CloudStoragePicker.V230.WPFUI
         /// <summary>
         /// the parent listBox
         /// </summary>
-        private FilePaneListView ParentListBox
+        private V225.WPFUI.FilePaneListViewCore ParentListBox
         {
             set { this._parentListBox = value; }
             get { return this._parentListBox; }
@@ -741,6 +741,11 @@ namespace CloudStoragePicker.V230.WPFUI
             {
                 WpfRecentEntry wpfEntry = (ParentListBox as RootPaneListView).SelectedItem as WpfRecentEntry;
                 _validStartPoint = Mouse.Capture(this, CaptureMode.SubTree) && (wpfEntry == null || (!wpfEntry.IsEditingNameMode));
+            }
+            else if (ParentListBox.SelectedItemEditing.HasValue)
+            {
+                // V225's lists, which share these rows.
+                _validStartPoint = Mouse.Capture(this, CaptureMode.SubTree) && !ParentListBox.SelectedItemEditing.Value;
             }
 
             base.OnPreviewMouseLeftButtonDown(e);

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Windows;
+using System.Windows.Controls;
 using CloudStoragePicker.V230.WPFUI.View;
 using CloudStoragePicker.V230.WPFUI.ViewModel;
 
@@ -12,20 +12,11 @@ namespace CloudStoragePicker.V230.WPFUI
     /// file pane (its tabs restored as stored) and the action pane, which the host puts in its
     /// windows; the host's messages to the panes (MessageId) go through HandleMessage.
     /// </summary>
-    public class PaneHost
+    public class PaneHost : PaneHostCore
     {
-        private readonly IWpfNotificationManager _ntfMgr;
-
         public PaneHost(IntPtr owner, IWpfCallback callback, IWpfNotificationManager ntfMgr, IconImages iconImages, PickerDisplayLocations locations, ulong capability, bool isAnimation)
+            : this(new WpfFileRootContext(owner, callback), ntfMgr, iconImages, locations, capability, isAnimation)
         {
-            _ntfMgr = ntfMgr;
-            RootContext = new WpfFileRootContext(owner, callback)
-            {
-                IconImages = iconImages,
-                PickerDisplayLocations = locations,
-                PickerCapability = capability,
-                IsAnimation = isAnimation,
-            };
             WpfDataManager.InitWpfDataManager(RootContext);
             FilePane = new FilePaneView();
             FilePane.Init(RootContext);
@@ -34,103 +25,33 @@ namespace CloudStoragePicker.V230.WPFUI
             FilePane.TabControlViewModel.InitStoredTabs(StoreFilePaneTabsDataHelper.LoadFilePaneTabsData());
         }
 
+        private PaneHost(WpfFileRootContext rootContext, IWpfNotificationManager ntfMgr, IconImages iconImages, PickerDisplayLocations locations, ulong capability, bool isAnimation)
+            : base(rootContext, ntfMgr, iconImages, locations, capability, isAnimation)
+        {
+            RootContext = rootContext;
+        }
+
         public WpfFileRootContext RootContext { get; private set; }
 
         public FilePaneView FilePane { get; private set; }
 
         public ActionPaneView ActionPane { get; private set; }
 
-        /// <summary>
-        /// Runs the host's message on the pane; the result goes back to the host (0 when the
-        /// message asks nothing back, or names no job of this version).
-        /// </summary>
-        public IntPtr HandleMessage(MessageId id, IntPtr wParam, IntPtr lParam)
-        {
-            bool flag = wParam != IntPtr.Zero;
-            var root = CurrentPage<FilePaneRootViewModel>();
-            var cloud = CurrentPage<FilePaneCloudViewModel>();
-            var page = CurrentPage<FilePaneViewModelBase>();
-            switch (id)
-            {
-                case MessageId.ID_FILESPANE_REFRESH_CLOUD_PROVIDER:
-                case MessageId.ID_ACCOUNT_CHANGES:
-                    if (root != null)
-                        root.RefreshCloudProvider(true);
-                    break;
-                case MessageId.ID_FILESPANE_REFRESH_RECENT_ZIP_FILES:
-                    if (root != null)
-                        root.InitRecentZipFiles();
-                    break;
-                case MessageId.ID_WPFPANE_SET_ORIENTATION:
-                    RootContext.IsLandscape = flag;
-                    if (root != null)
-                        root.AdjustTabletPCOrientation(flag);
-                    break;
-                case MessageId.ID_WPFPANE_SET_ANIMATION:
-                    RootContext.IsAnimation = flag;
-                    break;
-                case MessageId.ID_FILESPANE_SET_MAXIMIZE:
-                    RootContext.IsExpand = flag;
-                    break;
-                case MessageId.ID_SET_SCROLLBAR_MODE:
-                    FilePane.SetMode(flag);
-                    break;
-                case MessageId.ID_FILEPANE_EXECUTE_UNDO:
-                    if (page != null)
-                        page.UndoExecuteAction();
-                    break;
-                case MessageId.ID_FILEPANE_CAN_UNDO:
-                    return new IntPtr(UndoContext.CanUndo ? 1 : 0);
-                case MessageId.ID_FILEPANE_NEW_FOLDER:
-                    if (cloud != null)
-                        cloud.NewFolderExecuteAction();
-                    break;
-                case MessageId.ID_FILEPANE_REFRESH_CLOUD_FOLDER:
-                case MessageId.ID_FILEPANE_REFRESH_CLOUD_FILES_LIST:
-                    if (cloud != null)
-                        cloud.RefreshExecuteAction();
-                    break;
-                case MessageId.ID_FILEPANE_SET_SORT_COLUMN:
-                    if (cloud != null)
-                        cloud.SortByExecuteAction((SortPropertyName)wParam.ToInt32());
-                    break;
-                case MessageId.ID_FILEPANE_SET_VIEWMODE:
-                    if (cloud != null)
-                        cloud.ViewByExcuteAction((ViewPropertyName)wParam.ToInt32());
-                    break;
-                case MessageId.ID_FILEPANE_PROPERTIES:
-                    if (cloud != null)
-                        cloud.PropertiesExecuteAction();
-                    break;
-                case MessageId.ID_FILEPANE_MAP_AS_DRIVE:
-                    if (cloud != null)
-                        cloud.MapAsDriveExecuteAction();
-                    break;
-                case MessageId.ID_SAVE_PREVIEW_CHANGES:
-                    if (cloud != null && lParam != IntPtr.Zero)
-                        cloud.SavePreviewChanges((PreviewSaveData)Marshal.PtrToStructure(lParam, typeof(PreviewSaveData)));
-                    break;
-                case MessageId.ID_ACTIONPANE_INSTANTMESSAGING:
-                    ActionPane.ShowShareIMPage(lParam == IntPtr.Zero ? null : Marshal.PtrToStringUni(lParam));
-                    break;
-                case MessageId.ID_ACTIONPANE_SET_WZADDRBOOK:
-                    _ntfMgr.SetWzAddrBook(lParam);
-                    break;
-                case MessageId.ID_ACTIONPANE_SET_WZADDRBOOK_HINST:
-                    _ntfMgr.SetWzAddrBookHinst(lParam);
-                    break;
-            }
-            return IntPtr.Zero;
-        }
+        protected override Frame CurrentFrame => FilePane.TabControlViewModel.CurrentFrame;
+
+        protected override void SetScrollBarMode(bool autoHide) => FilePane.SetMode(autoHide);
+
+        public override void ShowShareIMPage(string shareFilePath) => ActionPane.ShowShareIMPage(shareFilePath);
 
         /// <summary>
-        /// The view model of the page the selected tab shows, when it is of the kind.
+        /// Besides the two versions' messages, the cloud page saves the preview's changes.
         /// </summary>
-        private T CurrentPage<T>() where T : class
+        public override IntPtr HandleMessage(MessageId id, IntPtr wParam, IntPtr lParam)
         {
-            var frame = FilePane.TabControlViewModel.CurrentFrame;
-            var page = frame == null ? null : frame.Content as FrameworkElement;
-            return page == null ? null : page.DataContext as T;
+            var cloud = CurrentPage<FilePaneCloudViewModel>();
+            if (id == MessageId.ID_SAVE_PREVIEW_CHANGES && cloud != null && lParam != IntPtr.Zero)
+                cloud.SavePreviewChanges((PreviewSaveData)Marshal.PtrToStructure(lParam, typeof(PreviewSaveData)));
+            return base.HandleMessage(id, wParam, lParam);
         }
     }
 }

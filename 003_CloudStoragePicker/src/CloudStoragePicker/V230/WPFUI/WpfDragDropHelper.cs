@@ -645,6 +645,16 @@ namespace CloudStoragePicker.V230.WPFUI
         /// </summary>
         public static IWPFDragSource GetDragSource(this IComDataObject dataObject)
         {
+            // The cast throws InvalidCastException if the stored object is not an IWPFDragSource.
+            return (IWPFDragSource)dataObject.DragSourceObject();
+        }
+
+        /// <summary>
+        /// The object a drag in this process stored as its drag source (V225's lists store theirs
+        /// too), or null.
+        /// </summary>
+        public static object DragSourceObject(this IComDataObject dataObject)
+        {
             //the drag source is a GCHandle, which only has meaning in this process
             if (!dataObject.IsInprocessData())
             {
@@ -699,9 +709,7 @@ namespace CloudStoragePicker.V230.WPFUI
                             // once per drag. A later read of the same data object gets an already
                             // freed handle, which the catch below turns into null.
                             GCHandle gchandle = GCHandle.FromIntPtr(Marshal.ReadIntPtr(pdwEffect));
-                            // The cast throws InvalidCastException if the stored object is not an
-                            // IWPFDragSource. That exception is not caught here.
-                            var ret = (IWPFDragSource)gchandle.Target;
+                            var ret = gchandle.Target;
                             gchandle.Free();
                             return ret;
 

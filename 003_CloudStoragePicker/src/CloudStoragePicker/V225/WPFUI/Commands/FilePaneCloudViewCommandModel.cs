@@ -1,9 +1,10 @@
+using ViewModelBase = CloudStoragePickerPaneUI.ViewModelBase;
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePicker.V225.WPFUI.Model.WpfCloudFolder>;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
-using CloudStoragePicker.V225.CloudServices;
 using CloudStoragePicker.V225.WPFUI.Commands;
 using CloudStoragePicker.V225.WPFUI.ViewModel;
 using CloudStoragePicker.V225.WPFUI.Model;

@@ -1,3 +1,6 @@
+using ViewModelBase = CloudStoragePickerPaneUI.ViewModelBase;
+using WpfRecentEntry = CloudStoragePicker.V230.WPFUI.Model.WpfRecentEntry;
+using WpfPinEntry = CloudStoragePicker.V215.WPFUI.Model.WpfPinEntry;
 using System.Reflection;
 
 using CloudStoragePicker.V225.WPFUI.Commands;

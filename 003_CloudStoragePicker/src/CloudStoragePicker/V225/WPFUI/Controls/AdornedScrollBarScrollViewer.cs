@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using FlatHiddenHorizontalScrollBarScrollViewer = CloudStoragePicker.V230.WPFUI.Controls.FlatHiddenHorizontalScrollBarScrollViewer;
 using ISlideScrollBarNotifier = CloudStoragePicker.V230.WPFUI.ISlideScrollBarNotifier;
+using FilePaneListViewItem = CloudStoragePicker.V230.WPFUI.FilePaneListViewItem;
 
 namespace CloudStoragePicker.V225.WPFUI.Controls
 {

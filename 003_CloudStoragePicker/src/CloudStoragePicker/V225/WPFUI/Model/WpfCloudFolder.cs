@@ -22,6 +22,15 @@ namespace CloudStoragePicker.V225.WPFUI.Model
             Name = name;
         }
 
+        /// <summary>
+        /// A folder being made: shown (its name edited) before the place has it.
+        /// </summary>
+        public WpfCloudFolder(string name, IconImages iconImages, V230.WPFUI.ViewPropertyName view)
+            : this(name)
+        {
+            Entries = new UIObjects();
+        }
+
         public WpfCloudFolder(IPickerFolder pickerFolder, CancellationToken cancellationToken = default(CancellationToken))
         {
             _cancellationToken = cancellationToken;
@@ -49,7 +58,27 @@ namespace CloudStoragePicker.V225.WPFUI.Model
             get { return true; }
         }
 
-        private void LoadAsync(bool refresh)
+        /// <summary>
+        /// The frequent folders' roots keep their own order.
+        /// </summary>
+        public bool IsNotModifiedFile => _pickerFolder is PickerEntry.VirtualFrequentPickerFolder || _pickerFolder is PickerEntry.FrequentPickerFolder;
+
+        public bool SupportNewFolder => _pickerFolder != null && _pickerFolder.SupportCreateFolder;
+
+        /// <summary>
+        /// Drops the rows of the entries moved away.
+        /// </summary>
+        public void ClearDeletedEntry(DownloadList moved)
+        {
+            for (int i = 0; i < moved.Count; i++)
+            {
+                var row = Entries.OfType<WpfCloudEntry>().FirstOrDefault(entry => entry.Entry != null && moved[i].entry != null && entry.Entry.Id == moved[i].entry.Id);
+                if (row != null)
+                    Entries.Remove(row);
+            }
+        }
+
+        internal void LoadAsync(bool refresh)
         {
             if (refresh || !_pickerFolder.Loaded)
             {

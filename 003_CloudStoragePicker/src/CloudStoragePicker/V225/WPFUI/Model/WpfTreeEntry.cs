@@ -48,6 +48,14 @@ namespace CloudStoragePicker.V225.WPFUI.Model
             Entries.ReplaceWith(uiObject.Entries);
         }
  
+        /// <summary>
+        /// What the tree shows for this row: the entry itself (the tree's items are the entries).
+        /// </summary>
+        public object DataContext
+        {
+            get { return this; }
+        }
+
         [System.Reflection.Obfuscation(Exclude = true)]
         public UIObject InnerUIObject
         {

@@ -1,3 +1,5 @@
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePicker.V225.WPFUI.Model.WpfCloudFolder>;
+using WpfNavigateEntries = CloudStoragePicker.WpfNavigateEntries<CloudStoragePicker.V225.WPFUI.Model.WpfCloudFolder>;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -12,7 +14,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.Properties;
-using CloudStoragePicker.Theme;
 using CloudStoragePicker.V225.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePicker.V225.WPFUI.Model;
 using CloudStorageService;
@@ -714,7 +715,7 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
                                 var str = Path.GetExtension(downloadList[i].entry.Name);
                                 if (string.IsNullOrEmpty(str) || (!str.ToLower().Equals(".zip") && !str.ToLower().Equals(".zipx")))
                                 {
-                                        FlatMessageWindows.DipsplayExceptionMessage(RootContext.Owner, new CloudArchiveFileNotSupportedException(string.Empty));
+                                        FlatMessageWindows.DipsplayExceptionMessage(RootContext.Owner, new CloudArchiveFileNotSupportedException(string.Empty, null));
                                         return false;
                                 }
                         }

@@ -1,10 +1,7 @@
-using CIA.Utilities;
 using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.Properties;
-using CloudStoragePicker.V225.WPFUI.Command;
 using CloudStoragePicker.V225.WPFUI.Controls;
 using CloudStoragePicker.V225.WPFUI.Controls.FilePaneCloudControls;
-using CloudStoragePicker.V225.WPFUI.Helper;
 using CloudStoragePicker.V225.WPFUI.Model;
 using CloudStorageService;
 using System;

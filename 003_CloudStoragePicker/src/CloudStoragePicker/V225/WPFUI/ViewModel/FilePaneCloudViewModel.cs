@@ -1,3 +1,7 @@
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePicker.V225.WPFUI.Model.WpfCloudFolder>;
+using WpfNavigateEntries = CloudStoragePicker.WpfNavigateEntries<CloudStoragePicker.V225.WPFUI.Model.WpfCloudFolder>;
+using SystemWatcherManager = CloudStoragePicker.V230.WPFUI.SystemWatcherManager;
+using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
 using SortPropertyName = CloudStoragePicker.V230.WPFUI.SortPropertyName;
 using ViewPropertyName = CloudStoragePicker.V230.WPFUI.ViewPropertyName;
 using TableViewColumnsPropertyName = CloudStoragePicker.V230.WPFUI.TableViewColumnsPropertyName;
@@ -19,12 +23,10 @@ using TableViewColumnsPropertyName = CloudStoragePicker.V230.WPFUI.TableViewColu
     using System.Windows.Media.Imaging;
 
     using CloudStoragePicker.PickerEntry;
-    using CloudStoragePicker.V225.WPFUI.Abstract;
     using CloudStoragePicker.V225.WPFUI.Commands;
     using CloudStoragePicker.V225.WPFUI.Controls;
     using CloudStoragePicker.V225.WPFUI.Controls.FilePaneCloudControls;
     using CloudStoragePicker.V225.WPFUI.Model;
-    using CloudStoragePicker.V225.WPFUI.Utils;
     using CloudStoragePicker.V225.WPFUI.ViewModel;
     using Microsoft.Win32;
     using Forms = System.Windows.Forms;

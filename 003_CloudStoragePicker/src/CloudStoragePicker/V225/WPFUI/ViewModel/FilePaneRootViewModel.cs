@@ -1,3 +1,9 @@
+using IFilePaneRootPageMessages = CloudStoragePicker.V230.WPFUI.IFilePaneRootPageMessages;
+using WpfRecentEntry = CloudStoragePicker.V230.WPFUI.Model.WpfRecentEntry;
+using WpfRecentEntries = CloudStoragePicker.V230.WPFUI.Model.WpfRecentEntries;
+using WpfPinEntry = CloudStoragePicker.V215.WPFUI.Model.WpfPinEntry;
+using WpfPinEntries = CloudStoragePicker.V215.WPFUI.Model.WpfPinEntries;
+using FilePropertiesMessageBox = CloudStoragePicker.V230.WPFUI.Controls.FilePropertiesMessageBox;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,16 +19,12 @@ using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.V225.WPFUI.Commands;
 using CloudStoragePicker.V225.WPFUI.Controls;
 using CloudStoragePicker.V225.WPFUI.Model;
-using CloudStoragePicker.V225.WPFUI.WPFControls.Helpers;
-using CloudStoragePicker.V225.WPFUI.WPFControls.View;
-using CloudStoragePicker.V225.WPFUI.WPFControls.ViewModel;
-using CloudStoragePickerWPF;
 using CloudStorageService;
 
 namespace CloudStoragePicker.V225.WPFUI.ViewModel
 {
     [System.Reflection.Obfuscation(Exclude = true , ApplyToMembers = true)]
-    internal class FilePaneRootViewModel : FilePaneViewModelBase
+    internal class FilePaneRootViewModel : FilePaneViewModelBase, IFilePaneRootPageMessages
     {
         #region Properties
 
@@ -1363,7 +1365,7 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
 
         #region Helper Functions
 
-        public override bool HandleException(Exception ex)
+        protected override bool HandleException(Exception ex)
         {
             FlatMessageWindows.DipsplayExceptionMessage(RootContext.Owner, ex, false);
             return true;

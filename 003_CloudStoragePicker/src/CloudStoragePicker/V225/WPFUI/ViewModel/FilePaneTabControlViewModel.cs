@@ -1,3 +1,4 @@
+using FilePaneAddCloudView = CloudStoragePicker.V230.WPFUI.View.FilePaneAddCloudView;
 namespace CloudStoragePicker.V225.WPFUI.ViewModel
 {
     #region using

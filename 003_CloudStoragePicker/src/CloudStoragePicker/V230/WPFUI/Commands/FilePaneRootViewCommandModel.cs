@@ -1,3 +1,4 @@
+using ViewModelBase = CloudStoragePickerPaneUI.ViewModelBase;
 using System.Diagnostics.CodeAnalysis;
 using WpfPinEntry = CloudStoragePicker.V215.WPFUI.Model.WpfPinEntry;
 using CloudStoragePicker.V230.WPFUI.Model;

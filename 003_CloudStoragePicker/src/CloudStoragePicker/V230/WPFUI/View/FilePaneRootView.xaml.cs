@@ -44,30 +44,9 @@ namespace CloudStoragePicker.V230.WPFUI.View
             DataContext = viewModel;
         }
 
-        private void EditTextBox_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
-        {
-            var textBox = (TextBox)sender;
-            if (textBox.IsVisible)
-            {
-                textBox.Focus();
-                textBox.SelectAll();
-            }
-        }
+        private void EditTextBox_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e) => NameEditBox.Shown(sender);
 
-        private void EditTextBox_KeyDown(object sender, KeyEventArgs e)
-        {
-            var textBox = (TextBox)sender;
-            if (e.Key == Key.Enter)
-            {
-                Keyboard.ClearFocus();
-                e.Handled = true;
-            }
-            else if (e.Key == Key.Escape)
-            {
-                ((FilePaneRootViewModel)DataContext).EscapeEditTextBoxExecuteAction(textBox);
-                e.Handled = true;
-            }
-        }
+        private void EditTextBox_KeyDown(object sender, KeyEventArgs e) => NameEditBox.KeyDown(sender, e, ((FilePaneRootViewModel)DataContext).EscapeEditTextBoxExecuteAction);
 
         private void EditTextBox_LostFocus(object sender, RoutedEventArgs e)
         {

@@ -23,7 +23,7 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
     /// selection, the tree, the notifier and watcher events, and the actions of the page's
     /// commands.
     /// </summary>
-    public partial class FilePaneCloudViewModel
+    public partial class FilePaneCloudViewModel : IFilePaneCloudPageMessages
     {
         private readonly CancellationTokenSource _cts;
         private CancellationTokenSource _linkedCts;
@@ -634,24 +634,9 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
         public void ViewByExcuteAction(ViewPropertyName viewProperty)
         {
             RootContext.ViewPropertyName = viewProperty;
-            CloudListViewLayout.ChangeView(FilesSortListBox, (int)viewProperty, ListColumns);
+            CloudListViewLayout.ChangeView(FilesSortListBox, (int)viewProperty, TableViewColumns.LayoutColumns(RootContext.ColumnsPropertyName));
             PickerRegeditOperationForWPF.SetWpfDefaultViewProperty((int)viewProperty, HostApp.GlobalKey);
             RootContext.Callback.OnFilePaneSetViewExecute((int)viewProperty);
-        }
-
-        /// <summary>
-        /// The table's columns (CloudListViewLayout's bits) of the context's columns.
-        /// </summary>
-        private int ListColumns
-        {
-            get
-            {
-                var columns = RootContext.ColumnsPropertyName;
-                return ((columns & TableViewColumnsPropertyName.Column_CheckBox) != 0 ? 1 : 0) | ((columns & TableViewColumnsPropertyName.Column_Name) != 0 ? 2 : 0)
-                    | ((columns & TableViewColumnsPropertyName.Column_Type) != 0 ? 4 : 0) | ((columns & (TableViewColumnsPropertyName.Column_Date_Modified
-                    | TableViewColumnsPropertyName.Column_Date_Created | TableViewColumnsPropertyName.Column_Date_Taken)) != 0 ? 8 : 0)
-                    | ((columns & TableViewColumnsPropertyName.Column_Size) != 0 ? 16 : 0);
-            }
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ using CloudStorageService;
 namespace CloudStoragePicker.V230.WPFUI.ViewModel
 {
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class FilePaneRootViewModel : FilePaneViewModelBase
+    internal class FilePaneRootViewModel : FilePaneViewModelBase, IFilePaneRootPageMessages
     {
         #region variable
         private int _landscapeMaxRecentFiles;
@@ -1529,7 +1529,7 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
         /// <summary>
         /// Every error from the executor is shown and reported as handled.
         /// </summary>
-        public override bool HandleException(Exception ex)
+        protected override bool HandleException(Exception ex)
         {
             FlatMessageWindows.DipsplayExceptionMessage(RootContext.Owner, ex, false);
             return true;

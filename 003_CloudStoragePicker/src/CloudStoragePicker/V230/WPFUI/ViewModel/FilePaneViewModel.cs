@@ -65,16 +65,7 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
         /// </summary>
         public WpfTabItem GetRelatedTabItem(FilePaneViewModelBase pageViewModel)
         {
-            if (TabControlViewModel == null)
-                return null;
-            foreach (WpfTabItem tab in TabControlViewModel.Tabs)
-            {
-                var frame = TabControlViewModel.GetFrameFromTabItem(tab);
-                var page = frame == null ? null : frame.Content as System.Windows.FrameworkElement;
-                if (page != null && page.DataContext == pageViewModel)
-                    return tab;
-            }
-            return null;
+            return TabControlViewModel == null ? null : CloudStoragePickerPaneUI.PaneTabs.RelatedTab(TabControlViewModel.Tabs, TabControlViewModel.GetFrameFromTabItem, pageViewModel);
         }
 
         /// <summary>
