@@ -54,4 +54,26 @@ namespace CloudStoragePicker.V225.WPFUI
             folder.Load().GetAwaiter().GetResult();
         }
     }
+
+    /// <summary>
+    /// Where a file dropped on a folder of this computer comes from: a drop from the same drive
+    /// (or network machine) moves, from another one copies.
+    /// </summary>
+    public static class DropPaths
+    {
+        /// <summary>
+        /// The drive ("C:") or network machine ("\\server") of a path; empty for neither.
+        /// </summary>
+        public static string DiskOrMachine(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return string.Empty;
+            if (path.StartsWith(@"\\"))
+            {
+                int end = path.IndexOf('\\', 2);
+                return end < 0 ? path : path.Substring(0, end);
+            }
+            return path.Length >= 2 && path[1] == ':' ? path.Substring(0, 2).ToUpperInvariant() : string.Empty;
+        }
+    }
 }

@@ -716,20 +716,7 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
         {
         }
 
-        /// <summary>
-        /// The drive (or the network machine) of a path: "C:", "\\server"; empty for none.
-        /// </summary>
-        private static string GetDiskOrRemoteMachineName(string path)
-        {
-            if (string.IsNullOrEmpty(path))
-                return string.Empty;
-            if (path.StartsWith(@"\\"))
-            {
-                int end = path.IndexOf('\\', 2);
-                return end < 0 ? path : path.Substring(0, end);
-            }
-            return path.Length >= 2 && path[1] == ':' ? path.Substring(0, 2).ToUpperInvariant() : string.Empty;
-        }
+        private static string GetDiskOrRemoteMachineName(string path) => DropPaths.DiskOrMachine(path);
         #endregion
 
         #region the host's messages (PaneHost)
