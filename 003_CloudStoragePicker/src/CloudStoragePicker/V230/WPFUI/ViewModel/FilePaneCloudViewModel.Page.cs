@@ -112,65 +112,16 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
             get { return WpfDataManager.Instance.TreeViewEntires; }
         }
 
-        public int HistoryIndex
-        {
-            get { return _historyIndex; }
-            set { Set(ref _historyIndex, value, "HistoryIndex"); }
-        }
-
-        public string BackButtonToolTip
-        {
-            get { return _backButtonToolTip; }
-            set { Set(ref _backButtonToolTip, value, "BackButtonToolTip"); }
-        }
-
-        public string BreadcrumbBarToolTip
-        {
-            get { return _breadcrumbBarToolTip; }
-            set { Set(ref _breadcrumbBarToolTip, value, "BreadcrumbBarToolTip"); }
-        }
-
-        public bool TreeViewVisible
-        {
-            get { return _treeViewVisible; }
-            set { Set(ref _treeViewVisible, value, "TreeViewVisible"); }
-        }
-
-        public bool EnableAddToZipButton
-        {
-            get { return _enableAddToZipButton; }
-            set { Set(ref _enableAddToZipButton, value, "EnableAddToZipButton"); }
-        }
-
-        public bool EnableManageFilesButton
-        {
-            get { return _enableManageFilesButton; }
-            set { Set(ref _enableManageFilesButton, value, "EnableManageFilesButton"); }
-        }
-
-        public bool HasItemSelected
-        {
-            get { return _hasItemSelected; }
-            set { Set(ref _hasItemSelected, value, "HasItemSelected"); }
-        }
-
-        public bool IsSingleSelected
-        {
-            get { return _isSingleSelected; }
-            set { Set(ref _isSingleSelected, value, "IsSingleSelected"); }
-        }
-
-        public bool IsSingleZipSelected
-        {
-            get { return _isSingleZipSelected; }
-            set { Set(ref _isSingleZipSelected, value, "IsSingleZipSelected"); }
-        }
-
-        public int SelectedItemsCount
-        {
-            get { return _selectedItemsCount; }
-            set { Set(ref _selectedItemsCount, value, "SelectedItemsCount"); }
-        }
+        public int HistoryIndex { get => _historyIndex; set => Set(ref _historyIndex, value, nameof(HistoryIndex)); }
+        public string BackButtonToolTip { get => _backButtonToolTip; set => Set(ref _backButtonToolTip, value, nameof(BackButtonToolTip)); }
+        public string BreadcrumbBarToolTip { get => _breadcrumbBarToolTip; set => Set(ref _breadcrumbBarToolTip, value, nameof(BreadcrumbBarToolTip)); }
+        public bool TreeViewVisible { get => _treeViewVisible; set => Set(ref _treeViewVisible, value, nameof(TreeViewVisible)); }
+        public bool EnableAddToZipButton { get => _enableAddToZipButton; set => Set(ref _enableAddToZipButton, value, nameof(EnableAddToZipButton)); }
+        public bool EnableManageFilesButton { get => _enableManageFilesButton; set => Set(ref _enableManageFilesButton, value, nameof(EnableManageFilesButton)); }
+        public bool HasItemSelected { get => _hasItemSelected; set => Set(ref _hasItemSelected, value, nameof(HasItemSelected)); }
+        public bool IsSingleSelected { get => _isSingleSelected; set => Set(ref _isSingleSelected, value, nameof(IsSingleSelected)); }
+        public bool IsSingleZipSelected { get => _isSingleZipSelected; set => Set(ref _isSingleZipSelected, value, nameof(IsSingleZipSelected)); }
+        public int SelectedItemsCount { get => _selectedItemsCount; set => Set(ref _selectedItemsCount, value, nameof(SelectedItemsCount)); }
 
         private void Set<T>(ref T field, T value, string name)
         {
