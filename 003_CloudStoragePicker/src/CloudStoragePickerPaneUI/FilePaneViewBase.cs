@@ -1,0 +1,46 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
+using ModeChanged = CloudStoragePickerPaneUI.V250.WPFUI.ModeChanged;
+
+namespace CloudStoragePickerPaneUI
+{
+    /// <summary>
+    /// Base of the V250/V260 file pane views: tells the pane's scroll viewers when the host
+    /// switches its scroll bars to auto-hide (the versions' ISlideScrollBarNotifier), and hands
+    /// the pane's context the host's keyboard site once the view is in the host's window source.
+    /// </summary>
+    public class FilePaneViewBase : UserControl
+    {
+        private WpfFileRootContextBase _rootContext;
+
+        public FilePaneViewBase()
+        {
+            Loaded += FilePaneViewBase_Loaded;
+        }
+
+        public event ModeChanged ModeChanged;
+
+        public void SetMode(bool autoHide)
+        {
+            var handler = ModeChanged;
+            if (handler != null)
+                handler(autoHide);
+        }
+
+        protected void SetRootContext(WpfFileRootContextBase rootContext)
+        {
+            _rootContext = rootContext;
+        }
+
+        /// <summary>
+        /// The pages hand the host's keyboard site the focus when tabbing leaves the pane.
+        /// </summary>
+        private void FilePaneViewBase_Loaded(object sender, RoutedEventArgs e)
+        {
+            var sink = PresentationSource.FromVisual(this) as IKeyboardInputSink;
+            if (sink != null && _rootContext != null)
+                _rootContext.KeyboardInputSite = sink.KeyboardInputSite;
+        }
+    }
+}

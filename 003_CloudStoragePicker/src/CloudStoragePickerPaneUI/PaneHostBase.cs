@@ -1,0 +1,71 @@
+using System;
+using CloudStoragePicker;
+using MessageId = CloudStoragePickerPaneUI.V250.WPFUI.MessageId;
+
+namespace CloudStoragePickerPaneUI
+{
+    /// <summary>
+    /// Base of the V250/V260 entries the native host calls (PaneHost): holds the pane's context,
+    /// filled with the host's places, and the two panes the host puts in its window sources, and
+    /// takes the host's window messages (the wire ids of MessageId) for them.
+    /// </summary>
+    public abstract class PaneHostBase<TRootContext, TFilePane, TActionPane>
+        where TRootContext : WpfFileRootContextBase
+        where TFilePane : FilePaneViewBase
+    {
+        protected PaneHostBase(TRootContext rootContext, TFilePane filePane, TActionPane actionPane, IconImages iconImages,
+            PickerDisplayLocations displayLocations, ulong pickerCapability, bool isAnimation)
+        {
+            RootContext = rootContext;
+            FilePane = filePane;
+            ActionPane = actionPane;
+            rootContext.IconImages = iconImages;
+            rootContext.PickerDisplayLocations = displayLocations;
+            rootContext.PickerCapability = pickerCapability;
+            rootContext.IsAnimation = isAnimation;
+        }
+
+        public TRootContext RootContext { get; private set; }
+
+        public TFilePane FilePane { get; private set; }
+
+        public TActionPane ActionPane { get; private set; }
+
+        /// <summary>
+        /// The hook the host adds to the panes' window sources (HwndSourceHook form): a MessageId
+        /// is handled and marked so.
+        /// </summary>
+        public IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+        {
+            if (Enum.IsDefined(typeof(MessageId), msg))
+                handled = HandleMessage((MessageId)msg, wParam, lParam);
+            return IntPtr.Zero;
+        }
+
+        /// <summary>
+        /// Hands one host message to the pane code that handles it; false for a message the
+        /// version's panes don't take.
+        /// </summary>
+        public virtual bool HandleMessage(MessageId id, IntPtr wParam, IntPtr lParam)
+        {
+            bool flag = wParam != IntPtr.Zero;
+            switch (id)
+            {
+                case MessageId.ID_SCROLLBAR_MODE_CHANGED:
+                    FilePane.SetMode(flag);
+                    return true;
+                case MessageId.ID_WPFPANE_SET_ANIMATION:
+                    RootContext.IsAnimation = flag;
+                    return true;
+                case MessageId.ID_ENABLE_PREVIEW:
+                    RootContext.IsPreviewEnabled = flag;
+                    return true;
+                case MessageId.ID_FILESPANE_SET_MAXIMIZE:
+                    RootContext.IsExpand = flag;
+                    return true;
+                default:
+                    return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Windows.Interop;
+using CloudStoragePicker;
+
+namespace CloudStoragePickerPaneUI
+{
+    /// <summary>
+    /// What the file pane's pages share in every PaneUI version: the host's window, the pane's
+    /// places (icons, display locations, provider capability), its state (expanded, orientation,
+    /// animation, preview) and the site that takes focus past the pane's last tab stop. Each
+    /// version's WpfFileRootContext adds its own host callback and list view.
+    /// </summary>
+    public class WpfFileRootContextBase
+    {
+        protected WpfFileRootContextBase(IntPtr owner)
+        {
+            Owner = owner;
+            IsLandscape = true;
+        }
+
+        public IntPtr Owner { get; private set; }
+
+        public IconImages IconImages { get; set; }
+
+        public PickerDisplayLocations PickerDisplayLocations { get; set; }
+
+        public ulong PickerCapability { get; set; }
+
+        /// <summary>
+        /// Whether the file pane is maximized over the host's window.
+        /// </summary>
+        public bool IsExpand { get; set; }
+
+        public bool IsLandscape { get; set; }
+
+        public bool IsAnimation { get; set; }
+
+        public bool IsPreviewEnabled { get; set; }
+
+        /// <summary>
+        /// The host's keyboard site, told when tabbing leaves the pane.
+        /// </summary>
+        public IKeyboardInputSite KeyboardInputSite { get; set; }
+    }
+}
