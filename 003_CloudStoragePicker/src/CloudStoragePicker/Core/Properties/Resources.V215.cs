@@ -16,8 +16,6 @@ namespace CloudStoragePicker.Properties
         internal static string ERROR_NO_CONTACTS { get { return "You have no contacts on {0}."; } }
         internal static string ROOT_NODE_FILES { get { return "Files"; } }
         internal static string ROOT_NODE_FREQUENTFOLDERS { get { return "Frequent Folders"; } }
-        internal static string SELECT_BY_NAME_PROMPT { get { return "Select the items whose names match (use * and ? as wildcards):"; } }
-        internal static string SELECT_BY_NAME_TITLE { get { return "Select by Name"; } }
         internal static string SHARE_DEFAULT_MESSAGE { get { return "I am sharing a file with you."; } }
         internal static string SHORTCUT_EXTENSION { get { return " - Shortcut"; } }
         internal static string TREENODE_LOADING_TEXT { get { return "Loading..."; } }
