@@ -5,7 +5,7 @@ namespace CloudStoragePicker
 {
     /// <summary>
     /// Walks the WPF visual tree: up to the nearest ancestor of a type, or down to the first
-    /// descendant of a type (optionally with a given name).
+    /// descendant of a type (optionally one the predicate accepts).
     /// </summary>
     public static class VisualTreeHelperUtils
     {
@@ -32,9 +32,9 @@ namespace CloudStoragePicker
         }
 
         /// <summary>
-        /// Breadth first, so the child nearest the element wins; a null name takes any.
+        /// Breadth first, so the child nearest the element wins; a null predicate takes any.
         /// </summary>
-        public static T FindVisualChild<T>(this DependencyObject element, string name) where T : DependencyObject
+        public static T FindVisualChild<T>(this DependencyObject element, System.Func<T, bool> predicate) where T : DependencyObject
         {
             if (element == null)
                 return null;
@@ -48,12 +48,20 @@ namespace CloudStoragePicker
                 {
                     var child = VisualTreeHelper.GetChild(current, i);
                     var found = child as T;
-                    if (found != null && (name == null || (child is FrameworkElement && ((FrameworkElement)child).Name == name)))
+                    if (found != null && (predicate == null || predicate(found)))
                         return found;
                     queue.Enqueue(child);
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// FindVisualChild under the name some callers use (the search is breadth first).
+        /// </summary>
+        public static T FindVisualChildWithBFS<T>(this DependencyObject element, System.Func<T, bool> predicate) where T : DependencyObject
+        {
+            return FindVisualChild<T>(element, predicate);
         }
 
         private static DependencyObject Parent(DependencyObject element)
