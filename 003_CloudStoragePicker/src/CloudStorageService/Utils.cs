@@ -23,6 +23,10 @@ namespace CloudStorageService
         /// </summary>
         public const string CLSID_MY_COMPUTER = "::{20D04FE0-3AEA-1069-A2D8-08002B30309D}";
         public const string CLDID_SHARED2MEFOLDER = "SHARED2MEFOLDER";
+        /// <summary>
+        /// The Shared with me root's choice that lists every account's shared items at once.
+        /// </summary>
+        public const string ID_ALLCLOUDSERVICES = "ALLCLOUDSERVICES";
         public const char SPLITTERCHAR = '<';
 
         /// <summary>
