@@ -23,9 +23,14 @@ namespace CloudStorageService
     }
 
     /// <summary>
-    /// The host's picker ids; ZenlaRo hands them on to its server as numbers.
+    /// The host's picker ids; ZenlaRo hands them on to its server as numbers. The panes name a
+    /// few: the zip archive picker (21, which the older panes test as a number), the local and
+    /// network-share pickers (30 and 32, the recent archives' fallbacks).
     /// </summary>
     public enum PickerId
     {
+        Zip = 21,
+        PI_Local = 30,
+        PI_ShareFolder = 32,
     }
 }

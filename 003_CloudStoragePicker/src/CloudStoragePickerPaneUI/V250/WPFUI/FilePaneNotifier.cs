@@ -1,83 +1,32 @@
+using CloudStoragePickerPaneUI.V250.WPFUI.Model;
+
 namespace CloudStoragePickerPaneUI.V250.WPFUI
 {
     /// <summary>
-    /// One shared instance relays file pane changes and keeps every subscriber reachable until it
-    /// removes its handler.
+    /// This version's file pane changes (see FilePaneNotifierBase), over its entries.
     /// </summary>
-    class FilePaneNotifier
+    class FilePaneNotifier : FilePaneNotifierBase<WpfDeletedEventArgs, WpfRenamedEventArgs>
     {
-        private static FilePaneNotifier _instance;
-
         private FilePaneNotifier()
         {
-            _onDeletedHandler = null;
-            _onRenamedHandler = null;
-            _onLoadDataTakenEventHandler = null;
         }
 
-        public static FilePaneNotifier Instance
-        {
-            get
-            {
-                // Created on first access, so nothing exists until some code asks for it.
-                if (_instance == null)
-                {
-                    _instance = new FilePaneNotifier();
-                }
-                return _instance;
-            }
-        }
+        public static FilePaneNotifier Instance { get; } = new FilePaneNotifier();
+    }
 
-        public delegate void DeletedEventHandler(WpfDeletedEventArgs wpfDeletedEventArgs);
-        private event DeletedEventHandler _onDeletedHandler;
-        /// <summary>
-        /// Subscribers can only add or remove; only this class can raise the event.
-        /// </summary>
-        public event DeletedEventHandler OnDeletedHandler
+    class WpfDeletedEventArgs : WpfDeletedEventArgsBase<WpfCloudEntry>
+    {
+        public WpfDeletedEventArgs(WpfCloudEntry parentFolder, WpfCloudEntry[] deletedEntries)
+            : base(parentFolder, deletedEntries)
         {
-            add
-            {
-                _onDeletedHandler += value;
-            }
-            remove
-            {
-                _onDeletedHandler -= value;
-            }
         }
-        /// <summary>
-        /// Does nothing with no handlers attached. Handlers run synchronously on the caller's
-        /// thread; one that throws skips the rest.
-        /// </summary>
-        public void Deleted(WpfDeletedEventArgs wpfDeletedEventArgs) => _onDeletedHandler?.Invoke(wpfDeletedEventArgs);
+    }
 
-        public delegate void RenamedEventHander(WpfRenamedEventArgs wpfRenamedEventArgs);
-        private event RenamedEventHander _onRenamedHandler;
-        public event RenamedEventHander OnRenamedHandler
+    class WpfRenamedEventArgs : WpfRenamedEventArgsBase<WpfCloudEntry>
+    {
+        public WpfRenamedEventArgs(WpfCloudEntry parentEntry, string oldEntryId, WpfCloudEntry newEntry)
+            : base(parentEntry, oldEntryId, newEntry)
         {
-            add
-            {
-                _onRenamedHandler += value;
-            }
-            remove
-            {
-                _onRenamedHandler -= value;
-            }
         }
-        public void Renamed(WpfRenamedEventArgs wpfRenamedEventArgs) => _onRenamedHandler?.Invoke(wpfRenamedEventArgs);
-
-        public delegate void LoadDataTakenEventHandler();
-        private event LoadDataTakenEventHandler _onLoadDataTakenEventHandler;
-        public event LoadDataTakenEventHandler OnLoadDataTakenEventHandler
-        {
-            add
-            {
-                _onLoadDataTakenEventHandler += value;
-            }
-            remove
-            {
-                _onLoadDataTakenEventHandler -= value;
-            }
-        }
-        public void LoadDataTakenComplete() => _onLoadDataTakenEventHandler?.Invoke();
     }
 }

@@ -6,7 +6,14 @@ using CloudStoragePickerPaneUI.V260.WPFUI.Model;
 using CloudStoragePicker;
 using CloudStoragePicker.PickerEntry;
 using System.Windows;
-using CloudStoragePicker.PickerEntryParser;
+using static CloudStoragePicker.PickerEntryParser;
+using DummyWpfRootPickerEntry = CloudStoragePickerPaneUI.V250.WPFUI.Model.DummyWpfRootPickerEntry;
+using SharedFilesRootPickerEntry = CloudStoragePickerPaneUI.V250.WPFUI.Model.SharedFilesRootPickerEntry;
+using WpfLoadingFolder = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfLoadingFolder;
+using WpfRootEntryFactory = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfRootEntryFactory;
+using WpfRootPickerEntries = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfRootPickerEntries;
+using WpfRootPickerEntry = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfRootPickerEntry;
+using WpfTabItems = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfTabItems;
 using CloudStorageService;
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI
@@ -643,7 +650,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
 		/// <param name="root"></param>
 		public void RefreshTreeViewRoot(WpfRootPickerEntries root)
 		{
-			this.TreeViewEntires.ReplaceWith(root, refreshData: true);
+			this.TreeViewEntires.ReplaceWith(root, replaceAll: true);
 		}
 
 		/// <summary>

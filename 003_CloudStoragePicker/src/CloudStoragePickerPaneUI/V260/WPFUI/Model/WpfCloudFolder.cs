@@ -13,6 +13,7 @@ using CloudStorageService;
 using CloudStoragePicker.PickerEntry;
 
 using WPFMessageBox = System.Windows.MessageBox;
+using ViewPropertyName = CloudStoragePickerPaneUI.V250.WPFUI.ViewPropertyName;
 #endregion
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI.Model

@@ -18,6 +18,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.View.FilePane
         public void Init(WpfFileRootContext rootContext)
         {
             SetRootContext(rootContext);
+            WpfDataManager.InitWpfDataManager(rootContext);
             ViewModel = new FilePaneViewModel(rootContext) { Dispatcher = Dispatcher };
             ViewModel.NavigationRequested += ViewModel_NavigationRequested;
             ViewModel.NavigateToFilePaneRootView();
