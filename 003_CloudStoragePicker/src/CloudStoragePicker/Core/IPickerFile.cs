@@ -1,8 +1,8 @@
 namespace CloudStoragePicker
 {
     /// <summary>
-    /// A file as a picker shows it. A shortcut file names its target: TargetSystemPath, and
-    /// whether that target is a file or a folder on this computer.
+    /// A file as a picker shows it. A shortcut file names its target: TargetSystemPath, the
+    /// target's shell item, and whether that target is a file or a folder on this computer.
     /// </summary>
     public interface IPickerFile : IPickerEntry
     {
@@ -10,5 +10,6 @@ namespace CloudStoragePicker
         string TargetSystemPath { get; }
         bool TargetIsFileSystemFile { get; }
         bool TargetIsFileSystemFolder { get; }
+        ShellAPI.IShellItem TargetShellItem { get; }
     }
 }

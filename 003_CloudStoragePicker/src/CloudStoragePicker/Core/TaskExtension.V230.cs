@@ -19,7 +19,7 @@ namespace CloudStorageService
             }, CancellationToken.None, TaskContinuationOptions.None, CallerScheduler());
         }
 
-        public static void ContinueWithTCSInContext<TR, T>(this Task<TR> task, TaskCompletionSource<T> tcs, Action<TR> action)
+        public static void ContinueWithTCSInContext<T, TR>(this Task<TR> task, TaskCompletionSource<T> tcs, Action<TR> action)
         {
             task.ContinueWith(t =>
             {
@@ -31,6 +31,17 @@ namespace CloudStorageService
         static TaskScheduler CallerScheduler()
         {
             return SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Default;
+        }
+    }
+
+    public static partial class TaskFactoryExtension
+    {
+        /// <summary>
+        /// StartNewTaskInSTA as a typed factory spells it (Task&lt;T&gt;.Factory).
+        /// </summary>
+        public static Task<T> StartNewTaskInSTA<T>(this TaskFactory<T> factory, Func<T> action)
+        {
+            return Task.Factory.StartNewTaskInSTA(action);
         }
     }
 }

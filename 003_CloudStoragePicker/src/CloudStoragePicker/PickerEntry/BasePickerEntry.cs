@@ -381,5 +381,7 @@ namespace CloudStoragePicker.PickerEntry
         public virtual bool TargetIsFileSystemFile { get { return false; } }
 
         public virtual bool TargetIsFileSystemFolder { get { return false; } }
+
+        public virtual ShellAPI.IShellItem TargetShellItem { get { return null; } }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -7,97 +8,97 @@ using System.Windows.Media;
 namespace CloudStoragePicker
 {
     /// <summary>
-    /// Rubber-band selection on a pane's file list: dragging from the list's empty space draws a
-    /// rectangle and selects the items it touches (with Ctrl held, in addition to those selected).
+    /// Rubber-band selection on a list: a press on the list's empty space and a drag draw a
+    /// rectangle, and the items it touches become the selection (added to it with Ctrl held).
+    /// A press on an item is left to the list (select, drag out).
     /// </summary>
     public class ListViewSelector
     {
         private readonly ListView _listView;
+        private SelectionAdorner _adorner;
         private Point _start;
-        private bool _selecting;
-        private BandAdorner _band;
 
         public ListViewSelector(ListView listView)
         {
             _listView = listView;
-            listView.PreviewMouseLeftButtonDown += ListView_PreviewMouseLeftButtonDown;
-            listView.PreviewMouseMove += ListView_PreviewMouseMove;
-            listView.PreviewMouseLeftButtonUp += ListView_PreviewMouseLeftButtonUp;
+            _listView.PreviewMouseLeftButtonDown += OnMouseDown;
+            _listView.MouseMove += OnMouseMove;
+            _listView.MouseLeftButtonUp += OnMouseUp;
+            _listView.LostMouseCapture += (sender, e) => End();
         }
 
-        private void ListView_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void OnMouseDown(object sender, MouseButtonEventArgs e)
         {
-            // A press on an item (or its scroll bar) is the item's: clicks, drags and edits stay theirs.
             var source = e.OriginalSource as DependencyObject;
-            if (source == null || ItemsControl.ContainerFromElement(_listView, source) != null || source.FindSelfOrAncestor<System.Windows.Controls.Primitives.ScrollBar>() != null)
+            if (source == null || source.FindSelfOrAncestor<ListViewItem>() != null || source.FindSelfOrAncestor<System.Windows.Controls.Primitives.ScrollBar>() != null)
                 return;
             var layer = AdornerLayer.GetAdornerLayer(_listView);
-            if (layer == null)
+            if (layer == null || _listView.SelectionMode == SelectionMode.Single)
                 return;
             _start = e.GetPosition(_listView);
-            _selecting = true;
-            _band = new BandAdorner(_listView, new Rect(_start, _start));
-            layer.Add(_band);
-            _listView.CaptureMouse();
             if ((Keyboard.Modifiers & ModifierKeys.Control) == 0)
                 _listView.UnselectAll();
+            _adorner = new SelectionAdorner(_listView);
+            layer.Add(_adorner);
+            _listView.CaptureMouse();
             e.Handled = true;
         }
 
-        private void ListView_PreviewMouseMove(object sender, MouseEventArgs e)
+        private void OnMouseMove(object sender, MouseEventArgs e)
         {
-            if (!_selecting)
+            if (_adorner == null)
                 return;
-            var band = new Rect(_start, e.GetPosition(_listView));
-            _band.Band = band;
+            var rect = new Rect(_start, e.GetPosition(_listView));
+            _adorner.Area = rect;
             foreach (var item in _listView.Items)
             {
                 var container = _listView.ItemContainerGenerator.ContainerFromItem(item) as ListViewItem;
                 if (container == null || !container.IsVisible)
                     continue;
                 var bounds = container.TransformToAncestor(_listView).TransformBounds(new Rect(container.RenderSize));
-                if (bounds.IntersectsWith(band))
+                if (bounds.IntersectsWith(rect))
                     container.IsSelected = true;
+                else if ((Keyboard.Modifiers & ModifierKeys.Control) == 0)
+                    container.IsSelected = false;
             }
         }
 
-        private void ListView_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void OnMouseUp(object sender, MouseButtonEventArgs e)
         {
-            if (!_selecting)
-                return;
-            _selecting = false;
-            _listView.ReleaseMouseCapture();
-            var layer = AdornerLayer.GetAdornerLayer(_listView);
-            if (layer != null)
-                layer.Remove(_band);
-            _band = null;
+            if (_adorner != null)
+                _listView.ReleaseMouseCapture();
         }
 
-        /// <summary>
-        /// The selection rectangle over the list.
-        /// </summary>
-        private sealed class BandAdorner : Adorner
+        private void End()
         {
-            private Rect _band;
+            if (_adorner == null)
+                return;
+            var layer = AdornerLayer.GetAdornerLayer(_listView);
+            if (layer != null)
+                layer.Remove(_adorner);
+            _adorner = null;
+        }
 
-            public BandAdorner(UIElement adornedElement, Rect band) : base(adornedElement)
+        private sealed class SelectionAdorner : Adorner
+        {
+            private static readonly Brush Fill = new SolidColorBrush(Color.FromArgb(0x40, 0x33, 0x99, 0xFF));
+            private static readonly Pen Border = new Pen(new SolidColorBrush(Color.FromRgb(0x33, 0x99, 0xFF)), 1);
+            private Rect _area;
+
+            public SelectionAdorner(UIElement adornedElement) : base(adornedElement)
             {
-                _band = band;
                 IsHitTestVisible = false;
             }
 
-            public Rect Band
+            public Rect Area
             {
-                set
-                {
-                    _band = value;
-                    InvalidateVisual();
-                }
+                get { return _area; }
+                set { _area = value; InvalidateVisual(); }
             }
 
             protected override void OnRender(DrawingContext drawingContext)
             {
-                drawingContext.DrawRectangle(new SolidColorBrush(Color.FromArgb(0x40, 0x33, 0x99, 0xFF)), new Pen(SystemColors.HighlightBrush, 1), _band);
+                drawingContext.DrawRectangle(Fill, Border, _area);
             }
         }
     }

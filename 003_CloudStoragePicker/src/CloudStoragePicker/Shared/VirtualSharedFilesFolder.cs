@@ -60,6 +60,29 @@ namespace CloudStoragePicker.PickerEntry
         }
 
         /// <summary>
+        /// What to download for a shared item of this folder: the item in the sharing account,
+        /// under the given source path; null when no sharing account is signed in any more.
+        /// </summary>
+        public static DownloadItem CreateDownloadItem(IPickerEntry entry, string path, string readablePath, bool loadRealFullPath)
+        {
+            var picker = PickerManager.Instance.GetPickers(SharingCreatorId).FirstOrDefault();
+            if (picker == null)
+                return null;
+            if (loadRealFullPath && entry.Entry != null && !entry.Entry.Loaded)
+                entry.Entry.Load().Wait();
+            return new DownloadItem(picker, entry.Entry, path, readablePath, false);
+        }
+
+        /// <summary>
+        /// The name of the service a shared item is kept in (for "signed out of ..." messages).
+        /// </summary>
+        public static string GetDownLoadItemCloudName(IPickerEntry entry)
+        {
+            var creator = PickerManager.Instance.GetPickerCreator(SharingCreatorId);
+            return creator != null ? creator.Name : entry.Picker.ShortDesc;
+        }
+
+        /// <summary>
         /// The sharing account's root folder.
         /// </summary>
         protected override Task<ICloudFolder> GetFolder()
