@@ -66,7 +66,7 @@ namespace CloudStoragePicker.Tests
                 }
 
             var pins = PinManager.GetPinnedInfos();
-            Assert.Equal(new[] { "a.zip", "b.zip" }, Array.ConvertAll(pins, p => p.Name));
+            Assert.Equal(new[] { "a.zip", "b.zip" }, pins.ConvertAll(p => p.Name));
             Assert.True(pins[0].IsFile);
             Assert.Equal(9907, pins[0].PickerCreatorId);
             // A pin kept before accounts had ids is not usable while its provider has no account.
@@ -74,7 +74,7 @@ namespace CloudStoragePicker.Tests
             Assert.True(pins[1].TransformLegacyData(IntPtr.Zero));
 
             PinManager.UnPinFile(pins[0]);
-            Assert.Equal(new[] { "b.zip" }, Array.ConvertAll(PinManager.GetPinnedInfos(), p => p.Name));
+            Assert.Equal(new[] { "b.zip" }, PinManager.GetPinnedInfos().ConvertAll(p => p.Name));
         }
 
         /// <summary>

@@ -23,13 +23,13 @@ namespace CloudStoragePicker
             get { return HostApp.GlobalKey + PinsSubKey; }
         }
 
-        public static PinFileInfo[] GetPinnedInfos()
+        public static List<PinFileInfo> GetPinnedInfos()
         {
             var pins = new List<PinFileInfo>();
             using (var root = Registry.CurrentUser.OpenSubKey(PinsKey, false))
             {
                 if (root == null)
-                    return pins.ToArray();
+                    return pins;
                 foreach (var name in root.GetSubKeyNames().OrderBy(n => { int i; return int.TryParse(n, out i) ? i : int.MaxValue; }))
                 {
                     using (var key = root.OpenSubKey(name, false))
@@ -45,7 +45,7 @@ namespace CloudStoragePicker
                     }
                 }
             }
-            return pins.ToArray();
+            return pins;
         }
 
         /// <summary>
