@@ -32,5 +32,10 @@ namespace CloudStorageService
     {
         public bool IsSearchContent { get; set; }
         public bool IsAllSubfolders { get; set; }
+        public bool IsSearchSystemFiles { get; set; }
+        public bool IsSearchZippedFolders { get; set; }
+        public SearchFileDateModified SearchFileDateModified { get; set; }
+        public SearchFileKind SearchFileKind { get; set; }
+        public SearchFileSize SearchFileSize { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-namespace CloudStoragePicker.V240.WPFUI
+namespace CloudStorageService
 {
     /// <summary>
     /// Kind filter of the folder search. Off adds no filter; Archived, LHA, Compressed and
