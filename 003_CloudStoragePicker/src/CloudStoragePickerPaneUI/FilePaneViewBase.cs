@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Interop;
 using ModeChanged = CloudStoragePickerPaneUI.V250.WPFUI.ModeChanged;
 
@@ -26,6 +27,15 @@ namespace CloudStoragePickerPaneUI
             var handler = ModeChanged;
             if (handler != null)
                 handler(autoHide);
+        }
+
+        /// <summary>
+        /// While a job of a page runs the pane takes no input and shows the busy cursor.
+        /// </summary>
+        protected void AdjustPaneCursor(bool enable)
+        {
+            IsEnabled = enable;
+            Cursor = enable ? null : Cursors.Wait;
         }
 
         protected void SetRootContext(WpfFileRootContextBase rootContext)

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Interop;
 using CloudStoragePicker;
+using CloudStoragePicker.WPFUI;
 
 namespace CloudStoragePickerPaneUI
 {
@@ -8,9 +9,11 @@ namespace CloudStoragePickerPaneUI
     /// What the file pane's pages share in every PaneUI version: the host's window, the pane's
     /// places (icons, display locations, provider capability), its state (expanded, orientation,
     /// animation, preview) and the site that takes focus past the pane's last tab stop. Each
-    /// version's WpfFileRootContext adds its own host callback and list view.
+    /// version's WpfFileRootContext adds its own host callback and list view; one that forwards
+    /// the quick-access calls (IQuickAccessCallback) to its host opens pinned items
+    /// (WPFPinManager).
     /// </summary>
-    public class WpfFileRootContextBase
+    public class WpfFileRootContextBase : IQuickAccessContext
     {
         protected WpfFileRootContextBase(IntPtr owner)
         {
@@ -41,5 +44,10 @@ namespace CloudStoragePickerPaneUI
         /// The host's keyboard site, told when tabbing leaves the pane.
         /// </summary>
         public IKeyboardInputSite KeyboardInputSite { get; set; }
+
+        IQuickAccessCallback IQuickAccessContext.Callback
+        {
+            get { return this as IQuickAccessCallback; }
+        }
     }
 }

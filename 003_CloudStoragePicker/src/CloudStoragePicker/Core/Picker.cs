@@ -124,7 +124,7 @@ namespace CloudStoragePicker
             return new CloudPickerFolder(_shortDesc, this, cloudFolder, parent, iconImages);
         }
 
-        public virtual BasePickerFile CreatePickerFile(ICloudFile cloudFile, IPickerFolder parent, IconImages iconImages = null)
+        public virtual BasePickerFile CreatePickerFile(ICloudFile cloudFile, IPickerFolder parent = null, IconImages iconImages = null)
         {
             return new CloudPickerFile(_shortDesc, this, cloudFile, parent, iconImages);
         }

@@ -10,7 +10,7 @@ namespace CloudStoragePicker
         /// The 2.15 pane also names the part of the file to hand over (from rangeOffset,
         /// rangeSize bytes; -1 for all of it) and the item's own data for the host.
         /// </summary>
-        public DownloadItem(int pickerCreatorId, string pickerAuthId, string authNickName, ICloudEntry entry, string path, string readablePath, bool folderContent,
+        public DownloadItem(int pickerCreatorId, string pickerAuthId, string authNickName, ICloudEntry entry, string path, string readablePath, bool folderContent = false,
             long rangeOffset = 0, long rangeSize = -1, object userData = null)
             : this(PickerManager.Instance.GetPicker(pickerCreatorId, pickerAuthId), entry, path, readablePath, folderContent)
         {

@@ -19,6 +19,14 @@ namespace CloudStoragePicker
         }
 
         /// <summary>
+        /// Windows Vista itself (6.0).
+        /// </summary>
+        public static bool IsVista
+        {
+            get { return _isWindows && _version.Major == 6 && _version.Minor == 0; }
+        }
+
+        /// <summary>
         /// Windows 7 (6.1) or later: touch manipulation and inertia, panning feedback.
         /// </summary>
         public static bool Win7Feature

@@ -17,7 +17,7 @@ namespace CloudStoragePicker.WPFUI
         /// is the index of "||". For example, "dir\a.zip||sub\x.txt" gives pos 9, currentPathLevel
         /// "sub\x.txt" and serverPath "dir\a.zip".
         /// </summary>
-        public static Task<bool> OpenZipMemberItem(Picker picker,WpfPinEntry pinEntry,int pos,WpfFileRootContext RootContext)
+        public static Task<bool> OpenZipMemberItem(Picker picker,WpfPinEntry pinEntry,int pos,IQuickAccessContext RootContext)
         {
             // The result comes only through tcs. Any exception thrown before the load continuation
             // is attached ends as PinItemNotFoundException.
@@ -124,7 +124,7 @@ namespace CloudStoragePicker.WPFUI
         /// Same flow as OpenZipMemberItem, but the file is looked up by its pinned name and no
         /// inner path is opened.
         /// </summary>
-        public static Task<bool> OpenLocalOrCloudFile(Picker picker, WpfPinEntry pinEntry, WpfFileRootContext RootContext)
+        public static Task<bool> OpenLocalOrCloudFile(Picker picker, WpfPinEntry pinEntry, IQuickAccessContext RootContext)
         {
             return Task<bool>.Factory.StartNewTCS<bool>
             (tcs =>

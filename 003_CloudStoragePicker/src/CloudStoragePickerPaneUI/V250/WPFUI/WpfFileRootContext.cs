@@ -1,4 +1,6 @@
 using System;
+using CloudStoragePicker;
+using CloudStoragePicker.WPFUI;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI
 {
@@ -6,7 +8,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
     /// What the file pane's pages share (see WpfFileRootContextBase), with this version's host
     /// callback and the list view the cloud page shows.
     /// </summary>
-    public class WpfFileRootContext : WpfFileRootContextBase
+    public class WpfFileRootContext : WpfFileRootContextBase, IQuickAccessCallback
     {
         public WpfFileRootContext(IntPtr owner, IWpfCallback callback)
             : base(owner)
@@ -18,5 +20,13 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         public IWpfCallback Callback { get; private set; }
 
         public ViewPropertyName ViewPropertyName { get; set; }
+
+        bool IQuickAccessCallback.OnFilePaneOpenByQuickAccess(MenuItemOperation operation, DownloadList list) => Callback.OnFilePaneOpenByQuickAccess(operation, list);
+
+        void IQuickAccessCallback.OnFilePaneOpenPathByQuickAccess(string filePath, bool isFile) => Callback.OnFilePaneOpenPathByQuickAccess(filePath, isFile);
+
+        void IQuickAccessCallback.OnActionPaneOpenInFilePane(string path) => Callback.OnActionPaneOpenInFilePane(path);
+
+        void IQuickAccessCallback.OnFilePaneAddButton(MenuItemOperation operation, DownloadList list) => Callback.OnFilePaneAddButton(operation, list);
     }
 }

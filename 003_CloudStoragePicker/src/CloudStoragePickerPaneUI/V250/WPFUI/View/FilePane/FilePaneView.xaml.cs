@@ -20,6 +20,11 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane
             get { return _viewModel; }
         }
 
+        /// <summary>
+        /// The root page's view model while the root page is shown (the host's refreshes go to it).
+        /// </summary>
+        internal FilePaneRootViewModel RootPage { get; private set; }
+
         public void Init(WpfFileRootContext rootContext)
         {
             SetRootContext(rootContext);
@@ -31,7 +36,16 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane
 
         private void ViewModel_NavigationRequested(object sender, EventArgs e)
         {
-            // The pane's pages come in with the root, add-cloud and cloud page views.
+            RootPage = null;
+            switch (_viewModel.CurrentPage)
+            {
+                case ViewPage.FilepaneRootViewPage:
+                    var rootView = new FilePaneRootView();
+                    rootView.InitDataContext(_viewModel, AdjustPaneCursor);
+                    RootPage = rootView.ViewModel;
+                    FilePaneFrame.Navigate(rootView);
+                    break;
+            }
         }
     }
 }

@@ -15,7 +15,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls;
-using CloudStoragePickerPaneUI.V250.WPFUI.Controls.ListView;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using CloudStoragePickerPaneUI.V250.WPFUI.View;
 using CloudStoragePicker;
@@ -23,6 +22,7 @@ using CloudStoragePicker.PickerEntry;
 using CloudStoragePicker.Properties;
 using CloudStoragePicker.WPFUI;
 using CloudStorageService;
+using VisualTreeHelperUtils = CloudStoragePickerPaneUI.V250.WPFUI.Controls.VisualTreeHelperUtils;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 {
