@@ -701,4 +701,12 @@ internal class WpfCallback : IWpfCallback {
     {
         User32.SendMessage(parent_, WM_SINK_PANECMD, SPID_SET_HLIT, isHighlight ? 1 : 0);
     }
+
+    // The pane's own root page and data manager call these three; no copy of the module gives
+    // them a command id (the other versions' callbacks decline them too), so no message is sent.
+    public void OnFilePaneRecentFilesAction(CloudStoragePicker.WPFUI.MenuItemOperation operation, string mruItemName) { }
+
+    public string OnFileGetOriginalArchivePath() { return null; }
+
+    public bool OnFilePaneGetFrequentFolder(int index, out CloudStoragePicker.PickerEntry.FrequentFolder folder) { folder = null; return false; }
 }

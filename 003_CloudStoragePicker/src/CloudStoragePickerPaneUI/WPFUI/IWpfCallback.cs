@@ -7,7 +7,7 @@ namespace CloudStoragePickerPaneUI.WPFUI
     /// <summary>
     /// Callbacks from the WPF panes into the host application; the host's bridge implements it
     /// (each call becomes a command message to the host window). The members are the ones the
-    /// bridge implements.
+    /// bridge implements, and the three the pane's own root page and data manager call.
     /// </summary>
     public interface IWpfCallback
     {
@@ -88,5 +88,22 @@ namespace CloudStoragePickerPaneUI.WPFUI
         void SetFilePaneActive(bool isActive);
         void OnPreviewToolButtonUpdate();
         void SetZipPaneHighlight(bool isHighlight);
+
+        /// <summary>
+        /// A recent-archive action of the root page (open, rename, remove, size update) on the
+        /// host's MRU entry mruItemName.
+        /// </summary>
+        void OnFilePaneRecentFilesAction(MenuItemOperation operation, string mruItemName);
+
+        /// <summary>
+        /// The full path of the archive the host has open (null when none), so a recent entry of
+        /// the open archive is not renamed or deleted.
+        /// </summary>
+        string OnFileGetOriginalArchivePath();
+
+        /// <summary>
+        /// The host's index-th frequent folder; false past the last one.
+        /// </summary>
+        bool OnFilePaneGetFrequentFolder(int index, out CloudStoragePicker.PickerEntry.FrequentFolder folder);
     }
 }
