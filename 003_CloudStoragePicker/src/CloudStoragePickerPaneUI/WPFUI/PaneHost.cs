@@ -20,6 +20,7 @@ namespace CloudStoragePickerPaneUI.WPFUI
         {
             _ntfMgr = ntfMgr;
             RootContext = new WpfFileRootContext(owner, callback, iconImages, locations, capability) { IsAnimation = isAnimation };
+            WpfDataManager.InitWpfDataManager(RootContext);
             ActionPane = new ActionPaneView();
             ActionPane.InitDataContext(owner, callback, isAnimation, ntfMgr);
         }

@@ -517,7 +517,7 @@ namespace CloudStoragePickerPaneUI.WPFUI
             return FindEntry(entry) != null;
         }
 
-        private Model.WpfTreeEntry FindEntry(Model.UIObject entry, System.Collections.Generic.IList<Model.WpfTreeEntry> path)
+        private Model.WpfTreeEntry FindEntry(UIObject entry, System.Collections.Generic.IList<Model.WpfTreeEntry> path)
         {
             foreach (var entries in this.TreeViewEntires)
             {
@@ -530,7 +530,7 @@ namespace CloudStoragePickerPaneUI.WPFUI
             return null;
         }
 
-        private Model.WpfTreeEntry FindEntry(Model.WpfTreeEntry node, Model.UIObject entry, System.Collections.Generic.IList<Model.WpfTreeEntry> path)
+        private Model.WpfTreeEntry FindEntry(Model.WpfTreeEntry node, UIObject entry, System.Collections.Generic.IList<Model.WpfTreeEntry> path)
         {
             if (node.InnerUIObject.ID == entry.ID)
             {
@@ -577,14 +577,14 @@ namespace CloudStoragePickerPaneUI.WPFUI
         /// Returns an empty list when the entry is not in the tree. A UIObject that is not a
         /// WpfCloudEntry reaches the search as null.
         /// </summary>
-        public System.Collections.Generic.IList<Model.WpfTreeEntry> FindPath(Model.UIObject entry)
+        public System.Collections.Generic.IList<Model.WpfTreeEntry> FindPath(UIObject entry)
         {
             System.Collections.Generic.List<Model.WpfTreeEntry> path = new System.Collections.Generic.List<Model.WpfTreeEntry>();
             FindEntry(entry as Model.WpfCloudEntry, path);
             return path;
         }
 
-        public Model.WpfTreeEntry FindEntry(Model.UIObject entry)
+        public Model.WpfTreeEntry FindEntry(UIObject entry)
         {
             return FindEntry(entry, null);
         }
@@ -624,13 +624,13 @@ namespace CloudStoragePickerPaneUI.WPFUI
             List<Model.WpfCloudEntry> deletedEntries = wpfDeletedEventArgs.DeletedEntries.ToList();
 
             int count = 0;
-            Model.UIObject[] removeUiFileEntrys = new Model.UIObject[deletedEntries.Count];
+            UIObject[] removeUiFileEntrys = new UIObject[deletedEntries.Count];
             Model.WpfCloudEntry[] removeWpfFileEntrys = new Model.WpfCloudEntry[deletedEntries.Count];
 
             // The parent's children are copied so that items can be removed from the copy while it
             // is scanned. The copy is assigned back as a new collection at the end.
-            List<Model.UIObject> tempUiFileEntrys = parentEntry.Entries.ToList();
-            foreach (Model.UIObject tempUiFileEntry in tempUiFileEntrys)
+            List<UIObject> tempUiFileEntrys = parentEntry.Entries.ToList();
+            foreach (UIObject tempUiFileEntry in tempUiFileEntrys)
             {
                 foreach (Model.WpfCloudEntry deletedEntry in deletedEntries)
                 {
@@ -661,7 +661,7 @@ namespace CloudStoragePickerPaneUI.WPFUI
                 }
                 tempUiFileEntrys.Remove(removeUiFileEntrys[i]);
             }
-            parentEntry.Entries = new Model.UIObjects(tempUiFileEntrys);
+            parentEntry.Entries = new UIObjects(tempUiFileEntrys);
             Instance.UpdateEntry(parentEntry);
         }
 

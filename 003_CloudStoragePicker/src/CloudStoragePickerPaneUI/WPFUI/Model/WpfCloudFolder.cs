@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using CloudStoragePicker;
+using PickerEntry = CloudStoragePicker.PickerEntry;
 using CloudStorageService;
 using System.Threading.Tasks;
 using System.Windows;

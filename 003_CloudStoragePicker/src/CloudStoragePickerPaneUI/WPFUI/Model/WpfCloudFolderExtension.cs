@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using CloudStoragePicker;
+using PickerEntry = CloudStoragePicker.PickerEntry;
 using CloudStorageService;
 
 namespace CloudStoragePickerPaneUI.WPFUI.Model {

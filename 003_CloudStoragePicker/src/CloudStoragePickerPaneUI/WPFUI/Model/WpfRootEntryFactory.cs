@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CloudStorageService;
 using CloudStoragePicker;
+using PickerEntry = CloudStoragePicker.PickerEntry;
 
 namespace CloudStoragePickerPaneUI.WPFUI.Model
 {

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using CloudStorageService;
 using CloudStoragePicker;
+using PickerEntry = CloudStoragePicker.PickerEntry;
 
 namespace CloudStoragePickerPaneUI.WPFUI.Model
 {

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows;
 
 using IPickerEntry = CloudStoragePicker.IPickerEntry;
+using TabData = CloudStoragePicker.TabData;
 
 
 namespace CloudStoragePickerPaneUI.WPFUI.Model
