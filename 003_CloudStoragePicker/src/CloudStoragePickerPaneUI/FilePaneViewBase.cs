@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -21,6 +22,11 @@ namespace CloudStoragePickerPaneUI
         }
 
         public event ModeChanged ModeChanged;
+
+        /// <summary>
+        /// What the host's refreshes do on the root page while it is shown (null otherwise).
+        /// </summary>
+        public RootPageHandlers RootPageHandlers { get; protected set; }
 
         public void SetMode(bool autoHide)
         {
@@ -52,5 +58,23 @@ namespace CloudStoragePickerPaneUI
             if (sink != null && _rootContext != null)
                 _rootContext.KeyboardInputSite = sink.KeyboardInputSite;
         }
+    }
+
+    /// <summary>
+    /// The root page's jobs the host's messages ask for: refresh the recent archives, the pins,
+    /// the places (with their accounts read again, or not), one provider's sign-in state, the
+    /// orientation (landscape or not).
+    /// </summary>
+    public sealed class RootPageHandlers
+    {
+        public Action RefreshRecentArchives { get; set; }
+
+        public Action RefreshPins { get; set; }
+
+        public Action<bool> RefreshPlaces { get; set; }
+
+        public Action<int, bool> UpdateCloudState { get; set; }
+
+        public Action<bool> SetOrientation { get; set; }
     }
 }

@@ -49,8 +49,32 @@ namespace CloudStoragePickerPaneUI
         public virtual bool HandleMessage(MessageId id, IntPtr wParam, IntPtr lParam)
         {
             bool flag = wParam != IntPtr.Zero;
+            // A refresh for a root page that isn't shown changes nothing.
+            var rootPage = FilePane.RootPageHandlers ?? new RootPageHandlers();
             switch (id)
             {
+                case MessageId.ID_FILESPANE_REFRESH_RECENT_ZIP_FILES:
+                    rootPage.RefreshRecentArchives?.Invoke();
+                    return true;
+                case MessageId.ID_FILESPANE_REFRESH_QUICK_ACCESS_FILES:
+                    rootPage.RefreshPins?.Invoke();
+                    return true;
+                case MessageId.ID_FILESPANE_REFRESH_CLOUD_PROVIDER:
+                case MessageId.ID_ACCOUNT_CHANGES:
+                    rootPage.RefreshPlaces?.Invoke(true);
+                    return true;
+                case MessageId.ID_WPFPANE_UPDATE_CLOUD_STATES:
+                    // lParam: the provider whose accounts changed state, or none for all of them.
+                    int provider = lParam.ToInt32();
+                    if (provider == 0)
+                        rootPage.RefreshPlaces?.Invoke(false);
+                    else
+                        rootPage.UpdateCloudState?.Invoke(provider, Array.Exists(PickerManager.Instance.GetPickers(provider), picker => PickerManager.Instance.IsAuthorized(picker)));
+                    return true;
+                case MessageId.ID_WPFPANE_SET_ORIENTATION:
+                    RootContext.IsLandscape = flag;
+                    rootPage.SetOrientation?.Invoke(flag);
+                    return true;
                 case MessageId.ID_SCROLLBAR_MODE_CHANGED:
                     FilePane.SetMode(flag);
                     return true;

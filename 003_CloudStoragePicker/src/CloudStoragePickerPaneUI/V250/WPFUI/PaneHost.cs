@@ -20,41 +20,5 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
             FilePane.Init(RootContext);
             ActionPane.InitDataContext(owner, callback, isAnimation, ntfMgr);
         }
-
-        /// <summary>
-        /// The root page's refreshes and the pane's orientation, then what every version's panes
-        /// take (PaneHostBase); a refresh for a page that isn't shown changes nothing.
-        /// </summary>
-        public override bool HandleMessage(MessageId id, IntPtr wParam, IntPtr lParam)
-        {
-            var rootPage = FilePane.RootPage;
-            switch (id)
-            {
-                case MessageId.ID_FILESPANE_REFRESH_RECENT_ZIP_FILES:
-                    rootPage?.InitRecentZipFiles();
-                    return true;
-                case MessageId.ID_FILESPANE_REFRESH_QUICK_ACCESS_FILES:
-                    rootPage?.InitPinEntries();
-                    return true;
-                case MessageId.ID_FILESPANE_REFRESH_CLOUD_PROVIDER:
-                case MessageId.ID_ACCOUNT_CHANGES:
-                    rootPage?.RefreshCloudProvider(true);
-                    return true;
-                case MessageId.ID_WPFPANE_UPDATE_CLOUD_STATES:
-                    // lParam: the provider whose accounts changed state, or none for all of them.
-                    int provider = lParam.ToInt32();
-                    if (provider == 0)
-                        rootPage?.RefreshCloudProvider(false);
-                    else
-                        rootPage?.UpdateCloudState(provider, Array.Exists(PickerManager.Instance.GetPickers(provider), picker => PickerManager.Instance.IsAuthorized(picker)));
-                    return true;
-                case MessageId.ID_WPFPANE_SET_ORIENTATION:
-                    RootContext.IsLandscape = wParam != IntPtr.Zero;
-                    rootPage?.AdjustTabletPCOrientation(RootContext.IsLandscape);
-                    return true;
-                default:
-                    return base.HandleMessage(id, wParam, lParam);
-            }
-        }
     }
 }

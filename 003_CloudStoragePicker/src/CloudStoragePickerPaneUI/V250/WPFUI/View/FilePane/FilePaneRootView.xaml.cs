@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
 
@@ -11,7 +10,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane
     /// The file pane's root page: recent archives, the places (accounts) and the pins, whose
     /// commands and edits go to the page's view model (FilePaneRootViewModel, its DataContext).
     /// </summary>
-    public partial class FilePaneRootView : Page
+    public partial class FilePaneRootView : FilePaneRootViewBase
     {
         public FilePaneRootView()
         {
@@ -50,36 +49,18 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane
             ViewModel.ViewModelCommands.ExpandPaneCommand.Execute(new object[] { CollapsedButton, ExpandButton });
         }
 
-        private void EditBox_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        protected override void EscapeEditBox(TextBox box)
         {
-            var box = (TextBox)sender;
-            if (box.IsVisible)
-            {
-                box.Focus();
-                box.SelectAll();
-            }
+            ViewModel.ViewModelCommands.EditTextBoxEscapeCommand.Execute(new DataResource { BindingTarget = box });
         }
 
-        private void EditBox_KeyDown(object sender, KeyEventArgs e)
+        protected override void ReturnEditBox(TextBox box)
         {
-            var box = (TextBox)sender;
-            var commands = ViewModel.ViewModelCommands;
-            if (e.Key == Key.Escape)
-                commands.EditTextBoxEscapeCommand.Execute(new DataResource { BindingTarget = box });
-            else if (e.Key == Key.Enter)
-                commands.EditTextBoxReturnCommand.Execute(new DataResource { BindingTarget = box.DataContext });
-            else
-                return;
-            e.Handled = true;
+            ViewModel.ViewModelCommands.EditTextBoxReturnCommand.Execute(new DataResource { BindingTarget = box.DataContext });
         }
 
-        /// <summary>
-        /// Leaving a name box that is still editing keeps the name typed: a recent archive is
-        /// renamed, a place gets its nickname.
-        /// </summary>
-        private void EditBox_LostFocus(object sender, RoutedEventArgs e)
+        protected override void CommitEditBox(TextBox box)
         {
-            var box = (TextBox)sender;
             var recentEntry = box.DataContext as WpfRecentEntry;
             var rootEntry = box.DataContext as WpfRootPickerEntry;
             if (recentEntry != null && recentEntry.IsEditingNameMode)

@@ -20,11 +20,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane
             get { return _viewModel; }
         }
 
-        /// <summary>
-        /// The root page's view model while the root page is shown (the host's refreshes go to it).
-        /// </summary>
-        internal FilePaneRootViewModel RootPage { get; private set; }
-
         public void Init(WpfFileRootContext rootContext)
         {
             SetRootContext(rootContext);
@@ -36,16 +31,33 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane
 
         private void ViewModel_NavigationRequested(object sender, EventArgs e)
         {
-            RootPage = null;
+            RootPageHandlers = null;
             switch (_viewModel.CurrentPage)
             {
                 case ViewPage.FilepaneRootViewPage:
                     var rootView = new FilePaneRootView();
                     rootView.InitDataContext(_viewModel, AdjustPaneCursor);
-                    RootPage = rootView.ViewModel;
+                    RootPageHandlers = RootHandlers(rootView.ViewModel);
                     FilePaneFrame.Navigate(rootView);
                     break;
+                case ViewPage.FilePaneAddCloudViewPage:
+                    var addCloudView = new FilePaneAddCloudView();
+                    addCloudView.InitDataContext(_viewModel, AdjustPaneCursor);
+                    FilePaneFrame.Navigate(addCloudView);
+                    break;
             }
+        }
+
+        private static RootPageHandlers RootHandlers(FilePaneRootViewModel rootPage)
+        {
+            return new RootPageHandlers
+            {
+                RefreshRecentArchives = rootPage.InitRecentZipFiles,
+                RefreshPins = rootPage.InitPinEntries,
+                RefreshPlaces = rootPage.RefreshCloudProvider,
+                UpdateCloudState = rootPage.UpdateCloudState,
+                SetOrientation = rootPage.AdjustTabletPCOrientation,
+            };
         }
     }
 }

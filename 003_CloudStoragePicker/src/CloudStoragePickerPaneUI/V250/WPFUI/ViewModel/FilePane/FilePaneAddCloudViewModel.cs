@@ -3,7 +3,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
     using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
     using CloudStoragePickerPaneUI.V250.WPFUI.Model;
     using CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane;
-    using CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane.TreeView;
 
     using System;
     using System.Reflection;
@@ -16,7 +15,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
     using Button = System.Windows.Controls.Button;
     using CloudStoragePicker.PickerEntry;
     using System.Threading.Tasks;
-    using CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane.DataGrid;
 
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
     internal class FilePaneAddCloudViewModel : FilePaneViewModelBase

@@ -18,15 +18,10 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         }
 
         /// <summary>
-        /// The folder the root page loaded ahead (its task, the tree's chain to it and the
-        /// cancellation of both), which the cloud page opened by NavigateToPreLoadingFilePaneCloudView
-        /// takes; null otherwise.
+        /// The folder the root page loaded ahead, which the cloud page opened by
+        /// NavigateToPreLoadingFilePaneCloudView takes (and sets back to null).
         /// </summary>
-        internal Task<WpfCloudFolder> PreLoadingFolder { get; private set; }
-
-        internal TaskCompletionSource<PreLoadingFolderParents> PreLoadingParents { get; private set; }
-
-        internal CancellationTokenSource PreLoadingCancellation { get; private set; }
+        internal PreLoadingFolder<WpfCloudFolder, PreLoadingFolderParents> PreLoading { get; set; }
 
         /// <summary>
         /// Tells the host the pane's expand state and whether its manage-file panel is off (the
@@ -47,24 +42,8 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         public void NavigateToPreLoadingFilePaneCloudView(Picker picker, Task<WpfCloudFolder> folder, TaskCompletionSource<PreLoadingFolderParents> parents, CancellationTokenSource cancellation)
         {
-            PreLoadingFolder = folder;
-            PreLoadingParents = parents;
-            PreLoadingCancellation = cancellation;
+            PreLoading = new PreLoadingFolder<WpfCloudFolder, PreLoadingFolderParents>(folder, parents, cancellation);
             NavigateToFilePaneCloudView(picker, null);
-        }
-
-        /// <summary>
-        /// The cloud page takes the folder loaded ahead once (null when there is none).
-        /// </summary>
-        internal Task<WpfCloudFolder> TakePreLoadingFolder(out TaskCompletionSource<PreLoadingFolderParents> parents, out CancellationTokenSource cancellation)
-        {
-            var folder = PreLoadingFolder;
-            parents = PreLoadingParents;
-            cancellation = PreLoadingCancellation;
-            PreLoadingFolder = null;
-            PreLoadingParents = null;
-            PreLoadingCancellation = null;
-            return folder;
         }
     }
 }
