@@ -3,26 +3,11 @@ using CloudStoragePickerPaneUI.WPFUI;
 namespace CloudStoragePickerPaneUI
 {
     /// <summary>
-    /// The WPFUI file pane's changes (deletes, renames, dates taken read) told to every part that
-    /// shows the same entries; the WPFUI code names it in this namespace. Handlers run on the
-    /// raiser's thread.
+    /// The WPFUI file pane's change notices (FilePaneNotifierBase over its event arguments); the
+    /// WPFUI code names it in this namespace.
     /// </summary>
-    class FilePaneNotifier
+    class FilePaneNotifier : FilePaneNotifierBase<WpfDeletedEventArgs, WpfRenamedEventArgs>
     {
-        private static readonly FilePaneNotifier _instance = new FilePaneNotifier();
-
-        public static FilePaneNotifier Instance { get { return _instance; } }
-
-        public delegate void DeletedEventHandler(WpfDeletedEventArgs wpfDeletedEventArgs);
-        public delegate void RenamedEventHander(WpfRenamedEventArgs wpfRenamedEventArgs);
-        public delegate void LoadDataTakenEventHandler();
-
-        public event DeletedEventHandler OnDeletedHandler;
-        public event RenamedEventHander OnRenamedHandler;
-        public event LoadDataTakenEventHandler OnLoadDataTakenEventHandler;
-
-        public void Deleted(WpfDeletedEventArgs e) => OnDeletedHandler?.Invoke(e);
-        public void Renamed(WpfRenamedEventArgs e) => OnRenamedHandler?.Invoke(e);
-        public void LoadDataTakenComplete() => OnLoadDataTakenEventHandler?.Invoke();
+        public static FilePaneNotifier Instance { get; } = new FilePaneNotifier();
     }
 }

@@ -16,6 +16,8 @@ using System.Diagnostics;
 using System.ComponentModel;
 
 using CloudStoragePickerPaneUI.WPFUI.View.FilePane;
+using VisualTreeHelperUtils = CloudStoragePicker.VisualTreeHelperUtils;
+using PickerEntry = CloudStoragePicker.PickerEntry;
 
 namespace CloudStoragePickerPaneUI.WPFUI
 {

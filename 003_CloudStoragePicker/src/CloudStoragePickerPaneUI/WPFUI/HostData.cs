@@ -21,11 +21,17 @@ namespace CloudStoragePickerPaneUI.WPFUI
     }
 
     /// <summary>
-    /// The search options the pane hands the host (IWpfCallback.SetSearhOptions), marshalled as a
-    /// block. No WPFUI code fills it yet.
+    /// The search state the cloud page hands the host (IWpfCallback.SetSearhOptions), marshalled
+    /// as a block, so the host's search controls follow it; msgType says what changed.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public class SearchMsgData
     {
+        public SearchMsgType msgType;
+        public string data;
+        [MarshalAs(UnmanagedType.Bool)]
+        public bool isOpenSearch;
+        [MarshalAs(UnmanagedType.Bool)]
+        public bool isAllSubfolders;
     }
 }

@@ -126,6 +126,7 @@ namespace CloudStoragePickerPaneUI.WPFUI
     public enum ViewPropertyName : int
     {
         TallRows,
+        Tall_Rows = TallRows,
         Table,
         Icon,
     }

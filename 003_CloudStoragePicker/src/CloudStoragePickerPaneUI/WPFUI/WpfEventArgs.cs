@@ -1,37 +1,24 @@
-using System;
 using CloudStoragePickerPaneUI.WPFUI.Model;
 
 namespace CloudStoragePickerPaneUI.WPFUI
 {
     /// <summary>
-    /// A delete in the file pane: the folder and the entries taken out of it.
+    /// A delete in the WPFUI file pane (WpfDeletedEventArgsBase over its entries).
     /// </summary>
-    class WpfDeletedEventArgs
+    class WpfDeletedEventArgs : WpfDeletedEventArgsBase<WpfCloudEntry>
     {
-        public WpfDeletedEventArgs(WpfCloudEntry parentEntry, WpfCloudEntry[] deletedEntries)
+        public WpfDeletedEventArgs(WpfCloudEntry parentEntry, WpfCloudEntry[] deletedEntries) : base(parentEntry, deletedEntries)
         {
-            ParentEntry = parentEntry;
-            DeletedEntries = deletedEntries;
         }
-
-        public WpfCloudEntry ParentEntry { get; private set; }
-        public WpfCloudEntry[] DeletedEntries { get; private set; }
     }
 
     /// <summary>
-    /// A rename in the file pane: the folder, the entry's id before the rename and the renamed entry.
+    /// A rename in the WPFUI file pane (WpfRenamedEventArgsBase over its entries).
     /// </summary>
-    class WpfRenamedEventArgs : EventArgs
+    class WpfRenamedEventArgs : WpfRenamedEventArgsBase<WpfCloudEntry>
     {
-        public WpfRenamedEventArgs(WpfCloudEntry parentEntry, string oldEntryId, WpfCloudEntry newEntry)
+        public WpfRenamedEventArgs(WpfCloudEntry parentEntry, string oldEntryId, WpfCloudEntry newEntry) : base(parentEntry, oldEntryId, newEntry)
         {
-            ParentEntry = parentEntry;
-            OldEntryId = oldEntryId;
-            NewEntry = newEntry;
         }
-
-        public WpfCloudEntry ParentEntry { get; private set; }
-        public string OldEntryId { get; private set; }
-        public WpfCloudEntry NewEntry { get; private set; }
     }
 }

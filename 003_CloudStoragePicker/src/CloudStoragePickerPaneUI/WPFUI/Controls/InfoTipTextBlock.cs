@@ -6,6 +6,7 @@ using System;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using ToolTipTextBlock = CloudStoragePickerPaneUI.V260.WPFUI.Controls.ToolTipTextBlock;
 
 namespace CloudStoragePickerPaneUI.WPFUI.Controls
 {

@@ -1,41 +1,37 @@
 using System;
-using System.Windows.Interop;
 using CloudStoragePicker;
+using CloudStoragePicker.WPFUI;
 
 namespace CloudStoragePickerPaneUI.WPFUI.Model
 {
     /// <summary>
-    /// The WPFUI file pane's shared state, built by the host's entry (PaneHost): the host window
-    /// and callback, the icon list, which places and providers the pane shows, and the pane's
-    /// layout switches the host sets by message.
+    /// The WPFUI file pane's shared state (WpfFileRootContextBase) with this version's host
+    /// callback and the view the cloud page's list starts in. It opens the root page's pinned
+    /// items (WPFPinManager) through the callback: the two quick-access calls this version's host
+    /// has no member for (a path inside the opened archive, a file shown in the file pane) reach
+    /// no host command.
     /// </summary>
-    public class WpfFileRootContext
+    public class WpfFileRootContext : WpfFileRootContextBase, IQuickAccessCallback
     {
-        public WpfFileRootContext(IntPtr owner, IWpfCallback callback, IconImages iconImages, PickerDisplayLocations locations, ulong capability)
+        public WpfFileRootContext(IntPtr owner, IWpfCallback callback) : base(owner)
         {
-            Owner = owner;
             Callback = callback;
-            IconImages = iconImages;
-            PickerDisplayLocations = locations;
-            PickerCapability = capability;
-            IsLandscape = true;
         }
 
-        public IntPtr Owner { get; private set; }
         public IWpfCallback Callback { get; private set; }
-        public IconImages IconImages { get; private set; }
-        public PickerDisplayLocations PickerDisplayLocations { get; private set; }
-        public ulong PickerCapability { get; private set; }
 
-        public bool IsExpand { get; set; }
-        public bool IsLandscape { get; set; }
-        public bool IsAnimation { get; set; }
-        public bool IsPreviewEnabled { get; set; }
         public ViewPropertyName ViewPropertyName { get; set; }
 
-        /// <summary>
-        /// The host's keyboard site, which takes the focus when tabbing leaves the pane.
-        /// </summary>
-        public IKeyboardInputSite KeyboardInputSite { get; set; }
+        bool IQuickAccessCallback.OnFilePaneOpenByQuickAccess(MenuItemOperation operation, DownloadList list) => Callback.OnFilePaneOpenByQuickAccess(operation, list);
+
+        void IQuickAccessCallback.OnFilePaneAddButton(MenuItemOperation operation, DownloadList list) => Callback.OnFilePaneAddButton(operation, list);
+
+        void IQuickAccessCallback.OnFilePaneOpenPathByQuickAccess(string filePath, bool isFile)
+        {
+        }
+
+        void IQuickAccessCallback.OnActionPaneOpenInFilePane(string path)
+        {
+        }
     }
 }

@@ -1,6 +1,7 @@
 using CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane;
 using System.Reflection;
 using System.Windows.Input;
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePickerPaneUI.WPFUI.Model.WpfCloudFolder>;
 
 namespace CloudStoragePickerPaneUI.WPFUI.Commands.FilePane
 {
@@ -97,7 +98,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Commands.FilePane
         /// </summary>
         private void ExecuteClickNavigateItemCommand(object obj)
         {
-            var result = obj as Model.WpfNavigateEntry;
+            var result = obj as WpfNavigateEntry;
             if(result != null)
             {
                 _viewModel.ClickNavigateItemExecuteAction(result);

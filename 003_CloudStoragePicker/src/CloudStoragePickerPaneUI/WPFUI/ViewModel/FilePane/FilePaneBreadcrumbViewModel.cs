@@ -10,6 +10,8 @@ using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.WPFUI.Model;
 using CloudStorageService;
 using System.Reflection;
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePickerPaneUI.WPFUI.Model.WpfCloudFolder>;
+using WpfNavigateEntries = CloudStoragePicker.WpfNavigateEntries<CloudStoragePickerPaneUI.WPFUI.Model.WpfCloudFolder>;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 {

@@ -18,6 +18,7 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using CloudStoragePickerPaneUI.WPFUI.Model;
+using VisualTreeHelperUtils = CloudStoragePicker.VisualTreeHelperUtils;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 {
@@ -1001,7 +1002,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
                         string entryString = entry.MruItemName + "|" + entry.FullName + "|" + entry.OldId + "|" + entry.Id;
                         RootContext.Callback.OnFilePaneRecentFilesAction(MenuItemOperation.RecentItemRename, entryString);
 
-                        CloudStoragePickerPaneUI.WPFUI.Model.WpfRecentEntry newEntry = GetRecentEntryFormICloudEntry(entry.Entry);
+                        WpfRecentEntry newEntry = GetRecentEntryFormICloudEntry(entry.Entry);
 
                         if (newEntry != null)
                         {
@@ -1196,7 +1197,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
                     {
                         return new IPickerEntry[] { pickerEntry }.MoveEntriesToRecycleBin(Owner, true);
                     }, RetryStrategy.Create(false, 0, 500));
-                    Model.WpfRecentEntry.RemovedRecentItems.Add(Model.WpfRecentEntry.MakeKey(recentEntry.Id, recentEntry.PickerAuthId), recentEntry.MruItemName);
+                    WpfRecentEntry.RemovedRecentItems.Add(WpfRecentEntry.MakeKey(recentEntry.Id, recentEntry.PickerAuthId), recentEntry.MruItemName);
                 }
                 else
                 {
@@ -1908,7 +1909,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
                         bool bSucceed = PickerManager.Instance.MoveCopyFile(Owner, downloadList, destFolder, action == SavePickerAction.MoveHere, MoveCopyOptions.DontCheckRecentArchives, out destFullPaths);
                         if (bSucceed && action == SavePickerAction.MoveHere)
                         {
-                            CloudStoragePickerPaneUI.WPFUI.Model.WpfRecentEntry.RemovedRecentItems.Add(CloudStoragePickerPaneUI.WPFUI.Model.WpfRecentEntry.MakeKey(recentEntry.Id, recentEntry.PickerAuthId), recentEntry.MruItemName);
+                            WpfRecentEntry.RemovedRecentItems.Add(WpfRecentEntry.MakeKey(recentEntry.Id, recentEntry.PickerAuthId), recentEntry.MruItemName);
                             RemoveRecentExecuteAction(recentEntry);
                         }
                     }

@@ -2,6 +2,8 @@ using CloudStoragePickerPaneUI.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.WPFUI.Controls;
 using CloudStoragePickerPaneUI.WPFUI.Model;
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePickerPaneUI.WPFUI.Model.WpfCloudFolder>;
+using WpfNavigateEntries = CloudStoragePicker.WpfNavigateEntries<CloudStoragePickerPaneUI.WPFUI.Model.WpfCloudFolder>;
 
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane

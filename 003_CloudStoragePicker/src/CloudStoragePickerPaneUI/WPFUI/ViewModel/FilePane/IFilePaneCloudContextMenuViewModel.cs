@@ -13,6 +13,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 {

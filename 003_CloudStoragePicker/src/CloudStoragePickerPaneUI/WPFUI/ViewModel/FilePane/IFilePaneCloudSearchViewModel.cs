@@ -7,6 +7,7 @@ using CloudStoragePickerPaneUI.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.WPFUI.Model;
 
 using System.Windows.Controls;
+using SearchLocation = CloudStoragePicker.SearchLocation;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 {

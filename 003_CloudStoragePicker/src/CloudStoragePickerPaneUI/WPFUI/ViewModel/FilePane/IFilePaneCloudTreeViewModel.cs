@@ -4,11 +4,10 @@ using System.Windows.Controls;
 using CloudStoragePickerPaneUI.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.WPFUI.Model;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
-using EM = CloudStoragePickerPaneUI.WPFUI.ViewModel.EventManager;
-using CloudStoragePickerPaneUI.WPFUI.Win32;
 using System.Collections.Generic;
 using CloudStoragePickerPaneUI.WPFUI.ViewModel;
 using CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane;
+using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 {

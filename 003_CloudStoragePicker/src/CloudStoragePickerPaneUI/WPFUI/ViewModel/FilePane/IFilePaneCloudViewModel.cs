@@ -10,12 +10,10 @@ using CloudStoragePickerPaneUI.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.WPFUI.Model;
 using CloudStoragePickerPaneUI.WPFUI.View.FilePane;
-using LM = CloudStoragePickerPaneUI.WPFUI.Log.LogManager;
-using VLP = CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane.VirtualListPath;
-using EM = CloudStoragePickerPaneUI.WPFUI.ViewModel.EventManager;
 using Microsoft.Win32;
-using CloudStoragePickerPaneUI.WPFUI.Win32;
 using CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane;
+using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
+using SystemWatcherManager = CloudStoragePicker.V230.WPFUI.SystemWatcherManager;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 {

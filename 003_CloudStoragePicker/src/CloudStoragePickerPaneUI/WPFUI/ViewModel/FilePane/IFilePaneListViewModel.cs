@@ -10,6 +10,7 @@ using CloudStoragePickerPaneUI.WPFUI.View.FilePane;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 {
