@@ -26,7 +26,8 @@ namespace CloudStoragePicker.PickerEntry
         public const string FolderId = "Virtual|Shared2Me";
 
         Picker[] _pickers = new Picker[0];
-        readonly Dictionary<int, ImageSource> _smallIcons = new Dictionary<int, ImageSource>();
+        // Untyped, so that the root loads where WPF is absent (its listing names no WPF type).
+        readonly Dictionary<int, object> _smallIcons = new Dictionary<int, object>();
         readonly Dictionary<string, IPickerFolder> _sharedFolders = new Dictionary<string, IPickerFolder>();
 
         public VirtualShared2MeRootFolder(string name, Picker localPicker, Icon icon, string sortIndex, IconImages iconImages)
@@ -110,16 +111,16 @@ namespace CloudStoragePicker.PickerEntry
         /// </summary>
         public ImageSource GetCloudServiceSmallIcon(PickerId pickerId)
         {
+            object cached;
+            if (_smallIcons.TryGetValue((int)pickerId, out cached))
+                return (ImageSource)cached;
+            var creator = PickerManager.Instance.GetPickerCreator((int)pickerId);
+            if (creator == null || creator.Icon == null)
+                return null;
             ImageSource icon;
-            if (!_smallIcons.TryGetValue((int)pickerId, out icon))
-            {
-                var creator = PickerManager.Instance.GetPickerCreator((int)pickerId);
-                if (creator == null || creator.Icon == null)
-                    return null;
-                using (var small = new Icon(creator.Icon, 16, 16))
-                    icon = Imaging.CreateBitmapSourceFromHIcon(small.Handle, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(16, 16));
-                _smallIcons[(int)pickerId] = icon;
-            }
+            using (var small = new Icon(creator.Icon, 16, 16))
+                icon = Imaging.CreateBitmapSourceFromHIcon(small.Handle, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(16, 16));
+            _smallIcons[(int)pickerId] = icon;
             return icon;
         }
 
