@@ -1,6 +1,3 @@
-using System.Windows;
-using CloudStoragePickerPaneUI.WPFUI.ViewModel;
-
 namespace CloudStoragePickerPaneUI.WPFUI.View.ActionPane
 {
     /// <summary>
@@ -11,16 +8,6 @@ namespace CloudStoragePickerPaneUI.WPFUI.View.ActionPane
         public ActionPaneRootView()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// Hands the page's navigation to its model once the frame shows it.
-        /// </summary>
-        private void ActionPaneRootView_Loaded(object sender, RoutedEventArgs e)
-        {
-            var viewModel = DataContext as ActionPaneViewModelBase;
-            if (viewModel != null)
-                viewModel.NavigationService = NavigationService;
         }
     }
 }

@@ -13,13 +13,6 @@ namespace CloudStoragePickerPaneUI.WPFUI.View.ActionPane
             InitializeComponent();
         }
 
-        private void ActionPaneShareIMView_Loaded(object sender, RoutedEventArgs e)
-        {
-            var viewModel = DataContext as ActionPaneShareIMViewModel;
-            if (viewModel != null)
-                viewModel.NavigationService = NavigationService;
-        }
-
         /// <summary>
         /// The service command takes the box and the contact list together.
         /// </summary>

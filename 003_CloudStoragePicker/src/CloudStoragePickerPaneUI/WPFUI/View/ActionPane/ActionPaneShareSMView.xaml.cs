@@ -1,4 +1,3 @@
-using System.Windows;
 using System.Windows.Controls;
 using CloudStoragePickerPaneUI.WPFUI.ViewModel.ActionPane;
 
@@ -12,13 +11,6 @@ namespace CloudStoragePickerPaneUI.WPFUI.View.ActionPane
         public ActionPaneShareSMView()
         {
             InitializeComponent();
-        }
-
-        private void ActionPaneShareSMView_Loaded(object sender, RoutedEventArgs e)
-        {
-            var viewModel = DataContext as ActionPaneShareSMViewModel;
-            if (viewModel != null)
-                viewModel.NavigationService = NavigationService;
         }
 
         private void Group_SelectionChanged(object sender, SelectionChangedEventArgs e)

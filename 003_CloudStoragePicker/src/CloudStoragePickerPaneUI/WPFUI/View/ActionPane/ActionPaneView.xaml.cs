@@ -23,6 +23,13 @@ namespace CloudStoragePickerPaneUI.WPFUI.View.ActionPane
     {
         public ActionPaneViewBase()
         {
+            // Hands the page's navigation to its model once the frame shows it.
+            Loaded += (sender, e) =>
+            {
+                var viewModel = DataContext as ViewModel.ActionPaneViewModelBase;
+                if (viewModel != null)
+                    viewModel.NavigationService = NavigationService;
+            };
         }
     }
 }
