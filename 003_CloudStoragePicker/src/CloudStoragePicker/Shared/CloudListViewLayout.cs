@@ -12,7 +12,7 @@ namespace CloudStoragePicker
     /// TableViewColumnsPropertyName flags: 1 check box, 2 name, 4 type, 8 date modified, 16 size).
     /// The rows are the version's entries; the templates bind their Name, Icon, JumboIcon, Type,
     /// Time, Size and IsEditingNameMode (a row being renamed shows a text box, named
-    /// "EditNameTextBox", in place of its name).
+    /// "EditNameTextBox", over its name; what is typed goes to the row's Name at once).
     /// </summary>
     public static class CloudListViewLayout
     {
@@ -22,7 +22,7 @@ namespace CloudStoragePicker
         const string Xmlns = "xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation' xmlns:x='http://schemas.microsoft.com/winfx/2006/xaml'";
         const string NameCell =
             "<Grid><TextBlock Text='{Binding Name}' VerticalAlignment='Center' TextTrimming='CharacterEllipsis'/>" +
-            "<TextBox x:Name='EditNameTextBox' Text='{Binding Name, Mode=OneWay}' Visibility='{Binding IsEditingNameMode, Converter={StaticResource Visible}}'/></Grid>";
+            "<TextBox x:Name='EditNameTextBox' Text='{Binding Name, UpdateSourceTrigger=PropertyChanged}' Visibility='{Binding IsEditingNameMode, Converter={StaticResource Visible}}'/></Grid>";
         const string Resources = "<DataTemplate.Resources><BooleanToVisibilityConverter x:Key='Visible'/></DataTemplate.Resources>";
 
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 
-// The shell calls the panes make on item ID lists (shell32, shlwapi; Windows only).
+// The shell calls the panes make on item ID lists (shell32; Windows only).
 namespace ShellAPI
 {
     public static partial class NativeMethods
@@ -21,10 +21,6 @@ namespace ShellAPI
 
         [DllImport("shell32.dll")]
         public static extern void ILFree(IntPtr pidl);
-
-        [DllImport("shlwapi.dll", CharSet = CharSet.Unicode)]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        public static extern bool PathFileExists(string path);
     }
 
     /// <summary>

@@ -82,4 +82,15 @@ namespace ShellAPI
         [PreserveSig]
         uint GetCurFile([MarshalAs(UnmanagedType.LPWStr)] out string ppszFileName);
     }
+
+    public static partial class NativeMethods
+    {
+        /// <summary>
+        /// Whether the file or folder exists (the shell's PathFileExists).
+        /// </summary>
+        public static bool PathFileExists(string path)
+        {
+            return CloudStoragePicker.NativeMethods.PathFileExists(path);
+        }
+    }
 }

@@ -7,6 +7,7 @@ namespace CloudStoragePicker.Properties
     /// </summary>
     internal static partial class Resources
     {
+        internal static string ACTION_NAME_DELETE { get { return "Delete"; } }
         internal static string ACTION_NAME_RENAME { get { return "Rename"; } }
         internal static string DELETE_FILE_FOLDER_CONFIRM { get { return "Are you sure you want to delete the selected items?"; } }
         internal static string DRAG_FILE_SOURCE_DESTINATION_ARE_THE_SAME { get { return "The source and the destination are the same."; } }
@@ -18,6 +19,7 @@ namespace CloudStoragePicker.Properties
         internal static string ROOT_NODE_FREQUENTFOLDERS { get { return "Frequent Folders"; } }
         internal static string SHARE_DEFAULT_MESSAGE { get { return "I am sharing a file with you."; } }
         internal static string SHORTCUT_EXTENSION { get { return " - Shortcut"; } }
+        internal static string STOP_SHARING_CONFIRM { get { return "Stop sharing the selected items? They are removed from your shared files."; } }
         internal static string TREENODE_LOADING_TEXT { get { return "Loading..."; } }
         internal static string WARNING_FILE_PANE_NOT_RENAME_OPENED_FILE { get { return "The open file cannot be renamed."; } }
         internal static string WARNING_FILE_PANE_SHORTCUT_CREATE_FAIL { get { return "The shortcut could not be created here. Create it on the Desktop instead?"; } }
