@@ -106,21 +106,13 @@ namespace CloudStoragePickerPaneUI
             {
                 if (startFolder != null && startFolder.Picker.Type == PickerType.Local)
                     dialog.SelectedPath = startFolder.FullPath;
-                if (dialog.ShowDialog(new HostWindow { Handle = Owner }) != System.Windows.Forms.DialogResult.OK)
+                if (dialog.ShowDialog(new OwnerWindow(Owner)) != System.Windows.Forms.DialogResult.OK)
                     return null;
                 path = dialog.SelectedPath;
             }
             Picker localPicker = PickerManager.Instance.GetLocalPicker(PickerType.Local);
             ICloudFolder folder = localPicker == null ? null : localPicker.ServiceInternal.GetFolderById(path, null);
             return folder == null ? null : localPicker.CreatePickerFolder(folder, null, RootContext.IconImages);
-        }
-
-        /// <summary>
-        /// The host's window as the owner of a Windows Forms dialog.
-        /// </summary>
-        private sealed class HostWindow : System.Windows.Forms.IWin32Window
-        {
-            public IntPtr Handle { get; set; }
         }
 
         private Task Execute(Func<Task> job, RetryStrategy strategy)

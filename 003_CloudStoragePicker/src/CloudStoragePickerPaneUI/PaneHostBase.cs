@@ -1,4 +1,6 @@
 using System;
+using System.Windows.Controls;
+using System.Windows.Navigation;
 using CloudStoragePicker;
 using MessageId = CloudStoragePickerPaneUI.V250.WPFUI.MessageId;
 
@@ -6,12 +8,14 @@ namespace CloudStoragePickerPaneUI
 {
     /// <summary>
     /// Base of the V250/V260 entries the native host calls (PaneHost): holds the pane's context,
-    /// filled with the host's places, and the two panes the host puts in its window sources, and
-    /// takes the host's window messages (the wire ids of MessageId) for them.
+    /// filled with the host's places, and the two panes the host puts in its window sources (the
+    /// file pane, and the frame whose pages are the action pane's: its root page, then the pages
+    /// it opens), and takes the host's window messages (the wire ids of MessageId) for them.
     /// </summary>
     public abstract class PaneHostBase<TRootContext, TFilePane, TActionPane>
         where TRootContext : WpfFileRootContextBase
         where TFilePane : FilePaneViewBase
+        where TActionPane : Page
     {
         protected PaneHostBase(TRootContext rootContext, TFilePane filePane, TActionPane actionPane, IconImages iconImages,
             PickerDisplayLocations displayLocations, ulong pickerCapability, bool isAnimation)
@@ -19,6 +23,8 @@ namespace CloudStoragePickerPaneUI
             RootContext = rootContext;
             FilePane = filePane;
             ActionPane = actionPane;
+            ActionPaneFrame = new Frame { NavigationUIVisibility = NavigationUIVisibility.Hidden };
+            ActionPaneFrame.Navigate(actionPane);
             rootContext.IconImages = iconImages;
             rootContext.PickerDisplayLocations = displayLocations;
             rootContext.PickerCapability = pickerCapability;
@@ -30,6 +36,8 @@ namespace CloudStoragePickerPaneUI
         public TFilePane FilePane { get; private set; }
 
         public TActionPane ActionPane { get; private set; }
+
+        public Frame ActionPaneFrame { get; private set; }
 
         /// <summary>
         /// The hook the host adds to the panes' window sources (HwndSourceHook form): a MessageId

@@ -35,6 +35,25 @@ namespace CloudStoragePicker
         public string AuthNickName { get; private set; }
 
         /// <summary>
+        /// The account's ids under the names the 2.50 pane reads (the picker's when the item was
+        /// made from it).
+        /// </summary>
+        public int pickerCreatorId
+        {
+            get { return Picker != null ? Picker.PickerCreatorId : PickerCreatorId; }
+        }
+
+        public string pickerAuthId
+        {
+            get { return Picker != null ? Picker.PickerAuthId : PickerAuthId; }
+        }
+
+        public string authNickName
+        {
+            get { return Picker != null ? Picker.AuthNickName : AuthNickName; }
+        }
+
+        /// <summary>
         /// The kind of storage the item comes from (its picker's).
         /// </summary>
         public PickerType PickerType

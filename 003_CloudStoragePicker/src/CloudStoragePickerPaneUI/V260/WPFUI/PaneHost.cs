@@ -8,8 +8,8 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
     /// <summary>
     /// The entry the native host calls: it creates the file pane and the action pane over the
     /// host's window, with the host's callback and notification manager, and takes the host's
-    /// window messages for them. The host puts FilePane and ActionPane in its window sources and
-    /// adds WndProc as their hook.
+    /// window messages for them. The host puts FilePane and ActionPaneFrame in its window sources
+    /// and adds WndProc as their hook.
     /// </summary>
     public class PaneHost : PaneHostBase<WpfFileRootContext, FilePaneView, ActionPaneRootView>
     {

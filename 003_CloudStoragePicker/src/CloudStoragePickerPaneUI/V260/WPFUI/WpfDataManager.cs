@@ -7,12 +7,12 @@ using CloudStoragePicker;
 using CloudStoragePicker.PickerEntry;
 using System.Windows;
 using static CloudStoragePicker.PickerEntryParser;
-using DummyWpfRootPickerEntry = CloudStoragePickerPaneUI.V250.WPFUI.Model.DummyWpfRootPickerEntry;
-using SharedFilesRootPickerEntry = CloudStoragePickerPaneUI.V250.WPFUI.Model.SharedFilesRootPickerEntry;
+using DummyWpfRootPickerEntry = CloudStoragePickerPaneUI.WPFUI.Model.DummyWpfRootPickerEntry;
+using SharedFilesRootPickerEntry = CloudStoragePickerPaneUI.WPFUI.Model.SharedFilesRootPickerEntry;
 using WpfLoadingFolder = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfLoadingFolder;
-using WpfRootEntryFactory = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfRootEntryFactory;
-using WpfRootPickerEntries = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfRootPickerEntries;
-using WpfRootPickerEntry = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfRootPickerEntry;
+using WpfRootEntryFactory = CloudStoragePickerPaneUI.WPFUI.Model.WpfRootEntryFactory;
+using WpfRootPickerEntries = CloudStoragePickerPaneUI.WPFUI.Model.WpfRootPickerEntries;
+using WpfRootPickerEntry = CloudStoragePickerPaneUI.WPFUI.Model.WpfRootPickerEntry;
 using WpfTabItems = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfTabItems;
 using CloudStorageService;
 

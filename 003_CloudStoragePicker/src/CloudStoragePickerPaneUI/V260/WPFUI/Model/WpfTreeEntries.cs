@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms.Design;
 using CloudStorageService;
 using CloudStoragePickerPaneUI.V260.WPFUI.Controls;
-using WpfRootPickerEntry = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfRootPickerEntry;
+using WpfRootPickerEntry = CloudStoragePickerPaneUI.WPFUI.Model.WpfRootPickerEntry;
 
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI.Model

@@ -42,6 +42,16 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.View.ActionPane
                 ViewModel.NavigationService = NavigationService;
         }
 
+        private void SignPDFSettingsMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.OpenSignPDFSettingAction();
+        }
+
+        private void WatermarkSettingsMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.OpenWatermarkSettingAction();
+        }
+
         private void OptionsButton_Click(object sender, RoutedEventArgs e)
         {
             ViewModel.ViewModelCommands.ClickOptionsButtonCommand.Execute(new object[] { OptionsDropdownMenu, OptionsButton });

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.ActionPane;
+using CloudStoragePickerPaneUI.V250.WPFUI.View.ActionPane;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
 {
@@ -85,9 +86,58 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
 
         public void ClickEmailButtonAction() { Click(ActionPaneButtonID.EmailButton); }
 
-        public void ClickInstantMessageButtonAction(object parameter) { Click(ActionPaneButtonID.InstantMessageButton); }
+        /// <summary>
+        /// Sharing by instant message and to social media opens their pages (the providers are the
+        /// host's notification manager's); without the pane's navigation the host is asked.
+        /// </summary>
+        public void ClickInstantMessageButtonAction(object parameter)
+        {
+            var page = new ActionPaneShareIMView();
+            page.DataContext = new ActionPaneShareIMViewModel(_owner, _callback, _adjustPaneCursor, IsAnimated, _ntfMgr, null) { Dispatcher = Dispatcher };
+            Open(page, ActionPaneButtonID.InstantMessageButton);
+        }
 
-        public void ClickSocialMediaButtonAction(object parameter) { Click(ActionPaneButtonID.SocialMediaButton); }
+        public void ClickSocialMediaButtonAction(object parameter)
+        {
+            var page = new ActionPaneShareSMView();
+            page.DataContext = new ActionPaneShareSMViewModel(_owner, _callback, _adjustPaneCursor, IsAnimated, _ntfMgr, NoAnimation, false, null) { Dispatcher = Dispatcher };
+            Open(page, ActionPaneButtonID.SocialMediaButton);
+        }
+
+        /// <summary>
+        /// The settings pages of Sign PDF and Watermark (opened from the options menu).
+        /// </summary>
+        public void OpenSignPDFSettingAction()
+        {
+            var page = new ActionPaneSignPDFSettingView();
+            page.DataContext = new ActionPaneSignPDFSettingViewModel(_owner, _adjustPaneCursor, IsAnimated, NoAnimation, null, page) { Dispatcher = Dispatcher };
+            page.Loaded += (sender, e) => ((ActionPaneViewModelBase)page.DataContext).NavigationService = page.NavigationService;
+            Open(page, ActionPaneButtonID.SignPDFButton);
+        }
+
+        public void OpenWatermarkSettingAction()
+        {
+            var page = new ActionPaneWatermarkSettingView();
+            page.DataContext = new ActionPaneWatermarkSettingViewModel(_owner, _adjustPaneCursor, IsAnimated) { Dispatcher = Dispatcher };
+            Open(page, ActionPaneButtonID.WatermarkButton);
+        }
+
+        private void Open(Page page, ActionPaneButtonID id)
+        {
+            if (NavigationService != null)
+                NavigationService.Navigate(page);
+            else
+                Click(id);
+        }
+
+        /// <summary>
+        /// The pages slide without an animation: the next step runs at once.
+        /// </summary>
+        private void NoAnimation(bool animate, EventHandler next, bool slideIn)
+        {
+            if (next != null)
+                next(this, EventArgs.Empty);
+        }
 
         public void ClickWindowsCharmsButtonAction() { Click(ActionPaneButtonID.WindowsCharmsButton); }
 

@@ -2,6 +2,7 @@ using CloudStoragePickerPaneUI.V260.WPFUI.Model;
 using CloudStoragePickerPaneUI.V260.WPFUI.ViewModel;
 using CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane;
 using System.Reflection;
+using WpfRootPickerEntry = CloudStoragePickerPaneUI.WPFUI.Model.WpfRootPickerEntry;
 using System.Windows.Controls;
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI.Commands.FilePane

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Controls;
 using CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane;
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI.View.FilePane
@@ -26,7 +27,29 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.View.FilePane
 
         private void ViewModel_NavigationRequested(object sender, EventArgs e)
         {
-            // The pane's pages come in with the root, add-cloud and cloud page views.
+            Page page = null;
+            RootPageHandlers = null;
+            if (ViewModel.CurrentPage == V250.WPFUI.ViewPage.FilepaneRootViewPage)
+            {
+                var rootView = new FilePaneRootView();
+                rootView.InitDataContext(ViewModel, AdjustPaneCursor);
+                RootPageHandlers = RootHandlers(rootView.ViewModel);
+                page = rootView;
+            }
+            if (page != null)
+                FilePaneFrame.Navigate(page);
+        }
+
+        private static RootPageHandlers RootHandlers(FilePaneRootViewModel rootPage)
+        {
+            return new RootPageHandlers
+            {
+                RefreshRecentArchives = rootPage.InitRecentZipFiles,
+                RefreshPins = rootPage.InitPinEntries,
+                RefreshPlaces = rootPage.RefreshCloudProvider,
+                UpdateCloudState = rootPage.UpdateCloudState,
+                SetOrientation = rootPage.AdjustTabletPCOrientation,
+            };
         }
     }
 }

@@ -8,13 +8,8 @@ using CloudStoragePicker;
 using CloudStoragePicker.Properties;
 using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V260.WPFUI.Commands.FilePane;
-using CloudStoragePickerPaneUI.V260.WPFUI.Commands.Univer;
 using CloudStoragePickerPaneUI.V260.WPFUI.Controls;
-using CloudStoragePickerPaneUI.V260.WPFUI.Controls.Accounts;
 using CloudStoragePickerPaneUI.V260.WPFUI.Model;
-using CloudStoragePickerPaneUI.V260.WPFUI.MyWork;
-using CloudStoragePickerPaneUI.V260.WPFUI.Views.CustomRootView;
-using CloudStoragePickerPaneUI.V260.WPFUI.Views.FilePane;
 using CloudStorageService;
 using System.Threading;
 using System.Windows.Threading;
@@ -22,6 +17,11 @@ using CloudStoragePicker.PickerEntry;
 using System.IO;
 using Form = System.Windows.Forms.Form;
 using System.Threading.Tasks;
+using WpfRootPickerEntries = CloudStoragePickerPaneUI.WPFUI.Model.WpfRootPickerEntries;
+using DummyWpfRootPickerEntry = CloudStoragePickerPaneUI.WPFUI.Model.DummyWpfRootPickerEntry;
+using SharedFilesRootPickerEntry = CloudStoragePickerPaneUI.WPFUI.Model.SharedFilesRootPickerEntry;
+using WPFPickerManager = CloudStoragePickerPaneUI.WPFUI.WPFPickerManager;
+using WpfRootPickerEntry = CloudStoragePickerPaneUI.WPFUI.Model.WpfRootPickerEntry;
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane
 {

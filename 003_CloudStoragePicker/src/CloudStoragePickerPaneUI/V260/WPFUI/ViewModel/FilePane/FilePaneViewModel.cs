@@ -1,3 +1,8 @@
+using System.Threading;
+using System.Threading.Tasks;
+using CloudStoragePicker;
+using CloudStoragePickerPaneUI.V260.WPFUI.Model;
+
 namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane
 {
     /// <summary>
@@ -10,6 +15,17 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane
         public FilePaneViewModel(WpfFileRootContext rootContext)
             : base(rootContext)
         {
+        }
+
+        /// <summary>
+        /// What the root page loaded ahead for the cloud page it opens (taken once by that page).
+        /// </summary>
+        internal PreLoadingFolder<WpfCloudFolder, PreLoadingFolderParents> PreLoading { get; set; }
+
+        public void NavigateToPreLoadingFilePaneCloudView(Picker picker, Task<WpfCloudFolder> folder, TaskCompletionSource<PreLoadingFolderParents> parents, CancellationTokenSource cancellation)
+        {
+            PreLoading = new PreLoadingFolder<WpfCloudFolder, PreLoadingFolderParents>(folder, parents, cancellation);
+            NavigateToFilePaneCloudView(picker, null);
         }
 
         /// <summary>
