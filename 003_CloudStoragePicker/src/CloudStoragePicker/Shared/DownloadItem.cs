@@ -26,7 +26,7 @@ namespace CloudStoragePicker
         {
         }
 
-        public DownloadItem(Picker picker, ICloudEntry entry, string path, string readablePath, bool folderContent)
+        public DownloadItem(Picker picker, ICloudEntry entry, string path, string readablePath, bool folderContent = false)
         {
             Picker = picker;
             this.entry = entry;

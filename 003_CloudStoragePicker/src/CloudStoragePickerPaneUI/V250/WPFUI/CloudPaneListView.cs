@@ -13,6 +13,7 @@ using CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane;
 using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
 using CloudStorageService;
 using VirtualSharedFilesFolder = CloudStoragePicker.PickerEntry.VirtualSharedFilesFolder;
+using VisualTreeHelperUtils = CloudStoragePickerPaneUI.V250.WPFUI.Controls.VisualTreeHelperUtils;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI
 {

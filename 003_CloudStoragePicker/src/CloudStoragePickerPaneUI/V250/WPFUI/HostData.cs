@@ -21,10 +21,16 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
 
     /// <summary>
     /// The search options the pane hands the host (IWpfCallback.SetSearhOptions), marshalled as a
-    /// block. No V250 code fills it yet.
+    /// block: what changed, its text, whether the search tools are open and search the subfolders.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public class SearchMsgData
     {
+        public SearchMsgType msgType;
+        public string data;
+        [MarshalAs(UnmanagedType.Bool)]
+        public bool isOpenSearch;
+        [MarshalAs(UnmanagedType.Bool)]
+        public bool isAllSubfolders;
     }
 }

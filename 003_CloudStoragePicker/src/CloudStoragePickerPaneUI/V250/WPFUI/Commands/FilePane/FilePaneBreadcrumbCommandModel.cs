@@ -1,3 +1,4 @@
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfCloudFolder>;
 namespace CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane
 {
     using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
@@ -118,7 +119,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane
         /// </summary>
         private void ExecuteClickNavigateItemCommand(object obj)
         {
-            var dataPoint = obj as Model.WpfNavigateEntry;
+            var dataPoint = obj as WpfNavigateEntry;
             if (dataPoint != null)
                 this._viewModel.ClickNavigateItemExecuteAction(dataPoint);
         }

@@ -1,20 +1,8 @@
 namespace CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane
 {
-    using CloudStoragePicker.V250.Adapters;
-    using CloudStoragePicker.V250.Adapters.Contracts;
-    using CloudStoragePicker.V250.Framework;
-    using CloudStoragePicker.V250.POCO;
-    using CloudStoragePicker.V250.Services;
-    using CloudStoragePicker.V250.Utilities;
     using CloudStoragePickerPaneUI.V250.WPFUI;
-    using CloudStoragePickerPaneUI.V250.WPFUI.Framework;
-    using CloudStoragePickerPaneUI.V250.WPFUI.Framework.Utility;
     using CloudStoragePickerPaneUI.V250.WPFUI.Model;
     using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
-    using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.MainPane;
-    using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.RootPane;
-    using CloudStoragePickerPaneUI.V250.WPFUI.View.MoreOption;
-    using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.MoreOption;
     using System.Reflection;
     using System.Windows.Controls;
 
@@ -226,13 +214,13 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane
                 this._viewModel.SelectedBarCheckboxExecuteAction(btn.IsChecked.GetValueOrDefault());
 
             }
-            else if (obj is CloudStoragePickerPaneUI.V250.WPFUI.Framework.DataResource)
+            else if (obj is DataResource)
             {
                 // When the parameter is a DataResource, the CheckBox comes from BindingTarget and
                 // the value is inverted: IsChecked false sends true. Here the handler runs before
                 // the box toggles, so the sent value is the state it is about to take. A target
                 // that is not a CheckBox is ignored.
-                var t = (obj as CloudStoragePickerPaneUI.V250.WPFUI.Framework.DataResource).BindingTarget;
+                var t = (obj as DataResource).BindingTarget;
                 var btn = t as CheckBox;
                 if (btn != null)
                     this._viewModel.SelectedBarCheckboxExecuteAction(btn.IsChecked == false);

@@ -1,3 +1,6 @@
+using BreadcrumbBarStackPanel = CloudStoragePickerPaneUI.WPFUI.BreadcrumbBarStackPanel;
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfCloudFolder>;
+using WpfNavigateEntries = CloudStoragePicker.WpfNavigateEntries<CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfCloudFolder>;
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 {
     using CloudStoragePicker;

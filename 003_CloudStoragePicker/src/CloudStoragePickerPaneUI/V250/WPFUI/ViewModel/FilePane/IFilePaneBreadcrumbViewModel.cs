@@ -1,10 +1,11 @@
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfCloudFolder>;
+using WpfNavigateEntries = CloudStoragePicker.WpfNavigateEntries<CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfCloudFolder>;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using CloudStoragePicker;
 using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
-using Action = CloudStoragePicker.Action;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using System.Windows.Input;

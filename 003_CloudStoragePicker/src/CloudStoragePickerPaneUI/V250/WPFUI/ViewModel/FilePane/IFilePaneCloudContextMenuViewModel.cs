@@ -1,3 +1,4 @@
+using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
@@ -8,13 +9,10 @@ using CloudStoragePickerPaneUI.V250.WPFUI.Controls;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using System.Windows.Threading;
-using Action = CloudStoragePicker.Action;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Threading.Tasks;
-using CloudStoragePickerPaneUI.V250.WPFUI.Controls.Convert;
 using MessageBox = System.Windows.MessageBox;
-using Convert = CloudStoragePicker.Convert;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 {

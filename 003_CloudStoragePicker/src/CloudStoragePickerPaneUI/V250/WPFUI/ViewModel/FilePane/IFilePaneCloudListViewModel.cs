@@ -1,3 +1,4 @@
+using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
 using System.Windows.Controls;
 using CloudStoragePicker;
 using CloudStoragePicker.WPFUI;

@@ -1,3 +1,4 @@
+using SearchLocation = CloudStoragePicker.SearchLocation;
 using System;
 using System.Linq;
 using System.Windows.Controls;

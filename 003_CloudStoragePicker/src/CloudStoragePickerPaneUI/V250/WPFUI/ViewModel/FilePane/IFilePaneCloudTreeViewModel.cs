@@ -1,3 +1,5 @@
+using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
+using CloudTreeViewControl = CloudStoragePicker.CloudTreeViewControl;
 using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
 using CloudStoragePickerPaneUI.V250.WPFUI.Controls.FilePaneCloudControls;

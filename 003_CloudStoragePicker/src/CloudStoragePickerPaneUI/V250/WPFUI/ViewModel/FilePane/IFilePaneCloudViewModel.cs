@@ -1,3 +1,5 @@
+using SystemWatcherManager = CloudStoragePicker.V230.WPFUI.SystemWatcherManager;
+using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
 using CloudStoragePicker;
 using CloudStoragePicker.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
@@ -70,7 +72,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         void HideFilePaneExecuteAction();
         void MoreOptionsExecuteAction();
         void MoveToZipExecuteAction();
-        void FilePaneTransform(Int32 spid);
+        void FilePaneTransform(TransformType spid);
         /// <summary>
         /// Returns a delegate rather than refreshing at once, so callers can run it later, for
         /// example on the dispatcher.
