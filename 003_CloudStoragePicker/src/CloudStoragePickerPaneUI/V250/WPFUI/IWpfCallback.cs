@@ -9,23 +9,14 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
     /// <summary>
     /// Callback procedure from WPF to WinForms
     /// </summary>
-    public interface IWpfCallback
+    public interface IWpfCallback : IActionPaneCallback
     {
         //OnUpdateRibbonCloudStates
         void OnPaneUpdateRibbonCloudStates();
 
-        #region SM Release
-        //Update smart share button in ribbon 
-        void OnPaneUpdateRibbonSMStates();
-        #endregion
-
-        //Update IM
-        void OnPaneUpdateRibbonIMStates();
+        // (the ribbon's SM/IM states and the notification check: IActionPaneCallback)
 
         #region NM Release        
-        //Check whether you can show a notification or not
-        bool OnPaneCheckNotificationRestrictions(int serviceID);
-
         //Get current location
         void OnPaneGetOrientation();
         #endregion
@@ -217,11 +208,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         /// <param name="lparam"></param>
         void OnActionConvertFilePaneDownloadList(DownloadList list, IntPtr lparam);
 
-        /// <summary>
-        /// Wpf locked quavotor
-        /// </summary>
-        /// <param name="isLock"></param>
-        void OnActionLockQuavoTor(bool isLock);
         /// <summary>
         /// Wpf get notification via windows registry
         /// </summary>

@@ -10,15 +10,9 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
     /// <summary>
     /// Callbacks from the WPF panes into the host application.
     /// </summary>
-    public interface IWpfCallback
+    public interface IWpfCallback : IActionPaneCallback
     {
         void OnPaneUpdateRibbonCloudStates();
-        void OnPaneUpdateRibbonSMStates();
-        void OnPaneUpdateRibbonIMStates();
-        /// <summary>
-        /// Returns whether the service id may send notifications.
-        /// </summary>
-        bool OnPaneCheckNotificationRestrictions(Int32 serviceID);
         void OnPaneGetOrientation();
 
         void OnFilePaneAddButton(MenuItemOperation operation, DownloadList list);
@@ -73,7 +67,6 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
         /// </summary>
         Boolean OnOptionButtonClick(ActionPaneButtonID id, Boolean shareFromFilePane = false);
         void OnActionConvertFilePaneDownloadList(DownloadList list, IntPtr lparam);
-        void OnActionLockQuavoTor(bool isLock);
         void OnActionGetNoftification();
 
         // The callbacks from action pane.

@@ -111,7 +111,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
         {
             var page = new ActionPaneSignPDFSettingView();
             page.DataContext = new ActionPaneSignPDFSettingViewModel(_owner, _adjustPaneCursor, IsAnimated, NoAnimation, null, page) { Dispatcher = Dispatcher };
-            page.Loaded += (sender, e) => ((ActionPaneViewModelBase)page.DataContext).NavigationService = page.NavigationService;
+            page.Loaded += (sender, e) => ((ActionPaneViewModelCore)page.DataContext).NavigationService = page.NavigationService;
             Open(page, ActionPaneButtonID.SignPDFButton);
         }
 
@@ -128,15 +128,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
                 NavigationService.Navigate(page);
             else
                 Click(id);
-        }
-
-        /// <summary>
-        /// The pages slide without an animation: the next step runs at once.
-        /// </summary>
-        private void NoAnimation(bool animate, EventHandler next, bool slideIn)
-        {
-            if (next != null)
-                next(this, EventArgs.Empty);
         }
 
         public void ClickWindowsCharmsButtonAction() { Click(ActionPaneButtonID.WindowsCharmsButton); }

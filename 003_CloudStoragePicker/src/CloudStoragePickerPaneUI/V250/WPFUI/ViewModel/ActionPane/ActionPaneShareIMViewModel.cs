@@ -21,7 +21,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
     /// default for the next time.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneShareIMViewModel : ActionPaneViewModelBase
+    internal class ActionPaneShareIMViewModel : ActionPaneShareViewModelBase
     {
         internal const string DefaultServicesValue = "DefaultIMShareService";
 
@@ -30,7 +30,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
         private string _message = Texts.SHARE_DEFAULT_MESSAGE;
         private bool _isEnableShare;
 
-        public ActionPaneShareIMViewModel(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, IWpfNotificationManager ntfMgr, string shareFilePath)
+        public ActionPaneShareIMViewModel(IntPtr owner, IActionPaneCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, IWpfNotificationManager ntfMgr, string shareFilePath)
             : base(owner, callback, adjustPaneCursor, isAnimation, ntfMgr)
         {
             _shareFilePath = shareFilePath;

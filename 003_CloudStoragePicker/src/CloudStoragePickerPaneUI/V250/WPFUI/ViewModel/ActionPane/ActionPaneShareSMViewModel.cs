@@ -19,7 +19,7 @@ using SMGroup = CloudStoragePicker.V240.WPFUI.Model.SMGroup;
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
 {
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneShareSMViewModel : ActionPaneViewModelBase
+    internal class ActionPaneShareSMViewModel : ActionPaneShareViewModelBase
     {
         private const string WzDefaultSMServiceKey = "DefaultSMShareService";
         /// <summary>
@@ -37,7 +37,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
         private bool _zipPaneSelectedOneFile;
         private string _shareFilePath;
 
-        public ActionPaneShareSMViewModel(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, IWpfNotificationManager ntfMgr, Action<bool, EventHandler, bool> slideAnimation, bool zipPaneSelectedOneFile, string shareFilePath)
+        public ActionPaneShareSMViewModel(IntPtr owner, IActionPaneCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, IWpfNotificationManager ntfMgr, Action<bool, EventHandler, bool> slideAnimation, bool zipPaneSelectedOneFile, string shareFilePath)
             : base(owner, callback, adjustPaneCursor, isAnimation, ntfMgr)
         {
             _slideAnimation = slideAnimation;
