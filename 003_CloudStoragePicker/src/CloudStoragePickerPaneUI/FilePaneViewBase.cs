@@ -28,6 +28,14 @@ namespace CloudStoragePickerPaneUI
         /// </summary>
         public RootPageHandlers RootPageHandlers { get; protected set; }
 
+        /// <summary>
+        /// The cloud page the selected tab shows, for the host's messages (null on other pages).
+        /// </summary>
+        public virtual ICloudPageHostCommands CurrentCloudPage
+        {
+            get { return null; }
+        }
+
         public void SetMode(bool autoHide)
         {
             var handler = ModeChanged;

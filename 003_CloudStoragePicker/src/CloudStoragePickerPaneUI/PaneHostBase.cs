@@ -95,9 +95,50 @@ namespace CloudStoragePickerPaneUI
                 case MessageId.ID_FILESPANE_SET_MAXIMIZE:
                     RootContext.IsExpand = flag;
                     return true;
+            }
+            // The cloud page's jobs, when a tab shows one.
+            var cloudPage = FilePane.CurrentCloudPage;
+            if (cloudPage == null)
+                return false;
+            switch (id)
+            {
+                case MessageId.ID_ACTIONPANE_GET_DOWNLOAD_LIST:
+                    cloudPage.HandSelectionToHost(lParam);
+                    return true;
+                case MessageId.ID_FILEPANE_NEW_FOLDER:
+                    cloudPage.NewFolder();
+                    return true;
+                case MessageId.ID_FILEPANE_PROPERTIES:
+                    cloudPage.ShowProperties();
+                    return true;
+                case MessageId.ID_FILEPANE_REFRESH_CLOUD_FOLDER:
+                case MessageId.ID_FILEPANE_REFRESH_CLOUD_FILES_LIST:
+                    cloudPage.Refresh();
+                    return true;
+                case MessageId.ID_FILEPANE_EXECUTE_UNDO:
+                    cloudPage.Undo();
+                    return true;
                 default:
                     return false;
             }
         }
+    }
+
+    /// <summary>
+    /// The cloud page's jobs the host asks for by message: its selection handed to the host (the
+    /// download list for the host's lParam), a new folder, the selection's properties, the folder
+    /// listed again, the last change undone.
+    /// </summary>
+    public interface ICloudPageHostCommands
+    {
+        void HandSelectionToHost(IntPtr lParam);
+
+        void NewFolder();
+
+        void ShowProperties();
+
+        void Refresh();
+
+        void Undo();
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -21,5 +22,26 @@ namespace CloudStoragePickerPaneUI
         public TaskCompletionSource<TParents> Parents { get; private set; }
 
         public CancellationTokenSource Cancellation { get; private set; }
+
+        /// <summary>
+        /// The folder once loaded (window messages handled meanwhile), with the chain the tree
+        /// found to it (the default when it found none); the default folder when the load failed
+        /// or was cancelled.
+        /// </summary>
+        public TFolder Take(out TParents parents)
+        {
+            parents = default(TParents);
+            try
+            {
+                var folder = Folder.GetResultWithMsgPump();
+                if (Parents.Task.Status == TaskStatus.RanToCompletion)
+                    parents = Parents.Task.Result;
+                return folder;
+            }
+            catch (Exception)
+            {
+                return default(TFolder);
+            }
+        }
     }
 }

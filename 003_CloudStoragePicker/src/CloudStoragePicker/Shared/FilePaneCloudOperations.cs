@@ -36,13 +36,18 @@ namespace CloudStoragePicker
         }
 
         /// <summary>
+        /// The characters no entry's name may hold, on any place (those of Windows file names).
+        /// </summary>
+        private static readonly char[] InvalidNameChars = { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
+
+        /// <summary>
         /// Why the name cannot be given to an entry (an error text), or null when it can.
         /// </summary>
         public static string CheckName(string name)
         {
             if (string.IsNullOrEmpty(name) || Path.GetFileNameWithoutExtension(name).Trim().Length == 0)
                 return Res.ERROR_EMPTY_NAME;
-            if (FilesOpUtils.IsReservedName(name) || name.IndexOfAny(Path.GetInvalidFileNameChars()) != -1)
+            if (FilesOpUtils.IsReservedName(name) || name.IndexOfAny(InvalidNameChars) != -1 || name.Any(char.IsControl))
                 return Res.WARNING_BAD_FILENAME;
             return null;
         }
@@ -178,6 +183,26 @@ namespace CloudStoragePicker
                 IsFile = file != null,
                 IsCloud = string.IsNullOrEmpty(entry.SystemPath),
             };
+        }
+
+        /// <summary>
+        /// Maps the folder of this computer as the last free drive letter; false when no letter
+        /// is free or the system refuses.
+        /// </summary>
+        public static bool MapAsDrive(string path)
+        {
+            var drive = DriveMapper.AllDrives.LastOrDefault(letter => !DriveMapper.IsDriveMapped(letter));
+            return drive != null && DriveMapper.MapDrive(drive, path);
+        }
+
+        /// <summary>
+        /// Removes the drive the folder is mapped as (if it is).
+        /// </summary>
+        public static void UnmapAsDrive(string path)
+        {
+            var drive = FilePaneCloudSelection.MappedDrive(path);
+            if (drive != null)
+                DriveMapper.UnmapDrive(drive);
         }
 
         /// <summary>

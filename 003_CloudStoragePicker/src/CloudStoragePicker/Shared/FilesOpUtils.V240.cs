@@ -13,5 +13,13 @@ namespace CloudStoragePicker
             string ext = Path.GetExtension(name ?? string.Empty);
             return ext.Equals(".zip", StringComparison.OrdinalIgnoreCase) || ext.Equals(".zipx", StringComparison.OrdinalIgnoreCase);
         }
+
+        /// <summary>
+        /// Whether files dragged onto the named file go into it: the zip archives the panes open.
+        /// </summary>
+        public static bool ValidateSupportDragIntoZipFormat(string name)
+        {
+            return ValidateZipFile(name);
+        }
     }
 }

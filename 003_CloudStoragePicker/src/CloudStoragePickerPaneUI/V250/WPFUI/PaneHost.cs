@@ -2,7 +2,6 @@ using System;
 using CloudStoragePicker;
 using CloudStoragePickerPaneUI.V250.WPFUI.View.ActionPane;
 using CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane;
-using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI
 {
@@ -20,47 +19,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         {
             FilePane.Init(RootContext);
             ActionPane.InitDataContext(owner, callback, isAnimation, ntfMgr);
-        }
-
-        /// <summary>
-        /// The pane's messages (PaneHostBase), then those for the cloud page when a tab shows one:
-        /// the selection handed on, its folder's jobs, undo.
-        /// </summary>
-        public override bool HandleMessage(MessageId id, IntPtr wParam, IntPtr lParam)
-        {
-            if (base.HandleMessage(id, wParam, lParam))
-                return true;
-            IFilePaneCloudViewModel page = FilePane.CloudPage;
-            if (page == null)
-                return false;
-            var menu = page.ContextMenuViewModel;
-            switch (id)
-            {
-                case MessageId.ID_ACTIONPANE_GET_DOWNLOAD_LIST:
-                    bool canceled;
-                    var list = page.GetSelectedDownloadList(ExpandMode.None, out canceled);
-                    if (!canceled)
-                        RootContext.Callback.OnActionConvertFilePaneDownloadList(list, lParam);
-                    return true;
-                case MessageId.ID_FILEPANE_NEW_FOLDER:
-                    menu.NewFolderExecuteAction();
-                    return true;
-                case MessageId.ID_FILEPANE_MAP_AS_DRIVE:
-                    menu.MapAsDriveExecuteAction();
-                    return true;
-                case MessageId.ID_FILEPANE_PROPERTIES:
-                    menu.PropertiesExecuteAction();
-                    return true;
-                case MessageId.ID_FILEPANE_REFRESH_CLOUD_FOLDER:
-                case MessageId.ID_FILEPANE_REFRESH_CLOUD_FILES_LIST:
-                    menu.RefreshExecuteAction();
-                    return true;
-                case MessageId.ID_FILEPANE_EXECUTE_UNDO:
-                    menu.UndoExecuteAction();
-                    return true;
-                default:
-                    return false;
-            }
         }
     }
 }

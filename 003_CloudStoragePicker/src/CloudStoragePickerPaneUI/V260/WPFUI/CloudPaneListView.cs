@@ -250,7 +250,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
                                 {
                                     var cloudName = VirtualSharedFilesFolder.GetDownLoadItemCloudName(entry.Entry as IPickerEntry);
                                     FlatMessageWindows.DisplayWarningMessage(viewModel.Owner,
-                                        string.Format(Resources.WARNING_CLOUD_LOGED_OUT, cloudName));
+                                        string.Format(Properties.Resources.WARNING_CLOUD_LOGED_OUT, cloudName));
                                     viewModel.BackFilePaneRootViewAction();
                                 }
                             }

@@ -1,3 +1,5 @@
+using WpfTabItem = CloudStoragePickerPaneUI.V250.WPFUI.Model.WpfTabItem;
+using VisualTreeHelperUtils = CloudStoragePicker.VisualTreeHelperUtils;
 using CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane;
 using CloudStoragePickerPaneUI.V260.WPFUI.Model;
 using CloudStoragePickerPaneUI.V260.WPFUI.Controls.FilePaneCloudControls;

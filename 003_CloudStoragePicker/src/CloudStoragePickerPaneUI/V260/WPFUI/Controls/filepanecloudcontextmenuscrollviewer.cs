@@ -1,3 +1,4 @@
+using ViewPropertyName = CloudStoragePickerPaneUI.V250.WPFUI.ViewPropertyName;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;

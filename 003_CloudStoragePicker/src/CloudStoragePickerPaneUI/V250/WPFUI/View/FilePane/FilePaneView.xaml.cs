@@ -53,6 +53,11 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane
             }
         }
 
+        public override ICloudPageHostCommands CurrentCloudPage
+        {
+            get { return CloudPage; }
+        }
+
         private void ViewModel_NavigationRequested(object sender, EventArgs e)
         {
             RootPageHandlers = null;

@@ -29,7 +29,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     internal partial class FilePaneCloudViewModel : FilePaneViewModelBase, IFilePaneCloudViewModel, IFilePaneCloudListViewModel,
-        IFilePaneCloudTreeViewModel, IFilePaneCloudContextMenuViewModel, IFilePaneCloudSearchViewModel
+        IFilePaneCloudTreeViewModel, IFilePaneCloudContextMenuViewModel, IFilePaneCloudSearchViewModel, ICloudPageHostCommands
     {
         private readonly Dictionary<string, bool> _flags = new Dictionary<string, bool>();
         private readonly WpfCloudFolder _startFolder;
@@ -59,21 +59,9 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             _columns = TableViewColumnsPropertyName.Column_Name | TableViewColumnsPropertyName.Column_Type | TableViewColumnsPropertyName.Column_Size | TableViewColumnsPropertyName.Column_Date_Modified;
             var preLoading = filePaneViewModel.PreLoading;
             filePaneViewModel.PreLoading = null;
-            if (preLoading == null)
-                _startFolder = new WpfCloudFolder(folder);
-            else
-            {
-                try
-                {
-                    _startFolder = preLoading.Folder.GetResultWithMsgPump();
-                    var parents = preLoading.Parents.Task;
-                    _startParents = parents.Status == TaskStatus.RanToCompletion ? parents.Result.parentsList : null;
-                }
-                catch (Exception)
-                {
-                    // canceled or failed: Start goes back to the root page
-                }
-            }
+            var parents = default(PreLoadingFolderParents);
+            _startFolder = preLoading == null ? new WpfCloudFolder(folder) : preLoading.Take(out parents);
+            _startParents = parents.parentsList;
             _startSelection = selectedItemIds;
         }
 
@@ -464,14 +452,10 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         /// </summary>
         public DragDropEffects DropToLinkFile(WpfCloudFile targetLinkFile, IDataObject dataObject, DragEventArgs e)
         {
-            var link = targetLinkFile.Entry as IPickerFile;
-            var localPicker = PickerManager.Instance.GetLocalPicker(PickerType.Local);
-            if (link == null || !link.TargetIsFileSystemFolder || localPicker == null)
-                return DragDropEffects.None;
-            var target = localPicker.ServiceInternal.GetFolderById(link.TargetSystemPath, null);
+            var target = FilePaneDrops.LinkTarget(targetLinkFile.Entry, RootContext.IconImages);
             if (target == null)
                 return DragDropEffects.None;
-            var folder = new WpfCloudFolder(localPicker.CreatePickerFolder(target, null, RootContext.IconImages));
+            var folder = new WpfCloudFolder(target);
             return dataObject.GetDataPresent(typeof(DownloadList)) ? InternalDropToTargetFolder(folder, dataObject, e) : ExternalDropToTargetFolder(folder, dataObject, e);
         }
 
@@ -480,8 +464,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         /// </summary>
         public DragDropEffects DropToZipFile(WpfCloudFile zipFile, IDataObject dataObject, DragEventArgs dragArgs)
         {
-            var list = dataObject.GetData(typeof(DownloadList)) as DownloadList
-                ?? FilePaneCloudOperations.LocalItems(dataObject.GetData(DataFormats.FileDrop) as string[] ?? new string[0]);
+            var list = FilePaneDrops.Dropped(dataObject);
             if (list == null || list.Count == 0)
                 return DragDropEffects.None;
             return DoMoveCopyToZipFileExecuteAction(CreateSingleDownloadList(zipFile), list) ? DragDropEffects.Copy : DragDropEffects.None;
@@ -662,6 +645,23 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             else
                 FilesSortListBox.UnselectAll();
         }
+
+        #endregion
+
+        #region the host's messages
+
+        void ICloudPageHostCommands.HandSelectionToHost(IntPtr lParam)
+        {
+            bool canceled;
+            var list = GetSelectedDownloadList(ExpandMode.None, out canceled);
+            if (!canceled)
+                RootContext.Callback.OnActionConvertFilePaneDownloadList(list, lParam);
+        }
+
+        void ICloudPageHostCommands.NewFolder() { NewFolderExecuteAction(); }
+        void ICloudPageHostCommands.ShowProperties() { PropertiesExecuteAction(); }
+        void ICloudPageHostCommands.Refresh() { RefreshExecuteAction(); }
+        void ICloudPageHostCommands.Undo() { UndoExecuteAction(); }
 
         #endregion
 

@@ -1,5 +1,5 @@
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePickerPaneUI.V260.WPFUI.Model.WpfCloudFolder>;
 using CloudStoragePickerPaneUI.V260.WPFUI.Model;
-using CloudStoragePickerPaneUI.V260.WPFUI.Utilities;
 using CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane;
 
 using System.Reflection;

@@ -1,3 +1,4 @@
+using FilePaneTransformSelectMode = CloudStoragePickerPaneUI.TransformType;
 
 using CloudStoragePickerPaneUI.V260.WPFUI.Model;
 using CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane;

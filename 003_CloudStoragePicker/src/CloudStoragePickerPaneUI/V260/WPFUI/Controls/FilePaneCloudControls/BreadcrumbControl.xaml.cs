@@ -1,3 +1,6 @@
+using BreadcrumbBarStackPanel = CloudStoragePickerPaneUI.WPFUI.BreadcrumbBarStackPanel;
+using BreadcrumbBarRoutedEventArgs = CloudStoragePickerPaneUI.WPFUI.BreadcrumbBarRoutedEventArgs;
+using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePickerPaneUI.V260.WPFUI.Model.WpfCloudFolder>;
 using System.Windows;
 using System.Windows.Controls;
 using CloudStoragePickerPaneUI.V260.WPFUI.Model;
