@@ -76,6 +76,53 @@ namespace CloudStoragePickerPaneUI
 
         protected abstract void OnFilePaneMaximizeButton(bool expand);
 
+        /// <summary>
+        /// The page's button that maximizes or restores the pane: the focus goes to the button
+        /// shown next, the host is told.
+        /// </summary>
+        public void ExpandPaneExecuteAction(System.Windows.Controls.Button collapsedButton, System.Windows.Controls.Button expandButton)
+        {
+            RootContext.IsExpand = !RootContext.IsExpand;
+            (RootContext.IsExpand ? collapsedButton : expandButton).Focus();
+            OnFilePaneMaximizeButton(RootContext.IsExpand);
+            OnPaneLayoutChanged();
+        }
+
+        /// <summary>
+        /// Hides the pane: the focus leaves it for the host's next control.
+        /// </summary>
+        public void HideFilePaneExecuteAction()
+        {
+            if (RootContext.KeyboardInputSite != null)
+                RootContext.KeyboardInputSite.OnNoMoreTabStops(new System.Windows.Input.TraversalRequest(System.Windows.Input.FocusNavigationDirection.Next));
+            OnFilePaneHideButton();
+        }
+
+        /// <summary>
+        /// The host's further file options, over the maximized pane.
+        /// </summary>
+        public void MoreOptionsExecuteAction()
+        {
+            RootContext.IsExpand = true;
+            OnFilePaneMoreOptions();
+            OnPaneLayoutChanged();
+        }
+
+        protected virtual void OnFilePaneHideButton()
+        {
+        }
+
+        protected virtual void OnFilePaneMoreOptions()
+        {
+        }
+
+        /// <summary>
+        /// The pane was maximized or restored (the page tells the host its panels' states).
+        /// </summary>
+        protected virtual void OnPaneLayoutChanged()
+        {
+        }
+
         public bool CanExecuteUndoAction()
         {
             return UndoContext.CanUndo;

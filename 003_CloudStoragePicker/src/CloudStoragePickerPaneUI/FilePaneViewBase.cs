@@ -29,11 +29,42 @@ namespace CloudStoragePickerPaneUI
         public RootPageHandlers RootPageHandlers { get; protected set; }
 
         /// <summary>
-        /// The cloud page the selected tab shows, for the host's messages (null on other pages).
+        /// The frame of the selected tab (the page the pane shows).
         /// </summary>
-        public virtual ICloudPageHostCommands CurrentCloudPage
+        protected virtual Frame CurrentFrame
         {
             get { return null; }
+        }
+
+        /// <summary>
+        /// The cloud page the selected tab shows, for the host's messages (null on other pages).
+        /// </summary>
+        public ICloudPageHostCommands CurrentCloudPage
+        {
+            get
+            {
+                var page = CurrentFrame == null ? null : CurrentFrame.Content as Page;
+                return page == null ? null : page.DataContext as ICloudPageHostCommands;
+            }
+        }
+
+        /// <summary>
+        /// Shows a page of the pane in the selected tab: the root page (with what the host's
+        /// refreshes do on it) under the root's name, a cloud page under its folder's.
+        /// </summary>
+        protected void ShowPage(Page page, RootPageHandlers rootPage, V250.WPFUI.Model.WpfCloudEntry folder, V250.WPFUI.Model.WpfTabItem tab)
+        {
+            RootPageHandlers = rootPage;
+            if (rootPage != null)
+            {
+                tab.Header = CloudStoragePicker.Properties.Resources.ROOT_NODE_FILES;
+                tab.FormatReadableHeader(null);
+            }
+            else if (folder != null)
+            {
+                tab.UpdateTabItem(folder);
+            }
+            CurrentFrame.Navigate(page);
         }
 
         public void SetMode(bool autoHide)

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Controls;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
 
@@ -40,50 +41,30 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.View.FilePane
             get { return FilePaneTabControl.DataContext as FilePaneTabControlViewModel; }
         }
 
-        /// <summary>
-        /// The cloud page the selected tab shows (null on the other pages).
-        /// </summary>
-        internal FilePaneCloudViewModel CloudPage
+        protected override Frame CurrentFrame
         {
-            get
-            {
-                var frame = Tabs == null ? null : Tabs.CurrentFrame;
-                var page = frame == null ? null : frame.Content as FilePaneCloudView;
-                return page == null ? null : page.ViewModel;
-            }
-        }
-
-        public override ICloudPageHostCommands CurrentCloudPage
-        {
-            get { return CloudPage; }
+            get { return Tabs == null ? null : Tabs.CurrentFrame; }
         }
 
         private void ViewModel_NavigationRequested(object sender, EventArgs e)
         {
-            RootPageHandlers = null;
-            var frame = Tabs.CurrentFrame;
-            var tab = Tabs.SelectedTab;
-            if (frame == null)
+            if (CurrentFrame == null)
                 return;
             switch (_viewModel.CurrentPage)
             {
                 case ViewPage.FilepaneRootViewPage:
                     var rootView = new FilePaneRootView();
                     rootView.InitDataContext(_viewModel, AdjustPaneCursor);
-                    RootPageHandlers = RootHandlers(rootView.ViewModel);
-                    tab.Header = CloudStoragePicker.Properties.Resources.ROOT_NODE_FILES;
-                    tab.FormatReadableHeader(null);
-                    frame.Navigate(rootView);
+                    ShowPage(rootView, RootHandlers(rootView.ViewModel), null, Tabs.SelectedTab);
                     break;
                 case ViewPage.FilePaneAddCloudViewPage:
                     var addCloudView = new FilePaneAddCloudView();
                     addCloudView.InitDataContext(_viewModel, AdjustPaneCursor);
-                    frame.Navigate(addCloudView);
+                    ShowPage(addCloudView, null, null, Tabs.SelectedTab);
                     break;
                 default:
                     var cloudPage = new FilePaneCloudViewModel(_viewModel, AdjustPaneCursor, _viewModel.CurrentPicker, _viewModel.CurrentFolder, _viewModel.SelectedItemIds);
-                    tab.UpdateTabItem(cloudPage.StartFolder);
-                    frame.Navigate(new FilePaneCloudView(this) { DataContext = cloudPage });
+                    ShowPage(new FilePaneCloudView(this) { DataContext = cloudPage }, null, cloudPage.StartFolder, Tabs.SelectedTab);
                     break;
             }
         }

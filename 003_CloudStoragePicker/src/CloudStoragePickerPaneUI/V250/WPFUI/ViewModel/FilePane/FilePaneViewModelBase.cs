@@ -22,5 +22,15 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         {
             RootContext.Callback.OnUndoExecute(canUndo);
         }
+
+        protected override void OnFilePaneHideButton()
+        {
+            RootContext.Callback.OnFilePaneHideButton();
+        }
+
+        protected override void OnFilePaneMoreOptions()
+        {
+            RootContext.Callback.OnFilePaneMoreFMOptions();
+        }
     }
 }

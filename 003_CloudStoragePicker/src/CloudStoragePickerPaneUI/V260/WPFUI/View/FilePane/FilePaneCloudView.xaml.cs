@@ -17,36 +17,36 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.View.FilePane
     /// </summary>
     public partial class FilePaneCloudView : Page
     {
-        private readonly FilePaneView _filePaneView;
-        private CloudDragDropListBoxHelper _dragDropHelper;
-
         public FilePaneCloudView(FilePaneView filePaneView)
         {
-            _filePaneView = filePaneView;
             InitializeComponent();
+            Loaded += (sender, e) => Start(filePaneView);
         }
 
-        internal FilePaneCloudViewModel ViewModel { get { return DataContext as FilePaneCloudViewModel; } }
+        internal FilePaneCloudViewModel ViewModel => DataContext as FilePaneCloudViewModel;
 
-        private void FilePaneCloudView_Loaded(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// Once loaded (the first time), the page hands its parts to its model and opens its folder.
+        /// </summary>
+        private void Start(FilePaneView filePaneView)
         {
-            var viewModel = ViewModel;
-            if (viewModel == null || viewModel.FilesSortListBox != null)
+            var model = ViewModel;
+            if (model == null || model.FilesSortListBox != null)
                 return;
-            viewModel.Dispatcher = Dispatcher;
-            viewModel.FilesSortListBox = filesSortListBox;
-            viewModel.NavigateListBox = NavigateListBox;
-            viewModel.SearchBox = SearchBox;
-            filesSortListBox.Init(_filePaneView, this, viewModel.RootContext.Callback, viewModel.RefreshExecuteAction, viewModel.DeleteExecuteAction,
-                (included, excluded) => viewModel.RefreshExecuteAction(), folder => filesSortListBox.AddCurrentFolderToRecent());
-            _dragDropHelper = new CloudDragDropListBoxHelper(viewModel, this);
-            NavigateListBox.Init(_dragDropHelper);
+            model.Dispatcher = Dispatcher;
+            model.FilesSortListBox = filesSortListBox;
+            model.NavigateListBox = NavigateListBox;
+            model.SearchBox = SearchBox;
+            filesSortListBox.Init(filePaneView, this, model.RootContext.Callback, model.RefreshExecuteAction, model.DeleteExecuteAction,
+                (included, excluded) => model.RefreshExecuteAction(), folder => filesSortListBox.AddCurrentFolderToRecent());
+            var drops = new CloudDragDropListBoxHelper(model, this);
+            NavigateListBox.Init(drops);
             filesSortListBox.AllowDrop = true;
-            filesSortListBox.DragEnter += _dragDropHelper.All_DragEnter;
-            filesSortListBox.DragLeave += _dragDropHelper.All_DragLeave;
-            filesSortListBox.DragOver += (s, args) => _dragDropHelper.SetDragOverEffects(DropTarget(args), args);
-            filesSortListBox.Drop += (s, args) => _dragDropHelper.HandleDrop(DropTarget(args), args);
-            viewModel.Start();
+            filesSortListBox.DragEnter += drops.All_DragEnter;
+            filesSortListBox.DragLeave += drops.All_DragLeave;
+            filesSortListBox.DragOver += (s, args) => drops.SetDragOverEffects(DropTarget(args), args);
+            filesSortListBox.Drop += (s, args) => drops.HandleDrop(DropTarget(args), args);
+            model.Start();
         }
 
         /// <summary>

@@ -35,49 +35,30 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.View.FilePane
             get { return FilePaneTabControl.DataContext as FilePaneTabControlViewModel; }
         }
 
-        /// <summary>
-        /// The cloud page the selected tab shows (null on the other pages).
-        /// </summary>
-        internal FilePaneCloudViewModel CloudPage
+        protected override Frame CurrentFrame
         {
-            get
-            {
-                var frame = Tabs == null ? null : Tabs.CurrentFrame;
-                var page = frame == null ? null : frame.Content as FilePaneCloudView;
-                return page == null ? null : page.ViewModel;
-            }
-        }
-
-        public override ICloudPageHostCommands CurrentCloudPage
-        {
-            get { return CloudPage; }
+            get { return Tabs == null ? null : Tabs.CurrentFrame; }
         }
 
         private void ViewModel_NavigationRequested(object sender, EventArgs e)
         {
-            var frame = Tabs.CurrentFrame;
-            var tab = Tabs.SelectedTab;
-            RootPageHandlers = null;
-            if (frame == null)
+            if (CurrentFrame == null)
                 return;
             if (ViewModel.CurrentPage == V250.WPFUI.ViewPage.FilepaneRootViewPage)
             {
                 var rootView = new FilePaneRootView();
                 rootView.InitDataContext(ViewModel, AdjustPaneCursor);
-                RootPageHandlers = RootHandlers(rootView.ViewModel);
-                tab.Header = CloudStoragePicker.Properties.Resources.ROOT_NODE_FILES;
-                tab.FormatReadableHeader(null);
-                frame.Navigate(rootView);
+                ShowPage(rootView, RootHandlers(rootView.ViewModel), null, Tabs.SelectedTab);
             }
             else if (ViewModel.CurrentPage == V250.WPFUI.ViewPage.FilePaneAddCloudViewPage)
             {
-                frame.Navigate(new global::CloudStoragePickerPaneUI.WPFUI.View.FilePane.FilePaneAddCloudView { DataContext = new FilePaneAddCloudViewModel(ViewModel, AdjustPaneCursor) });
+                var addCloudView = new global::CloudStoragePickerPaneUI.WPFUI.View.FilePane.FilePaneAddCloudView { DataContext = new FilePaneAddCloudViewModel(ViewModel, AdjustPaneCursor) };
+                ShowPage(addCloudView, null, null, Tabs.SelectedTab);
             }
-            else if (ViewModel.CurrentPage == V250.WPFUI.ViewPage.FilepaneCloudViewpage)
+            else
             {
                 var cloudPage = new FilePaneCloudViewModel(ViewModel, AdjustPaneCursor, ViewModel.CurrentPicker, ViewModel.CurrentFolder, ViewModel.SelectedItemIds);
-                tab.UpdateTabItem(cloudPage.StartFolder);
-                frame.Navigate(new FilePaneCloudView(this) { DataContext = cloudPage });
+                ShowPage(new FilePaneCloudView(this) { DataContext = cloudPage }, null, cloudPage.StartFolder, Tabs.SelectedTab);
             }
         }
 

@@ -293,25 +293,8 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane
 
         #region the page's buttons
 
-        public void ExpandPaneExecuteAction(Button collapsedButton, Button expandButton)
+        protected override void OnPaneLayoutChanged()
         {
-            RootContext.IsExpand = !RootContext.IsExpand;
-            (RootContext.IsExpand ? collapsedButton : expandButton).Focus();
-            RootContext.Callback.OnFilePaneMaximizeButton(RootContext.IsExpand);
-            SetManageFilePanel();
-        }
-
-        public void HideFilePaneExecuteAction()
-        {
-            if (RootContext.KeyboardInputSite != null)
-                RootContext.KeyboardInputSite.OnNoMoreTabStops(new TraversalRequest(FocusNavigationDirection.Next));
-            RootContext.Callback.OnFilePaneHideButton();
-        }
-
-        public void MoreOptionsExecuteAction()
-        {
-            RootContext.IsExpand = true;
-            RootContext.Callback.OnFilePaneMoreFMOptions();
             SetManageFilePanel();
         }
 

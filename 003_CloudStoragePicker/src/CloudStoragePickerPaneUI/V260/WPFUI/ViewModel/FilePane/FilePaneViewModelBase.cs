@@ -14,6 +14,10 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane
         protected override void OnUndoExecute(bool canUndo) => RootContext.Callback.OnUndoExecute(canUndo);
 
         protected override void OnFilePaneMaximizeButton(bool expand) => RootContext.Callback.OnFilePaneMaximizeButton(expand);
+
+        protected override void OnFilePaneHideButton() => RootContext.Callback.OnFilePaneHideButton();
+
+        protected override void OnFilePaneMoreOptions() => RootContext.Callback.OnFilePaneMoreFMOptions();
     }
 
     /// <summary>
