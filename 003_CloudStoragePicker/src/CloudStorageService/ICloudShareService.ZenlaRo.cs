@@ -32,13 +32,13 @@ namespace CloudStorageService
         Zip = 21,
         PI_Local = 30,
         PI_ShareFolder = 32,
-        // V240's providers: the host example's numbers where it names them (CloudMe 2, Google
-        // Drive 7), CloudApp is the zip/shared-files account (21, VirtualSharedFilesFolder's), free
+        // V240's providers: the host example's numbers where it names them (Box 1, CloudMe 2,
+        // Google Drive 7, OneDrive 25), CloudApp is the zip/shared-files account (21, VirtualSharedFilesFolder's), free
         // numbers of the example's range for the others.
         pidCloudMe = 2,
         pidDropbox = 3,
-        pidBox = 4,
-        pidOneDrive = 5,
+        pidBox = 1,
+        pidOneDrive = 25,
         pidOneDriveBusiness = 6,
         pidGoogleDrive = 7,
         pidSharePoint = 8,

@@ -16,13 +16,5 @@ namespace CloudStoragePicker
             : this(pickerCreatorId, pickerAuthId, authNickName, entry, string.Empty, string.Empty, false)
         {
         }
-
-        /// <summary>
-        /// The auth id of the item's account (the 2.40 pane's spelling).
-        /// </summary>
-        public string pickerAuthId
-        {
-            get { return Picker == null ? PickerAuthId : Picker.PickerAuthId; }
-        }
     }
 }

@@ -1,6 +1,5 @@
 using WpfNavigateEntry = CloudStoragePicker.WpfNavigateEntry<CloudStoragePicker.V225.WPFUI.Model.WpfCloudFolder>;
 using WpfNavigateEntries = CloudStoragePicker.WpfNavigateEntries<CloudStoragePicker.V225.WPFUI.Model.WpfCloudFolder>;
-using SystemWatcherManager = CloudStoragePicker.V230.WPFUI.SystemWatcherManager;
 using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
 using SortPropertyName = CloudStoragePicker.V230.WPFUI.SortPropertyName;
 using ViewPropertyName = CloudStoragePicker.V230.WPFUI.ViewPropertyName;
