@@ -139,11 +139,12 @@ namespace IMClient
             if ((mode & WebAuthenticationMode.External) != 0)
             {
                 // IMCLIENT_BROWSER names a program to open the page with; unset, the system's
-                // default browser opens it.
+                // default browser opens it, as the picker core's sign-in opens it.
                 string browser = Environment.GetEnvironmentVariable("IMCLIENT_BROWSER");
-                Process.Start(string.IsNullOrEmpty(browser)
-                    ? new ProcessStartInfo(request.AbsoluteUri) { UseShellExecute = true }
-                    : new ProcessStartInfo(browser, "\"" + request.AbsoluteUri + "\"") { UseShellExecute = false });
+                if (string.IsNullOrEmpty(browser))
+                    CloudStoragePicker.PickerAuthHandler.OpenInBrowser(request);
+                else
+                    Process.Start(new ProcessStartInfo(browser, "\"" + request.AbsoluteUri + "\"") { UseShellExecute = false });
                 return Task<MelveRix>.Factory.CompletedTask(null);
             }
             var tcs = new TaskCompletionSource<MelveRix>();

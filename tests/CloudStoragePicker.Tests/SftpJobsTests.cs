@@ -126,6 +126,11 @@ namespace CloudStoragePicker.Tests
             Assert.True(PickerManager.Instance.MoveCopyFile(IntPtr.Zero, new DownloadList(new DownloadItem(picker, file, string.Empty)), target, true, MoveCopyOptions.AutoRename, out names));
             Assert.Equal("c", File.ReadAllText(Path.Combine(_sshd.Home, name, "to", "c (3).txt")));
             Assert.False(File.Exists(Path.Combine(_sshd.Home, name, "c.txt")));
+            // Into the root, which is the home folder.
+            var moved = TestHost.Wait(target.Entry is ICloudFolder t ? t.List() : null).Single(e => e.Name == "c (3).txt");
+            Assert.True(PickerManager.Instance.MoveCopyFile(IntPtr.Zero, new DownloadList(new DownloadItem(picker, moved, string.Empty)), picker.CreatePickerFolder(root, null, null), true, MoveCopyOptions.AutoRename, out names));
+            Assert.True(File.Exists(Path.Combine(_sshd.Home, "c (3).txt")));
+            File.Delete(Path.Combine(_sshd.Home, "c (3).txt"));
             TestHost.Wait(folder.Delete());
         }
 

@@ -12,6 +12,15 @@ namespace CloudStorageService.SFTP
 
 		protected readonly SFTPService _service;
 		protected string _id;
+
+		/// <summary>
+		/// The id of a child of the folder with this id: the root (the home folder, id "") takes the
+		/// bare name, as CreateFolder and CreateFileWriteStream build it there.
+		/// </summary>
+		protected static string ChildId(string folderId, string name)
+		{
+			return folderId.Length == 0 ? name : folderId + "/" + name;
+		}
 		protected string _name;
 		protected DateTime _modified_date;
 

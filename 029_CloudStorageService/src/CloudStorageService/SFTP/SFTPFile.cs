@@ -116,7 +116,7 @@ namespace CloudStorageService.SFTP
                 {
                     // The renamed entry copies the cached name, date and size and is marked
                     // loaded, so callers see it without another metadata request.
-                    var entry = new SFTPFile(((ICloudEntry)this.Parent).Id + "/" + name, this._service);
+                    var entry = new SFTPFile(ChildId(((ICloudEntry)this.Parent).Id, name), this._service);
                     entry._name = name;
                     entry._modified_date = this._modified_date;
                     entry._size = this._size;
@@ -136,13 +136,13 @@ namespace CloudStorageService.SFTP
             return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>
             {
                 // Moving keeps the current name. The destination path is the folder id, a '/',
-                // then the name.
-                SFTPAPI.Rename(this._id, ((ICloudEntry)folder).Id + "/" + _name, this._service).ContinueWithTCS(tcs, () =>
+                // then the name (the name alone in the root).
+                SFTPAPI.Rename(this._id, ChildId(((ICloudEntry)folder).Id, _name), this._service).ContinueWithTCS(tcs, () =>
                 {
                     // This instance no longer names an existing path. The returned entry is built
                     // from the id alone and, unlike Rename, gets no cached metadata.
                     _loaded = false;
-                    String folderId = ((ICloudEntry)folder).Id + "/" + _name;
+                    String folderId = ChildId(((ICloudEntry)folder).Id, _name);
                     tcs.TrySetResult(new SFTPFile(folderId, _service));
                 });
             });
@@ -169,9 +169,9 @@ namespace CloudStorageService.SFTP
             {
                 // This overload keeps the original Name at the destination and passes no
                 // cancellation token to the copy.
-                SFTPAPI.CopyFile(this._id, destFolderId + "/" + this.Name, this._service).ContinueWithTCS(tcs, () =>
+                SFTPAPI.CopyFile(this._id, ChildId(destFolderId, this.Name), this._service).ContinueWithTCS(tcs, () =>
                 {
-                    tcs.TrySetResult(new SFTPFile(destFolderId + "/" + this.Name, this._service));
+                    tcs.TrySetResult(new SFTPFile(ChildId(destFolderId, this.Name), this._service));
                 });
             });
         }
@@ -190,10 +190,10 @@ namespace CloudStorageService.SFTP
 
             return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>
             {
-                SFTPAPI.Rename(this._id, ((ICloudEntry)folder).Id + "/" + name, this._service).ContinueWithTCS(tcs, () =>
+                SFTPAPI.Rename(this._id, ChildId(((ICloudEntry)folder).Id, name), this._service).ContinueWithTCS(tcs, () =>
                 {
                     _loaded = false;
-                    String folderId = ((ICloudEntry)folder).Id + "/" + name;
+                    String folderId = ChildId(((ICloudEntry)folder).Id, name);
                     tcs.TrySetResult(new SFTPFile(folderId, _service));
                 });
             });
@@ -224,9 +224,9 @@ namespace CloudStorageService.SFTP
             return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>
             {
                 // Only this overload forwards the cancellation token to the server-side copy.
-                SFTPAPI.CopyFile(this._id, destFolderId + "/" + name, this._service, cancellationToken).ContinueWithTCS(tcs, () =>
+                SFTPAPI.CopyFile(this._id, ChildId(destFolderId, name), this._service, cancellationToken).ContinueWithTCS(tcs, () =>
                 {
-                    tcs.TrySetResult(new SFTPFile(destFolderId + "/" + name, this._service));
+                    tcs.TrySetResult(new SFTPFile(ChildId(destFolderId, name), this._service));
                 });
             });
         }

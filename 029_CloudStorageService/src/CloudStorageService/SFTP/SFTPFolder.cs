@@ -116,8 +116,8 @@ namespace CloudStorageService.SFTP
         {
             return Task<ICloudFile>.Factory.StartNewTCS(tcs =>
             {
-                // The child path is the folder id, a '/', then the name.
-                var subId = this._id + "/" + name;
+                // The child path is the folder id, a '/', then the name (the name alone in the root).
+                var subId = ChildId(this._id, name);
                 SFTPAPI.CreateFile(subId, this._service).ContinueWithTCS(tcs, () =>
                 {
                     ICloudFile file = new SFTPFile(subId, this._service);
@@ -191,7 +191,7 @@ namespace CloudStorageService.SFTP
                 {
                     // Folders carry no size, so only the name and date are copied onto the renamed
                     // entry.
-                    var entry = new SFTPFolder(((ICloudEntry)this.Parent).Id + "/" + name, this._service);
+                    var entry = new SFTPFolder(ChildId(((ICloudEntry)this.Parent).Id, name), this._service);
                     entry._name = name;
                     entry._modified_date = this._modified_date;
                     entry._loaded = true;
@@ -209,12 +209,12 @@ namespace CloudStorageService.SFTP
         {
             return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>
             {
-                SFTPAPI.Rename(this._id, ((ICloudEntry)folder).Id + "/" + _name, this._service).ContinueWithTCS(tcs, () =>
+                SFTPAPI.Rename(this._id, ChildId(((ICloudEntry)folder).Id, _name), this._service).ContinueWithTCS(tcs, () =>
                 {
                     // After the move this instance is stale. The returned folder is built from the
                     // new path alone.
                     _loaded = false;
-                    String folderId = ((ICloudEntry)folder).Id + "/" + _name;
+                    String folderId = ChildId(((ICloudEntry)folder).Id, _name);
                     tcs.TrySetResult(new SFTPFolder(folderId, _service));
                 });
             });
@@ -272,13 +272,13 @@ namespace CloudStorageService.SFTP
                                 // outcome.
                                 Task.Factory.ContinueWhenAll(copyTasks.ToArray(), tasks =>
                                 {
-                                    tcs.TrySetResult(new SFTPFolder(destFolderId + "/" + this.Name, this._service));
+                                    tcs.TrySetResult(new SFTPFolder(ChildId(destFolderId, this.Name), this._service));
                                 },
                                 CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
                             }
                             else
                             {
-                                tcs.TrySetResult(new SFTPFolder(destFolderId + "/" + this.Name, this._service));
+                                tcs.TrySetResult(new SFTPFolder(ChildId(destFolderId, this.Name), this._service));
                             }
                         });
                     });
@@ -303,10 +303,10 @@ namespace CloudStorageService.SFTP
 
             return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>
             {
-                SFTPAPI.Rename(this._id, ((ICloudEntry)folder).Id + "/" + name, this._service).ContinueWithTCS(tcs, () =>
+                SFTPAPI.Rename(this._id, ChildId(((ICloudEntry)folder).Id, name), this._service).ContinueWithTCS(tcs, () =>
                 {
                     _loaded = false;
-                    String folderId = ((ICloudEntry)folder).Id + "/" + name;
+                    String folderId = ChildId(((ICloudEntry)folder).Id, name);
                     tcs.TrySetResult(new SFTPFolder(folderId, _service));
                 });
             });
@@ -360,13 +360,13 @@ namespace CloudStorageService.SFTP
                             {
                                 Task.Factory.ContinueWhenAll(copyTasks.ToArray(), tasks =>
                                 {
-                                    tcs.TrySetResult(new SFTPFolder(destFolderId + "/" + name, this._service));
+                                    tcs.TrySetResult(new SFTPFolder(ChildId(destFolderId, name), this._service));
                                 },
                                 CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
                             }
                             else
                             {
-                                tcs.TrySetResult(new SFTPFolder(destFolderId + "/" + name, this._service));
+                                tcs.TrySetResult(new SFTPFolder(ChildId(destFolderId, name), this._service));
                             }
                         });
                     });
