@@ -146,6 +146,7 @@ namespace DrateNex.Tests
                 case "V230": return new WpfNotificationManagerV230(parent, providers, count);
                 case "V240": return new WpfNotificationManagerV240(parent, providers, count);
                 case "V250": return new WpfNotificationManagerV250(parent, providers, count);
+                case "PaneUI": return new MiveRa.WpfNotificationManager(parent, providers, count);
                 default: return new WpfNotificationManagerV260((IntPtr)parent, (IntPtr)providers, count);
             }
         }
@@ -163,6 +164,7 @@ namespace DrateNex.Tests
         [InlineData("V240")]
         [InlineData("V250")]
         [InlineData("V260")]
+        [InlineData("PaneUI")]
         public void NotificationManagerKeepsTheHostsProvidersWhole(string version)
         {
             HostWindow window = HighWindow();

@@ -110,5 +110,8 @@ namespace EldaRex
         public virtual bool IMLogin(int providerId) { return _iMLoginApi != null && _iMLoginApi(providerId); }
         public virtual bool GetIMContactsList(int providerId, List<string> contactList) { return _getIMContactsList != null && _getIMContactsList(providerId, contactList); }
         public virtual bool IMShare(int providerId, string profile, List<string> contactIds) { return false; }
+        // V250, V260 and PaneUI: the user's IM profiles, and a login that tells why it failed.
+        public virtual int GetIMUserProfiles(int providerId, List<string> profileList) { return 0; }
+        public virtual bool IMLogin(int providerId, ref string errorMessage) { return IMLogin(providerId); }
     }
 }

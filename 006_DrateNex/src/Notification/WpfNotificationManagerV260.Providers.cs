@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 // The provider members of this manager are EldaRex.NotificationManagerProviders' (one copy for every
 // version); this part hands it the manager's own fields and provider lists.
@@ -20,6 +19,4 @@ unsafe partial class WpfNotificationManagerV260 : EldaRex.NotificationManagerPro
     }
 
     public virtual void SetWzAddrBookHinst(IntPtr wzAddrBookHinst) { _hinstAddrBook = wzAddrBookHinst; }
-    public virtual int GetIMUserProfiles(int providerId, List<string> profileList) { return 0; }
-    public virtual bool IMLogin(int providerId, ref string errorMessage) { return IMLogin(providerId); }
 }

@@ -11,15 +11,14 @@ namespace MiveRa
     unsafe partial class WpfNotificationManager : IWpfNotificationManager, IDisposable
     {
         /// <summary>
-        /// Provider handles are kept as Int32 values and cast back to pointers on lookup, which
-        /// relies on 32-bit pointers.
+        /// Provider handles are kept as IntPtr values and cast back to pointers on lookup.
         /// </summary>
         unsafe HWND__* _parent;
         unsafe HWND__* _owner;
         Int32 _numberOfSMProvider;
         Int32 _numberOfIMProvider;
-        readonly List<Int32> _SMProviders;
-        readonly List<Int32> _IMProviders;
+        readonly List<IntPtr> _SMProviders;
+        readonly List<IntPtr> _IMProviders;
 
         /// <summary>
         /// This field selects which list, social media or IM, the enumeration and lookups below
@@ -59,8 +58,8 @@ namespace MiveRa
             _owner = null;
             _numberOfSMProvider = 0;
             _numberOfIMProvider = 0;
-            _SMProviders = new List<Int32>();
-            _IMProviders = new List<Int32>();
+            _SMProviders = new List<IntPtr>();
+            _IMProviders = new List<IntPtr>();
             _skipSmartShare = false;
 
             _hinstAddrBook = null;
@@ -151,7 +150,7 @@ namespace MiveRa
         /// </summary>
         public virtual unsafe void SetupShareErrorInfo()
         {
-            Int32 provider = (Int32)GetSelectedproviderFromList(_selectedIndex);
+            IntPtr provider = (IntPtr)GetSelectedproviderFromList(_selectedIndex);
             Common.SendMessage(_parent, ShareCommands.WM_COMMAND, (IntPtr)ShareCommands.PM_PROVIDERNAME, (IntPtr)provider);
         }
 
