@@ -1,4 +1,8 @@
 using System.Runtime.InteropServices;
+using IManipulationEvents = CloudStoragePicker.V220.WPFUI.IManipulationEvents;
+using ManipulationEvents_EventProvider = CloudStoragePicker.V220.WPFUI.ManipulationEvents_EventProvider;
+using ManipulationEvents_ManipulationCompletedEventHandler = CloudStoragePicker.V240.WPFUI.ManipulationEvents_ManipulationCompletedEventHandler;
+using ManipulationEvents_ManipulationDeltaEventHandler = CloudStoragePicker.V240.WPFUI.ManipulationEvents_ManipulationDeltaEventHandler;
 
 namespace CloudStoragePicker.V215.WPFUI
 {

@@ -1,12 +1,15 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using ManipulationEvents_ManipulationCompletedEventHandler = CloudStoragePicker.V240.WPFUI.ManipulationEvents_ManipulationCompletedEventHandler;
+using ManipulationEvents_ManipulationDeltaEventHandler = CloudStoragePicker.V240.WPFUI.ManipulationEvents_ManipulationDeltaEventHandler;
 
 namespace CloudStoragePicker.V215.WPFUI
 {
     /// <summary>
     /// The Windows Touch manipulation processor (manipulations.h), as the list views use it: the
-    /// touch points go in, the manipulation events and velocities come out.
+    /// touch points go in, the manipulation events and velocities come out. Properties where V220's
+    /// declarations have put_ methods; the events are V220's IManipulationEvents_Event (one provider).
     /// </summary>
     [ComImport]
     [Guid("A22AC519-8300-48A0-BEF4-F1BE8737DBA4")]
@@ -37,14 +40,14 @@ namespace CloudStoragePicker.V215.WPFUI
     [ComImport]
     [Guid("A22AC519-8300-48A0-BEF4-F1BE8737DBA4")]
     [CoClass(typeof(ManipulationProcessorClass))]
-    public interface IManipulationProcessor : IManipulationProcessorMethods, IManipulationEvents_Event
+    public interface IManipulationProcessor : IManipulationProcessorMethods, V220.WPFUI.IManipulationEvents_Event
     {
     }
 
     [ComImport]
     [Guid("597D4FB0-47FD-4AFF-89B9-C6CFAE8CF08E")]
     [ClassInterface(ClassInterfaceType.None)]
-    [ComSourceInterfaces(typeof(IManipulationEvents))]
+    [ComSourceInterfaces(typeof(V220.WPFUI.IManipulationEvents))]
     public class ManipulationProcessorClass : IManipulationProcessor
     {
         public virtual extern MANIPULATION_PROCESSOR_MANIPULATIONS SupportedManipulations { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
@@ -74,7 +77,7 @@ namespace CloudStoragePicker.V215.WPFUI
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern float GetAngularVelocity();
         public virtual extern float MinimumScaleRotateRadius { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
-        public virtual extern event ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted;
+        public virtual extern event V220.WPFUI.ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted;
         public virtual extern event ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta;
         public virtual extern event ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted;
     }
@@ -122,14 +125,14 @@ namespace CloudStoragePicker.V215.WPFUI
     [ComImport]
     [Guid("18B00C6D-C5EE-41B1-90A9-9D4A929095AD")]
     [CoClass(typeof(InertiaProcessorClass))]
-    public interface IInertiaProcessor : IInertiaProcessorMethods, IManipulationEvents_Event
+    public interface IInertiaProcessor : IInertiaProcessorMethods, V220.WPFUI.IManipulationEvents_Event
     {
     }
 
     [ComImport]
     [Guid("ABB27087-4CE0-4E58-A0CB-E24DF96814BE")]
     [ClassInterface(ClassInterfaceType.None)]
-    [ComSourceInterfaces(typeof(IManipulationEvents))]
+    [ComSourceInterfaces(typeof(V220.WPFUI.IManipulationEvents))]
     public class InertiaProcessorClass : IInertiaProcessor
     {
         public virtual extern float InitialOriginX { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
@@ -166,7 +169,7 @@ namespace CloudStoragePicker.V215.WPFUI
         public virtual extern void Complete();
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void CompleteTime(uint timestamp);
-        public virtual extern event ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted;
+        public virtual extern event V220.WPFUI.ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted;
         public virtual extern event ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta;
         public virtual extern event ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted;
     }

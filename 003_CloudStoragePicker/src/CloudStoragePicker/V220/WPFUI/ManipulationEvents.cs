@@ -50,7 +50,7 @@ namespace CloudStoragePicker.V220.WPFUI
         
         
         
-        event CloudStoragePicker.V220.WPFUI.ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta;
+        event CloudStoragePicker.V240.WPFUI.ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta;
         
         
         
@@ -59,7 +59,7 @@ namespace CloudStoragePicker.V220.WPFUI
         
         
         
-        event CloudStoragePicker.V220.WPFUI.ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted;
+        event CloudStoragePicker.V240.WPFUI.ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted;
     }
 
 

@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using IManipulationEvents = CloudStoragePicker.V220.WPFUI.IManipulationEvents;
+using ManipulationEvents_EventProvider = CloudStoragePicker.V240.WPFUI.ProcessorEvents;
 
 namespace CloudStoragePicker.V240.WPFUI
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Runtime.InteropServices.ComTypes;
 using IInertiaProcessorMethods = CloudStoragePicker.V220.WPFUI.IInertiaProcessorMethods;
-using IManipulationEvents = CloudStoragePicker.V220.WPFUI.IManipulationEvents;
 using IManipulationProcessorMethods = CloudStoragePicker.V220.WPFUI.IManipulationProcessorMethods;
 
 namespace CloudStoragePicker.V240.WPFUI
@@ -82,15 +80,14 @@ namespace CloudStoragePicker.V240.WPFUI
     }
 
     /// <summary>
-    /// A processor object's events (ManipulationEvents_EventProvider over the object).
+    /// A processor object's events (the shared ManipulationEventsSource over the object; the attribute on this
+    /// version's IManipulationEvents_Event names this class as its provider).
     /// </summary>
-    public abstract class ProcessorEvents : IManipulationEvents_Event
+    public abstract class ProcessorEvents : ManipulationEventsSource, IManipulationEvents_Event
     {
-        private readonly IManipulationEvents_Event _events;
-
         protected ProcessorEvents(object processor)
+            : base(processor)
         {
-            _events = new ManipulationEvents_EventProvider(processor);
         }
 
         protected static object Create(string clsid)
@@ -100,101 +97,8 @@ namespace CloudStoragePicker.V240.WPFUI
 
         public event ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted
         {
-            add { _events.ManipulationStarted += value; }
-            remove { _events.ManipulationStarted -= value; }
-        }
-
-        public event ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta
-        {
-            add { _events.ManipulationDelta += value; }
-            remove { _events.ManipulationDelta -= value; }
-        }
-
-        public event ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted
-        {
-            add { _events.ManipulationCompleted += value; }
-            remove { _events.ManipulationCompleted -= value; }
-        }
-    }
-
-    /// <summary>
-    /// Hands a processor's events to the handlers added to IManipulationEvents_Event: one sink is
-    /// advised on the processor's connection point while any handler is there.
-    /// </summary>
-    internal sealed class ManipulationEvents_EventProvider : IManipulationEvents_Event
-    {
-        private readonly IConnectionPointContainer _source;
-        private IConnectionPoint _point;
-        private int _cookie;
-        private readonly Handlers _handlers = new Handlers();
-
-        public ManipulationEvents_EventProvider(object source)
-        {
-            _source = (IConnectionPointContainer)source;
-        }
-
-        public event ManipulationEvents_ManipulationStartedEventHandler ManipulationStarted
-        {
-            add { Change(() => _handlers.Started += value); }
-            remove { Change(() => _handlers.Started -= value); }
-        }
-
-        public event ManipulationEvents_ManipulationDeltaEventHandler ManipulationDelta
-        {
-            add { Change(() => _handlers.Delta += value); }
-            remove { Change(() => _handlers.Delta -= value); }
-        }
-
-        public event ManipulationEvents_ManipulationCompletedEventHandler ManipulationCompleted
-        {
-            add { Change(() => _handlers.Completed += value); }
-            remove { Change(() => _handlers.Completed -= value); }
-        }
-
-        private void Change(Action change)
-        {
-            lock (_handlers)
-            {
-                change();
-                bool wanted = _handlers.Started != null || _handlers.Delta != null || _handlers.Completed != null;
-                if (wanted && _point == null)
-                {
-                    Guid events = typeof(IManipulationEvents).GUID;
-                    _source.FindConnectionPoint(ref events, out _point);
-                    _point.Advise(_handlers, out _cookie);
-                }
-                else if (!wanted && _point != null)
-                {
-                    _point.Unadvise(_cookie);
-                    _point = null;
-                }
-            }
-        }
-
-        [ClassInterface(ClassInterfaceType.None)]
-        private sealed class Handlers : IManipulationEvents
-        {
-            public ManipulationEvents_ManipulationStartedEventHandler Started;
-            public ManipulationEvents_ManipulationDeltaEventHandler Delta;
-            public ManipulationEvents_ManipulationCompletedEventHandler Completed;
-
-            void IManipulationEvents.ManipulationStarted(float x, float y)
-            {
-                Started?.Invoke(x, y);
-            }
-
-            void IManipulationEvents.ManipulationDelta(float x, float y, float translationDeltaX, float translationDeltaY, float scaleDelta, float expansionDelta,
-                float rotationDelta, float cumulativeTranslationX, float cumulativeTranslationY, float cumulativeScale, float cumulativeExpansion, float cumulativeRotation)
-            {
-                Delta?.Invoke(x, y, translationDeltaX, translationDeltaY, scaleDelta, expansionDelta, rotationDelta,
-                    cumulativeTranslationX, cumulativeTranslationY, cumulativeScale, cumulativeExpansion, cumulativeRotation);
-            }
-
-            void IManipulationEvents.ManipulationCompleted(float x, float y, float cumulativeTranslationX, float cumulativeTranslationY, float cumulativeScale,
-                float cumulativeExpansion, float cumulativeRotation)
-            {
-                Completed?.Invoke(x, y, cumulativeTranslationX, cumulativeTranslationY, cumulativeScale, cumulativeExpansion, cumulativeRotation);
-            }
+            add { AddStarted(value.Invoke); }
+            remove { RemoveStarted(value.Invoke); }
         }
     }
 }

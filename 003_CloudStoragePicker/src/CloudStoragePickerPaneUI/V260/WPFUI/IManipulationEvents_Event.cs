@@ -1,8 +1,8 @@
 using System.Runtime.InteropServices;
-using IManipulationEvents = CloudStoragePicker.V230.WPFUI.IManipulationEvents;
-using ManipulationEvents_EventProvider = CloudStoragePicker.V230.WPFUI.ManipulationEvents_EventProvider;
-using ManipulationEvents_ManipulationCompletedEventHandler = CloudStoragePicker.V230.WPFUI.ManipulationEvents_ManipulationCompletedEventHandler;
-using ManipulationEvents_ManipulationDeltaEventHandler = CloudStoragePicker.V230.WPFUI.ManipulationEvents_ManipulationDeltaEventHandler;
+using IManipulationEvents = CloudStoragePicker.V220.WPFUI.IManipulationEvents;
+using ManipulationEvents_EventProvider = CloudStoragePicker.V220.WPFUI.ManipulationEvents_EventProvider;
+using ManipulationEvents_ManipulationCompletedEventHandler = CloudStoragePicker.V240.WPFUI.ManipulationEvents_ManipulationCompletedEventHandler;
+using ManipulationEvents_ManipulationDeltaEventHandler = CloudStoragePicker.V240.WPFUI.ManipulationEvents_ManipulationDeltaEventHandler;
 
 namespace CloudStoragePickerPaneUI.V260.WPFUI
 {
