@@ -9,7 +9,7 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using CloudStoragePicker;
 using CloudStorageService;
-using DragHelper = CloudStoragePicker.V215.WPFUI.WpfDragDropHelper;
+using DragHelper = CloudStoragePicker.V230.WPFUI.WpfDragDropHelper;
 using IInertiaProcessor = CloudStoragePicker.V215.WPFUI.IInertiaProcessor;
 using IManipulationProcessor = CloudStoragePicker.V215.WPFUI.IManipulationProcessor;
 using InertiaProcessorClass = CloudStoragePicker.V215.WPFUI.InertiaProcessorClass;

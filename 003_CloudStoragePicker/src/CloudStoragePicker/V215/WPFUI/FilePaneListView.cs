@@ -12,6 +12,7 @@ using System.Windows.Controls;
 using CloudStoragePicker.V215.WPFUI.Model;
 using CloudStoragePicker;
 using CloudStoragePicker.V215.WPFUI.ViewModel;
+using WpfDragDropHelper = CloudStoragePicker.V230.WPFUI.WpfDragDropHelper;
 
 namespace CloudStoragePicker.V215.WPFUI
 {

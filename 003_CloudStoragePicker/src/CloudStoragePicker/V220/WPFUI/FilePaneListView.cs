@@ -9,6 +9,7 @@ using System.Windows.Threading;
 using CloudStorageService;
 using CloudStoragePicker.V220.WPFUI.Model;
 using CloudStoragePicker.V220.WPFUI.ViewModel;
+using WpfDragDropHelper = CloudStoragePicker.V230.WPFUI.WpfDragDropHelper;
 
 namespace CloudStoragePicker.V220.WPFUI
 {
