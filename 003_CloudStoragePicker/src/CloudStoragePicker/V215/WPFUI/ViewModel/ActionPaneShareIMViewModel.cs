@@ -12,11 +12,12 @@ using CloudStoragePicker.V215.WPFUI.Model;
 using CloudStoragePicker.V215.WPFUI.Commands;
 using System.Windows;
 using System.Windows.Controls;
+using ActionPaneShareIMViewCommandModel = CloudStoragePicker.V240.WPFUI.Commands.ActionPane.ActionPaneShareIMViewCommandModel;
 
 namespace CloudStoragePicker.V215.WPFUI.ViewModel
 {
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
-    class ActionPaneShareIMViewModel : ActionPaneViewModelBase
+    class ActionPaneShareIMViewModel : ActionPaneViewModelBase, IActionPaneShareIMActions
     {
         #region WpfUIShareIMServiceViewModel member
 

@@ -16,11 +16,12 @@ using IMFriend = CloudStoragePicker.V240.WPFUI.Model.IMFriend;
 using InstantMessaginService = CloudStoragePicker.V240.WPFUI.Model.InstantMessaginService;
 using WpfContacts = CloudStoragePicker.V240.WPFUI.Model.WpfContacts;
 using WpfIMServices = CloudStoragePicker.V240.WPFUI.Model.WpfIMServices;
+using ActionPaneShareIMViewCommandModel = CloudStoragePicker.V240.WPFUI.Commands.ActionPane.ActionPaneShareIMViewCommandModel;
 
 namespace CloudStoragePicker.V225.WPFUI.ViewModel
 {
     [Obfuscation(Exclude = true, ApplyToMembers = true) ]
-    internal class ActionPaneShareIMViewModel : ActionPaneViewModelBase
+    internal class ActionPaneShareIMViewModel : ActionPaneViewModelBase, IActionPaneShareIMActions
     {
         private const string WzDefaultIMServiceKey = "DefaultIMShareService";
         private const int DefaultMaxMessageLength = 140;

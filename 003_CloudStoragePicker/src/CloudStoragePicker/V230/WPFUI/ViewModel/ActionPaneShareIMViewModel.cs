@@ -16,11 +16,12 @@ using IMFriend = CloudStoragePicker.V240.WPFUI.Model.IMFriend;
 using InstantMessaginService = CloudStoragePicker.V240.WPFUI.Model.InstantMessaginService;
 using WpfContacts = CloudStoragePicker.V240.WPFUI.Model.WpfContacts;
 using WpfIMServices = CloudStoragePicker.V240.WPFUI.Model.WpfIMServices;
+using ActionPaneShareIMViewCommandModel = CloudStoragePicker.V240.WPFUI.Commands.ActionPane.ActionPaneShareIMViewCommandModel;
 
 namespace CloudStoragePicker.V230.WPFUI.ViewModel
 {
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    class ActionPaneShareIMViewModel : ActionPaneViewModelBase
+    class ActionPaneShareIMViewModel : ActionPaneViewModelBase, IActionPaneShareIMActions
     {
         #region Constant
         const string WzDefaultIMServiceKey = "DefaultIMShareService";

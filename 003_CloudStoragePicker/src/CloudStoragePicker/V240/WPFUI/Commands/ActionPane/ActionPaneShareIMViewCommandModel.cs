@@ -2,6 +2,9 @@ using CloudStoragePicker.V240.WPFUI.ViewModel;
 using System.Reflection;
 using CloudStoragePicker.V240.WPFUI.ViewModel.ActionPane;
 using System.Windows.Controls;
+// The commands run on any version's IM share view model (V215, V225, V230 and V240 use this class) and take the shared view-model base.
+using ActionPaneShareIMViewModel = CloudStoragePicker.IActionPaneShareIMActions;
+using ViewModelBase = CloudStoragePickerPaneUI.ViewModelBase;
 
 namespace CloudStoragePicker.V240.WPFUI.Commands.ActionPane
 {

@@ -134,7 +134,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.ActionPane
     /// checked contacts of each checked provider.
     /// </summary>
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneShareIMViewModel : ActionPaneShareViewModel<InstantMessaginService>
+    internal class ActionPaneShareIMViewModel : ActionPaneShareViewModel<InstantMessaginService>, IActionPaneShareIMActions
     {
         public ActionPaneShareIMViewModel(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation,
             IWpfNotificationManager ntfMgr, Action<bool, EventHandler, bool> slideAnimation, string shareFilePath)
