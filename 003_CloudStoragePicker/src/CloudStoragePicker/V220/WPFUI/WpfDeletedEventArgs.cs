@@ -1,66 +1,25 @@
-using System;
 using CloudStoragePicker.V220.WPFUI.Model;
+using CloudStoragePickerPaneUI;
 
 namespace CloudStoragePicker.V220.WPFUI
 {
     /// <summary>
-    /// Data for a delete: the parent entry and the entries removed from it. Unlike
-    /// WpfRenamedEventArgs, it does not derive from EventArgs.
+    /// A delete in this version's file pane (WpfDeletedEventArgsBase over its entries).
     /// </summary>
-    class WpfDeletedEventArgs
+    class WpfDeletedEventArgs : WpfDeletedEventArgsBase<WpfCloudEntry>
     {
-        private WpfCloudEntry _parentFolder;
-        private WpfCloudEntry[] _deletedEntries;
-
-        public WpfDeletedEventArgs(WpfCloudEntry parentFolder,
-                                WpfCloudEntry[] deletedEntries)
+        public WpfDeletedEventArgs(WpfCloudEntry parentEntry, WpfCloudEntry[] deletedEntries) : base(parentEntry, deletedEntries)
         {
-            _parentFolder = parentFolder;
-            _deletedEntries = deletedEntries;
-        }
-
-        public WpfCloudEntry ParentEntry
-        {
-            get { return _parentFolder; }
-        }
-
-        public WpfCloudEntry[] DeletedEntries
-        {
-            get { return _deletedEntries; }
         }
     }
 
     /// <summary>
-    /// Data for a rename. The old ID is kept as a string because the entry now carries its new ID.
+    /// A rename in this version's file pane (WpfRenamedEventArgsBase over its entries).
     /// </summary>
-    class WpfRenamedEventArgs : EventArgs
+    class WpfRenamedEventArgs : WpfRenamedEventArgsBase<WpfCloudEntry>
     {
-        private WpfCloudEntry _parentEntry;
-        private string _oldEntryId;
-        private WpfCloudEntry _newEntry;
-
-        public WpfRenamedEventArgs(WpfCloudEntry parentEntry,
-                                string oldEntryId,
-                                WpfCloudEntry newEntry)
+        public WpfRenamedEventArgs(WpfCloudEntry parentEntry, string oldEntryId, WpfCloudEntry newEntry) : base(parentEntry, oldEntryId, newEntry)
         {
-            _parentEntry = parentEntry;
-            _oldEntryId = oldEntryId;
-            _newEntry = newEntry;
-        }
-
-        public WpfCloudEntry ParentEntry
-        {
-            get { return _parentEntry; }
-        }
-
-        public string OldEntryId
-        {
-            get { return _oldEntryId; }
-        }
-
-        public WpfCloudEntry NewEntry
-        {
-            get { return _newEntry; }
         }
     }
 }

@@ -1,42 +1,25 @@
-using System;
 using CloudStoragePicker.V225.WPFUI.Model;
+using CloudStoragePickerPaneUI;
 
 namespace CloudStoragePicker.V225.WPFUI
 {
     /// <summary>
-    /// What FilePaneNotifier.Deleted tells the panes: the folder the entries were deleted from and
-    /// the deleted entries.
+    /// A delete in this version's file pane (WpfDeletedEventArgsBase over its entries).
     /// </summary>
-    class WpfDeletedEventArgs
+    class WpfDeletedEventArgs : WpfDeletedEventArgsBase<WpfCloudEntry>
     {
-        public WpfDeletedEventArgs(WpfCloudEntry parentFolder, WpfCloudEntry[] deletedEntries)
+        public WpfDeletedEventArgs(WpfCloudEntry parentEntry, WpfCloudEntry[] deletedEntries) : base(parentEntry, deletedEntries)
         {
-            ParentEntry = parentFolder;
-            DeletedEntries = deletedEntries;
         }
-
-        public WpfCloudEntry ParentEntry { get; private set; }
-
-        public WpfCloudEntry[] DeletedEntries { get; private set; }
     }
 
     /// <summary>
-    /// What FilePaneNotifier.Renamed tells the panes: the folder of the entry, the entry's id
-    /// before the rename and the renamed entry.
+    /// A rename in this version's file pane (WpfRenamedEventArgsBase over its entries).
     /// </summary>
-    class WpfRenamedEventArgs : EventArgs
+    class WpfRenamedEventArgs : WpfRenamedEventArgsBase<WpfCloudEntry>
     {
-        public WpfRenamedEventArgs(WpfCloudEntry parentEntry, string oldEntryId, WpfCloudEntry newEntry)
+        public WpfRenamedEventArgs(WpfCloudEntry parentEntry, string oldEntryId, WpfCloudEntry newEntry) : base(parentEntry, oldEntryId, newEntry)
         {
-            ParentEntry = parentEntry;
-            OldEntryId = oldEntryId;
-            NewEntry = newEntry;
         }
-
-        public WpfCloudEntry ParentEntry { get; private set; }
-
-        public string OldEntryId { get; private set; }
-
-        public WpfCloudEntry NewEntry { get; private set; }
     }
 }
