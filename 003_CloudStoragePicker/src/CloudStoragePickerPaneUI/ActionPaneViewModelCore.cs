@@ -6,7 +6,7 @@ using CloudStoragePicker;
 namespace CloudStoragePickerPaneUI
 {
     /// <summary>
-    /// What the action-pane pages of V250 and V260 ask of their host's callback alike (the
+    /// What the action-pane pages of V225-V260 ask of their host's callback alike (the
     /// versions' IWpfCallback extend it): the host locked while a page's job runs, whether a
     /// notification service may be used, and the ribbon's share states.
     /// </summary>
@@ -25,9 +25,9 @@ namespace CloudStoragePickerPaneUI
     }
 
     /// <summary>
-    /// Base of the V250/V260 action-pane pages' view models: the host window, the job executor,
+    /// Base of the V225-V260 action-pane pages' view models: the host window, the job executor,
     /// and the page's navigation service (handed in when the page has loaded). It is V250's
-    /// ViewModelBase, which V250's command models take (V260's take any ViewModelBase).
+    /// ViewModelBase, which V250's command models take (V225's, V230's and V260's take any ViewModelBase).
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public abstract class ActionPaneViewModelCore : V250.WPFUI.ViewModel.ViewModelBase
@@ -52,6 +52,23 @@ namespace CloudStoragePickerPaneUI
         {
             get { return (NavigationService)_navigationService; }
             set { _navigationService = value; }
+        }
+
+        /// <summary>
+        /// Whether the page has loaded and handed its navigation service in.
+        /// </summary>
+        protected bool HasNavigationService
+        {
+            get { return _navigationService != null; }
+        }
+
+        /// <summary>
+        /// Goes back to the page the pane came from; the handler the slide-out animation ends with.
+        /// </summary>
+        protected void GoBack(object sender, EventArgs e)
+        {
+            if (NavigationService.CanGoBack)
+                NavigationService.GoBack();
         }
 
         public bool IsAnimated

@@ -6,12 +6,9 @@ namespace CloudStoragePicker.V225.WPFUI
     /// What the V225 panes ask of the host program: each call becomes a command to the host
     /// window. The members are the ones the V225 panes call and the host implements.
     /// </summary>
-    public interface IWpfCallback
+    public interface IWpfCallback : CloudStoragePickerPaneUI.IActionPaneCallback
     {
         void OnPaneUpdateRibbonCloudStates();
-        void OnPaneUpdateRibbonSMStates();
-        void OnPaneUpdateRibbonIMStates();
-        bool OnPaneCheckNotificationRestrictions(int serviceID);
         void OnPaneGetOrientation();
         void OnFilePaneAddButton(MenuItemOperation operation, DownloadList list);
         void OnFilePaneMaximizeButton(bool expand);
@@ -29,7 +26,6 @@ namespace CloudStoragePicker.V225.WPFUI
         void OnActionEncryptionMethodChange(ActionPaneButtonID id, int method);
         int OnActionEncryptionMethodEnable();
         void OnActionConvertFilePaneDownloadList(DownloadList list, IntPtr lparam);
-        void OnActionLockQuavoTor(bool isLock);
         void OnActionGetNoftification();
         void OnActionPaneHideButton();
         void OnActionPreviewButton(bool expand);

@@ -7,7 +7,7 @@ namespace CloudStoragePicker.V230.WPFUI
     /// <summary>
     /// Calls from the panes back into the host; each method is one pane event or query.
     /// </summary>
-    public interface IWpfCallback
+    public interface IWpfCallback : CloudStoragePickerPaneUI.IActionPaneCallback
     {
         void OnPaneUpdateRibbonCloudStates();
 

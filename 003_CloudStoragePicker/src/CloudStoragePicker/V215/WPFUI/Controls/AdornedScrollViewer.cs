@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
+using FlatHiddenHorizontalScrollBarScrollViewer = CloudStoragePickerPaneUI.FlatHiddenHorizontalScrollBarScrollViewer<CloudStoragePicker.V215.WPFUI.ISlideScrollBarNotifier>;
 
 namespace CloudStoragePicker.V215.WPFUI.Controls
 {

@@ -1,3 +1,5 @@
+using FlatHiddenHorizontalScrollBarScrollViewer = CloudStoragePickerPaneUI.FlatHiddenHorizontalScrollBarScrollViewer<CloudStoragePicker.V220.WPFUI.ISlideScrollBarNotifier>;
+
 namespace CloudStoragePicker.V220.WPFUI.Controls
 {
     using System;

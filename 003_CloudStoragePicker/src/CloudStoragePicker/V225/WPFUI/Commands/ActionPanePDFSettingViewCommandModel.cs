@@ -1,5 +1,6 @@
 using CloudStoragePicker.V225.WPFUI.ViewModel;
 using System.Reflection;
+using ViewModelBase = CloudStoragePickerPaneUI.ViewModelBase;
 
 namespace CloudStoragePicker.V225.WPFUI.Commands
 {

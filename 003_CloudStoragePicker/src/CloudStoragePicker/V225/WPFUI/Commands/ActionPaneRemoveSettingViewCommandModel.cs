@@ -1,5 +1,6 @@
 using System.Reflection;
 using CloudStoragePicker.V225.WPFUI.ViewModel;
+using ViewModelBase = CloudStoragePickerPaneUI.ViewModelBase;
 
 namespace CloudStoragePicker.V225.WPFUI.Commands
 {

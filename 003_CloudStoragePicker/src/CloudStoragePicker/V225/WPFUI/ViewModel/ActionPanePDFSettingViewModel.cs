@@ -1,62 +1,17 @@
 using System;
-using System.Reflection;
 using CloudStoragePicker.V225.WPFUI.Commands;
-using CloudStoragePicker.V225.WPFUI.Controls;
+using CloudStoragePickerPaneUI;
 
 namespace CloudStoragePicker.V225.WPFUI.ViewModel
 {
     /// <summary>
-    /// The settings page of the Convert to PDF switch: it slides in when made; Save turns the switch on and Back leaves
-    /// it as it was, both sliding back to the page the pane came from.
+    /// The settings page of the Convert to PDF switch (ActionPaneSettingViewModelCore) with this version's commands.
     /// </summary>
-    [Obfuscation(Exclude = true, ApplyToMembers = true)]
-    class ActionPanePDFSettingViewModel : ActionPaneViewModelBase
+    class ActionPanePDFSettingViewModel : ActionPaneSettingViewModelCore<ActionPanePDFSettingViewCommandModel>
     {
-        private ActionPanePDFSettingViewCommandModel _viewModelCommands;
-        private readonly Action<bool, EventHandler, bool> _slideAnimation;
-        // The page's switch, kept untyped so the view model loads where WPF is absent (tests).
-        private readonly object _pdfButton;
-
         public ActionPanePDFSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, object pdfButton)
-            : base(owner, null, adjustPaneCursor, isAnimation, null)
+            : base(owner, null, adjustPaneCursor, isAnimation, slideAnimation, pdfButton, viewModel => new ActionPanePDFSettingViewCommandModel(viewModel))
         {
-            _slideAnimation = slideAnimation;
-            _pdfButton = pdfButton;
-            _slideAnimation(isAnimation, null, true);
-        }
-
-        [Obfuscation(Exclude = true)]
-        public ActionPanePDFSettingViewCommandModel ViewModelCommands
-        {
-            get
-            {
-                if (_viewModelCommands == null)
-                    _viewModelCommands = new ActionPanePDFSettingViewCommandModel(this);
-                return _viewModelCommands;
-            }
-        }
-
-        public override void ClickBackButtonAction()
-        {
-            BackToRoot();
-        }
-
-        public void ClickSaveButtonAction()
-        {
-            if (_pdfButton != null)
-                TurnOn(_pdfButton);
-            BackToRoot();
-        }
-
-        private static void TurnOn(object toggle)
-        {
-            ((ToggleSlider)toggle).IsChecked = true;
-        }
-
-        private void BackToRoot()
-        {
-            if (HasNavigationService)
-                _slideAnimation(IsAnimated, GoBack, false);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Reflection;
 using CloudStoragePicker.V230.WPFUI.ViewModel;
+using ViewModelBase = CloudStoragePickerPaneUI.ViewModelBase;
 
 namespace CloudStoragePicker.V230.WPFUI.Commands
 {

@@ -1,12 +1,16 @@
-namespace CloudStoragePicker.V220.WPFUI.Controls
+namespace CloudStoragePickerPaneUI
 {
     using System.Windows;
+
     /// <summary>
     /// Flat scroll viewer that wires up and animates only the vertical bar, leaving the horizontal
-    /// bar hidden.
+    /// bar hidden (V250's first-commit viewer), holding the version's slide-mode notifier: V215's and
+    /// V220's adorned scroll viewers derive from it over their own notifier.
     /// </summary>
-    public class FlatHiddenHorizontalScrollBarScrollViewer : FlatScrollViewer
+    public class FlatHiddenHorizontalScrollBarScrollViewer<TNotifier> : FlatScrollViewerBase
     {
+        protected TNotifier _notifier;
+
         protected override void FlatScrollViewerLoaded(object sender, RoutedEventArgs e)
         {
             if (IsSlideScroll)
@@ -17,6 +21,7 @@ namespace CloudStoragePicker.V220.WPFUI.Controls
                 ScrollBarWidthHeightAnimation(VerticalScrollBar, false);
             }
         }
+
         protected override void EnableScrollBar()
         {
             // The guard keeps the show animation from restarting while the bar is already visible.
@@ -26,6 +31,7 @@ namespace CloudStoragePicker.V220.WPFUI.Controls
                 ScrollBarWidthHeightAnimation(VerticalScrollBar, true);
             }
         }
+
         protected override void HiddenScrollBar()
         {
             if (_isScrollBarAppear)
