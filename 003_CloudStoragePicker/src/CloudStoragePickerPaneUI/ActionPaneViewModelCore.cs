@@ -34,18 +34,39 @@ namespace CloudStoragePickerPaneUI
     {
         protected readonly IntPtr _owner;
         protected readonly Action<bool> _adjustPaneCursor;
-        protected readonly Func<Func<Task>, RetryStrategy, Task> _executor = RetryExecutor.Invoke;
+        protected readonly Func<Func<Task>, RetryStrategy, Task> _executor;
         private readonly IActionPaneCallback _host;
         private readonly bool _isAnimated;
         // Kept untyped so the view model loads where the WPF framework assembly is absent (tests).
         private object _navigationService;
 
-        protected ActionPaneViewModelCore(IntPtr owner, IActionPaneCallback host, Action<bool> adjustPaneCursor, bool isAnimation)
+        /// <param name="reportFailures">Whether a job of the page (_executor) runs with the pane's cursor busy and
+        /// ends a failure in its message (V215's and V220's pages); otherwise the job runs as the strategy says.</param>
+        protected ActionPaneViewModelCore(IntPtr owner, IActionPaneCallback host, Action<bool> adjustPaneCursor, bool isAnimation, bool reportFailures = false)
         {
             _owner = owner;
             _host = host;
             _adjustPaneCursor = adjustPaneCursor;
             _isAnimated = isAnimation;
+            _executor = reportFailures ? ExecuteReported : (Func<Func<Task>, RetryStrategy, Task>)RetryExecutor.Invoke;
+        }
+
+        private Task ExecuteReported(Func<Task> job, RetryStrategy strategy)
+        {
+            AdjustPaneCursor(false);
+            return RetryExecutor.Invoke(job, strategy).ContinueWith(task =>
+            {
+                AdjustPaneCursor(true);
+                if (task.IsFaulted && !(task.Exception.GetBaseException() is CloudOperationIgnoredByUserException))
+                    FlatMessageWindows.DipsplayExceptionMessage(_owner, task.Exception.GetBaseException(), false);
+                return task;
+            }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
+        }
+
+        private void AdjustPaneCursor(bool enable)
+        {
+            if (_adjustPaneCursor != null)
+                _adjustPaneCursor(enable);
         }
 
         public NavigationService NavigationService
@@ -137,8 +158,8 @@ namespace CloudStoragePickerPaneUI
         protected readonly TCallback _callback;
         protected readonly TNtfMgr _ntfMgr;
 
-        protected ActionPaneViewModelCore(IntPtr owner, TCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, TNtfMgr ntfMgr)
-            : base(owner, callback, adjustPaneCursor, isAnimation)
+        protected ActionPaneViewModelCore(IntPtr owner, TCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, TNtfMgr ntfMgr, bool reportFailures = false)
+            : base(owner, callback, adjustPaneCursor, isAnimation, reportFailures)
         {
             _callback = callback;
             _ntfMgr = ntfMgr;

@@ -8,7 +8,7 @@ namespace CloudStoragePicker.V215.WPFUI
     /// Callback surface the WPF panes use to reach the host window, covering ribbon state, file
     /// pane actions, action pane buttons, preview and sharing.
     /// </summary>
-    public interface IWpfCallback
+    public interface IWpfCallback : CloudStoragePickerPaneUI.IActionPaneCallback
     {
         void OnPaneUpdateRibbonCloudStates();
         void OnPaneUpdateRibbonSMStates();

@@ -7,7 +7,7 @@ namespace CloudStoragePicker.V220.WPFUI
     /// Compared with the older callback, this adds SetZipPaneUnzipToFolder and ActionLoadComplete
     /// at the end.
     /// </summary>
-    public interface IWpfCallback
+    public interface IWpfCallback : CloudStoragePickerPaneUI.IActionPaneCallback
     {
         void OnPaneUpdateRibbonCloudStates();
         void OnPaneUpdateRibbonSMStates();

@@ -7,7 +7,7 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
     /// The action pane's Encrypt settings page.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class ActionPaneEncryptSettingViewModel : ActionPaneSettingViewModelBase
+    public class ActionPaneEncryptSettingViewModel : CloudStoragePickerPaneUI.ActionPaneSettingViewModelCore
     {
         public ActionPaneEncryptSettingViewModel(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, ToggleSlider toggleButton)
             : base(owner, callback, adjustPaneCursor, isAnimation, slideAnimation, toggleButton)

@@ -7,7 +7,7 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
     /// The action pane's PDF settings page.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class ActionPanePDFSettingViewModel : ActionPaneSettingViewModelBase
+    public class ActionPanePDFSettingViewModel : CloudStoragePickerPaneUI.ActionPaneSettingViewModelCore
     {
         public ActionPanePDFSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, ToggleSlider toggleButton)
             : base(owner, null, adjustPaneCursor, isAnimation, slideAnimation, toggleButton)

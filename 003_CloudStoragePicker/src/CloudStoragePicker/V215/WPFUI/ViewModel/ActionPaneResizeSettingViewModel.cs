@@ -7,7 +7,7 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
     /// The action pane's Resize settings page.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class ActionPaneResizeSettingViewModel : ActionPaneSettingViewModelBase
+    public class ActionPaneResizeSettingViewModel : CloudStoragePickerPaneUI.ActionPaneSettingViewModelCore
     {
         public ActionPaneResizeSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, ToggleSlider toggleButton)
             : base(owner, null, adjustPaneCursor, isAnimation, slideAnimation, toggleButton)

@@ -10,7 +10,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
     /// user may pick for removal, and which of them are picked.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneRemoveSettingViewModel : ActionPaneSettingViewModelBase
+    internal class ActionPaneRemoveSettingViewModel : CloudStoragePickerPaneUI.ActionPaneSettingViewModelCore
     {
         private ActionPaneRemoveSettingViewCommandModel _viewModelCommands;
 

@@ -11,7 +11,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
     /// font dialog.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneWatermarkSettingViewModel : ActionPaneSettingViewModelBase
+    internal class ActionPaneWatermarkSettingViewModel : CloudStoragePickerPaneUI.ActionPaneSettingViewModelCore
     {
         private ActionPaneWatermarkSettingViewCommandModel _viewModelCommands;
 
