@@ -6,11 +6,23 @@ namespace CloudStoragePicker.V215.WPFUI
     /// What the file pane's pages share: the host's window and callbacks, the pane's state
     /// (expanded, orientation) and the list settings (sort, view, table columns).
     /// </summary>
-    public class WpfFileRootContext
+    public class WpfFileRootContext : WpfFileRootContext<IWpfCallback>
+    {
+        public WpfFileRootContext(IntPtr owner, IWpfCallback callback)
+            : base(owner, callback)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The file pane's shared context over a version's host callback (V215's and V220's, both with V215's list
+    /// settings).
+    /// </summary>
+    public class WpfFileRootContext<TCallback>
     {
         private bool _loadingProgress;
 
-        public WpfFileRootContext(IntPtr owner, IWpfCallback callback)
+        public WpfFileRootContext(IntPtr owner, TCallback callback)
         {
             Owner = owner;
             Callback = callback;
@@ -24,7 +36,7 @@ namespace CloudStoragePicker.V215.WPFUI
 
         public IntPtr Owner { get; private set; }
 
-        public IWpfCallback Callback { get; private set; }
+        public TCallback Callback { get; private set; }
 
         /// <summary>
         /// The icons the pane's entries draw.

@@ -1,86 +1,16 @@
 using System;
-using SortPropertyName = CloudStoragePicker.V215.WPFUI.SortPropertyName;
-using ViewPropertyName = CloudStoragePicker.V215.WPFUI.ViewPropertyName;
-using TableViewColumnsPropertyName = CloudStoragePicker.V215.WPFUI.TableViewColumnsPropertyName;
 
 namespace CloudStoragePicker.V220.WPFUI
 {
     /// <summary>
-    /// What the file pane's pages share: the host's window and callbacks, the pane's state
-    /// (expanded, orientation) and the list settings (sort, view, table columns).
+    /// What the file pane's pages share: V215's context (the list settings are V215's kinds in both
+    /// versions) over this version's callback.
     /// </summary>
-    public class WpfFileRootContext
+    public class WpfFileRootContext : V215.WPFUI.WpfFileRootContext<IWpfCallback>
     {
-        private bool _loadingProgress;
-
         public WpfFileRootContext(IntPtr owner, IWpfCallback callback)
+            : base(owner, callback)
         {
-            Owner = owner;
-            Callback = callback;
-            IsLandscape = true;
-            IsAscendingSort = true;
-            SortPropertyName = SortPropertyName.Name;
-            ViewPropertyName = ViewPropertyName.TallRows;
-            ColumnsPropertyName = TableViewColumnsPropertyName.Column_CheckBox | TableViewColumnsPropertyName.Column_Name
-                | TableViewColumnsPropertyName.Column_Type | TableViewColumnsPropertyName.Column_Modified | TableViewColumnsPropertyName.Column_Size;
         }
-
-        public IntPtr Owner { get; private set; }
-
-        public IWpfCallback Callback { get; private set; }
-
-        /// <summary>
-        /// The icons the pane's entries draw.
-        /// </summary>
-        public IconImages IconImages { get; set; }
-
-        /// <summary>
-        /// Where the pane shows its places (which local roots it folds together).
-        /// </summary>
-        public PickerDisplayLocations PickerDisplayLocations { get; set; }
-
-        /// <summary>
-        /// The capability bits of the providers the pane lists.
-        /// </summary>
-        public ulong PickerCapability { get; set; }
-
-        /// <summary>
-        /// Whether the file pane is maximized over the host's window.
-        /// </summary>
-        public bool IsExpand { get; set; }
-
-        public bool IsLandscape { get; set; }
-
-        /// <summary>
-        /// Whether the pane's pages slide in and out (animations on).
-        /// </summary>
-        public bool IsAnimation { get; set; }
-
-        public SortPropertyName SortPropertyName { get; set; }
-
-        public bool IsAscendingSort { get; set; }
-
-        public ViewPropertyName ViewPropertyName { get; set; }
-
-        public TableViewColumnsPropertyName ColumnsPropertyName { get; set; }
-
-        /// <summary>
-        /// Whether the pane is still loading its places; OnLoadingComplete is raised when it ends.
-        /// </summary>
-        public bool LoadingProgress
-        {
-            get { return _loadingProgress; }
-            set
-            {
-                if (_loadingProgress == value)
-                    return;
-                _loadingProgress = value;
-                var handler = OnLoadingComplete;
-                if (!value && handler != null)
-                    handler();
-            }
-        }
-
-        public event Action OnLoadingComplete;
     }
 }
