@@ -7,7 +7,7 @@ namespace CloudStoragePicker.V220.WPFUI
     /// <summary>
     /// Cursor-style access to sharing providers; the getters read the provider currently selected.
     /// </summary>
-    public interface IWpfNotificationManager
+    public interface IWpfNotificationManager : V215.WPFUI.IWpfNotificationManager
     {
         bool IsEnable();
         void SetProviders(IntPtr providerArray, int num);

@@ -93,14 +93,22 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
         }
 
         /// <summary>
-        /// A share button: by instant message the share page opens (its services and contacts are
-        /// the notification manager's); the other ways are the host's.
+        /// A share button: by instant message or to social media the share page opens (its services
+        /// and contacts are the notification manager's; the social media page is V220's); the other
+        /// ways are the host's.
         /// </summary>
         public void ClickShareButton(ActionPaneButtonID id)
         {
-            if (id != ActionPaneButtonID.InstantMessageButton || NavigationService == null)
+            if (NavigationService == null || (id != ActionPaneButtonID.InstantMessageButton && id != ActionPaneButtonID.SocialMediaButton))
             {
                 _callback.OnActionButtonClick(id);
+                return;
+            }
+            if (id == ActionPaneButtonID.SocialMediaButton)
+            {
+                var socialMediaPage = new V220.WPFUI.View.ActionPaneShareSMView();
+                socialMediaPage.InitDataContext(_owner, _callback, IsAnimated, _ntfMgr);
+                NavigationService.Navigate(socialMediaPage);
                 return;
             }
             var page = new ActionPaneShareIMView();

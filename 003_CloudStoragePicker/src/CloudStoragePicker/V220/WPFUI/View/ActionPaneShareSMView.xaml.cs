@@ -17,7 +17,10 @@ namespace CloudStoragePicker.V220.WPFUI.View
             InitializeComponent();
         }
 
-        public void InitDataContext(IntPtr owner, IWpfCallback callback, bool isAnimation, IWpfNotificationManager ntfMgr)
+        /// <summary>
+        /// The page over the host of V220's pane or of V215's (the same share calls).
+        /// </summary>
+        public void InitDataContext(IntPtr owner, CloudStoragePickerPaneUI.IActionPaneCallback callback, bool isAnimation, V215.WPFUI.IWpfNotificationManager ntfMgr)
         {
             DataContext = new ActionPaneShareSMViewModel(owner, callback, AdjustPaneCursor, isAnimation, ntfMgr,
                 (animated, next, isSlideIn) => SlideAnimation(animated, next ?? delegate { }, isSlideIn, ShareSMGrid), null);

@@ -8,24 +8,27 @@ using CloudStoragePicker.V220.WPFUI.Commands;
 using CloudStoragePicker.V220.WPFUI.Model;
 using SocialMediaService = CloudStoragePicker.V215.WPFUI.Model.SocialMediaService;
 using SMGroup = CloudStoragePicker.V215.WPFUI.Model.SMGroup;
+using CloudStoragePickerPaneUI;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {
     /// <summary>
     /// The action pane's share-to-social-media page: the host's social media providers (less the
     /// ones the policy disables), the user checks services, picks a group where a service has
-    /// groups, and shares the message and file through each checked service.
+    /// groups, and shares the message and file through each checked service. It needs of the host only
+    /// what V215's and V220's callbacks and notification managers give alike, so V215's action pane
+    /// opens this page too, through its own notification manager.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneShareSMViewModel : ActionPaneViewModelBase
+    internal class ActionPaneShareSMViewModel : ActionPaneViewModelCore<IActionPaneCallback, V215.WPFUI.IWpfNotificationManager>
     {
         private readonly Action<bool, EventHandler, bool> _slideAnimation;
         private readonly string _shareFilePath;
         private ActionPaneShareSMViewCommandModel _viewModelCommands;
         private string _message = Resources.SHARE_DEFAULT_MESSAGE;
 
-        public ActionPaneShareSMViewModel(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, IWpfNotificationManager ntfMgr, Action<bool, EventHandler, bool> slideAnimation, string shareFilePath)
-            : base(owner, callback, adjustPaneCursor, isAnimation, ntfMgr)
+        public ActionPaneShareSMViewModel(IntPtr owner, IActionPaneCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, V215.WPFUI.IWpfNotificationManager ntfMgr, Action<bool, EventHandler, bool> slideAnimation, string shareFilePath)
+            : base(owner, callback, adjustPaneCursor, isAnimation, ntfMgr, true)
         {
             _slideAnimation = slideAnimation;
             _shareFilePath = shareFilePath;
