@@ -6,21 +6,42 @@ using System.Windows.Input;
 namespace CloudStoragePickerPaneUI
 {
     /// <summary>
-    /// A row of a V250/V260 file pane list: a mouse press that moves past the drag distance
-    /// drags the selection out (not while an entry's name is edited); a press on a selected row
-    /// keeps the selection until the release, so a multi-selection can be dragged (Ctrl: the row
-    /// leaves it); a pen press marks the row for the list's touch gestures.
+    /// A row of a file pane list (V250/V260's, and V215/V220's through their own lists): a mouse
+    /// press that moves past the drag distance drags the selection out (not while an entry's name
+    /// is edited); a press on a selected row keeps the selection until the release, so a
+    /// multi-selection can be dragged (Ctrl: the row leaves it); a pen press marks the row for the
+    /// list's touch gestures.
     /// </summary>
     public class FilePaneListViewItem : ListViewItem
     {
-        private readonly FilePaneListViewCore _list;
+        private readonly ListView _list;
+        private readonly Func<object, bool> _isEditing;
+        private readonly Action _dragOut;
+        private readonly Action<bool> _fireSelectionChanged;
+        private readonly Action<FilePaneListViewItem> _recordTouch;
         private Point _dragStart;
         private bool _pressedSelected;
         private bool _pressedWithCtrl;
 
         public FilePaneListViewItem(FilePaneListViewCore list)
+            : this(list, entry => (entry is V250.WPFUI.Model.WpfCloudEntry && ((V250.WPFUI.Model.WpfCloudEntry)entry).IsEditingNameMode)
+                    || (entry is CloudStoragePicker.V240.WPFUI.Model.WpfRecentEntry && ((CloudStoragePicker.V240.WPFUI.Model.WpfRecentEntry)entry).IsEditingNameMode),
+                () => list.DoDragDropInternal(), fire => list.NeedFireSelectedChangedEvent = fire, item => list.TouchItemRecord = item)
+        {
+        }
+
+        /// <summary>
+        /// A row of a list that says whether its selected entry's name is being edited, drags its
+        /// selection out, turns its selection-changed event off and on, and records the row a pen
+        /// touched.
+        /// </summary>
+        protected FilePaneListViewItem(ListView list, Func<object, bool> isEditing, Action dragOut, Action<bool> fireSelectionChanged, Action<FilePaneListViewItem> recordTouch)
         {
             _list = list;
+            _isEditing = isEditing;
+            _dragOut = dragOut;
+            _fireSelectionChanged = fireSelectionChanged;
+            _recordTouch = recordTouch;
             Mouse.AddPreviewMouseUpOutsideCapturedElementHandler(this, (sender, e) => EndPress());
         }
 
@@ -38,10 +59,7 @@ namespace CloudStoragePickerPaneUI
             if (e.StylusDevice == null)
             {
                 _dragStart = e.GetPosition(this);
-                var entry = _list.SelectedItem;
-                bool editing = (entry is V250.WPFUI.Model.WpfCloudEntry && ((V250.WPFUI.Model.WpfCloudEntry)entry).IsEditingNameMode)
-                    || (entry is CloudStoragePicker.V240.WPFUI.Model.WpfRecentEntry && ((CloudStoragePicker.V240.WPFUI.Model.WpfRecentEntry)entry).IsEditingNameMode);
-                ValidStartPoint = Mouse.Capture(this, CaptureMode.SubTree) && !editing;
+                ValidStartPoint = Mouse.Capture(this, CaptureMode.SubTree) && !_isEditing(_list.SelectedItem);
             }
             base.OnPreviewMouseLeftButtonDown(e);
         }
@@ -60,7 +78,7 @@ namespace CloudStoragePickerPaneUI
                 && (Math.Abs(moved.X) > SystemParameters.MinimumHorizontalDragDistance || Math.Abs(moved.Y) > SystemParameters.MinimumVerticalDragDistance))
             {
                 ValidStartPoint = false;
-                _list.DoDragDropInternal();
+                _dragOut();
             }
             base.OnPreviewMouseMove(e);
         }
@@ -91,9 +109,9 @@ namespace CloudStoragePickerPaneUI
                 if (!_pressedWithCtrl)
                 {
                     // One selection change: from the selection to this row alone.
-                    _list.NeedFireSelectedChangedEvent = false;
+                    _fireSelectionChanged(false);
                     _list.UnselectAll();
-                    _list.NeedFireSelectedChangedEvent = true;
+                    _fireSelectionChanged(true);
                 }
                 IsSelected = !_pressedWithCtrl;
             }
@@ -102,7 +120,7 @@ namespace CloudStoragePickerPaneUI
 
         protected override void OnStylusButtonDown(StylusButtonEventArgs e)
         {
-            _list.TouchItemRecord = this;
+            _recordTouch(this);
             base.OnStylusButtonDown(e);
         }
     }
