@@ -15,18 +15,17 @@ namespace CloudStoragePicker.V215.WPFUI
     }
 
     /// <summary>
-    /// The file pane's shared context over a version's host callback (V215's and V220's, both with V215's list
-    /// settings).
+    /// The file pane's shared context (the host's window, places and pane state, WpfFileRootContextBase) over a
+    /// version's host callback (V215's and V220's, both with V215's list settings).
     /// </summary>
-    public class WpfFileRootContext<TCallback>
+    public class WpfFileRootContext<TCallback> : CloudStoragePickerPaneUI.WpfFileRootContextBase
     {
         private bool _loadingProgress;
 
         public WpfFileRootContext(IntPtr owner, TCallback callback)
+            : base(owner)
         {
-            Owner = owner;
             Callback = callback;
-            IsLandscape = true;
             IsAscendingSort = true;
             SortPropertyName = SortPropertyName.Name;
             ViewPropertyName = ViewPropertyName.TallRows;
@@ -34,36 +33,7 @@ namespace CloudStoragePicker.V215.WPFUI
                 | TableViewColumnsPropertyName.Column_Type | TableViewColumnsPropertyName.Column_Modified | TableViewColumnsPropertyName.Column_Size;
         }
 
-        public IntPtr Owner { get; private set; }
-
         public TCallback Callback { get; private set; }
-
-        /// <summary>
-        /// The icons the pane's entries draw.
-        /// </summary>
-        public IconImages IconImages { get; set; }
-
-        /// <summary>
-        /// Where the pane shows its places (which local roots it folds together).
-        /// </summary>
-        public PickerDisplayLocations PickerDisplayLocations { get; set; }
-
-        /// <summary>
-        /// The capability bits of the providers the pane lists.
-        /// </summary>
-        public ulong PickerCapability { get; set; }
-
-        /// <summary>
-        /// Whether the file pane is maximized over the host's window.
-        /// </summary>
-        public bool IsExpand { get; set; }
-
-        public bool IsLandscape { get; set; }
-
-        /// <summary>
-        /// Whether the pane's pages slide in and out (animations on).
-        /// </summary>
-        public bool IsAnimation { get; set; }
 
         public SortPropertyName SortPropertyName { get; set; }
 

@@ -6,13 +6,32 @@ using CloudStorageService;
 namespace CloudStoragePicker.V215.WPFUI.ViewModel
 {
     /// <summary>
-    /// Base of the file pane's page view models: the pane they belong to, its shared context,
-    /// and the runner of the page's jobs (busy cursor, retries, HandleException on failure).
+    /// Base of this version's file pane page view models over its pane, context and host.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class FilePaneViewModelBase : ViewModelBase
+    public class FilePaneViewModelBase : FilePaneViewModelBase<FilePaneViewModel, WpfFileRootContext>
     {
-        protected readonly FilePaneViewModel _filePaneViewModel;
+        public FilePaneViewModelBase(FilePaneViewModel filePaneViewModel, Action<bool> adjustPaneCursor)
+            : base(filePaneViewModel, adjustPaneCursor)
+        {
+        }
+
+        public override WpfFileRootContext RootContext => _filePaneViewModel.RootContext;
+
+        protected override void OnFilePaneMaximizeButton(bool expand) => RootContext.Callback.OnFilePaneMaximizeButton(expand);
+
+        protected override void OnFilePaneAddButton(DownloadList list) => RootContext.Callback.OnFilePaneAddButton(MenuItemOperation.Add, list);
+    }
+
+    /// <summary>
+    /// Base of the file pane's page view models (V215's and V220's): the pane they belong to, its shared
+    /// context, and the runner of the page's jobs (busy cursor, retries, HandleException on failure).
+    /// </summary>
+    [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
+    public abstract class FilePaneViewModelBase<TFilePaneViewModel, TRootContext> : ViewModelBase
+        where TRootContext : CloudStoragePickerPaneUI.WpfFileRootContextBase
+    {
+        protected readonly TFilePaneViewModel _filePaneViewModel;
         private readonly Action<bool> _adjustPaneCursor;
 
         /// <summary>
@@ -21,22 +40,19 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
         /// </summary>
         protected readonly Func<Func<Task>, RetryStrategy, Task> _executor;
 
-        public FilePaneViewModelBase(FilePaneViewModel filePaneViewModel, Action<bool> adjustPaneCursor)
+        protected FilePaneViewModelBase(TFilePaneViewModel filePaneViewModel, Action<bool> adjustPaneCursor)
         {
             _filePaneViewModel = filePaneViewModel;
             _adjustPaneCursor = adjustPaneCursor;
             _executor = Execute;
         }
 
-        public FilePaneViewModel RootViewModel
+        public TFilePaneViewModel RootViewModel
         {
             get { return _filePaneViewModel; }
         }
 
-        public WpfFileRootContext RootContext
-        {
-            get { return _filePaneViewModel.RootContext; }
-        }
+        public abstract TRootContext RootContext { get; }
 
         public IntPtr Owner
         {
@@ -100,7 +116,7 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
             if (RootContext.IsExpand == expand)
                 return;
             RootContext.IsExpand = expand;
-            RootContext.Callback.OnFilePaneMaximizeButton(expand);
+            OnFilePaneMaximizeButton(expand);
         }
 
         /// <summary>
@@ -111,8 +127,12 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
             if (paths == null || paths.Length == 0)
                 return;
             var list = new DownloadList(paths.Select(path => new DownloadItem(null, null, path)).ToArray());
-            RootContext.Callback.OnFilePaneAddButton(MenuItemOperation.Add, list);
+            OnFilePaneAddButton(list);
         }
+
+        protected abstract void OnFilePaneMaximizeButton(bool expand);
+
+        protected abstract void OnFilePaneAddButton(DownloadList list);
 
         private Task Execute(Func<Task> job, RetryStrategy strategy)
         {
