@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using CloudStoragePicker.V215.WPFUI.ViewModel;
+using PanePage = CloudStoragePickerPaneUI.V250.WPFUI.ViewPage;
 
 namespace CloudStoragePicker.V215.WPFUI.View
 {
@@ -45,13 +46,13 @@ namespace CloudStoragePicker.V215.WPFUI.View
         private void Show(Frame frame)
         {
             FrameworkElement page = null;
-            if (_viewModel.CurrentPage == ViewPage.FilepaneRootViewPage)
+            if (_viewModel.CurrentPage == PanePage.FilepaneRootViewPage)
             {
                 var rootView = new FilePaneRootView();
                 rootView.InitDataContext(_viewModel);
                 page = rootView;
             }
-            else if (_viewModel.CurrentPage == ViewPage.FilePaneAddCloudViewPage)
+            else if (_viewModel.CurrentPage == PanePage.FilePaneAddCloudViewPage)
             {
                 var addCloudView = new FilePaneAddCloudView();
                 addCloudView.InitDataContext(_viewModel);

@@ -1,6 +1,6 @@
 using System;
 using CloudStoragePicker.V220.WPFUI.ViewModel;
-using ViewPage = CloudStoragePicker.V215.WPFUI.ViewPage;
+using ViewPage = CloudStoragePickerPaneUI.V250.WPFUI.ViewPage;
 
 namespace CloudStoragePicker.V220.WPFUI.View
 {

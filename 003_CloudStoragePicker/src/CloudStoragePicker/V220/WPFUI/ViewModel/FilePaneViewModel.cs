@@ -1,47 +1,19 @@
 using System;
-using CloudStorageService;
-using ViewPage = CloudStoragePicker.V215.WPFUI.ViewPage;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {
     /// <summary>
-    /// The file pane as a whole: the context its pages share, the pane's layout calls to the host,
-    /// and where the pane is (root page, add-cloud page or a folder of a place). Moving between the
-    /// pages is asked of the page host through NavigationRequested.
+    /// The file pane as a whole (FilePaneViewModelCore: the context its pages share and where the pane
+    /// is, the page host asked through NavigationRequested), with its tabs and the pane's layout calls
+    /// to the host.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class FilePaneViewModel : ViewModelBase
+    public class FilePaneViewModel : CloudStoragePickerPaneUI.FilePaneViewModelCore<WpfFileRootContext>
     {
         public FilePaneViewModel(WpfFileRootContext rootContext)
+            : base(rootContext)
         {
-            RootContext = rootContext;
-            CurrentPage = ViewPage.FilepaneRootViewPage;
         }
-
-        public WpfFileRootContext RootContext { get; private set; }
-
-        /// <summary>
-        /// The page the pane shows.
-        /// </summary>
-        internal ViewPage CurrentPage { get; private set; }
-
-        /// <summary>
-        /// The place and folder the cloud page shows (null on the other pages).
-        /// </summary>
-        public Picker CurrentPicker { get; private set; }
-
-        public IPickerFolder CurrentFolder { get; private set; }
-
-        /// <summary>
-        /// The id the root page selects when it is shown again (the pane's callers pass "-2" for
-        /// none).
-        /// </summary>
-        public string SelectedRootId { get; private set; }
-
-        /// <summary>
-        /// Raised with the page to show; the page host (the tab's frame) navigates to it.
-        /// </summary>
-        public event EventHandler NavigationRequested;
 
         /// <summary>
         /// The pane's tabs (each with the frame of its pages); set by the pane's view.
@@ -85,52 +57,6 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         public void SetDivideWidthMode(bool divide)
         {
             RootContext.Callback.OnFilePaneDivideWidth(divide);
-        }
-
-        public void NavigateToFilePaneRootView(string selectedId)
-        {
-            SelectedRootId = selectedId;
-            Navigate(ViewPage.FilepaneRootViewPage, null, null);
-        }
-
-        public void NavigateToFilePaneAddView()
-        {
-            Navigate(ViewPage.FilePaneAddCloudViewPage, null, null);
-        }
-
-        public void NavigateToFilePaneCloudView(Picker picker, IPickerFolder folder)
-        {
-            Navigate(ViewPage.FilepaneCloudViewpage, picker, folder);
-        }
-
-        /// <summary>
-        /// Opens the folder of the id in the place; false when the place cannot reach it.
-        /// </summary>
-        public bool NavigateToFolderByFolderId(Picker picker, string folderId, string folderName)
-        {
-            try
-            {
-                ICloudFolder cloudFolder = picker.ServiceInternal.GetFolderById(folderId, folderName);
-                if (cloudFolder == null)
-                    return false;
-                NavigateToFilePaneCloudView(picker, picker.CreatePickerFolder(cloudFolder, null, RootContext.IconImages));
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
-
-        private void Navigate(ViewPage page, Picker picker, IPickerFolder folder)
-        {
-            CurrentPage = page;
-            CurrentPicker = picker;
-            CurrentFolder = folder;
-            Notify("CurrentPage");
-            var handler = NavigationRequested;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
         }
     }
 }
