@@ -6,7 +6,7 @@ using CloudStoragePicker;
 namespace CloudStoragePickerPaneUI
 {
     /// <summary>
-    /// What the action-pane pages of V250 and V260 ask of their host's callback alike (the
+    /// What the action-pane pages of V225-V260 ask of their host's callback alike (the
     /// versions' IWpfCallback extend it): the host locked while a page's job runs, whether a
     /// notification service may be used, and the ribbon's share states.
     /// </summary>
@@ -25,33 +25,71 @@ namespace CloudStoragePickerPaneUI
     }
 
     /// <summary>
-    /// Base of the V250/V260 action-pane pages' view models: the host window, the job executor,
+    /// Base of the V225-V260 action-pane pages' view models: the host window, the job executor,
     /// and the page's navigation service (handed in when the page has loaded). It is V250's
-    /// ViewModelBase, which V250's command models take (V260's take any ViewModelBase).
+    /// ViewModelBase, which V250's command models take (V225's, V230's and V260's take any ViewModelBase).
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public abstract class ActionPaneViewModelCore : V250.WPFUI.ViewModel.ViewModelBase
     {
         protected readonly IntPtr _owner;
         protected readonly Action<bool> _adjustPaneCursor;
-        protected readonly Func<Func<Task>, RetryStrategy, Task> _executor = RetryExecutor.Invoke;
+        protected readonly Func<Func<Task>, RetryStrategy, Task> _executor;
         private readonly IActionPaneCallback _host;
         private readonly bool _isAnimated;
         // Kept untyped so the view model loads where the WPF framework assembly is absent (tests).
         private object _navigationService;
 
-        protected ActionPaneViewModelCore(IntPtr owner, IActionPaneCallback host, Action<bool> adjustPaneCursor, bool isAnimation)
+        /// <param name="reportFailures">Whether a job of the page (_executor) runs with the pane's cursor busy and
+        /// ends a failure in its message (V215's and V220's pages); otherwise the job runs as the strategy says.</param>
+        protected ActionPaneViewModelCore(IntPtr owner, IActionPaneCallback host, Action<bool> adjustPaneCursor, bool isAnimation, bool reportFailures = false)
         {
             _owner = owner;
             _host = host;
             _adjustPaneCursor = adjustPaneCursor;
             _isAnimated = isAnimation;
+            _executor = reportFailures ? ExecuteReported : (Func<Func<Task>, RetryStrategy, Task>)RetryExecutor.Invoke;
+        }
+
+        private Task ExecuteReported(Func<Task> job, RetryStrategy strategy)
+        {
+            AdjustPaneCursor(false);
+            return RetryExecutor.Invoke(job, strategy).ContinueWith(task =>
+            {
+                AdjustPaneCursor(true);
+                if (task.IsFaulted && !(task.Exception.GetBaseException() is CloudOperationIgnoredByUserException))
+                    FlatMessageWindows.DipsplayExceptionMessage(_owner, task.Exception.GetBaseException(), false);
+                return task;
+            }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
+        }
+
+        private void AdjustPaneCursor(bool enable)
+        {
+            if (_adjustPaneCursor != null)
+                _adjustPaneCursor(enable);
         }
 
         public NavigationService NavigationService
         {
             get { return (NavigationService)_navigationService; }
             set { _navigationService = value; }
+        }
+
+        /// <summary>
+        /// Whether the page has loaded and handed its navigation service in.
+        /// </summary>
+        protected bool HasNavigationService
+        {
+            get { return _navigationService != null; }
+        }
+
+        /// <summary>
+        /// Goes back to the page the pane came from; the handler the slide-out animation ends with.
+        /// </summary>
+        protected void GoBack(object sender, EventArgs e)
+        {
+            if (NavigationService.CanGoBack)
+                NavigationService.GoBack();
         }
 
         public bool IsAnimated
@@ -120,8 +158,8 @@ namespace CloudStoragePickerPaneUI
         protected readonly TCallback _callback;
         protected readonly TNtfMgr _ntfMgr;
 
-        protected ActionPaneViewModelCore(IntPtr owner, TCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, TNtfMgr ntfMgr)
-            : base(owner, callback, adjustPaneCursor, isAnimation)
+        protected ActionPaneViewModelCore(IntPtr owner, TCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, TNtfMgr ntfMgr, bool reportFailures = false)
+            : base(owner, callback, adjustPaneCursor, isAnimation, reportFailures)
         {
             _callback = callback;
             _ntfMgr = ntfMgr;
