@@ -18,7 +18,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
     /// file being named) have no entry.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public abstract class WpfCloudEntry : UIObject
+    public abstract class WpfCloudEntry : UIObject, ICloudPageEntry
     {
         protected Picker _picker;
         protected IPickerEntry _entry;

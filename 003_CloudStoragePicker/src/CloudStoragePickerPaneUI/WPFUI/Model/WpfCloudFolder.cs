@@ -19,7 +19,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
     /// or WpfCloudFile. Normally it can be a display at the tree view or folder list view
     /// </summary>
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class WpfCloudFolder : WpfCloudEntry
+    public class WpfCloudFolder : WpfCloudEntry, ICloudPageFolder<WpfCloudFolder>
     {
         #region Private/Internal
         

@@ -15,7 +15,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
     /// The model of TreeView in the Folder Navigator pane
     /// </summary>
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class WpfTreeEntry : ObservableObject
+    public class WpfTreeEntry : ObservableObject, ICloudTreeEntry
     {
         private UIObject _uiObject;
         private WpfTreeEntries _entries;

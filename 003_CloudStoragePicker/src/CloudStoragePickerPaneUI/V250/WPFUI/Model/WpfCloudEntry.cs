@@ -16,7 +16,7 @@ using PickerEntry = CloudStoragePicker.PickerEntry;
 namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
 {
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public abstract class WpfCloudEntry : UIObject
+    public abstract class WpfCloudEntry : UIObject, ICloudPageEntry
     {
         protected Picker _picker;
         protected CancellationToken _cancellationToken;

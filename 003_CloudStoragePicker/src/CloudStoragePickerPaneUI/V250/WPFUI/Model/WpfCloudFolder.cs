@@ -18,7 +18,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
     /// string still find them.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class WpfCloudFolder : WpfCloudEntry
+    public class WpfCloudFolder : WpfCloudEntry, ICloudPageFolder<WpfCloudFolder>
     {
         IPickerFolder _pickerFolder;
         UIObjects _entries = new UIObjects();

@@ -14,7 +14,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
     using CloudStorageService;
 
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class WpfTreeEntry : ObservableObject
+    public class WpfTreeEntry : ObservableObject, ICloudTreeEntry
     {
         private UIObject _uiObject;
 

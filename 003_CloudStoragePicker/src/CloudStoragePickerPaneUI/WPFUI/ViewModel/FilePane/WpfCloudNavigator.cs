@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using CloudStoragePicker;
 using CloudStoragePickerPaneUI.Properties;
 using CloudStoragePickerPaneUI.WPFUI.Model;
-using System.Linq;
 using CloudStorageService;
 
 namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
@@ -111,151 +110,44 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
     }
 
     /// <summary>
-    /// Where the cloud page is and how it got there: the folder it shows, the back and forward
-    /// history, the listing in progress (cancelled by the next one) and the folder a search was
-    /// started from. The page's parts (list, tree, breadcrumb, search) follow it through its events.
+    /// The cloud page's navigator (see CloudPageNavigator) over this version's folders; the page's
+    /// parts follow it through its events. This version's actions go as CloudNavigatorCore's: an
+    /// explicit refresh lists the folder anew as a refresh does.
     /// </summary>
-    public class WpfCloudNavigator : IWpfCloudPreNavigateEvent, IWpfCloudNavigateEvent, IWpfCloudSearchEvent, IWpfCloudUpdateEvent
+    public class WpfCloudNavigator : CloudPageNavigator<WpfCloudFolder, WpfCloudNavigateEventArgs, WpfCloudSearchEventArgs, WpfCloudUpdateEventArgs>,
+        IWpfCloudPreNavigateEvent, IWpfCloudNavigateEvent, IWpfCloudSearchEvent, IWpfCloudUpdateEvent
     {
-        private readonly List<WpfCloudFolder> _history = new List<WpfCloudFolder>();
-
         public WpfCloudNavigator(FilePaneViewModel rootViewModel, Picker picker, Func<Func<System.Threading.Tasks.Task>, RetryStrategy, System.Threading.Tasks.Task> executor)
+            : base(picker, executor)
         {
             RootViewModel = rootViewModel;
-            Picker = picker;
-            Executor = executor;
-            LinkedCts = new System.Threading.CancellationTokenSource();
-            HistoryIndex = -1;
         }
-
-        public event EventHandler<WpfCloudNavigateEventArgs> WpfCloudPreNavigateEvent;
-        public event EventHandler<WpfCloudNavigateEventArgs> WpfCloudNavigateEvent;
-        public event EventHandler<WpfCloudSearchEventArgs> WpfCloudSearchEvent;
-        public event EventHandler<WpfCloudUpdateEventArgs> WpfCloudUpdateEvent;
 
         public FilePaneViewModel RootViewModel { get; private set; }
 
-        public Picker Picker { get; private set; }
-
-        /// <summary>
-        /// Runs the page's jobs (the page's busy cursor, retries, errors shown).
-        /// </summary>
-        public Func<Func<System.Threading.Tasks.Task>, RetryStrategy, System.Threading.Tasks.Task> Executor { get; private set; }
-
-        /// <summary>
-        /// Cancels the listing or search in progress; a new one is made for each.
-        /// </summary>
-        public System.Threading.CancellationTokenSource LinkedCts { get; private set; }
-
-        public WpfCloudFolder CurrentFolder { get; private set; }
-
-        /// <summary>
-        /// The folder the search now shown was run in (null when no search is shown).
-        /// </summary>
-        public WpfCloudFolder SearchFolder { get; private set; }
-
-        public int HistoryIndex { get; private set; }
-
-        public bool CanGoBack { get { return HistoryIndex > 0; } }
-
-        public bool CanGoForward { get { return HistoryIndex >= 0 && HistoryIndex < _history.Count - 1; } }
-
         public void NavigateToFolder(WpfCloudFolder folder, List<WpfCloudFolder> parentsList, string[] selectItems, FolderListActionEnum action)
         {
-            var args = new WpfCloudNavigateEventArgs(folder) { ParentsList = parentsList };
-            WpfCloudPreNavigateEvent?.Invoke(this, args);
-            FolderListAndFocus(folder, selectItems, true, action == FolderListActionEnum.GotoFolder, null, action);
+            NavigateToFolder(folder, parentsList, selectItems, CoreAction(action));
         }
 
-        /// <summary>
-        /// Shows the folder and lists it (anew for a refresh), selecting the entries of the ids
-        /// when listed; a new folder goes into the history unless it comes from it.
-        /// </summary>
         public void FolderListAndFocus(WpfCloudFolder folder, string[] selectItems, bool isNewNavigateFolder, bool isAddToHistory, bool? isScrollToSelectedEntry, FolderListActionEnum action)
         {
-            if (isAddToHistory)
-            {
-                _history.RemoveRange(HistoryIndex + 1, _history.Count - HistoryIndex - 1);
-                _history.Add(folder);
-                HistoryIndex = _history.Count - 1;
-            }
-            CurrentFolder = folder;
-            if (isNewNavigateFolder)
-            {
-                var args = new WpfCloudNavigateEventArgs(folder);
-                if (action == FolderListActionEnum.BacktoHistory)
-                    args.History = _history.Take(HistoryIndex + 1).ToArray();
-                WpfCloudNavigateEvent?.Invoke(this, args);
-            }
-            bool refresh = action == FolderListActionEnum.Refresh || action == FolderListActionEnum.ExplicitRefresh;
-            var token = NewListing();
-            Executor(() => folder.ListAsync(RootViewModel.RootContext.Owner, token, true, refresh).ContinueWith(task =>
-            {
-                if (!token.IsCancellationRequested)
-                    WpfCloudUpdateEvent?.Invoke(this, new WpfCloudUpdateEventArgs(folder) { SelectedItemIds = selectItems, IsCompleted = task.Status == System.Threading.Tasks.TaskStatus.RanToCompletion });
-                task.GetAwaiter().GetResult();
-            }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext()), RetryStrategy.Create(false, 1, 0));
+            FolderListAndFocus(folder, selectItems, isNewNavigateFolder, isAddToHistory, isScrollToSelectedEntry, CoreAction(action));
         }
 
-        public void GoBack()
+        private static V250.WPFUI.ViewModel.FilePane.FolderListActionEnum CoreAction(FolderListActionEnum action)
         {
-            if (!CanGoBack)
-                return;
-            HistoryIndex--;
-            FolderListAndFocus(_history[HistoryIndex], null, true, false, null, FolderListActionEnum.BacktoHistory);
+            return action == FolderListActionEnum.ExplicitRefresh ? V250.WPFUI.ViewModel.FilePane.FolderListActionEnum.Refresh : (V250.WPFUI.ViewModel.FilePane.FolderListActionEnum)action;
         }
 
-        public void GoForward()
+        protected override System.Threading.Tasks.Task ListAsync(WpfCloudFolder folder, System.Threading.CancellationToken cancellationToken, bool refresh)
         {
-            if (!CanGoForward)
-                return;
-            HistoryIndex++;
-            FolderListAndFocus(_history[HistoryIndex], null, true, false, null, FolderListActionEnum.BacktoHistory);
+            return folder.ListAsync(RootViewModel.RootContext.Owner, cancellationToken, true, refresh);
         }
 
-        /// <summary>
-        /// Searches the current folder: the results show in a search folder of it.
-        /// </summary>
-        public void Search(string searchName, SearchOptions searchOptions, bool isSearchAgainAction)
+        protected override WpfCloudFolder CreateSearchFolder(WpfCloudFolder folder, string searchName, SearchOptions searchOptions)
         {
-            SearchFolder = SearchFolder ?? CurrentFolder;
-            var results = new WpfCloudFolder(SearchFolder.PickerFolder) { IsSearchFolder = true, SearchName = searchName, SearchOptions = searchOptions };
-            CurrentFolder = results;
-            WpfCloudSearchEvent?.Invoke(this, new WpfCloudSearchEventArgs(results) { IsSearchAgainAction = isSearchAgainAction });
-            var token = NewListing();
-            Executor(() => results.SearchAsync(searchName, searchOptions, token).ContinueWith(task =>
-            {
-                if (!token.IsCancellationRequested)
-                    WpfCloudUpdateEvent?.Invoke(this, new WpfCloudUpdateEventArgs(results) { IsCompleted = task.Status == System.Threading.Tasks.TaskStatus.RanToCompletion });
-                task.GetAwaiter().GetResult();
-            }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext()), RetryStrategy.Create(false, 1, 0));
-        }
-
-        /// <summary>
-        /// Leaves a search for the folder it was run in (kept as it is when a file of the results
-        /// was only deselected).
-        /// </summary>
-        public void OnExitSearch(bool isFromDisselectFile)
-        {
-            if (SearchFolder == null)
-                return;
-            var folder = SearchFolder;
-            SearchFolder = null;
-            CancelListExecuteAction();
-            if (!isFromDisselectFile)
-                FolderListAndFocus(folder, null, true, false, null, FolderListActionEnum.GotoFolder);
-        }
-
-        public void CancelListExecuteAction()
-        {
-            LinkedCts.Cancel();
-        }
-
-        private System.Threading.CancellationToken NewListing()
-        {
-            LinkedCts.Cancel();
-            LinkedCts = new System.Threading.CancellationTokenSource();
-            return LinkedCts.Token;
+            return new WpfCloudFolder(folder.PickerFolder) { IsSearchFolder = true, SearchName = searchName, SearchOptions = searchOptions };
         }
     }
 }

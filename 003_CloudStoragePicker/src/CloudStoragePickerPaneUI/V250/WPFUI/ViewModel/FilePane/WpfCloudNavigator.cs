@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using CloudStoragePicker;
@@ -9,21 +8,17 @@ using CloudStorageService;
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 {
     /// <summary>
-    /// The cloud page's navigator (see CloudNavigatorCore) over this version's folders; the page's
+    /// The cloud page's navigator (see CloudPageNavigator) over this version's folders; the page's
     /// parts follow it through its events.
     /// </summary>
-    public class WpfCloudNavigator : CloudNavigatorCore<WpfCloudFolder>, IWpfCloudPreNavigateEvent, IWpfCloudNavigateEvent, IWpfCloudSearchEvent, IWpfCloudUpdateEvent
+    public class WpfCloudNavigator : CloudPageNavigator<WpfCloudFolder, WpfCloudNavigateEventArgs, WpfCloudSearchEventArgs, WpfCloudUpdateEventArgs>,
+        IWpfCloudPreNavigateEvent, IWpfCloudNavigateEvent, IWpfCloudSearchEvent, IWpfCloudUpdateEvent
     {
         public WpfCloudNavigator(FilePaneViewModel rootViewModel, Picker picker, Func<Func<Task>, RetryStrategy, Task> executor)
             : base(picker, executor)
         {
             RootViewModel = rootViewModel;
         }
-
-        public event EventHandler<WpfCloudNavigateEventArgs> WpfCloudPreNavigateEvent;
-        public event EventHandler<WpfCloudNavigateEventArgs> WpfCloudNavigateEvent;
-        public event EventHandler<WpfCloudSearchEventArgs> WpfCloudSearchEvent;
-        public event EventHandler<WpfCloudUpdateEventArgs> WpfCloudUpdateEvent;
 
         public FilePaneViewModel RootViewModel { get; private set; }
 
@@ -32,34 +27,9 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             return folder.ListAsync(RootViewModel.RootContext.Owner, cancellationToken);
         }
 
-        protected override Task SearchAsync(WpfCloudFolder results, string searchName, SearchOptions searchOptions, CancellationToken cancellationToken)
-        {
-            return results.SearchAsync(searchName, searchOptions, cancellationToken);
-        }
-
         protected override WpfCloudFolder CreateSearchFolder(WpfCloudFolder folder, string searchName, SearchOptions searchOptions)
         {
             return new WpfCloudFolder(folder.PickerFolder) { IsSearchFolder = true, SearchName = searchName, SearchOptions = searchOptions };
-        }
-
-        protected override void OnPreNavigate(WpfCloudFolder folder, List<WpfCloudFolder> parentsList)
-        {
-            WpfCloudPreNavigateEvent?.Invoke(this, new WpfCloudNavigateEventArgs(folder) { ParentsList = parentsList });
-        }
-
-        protected override void OnNavigated(WpfCloudFolder folder, WpfCloudFolder[] history)
-        {
-            WpfCloudNavigateEvent?.Invoke(this, new WpfCloudNavigateEventArgs(folder) { History = history });
-        }
-
-        protected override void OnSearched(WpfCloudFolder results, bool isSearchAgainAction)
-        {
-            WpfCloudSearchEvent?.Invoke(this, new WpfCloudSearchEventArgs(results) { IsSearchAgainAction = isSearchAgainAction });
-        }
-
-        protected override void OnUpdated(WpfCloudFolder folder, string[] selectedItemIds, bool isCompleted)
-        {
-            WpfCloudUpdateEvent?.Invoke(this, new WpfCloudUpdateEventArgs(folder) { SelectedItemIds = selectedItemIds, IsCompleted = isCompleted });
         }
     }
 }
