@@ -9,41 +9,15 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
     /// <summary>
     /// Callback procedure from WPF to WinForms
     /// </summary>
-    public interface IWpfCallback : IActionPaneCallback
+    public interface IWpfCallback : IActionPaneCallback, IFilePaneCloudPageCallback
     {
-        //OnUpdateRibbonCloudStates
-        void OnPaneUpdateRibbonCloudStates();
-
-        // (the ribbon's SM/IM states and the notification check: IActionPaneCallback)
+        // (the ribbon's SM/IM states and the notification check: IActionPaneCallback; the
+        // cloud page's callbacks: IFilePaneCloudPageCallback)
 
         #region NM Release        
         //Get current location
         void OnPaneGetOrientation();
         #endregion
-
-
-        #region Wpf File Pane, OnFilePaneAddButton
-        /// <summary>
-        /// TreeView on browse menu ExpandTreeViewItemExecuteAction  --- place holder: call Shell's AddButton with Zlist
-        /// ListView on Add to Zip menu ClickAddtoZipMainButtonExecuteAction  --- place holder: call Shell's AddButton with Zlist
-        /// HomeExpanded ClickAddtoZipMainButtonExecuteAction  --- place holder: call Shell's AddButton with Zlist
-        /// SaveAsButtonChecked --- place holder: call Shell's AddButton with Zlist
-        /// FilesButton OnClick(...) --- place holder: call Shell's AddButton with Zlist
-        /// filePane.OperationInsideFile AppendFilesDropdownOptionOperationIndideFile --- place holder: call Shell's AddButton with Zlist
-        /// FilesFilePane OnPopupMenuClick --- place holder: call Shell's AddButton with Zlist
-        /// RibbonBuilder AppendFilesMenuItem --- place holder: call Shell's AddButton with Zlist
-        /// RibbonBuilder AppendFilesGalleryItem --- place holder: call Shell's AddButton with Zlist
-        /// TreeViewContextMenu CloudTreeViewContextMenuKeyDownAction --- place holder: call Shell's AddButton with Zlist
-        /// </summary>
-        void OnFilePaneAddButton(MenuItemOperation operation, DownloadList list);
-        #endregion
-
-        /// <summary>
-        /// On the track of file recent/frequent in quick access
-        /// </summary>
-        /// <param name = "operation">Indicates the source of operation</param>
-        /// <param name = "list">Wrapping up the information about items need to open, include cloudfiles/network files/local files</param>
-        bool OnFilePaneOpenByQuickAccess(MenuItemOperation operation, DownloadList list);
 
         /// <summary>
         /// On the track of path recent/frequent in quick access
@@ -60,16 +34,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         void OnFilePaneOpenWith(DownloadList list, string command);
 
         /// <summary>
-        /// FilePane's action FilePaneMaximizeButton
-        /// </summary>
-        void OnFilePaneMaximizeButton(bool expand);
-
-        /// <summary>
-        /// FilePane's action OnFilePaneHideButton
-        /// </summary>
-        void OnFilePaneHideButton();
-
-        /// <summary>
         /// Mainform's action OnSetContextView
         /// </summary>
         /// <param name = "isExpand">External status to control whether need Expand QuavoTor's mainform, true Expand window, false collapse window</param>
@@ -83,9 +47,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         /// <param name = "disableManageFilePanel">Indicates whether need to disable SaveRestorePanel when collapsing the window, only valid when Collapse a window</param>
         void OnSetContextView(bool isExpand, bool disableManageFilePanel);
 
-        /// <param name = "disableSmartShare"></param>
-        /// <param name = "disableZipAndShare"></param>
-        void OnSetRibbonShareTab(bool disableSmartShare, bool disableZipAndShare);
         /// <summary>
         /// Divide width to 2 when file pane support smart share
         /// </summary>
@@ -111,12 +72,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         /// <param name="fileName">the path of file</param>
         /// <returns>The string of the path of open with application.</returns>
         string OnFilePaneQueryOpenWith(string fileName);
-
-        /// <summary>
-        /// FilePane Selection Changed
-        /// </summary>
-        /// <param name="selectedItemsCount">selected Items Count</param>
-        void OnFilePaneSelectionChanged(int selectedItemsCount);
 
         /// <summary>
         /// primary from thumbnailview select one zip file and enter zip file pane,
@@ -223,22 +178,11 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         /// </summary>
         void OnActionPreviewButton(bool expand);
 
-
-
         /// <summary>
         /// On expand button pressed
         /// </summary>
         /// <param name="expand"></param>.
         void OnExpandPreviewButton(bool expand);
-        /// <summary>
-        /// Prepare full preview need quavotor data
-        /// </summary>
-        void OnPreparePreviewFullData();
-
-        /// <summary>
-        /// Preivew ignore changes.
-        /// </summary>
-        void OnIgnorePreviewChanges();
 
         /// <summary>
         /// Wpf actin save preview changes
@@ -262,50 +206,12 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         bool OnCreateDownloadList();
 
         /// <summary>
-        ///  Wpf action pane undo
-        /// </summary>
-        void OnUndoExecute(bool canUndo);
-
-        /// <summary>
-        /// FilePane sort column event
-        /// </summary>
-        /// <param name="sortColumn"></param>
-        void OnFilePaneSortColumnExecute(int sortColumn);
-
-        /// <summary>
-        /// FilePane sort ascending order event
-        /// </summary>
-        void OnFilePaneSortAscendingExecute();
-
-        /// <summary>
-        /// FilePane sort descending order event
-        /// </summary>
-        void OnFilePaneSortyDescendingExecute();
-
-        /// <summary>
-        /// FilePane set view event
-        /// </summary>
-        /// <param name="viewProperty"></param>
-        void OnFilePaneSetViewExecute(int viewProperty);
-
-        /// <summary>
-        /// FilePane Set Columns
-        /// </summary>
-        void OnFilePaneSetColumnsExecute();
-
-        /// <summary>
         /// get frequent folder from window explorer
         /// </summary>
         /// <param name="index"></param>
         /// <param name="folder"></param>
         /// <returns></returns>
         bool OnFilePaneGetFrequentFolder(int index, out FrequentFolder folder);
-
-        /// <summary>
-        /// Action pane transform event
-        /// </summary>
-        /// <param name="spid"></param>
-        void OnFilePaneTransform(int spid);
 
         /// <summary>
         /// Validate whether or not QuavoTor version is OK for QuavoTor Smart Preview
@@ -327,26 +233,10 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         /// </summary>
         void OnActionPanePreviewDelete();
 
-
          /// <summary>
         /// Actionpane preview file visible from textbox
         /// </summary>
         void SetActionPanePreviewFileVisible();
-
-        /// <summary>
-        /// Wpf more options
-        /// </summary>
-        void OnFilePaneMoreFMOptions();
-
-        /// <summary>
-        /// Ribbon button clicked
-        /// </summary>
-        void OnZipAndShareExecute();
-
-        /// <summary>
-        /// OnCreateAQuavoTorJobExecute
-        /// </summary>
-        void OnCreateAQuavoTorJobExecute();
 
         /// <summary>
         /// Check share cloudlink methods
@@ -354,55 +244,9 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         int CheckShareCloudLinkMethods();
 
         /// <summary>
-        /// Check share windows charm support
-        /// </summary>
-        /// <returns></returns>
-        bool CheckShareWindowsCharmsSupport();
-
-        /// <summary>
-        /// Share cloudlink string from filepane to email client
-        /// </summary>
-        void ShareCloudLinkToEmail();
-
-        /// <summary>
-        /// Share cloudlink string from filepane to IM client
-        /// </summary>
-        void ShareCloudLinkToIM();
-
-        /// <summary>
-        /// Share cloudlink string from filepane to SM client
-        /// </summary>
-        void ShareCloudLinkToSM();
-
-        /// <summary>
-        /// Share cloudlink string from filepane to windows charms client
-        /// </summary>
-        void ShareCloudLinkToWC();
-
-        /// <summary>
-        /// Share cloudlink string from filepane to clipboard
-        /// </summary>
-        void ShareCloudLinkToClipboard();
-
-        /// <summary>
-        /// Wpf action pane schedule deletion  
-        /// </summary>
-        void OnAddChangeScheduleDeletionExecute(DownloadList list, bool isAdd);
-        
-        /// <summary>
-        /// for IsEnabled screen floating schedule deletion button
-        /// </summary>
-        /// <returns></returns>
-        bool IsScheduleDeletionSupport();
-
-        /// <summary>
         /// Wpf account change
         /// </summary>
         void OnAccountChanges();
-        /// <summary>
-        /// Wpf Replace zipped files with the original files
-        /// </summary>
-        void ReplaceFilesWithZippedFiles(bool isReplaceZipsWithFileContent);
 
         /// <summary>
         /// Wpf action display shared files dialog
@@ -432,33 +276,11 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         void ActionPaneLoadAlready(bool isLoadAlready);
 
         /// <summary>
-        /// Check whether ScheduleDeletion Entry Exist
-        /// </summary>
-        bool IsDeletionScheduleEntry(DownloadList list);
-        /// <summary>
-        /// Remove ScheduleDeletion Entry when delete item
-        /// </summary>
-        bool RemoveDeletionScheduleEntry(DownloadList list);
-        /// <summary>
-        /// Update ScheduleDeletion Entry when delete item
-        /// </summary>
-        bool UpdateDeletionScheduleEntry(DownloadList list);
-        /// <summary>
         /// 0 - init , 1 - enabled , 2 - disabled
         /// </summary>
         /// <param name="flag"></param>
         void SetDeletionScheduleFlag(int flag);
-        /// <summary>
-        /// Set manage files button options
-        /// </summary>
-        /// <param name="opts"></param>
-        void SetManageFilesOptions(int opts);
 
-        /// <summary>
-        /// Check whether move or copy to zip file canceled
-        /// </summary>
-        /// <returns></returns>
-        bool IsMoveCopyToZipFileCanceled();
         /// <summary>
         /// Wpf Slide Show button pressed in quick access tab header
         /// </summary>
@@ -477,21 +299,10 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         /// <param name="searchMsgData">Search Message Data</param>
         void SetSearhOptions(SearchMsgData searchMsgData);
         /// <summary>
-        /// Search Current Folder Status
-        /// </summary>
-        /// <param name="fEnabled"></param>
-        void SetCurrentFolderStatus(bool fEnabled);
-        /// <summary>
         /// Search All SubFolders Status
         /// </summary>
         /// <param name="fEnabled"></param>
         void SetAllSubfoldersStatus(bool fEnabled);
-        /// <summary>
-        /// For Context Menu
-        /// </summary>
-        /// <param name="operation"></param>
-        /// <param name="list"></param>
-        void OperationIndideFileForSearch(SearchInsideZipFileOperation operation, DownloadList list);
         /// <summary>
         /// For OpenWith then unzip single file
         /// </summary>
