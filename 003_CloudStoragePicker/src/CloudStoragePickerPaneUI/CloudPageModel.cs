@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Controls;
 using System.Threading;
 using System.Threading.Tasks;
 using CloudStoragePicker;
@@ -92,5 +93,40 @@ namespace CloudStoragePickerPaneUI
         void ChangeView(TView view);
 
         void ShowColumn(TColumns column, bool isShow);
+    }
+
+    /// <summary>
+    /// A root row of a cloud page's folder tree (its version's WpfRootPickerEntry): a place.
+    /// </summary>
+    public interface ICloudPageRootEntry
+    {
+        IPickerEntry PickerEntry { get; }
+    }
+
+    /// <summary>
+    /// What a cloud page drives of its breadcrumb (both versions' IFilePaneBreadcrumbViewModel
+    /// extend it): the list it shows in, built from the folder shown or from the trail back to
+    /// it, and its tooltip.
+    /// </summary>
+    public interface ICloudPageBreadcrumb<TFolder>
+    {
+        /// <summary>
+        /// First list to use when navigating
+        /// </summary>
+        ListBox NavigateListBox
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Builds the breadcrumb from a folder array, as opposed to the single-folder overload
+        /// below.
+        /// </summary>
+        void CreateBreadcrumbByWpfCloudFolderArray(TFolder[] history);
+
+        void CreateBreadcrumbByWpfCloudFolder(TFolder wpfFolder);
+
+        void UpdateBreadcrumbBarToolTip();
     }
 }

@@ -13,7 +13,7 @@ namespace CloudStoragePickerPaneUI
     /// (IWpfCloudPreNavigateEvent...), with the version's event arguments (empty subclasses of
     /// the ones below).
     /// </summary>
-    public abstract class CloudPageNavigator<TFolder, TNavigateEventArgs, TSearchEventArgs, TUpdateEventArgs> : CloudNavigatorCore<TFolder>
+    public abstract class CloudPageNavigator<TFolder, TNavigateEventArgs, TSearchEventArgs, TUpdateEventArgs> : CloudNavigatorCore<TFolder>, ICloudPageNavigator<TFolder>
         where TFolder : class, ICloudPageFolder<TFolder>
         where TNavigateEventArgs : WpfCloudNavigateEventArgs<TFolder>, new()
         where TSearchEventArgs : WpfCloudSearchEventArgs<TFolder>, new()
@@ -28,6 +28,13 @@ namespace CloudStoragePickerPaneUI
         public event EventHandler<TNavigateEventArgs> WpfCloudNavigateEvent;
         public event EventHandler<TSearchEventArgs> WpfCloudSearchEvent;
         public event EventHandler<TUpdateEventArgs> WpfCloudUpdateEvent;
+
+        public void Follow(Action<TFolder, TFolder[]> navigated, Action<TFolder> searched, Action<TFolder, string[]> updated)
+        {
+            WpfCloudNavigateEvent += (sender, e) => navigated(e.Folder, e.History);
+            WpfCloudSearchEvent += (sender, e) => searched(e.Folder);
+            WpfCloudUpdateEvent += (sender, e) => updated(e.Folder, e.SelectedItemIds);
+        }
 
         protected override Task SearchAsync(TFolder results, string searchName, SearchOptions searchOptions, CancellationToken cancellationToken)
         {
@@ -53,6 +60,15 @@ namespace CloudStoragePickerPaneUI
         {
             WpfCloudUpdateEvent?.Invoke(this, new TUpdateEventArgs { Folder = folder, SelectedItemIds = selectedItemIds, IsCompleted = isCompleted });
         }
+    }
+
+    /// <summary>
+    /// How a cloud page follows its navigator: the folder shown (with the trail back when it came
+    /// from the history), a search's results shown, a folder listed (the entries to select).
+    /// </summary>
+    public interface ICloudPageNavigator<TFolder>
+    {
+        void Follow(Action<TFolder, TFolder[]> navigated, Action<TFolder> searched, Action<TFolder, string[]> updated);
     }
 
     /// <summary>

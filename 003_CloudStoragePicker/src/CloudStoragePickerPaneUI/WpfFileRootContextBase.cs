@@ -50,4 +50,21 @@ namespace CloudStoragePickerPaneUI
             get { return this as IQuickAccessCallback; }
         }
     }
+
+    /// <summary>
+    /// A version's file-pane context: the shared one (WpfFileRootContextBase) with the version's
+    /// host callback and the view its cloud page's list starts in (the version's ViewPropertyName).
+    /// </summary>
+    public class WpfFileRootContextBase<TCallback, TViewProperty> : WpfFileRootContextBase
+    {
+        protected WpfFileRootContextBase(IntPtr owner, TCallback callback)
+            : base(owner)
+        {
+            Callback = callback;
+        }
+
+        public TCallback Callback { get; private set; }
+
+        public TViewProperty ViewPropertyName { get; set; }
+    }
 }

@@ -18,6 +18,7 @@ using System.ComponentModel;
 using CloudStoragePickerPaneUI.WPFUI.View.FilePane;
 using VisualTreeHelperUtils = CloudStoragePicker.VisualTreeHelperUtils;
 using PickerEntry = CloudStoragePicker.PickerEntry;
+using FilePaneViewModelBase = CloudStoragePickerPaneUI.FilePanePageViewModelCore<CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane.FilePaneViewModel, CloudStoragePickerPaneUI.WPFUI.Model.WpfFileRootContext>;
 
 namespace CloudStoragePickerPaneUI.WPFUI
 {

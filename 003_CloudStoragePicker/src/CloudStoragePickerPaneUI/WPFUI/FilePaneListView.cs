@@ -1,5 +1,6 @@
 using System;
 using CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane;
+using FilePaneViewModelBase = CloudStoragePickerPaneUI.FilePanePageViewModelCore<CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane.FilePaneViewModel, CloudStoragePickerPaneUI.WPFUI.Model.WpfFileRootContext>;
 
 namespace CloudStoragePickerPaneUI.WPFUI
 {

@@ -10,6 +10,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 
 using CloudStoragePickerPaneUI.WPFUI.View.FilePane;
+using FilePaneViewModelBase = CloudStoragePickerPaneUI.FilePanePageViewModelCore<CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane.FilePaneViewModel, CloudStoragePickerPaneUI.WPFUI.Model.WpfFileRootContext>;
 
 namespace CloudStoragePickerPaneUI.WPFUI
 {

@@ -14,6 +14,7 @@ using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
 using CloudStorageService;
 using VirtualSharedFilesFolder = CloudStoragePicker.PickerEntry.VirtualSharedFilesFolder;
 using VisualTreeHelperUtils = CloudStoragePickerPaneUI.V250.WPFUI.Controls.VisualTreeHelperUtils;
+using FilePaneViewModelBase = CloudStoragePickerPaneUI.FilePanePageViewModelCore<CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane.FilePaneViewModel, CloudStoragePickerPaneUI.V250.WPFUI.WpfFileRootContext>;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI
 {

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Threading;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
+using FilePaneViewModelBase = CloudStoragePickerPaneUI.FilePanePageViewModelCore<CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane.FilePaneViewModel, CloudStoragePickerPaneUI.V250.WPFUI.WpfFileRootContext>;
 
 namespace CloudStoragePickerPaneUI.V250.WPFUI
 {

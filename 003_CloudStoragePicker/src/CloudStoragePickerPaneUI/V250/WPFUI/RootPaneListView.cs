@@ -6,6 +6,7 @@ using System.Windows.Input;
 using CloudStoragePicker;
 using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
+using FilePaneViewModelBase = CloudStoragePickerPaneUI.FilePanePageViewModelCore<CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane.FilePaneViewModel, CloudStoragePickerPaneUI.V250.WPFUI.WpfFileRootContext>;
 namespace CloudStoragePickerPaneUI.V250.WPFUI
 {
     /// <summary>

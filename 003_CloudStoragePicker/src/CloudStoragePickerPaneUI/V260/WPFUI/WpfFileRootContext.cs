@@ -9,17 +9,12 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
     /// What the file pane's pages share (see WpfFileRootContextBase), with this version's host
     /// callback and the list view the cloud page shows.
     /// </summary>
-    public class WpfFileRootContext : WpfFileRootContextBase, IQuickAccessCallback
+    public class WpfFileRootContext : WpfFileRootContextBase<IWpfCallback, ViewPropertyName>, IQuickAccessCallback
     {
         public WpfFileRootContext(IntPtr owner, IWpfCallback callback)
-            : base(owner)
+            : base(owner, callback)
         {
-            Callback = callback;
         }
-
-        public IWpfCallback Callback { get; private set; }
-
-        public ViewPropertyName ViewPropertyName { get; set; }
 
         bool IQuickAccessCallback.OnFilePaneOpenByQuickAccess(MenuItemOperation operation, DownloadList list) => Callback.OnFilePaneOpenByQuickAccess(operation, list);
 

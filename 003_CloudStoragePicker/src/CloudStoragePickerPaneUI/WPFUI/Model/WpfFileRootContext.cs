@@ -11,16 +11,11 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
     /// has no member for (a path inside the opened archive, a file shown in the file pane) reach
     /// no host command.
     /// </summary>
-    public class WpfFileRootContext : WpfFileRootContextBase, IQuickAccessCallback
+    public class WpfFileRootContext : WpfFileRootContextBase<IWpfCallback, ViewPropertyName>, IQuickAccessCallback
     {
-        public WpfFileRootContext(IntPtr owner, IWpfCallback callback) : base(owner)
+        public WpfFileRootContext(IntPtr owner, IWpfCallback callback) : base(owner, callback)
         {
-            Callback = callback;
         }
-
-        public IWpfCallback Callback { get; private set; }
-
-        public ViewPropertyName ViewPropertyName { get; set; }
 
         bool IQuickAccessCallback.OnFilePaneOpenByQuickAccess(MenuItemOperation operation, DownloadList list) => Callback.OnFilePaneOpenByQuickAccess(operation, list);
 

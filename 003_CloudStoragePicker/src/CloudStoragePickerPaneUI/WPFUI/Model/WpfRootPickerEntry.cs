@@ -17,7 +17,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
     /// property-change notifications.
     /// </summary>
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class WpfRootPickerEntry : UIObject
+    public class WpfRootPickerEntry : UIObject, ICloudPageRootEntry
     {
         protected readonly IPickerFolder _rootPickerFolder;
         private ImageSource _icon;

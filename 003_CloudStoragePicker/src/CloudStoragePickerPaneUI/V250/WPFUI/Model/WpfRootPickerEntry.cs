@@ -15,7 +15,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
     /// fill in after the first icon read.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public class WpfRootPickerEntry : UIObject
+    public class WpfRootPickerEntry : UIObject, ICloudPageRootEntry
     {
         protected readonly IPickerFolder _rootPickerFolder = null;
 

@@ -12,10 +12,9 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
     /// Contract for the breadcrumb bar of the cloud file pane. Navigation goes through
     /// WpfNavigator, and NavigateEntries holds the displayed path.
     /// </summary>
-    public interface IFilePaneBreadcrumbViewModel
+    public interface IFilePaneBreadcrumbViewModel : ICloudPageBreadcrumb<WpfCloudFolder>
     {   
         WpfCloudNavigator WpfNavigator { get; set; }
-        System.Windows.Controls.ListBox NavigateListBox { get; set; }
         string BreadcrumbBarToolTip { get; set; }
 
         FilePaneBreadcrumbCommandModel ViewModelCommands { get; }
@@ -30,10 +29,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
         /// </summary>
         void NavigateToPath(WpfCloudFolder wpfFolder, string[] selectItems);
         WpfCloudFolder ConvertFakePickerFolder(WpfCloudFolder wpfFolder);
-        void CreateBreadcrumbByWpfCloudFolderArray(WpfCloudFolder[] history);
-        void CreateBreadcrumbByWpfCloudFolder(WpfCloudFolder wpfFolder);
         void RefreshNavigateItems();
-        void UpdateBreadcrumbBarToolTip();
         /// <summary>
         /// The ellipse entry stands for path segments that are collapsed when the bar cannot show
         /// them all.

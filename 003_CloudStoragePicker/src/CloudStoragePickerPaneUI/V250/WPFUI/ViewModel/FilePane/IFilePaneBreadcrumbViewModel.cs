@@ -25,21 +25,12 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         BacktoHistory
     }
 
-    public interface IFilePaneBreadcrumbViewModel
+    public interface IFilePaneBreadcrumbViewModel : ICloudPageBreadcrumb<WpfCloudFolder>
     {
         /// <summary>
         /// Navigator class
         /// </summary>
         WpfCloudNavigator WpfNavigator
-        {
-            get;
-            set;
-        }
-
-        /// <summary>
-        /// First list to use when navigating
-        /// </summary>
-        ListBox NavigateListBox
         {
             get;
             set;
@@ -86,17 +77,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         WpfCloudFolder ConvertFakePickerFolder(WpfCloudFolder wpfFolder);
 
-        /// <summary>
-        /// Builds the breadcrumb from a folder array, as opposed to the single-folder overload
-        /// below.
-        /// </summary>
-        void CreateBreadcrumbByWpfCloudFolderArray(WpfCloudFolder[] history);
-
-        void CreateBreadcrumbByWpfCloudFolder(WpfCloudFolder wpfFolder);
-
         void RefreshNavigateItems();
-
-        void UpdateBreadcrumbBarToolTip();
 
         /// <summary>
         /// The ellipsis entry stands for the path segments that are collapsed out of the

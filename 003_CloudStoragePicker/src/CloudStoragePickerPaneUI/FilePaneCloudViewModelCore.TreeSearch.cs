@@ -5,22 +5,20 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CloudStoragePicker;
-using CloudStoragePickerPaneUI.WPFUI.Commands.FilePane;
-using CloudStoragePickerPaneUI.WPFUI.Controls.FilePaneCloudControls;
-using CloudStoragePickerPaneUI.WPFUI.Model;
 using CloudStorageService;
 using FilePaneEditManager = CloudStoragePicker.V240.WPFUI.FilePaneEditManager;
+using FolderListActionEnum = CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane.FolderListActionEnum;
 using SearchLocation = CloudStoragePicker.SearchLocation;
+using SearchMsgType = CloudStoragePickerPaneUI.V250.WPFUI.SearchMsgType;
 
-namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
+namespace CloudStoragePickerPaneUI
 {
     /// <summary>
     /// The cloud page's folder tree (the pane's tree of places, WpfDataManager's) and its search.
     /// </summary>
-    internal partial class FilePaneCloudViewModel
+    public abstract partial class FilePaneCloudViewModelCore<TFilePaneViewModel, TRootContext, TCallback, TEntry, TFolder, TFile, TNavigator, TBreadcrumb, TList, TSortProperty, TViewProperty, TColumns>
     {
         private FilePaneTreeViewCommandModel _treeViewCommands;
-        private FilePaneSearchViewCommandModel _searchCommands;
         private string _searchTooltip;
 
         #region tree
@@ -30,20 +28,18 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             get { return _treeViewCommands ?? (_treeViewCommands = new FilePaneTreeViewCommandModel(this)); }
         }
 
-        FilePaneTreeViewCommandModel IFilePaneCloudTreeViewModel.ViewModelCommands { get { return TreeViewCommands; } }
-
         public bool IsMouseOn { get; set; }
 
         public bool IsLoseFocus { get; set; }
 
-        public void InitCloudTreeViewModel(WpfCloudNavigator wpfNavigator, CloudTreeViewControl filesTreeView, FilePaneEditManager editManager)
+        public void InitCloudTreeViewModel(TNavigator wpfNavigator, CloudTreeViewControl filesTreeView, FilePaneEditManager editManager)
         {
             WpfNavigator = wpfNavigator;
             FilesTreeView = filesTreeView;
             EditManager = editManager;
             filesTreeView.IsCurrentFolder = item =>
             {
-                var entry = item as WpfTreeEntry;
+                var entry = item as ICloudTreeEntry;
                 return entry != null && CurrentFolder != null && entry.InnerUIObject.ID == CurrentFolder.ID;
             };
         }
@@ -51,25 +47,25 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
         /// <summary>
         /// The folder a tree row stands for: a place's root or a folder under it.
         /// </summary>
-        private static WpfCloudFolder FolderOf(UIObject item)
+        private TFolder FolderOf(UIObject item)
         {
-            var folder = item as WpfCloudFolder;
+            var folder = item as TFolder;
             if (folder != null)
                 return folder;
-            var root = item as WpfRootPickerEntry;
+            var root = item as ICloudPageRootEntry;
             var pickerFolder = root == null ? null : root.PickerEntry as IPickerFolder;
-            return pickerFolder == null ? null : new WpfCloudFolder(pickerFolder);
+            return pickerFolder == null ? null : NewFolder(pickerFolder);
         }
 
-        private static WpfCloudFolder FolderOf(TreeViewItem item)
+        private TFolder FolderOf(TreeViewItem item)
         {
-            var entry = item == null ? null : item.DataContext as WpfTreeEntry;
+            var entry = item == null ? null : item.DataContext as ICloudTreeEntry;
             return entry == null ? null : FolderOf(entry.InnerUIObject);
         }
 
         public void EnterExecuteActionWithTreeView(TreeViewItem treeviewItem)
         {
-            ClickTreeViewItemExecuteAction((treeviewItem.DataContext as WpfTreeEntry)?.InnerUIObject, null);
+            ClickTreeViewItemExecuteAction((treeviewItem.DataContext as ICloudTreeEntry)?.InnerUIObject, null);
         }
 
         public void ClickTreeViewItemExecuteAction(UIObject folder, Action reSetTreeViewFocusAction)
@@ -87,12 +83,12 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
         /// </summary>
         public void ExpandTreeViewItemExecuteAction(UIObject folder, Action preSetSelectedItem)
         {
-            var cloudFolder = folder as WpfCloudFolder;
+            var cloudFolder = folder as TFolder;
             if (cloudFolder == null || cloudFolder.IsListed)
                 return;
-            _executor(() => cloudFolder.ListAsync(Owner, WpfNavigator.LinkedCts.Token, false).ContinueWith(task =>
+            _executor(() => ListTreeFolder(cloudFolder, WpfNavigator.LinkedCts.Token).ContinueWith(task =>
             {
-                WpfDataManager.Instance.UpdateEntry(cloudFolder);
+                UpdateTree(cloudFolder);
                 preSetSelectedItem?.Invoke();
                 task.GetAwaiter().GetResult();
             }, TaskScheduler.FromCurrentSynchronizationContext()), RetryStrategy.Create(false, 0, 0));
@@ -103,7 +99,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             treeViewItem.IsExpanded = !treeViewItem.IsExpanded;
         }
 
-        public void SelectAllTreeItem(List<WpfCloudFolder> parents)
+        public void SelectAllTreeItem(List<TFolder> parents)
         {
             if (FilesTreeView != null)
                 FilesTreeView.SelectCurrentFolderInTreeView(true);
@@ -132,7 +128,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
                 return;
             if (CurrentFolder != null && folder.IsSameFolder(CurrentFolder))
                 BackExecuteAction();
-            Delete(new List<WpfCloudEntry> { folder }, permanently);
+            Delete(new List<TEntry> { folder }, permanently);
         }
 
         public bool CanExecuteRenameActionWithTreeView(TreeViewItem treeviewItem)
@@ -143,7 +139,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 
         public void RenameExecuteActionWithTreeView(TreeViewItem treeViewItem)
         {
-            var entry = treeViewItem.DataContext as WpfTreeEntry;
+            var entry = treeViewItem.DataContext as ICloudTreeEntry;
             if (entry == null || !CanExecuteRenameActionWithTreeView(treeViewItem))
                 return;
             FilesTreeViewItem = treeViewItem;
@@ -151,7 +147,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             entry.IsEditingNameMode = true;
         }
 
-        public void RenameEntry(WpfCloudEntry entry, TextBox element, WpfCloudFolder folder)
+        public void RenameEntry(TEntry entry, TextBox element, TFolder folder)
         {
             Rename(entry, element.Text, folder);
         }
@@ -172,7 +168,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             _executor(() => folder.CreateFolder(name).ContinueWith(task =>
             {
                 task.GetAwaiter().GetResult();
-                WpfDataManager.Instance.UpdateEntry(folder);
+                UpdateTree(folder);
             }, TaskScheduler.FromCurrentSynchronizationContext()), RetryStrategy.Create(false, 0, 0));
         }
 
@@ -189,13 +185,6 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
         #endregion
 
         #region search
-
-        public FilePaneSearchViewCommandModel SearchCommands
-        {
-            get { return _searchCommands ?? (_searchCommands = new FilePaneSearchViewCommandModel(this)); }
-        }
-
-        FilePaneSearchViewCommandModel IFilePaneCloudSearchViewModel.ViewModelCommands { get { return SearchCommands; } }
 
         public TextBox SearchBox { get; set; }
 
@@ -228,7 +217,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
         public void OpenOrCloseSearchTools(bool isHideFilePane)
         {
             IsShowSearchTools = !isHideFilePane;
-            SendSearchMsg(new SearchMsgData { msgType = SearchMsgType.OpenOrCloseSearch, isOpenSearch = IsShowSearchTools });
+            SendSearchMsg(SearchMsgType.OpenOrCloseSearch, null, IsShowSearchTools, false);
         }
 
         /// <summary>
@@ -255,7 +244,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             _searchTooltip = searchText;
             Notify("SearchTooltip");
             WpfNavigator.Search(searchText, options, isSearchAgainIn);
-            SendSearchMsg(new SearchMsgData { msgType = SearchMsgType.SearchText, data = searchText, isOpenSearch = true });
+            SendSearchMsg(SearchMsgType.SearchText, searchText, true, false);
         }
 
         public void SearchActionFromRibbon(string recentSearchText = null, bool isSearchAgainIn = false)
@@ -274,7 +263,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             WpfNavigator.OnExitSearch(false);
             IsShowSearchTools = false;
             if (!isFromRibbon)
-                SendSearchMsg(new SearchMsgData { msgType = SearchMsgType.OpenOrCloseSearch, isOpenSearch = false });
+                SendSearchMsg(SearchMsgType.OpenOrCloseSearch, null, false, false);
         }
 
         /// <summary>
@@ -288,7 +277,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
                 return;
             string text = SearchBox == null ? _searchTooltip : SearchBox.Text;
             WpfNavigator.OnExitSearch(true);
-            WpfNavigator.FolderListAndFocus(new WpfCloudFolder(picker.CreatePickerFolder(cloudFolder, null, RootContext.IconImages)), null, true, true, null, FolderListActionEnum.GotoFolder);
+            WpfNavigator.FolderListAndFocus(NewFolder(picker.CreatePickerFolder(cloudFolder, null, RootContext.IconImages)), null, true, true, null, FolderListActionEnum.GotoFolder);
             ClickSearchExecuteAction(text, true);
         }
 
@@ -297,25 +286,20 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             ClickSearchExecuteAction(searchText, true);
         }
 
-        public void SendSearchMsg(SearchMsgData searchMsgData)
-        {
-            RootContext.Callback.SetSearhOptions(searchMsgData);
-        }
+        /// <summary>
+        /// Hands the host the search state (the version's SearchMsgData, of SearchMsgType's number).
+        /// </summary>
+        protected abstract void SendSearchMsg(SearchMsgType msgType, string data, bool isOpenSearch, bool isAllSubfolders);
 
         /// <summary>
         /// Tells the host the search options now set (its ribbon shows them).
         /// </summary>
         public void UpdateSearchToolsOptions(bool firstUpdate = false)
         {
-            SendSearchMsg(new SearchMsgData
-            {
-                msgType = SearchMsgType.AdvancedOptions,
-                isOpenSearch = IsShowSearchTools,
-                isAllSubfolders = IsSearchAllSubFolders,
-            });
+            SendSearchMsg(SearchMsgType.AdvancedOptions, null, IsShowSearchTools, IsSearchAllSubFolders);
         }
 
-        public void UpdateSearchStatus(WpfCloudFolder folder)
+        public void UpdateSearchStatus(TFolder folder)
         {
             if (folder == CurrentFolder)
                 IsShowProgressBar = false;

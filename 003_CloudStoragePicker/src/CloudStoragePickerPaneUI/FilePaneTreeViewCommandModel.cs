@@ -1,16 +1,16 @@
 using System;
 using System.Windows.Controls;
-using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane;
 
-namespace CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane
+namespace CloudStoragePickerPaneUI
 {
     /// <summary>
-    /// The cloud page tree's commands; each takes the tree's row (a TreeViewItem) it acts on.
+    /// The V250 and WPFUI cloud page tree's commands; each takes the tree's row (a TreeViewItem)
+    /// it acts on.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public class FilePaneTreeViewCommandModel
     {
-        public FilePaneTreeViewCommandModel(IFilePaneCloudTreeViewModel viewModel)
+        public FilePaneTreeViewCommandModel(IFilePaneCloudTreeActions viewModel)
         {
             EnterCommand = Command(viewModel.EnterExecuteActionWithTreeView);
             DeleteCommand = Command(viewModel.DeleteExecuteActionWithTreeView, viewModel.CanExecuteDeleteActionWithTreeView);
@@ -39,5 +39,22 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane
             return new ModelCommand(item => { if (item is TreeViewItem) execute((TreeViewItem)item); },
                 item => item is TreeViewItem && (canExecute == null || canExecute((TreeViewItem)item)));
         }
+    }
+
+    /// <summary>
+    /// What the cloud page tree's commands run on the page model (FilePaneCloudViewModelCore).
+    /// </summary>
+    public interface IFilePaneCloudTreeActions
+    {
+        void EnterExecuteActionWithTreeView(TreeViewItem treeViewItem);
+        void DeleteExecuteActionWithTreeView(TreeViewItem treeViewItem);
+        bool CanExecuteDeleteActionWithTreeView(TreeViewItem treeviewItem);
+        void PermanentlyDeleteExecuteActionWithTreeView(TreeViewItem treeViewItem);
+        void RenameExecuteActionWithTreeView(TreeViewItem treeViewItem);
+        bool CanExecuteRenameActionWithTreeView(TreeViewItem treeviewItem);
+        void PinToQuickAccessExecuteActionWithTreeView(TreeViewItem treeViewItem);
+        void ExpandExecuteActionWithTreeView(TreeViewItem treeViewItem);
+        void ExecuteNewFolder(TreeViewItem treeViewItem);
+        void ExecuteProperties(TreeViewItem treeViewItem);
     }
 }

@@ -11,22 +11,23 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using CloudStoragePicker;
 using CloudStoragePicker.WPFUI;
-using CloudStoragePickerPaneUI.V250.WPFUI.Commands.FilePane;
-using CloudStoragePickerPaneUI.V250.WPFUI.Controls;
-using CloudStoragePickerPaneUI.V250.WPFUI.Model;
 using CloudStorageService;
+using FolderListActionEnum = CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane.FolderListActionEnum;
+using SortPropertyName = CloudStoragePickerPaneUI.V250.WPFUI.SortPropertyName;
+using TableViewColumnsPropertyName = CloudStoragePickerPaneUI.V250.WPFUI.TableViewColumnsPropertyName;
+using ViewPropertyName = CloudStoragePickerPaneUI.V250.WPFUI.ViewPropertyName;
 
-namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
+namespace CloudStoragePickerPaneUI
 {
     /// <summary>
     /// The cloud page's context menu on the list's selection: what is shown for it and what each
     /// item does; the list's views, sort and columns.
     /// </summary>
-    internal partial class FilePaneCloudViewModel
+    public abstract partial class FilePaneCloudViewModelCore<TFilePaneViewModel, TRootContext, TCallback, TEntry, TFolder, TFile, TNavigator, TBreadcrumb, TList, TSortProperty, TViewProperty, TColumns>
     {
         private FilePaneContextMenuCommandModel _contextMenuCommands;
-        private TableViewColumnsPropertyName _columns;
-        private SortPropertyName _sortProperty = SortPropertyName.Name;
+        private TColumns _columns;
+        private TSortProperty _sortProperty = Sort(SortPropertyName.Name);
         private bool _sortAscending = true;
         private string _nameBeforeEdit;
         private string _undoHeader;
@@ -38,7 +39,9 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             get { return _contextMenuCommands ?? (_contextMenuCommands = new FilePaneContextMenuCommandModel(this)); }
         }
 
-        FilePaneContextMenuCommandModel IFilePaneCloudContextMenuViewModel.ViewModelCommands { get { return ContextMenuCommands; } }
+        void IFilePaneCloudMenuActions.EditSelectedExecuteAction() => EditExecuteAction(null);
+        void IFilePaneCloudMenuActions.PrintSelectedExecuteAction() => PrintExecuteAction(null);
+        void IFilePaneCloudMenuActions.PropertiesOfSelectedExecuteAction() => PropertiesExecuteAction();
 
         public bool DelayPreviewChangeRefresh { get; set; }
         public int SelectedItemsCount { get; set; }
@@ -98,14 +101,14 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         public string DeleteHeader { get { return _deleteHeader; } set { _deleteHeader = value; Notify("DeleteHeader"); } }
         public string ScheduleDeletionHeader { get { return _scheduleDeletionHeader; } set { _scheduleDeletionHeader = value; Notify("ScheduleDeletionHeader"); } }
 
-        public Visibility TypeColumnVisibility { get { return ColumnVisibility(TableViewColumnsPropertyName.Column_Type); } set { } }
-        public Visibility DateColumnVisibility { get { return ColumnVisibility(TableViewColumnsPropertyName.Column_Date_Modified); } set { } }
-        public Visibility SizeColumnVisibility { get { return ColumnVisibility(TableViewColumnsPropertyName.Column_Size); } set { } }
-        public Visibility AttributesColumnVisibility { get { return ColumnVisibility(TableViewColumnsPropertyName.Column_Attributes); } set { } }
+        public Visibility TypeColumnVisibility { get { return ColumnVisibility(Column(TableViewColumnsPropertyName.Column_Type)); } set { } }
+        public Visibility DateColumnVisibility { get { return ColumnVisibility(Column(TableViewColumnsPropertyName.Column_Date_Modified)); } set { } }
+        public Visibility SizeColumnVisibility { get { return ColumnVisibility(Column(TableViewColumnsPropertyName.Column_Size)); } set { } }
+        public Visibility AttributesColumnVisibility { get { return ColumnVisibility(Column(TableViewColumnsPropertyName.Column_Attributes)); } set { } }
 
-        private Visibility ColumnVisibility(TableViewColumnsPropertyName column)
+        protected Visibility ColumnVisibility(TColumns column)
         {
-            return (_columns & column) != 0 ? Visibility.Visible : Visibility.Collapsed;
+            return (Bits(_columns) & Bits(column)) != 0 ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public ObservableCollection<FrameworkElement> OpenWithMenuItems { get; private set; }
@@ -117,13 +120,13 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         /// <summary>
         /// Sets what the list's menu offers for the selection (the entry right-clicked among it).
         /// </summary>
-        public void ShowOrHideCloudViewMenuItem(CloudPaneListView filesSortListBox, WpfCloudEntry entry)
+        protected void ShowCloudViewMenuItems(TEntry entry)
         {
             var selected = SelectedEntries;
             bool any = selected.Count > 0;
             bool single = selected.Count == 1;
-            var file = single ? selected[0] as WpfCloudFile : null;
-            bool localFolder = single && selected[0] is WpfCloudFolder && !string.IsNullOrEmpty(selected[0].Entry.SystemPath);
+            var file = single ? selected[0] as TFile : null;
+            bool localFolder = single && selected[0] is TFolder && !string.IsNullOrEmpty(selected[0].Entry.SystemPath);
             bool cloud = WpfNavigator.Picker != null && WpfNavigator.Picker.Type == PickerType.Picker;
             IsShowOpenMenuItem = any;
             IsShowOpenAsZipFileMenuItem = file != null && !FilesOpUtils.ValidateZipFile(file.Name);
@@ -139,7 +142,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             IsShowDeleteMenuItem = any && IsAllSelectedItemsSupportDelete();
             IsShowCopyMoveToMenuItem = CanExecuteMoveCopyAction();
             IsShowScheduleDeletionMenuItem = file != null && IsDeletionScheduleMenuSupport(file.Entry);
-            IsShowPinMenuItem = single && selected[0] is WpfCloudFolder && selected[0].Entry.CanbePin;
+            IsShowPinMenuItem = single && selected[0] is TFolder && selected[0].Entry.CanbePin;
             IsShowMapAsDriveMenuItem = localFolder;
             IsShowUnmapAsDriveMenuItem = DriveMapper.AllDrives.Any(DriveMapper.IsDriveMapped);
             IsShowShareCloudLinkMenuItem = IsShowCopyCloudLinkToClipboardMenuItem = cloud && single && selected[0].SupportShareLink;
@@ -153,17 +156,17 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             UndoHeader = UndoContext.Last == null ? null : UndoContext.Last.ActionName;
         }
 
-        public void ShowOrHideTreeViewMenuItem(WpfCloudEntry entry)
+        public void ShowOrHideTreeViewMenuItem(TEntry entry)
         {
-            bool folder = entry is WpfCloudFolder && entry.Entry != null;
-            IsShowNewFolderMenuItem = folder && ((WpfCloudFolder)entry).SupportNewFolder;
+            bool folder = entry is TFolder && entry.Entry != null;
+            IsShowNewFolderMenuItem = folder && ((TFolder)entry).SupportNewFolder;
             IsShowRenameMenuItem = folder && entry.SupportRename;
             IsShowDeleteMenuItem = folder && entry.SupportDelete;
             IsShowPinMenuItem = folder && entry.Entry.CanbePin;
             IsShowPropertiesMenuItem = IsShowProperties(entry);
         }
 
-        public bool IsShowProperties(WpfCloudEntry entry)
+        public bool IsShowProperties(TEntry entry)
         {
             return entry != null && !entry.IsFake && entry.Entry != null;
         }
@@ -182,7 +185,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         public bool IsSelectedIncludeShared2MeFolder()
         {
-            return SelectedEntries.Any(e => e is WpfCloudFolder && e.ID.EndsWith(Utils.SPLITTERCHAR + Utils.CLDID_SHARED2MEFOLDER, StringComparison.Ordinal));
+            return SelectedEntries.Any(e => e is TFolder && e.ID.EndsWith(Utils.SPLITTERCHAR + Utils.CLDID_SHARED2MEFOLDER, StringComparison.Ordinal));
         }
 
         public bool IsSelectedIncludeSharedWithMeFile()
@@ -196,7 +199,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         /// </summary>
         public bool IsPDFFileSufficient(TransformType transformType)
         {
-            var files = SelectedEntries.OfType<WpfCloudFile>().ToList();
+            var files = SelectedEntries.OfType<TFile>().ToList();
             int pdfs = files.Count(f => string.Equals(Path.GetExtension(f.Name), ".pdf", StringComparison.OrdinalIgnoreCase));
             switch (transformType)
             {
@@ -291,15 +294,15 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         /// A folder is opened in the page; archives are opened by the host; other files of this
         /// computer with their program, other files through the host.
         /// </summary>
-        public void OpenExecuteAction(List<WpfCloudEntry> entries)
+        public void OpenExecuteAction(List<TEntry> entries)
         {
-            var folder = entries.OfType<WpfCloudFolder>().FirstOrDefault();
+            var folder = entries.OfType<TFolder>().FirstOrDefault();
             if (folder != null)
             {
                 WpfNavigator.NavigateToFolder(folder, null, null, FolderListActionEnum.GotoFolder);
                 return;
             }
-            var files = entries.OfType<WpfCloudFile>().ToList();
+            var files = entries.OfType<TFile>().ToList();
             var archives = files.Where(f => FilesOpUtils.ValidateZipFile(f.Name)).ToList();
             if (archives.Count > 0)
                 RootContext.Callback.OnFilePaneAddButton(MenuItemOperation.OpenZipFile, new DownloadList(archives.Select(f => new DownloadItem(f.Picker, f.Entry.Entry, string.Empty)).ToArray()));
@@ -314,7 +317,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         public void OpenAsZipExecuteAction()
         {
-            var file = SelectedEntries.OfType<WpfCloudFile>().FirstOrDefault();
+            var file = SelectedEntries.OfType<TFile>().FirstOrDefault();
             if (file != null)
                 RootContext.Callback.OnFilePaneAddButton(MenuItemOperation.OpenZipFile, CreateSingleDownloadList(file));
         }
@@ -331,14 +334,14 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
                 Run(entry.Entry.SystemPath, command);
         }
 
-        public void EditExecuteAction(WpfCloudEntry entry)
+        public void EditExecuteAction(TEntry entry)
         {
             entry = entry ?? SelectedEntries.FirstOrDefault();
             if (entry != null && entry.SupportEdit && !string.IsNullOrEmpty(entry.Entry.SystemPath))
                 Run(entry.Entry.SystemPath, "edit");
         }
 
-        public void PrintExecuteAction(WpfCloudEntry entry)
+        public void PrintExecuteAction(TEntry entry)
         {
             entry = entry ?? SelectedEntries.FirstOrDefault();
             if (entry != null && entry.SupportPrint && !string.IsNullOrEmpty(entry.Entry.SystemPath))
@@ -347,7 +350,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         public void OpenFolderInExplorerExecuteAction()
         {
-            var folder = SelectedEntries.OfType<WpfCloudFolder>().FirstOrDefault() ?? CurrentFolder;
+            var folder = SelectedEntries.OfType<TFolder>().FirstOrDefault() ?? CurrentFolder;
             if (!string.IsNullOrEmpty(folder.Entry.SystemPath))
                 Run("explorer.exe", null, "\"" + folder.Entry.SystemPath + "\"");
         }
@@ -361,10 +364,10 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             if (entry == null || entry.Entry.Parent == null)
                 return;
             WpfNavigator.OnExitSearch(true);
-            WpfNavigator.NavigateToFolder(new WpfCloudFolder(entry.Entry.Parent), null, new[] { entry.ID }, FolderListActionEnum.GotoFolder);
+            WpfNavigator.NavigateToFolder(NewFolder(entry.Entry.Parent), null, new[] { entry.ID }, FolderListActionEnum.GotoFolder);
         }
 
-        private void Run(string file, string verb, string arguments = null)
+        protected void Run(string file, string verb, string arguments = null)
         {
             try
             {
@@ -408,17 +411,12 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         public void CombinePDFFilesExecuteAction()
         {
-            FilePaneTransform(TransformType.CombinePDF);
+            FilePaneTransform((int)TransformType.CombinePDF);
         }
 
         public void SignPDFFilesExecuteAction()
         {
-            FilePaneTransform(TransformType.SignPDF);
-        }
-
-        public void ShareExecuteAction()
-        {
-            RootContext.Callback.OnOptionButtonClick(ActionPaneButtonID.EmailButton, true);
+            FilePaneTransform((int)TransformType.SignPDF);
         }
 
         public void ZipAndShareExecuteAction() => RootContext.Callback.OnZipAndShareExecute();
@@ -432,7 +430,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         /// <summary>
         /// Stops sharing the files of the Shared Files root (taken off its list).
         /// </summary>
-        public void StopShareExecuteAction(List<WpfCloudEntry> entries)
+        public void StopShareExecuteAction(List<TEntry> entries)
         {
             _executor(() => entries.Select(e => e.Entry).ToArray().Delete().ContinueWith(task =>
             {
@@ -448,7 +446,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         public void PinToQuickAccessExecuteAction()
         {
-            foreach (var folder in SelectedEntries.OfType<WpfCloudFolder>())
+            foreach (var folder in SelectedEntries.OfType<TFolder>())
                 Pin(folder);
         }
 
@@ -457,7 +455,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             Pin(CurrentFolder);
         }
 
-        private static void Pin(WpfCloudEntry entry)
+        private static void Pin(TEntry entry)
         {
             FilePaneCloudOperations.Pin(entry.Entry);
         }
@@ -473,11 +471,11 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         /// </summary>
         public void MapAsDriveExecuteAction()
         {
-            var folder = SelectedEntries.OfType<WpfCloudFolder>().FirstOrDefault();
+            var folder = SelectedEntries.OfType<TFolder>().FirstOrDefault();
             if (folder == null || string.IsNullOrEmpty(folder.Entry.SystemPath))
                 return;
-            var dialog = new MapDriveSelectDialog(folder.Entry.SystemPath);
-            dialog.SetWindowStartupCenter(Owner);
+            var dialog = MapDriveDialog(folder.Entry.SystemPath);
+            CenterOnHost(dialog);
             dialog.ShowDialog();
         }
 
@@ -490,9 +488,9 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
                 DriveMapper.UnmapDrive(drive);
         }
 
-        public void PropertiesExecuteAction(WpfCloudFolder wpfCloudFolder = null)
+        public void PropertiesExecuteAction(TFolder wpfCloudFolder = null)
         {
-            WpfCloudEntry entry = wpfCloudFolder ?? SelectedEntries.FirstOrDefault() ?? CurrentFolder;
+            TEntry entry = wpfCloudFolder ?? SelectedEntries.FirstOrDefault() ?? CurrentFolder;
             if (!IsShowProperties(entry))
                 return;
             FilePropertiesMessageBox.ShowDialog(Owner, FilePaneCloudOperations.PropertiesOf(entry.Entry));
@@ -537,12 +535,12 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         public void SelectByNameExecuteAction()
         {
             var dialog = new SelectedByNameDialog();
-            dialog.SetWindowStartupCenter(Owner);
+            CenterOnHost(dialog);
             if (dialog.ShowDialog() != true || string.IsNullOrEmpty(dialog.FileNameTextBox.Text))
                 return;
             var pattern = new Regex(SelectedByNameDialog.WildcardToRegex(dialog.FileNameTextBox.Text), RegexOptions.IgnoreCase);
             FilesSortListBox.SelectedItems.Clear();
-            foreach (var entry in FilesSortListBox.Items.OfType<WpfCloudEntry>().Where(e => pattern.IsMatch(e.Name)).ToList())
+            foreach (var entry in FilesSortListBox.Items.OfType<TEntry>().Where(e => pattern.IsMatch(e.Name)).ToList())
                 FilesSortListBox.SelectedItems.Add(entry);
         }
 
@@ -633,7 +631,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
                 BeginRename(SelectedEntries[0]);
         }
 
-        private void BeginRename(WpfCloudEntry entry)
+        private void BeginRename(TEntry entry)
         {
             _nameBeforeEdit = entry.Name;
             entry.IsEditingNameMode = true;
@@ -645,7 +643,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         /// </summary>
         private void FinishEdit()
         {
-            var entry = FilesSortListBox == null ? null : FilesSortListBox.Items.OfType<WpfCloudEntry>().FirstOrDefault(e => e.IsEditingNameMode);
+            var entry = FilesSortListBox == null ? null : FilesSortListBox.Items.OfType<TEntry>().FirstOrDefault(e => e.IsEditingNameMode);
             if (entry != null)
                 EditTextBoxReturnExecuteAction(entry);
             EditManager.Stop();
@@ -653,7 +651,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         public void EditTextBoxReturnExecuteAction(object entry)
         {
-            var cloudEntry = entry as WpfCloudEntry;
+            var cloudEntry = entry as TEntry;
             if (cloudEntry == null || !cloudEntry.IsEditingNameMode)
                 return;
             cloudEntry.IsEditingNameMode = false;
@@ -668,7 +666,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         public void EditTextBoxEscapeExecuteAction(TextBox editNameTextBox)
         {
-            var entry = editNameTextBox.DataContext as WpfCloudEntry;
+            var entry = editNameTextBox.DataContext as TEntry;
             if (entry != null)
             {
                 entry.Name = _nameBeforeEdit;
@@ -677,7 +675,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             EditManager.Stop();
         }
 
-        public void RenameEntry(WpfCloudEntry entry, TextBox element)
+        public void RenameEntry(TEntry entry, TextBox element)
         {
             Rename(entry, element.Text, CurrentFolder);
         }
@@ -686,7 +684,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         /// Renames the entry; the panes showing it are told (FilePaneNotifier), a failure puts the
         /// old name back.
         /// </summary>
-        private void Rename(WpfCloudEntry entry, string newName, WpfCloudFolder parent)
+        private void Rename(TEntry entry, string newName, TFolder parent)
         {
             string oldId = entry.ID;
             string oldName = _nameBeforeEdit ?? entry.Name;
@@ -695,7 +693,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
                 if (task.Status != TaskStatus.RanToCompletion)
                     entry.Name = oldName;
                 else
-                    FilePaneNotifier.Instance.Renamed(new WpfRenamedEventArgs(parent, oldId, entry));
+                    NotifyRenamed(parent, oldId, entry);
                 EditManager.Stop();
                 task.GetAwaiter().GetResult();
             }, TaskScheduler.FromCurrentSynchronizationContext()), RetryStrategy.Create(false, 0, 0));
@@ -720,14 +718,14 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         {
             var preview = FilesSortListBox.PreviewItem;
             if (preview != null)
-                Delete(new List<WpfCloudEntry> { preview }, false);
+                Delete(new List<TEntry> { preview }, false);
         }
 
         /// <summary>
         /// After the user confirms: to the recycle bin where the entries can go there (unless
         /// permanently), else deleted; the folder's list and the panes showing it follow.
         /// </summary>
-        private void Delete(List<WpfCloudEntry> entries, bool permanently)
+        private void Delete(List<TEntry> entries, bool permanently)
         {
             if (entries.Count == 0 || !entries.All(e => e.Entry != null && e.SupportDelete)
                 || !FlatMessageWindows.DisplayConfirmationMessage(Owner, permanently ? Properties.Resources.DELETE_PERMANENTLY_FILE_FOLDER_CONFIRM : CloudStoragePicker.Properties.Resources.DELETE_FILE_FOLDER_CONFIRM))
@@ -737,7 +735,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             _executor(() => FilePaneCloudOperations.Delete(array.Select(e => e.Entry).ToArray(), Owner, permanently).ContinueWith(task =>
             {
                 task.GetAwaiter().GetResult();
-                FilePaneNotifier.Instance.Deleted(new WpfDeletedEventArgs(parent, array));
+                NotifyDeleted(parent, array);
                 foreach (var entry in array)
                     parent.Entries.Remove(entry);
             }, TaskScheduler.FromCurrentSynchronizationContext()), RetryStrategy.Create(false, 0, 0));
@@ -758,7 +756,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
                 return;
             var destination = SelectFolderPicker(WpfNavigator.Picker, ref action) as IPickerFolder;
             if (destination != null)
-                MoveCopy(SelectedEntries.ToArray(), new WpfCloudFolder(destination), action == SavePickerAction.MoveHere);
+                MoveCopy(SelectedEntries.ToArray(), NewFolder(destination), action == SavePickerAction.MoveHere);
         }
 
         public bool CanExecuteRedoAction()
@@ -812,7 +810,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         public bool CanExecuteEditAction()
         {
             var selected = SelectedEntries;
-            return selected.Count == 1 && selected[0] is WpfCloudFile && selected[0].SupportEdit;
+            return selected.Count == 1 && selected[0] is TFile && selected[0].SupportEdit;
         }
 
         #endregion
@@ -842,32 +840,32 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         #region view, sort, columns
 
-        public void ViewByTallRowsExcuteAction() => ViewByExcuteAction(ViewPropertyName.TallRows);
-        public void ViewByTableExcuteAction() => ViewByExcuteAction(ViewPropertyName.Table);
-        public void ViewByIconExcuteAction() => ViewByExcuteAction(ViewPropertyName.Icon);
+        public void ViewByTallRowsExcuteAction() => ViewByExcuteAction(View(ViewPropertyName.TallRows));
+        public void ViewByTableExcuteAction() => ViewByExcuteAction(View(ViewPropertyName.Table));
+        public void ViewByIconExcuteAction() => ViewByExcuteAction(View(ViewPropertyName.Icon));
 
         /// <summary>
         /// Shows the list in the view (kept for the next start) and tells the host.
         /// </summary>
-        public void ViewByExcuteAction(ViewPropertyName viewProperty)
+        public void ViewByExcuteAction(TViewProperty viewProperty)
         {
             ChangeListView(viewProperty);
-            PickerRegeditOperation.SetWpfDefaultViewProperty((int)viewProperty, HostApp.GlobalKey);
-            RootContext.Callback.OnFilePaneSetViewExecute((int)viewProperty);
+            PickerRegeditOperation.SetWpfDefaultViewProperty(Bits(viewProperty), HostApp.GlobalKey);
+            RootContext.Callback.OnFilePaneSetViewExecute(Bits(viewProperty));
         }
 
-        private void ChangeListView(ViewPropertyName viewProperty)
+        private void ChangeListView(TViewProperty viewProperty)
         {
             RootContext.ViewPropertyName = viewProperty;
             if (FilesSortListBox != null)
                 FilesSortListBox.ChangeView(viewProperty);
         }
 
-        public void SortByNameExecuteAction() => SortByExecuteAction(SortPropertyName.Name);
-        public void SortByDateExecuteAction() => SortByExecuteAction(SortPropertyName.Time);
-        public void SortByTypeExecuteAction() => SortByExecuteAction(SortPropertyName.Type);
-        public void SortBySizeExecuteAction() => SortByExecuteAction(SortPropertyName.Size);
-        public void SortByAttributesExecuteAction() => SortByExecuteAction(SortPropertyName.Attributes);
+        public void SortByNameExecuteAction() => SortByExecuteAction(Sort(SortPropertyName.Name));
+        public void SortByDateExecuteAction() => SortByExecuteAction(Sort(SortPropertyName.Time));
+        public void SortByTypeExecuteAction() => SortByExecuteAction(Sort(SortPropertyName.Type));
+        public void SortBySizeExecuteAction() => SortByExecuteAction(Sort(SortPropertyName.Size));
+        public void SortByAttributesExecuteAction() => SortByExecuteAction(Sort(SortPropertyName.Attributes));
 
         public void SortByAscendingExecuteAction()
         {
@@ -883,12 +881,12 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             RootContext.Callback.OnFilePaneSortyDescendingExecute();
         }
 
-        public void SortByExecuteAction(SortPropertyName sortProperty, bool isCloudPageLoad = false)
+        public void SortByExecuteAction(TSortProperty sortProperty, bool isCloudPageLoad = false)
         {
             _sortProperty = sortProperty;
             SetListBoxCustomSort();
             if (!isCloudPageLoad)
-                RootContext.Callback.OnFilePaneSortColumnExecute((int)sortProperty);
+                RootContext.Callback.OnFilePaneSortColumnExecute(Bits(sortProperty));
         }
 
         /// <summary>
@@ -901,47 +899,47 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
                 view.CustomSort = new FilesSortListBoxComparer(_sortProperty, _sortAscending);
         }
 
-        public void ColumnsTypeExecuteAction() => ColumnsByExecuteAction(TableViewColumnsPropertyName.Column_Type);
-        public void ColumnsSizeExecuteAction() => ColumnsByExecuteAction(TableViewColumnsPropertyName.Column_Size);
-        public void ColumnsDateNoneExecuteAction() => ColumnsDateExecuteAction(TableViewColumnsPropertyName.Column_Date_None);
-        public void ColumnsDateModifiedExecuteAction() => ColumnsDateExecuteAction(TableViewColumnsPropertyName.Column_Date_Modified);
-        public void ColumnsDateCreatedExecuteAction() => ColumnsDateExecuteAction(TableViewColumnsPropertyName.Column_Date_Created);
-        public void ColumnsDateTakenExecuteAction() => ColumnsDateExecuteAction(TableViewColumnsPropertyName.Column_Date_Taken);
-        public void ColumnsAttributesExecuteAction() => ColumnsByExecuteAction(TableViewColumnsPropertyName.Column_Attributes);
+        public void ColumnsTypeExecuteAction() => ColumnsByExecuteAction(Column(TableViewColumnsPropertyName.Column_Type));
+        public void ColumnsSizeExecuteAction() => ColumnsByExecuteAction(Column(TableViewColumnsPropertyName.Column_Size));
+        public void ColumnsDateNoneExecuteAction() => ColumnsDateExecuteAction(Column(TableViewColumnsPropertyName.Column_Date_None));
+        public void ColumnsDateModifiedExecuteAction() => ColumnsDateExecuteAction(Column(TableViewColumnsPropertyName.Column_Date_Modified));
+        public void ColumnsDateCreatedExecuteAction() => ColumnsDateExecuteAction(Column(TableViewColumnsPropertyName.Column_Date_Created));
+        public void ColumnsDateTakenExecuteAction() => ColumnsDateExecuteAction(Column(TableViewColumnsPropertyName.Column_Date_Taken));
+        public void ColumnsAttributesExecuteAction() => ColumnsByExecuteAction(Column(TableViewColumnsPropertyName.Column_Attributes));
 
         /// <summary>
         /// Shows the column when hidden and hides it when shown.
         /// </summary>
-        public void ColumnsByExecuteAction(TableViewColumnsPropertyName name, bool isFromRibbon = false)
+        public void ColumnsByExecuteAction(TColumns name, bool isFromRibbon = false)
         {
-            ColumnsExecuteAction(name, (_columns & name) == 0, isFromRibbon);
+            ColumnsExecuteAction(name, (Bits(_columns) & Bits(name)) == 0, isFromRibbon);
         }
 
         /// <summary>
         /// One date column at a time: the others are hidden (Date_None shows none).
         /// </summary>
-        public void ColumnsDateExecuteAction(TableViewColumnsPropertyName date, bool isShow = true, bool isFromRibbon = false)
+        public void ColumnsDateExecuteAction(TColumns date, bool isShow = true, bool isFromRibbon = false)
         {
             foreach (var other in new[] { TableViewColumnsPropertyName.Column_Date_Modified, TableViewColumnsPropertyName.Column_Date_Created, TableViewColumnsPropertyName.Column_Date_Taken })
-                ShowColumn(other, isShow && other == date);
-            ColumnsExecuteAction(date, isShow && date != TableViewColumnsPropertyName.Column_Date_None, isFromRibbon);
+                ShowColumn(Column(other), isShow && (int)other == Bits(date));
+            ColumnsExecuteAction(date, isShow && Bits(date) != (int)TableViewColumnsPropertyName.Column_Date_None, isFromRibbon);
         }
 
         /// <summary>
         /// Shows or hides the table's column (kept for the next start; the host is told unless
         /// the ribbon asked).
         /// </summary>
-        public void ColumnsExecuteAction(TableViewColumnsPropertyName column, bool isShow, bool isFromRibbon = false)
+        public void ColumnsExecuteAction(TColumns column, bool isShow, bool isFromRibbon = false)
         {
             ShowColumn(column, isShow);
-            PickerRegeditOperation.SetWpfDefaultColumnsProperty((int)_columns, HostApp.GlobalKey);
+            PickerRegeditOperation.SetWpfDefaultColumnsProperty(Bits(_columns), HostApp.GlobalKey);
             if (!isFromRibbon)
                 RootContext.Callback.OnFilePaneSetColumnsExecute();
         }
 
-        public void ShowColumn(TableViewColumnsPropertyName column, bool isShow)
+        public void ShowColumn(TColumns column, bool isShow)
         {
-            _columns = isShow ? _columns | column : _columns & ~column;
+            _columns = Column((TableViewColumnsPropertyName)(isShow ? Bits(_columns) | Bits(column) : Bits(_columns) & ~Bits(column)));
             if (FilesSortListBox != null)
                 FilesSortListBox.ShowColumn(column, isShow);
             Notify("TypeColumnVisibility");
@@ -949,6 +947,30 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             Notify("SizeColumnVisibility");
             Notify("AttributesColumnVisibility");
             Notify("CloudServiceColumnVisibility");
+        }
+
+        #endregion
+
+        #region the versions' enums (the same numbers)
+
+        protected static int Bits(Enum value)
+        {
+            return Convert.ToInt32(value);
+        }
+
+        protected static TColumns Column(TableViewColumnsPropertyName column)
+        {
+            return (TColumns)Enum.ToObject(typeof(TColumns), (int)column);
+        }
+
+        protected static TSortProperty Sort(SortPropertyName sortProperty)
+        {
+            return (TSortProperty)Enum.ToObject(typeof(TSortProperty), (int)sortProperty);
+        }
+
+        protected static TViewProperty View(ViewPropertyName viewProperty)
+        {
+            return (TViewProperty)Enum.ToObject(typeof(TViewProperty), (int)viewProperty);
         }
 
         #endregion

@@ -1,23 +1,22 @@
 using System;
 using CloudStoragePicker;
-using CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane;
 
-namespace CloudStoragePickerPaneUI.WPFUI.Commands.FilePane
+namespace CloudStoragePickerPaneUI
 {
     /// <summary>
-    /// The cloud page list's context menu: one command per item, run on the list's selection by
-    /// the page model.
+    /// The V250 and WPFUI cloud page list's context menu: one command per item, run on the list's
+    /// selection by the page model (FilePaneCloudViewModelCore).
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public class FilePaneContextMenuCommandModel
     {
-        public FilePaneContextMenuCommandModel(IFilePaneCloudContextMenuViewModel viewModel)
+        public FilePaneContextMenuCommandModel(IFilePaneCloudMenuActions viewModel)
         {
             OpenCommand = Command(viewModel.OpenExecuteAction, viewModel.FilesListBoxEnterCanExecuteAction);
             OpenAsZipCommand = Command(viewModel.OpenAsZipExecuteAction);
             OpenFileLocationCommand = Command(viewModel.OpenFileLocationExecuteAction);
-            EditCommand = Command(() => viewModel.EditExecuteAction(null));
-            PrintCommand = Command(() => viewModel.PrintExecuteAction(null));
+            EditCommand = Command(viewModel.EditSelectedExecuteAction);
+            PrintCommand = Command(viewModel.PrintSelectedExecuteAction);
             AddToZipCommand = Command(viewModel.AddToZipExecuteAction);
             ReplaceFilesWithZippedFilesCommand = Command(() => viewModel.ReplaceFilesWithZippedFilesExecuteAction(false));
             CombinePDFFilesCommand = Command(viewModel.CombinePDFFilesExecuteAction);
@@ -51,7 +50,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Commands.FilePane
             SortBySizeCommand = Command(viewModel.SortBySizeExecuteAction);
             SortByAscendingCommand = Command(viewModel.SortByAscendingExecuteAction);
             SortByDescendingCommand = Command(viewModel.SortByDescendingExecuteAction);
-            PropertiesCommand = Command(() => viewModel.PropertiesExecuteAction());
+            PropertiesCommand = Command(viewModel.PropertiesOfSelectedExecuteAction);
         }
 
         public ModelCommand OpenCommand { get; private set; }
@@ -98,5 +97,55 @@ namespace CloudStoragePickerPaneUI.WPFUI.Commands.FilePane
         {
             return new ModelCommand(_ => execute(), canExecute == null ? (Func<object, bool>)null : _ => canExecute());
         }
+    }
+
+    /// <summary>
+    /// What the cloud page's context menu runs on the page model (FilePaneCloudViewModelCore).
+    /// </summary>
+    public interface IFilePaneCloudMenuActions
+    {
+        void OpenExecuteAction();
+        bool FilesListBoxEnterCanExecuteAction();
+        void OpenAsZipExecuteAction();
+        void OpenFileLocationExecuteAction();
+        void EditSelectedExecuteAction();
+        void PrintSelectedExecuteAction();
+        void AddToZipExecuteAction();
+        void ReplaceFilesWithZippedFilesExecuteAction(bool isReplaceZipsWithFileContent);
+        void CombinePDFFilesExecuteAction();
+        void SignPDFFilesExecuteAction();
+        void UndoExecuteAction();
+        bool CanExecuteUndoAction();
+        void ZipAndShareExecuteAction();
+        void ShareCloudLinkToEmailExecuteAction();
+        void ShareCloudLinkToIMExecuteAction();
+        void ShareCloudLinkToSMExecuteAction();
+        void ShareCloudLinkToClipboardExecuteAction();
+        void PinToQuickAccessExecuteAction();
+        void MoveCopyToExecuteAction(SavePickerAction action);
+        bool CanExecuteMoveCopyAction();
+        void RenameExecuteActionWithListView();
+        bool CanExecuteRenameActionWithListView();
+        void DeleteExecuteActionWithListView();
+        bool CanExecuteDeleteActionWithListView();
+        void PermanentlyDeleteExecuteActionWithListView();
+        void ScheduleDeletionExecuteAction();
+        void MapAsDriveExecuteAction();
+        void ContextMenuUnmapAsDriveExecuteAction();
+        void NewFolderExecuteAction();
+        void SelectAllExecuteAction();
+        void InvertSelectExecuteAction();
+        void SelectByNameExecuteAction();
+        void RefreshExecuteAction(bool refreshSearchPage = true);
+        void ViewByTallRowsExcuteAction();
+        void ViewByTableExcuteAction();
+        void ViewByIconExcuteAction();
+        void SortByNameExecuteAction();
+        void SortByDateExecuteAction();
+        void SortByTypeExecuteAction();
+        void SortBySizeExecuteAction();
+        void SortByAscendingExecuteAction();
+        void SortByDescendingExecuteAction();
+        void PropertiesOfSelectedExecuteAction();
     }
 }
