@@ -108,7 +108,7 @@ namespace CloudStoragePickerPaneUI
     /// extend it): the list it shows in, built from the folder shown or from the trail back to
     /// it, and its tooltip.
     /// </summary>
-    public interface ICloudPageBreadcrumb<TFolder>
+    public interface ICloudPageBreadcrumb<TFolder> where TFolder : class
     {
         /// <summary>
         /// First list to use when navigating
@@ -128,5 +128,10 @@ namespace CloudStoragePickerPaneUI
         void CreateBreadcrumbByWpfCloudFolder(TFolder wpfFolder);
 
         void UpdateBreadcrumbBarToolTip();
+
+        /// <summary>
+        /// Breadcrumb navigation entry points; the keyboard handlers below act on NavigateListBox.
+        /// </summary>
+        void ClickNavigateItemExecuteAction(WpfNavigateEntry<TFolder> entry);
     }
 }

@@ -32,7 +32,7 @@ namespace CloudStoragePickerPaneUI
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public abstract partial class FilePaneCloudViewModelCore<TFilePaneViewModel, TRootContext, TCallback, TEntry, TFolder, TFile, TNavigator, TBreadcrumb, TList, TSortProperty, TViewProperty, TColumns>
-        : FilePanePageViewModelCore<TFilePaneViewModel, TRootContext>, IFilePaneCloudMenuActions, IFilePaneCloudTreeActions
+        : FilePanePageViewModelCore<TFilePaneViewModel, TRootContext>, IFilePaneCloudPage, IFilePaneCloudMenuActions, IFilePaneCloudTreeActions
         where TFilePaneViewModel : FilePaneViewModelCore<TRootContext>
         where TRootContext : WpfFileRootContextBase<TCallback, TViewProperty>
         where TCallback : IFilePaneCloudPageCallback
@@ -225,6 +225,38 @@ namespace CloudStoragePickerPaneUI
             }
             ChangeListView(RootContext.ViewPropertyName);
             WpfNavigator.NavigateToFolder(_startFolder, _startParents, _startSelection, FolderListActionEnum.GotoFolder);
+        }
+
+        /// <summary>
+        /// The page's view hands it its list, breadcrumb, search box and tree.
+        /// </summary>
+        public void Open(TList filesSortListBox, ListBox navigateListBox, TextBox searchBox, CloudTreeViewControl filesTreeView)
+        {
+            FilesSortListBox = filesSortListBox;
+            NavigateListBox = navigateListBox;
+            SearchBox = searchBox;
+            InitCloudTreeViewModel(WpfNavigator, filesTreeView, EditManager);
+        }
+
+        bool IFilePaneCloudPage.IsOpen { get { return FilesSortListBox != null; } }
+
+        void IFilePaneCloudPage.ClickCrumb(object item)
+        {
+            var entry = item as WpfNavigateEntry<TFolder>;
+            if (entry != null)
+                BreadcrumbViewModel.ClickNavigateItemExecuteAction(entry);
+        }
+
+        void IFilePaneCloudPage.OpenItem(object item)
+        {
+            var entry = item as TEntry;
+            if (entry != null)
+                DoubleClickCloudItem(entry);
+        }
+
+        void IFilePaneCloudPage.ShowMenuFor(object item)
+        {
+            ShowCloudViewMenuItems(item as TEntry);
         }
 
         private void Navigator_Navigate(TFolder folder, TFolder[] history)

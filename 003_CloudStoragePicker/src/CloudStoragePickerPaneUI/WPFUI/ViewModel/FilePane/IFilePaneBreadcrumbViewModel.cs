@@ -23,7 +23,6 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
 
         IFilePaneCloudContextMenuViewModel ContextMenuViewModel { get; set; }
 
-        void ClickNavigateItemExecuteAction(WpfNavigateEntry entry);
         /// <summary>
         /// selectItems lists the items to select once the target folder is shown.
         /// </summary>

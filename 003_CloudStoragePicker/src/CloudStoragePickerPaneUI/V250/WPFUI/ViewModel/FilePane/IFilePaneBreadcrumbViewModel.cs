@@ -66,11 +66,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         }
 
         /// <summary>
-        /// Breadcrumb navigation entry points; the keyboard handlers below act on NavigateListBox.
-        /// </summary>
-        void ClickNavigateItemExecuteAction(WpfNavigateEntry entry);
-
-        /// <summary>
         /// Takes the target folder and the IDs or names of the items to select after arriving.
         /// </summary>
         void NavigateToPath(WpfCloudFolder wpfFolder, string[] selectItems);
