@@ -4,22 +4,23 @@ using System.Windows.Controls.Primitives;
 using CloudStoragePicker.V220.WPFUI.Commands;
 using CloudStoragePicker.V220.WPFUI.Controls;
 using CloudStoragePicker.V220.WPFUI.View;
+using CloudStoragePickerPaneUI;
 
 namespace CloudStoragePicker.V220.WPFUI.ViewModel
 {
     /// <summary>
-    /// The action pane's root page: each button and each item of the options menu hands its job to
-    /// the host (OnActionButtonClick with the button's id); the preview buttons use their own
-    /// callbacks. The host sets whether the Unzip To drop-down is enabled.
+    /// The action pane's root page (see ActionPaneRootOptionsViewModelCore): its switches tell the
+    /// host their state and open their setting pages, its share buttons open the share pages; the
+    /// preview buttons use their own callbacks. A page's job runs with the pane's cursor busy and
+    /// ends a failure in its message.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneRootViewModel : ActionPaneViewModelBase
+    internal class ActionPaneRootViewModel : ActionPaneRootOptionsViewModelCore<IWpfCallback, IWpfNotificationManager, ActionPaneButtonID>
     {
         private ActionPaneRootViewCommandModel _viewModelCommands;
-        private bool _canExecuteClickUnzipToDropdownAction = true;
 
         public ActionPaneRootViewModel(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, IWpfNotificationManager ntfMgr)
-            : base(owner, callback, adjustPaneCursor, isAnimation, ntfMgr)
+            : base(owner, callback, adjustPaneCursor, isAnimation, ntfMgr, true)
         {
         }
 
@@ -33,20 +34,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
             }
         }
 
-        public bool CanExecuteClickUnzipToDropdownAction
-        {
-            get { return _canExecuteClickUnzipToDropdownAction; }
-            set
-            {
-                if (_canExecuteClickUnzipToDropdownAction != value)
-                {
-                    _canExecuteClickUnzipToDropdownAction = value;
-                    Notify("CanExecuteClickUnzipToDropdownAction");
-                }
-            }
-        }
-
-        private void Click(ActionPaneButtonID id)
+        protected override void OnActionButtonClick(ActionPaneButtonID id)
         {
             _callback.OnActionButtonClick(id);
         }
@@ -113,22 +101,6 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
             return page;
         }
 
-        public void ClickUnzipToButtonAction() { Click(ActionPaneButtonID.UnzipButton); }
-
-        public void ClickUnzipToDropdownButtonAction() { Click(ActionPaneButtonID.UnzipToDropdownButton); }
-
-        public void ClickOpenButtonAction() { Click(ActionPaneButtonID.OpenButton); }
-
-        public void ClickCopyMoveToButtonAction() { Click(ActionPaneButtonID.CopyMovetoButton); }
-
-        public void ClickRenameButtonAction() { Click(ActionPaneButtonID.RenameButton); }
-
-        public void ClickDeleteButtonAction() { Click(ActionPaneButtonID.DeleteButton); }
-
-        public void ClickSaveAsButtonAction() { Click(ActionPaneButtonID.SaveAsButton); }
-
-        public void ClickEmailButtonAction() { Click(ActionPaneButtonID.EmailButton); }
-
         /// <summary>
         /// The share page opens: the notification manager's instant message services and contacts.
         /// </summary>
@@ -143,36 +115,6 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         public void ClickSocialMediaButtonAction(object parameter)
         {
             Navigate(() => Page(new ActionPaneShareSMView(), page => page.InitDataContext(_owner, _callback, IsAnimated, _ntfMgr)));
-        }
-
-        public void ClickShareViaClipboardButtonAction() { Click(ActionPaneButtonID.ShareViaClipboardButton); }
-
-        public void ClickEncryptMenuItemAction() { Click(ActionPaneButtonID.EncryptButton); }
-
-        public void ClickPDFMenuItemAction() { Click(ActionPaneButtonID.PDFButton); }
-
-        public void ClickWatermarkMenuItemAction() { Click(ActionPaneButtonID.WatermarkButton); }
-
-        public void ClickResizeMenuItemAction() { Click(ActionPaneButtonID.ResizeButton); }
-
-        public void ClickConvertMenuItemAction() { Click(ActionPaneButtonID.ConvertPhotosButton); }
-
-        public void ClickRemoveMenuItemAction() { Click(ActionPaneButtonID.RemovePeronalDataButton); }
-
-        public void ClickApplyMenuItemAction() { Click(ActionPaneButtonID.ApplyToFilesButton); }
-
-        /// <summary>
-        /// The 2.20 button ids have none for SMS; the host offers no 2.20 command for it.
-        /// </summary>
-        public void ClickSMSButtonAction(object parameter)
-        {
-        }
-
-        /// <summary>
-        /// The 2.20 button ids have none for My Contacts; the host offers no 2.20 command for it.
-        /// </summary>
-        public void ClickMyContactsButtonAction()
-        {
         }
 
         /// <summary>

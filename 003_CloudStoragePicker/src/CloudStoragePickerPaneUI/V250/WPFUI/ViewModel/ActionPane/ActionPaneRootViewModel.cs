@@ -7,16 +7,15 @@ using CloudStoragePickerPaneUI.V250.WPFUI.View.ActionPane;
 namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
 {
     /// <summary>
-    /// The action pane's root page: each button hands its job to the host through the callback
-    /// (OnActionButtonClick with the button's wire id); the preview buttons and the pane's hide
-    /// button use their own callbacks. The host sets which buttons are enabled.
+    /// The action pane's root page (see ActionPaneRootOptionsViewModelCore): its share buttons open
+    /// the share pages, its Sign PDF and Watermark items their setting pages; the preview buttons
+    /// and the pane's hide button use their own callbacks.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneRootViewModel : ActionPaneViewModelBase
+    internal class ActionPaneRootViewModel : ActionPaneRootOptionsViewModelCore<IWpfCallback, IWpfNotificationManager, ActionPaneButtonID>
     {
         private ActionPaneRootViewCommandModel _viewModelCommands;
         private bool _showAllConvert;
-        private bool _canExecuteClickUnzipToDropdownAction = true;
 
         public ActionPaneRootViewModel(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, IWpfNotificationManager ntfMgr)
             : base(owner, callback, adjustPaneCursor, isAnimation, ntfMgr)
@@ -49,42 +48,10 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
             }
         }
 
-        /// <summary>
-        /// Whether the Unzip To drop-down is enabled; the host sets it with the button's state.
-        /// </summary>
-        public bool CanExecuteClickUnzipToDropdownAction
-        {
-            get { return _canExecuteClickUnzipToDropdownAction; }
-            set
-            {
-                if (_canExecuteClickUnzipToDropdownAction != value)
-                {
-                    _canExecuteClickUnzipToDropdownAction = value;
-                    Notify("CanExecuteClickUnzipToDropdownAction");
-                }
-            }
-        }
-
-        private void Click(ActionPaneButtonID id)
+        protected override void OnActionButtonClick(ActionPaneButtonID id)
         {
             _callback.OnActionButtonClick(id);
         }
-
-        public void ClickUnzipToButtonAction() { Click(ActionPaneButtonID.UnzipButton); }
-
-        public void ClickUnzipToDropdownButtonAction() { Click(ActionPaneButtonID.UnzipToDropdownButton); }
-
-        public void ClickOpenButtonAction() { Click(ActionPaneButtonID.OpenButton); }
-
-        public void ClickCopyMoveToButtonAction() { Click(ActionPaneButtonID.CopyMovetoButton); }
-
-        public void ClickRenameButtonAction() { Click(ActionPaneButtonID.RenameButton); }
-
-        public void ClickDeleteButtonAction() { Click(ActionPaneButtonID.DeleteButton); }
-
-        public void ClickSaveAsButtonAction() { Click(ActionPaneButtonID.SaveAsButton); }
-
-        public void ClickEmailButtonAction() { Click(ActionPaneButtonID.EmailButton); }
 
         /// <summary>
         /// Sharing by instant message and to social media opens their pages (the providers are the
@@ -132,39 +99,9 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
 
         public void ClickWindowsCharmsButtonAction() { Click(ActionPaneButtonID.WindowsCharmsButton); }
 
-        public void ClickShareViaClipboardButtonAction() { Click(ActionPaneButtonID.ShareViaClipboardButton); }
-
-        public void ClickEncryptMenuItemAction() { Click(ActionPaneButtonID.EncryptButton); }
-
-        public void ClickPDFMenuItemAction() { Click(ActionPaneButtonID.PDFButton); }
-
         public void ClickCombinePDFMenuItemAction() { Click(ActionPaneButtonID.CombinePDFButton); }
 
         public void ClickSignPDFMenuItemAction() { Click(ActionPaneButtonID.SignPDFButton); }
-
-        public void ClickWatermarkMenuItemAction() { Click(ActionPaneButtonID.WatermarkButton); }
-
-        public void ClickResizeMenuItemAction() { Click(ActionPaneButtonID.ResizeButton); }
-
-        public void ClickConvertMenuItemAction() { Click(ActionPaneButtonID.ConvertPhotosButton); }
-
-        public void ClickRemoveMenuItemAction() { Click(ActionPaneButtonID.RemovePeronalDataButton); }
-
-        public void ClickApplyMenuItemAction() { Click(ActionPaneButtonID.ApplyToFilesButton); }
-
-        /// <summary>
-        /// V250's button ids have none for SMS; the host offers no V250 command for it.
-        /// </summary>
-        public void ClickSMSButtonAction(object parameter)
-        {
-        }
-
-        /// <summary>
-        /// V250's button ids have none for My Contacts; the host offers no V250 command for it.
-        /// </summary>
-        public void ClickMyContactsButtonAction()
-        {
-        }
 
         /// <summary>
         /// Opens the options menu under its button.

@@ -4,15 +4,14 @@ using CloudStoragePickerPaneUI.V260.WPFUI.Commands.ActionPane;
 namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.ActionPane
 {
     /// <summary>
-    /// The action pane's root page: each button hands its job to the host through the callback
-    /// (OnActionButtonClick with the button's wire id); the preview buttons and the pane's hide
-    /// button use their own callbacks. The host sets which buttons are enabled.
+    /// The action pane's root page (see ActionPaneRootViewModelCore) with this version's buttons
+    /// (share, new and open an archive, a PDF, an image...), each handing its job to the host by
+    /// its wire id; the preview buttons and the pane's hide button use their own callbacks.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneRootViewModel : ActionPaneViewModelBase
+    internal class ActionPaneRootViewModel : ActionPaneRootViewModelCore<IWpfCallback, IWpfNotificationManager, ActionPaneButtonID>
     {
         private ActionPaneRootViewCommandModel _viewModelCommands;
-        private bool _canExecuteClickUnzipToDropdownAction = true;
 
         public ActionPaneRootViewModel(IntPtr owner, IWpfCallback callback, Action<bool> adjustPaneCursor, bool isAnimation, IWpfNotificationManager ntfMgr)
             : base(owner, callback, adjustPaneCursor, isAnimation, ntfMgr)
@@ -29,84 +28,36 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.ActionPane
             }
         }
 
-        /// <summary>
-        /// Whether the Unzip To drop-down is enabled; the host sets it with the button's state.
-        /// </summary>
-        public bool CanExecuteClickUnzipToDropdownAction
-        {
-            get { return _canExecuteClickUnzipToDropdownAction; }
-            set
-            {
-                if (_canExecuteClickUnzipToDropdownAction != value)
-                {
-                    _canExecuteClickUnzipToDropdownAction = value;
-                    Notify("CanExecuteClickUnzipToDropdownAction");
-                }
-            }
-        }
-
-        private void Click(ActionPaneButtonID id)
+        protected override void OnActionButtonClick(ActionPaneButtonID id)
         {
             _callback.OnActionButtonClick(id);
         }
 
-        public void ClickUnzipToButtonAction() { Click(ActionPaneButtonID.UnzipButton); }
+        public void ClickInstantMessageButtonAction(object parameter) { OnActionButtonClick(ActionPaneButtonID.InstantMessageButton); }
 
-        public void ClickUnzipToDropdownButtonAction() { Click(ActionPaneButtonID.UnzipToDropdownButton); }
+        public void ClickSocialMediaButtonAction(object parameter) { OnActionButtonClick(ActionPaneButtonID.SocialMediaButton); }
 
-        public void ClickOpenButtonAction() { Click(ActionPaneButtonID.OpenButton); }
+        public void ClickWindowsCharmsButtonAction() { OnActionButtonClick(ActionPaneButtonID.WindowsCharmsButton); }
 
-        public void ClickCopyMoveToButtonAction() { Click(ActionPaneButtonID.CopyMovetoButton); }
+        public void ClickNewZipButtonAction() { OnActionButtonClick(ActionPaneButtonID.NewZipButton); }
 
-        public void ClickRenameButtonAction() { Click(ActionPaneButtonID.RenameButton); }
+        public void ClickNewZipXButtonAction() { OnActionButtonClick(ActionPaneButtonID.NewZipXButton); }
 
-        public void ClickDeleteButtonAction() { Click(ActionPaneButtonID.DeleteButton); }
+        public void ClickNewLHAButtonAction() { OnActionButtonClick(ActionPaneButtonID.NewLHAButton); }
 
-        public void ClickSaveAsButtonAction() { Click(ActionPaneButtonID.SaveAsButton); }
+        public void ClickNewBackupButtonAction() { OnActionButtonClick(ActionPaneButtonID.NewBackupButton); }
 
-        public void ClickEmailButtonAction() { Click(ActionPaneButtonID.EmailButton); }
+        public void ClickNewPDFButtonAction() { OnActionButtonClick(ActionPaneButtonID.NewPdfButton); }
 
-        public void ClickInstantMessageButtonAction(object parameter) { Click(ActionPaneButtonID.InstantMessageButton); }
+        public void ClickOpenQuavotorFileButtonAction() { OnActionButtonClick(ActionPaneButtonID.OpenQuavotorFileButton); }
 
-        public void ClickSocialMediaButtonAction(object parameter) { Click(ActionPaneButtonID.SocialMediaButton); }
+        public void ClickOpenFavoritesButtonAction() { OnActionButtonClick(ActionPaneButtonID.OpenFavorites); }
 
-        public void ClickWindowsCharmsButtonAction() { Click(ActionPaneButtonID.WindowsCharmsButton); }
+        public void ClickOpenBackupButtonAction() { OnActionButtonClick(ActionPaneButtonID.OpenBackupButton); }
 
-        public void ClickShareViaClipboardButtonAction() { Click(ActionPaneButtonID.ShareViaClipboardButton); }
+        public void ClickOpenPDFButtonAction() { OnActionButtonClick(ActionPaneButtonID.OpenPdfExpressButton); }
 
-        public void ClickNewZipButtonAction() { Click(ActionPaneButtonID.NewZipButton); }
-
-        public void ClickNewZipXButtonAction() { Click(ActionPaneButtonID.NewZipXButton); }
-
-        public void ClickNewLHAButtonAction() { Click(ActionPaneButtonID.NewLHAButton); }
-
-        public void ClickNewBackupButtonAction() { Click(ActionPaneButtonID.NewBackupButton); }
-
-        public void ClickNewPDFButtonAction() { Click(ActionPaneButtonID.NewPdfButton); }
-
-        public void ClickOpenQuavotorFileButtonAction() { Click(ActionPaneButtonID.OpenQuavotorFileButton); }
-
-        public void ClickOpenFavoritesButtonAction() { Click(ActionPaneButtonID.OpenFavorites); }
-
-        public void ClickOpenBackupButtonAction() { Click(ActionPaneButtonID.OpenBackupButton); }
-
-        public void ClickOpenPDFButtonAction() { Click(ActionPaneButtonID.OpenPdfExpressButton); }
-
-        public void ClickOpenImageButtonAction() { Click(ActionPaneButtonID.OpenImageManagerButton); }
-
-        /// <summary>
-        /// V260's button ids have none for SMS; the host offers no V260 command for it.
-        /// </summary>
-        public void ClickSMSButtonAction(object parameter)
-        {
-        }
-
-        /// <summary>
-        /// V260's button ids have none for My Contacts; the host offers no V260 command for it.
-        /// </summary>
-        public void ClickMyContactsButtonAction()
-        {
-        }
+        public void ClickOpenImageButtonAction() { OnActionButtonClick(ActionPaneButtonID.OpenImageManagerButton); }
 
         /// <summary>
         /// Shows the next (true) or previous (false) file in the preview.
