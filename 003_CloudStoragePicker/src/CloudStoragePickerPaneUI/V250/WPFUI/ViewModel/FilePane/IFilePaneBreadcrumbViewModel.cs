@@ -25,21 +25,12 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         BacktoHistory
     }
 
-    public interface IFilePaneBreadcrumbViewModel
+    public interface IFilePaneBreadcrumbViewModel : ICloudPageBreadcrumb<WpfCloudFolder>
     {
         /// <summary>
         /// Navigator class
         /// </summary>
         WpfCloudNavigator WpfNavigator
-        {
-            get;
-            set;
-        }
-
-        /// <summary>
-        /// First list to use when navigating
-        /// </summary>
-        ListBox NavigateListBox
         {
             get;
             set;
@@ -75,28 +66,13 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
         }
 
         /// <summary>
-        /// Breadcrumb navigation entry points; the keyboard handlers below act on NavigateListBox.
-        /// </summary>
-        void ClickNavigateItemExecuteAction(WpfNavigateEntry entry);
-
-        /// <summary>
         /// Takes the target folder and the IDs or names of the items to select after arriving.
         /// </summary>
         void NavigateToPath(WpfCloudFolder wpfFolder, string[] selectItems);
 
         WpfCloudFolder ConvertFakePickerFolder(WpfCloudFolder wpfFolder);
 
-        /// <summary>
-        /// Builds the breadcrumb from a folder array, as opposed to the single-folder overload
-        /// below.
-        /// </summary>
-        void CreateBreadcrumbByWpfCloudFolderArray(WpfCloudFolder[] history);
-
-        void CreateBreadcrumbByWpfCloudFolder(WpfCloudFolder wpfFolder);
-
         void RefreshNavigateItems();
-
-        void UpdateBreadcrumbBarToolTip();
 
         /// <summary>
         /// The ellipsis entry stands for the path segments that are collapsed out of the
