@@ -15,17 +15,17 @@ namespace CloudStoragePicker.V215.WPFUI
     }
 
     /// <summary>
-    /// The file pane's shared context (the host's window, places and pane state, WpfFileRootContextBase) over a
-    /// version's host callback (V215's and V220's, both with V215's list settings).
+    /// The file pane's shared context (the host's window, places and pane state, and the host callback and
+    /// view of WpfFileRootContextBase&lt;,&gt;) over a version's host callback (V215's and V220's, both with
+    /// V215's list settings).
     /// </summary>
-    public class WpfFileRootContext<TCallback> : CloudStoragePickerPaneUI.WpfFileRootContextBase
+    public class WpfFileRootContext<TCallback> : CloudStoragePickerPaneUI.WpfFileRootContextBase<TCallback, ViewPropertyName>
     {
         private bool _loadingProgress;
 
         public WpfFileRootContext(IntPtr owner, TCallback callback)
-            : base(owner)
+            : base(owner, callback)
         {
-            Callback = callback;
             IsAscendingSort = true;
             SortPropertyName = SortPropertyName.Name;
             ViewPropertyName = ViewPropertyName.TallRows;
@@ -33,13 +33,9 @@ namespace CloudStoragePicker.V215.WPFUI
                 | TableViewColumnsPropertyName.Column_Type | TableViewColumnsPropertyName.Column_Modified | TableViewColumnsPropertyName.Column_Size;
         }
 
-        public TCallback Callback { get; private set; }
-
         public SortPropertyName SortPropertyName { get; set; }
 
         public bool IsAscendingSort { get; set; }
-
-        public ViewPropertyName ViewPropertyName { get; set; }
 
         public TableViewColumnsPropertyName ColumnsPropertyName { get; set; }
 
