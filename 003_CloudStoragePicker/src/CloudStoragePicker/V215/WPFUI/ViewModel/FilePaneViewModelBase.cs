@@ -16,8 +16,6 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
         {
         }
 
-        public override WpfFileRootContext RootContext => _filePaneViewModel.RootContext;
-
         protected override void OnFilePaneMaximizeButton(bool expand) => RootContext.Callback.OnFilePaneMaximizeButton(expand);
 
         protected override void OnFilePaneAddButton(DownloadList list) => RootContext.Callback.OnFilePaneAddButton(MenuItemOperation.Add, list);
@@ -29,6 +27,7 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public abstract class FilePaneViewModelBase<TFilePaneViewModel, TRootContext> : ViewModelBase
+        where TFilePaneViewModel : CloudStoragePickerPaneUI.FilePaneViewModelCore<TRootContext>
         where TRootContext : CloudStoragePickerPaneUI.WpfFileRootContextBase
     {
         protected readonly TFilePaneViewModel _filePaneViewModel;
@@ -52,7 +51,10 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
             get { return _filePaneViewModel; }
         }
 
-        public abstract TRootContext RootContext { get; }
+        public TRootContext RootContext
+        {
+            get { return _filePaneViewModel.RootContext; }
+        }
 
         public IntPtr Owner
         {

@@ -14,8 +14,6 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         {
         }
 
-        public override WpfFileRootContext RootContext => _filePaneViewModel.RootContext;
-
         protected override void OnFilePaneMaximizeButton(bool expand) => RootContext.Callback.OnFilePaneMaximizeButton(expand);
 
         protected override void OnFilePaneAddButton(DownloadList list) => RootContext.Callback.OnFilePaneAddButton(MenuItemOperation.Add, list);
