@@ -10,27 +10,12 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
     /// user may pick for removal, and which of them are picked.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneRemoveSettingViewModel : CloudStoragePickerPaneUI.ActionPaneSettingViewModelCore
+    internal class ActionPaneRemoveSettingViewModel : CloudStoragePickerPaneUI.ActionPaneSettingViewModelCore<ActionPaneRemoveSettingViewCommandModel>
     {
-        private ActionPaneRemoveSettingViewCommandModel _viewModelCommands;
-
-        /// <summary>
-        /// The page's commands (Back, Save...) its buttons bind.
-        /// </summary>
-        public ActionPaneRemoveSettingViewCommandModel ViewModelCommands
-        {
-            get
-            {
-                if (_viewModelCommands == null)
-                    _viewModelCommands = new ActionPaneRemoveSettingViewCommandModel(this);
-                return _viewModelCommands;
-            }
-        }
-
         private readonly HashSet<int> _selected = new HashSet<int>();
 
         public ActionPaneRemoveSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, List<KeyValuePair<string, int>> propertyList)
-            : base(owner, null, adjustPaneCursor, isAnimation, slideAnimation, null)
+            : base(owner, null, adjustPaneCursor, isAnimation, slideAnimation, null, viewModel => new ActionPaneRemoveSettingViewCommandModel(viewModel))
         {
             PropertyList = propertyList;
         }

@@ -11,27 +11,12 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
     /// font dialog.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    internal class ActionPaneWatermarkSettingViewModel : CloudStoragePickerPaneUI.ActionPaneSettingViewModelCore
+    internal class ActionPaneWatermarkSettingViewModel : CloudStoragePickerPaneUI.ActionPaneSettingViewModelCore<ActionPaneWatermarkSettingViewCommandModel>
     {
-        private ActionPaneWatermarkSettingViewCommandModel _viewModelCommands;
-
-        /// <summary>
-        /// The page's commands (Back, Save...) its buttons bind.
-        /// </summary>
-        public ActionPaneWatermarkSettingViewCommandModel ViewModelCommands
-        {
-            get
-            {
-                if (_viewModelCommands == null)
-                    _viewModelCommands = new ActionPaneWatermarkSettingViewCommandModel(this);
-                return _viewModelCommands;
-            }
-        }
-
         private Font _font = SystemFonts.DefaultFont;
 
         public ActionPaneWatermarkSettingViewModel(IntPtr owner, Action<bool> adjustPaneCursor, bool isAnimation, Action<bool, EventHandler, bool> slideAnimation, ToggleSlider toggleButton)
-            : base(owner, null, adjustPaneCursor, isAnimation, slideAnimation, toggleButton)
+            : base(owner, null, adjustPaneCursor, isAnimation, slideAnimation, toggleButton, viewModel => new ActionPaneWatermarkSettingViewCommandModel(viewModel))
         {
         }
 
