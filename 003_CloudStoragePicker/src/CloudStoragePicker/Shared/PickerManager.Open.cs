@@ -26,7 +26,7 @@ namespace CloudStoragePicker
                     dialog.FileName = checkedItems[0].path;
                 if (!string.IsNullOrEmpty(targetFolder) && Directory.Exists(targetFolder))
                     dialog.InitialDirectory = targetFolder;
-                if (local == null || dialog.ShowDialog(new OwnerWindow(owner)) != DialogResult.OK)
+                if (local == null || dialog.ShowDialog(new Win32Window(owner)) != DialogResult.OK)
                     return null;
                 filterIndex = dialog.FilterIndex;
                 path = dialog.FileName;

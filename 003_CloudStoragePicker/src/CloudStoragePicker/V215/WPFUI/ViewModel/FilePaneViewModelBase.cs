@@ -93,7 +93,7 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
         {
             using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
             {
-                if (dialog.ShowDialog(new OwnerWindow(Owner)) != System.Windows.Forms.DialogResult.OK)
+                if (dialog.ShowDialog(new Win32Window(Owner)) != System.Windows.Forms.DialogResult.OK)
                     return null;
                 var localPicker = PickerManager.Instance.GetLocalPicker(PickerType.Local);
                 if (localPicker == null)
@@ -101,12 +101,6 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
                 var folder = localPicker.ServiceInternal.GetFolderById(dialog.SelectedPath, null);
                 return folder == null ? null : localPicker.CreatePickerFolder(folder, null, RootContext.IconImages);
             }
-        }
-
-        private sealed class OwnerWindow : System.Windows.Forms.IWin32Window
-        {
-            public OwnerWindow(IntPtr handle) { Handle = handle; }
-            public IntPtr Handle { get; private set; }
         }
 
         /// <summary>

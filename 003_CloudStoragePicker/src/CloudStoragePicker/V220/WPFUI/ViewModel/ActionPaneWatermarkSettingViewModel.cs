@@ -34,15 +34,9 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         {
             using (var dialog = new FontDialog { Font = _font })
             {
-                if (dialog.ShowDialog(new OwnerWindow(_owner)) == DialogResult.OK)
+                if (dialog.ShowDialog(new Win32Window(_owner)) == DialogResult.OK)
                     Font = dialog.Font;
             }
-        }
-
-        private sealed class OwnerWindow : IWin32Window
-        {
-            public OwnerWindow(IntPtr handle) { Handle = handle; }
-            public IntPtr Handle { get; private set; }
         }
     }
 }
