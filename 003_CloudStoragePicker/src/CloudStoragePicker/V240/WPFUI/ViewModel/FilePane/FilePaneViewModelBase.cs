@@ -77,7 +77,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
         {
             using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
             {
-                if (dialog.ShowDialog(new HostWindow(Owner)) != System.Windows.Forms.DialogResult.OK)
+                if (dialog.ShowDialog(new Win32Window(Owner)) != System.Windows.Forms.DialogResult.OK)
                     return null;
                 Picker localPicker = PickerManager.Instance.GetLocalPicker(PickerType.Local);
                 ICloudFolder folder = localPicker == null ? null : localPicker.ServiceInternal.GetFolderById(dialog.SelectedPath, null);
@@ -131,15 +131,6 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
         {
             if (_adjustPaneCursor != null)
                 _adjustPaneCursor(enable);
-        }
-
-        /// <summary>
-        /// The host's window as the owner of a Windows Forms dialog.
-        /// </summary>
-        private sealed class HostWindow : System.Windows.Forms.IWin32Window
-        {
-            public HostWindow(IntPtr handle) { Handle = handle; }
-            public IntPtr Handle { get; private set; }
         }
     }
 }
