@@ -286,8 +286,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
         private string MappedDrive()
         {
             string path = CurrentFolder == null ? null : CurrentFolder.SystemPath;
-            return string.IsNullOrEmpty(path) ? null : DriveMapper.AllDrives.FirstOrDefault(drive =>
-                string.Equals(DriveMapper.MappedFolder(drive), path, StringComparison.OrdinalIgnoreCase));
+            return string.IsNullOrEmpty(path) ? null : FilePaneCloudSelection.MappedDrive(path);
         }
         #endregion
 
