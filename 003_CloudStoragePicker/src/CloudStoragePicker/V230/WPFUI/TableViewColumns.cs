@@ -1,8 +1,9 @@
 namespace CloudStoragePicker.V230.WPFUI
 {
     /// <summary>
-    /// The table's columns of a file list (V230's and V225's, both on V230's column flags) as
-    /// CloudListViewLayout counts them: the three dates are its one date column.
+    /// The table's columns of a file list (V230's and V225's, both on V230's column flags, and
+    /// V240's, whose flags are the same numbers) as CloudListViewLayout counts them: the three
+    /// dates are its one date column.
     /// </summary>
     public static class TableViewColumns
     {

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -36,7 +35,7 @@ namespace CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls
         public void ChangeView(ViewPropertyName view)
         {
             _view = view;
-            CloudListViewLayout.ChangeView(this, (int)view, LayoutColumns(Columns));
+            CloudListViewLayout.ChangeView(this, (int)view, V230.WPFUI.TableViewColumns.LayoutColumns((V230.WPFUI.TableViewColumnsPropertyName)Columns));
             var viewer = VisualTreeHelperUtils.FindVisualChild<FilePaneCloudContextMenuScrollViewer>(this, null);
             if (viewer != null && view == ViewPropertyName.Table)
                 viewer.SetResourceReference(StyleProperty, GridView.GridViewScrollViewerStyleKey);
@@ -66,22 +65,6 @@ namespace CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls
         public new bool SetSelectedItems(IEnumerable selectedItems)
         {
             return base.SetSelectedItems(selectedItems);
-        }
-
-        /// <summary>
-        /// The layout's column flags for this version's.
-        /// </summary>
-        private static int LayoutColumns(TableViewColumnsPropertyName columns)
-        {
-            var pairs = new[]
-            {
-                new { Column = TableViewColumnsPropertyName.Column_CheckBox, Layout = 1 },
-                new { Column = TableViewColumnsPropertyName.Column_Name, Layout = 2 },
-                new { Column = TableViewColumnsPropertyName.Column_Type, Layout = 4 },
-                new { Column = DateColumns, Layout = 8 },
-                new { Column = TableViewColumnsPropertyName.Column_Size, Layout = 16 },
-            };
-            return pairs.Where(pair => (columns & pair.Column) != 0).Sum(pair => pair.Layout);
         }
     }
 }
