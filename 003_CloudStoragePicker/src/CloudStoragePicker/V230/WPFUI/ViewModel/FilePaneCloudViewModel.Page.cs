@@ -422,7 +422,15 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
         /// </summary>
         private Task MoveToRecycleBin(WpfCloudEntry[] entries, WpfCloudFolder parent)
         {
-            return _executor(() => FilePaneCloudOperations.Delete(entries.Select(entry => entry.Entry).ToArray(), Owner, false)
+            return Delete(entries, parent, false);
+        }
+
+        /// <summary>
+        /// Deletes the entries of the folder (to the recycle bin, or for good); the panes drop them.
+        /// </summary>
+        private Task Delete(WpfCloudEntry[] entries, WpfCloudFolder parent, bool permanently)
+        {
+            return _executor(() => FilePaneCloudOperations.Delete(entries.Select(entry => entry.Entry).ToArray(), Owner, permanently)
                 .ContinueWith(task =>
                 {
                     task.Wait();
@@ -441,13 +449,7 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
                 DeleteAction()();
                 return;
             }
-            var parent = CurrentFolder;
-            _executor(() => FilePaneCloudOperations.Delete(entries.Select(entry => entry.Entry).ToArray(), Owner, true)
-                .ContinueWith(task =>
-                {
-                    task.Wait();
-                    FilePaneNotifier.Instance.Deleted(new WpfDeletedEventArgs(parent, entries));
-                }, TaskScheduler.FromCurrentSynchronizationContext()), RetryStrategy.Create(false, 0, 500)).IgnoreExceptions();
+            Delete(entries, CurrentFolder, true).IgnoreExceptions();
         }
 
         /// <summary>
@@ -550,16 +552,8 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
         /// </summary>
         public void StopShareExecuteAction(List<WpfCloudEntry> entries)
         {
-            if (entries.Count == 0)
-                return;
-            var parent = CurrentFolder;
-            var shared = entries.ToArray();
-            _executor(() => FilePaneCloudOperations.Delete(shared.Select(entry => entry.Entry).ToArray(), Owner, true)
-                .ContinueWith(task =>
-                {
-                    task.Wait();
-                    FilePaneNotifier.Instance.Deleted(new WpfDeletedEventArgs(parent, shared));
-                }, TaskScheduler.FromCurrentSynchronizationContext()), RetryStrategy.Create(false, 0, 500)).IgnoreExceptions();
+            if (entries.Count > 0)
+                Delete(entries.ToArray(), CurrentFolder, true).IgnoreExceptions();
         }
 
         /// <summary>
