@@ -14,28 +14,24 @@ namespace CloudStoragePicker.V225.WPFUI
     /// </summary>
     public class PaneHost : V230.WPFUI.PaneHostCore
     {
-        private readonly IntPtr _owner;
-        private readonly IWpfCallback _callback;
         private readonly IWpfNotificationManager _ntfMgr;
 
         public PaneHost(IntPtr owner, IWpfCallback callback, IWpfNotificationManager ntfMgr, IconImages iconImages, PickerDisplayLocations locations, ulong capability, bool isAnimation)
-            : this(new WpfFileRootContext(owner, callback), owner, callback, ntfMgr, iconImages, locations, capability, isAnimation)
+            : this(new WpfFileRootContext(owner, callback), ntfMgr, iconImages, locations, capability, isAnimation)
         {
         }
 
-        private PaneHost(WpfFileRootContext rootContext, IntPtr owner, IWpfCallback callback, IWpfNotificationManager ntfMgr, IconImages iconImages,
-            PickerDisplayLocations locations, ulong capability, bool isAnimation)
+        private PaneHost(WpfFileRootContext rootContext, IWpfNotificationManager ntfMgr, IconImages iconImages, PickerDisplayLocations locations,
+            ulong capability, bool isAnimation)
             : base(rootContext, ntfMgr, iconImages, locations, capability, isAnimation)
         {
-            _owner = owner;
-            _callback = callback;
             _ntfMgr = ntfMgr;
             RootContext = rootContext;
             WpfDataManager.InitWpfDataManager(rootContext);
             FilePane = new FilePaneView();
             FilePane.Init(rootContext);
             var actionRoot = new ActionPaneRootView();
-            actionRoot.InitDataContext(owner, callback, isAnimation, FilePane);
+            actionRoot.InitDataContext(rootContext.Owner, rootContext.Callback, isAnimation, FilePane);
             ActionPane = new Frame { NavigationUIVisibility = NavigationUIVisibility.Hidden };
             ActionPane.Navigate(actionRoot);
             FilePane.TabControlViewModel.InitStoredTabs(StoreFilePaneTabsDataHelper.LoadFilePaneTabsData());
@@ -54,7 +50,7 @@ namespace CloudStoragePicker.V225.WPFUI
         public override void ShowShareIMPage(string shareFilePath)
         {
             var page = new ActionPaneShareIMView();
-            page.InitDataContext(_owner, _callback, RootContext.IsAnimation, _ntfMgr, shareFilePath);
+            page.InitDataContext(RootContext.Owner, RootContext.Callback, RootContext.IsAnimation, _ntfMgr, shareFilePath);
             ActionPane.Navigate(page);
         }
     }
