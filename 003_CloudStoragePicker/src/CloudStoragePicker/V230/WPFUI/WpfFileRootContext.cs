@@ -5,19 +5,18 @@ namespace CloudStoragePicker.V230.WPFUI
 {
     /// <summary>
     /// What the file pane's pages share: besides the shared part (the host's window, the places,
-    /// the pane's state), the host's callbacks, the loading of the places and the list settings
-    /// (sort, view, columns, the date column shown). V225's context is the same over V225's
+    /// the pane's state, the host's callbacks, the list's view), the loading of the places and the
+    /// list settings (sort, columns, the date column shown). V225's context is the same over V225's
     /// callback.
     /// </summary>
-    public class WpfFileRootContext<TCallback> : CloudStoragePickerPaneUI.WpfFileRootContextBase
+    public class WpfFileRootContext<TCallback> : CloudStoragePickerPaneUI.WpfFileRootContextBase<TCallback, ViewPropertyName>
     {
         private bool _loadingProgress;
         private readonly Dictionary<string, string> _previewItemCache = new Dictionary<string, string>(); // entry id: the local copy a preview saved
 
         public WpfFileRootContext(IntPtr owner, TCallback callback)
-            : base(owner)
+            : base(owner, callback)
         {
-            Callback = callback;
             IsAscendingSort = true;
             SortPropertyName = SortPropertyName.Name;
             ViewPropertyName = ViewPropertyName.TallRows;
@@ -26,13 +25,9 @@ namespace CloudStoragePicker.V230.WPFUI
             DefaultColumnsDatePropertyName = TableViewColumnsPropertyName.Column_Date_Modified;
         }
 
-        public TCallback Callback { get; private set; }
-
         public SortPropertyName SortPropertyName { get; set; }
 
         public bool IsAscendingSort { get; set; }
-
-        public ViewPropertyName ViewPropertyName { get; set; }
 
         public TableViewColumnsPropertyName ColumnsPropertyName { get; set; }
 
