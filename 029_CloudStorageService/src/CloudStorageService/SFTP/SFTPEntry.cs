@@ -15,7 +15,7 @@ namespace CloudStorageService.SFTP
 
 		/// <summary>
 		/// The id of a child of the folder with this id: the root (the home folder, id "") takes the
-		/// bare name, as CreateFolder and CreateFileWriteStream build it there.
+		/// bare name, as CreateFileWriteStream builds it there.
 		/// </summary>
 		protected static string ChildId(string folderId, string name)
 		{

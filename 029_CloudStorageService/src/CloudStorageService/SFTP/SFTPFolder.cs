@@ -141,8 +141,8 @@ namespace CloudStorageService.SFTP
         {
             return Task<ICloudFolder>.Factory.StartNewTCS(tcs =>
             {
-                // At the root (empty id) the name is used alone, as CreateFileWriteStream does.
-                var subId = (this._id.Length == 0) ? name : this._id + "/" + name;
+                // The child path is the folder id, a '/', then the name (the name alone in the root).
+                var subId = ChildId(this._id, name);
                 SFTPAPI.Createfolder(subId, this._service).ContinueWithTCS(tcs, () =>
                 {
                     ICloudFolder folder = new SFTPFolder(subId, this._service);
