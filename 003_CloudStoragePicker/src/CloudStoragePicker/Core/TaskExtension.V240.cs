@@ -10,14 +10,7 @@ namespace CloudStorageService
         /// </summary>
         public static void Execute<T>(this TaskCompletionSource<T> tcs, Action action)
         {
-            try
-            {
-                action();
-            }
-            catch (Exception e)
-            {
-                tcs.TrySetException(e);
-            }
+            TaskFactoryExtension.RunTCSAction(tcs, action);
         }
     }
 }
