@@ -14,11 +14,7 @@ namespace CloudStorageService
             var context = SynchronizationContext.Current;
             if (context == null)
                 return action;
-            return arg =>
-            {
-                TaskExtension.HandOn();
-                context.Post(state => action(arg), null);
-            };
+            return arg => Post(context, () => action(arg));
         }
 
         public static Action<T1, T2, T3> CreateAction<T1, T2, T3>(Action<T1, T2, T3> action)
@@ -26,11 +22,7 @@ namespace CloudStorageService
             var context = SynchronizationContext.Current;
             if (context == null)
                 return action;
-            return (arg1, arg2, arg3) =>
-            {
-                TaskExtension.HandOn();
-                context.Post(state => action(arg1, arg2, arg3), null);
-            };
+            return (arg1, arg2, arg3) => Post(context, () => action(arg1, arg2, arg3));
         }
 
         public static Action<T1, T2, T3, T4> CreateAction<T1, T2, T3, T4>(Action<T1, T2, T3, T4> action)
@@ -38,11 +30,16 @@ namespace CloudStorageService
             var context = SynchronizationContext.Current;
             if (context == null)
                 return action;
-            return (arg1, arg2, arg3, arg4) =>
-            {
-                TaskExtension.HandOn();
-                context.Post(state => action(arg1, arg2, arg3, arg4), null);
-            };
+            return (arg1, arg2, arg3, arg4) => Post(context, () => action(arg1, arg2, arg3, arg4));
+        }
+
+        /// <summary>
+        /// A posted action ends later what the running continuation hands it (TaskExtension.HandOn).
+        /// </summary>
+        static void Post(SynchronizationContext context, Action action)
+        {
+            TaskExtension.HandOn();
+            context.Post(state => action(), null);
         }
     }
 }
