@@ -29,8 +29,6 @@ namespace EldaRex
         protected abstract ref string FileName { get; }
         protected abstract ref string Message { get; }
         protected abstract string Uri { get; }
-        /// <summary>The number of providers of the caught type.</summary>
-        protected abstract int ProviderCount { get; }
         /// <summary>The provider at an index of the caught type's list (null when out of range).</summary>
         protected abstract INotificationSvcProvider ProviderAt(int index);
         /// <summary>Adds a provider to the social media list or to the IM list.</summary>
@@ -61,11 +59,11 @@ namespace EldaRex
 
         public virtual bool SelectProviderByName(string name)
         {
-            int count = ProviderCount;
-            for (int i = 0; i < count; i++)
+            // The lists hold no null provider, so the first null ends the caught type's list.
+            INotificationSvcProvider p;
+            for (int i = 0; (p = ProviderAt(i)) != null; i++)
             {
-                INotificationSvcProvider p = ProviderAt(i);
-                if (p != null && p.Name == name)
+                if (p.Name == name)
                 {
                     SelectedIndex = i;
                     return true;

@@ -9,7 +9,6 @@ unsafe partial class WpfNotificationManagerV260 : EldaRex.NotificationManagerPro
     protected override ref string FileName { get { return ref _filename; } }
     protected override ref string Message { get { return ref _message; } }
     protected override string Uri { get { return _uri; } }
-    protected override int ProviderCount { get { return _catchNotificationType == EldaRex.NotificationProviderType.SM_PROVIDER ? _numberOfSMProvider : _numberOfIMProvider; } }
     protected override EldaRex.INotificationSvcProvider ProviderAt(int index) { return EldaRex.IWzNotificationSvcProvider.Of(GetSelectedproviderFromList(index)); }
 
     protected override void AddProvider(IntPtr provider, bool socialMedia)
