@@ -6,7 +6,7 @@ using CloudStoragePicker;
 namespace CloudStoragePickerPaneUI
 {
     /// <summary>
-    /// What the action-pane pages of V225-V260 ask of their host's callback alike (the
+    /// What the action-pane pages of V215-V260 and WPFUI ask of their host's callback alike (the
     /// versions' IWpfCallback extend it): the host locked while a page's job runs, whether a
     /// notification service may be used, and the ribbon's share states.
     /// </summary>
@@ -25,12 +25,13 @@ namespace CloudStoragePickerPaneUI
     }
 
     /// <summary>
-    /// Base of the V225-V260 action-pane pages' view models: the host window, the job executor,
-    /// and the page's navigation service (handed in when the page has loaded). It is V250's
-    /// ViewModelBase, which V250's command models take (V225's, V230's and V260's take any ViewModelBase).
+    /// Base of the V215-V260 and WPFUI action-pane pages' view models: the host window, the job
+    /// executor, and the page's navigation service (handed in when the page has loaded). It is
+    /// WPFUI's ViewModelBase (so V250's and V220's), which those versions' command models take
+    /// (V225's, V230's and V260's take any ViewModelBase).
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public abstract class ActionPaneViewModelCore : V250.WPFUI.ViewModel.ViewModelBase
+    public abstract class ActionPaneViewModelCore : WPFUI.ViewModel.ViewModelBase
     {
         protected readonly IntPtr _owner;
         protected readonly Action<bool> _adjustPaneCursor;

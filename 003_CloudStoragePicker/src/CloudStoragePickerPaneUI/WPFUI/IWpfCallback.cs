@@ -7,9 +7,11 @@ namespace CloudStoragePickerPaneUI.WPFUI
     /// <summary>
     /// Callbacks from the WPF panes into the host application; the host's bridge implements it
     /// (each call becomes a command message to the host window). The members are the ones the
-    /// bridge implements, and the three the pane's own root page and data manager call.
+    /// bridge implements, and the three the pane's own root page and data manager call; the
+    /// action pane's (IActionPaneCallback) and the cloud page's (IFilePaneCloudPageCallback) as
+    /// the other versions declare them.
     /// </summary>
-    public interface IWpfCallback : IFilePaneCloudPageCallback
+    public interface IWpfCallback : IFilePaneCloudPageCallback, IActionPaneCallback
     {
         void OnFilePaneCloseButton();
         void OnFilePaneDivideWidth(bool divide);
@@ -21,12 +23,8 @@ namespace CloudStoragePickerPaneUI.WPFUI
         void OnPaneTabStops(int wparam, int lparam);
         void OnPaneGetOrientation();
         bool OnCreateDownloadList();
-        void OnPaneUpdateRibbonSMStates();
-        void OnPaneUpdateRibbonIMStates();
         void OnSetContextView(bool isExpand, ManageFilePanelStatus status);
-        bool OnPaneCheckNotificationRestrictions(int lparam);
         void OnActionConvertFilePaneDownloadList(DownloadList list, IntPtr lparam);
-        void OnActionLockQuavoTor(bool isLock);
         void OnActionGetNoftification();
         void OnActionPaneHideButton();
         void OnActionPaneCloseButton();
