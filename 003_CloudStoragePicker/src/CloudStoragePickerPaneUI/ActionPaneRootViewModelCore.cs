@@ -4,7 +4,7 @@ using ActionPaneButtonID = CloudStoragePickerPaneUI.V250.WPFUI.ActionPaneButtonI
 namespace CloudStoragePickerPaneUI
 {
     /// <summary>
-    /// The action pane's root page of V220, V250 and V260: each button hands its job to the host
+    /// The action pane's root page of V220, V250, V260 and WPFUI: each button hands its job to the host
     /// through the callback (the version's OnActionButtonClick with the button's wire id: the same
     /// number in every version's ActionPaneButtonID, named here by V250's). The host sets whether
     /// the Unzip To drop-down is enabled. Each version's ActionPaneRootViewModel adds its own

@@ -26,7 +26,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.View.ActionPane
             // Hands the page's navigation to its model once the frame shows it.
             Loaded += (sender, e) =>
             {
-                var viewModel = DataContext as ViewModel.ActionPaneViewModelBase;
+                var viewModel = DataContext as ActionPaneViewModelCore;
                 if (viewModel != null)
                     viewModel.NavigationService = NavigationService;
             };
