@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using CloudStoragePickerPaneUI.WPFUI;
 using CloudStoragePickerPaneUI.WPFUI.ViewModel.ActionPane;
 using CloudStorageService;
@@ -32,40 +29,11 @@ namespace CloudStoragePicker.Tests
             Registry.CurrentUser.DeleteSubKeyTree(_testKey, false);
         }
 
-        /// <summary>
-        /// Stands in for the host's side of an interface: records each call, answers through the
-        /// given function (default values where it gives none).
-        /// </summary>
-        class Host<T> : RealProxy
-        {
-            readonly Func<string, object[], object> _answer;
-            public readonly List<KeyValuePair<string, object[]>> Calls = new List<KeyValuePair<string, object[]>>();
-
-            public Host(Func<string, object[], object> answer = null) : base(typeof(T))
-            {
-                _answer = answer ?? ((name, args) => null);
-            }
-
-            public T Object { get { return (T)GetTransparentProxy(); } }
-
-            public IEnumerable<string> Names { get { return Calls.Select(c => c.Key); } }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                Calls.Add(new KeyValuePair<string, object[]>(call.MethodName, call.Args));
-                var returnType = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                object result = _answer(call.MethodName, call.Args)
-                    ?? (returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null);
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         [Fact]
         public void ActionPane_ButtonsHandTheirJobToTheHost_ScanAndSafeShareHaveNoHostCommand()
         {
-            var host = new Host<IWpfCallback>();
-            var commands = new ActionPaneRootViewModel(IntPtr.Zero, host.Object, null, false, null).ViewModelCommands;
+            var host = new PaneV230Tests.RecordingHost<IWpfCallback>();
+            var commands = new ActionPaneRootViewModel(IntPtr.Zero, host.Callback, null, false, null).ViewModelCommands;
 
             commands.ClickUnzipToButtonCommand.Execute(null);
             commands.ClickNewZipXButtonCommand.Execute(null);
@@ -75,7 +43,7 @@ namespace CloudStoragePicker.Tests
             commands.ClickScanButtonCommand.Execute(null);
             commands.ClickSafeShareButtonCommand.Execute(null);
 
-            Assert.Equal(new[] { "OnActionButtonClick", "OnActionButtonClick", "OnActionButtonClick", "OnActionPanePreviewSelectChange", "OnActionPaneHideButton" }, host.Names);
+            Assert.Equal(new[] { "OnActionButtonClick", "OnActionButtonClick", "OnActionButtonClick", "OnActionPanePreviewSelectChange", "OnActionPaneHideButton" }, host.Calls.Select(c => c.Key));
             Assert.Equal(ActionPaneButtonID.UnzipButton, host.Calls[0].Value[0]);
             Assert.Equal(ActionPaneButtonID.NewZipXButton, host.Calls[1].Value[0]);
             Assert.Equal(ActionPaneButtonID.SocialMediaButton, host.Calls[2].Value[0]);
