@@ -153,7 +153,7 @@ namespace CloudStoragePickerPaneUI
             {
                 if (startFolder != null && startFolder.Picker.Type == PickerType.Local)
                     dialog.SelectedPath = startFolder.FullPath;
-                if (dialog.ShowDialog(new OwnerWindow(Owner)) != System.Windows.Forms.DialogResult.OK)
+                if (dialog.ShowDialog(new Win32Window(Owner)) != System.Windows.Forms.DialogResult.OK)
                     return null;
                 path = dialog.SelectedPath;
             }

@@ -44,7 +44,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
         {
             using (var dialog = new FontDialog { Font = _font })
             {
-                if (dialog.ShowDialog(new CloudStoragePicker.OwnerWindow(_owner)) == DialogResult.OK)
+                if (dialog.ShowDialog(new CloudStoragePicker.Win32Window(_owner)) == DialogResult.OK)
                     Font = dialog.Font;
             }
         }
