@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using CloudStoragePickerPaneUI.V250.WPFUI;
 using CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane;
 using V260 = CloudStoragePickerPaneUI.V260.WPFUI;
@@ -18,28 +16,10 @@ namespace CloudStoragePicker.Tests
         /// <summary>
         /// Stands in for the native host's callback: records each call (name and arguments).
         /// </summary>
-        class RecordingHost<T> : RealProxy
-        {
-            public readonly List<KeyValuePair<string, object[]>> Calls = new List<KeyValuePair<string, object[]>>();
-
-            public RecordingHost() : base(typeof(T)) { }
-
-            public T Callback { get { return (T)GetTransparentProxy(); } }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                Calls.Add(new KeyValuePair<string, object[]>(call.MethodName, call.Args));
-                var returnType = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                object result = returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         [Fact]
         public void V250ActionPane_ButtonCommandsHandTheirJobToTheHost()
         {
-            var host = new RecordingHost<IWpfCallback>();
+            var host = new PaneV230Tests.RecordingHost<IWpfCallback>();
             var viewModel = new ActionPaneRootViewModel(IntPtr.Zero, host.Callback, null, false, null);
             var commands = viewModel.ViewModelCommands;
 
@@ -62,7 +42,7 @@ namespace CloudStoragePicker.Tests
         [Fact]
         public void V250ActionPane_MoreTogglesConvertGroup_UnzipToDropdownFollowsHostState()
         {
-            var viewModel = new ActionPaneRootViewModel(IntPtr.Zero, new RecordingHost<IWpfCallback>().Callback, null, false, null);
+            var viewModel = new ActionPaneRootViewModel(IntPtr.Zero, new PaneV230Tests.RecordingHost<IWpfCallback>().Callback, null, false, null);
             var commands = viewModel.ViewModelCommands;
 
             commands.ClickMoreButtonCommand.Execute(null);
@@ -78,7 +58,7 @@ namespace CloudStoragePicker.Tests
         [Fact]
         public void V260ActionPane_NewAndOpenButtonsHandTheirJobToTheHost()
         {
-            var host = new RecordingHost<V260.IWpfCallback>();
+            var host = new PaneV230Tests.RecordingHost<V260.IWpfCallback>();
             var commands = new V260.ViewModel.ActionPane.ActionPaneRootViewModel(IntPtr.Zero, host.Callback, null, false, null).ViewModelCommands;
 
             commands.ClickNewZipXButtonCommand.Execute(null);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Threading.Tasks;
@@ -18,29 +16,10 @@ namespace CloudStoragePicker.Tests
     /// </summary>
     public class PaneV220ActionPaneTests
     {
-        /// <summary>
-        /// The host's callback, recording each call (name and arguments).
-        /// </summary>
-        class RecordingHost : RealProxy
-        {
-            public readonly List<KeyValuePair<string, object[]>> Calls = new List<KeyValuePair<string, object[]>>();
-
-            public RecordingHost() : base(typeof(IWpfCallback)) { }
-
-            public IWpfCallback Callback { get { return (IWpfCallback)GetTransparentProxy(); } }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                Calls.Add(new KeyValuePair<string, object[]>(call.MethodName, call.Args));
-                return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         [Fact]
         public void ButtonsAndOptionItemsHandTheirJobToTheHost()
         {
-            var host = new RecordingHost();
+            var host = new PaneV230Tests.RecordingHost<IWpfCallback>();
             var commands = new ActionPaneRootViewModel(IntPtr.Zero, host.Callback, null, false, null).ViewModelCommands;
 
             commands.ClickUnzipToButtonCommand.Execute(null);
