@@ -53,26 +53,39 @@ namespace GalroVel.Tests
             }
         }
 
+        private static string CloudFolder(string authId, string itemId, string parentId)
+        {
+            return "<folder cloud=\"true\" spid=\"" + Host.GoogleDriveId + "\" authId=\"" + authId + "\" itemId=\"" + itemId + "\" parentId=\"" + parentId +
+                "\" nickName=\"work\" path=\"\\tool folder\"/>";
+        }
+
         private static string CloudFolderConfig(Guid guid, string authId, string itemId, string parentId)
         {
-            return ToolMachine.WriteConfig(guid, "CustomCloud", "Cleaner",
-                "<folder cloud=\"true\" spid=\"" + Host.GoogleDriveId + "\" authId=\"" + authId + "\" itemId=\"" + itemId + "\" parentId=\"" + parentId +
-                "\" nickName=\"work\" path=\"\\tool folder\"/>");
+            return ToolMachine.WriteConfig(guid, "CustomCloud", "Cleaner", CloudFolder(authId, itemId, parentId));
+        }
+
+        /// <summary>
+        /// "tool folder" in the root of a newly signed-in Drive account, holding these files.
+        /// </summary>
+        private static ICloudFolder DriveFolder(out Picker account, out ICloudFolder root, params (string Name, byte[] Data)[] files)
+        {
+            Utils.LoadAllPickers();
+            account = PickerManager.Instance.GetPickerCreator(Host.GoogleDriveId).CreateNewAccount();
+            account.SecureRefreshToken = MelveRix.ToMelveRix(SignInAtDrive());
+            root = account.Service.GetKnownFolder(KnownFolderKey.Root).Result;
+            ICloudFolder folder = root.CreateFolder("tool folder", CancellationToken.None).Result;
+            foreach ((string name, byte[] data) in files)
+            {
+                ((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream(name, data.Length, (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None).Wait();
+            }
+            return folder;
         }
 
         [Fact]
         public void CloudFolderToolListsTheDriveFolderAndDownloadsAListedFile()
         {
-            Utils.LoadAllPickers();
-            Picker account = PickerManager.Instance.GetPickerCreator(Host.GoogleDriveId).CreateNewAccount();
-            account.SecureRefreshToken = MelveRix.ToMelveRix(SignInAtDrive());
-            ICloudFolder root = account.Service.GetKnownFolder(KnownFolderKey.Root).Result;
-            ICloudFolder folder = root.CreateFolder("tool folder", CancellationToken.None).Result;
-            foreach (string name in new[] { "notes.txt", "report.doc" })
-            {
-                byte[] data = Encoding.UTF8.GetBytes("content of " + name);
-                ((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream(name, data.Length, (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None).Wait();
-            }
+            ICloudFolder folder = DriveFolder(out Picker account, out ICloudFolder root,
+                new[] { "notes.txt", "report.doc" }.Select(name => (name, Encoding.UTF8.GetBytes("content of " + name))).ToArray());
             Guid guid = Guid.NewGuid();
 
             GalroVelEx tool = ToolRunTests.RunTool(CloudFolderConfig(guid, account.PickerAuthId, folder.Id, root.Id), f => new GalroVelFileCleaner(f));
@@ -92,6 +105,24 @@ namespace GalroVel.Tests
             Assert.True(cloud.DownloadCloudItemSilent(Utils.BGTEntryListToCloudItemList(new List<IBGTEntry> { listed[1] }), target));
             Assert.Equal(new[] { Path.Combine(target, "report.doc") }, Directory.GetFiles(target));
             Assert.Equal("content of report.doc", File.ReadAllText(Path.Combine(target, "report.doc")));
+        }
+
+        [Fact]
+        public void DuplicateFinderGroupsALocalFileWithItsCopyInTheCloud()
+        {
+            // Two blocks, so the cloud files are read in two ranges; the other file differs in its last byte only.
+            byte[] data = Enumerable.Range(0, BGTVirtualDeduplicatorFolder.BLOCKSIZE + 5).Select(i => (byte)(i * 7)).ToArray();
+            byte[] other = (byte[])data.Clone();
+            other[other.Length - 1]++;
+            string local = ToolMachine.NewFolder("duplocal");
+            File.WriteAllBytes(Path.Combine(local, "photo.jpg"), data);
+            ICloudFolder folder = DriveFolder(out Picker account, out ICloudFolder root, ("photo copy.jpg", data), ("other.jpg", other));
+            string config = ToolMachine.WriteConfig(Guid.NewGuid(), "Deduper", "Deduplicator",
+                "<folder path=\"" + local + "\"/>" + CloudFolder(account.PickerAuthId, folder.Id, root.Id));
+
+            GalroVelEx tool = ToolRunTests.RunTool(config, f => new GalroVelDeduplicator(f));
+
+            Assert.Equal(2, tool.CurrentFolder.GetContainFileCount(true));
         }
 
         [Fact]

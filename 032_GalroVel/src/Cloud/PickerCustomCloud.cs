@@ -4,6 +4,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using CloudPicker::CloudStoragePicker;
@@ -29,6 +30,13 @@ namespace GalroVel
         private bool _loggedIn;
         private string _name;
         private string _lastError = string.Empty;
+        private ReadRange _readRange;
+
+        /// <summary>
+        /// The native view of the account: the background-tools DLL calls it to read a range of an
+        /// item into its buffer; it answers the bytes read, or -1.
+        /// </summary>
+        private delegate long ReadRange([MarshalAs(UnmanagedType.LPWStr)] string itemId, [MarshalAs(UnmanagedType.LPWStr)] string name, long offset, long length, IntPtr buffer);
 
         public PickerCustomCloud(int spid, string authId)
         {
@@ -142,9 +150,31 @@ namespace GalroVel
         public string GetShortDesc() => PickerManager.Instance.GetPickerCreator(_spid)?.ShortDesc ?? string.Empty;
 
         /// <summary>
-        /// The picker core's accounts have no native provider.
+        /// The provider the background-tools DLL reads this account's items through (the account
+        /// keeps it alive).
         /// </summary>
-        public IntPtr GetCloudProvider() => IntPtr.Zero;
+        public IntPtr GetCloudProvider() => Marshal.GetFunctionPointerForDelegate(_readRange ?? (_readRange = Read));
+
+        private long Read(string itemId, string name, long offset, long length, IntPtr buffer)
+        {
+            try
+            {
+                ICloudService service = Service();
+                if (service == null)
+                {
+                    return -1;
+                }
+                MemoryStream target = new MemoryStream();
+                Download(service, itemId, name, offset, length, target, CancellationToken.None, null).Wait();
+                Marshal.Copy(target.GetBuffer(), 0, buffer, (int)target.Length);
+                return target.Length;
+            }
+            catch (AggregateException e)
+            {
+                Fail(e);
+                return -1;
+            }
+        }
 
         /// <summary>
         /// Lists the folder itemId (the account's root where none is given) into cloudItemList.
@@ -231,14 +261,10 @@ namespace GalroVel
                 long before = 0;
                 foreach (CloudItem item in items.items.Where(i => !i.IsFolder))
                 {
-                    ICloudFile file = service.GetFileById(item.ItemId, item.Name);
                     Action<long> fileProgress = progress == null ? null : new Action<long>(done => progress(before + done));
                     using (FileStream target = File.Create(Path.Combine(folder, item.Name)))
                     {
-                        ICloudFileDownloadUpload download = file as ICloudFileDownloadUpload;
-                        (download != null
-                            ? download.Download(0, item.Length, target, cancel, fileProgress)
-                            : ((ICloudFileReadWrite)file).ReadStream(CloudPicker::CloudStorageService.Utils.DownloadAction(target, cancel, fileProgress), 0, item.Length, cancel)).Wait();
+                        Download(service, item.ItemId, item.Name, 0, item.Length, target, cancel, fileProgress).Wait();
                     }
                     before += item.Length;
                 }
@@ -248,6 +274,15 @@ namespace GalroVel
             {
                 return Fail(e);
             }
+        }
+
+        private static Task Download(ICloudService service, string itemId, string name, long offset, long length, Stream target, CancellationToken cancel, Action<long> progress)
+        {
+            ICloudFile file = service.GetFileById(itemId, name);
+            ICloudFileDownloadUpload download = file as ICloudFileDownloadUpload;
+            return download != null
+                ? download.Download(offset, length, target, cancel, progress)
+                : ((ICloudFileReadWrite)file).ReadStream(CloudPicker::CloudStorageService.Utils.DownloadAction(target, cancel, progress), offset, length, cancel);
         }
     }
 }
