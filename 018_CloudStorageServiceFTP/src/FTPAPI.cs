@@ -140,29 +140,32 @@ namespace CloudStorageService.FTP
 
         /// <summary>
         /// newName is a name in the same folder, or a path from the login folder starting with "/".
-        /// A name the folder holds already is refused (the server would replace that entry), as
-        /// the other services refuse it.
         /// </summary>
         public static Task Rename(string oldname, string newName, FTPService service)
         {
             string target = newName.StartsWith("/") ? newName.TrimStart('/') : oldname.Substring(0, oldname.LastIndexOf('/') + 1) + newName;
-            int slash = target.LastIndexOf('/');
-            string folderId = slash < 0 ? string.Empty : target.Substring(0, slash);
-            return Task.Factory.StartNewTCS(tcs =>
-            {
-                ListDetails(folderId, service).ContinueWithTCS(tcs, entries =>
+            return Task.Factory.StartNewTCS(tcs => IfFree(target, oldname, service, tcs, () =>
+                Run<VoidTaskResult>(service, oldname, WebRequestMethods.Ftp.Rename, CancellationToken.None, req =>
                 {
-                    if (target != oldname && Array.Exists(entries, e => e.Id == target))
-                    {
-                        tcs.TrySetException(new CloudDuplicateFileNameException());
-                        return;
-                    }
-                    Run<VoidTaskResult>(service, oldname, WebRequestMethods.Ftp.Rename, CancellationToken.None, req =>
-                    {
-                        req.RenameTo = newName;
-                        return GetVoidResponse(req);
-                    }).CompleteWithTCS(tcs);
-                });
+                    req.RenameTo = newName;
+                    return GetVoidResponse(req);
+                }).CompleteWithTCS(tcs)));
+        }
+
+        /// <summary>
+        /// Runs free where the folder of target (a path from the login folder) holds no entry of
+        /// that path but except; else a taken name is refused (the server would replace that
+        /// entry), as the other services refuse it.
+        /// </summary>
+        static void IfFree(string target, string except, FTPService service, TaskCompletionSource<VoidTaskResult> tcs, Action free)
+        {
+            int slash = target.LastIndexOf('/');
+            ListDetails(slash < 0 ? string.Empty : target.Substring(0, slash), service).ContinueWithTCS(tcs, entries =>
+            {
+                if (target != except && Array.Exists(entries, e => e.Id == target))
+                    tcs.TrySetException(new CloudDuplicateFileNameException());
+                else
+                    free();
             });
         }
 
@@ -205,13 +208,13 @@ namespace CloudStorageService.FTP
 
         /// <summary>
         /// FTP has no copy command: the file is downloaded to a temporary file and uploaded to
-        /// destFileId.
+        /// destFileId, which must be free.
         /// </summary>
         public static Task CopyFile(string fileId, string destFileId, FTPService service, CancellationToken cancellationToken = default(CancellationToken))
         {
-            var temp = new FileStream(Path.GetTempFileName(), FileMode.Open, FileAccess.ReadWrite, FileShare.None, 81920, FileOptions.DeleteOnClose);
-            return Task.Factory.StartNewTCS(tcs =>
+            return Task.Factory.StartNewTCS(tcs => IfFree(destFileId.TrimStart('/'), null, service, tcs, () =>
             {
+                var temp = new FileStream(Path.GetTempFileName(), FileMode.Open, FileAccess.ReadWrite, FileShare.None, 81920, FileOptions.DeleteOnClose);
                 Download(fileId, 0, -1, (length, stream) => stream.CopyToAsync(temp, 81920, cancellationToken), service, cancellationToken).ContinueWithTCSTask(tcs, downloaded =>
                 {
                     if (downloaded.Status != TaskStatus.RanToCompletion)
@@ -227,7 +230,7 @@ namespace CloudStorageService.FTP
                         uploaded.TransferToTCS(tcs);
                     });
                 });
-            });
+            }));
         }
 
         /// <summary>

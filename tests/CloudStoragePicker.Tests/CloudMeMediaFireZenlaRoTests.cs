@@ -258,7 +258,7 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
-        public void MediaFire_CopyIntoAFolderHoldingTheName_TakesAFreeName()
+        public void MediaFire_CopyOrMoveIntoAFolderHoldingTheName_TakesAFreeName()
         {
             var picker = MediaFire();
             var root = TestHost.Wait(picker.Service.GetKnownFolder(KnownFolderKey.Root));
@@ -270,6 +270,18 @@ namespace CloudStoragePicker.Tests
                 picker.CreatePickerFolder(folder, null, null), false, MoveCopyOptions.AutoRename, out names));
             Assert.Equal(data, Download(TestHost.Wait(folder.List()).Single(e => e.Name == "c (2).txt")));
             Assert.Equal(2, TestHost.Wait(folder.List()).Length);
+
+            // A move: a file and a folder (with its content) from "sub", under names the folder holds.
+            var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
+            var moved = Upload(sub, "c.txt", Encoding.UTF8.GetBytes("moved"));
+            var inner = TestHost.Wait(sub.CreateFolder("sub", CancellationToken.None));
+            Upload(inner, "x.txt", data);
+            Assert.True(PickerManager.Instance.MoveCopyFile(IntPtr.Zero, new DownloadList(new DownloadItem(picker, moved, string.Empty), new DownloadItem(picker, inner, string.Empty)),
+                picker.CreatePickerFolder(folder, null, null), true, MoveCopyOptions.AutoRename, out names));
+            var list = TestHost.Wait(folder.List());
+            Assert.Equal("moved", Encoding.UTF8.GetString(Download(list.Single(e => e.Name == "c (3).txt"))));
+            Assert.Equal(data, Download(TestHost.Wait(((ICloudFolder)list.Single(e => e.Name == "sub (2)")).List()).Single(e => e.Name == "x.txt")));
+            Assert.Empty(TestHost.Wait(sub.List()));
         }
 
         [Fact]

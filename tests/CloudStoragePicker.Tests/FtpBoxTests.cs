@@ -104,7 +104,7 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
-        public void RenameOrMoveOntoATakenName_Refused()
+        public void RenameMoveOrCopyOntoATakenName_Refused()
         {
             var root = TestHost.Wait(SignedIn().GetKnownFolder(KnownFolderKey.Root));
             string name = "taken" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -118,6 +118,7 @@ namespace CloudStoragePicker.Tests
 
             Assert.IsType<CloudDuplicateFileNameException>(Assert.Throws<AggregateException>(() => TestHost.Wait(file.Rename("b.txt"))).InnerException);
             Assert.IsType<CloudDuplicateFileNameException>(Assert.Throws<AggregateException>(() => TestHost.Wait(file.Move(sub))).InnerException);
+            Assert.IsType<CloudDuplicateFileNameException>(Assert.Throws<AggregateException>(() => TestHost.Wait(TestHost.Wait(folder.List()).Single(e => e.Name == "b.txt").Copy(folder, "a.txt"))).InnerException);
             Assert.Equal("kept", File.ReadAllText(Path.Combine(_ftp.Home, name, "b.txt")));
             Assert.Equal("kept", File.ReadAllText(Path.Combine(_ftp.Home, name, "sub", "a.txt")));
             Assert.Equal(data, File.ReadAllBytes(Path.Combine(_ftp.Home, name, "a.txt")));

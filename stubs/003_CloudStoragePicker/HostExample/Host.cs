@@ -86,9 +86,16 @@ namespace CloudPickerHostExample
             Start();
             if (args.Length == 2 && args[0] == "signin")
             {
-                var picker = PickerManager.Instance.CreateNewAccount(int.Parse(args[1])).Result;
+                var signIn = PickerManager.Instance.CreateNewAccount(int.Parse(args[1]));
+                try { signIn.Wait(); }
+                catch (AggregateException ex)
+                {
+                    Console.WriteLine("Not signed in: {0}", ex.InnerException.Message);
+                    return 1;
+                }
+                var picker = signIn.Result;
                 var info = picker.Service.GetAccountInfo().Result;
-                Console.WriteLine("Signed in: {0} {1} ({2})", picker.ShortDesc, info.email ?? info.userName, picker.PickerAuthId);
+                Console.WriteLine("Signed in: {0} {1} ({2})", picker.ShortDesc, string.IsNullOrEmpty(info.email) ? info.userName : info.email, picker.PickerAuthId);
                 return 0;
             }
             foreach (var creator in PickerManager.Instance.GetPickerCreators())

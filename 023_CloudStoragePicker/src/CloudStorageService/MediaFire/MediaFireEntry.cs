@@ -93,12 +93,20 @@ namespace CloudStorageService.MediaFire
         }
 
         /// <summary>
-        /// Moves the entry, then gives it the new name where one is given.
+        /// The server moves under the entry's own name, which the folder may hold already: a move
+        /// under another name is a copy under that name (a folder made anew there, its content
+        /// moved in), then the entry goes.
         /// </summary>
         public async Task<ICloudEntry> Move(ICloudFolder folder, String name)
         {
-            var moved = Create(await MediaFireAPI.Move(_service, IsFolder, _id, folder.Id).ConfigureAwait(false), folder);
-            return name == null || name == moved.Name ? moved : await moved.Rename(name).ConfigureAwait(false);
+            if (name == null || name == _name)
+                return Create(await MediaFireAPI.Move(_service, IsFolder, _id, folder.Id).ConfigureAwait(false), folder);
+            var moved = IsFolder ? await folder.CreateFolder(name, CancellationToken.None).ConfigureAwait(false) : await Copy(folder, name).ConfigureAwait(false);
+            if (IsFolder)
+                foreach (var entry in await ((ICloudFolder)this).List().ConfigureAwait(false))
+                    await entry.Move((ICloudFolder)moved).ConfigureAwait(false);
+            await Delete().ConfigureAwait(false);
+            return moved;
         }
 
         public Task<ICloudEntry> Copy(ICloudFolder folder)
