@@ -11,7 +11,7 @@ namespace CloudStoragePicker
     /// </summary>
     public class FilePaneCloudSelection
     {
-        private const int ShareByEmail = 1, ShareByIM = 2, ShareBySM = 4, ShareToClipboard = 8;
+        internal const int ShareByEmail = 1, ShareByIM = 2, ShareBySM = 4, ShareToClipboard = 8;
 
         /// <param name="folder">The folder the page shows.</param>
         /// <param name="selected">The selected entries.</param>

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows.Controls;
 using CloudStoragePicker.V240.WPFUI.ViewModel.FilePane;
+using Res = CloudStoragePicker.Properties.Resources;
 
 namespace CloudStoragePicker.V240.WPFUI
 {
@@ -64,7 +65,7 @@ namespace CloudStoragePicker.V240.WPFUI
                     menu?.NewFolderExecuteAction();
                     break;
                 case MessageId.ID_FILEPANE_NEW_ITEM:
-                    cloud?.NewItemExecuteAction();
+                    menu?.NewExecuteAction(Res.NEW_TEXT_DOCUMENT + ".txt");
                     break;
                 case MessageId.ID_FILEPANE_REFRESH_CLOUD_FOLDER:
                 case MessageId.ID_FILEPANE_REFRESH_CLOUD_FILES_LIST:

@@ -5,8 +5,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.ActionPane
 {
     /// <summary>
     /// The share-to-IM page: V250's (its callback and notification manager are what this
-    /// version's extend), with this version's commands; it lists the providers without checking
-    /// again the ones shared to last time.
+    /// version's extend), with this version's commands.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     internal class ActionPaneShareIMViewModel : V250.WPFUI.ViewModel.ActionPane.ActionPaneShareIMViewModel
@@ -21,11 +20,6 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.ActionPane
         public new ActionPaneShareIMViewCommandModel ViewModelCommands
         {
             get { return _viewModelCommands ?? (_viewModelCommands = new ActionPaneShareIMViewCommandModel(this)); }
-        }
-
-        public override void InitIMServiceSource()
-        {
-            ListIMServices();
         }
     }
 }

@@ -36,19 +36,6 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
     public class FilePaneCloudContextMenuViewModel : FilePaneViewModelBase, IFilePaneCloudContextMenuViewModel
 #pragma warning restore 0618
     {
-        /// <summary>
-        /// The bits of IWpfCallback.CheckShareCloudLinkMethods: the ways the host can share a link.
-        /// </summary>
-        [Flags]
-        private enum ShareLinkMethods
-        {
-            Email = 1,
-            InstantMessage = 2,
-            SocialMedia = 4,
-            WindowsCharm = 8,
-            Clipboard = 16,
-        }
-
         private const int CombinePdfTransform = 65;
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         private FilePaneContextMenuCommandModel _viewModelCommands;
@@ -191,7 +178,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
             WpfCloudEntry chosen = one ? selected[0] : entry;
             bool file = chosen is WpfCloudFile, zips = any && selected.All(item => FilesOpUtils.ValidateZipFile(item.Name));
             bool local = chosen != null && !string.IsNullOrEmpty(chosen.SystemPath);
-            var share = (ShareLinkMethods)(any ? Callback.CheckShareCloudLinkMethods() : 0);
+            int share = any ? Callback.CheckShareCloudLinkMethods() : 0;
 
             IsShowOpenMenuItem = IsDefaultOpenItem = any;
             IsShowOpenAsZipFileMenuItem = one && file && zips;
@@ -210,11 +197,11 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
             IsShowShareMenuItem = any && Callback.CheckShareWindowsCharmsSupport();
             IsShowZipAndShareMenuItem = IsShowCreateAQuavoTorJobMenuItem = any;
             IsShowShareCloudLinkMenuItem = one && chosen.SupportShareLink && share != 0;
-            IsShowShareCloudLinkToEmailMenuItem = IsShowShareCloudLinkMenuItem && share.HasFlag(ShareLinkMethods.Email);
-            IsShowShareCloudLinkToIMMenuItem = IsShowShareCloudLinkMenuItem && share.HasFlag(ShareLinkMethods.InstantMessage);
-            IsShowShareCloudLinkToSMMenuItem = IsShowShareCloudLinkMenuItem && share.HasFlag(ShareLinkMethods.SocialMedia);
-            IsShowShareCloudLinkToWCMenuItem = IsShowShareCloudLinkMenuItem && share.HasFlag(ShareLinkMethods.WindowsCharm);
-            IsShowCopyCloudLinkToClipboardMenuItem = IsShowShareCloudLinkMenuItem && share.HasFlag(ShareLinkMethods.Clipboard);
+            IsShowShareCloudLinkToEmailMenuItem = IsShowShareCloudLinkMenuItem && (share & FilePaneCloudSelection.ShareByEmail) != 0;
+            IsShowShareCloudLinkToIMMenuItem = IsShowShareCloudLinkMenuItem && (share & FilePaneCloudSelection.ShareByIM) != 0;
+            IsShowShareCloudLinkToSMMenuItem = IsShowShareCloudLinkMenuItem && (share & FilePaneCloudSelection.ShareBySM) != 0;
+            IsShowShareCloudLinkToWCMenuItem = IsShowShareCloudLinkMenuItem && Callback.CheckShareWindowsCharmsSupport();
+            IsShowCopyCloudLinkToClipboardMenuItem = IsShowShareCloudLinkMenuItem && (share & FilePaneCloudSelection.ShareToClipboard) != 0;
             IsShowScheduleDeletionMenuItem = any && IsDeletionScheduleMenuSupport(chosen.Entry);
             ScheduleDeletionHeader = IsShowScheduleDeletionMenuItem && Callback.IsDeletionScheduleEntry(DownloadListOf(selected))
                 ? Res.MENU_CHANGE_DELETION_SCHEDULE : Res.MENU_SCHEDULE_DELETION;

@@ -105,7 +105,8 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
         }
 
         /// <summary>
-        /// Creates an item in the page's folder; pages without a folder have none.
+        /// IFilePaneCloudViewModel's New item: none here; the host's ID_FILEPANE_NEW_ITEM runs the
+        /// context menu's New item (NewExecuteAction).
         /// </summary>
         public virtual void NewItemExecuteAction()
         {
