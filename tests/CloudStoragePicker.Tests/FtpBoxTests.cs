@@ -341,5 +341,22 @@ namespace CloudStoragePicker.Tests
             var ex = Assert.Throws<AggregateException>(() => root.CreateFile(name + ".txt", CancellationToken.None).Wait(TimeSpan.FromSeconds(60)));
             Assert.IsType<CloudDuplicateFileNameException>(ex.InnerException);
         }
+
+        /// <summary>
+        /// Box's folders make a new file empty, its content written after: the panes' upload and a
+        /// copy from another account go that way.
+        /// </summary>
+        [Fact]
+        public void PaneUpload_CopyFromAnotherAccount()
+        {
+            var from = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.BoxId));
+            var to = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.BoxId));
+            var sent = TestHost.PaneUpload(from, TestHost.Wait(from.Service.GetKnownFolder(KnownFolderKey.Root)));
+            var folder = TestHost.Wait(TestHost.Wait(to.Service.GetKnownFolder(KnownFolderKey.Root)).CreateFolder("across" + Guid.NewGuid().ToString("N"), CancellationToken.None));
+            string[] names;
+            Assert.True(PickerManager.Instance.MoveCopyFile(IntPtr.Zero, new DownloadList(sent.Select(e => new DownloadItem(from, e, string.Empty)).ToArray()),
+                to.CreatePickerFolder(folder, null, null), false, MoveCopyOptions.Default, out names));
+            Assert.Equal(sent.Select(TestHost.Read), TestHost.Wait(folder.List()).OrderBy(e => e.Name).Select(TestHost.Read));
+        }
     }
 }

@@ -212,5 +212,12 @@ namespace CloudStoragePicker.Tests
             Assert.IsType<CloudFileNotFoundException>(Assert.Throws<AggregateException>(() => TestHost.Wait(moved.Load())).InnerException);
             Assert.IsType<CloudFileNotFoundException>(Assert.Throws<AggregateException>(() => TestHost.Wait(folder.Delete())).InnerException);
         }
+
+        [Fact]
+        public void PaneUpload_IntoADevice()
+        {
+            var picker = SignedIn();
+            TestHost.PaneUpload(picker, DeviceFolder(picker.Service, 1));
+        }
     }
 }

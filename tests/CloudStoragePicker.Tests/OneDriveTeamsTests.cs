@@ -243,5 +243,12 @@ namespace CloudStoragePicker.Tests
             TestHost.Wait(folder.Delete());
             Assert.DoesNotContain(TestHost.Wait(design.List()), e => e.Name == name);
         }
+
+        [Fact]
+        public void OneDrive_PaneUpload()
+        {
+            var picker = TestHost.Wait(PickerManager.Instance.CreateNewAccount(Host.OneDriveId));
+            TestHost.PaneUpload(picker, TestHost.Wait(picker.Service.GetKnownFolder(KnownFolderKey.Root)));
+        }
     }
 }

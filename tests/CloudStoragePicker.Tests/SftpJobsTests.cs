@@ -144,5 +144,12 @@ namespace CloudStoragePicker.Tests
             Assert.Contains(found, e => e.Name == "Report-2024.txt");
             Assert.DoesNotContain(found, e => e.Name == "other.txt");
         }
+
+        [Fact]
+        public void PaneUpload()
+        {
+            var picker = SignedIn();
+            TestHost.PaneUpload(picker, Home(picker));
+        }
     }
 }

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using CloudPickerHostExample;
 using CloudStoragePicker;
+using CloudStorageService;
 using Microsoft.Win32;
 using Xunit;
 
@@ -93,6 +94,38 @@ namespace CloudStoragePicker.Tests
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
+        }
+
+        /// <summary>
+        /// Sends two local files into the folder the panes' way (PickerManager.Upload), checks that
+        /// the folder's listing gives them back byte for byte and returns them.
+        /// </summary>
+        public static ICloudEntry[] PaneUpload(Picker picker, ICloudFolder folder)
+        {
+            var data = new[] { System.Text.Encoding.UTF8.GetBytes("pane upload"), new byte[70000] };
+            new Random(3).NextBytes(data[1]);
+            var names = new[] { "p" + Guid.NewGuid().ToString("N") + ".txt", "q" + Guid.NewGuid().ToString("N") + ".bin" };
+            var list = new UploadList(picker);
+            for (int i = 0; i < 2; i++)
+            {
+                string path = Path.GetTempFileName();
+                File.WriteAllBytes(path, data[i]);
+                list.Add(path, names[i], folder.Id, string.Empty, folder.Name);
+            }
+            Assert.True(PickerManager.Instance.Upload(IntPtr.Zero, "Upload", "Cancel", PickerDownloadAndUploadFlags.FLAG_NONE, list));
+            var sent = names.Select(name => Wait(folder.List()).Single(e => e.Name == name)).ToArray();
+            Assert.Equal(data, sent.Select(Read));
+            return sent;
+        }
+
+        public static byte[] Read(ICloudEntry entry)
+        {
+            var file = (ICloudFile)entry;
+            var read = new MemoryStream();
+            var download = file as ICloudFileDownloadUpload;
+            Wait(download != null ? download.Download(0, file.FileSize, read, CancellationToken.None, p => { })
+                : ((ICloudFileReadWrite)file).ReadStream((offset, stream) => stream.CopyToAsync(read), 0, file.FileSize, CancellationToken.None));
+            return read.ToArray();
         }
 
         public static T Wait<T>(System.Threading.Tasks.Task<T> task)

@@ -279,11 +279,7 @@ namespace CloudStoragePicker
                 else
                     await ((ICloudFileReadWrite)file).ReadStream((offset, stream) => stream.CopyToAsync(content), 0, file.FileSize, CancellationToken.None);
                 content.Position = 0;
-                var upload = target as ICloudFolderCreateFileUpload;
-                if (upload != null)
-                    await upload.CreateFileUpload(name, content, CancellationToken.None, null);
-                else
-                    await ((ICloudFolderCreateFileWrite)target).CreateFileWriteStream(name, content.Length, (offset, stream) => content.CopyToAsync(stream), CancellationToken.None);
+                await CreateFile(target, name, content);
             }
         }
     }

@@ -73,23 +73,41 @@ namespace CloudStoragePicker
             using (var content = File.OpenRead(item.LocalPath))
             {
                 if (item.Status == UploadItemStatus.Update)
-                {
-                    var upload = item.Entry as ICloudFileDownloadUpload;
-                    if (upload != null)
-                        return await upload.Upload(content, CancellationToken.None, null);
-                    return await ((ICloudFileReadWrite)item.Entry).WriteStream(content.Length, (offset, stream) => content.CopyToAsync(stream), CancellationToken.None);
-                }
-                var folder = picker.ServiceInternal.GetFolderById(item.ParentFolderId);
+                    return await Write(item.Entry, content);
+                var folder = picker.ServiceInternal.GetFolderById(item.ParentFolderId, item.ParentFolderName);
                 if (!string.IsNullOrEmpty(item.RelativePath))
                 {
                     foreach (var name in item.RelativePath.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
                         folder = await folder.CreateFolder(name, CancellationToken.None);
                 }
-                var createUpload = folder as ICloudFolderCreateFileUpload;
-                if (createUpload != null)
-                    return await createUpload.CreateFileUpload(item.Name, content, CancellationToken.None, null);
-                return await ((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream(item.Name, content.Length, (offset, stream) => content.CopyToAsync(stream), CancellationToken.None);
+                return await CreateFile(folder, item.Name, content);
             }
+        }
+
+        /// <summary>
+        /// Replaces the file's content with the stream's, through the upload form the file offers.
+        /// </summary>
+        static Task<ICloudFile> Write(ICloudFile file, Stream content)
+        {
+            var upload = file as ICloudFileDownloadUpload;
+            if (upload != null)
+                return upload.Upload(content, CancellationToken.None, _ => { });
+            return ((ICloudFileReadWrite)file).WriteStream(content.Length, (offset, stream) => content.CopyToAsync(stream), CancellationToken.None);
+        }
+
+        /// <summary>
+        /// Makes a file of the stream's content in the folder, through the upload form the folder
+        /// offers; a folder with neither (Box) makes an empty file and writes its content.
+        /// </summary>
+        static async Task<ICloudFile> CreateFile(ICloudFolder folder, string name, Stream content)
+        {
+            var createUpload = folder as ICloudFolderCreateFileUpload;
+            if (createUpload != null)
+                return await createUpload.CreateFileUpload(name, content, CancellationToken.None, _ => { });
+            var createWrite = folder as ICloudFolderCreateFileWrite;
+            if (createWrite != null)
+                return await createWrite.CreateFileWriteStream(name, content.Length, (offset, stream) => content.CopyToAsync(stream), CancellationToken.None);
+            return await Write(await folder.CreateFile(name, CancellationToken.None), content);
         }
     }
 }

@@ -30,11 +30,12 @@ namespace CloudStoragePicker
     /// </summary>
     public class UploadItem
     {
-        public UploadItem(string localPath, string name, string parentFolderId, string relativePath)
+        public UploadItem(string localPath, string name, string parentFolderId, string relativePath, string parentFolderName = null)
         {
             LocalPath = localPath;
             Name = name;
             ParentFolderId = parentFolderId;
+            ParentFolderName = parentFolderName;
             RelativePath = relativePath;
             Status = UploadItemStatus.New;
         }
@@ -44,6 +45,11 @@ namespace CloudStoragePicker
         public string Name { get; private set; }
 
         public string ParentFolderId { get; private set; }
+
+        /// <summary>
+        /// The parent folder's name, for services that find a folder by its id and name (NAS).
+        /// </summary>
+        public string ParentFolderName { get; private set; }
 
         /// <summary>
         /// The folders under the parent folder the file goes in (empty: the parent itself).
@@ -80,9 +86,9 @@ namespace CloudStoragePicker
 
         public Picker Picker { get; private set; }
 
-        public void Add(string localPath, string name, string parentFolderId, string relativePath)
+        public void Add(string localPath, string name, string parentFolderId, string relativePath, string parentFolderName = null)
         {
-            Add(new UploadItem(localPath, name, parentFolderId, relativePath));
+            Add(new UploadItem(localPath, name, parentFolderId, relativePath, parentFolderName));
         }
     }
 }

@@ -55,7 +55,7 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
                 else
                 {
                     // New name: uploads into the parent folder under data.saveName.
-                    uploadList.Add(data.path, data.saveName, entry.Entry.Parent.Entry.Id, String.Empty);
+                    uploadList.Add(data.path, data.saveName, entry.Entry.Parent.Entry.Id, String.Empty, entry.Entry.Parent.Entry.Name);
                 }
 
                 bool isCheckDiskOk = false;
