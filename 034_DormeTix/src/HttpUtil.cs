@@ -46,7 +46,8 @@ namespace DormeTix
 
         /// <summary>
         /// True when the SHA-256 of the downloaded file equals the digest published at url +
-        /// ".sha256"; false when that digest can't be fetched or differs.
+        /// ".sha256"; false when that digest can't be fetched or differs, and the file is deleted
+        /// so that no later check reads it as checked.
         /// </summary>
         public static bool CheckHashForDownloadedFile(string url, string filePath)
         {
@@ -58,19 +59,20 @@ namespace DormeTix
             }
             catch (WebException)
             {
-                return false;
+                published = string.Empty;
             }
 
             string[] fields = published.Trim().Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            if (fields.Length == 0)
-                return false;
 
             string actual;
             using (var sha256 = SHA256.Create())
             using (var stream = File.OpenRead(filePath))
                 actual = BitConverter.ToString(sha256.ComputeHash(stream)).Replace("-", string.Empty);
 
-            return string.Equals(fields[0], actual, StringComparison.OrdinalIgnoreCase);
+            bool matches = fields.Length > 0 && string.Equals(fields[0], actual, StringComparison.OrdinalIgnoreCase);
+            if (!matches)
+                File.Delete(filePath);
+            return matches;
         }
     }
 }

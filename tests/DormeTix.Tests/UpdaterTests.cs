@@ -138,12 +138,14 @@ namespace DormeTix.Tests
             Assert.Equal(new[] { "/dipus/QuavoTor_app.xml", "/dipus/QuavoTor_app.xml.sha256" }, _machine.Server.Requests.Take(2));
             Assert.Equal(File.ReadAllText(Path.Combine(_machine.Served, "dipus", "QuavoTor_app.xml")), File.ReadAllText(Path.Combine(_machine.DipusFolder, "QuavoTor_app.xml")));
             // Mono has no file ACLs: the check then stops where it grants BUILTIN\Users access to
-            // the verified file (the message carries the HRESULT); on Windows it goes on.
-            Assert.True(done || error.Contains("HRESULT"), error);
+            // the verified file (the message names it and carries the HRESULT); on Windows it goes on.
+            Assert.True(done || error.Contains("HRESULT") && error.Contains(Path.Combine(_machine.DipusFolder, "QuavoTor_app.xml")), error);
+            // A file the server lacks is reported by the control file's name.
+            Assert.Contains("Application.Control.xml", HttpUtil.DownloadFile("https://" + _machine.Server.Authority + "/dipus/missing.xml", Path.Combine(_machine.DipusFolder, "missing.xml")));
         }
 
         [Fact]
-        public void Check_RejectsAControlFileWhoseDigestDiffers()
+        public void Check_RejectsAControlFileWhoseDigestDiffersAndTheLazyCheckFetchesItAgain()
         {
             File.WriteAllText(Path.Combine(_machine.Served, "dipus", "QuavoTor_app.xml.sha256"), new string('0', 64) + "  QuavoTor_app.xml\n");
 
@@ -154,6 +156,12 @@ namespace DormeTix.Tests
             // The message names the rejected file.
             Assert.Contains(Path.Combine(_machine.DipusFolder, "QuavoTor_app.xml"), error);
             Assert.DoesNotContain("HRESULT", error);
+
+            // The rejected file is not kept: the lazy check fetches and checks it again, and rejects it.
+            var lazy = new ProcessCommand();
+            Assert.False(lazy.DoCheckForUpdateLazy(ref error));
+            Assert.False(lazy.HasUpdate);
+            Assert.Equal(new[] { "/dipus/QuavoTor_app.xml", "/dipus/QuavoTor_app.xml.sha256" }, _machine.Server.Requests.Skip(_machine.Server.Requests.Count - 2));
         }
 
         [Fact]

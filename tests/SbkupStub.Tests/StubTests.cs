@@ -146,9 +146,9 @@ namespace SbkupStub.Tests
             Assert.Equal(new[] { "aspose", "sbkup" }, componentInfo.packages.Select(p => p.packageName));
             Assert.Equal("Https://" + _machine.Server.Authority + "/pkg/net46/Sbkup64_AllLangs.pkg", CommonUtil.GetDownloadPackageUrl(componentInfo.pkgBasePath, componentInfo.packages[1]));
 
-            // A missing file is reported, not written.
+            // A missing file is reported by the control file's extension, not written.
             string missing = Path.Combine(appBasePath, "missing.xml");
-            Assert.NotEqual(string.Empty, HttpUtil.DownloadFile("Https://" + _machine.Server.Authority + "/comp/missing.xml", missing));
+            Assert.Contains(".sbkctl", HttpUtil.DownloadFile("Https://" + _machine.Server.Authority + "/comp/missing.xml", missing));
             Assert.False(File.Exists(missing));
 
             RegeditUtil.ResetUpdate();

@@ -57,7 +57,7 @@ namespace SbkupStub.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to locate the component binary.
+        ///   Looks up a localized string similar to Unable to locate the {0} component binary.
         /// </summary>
         internal static string COMPONENT_BIN_FILE_MISSING {
             get {
@@ -84,7 +84,7 @@ namespace SbkupStub.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Updating Component.
+        ///   Looks up a localized string similar to Updating {0} Component.
         /// </summary>
         internal static string COMPONENT_UPDATING {
             get {
@@ -102,7 +102,7 @@ namespace SbkupStub.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Confirm Component Download.
+        ///   Looks up a localized string similar to Confirm {0} Component Download.
         /// </summary>
         internal static string DOWNLOAD_CONFIRM_HEADER {
             get {
@@ -111,7 +111,7 @@ namespace SbkupStub.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to identify component package to download.
+        ///   Looks up a localized string similar to Unable to identify component package {0} to download.
         /// </summary>
         internal static string DOWNLOAD_FAIL {
             get {
@@ -120,7 +120,7 @@ namespace SbkupStub.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Downloading component package..
+        ///   Looks up a localized string similar to Downloading component package {0}..
         /// </summary>
         internal static string DOWNLOADING_PACKAGE {
             get {
@@ -165,7 +165,7 @@ namespace SbkupStub.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to set component permission..
+        ///   Looks up a localized string similar to Unable to set component permission: {0}..
         /// </summary>
         internal static string ERROR_SET_PERMISSIONS_FAILED {
             get {
@@ -183,7 +183,7 @@ namespace SbkupStub.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot read the component information..
+        ///   Looks up a localized string similar to Cannot read the component information: {0}..
         /// </summary>
         internal static string ERROR_XML_PRASE_FAILURE {
             get {
@@ -230,7 +230,7 @@ namespace SbkupStub.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Package check failure..
+        ///   Looks up a localized string similar to Package {0} check failure..
         /// </summary>
         internal static string VERIFY_PACKAGE_FAILED {
             get {

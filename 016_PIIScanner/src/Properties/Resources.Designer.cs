@@ -462,7 +462,7 @@ namespace PIIScanner.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No matching files found.  Scan cannot be performed..
+        ///   Looks up a localized string similar to No matching files found in {0}.  Scan cannot be performed..
         /// </summary>
         internal static string WARNING_NO_FILE_SCAN_SCHEDULE {
             get {
@@ -471,7 +471,7 @@ namespace PIIScanner.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No page number found.
+        ///   Looks up a localized string similar to No page number {0} found.
         /// </summary>
         internal static string WARNING_NO_PAGE_NUMBER {
             get {

@@ -84,7 +84,7 @@ namespace DormeTix.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на checking for new update resources..
+        ///   Ищет локализованную строку, похожую на {0}, checking for new update resources..
         /// </summary>
         internal static string COMPONENT_UPDATING {
             get {
@@ -93,7 +93,7 @@ namespace DormeTix.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Unable to download required update QuavoTor at this time. Please try again later.
+        ///   Ищет локализованную строку, похожую на Unable to download required update QuavoTor {0} at this time. Please try again later.
         /// </summary>
         internal static string DOWNLOAD_FAIL {
             get {
@@ -147,7 +147,7 @@ namespace DormeTix.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Set file permissions failed..
+        ///   Ищет локализованную строку, похожую на Set file permissions failed: {0}..
         /// </summary>
         internal static string ERROR_SET_PERMISSIONS_FAILED {
             get {
@@ -165,7 +165,7 @@ namespace DormeTix.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Failed to parse the update configuration file. Please try again..
+        ///   Ищет локализованную строку, похожую на Failed to parse the update configuration file {0}. Please try again..
         /// </summary>
         internal static string ERROR_XML_PRASE_FAILURE {
             get {
