@@ -10,6 +10,7 @@ using CloudPickerHostExample;
 using CloudStoragePicker;
 using CloudStorageService;
 using GalroVel.Model;
+using Microsoft.Win32;
 using SecureStringOperations;
 using StandIns.GoogleDrive;
 using Xunit;
@@ -53,26 +54,35 @@ namespace GalroVel.Tests
             }
         }
 
-        private static string CloudFolderConfig(Guid guid, string authId, string itemId, string parentId)
+        private static string CloudFolderConfig(Guid guid, string authId, string itemId, string parentId, string more = "")
         {
             return ToolMachine.WriteConfig(guid, "CustomCloud", "Cleaner",
                 "<folder cloud=\"true\" spid=\"" + Host.GoogleDriveId + "\" authId=\"" + authId + "\" itemId=\"" + itemId + "\" parentId=\"" + parentId +
-                "\" nickName=\"work\" path=\"\\tool folder\"/>");
+                "\" nickName=\"work\" path=\"\\tool folder\"/>" + more);
         }
 
-        [Fact]
-        public void CloudFolderToolListsTheDriveFolderAndDownloadsAListedFile()
+        /// <summary>
+        /// A signed-in Drive account's "tool folder" with notes.txt and report.doc in it.
+        /// </summary>
+        private static ICloudFolder DriveFolder(out Picker account, out ICloudFolder root)
         {
             Utils.LoadAllPickers();
-            Picker account = PickerManager.Instance.GetPickerCreator(Host.GoogleDriveId).CreateNewAccount();
+            account = PickerManager.Instance.GetPickerCreator(Host.GoogleDriveId).CreateNewAccount();
             account.SecureRefreshToken = MelveRix.ToMelveRix(SignInAtDrive());
-            ICloudFolder root = account.Service.GetKnownFolder(KnownFolderKey.Root).Result;
+            root = account.Service.GetKnownFolder(KnownFolderKey.Root).Result;
             ICloudFolder folder = root.CreateFolder("tool folder", CancellationToken.None).Result;
             foreach (string name in new[] { "notes.txt", "report.doc" })
             {
                 byte[] data = Encoding.UTF8.GetBytes("content of " + name);
                 ((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream(name, data.Length, (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None).Wait();
             }
+            return folder;
+        }
+
+        [Fact]
+        public void CloudFolderToolListsTheDriveFolderAndDownloadsAListedFile()
+        {
+            ICloudFolder folder = DriveFolder(out Picker account, out ICloudFolder root);
             Guid guid = Guid.NewGuid();
 
             GalroVelEx tool = ToolRunTests.RunTool(CloudFolderConfig(guid, account.PickerAuthId, folder.Id, root.Id), f => new GalroVelFileCleaner(f));
@@ -106,6 +116,33 @@ namespace GalroVel.Tests
             Assert.Empty(tool.CurrentFolder.Entries);
             string[] commands = RegeditOperation.GetCommandLine(@"Software\QuavoTor Computing\QuavoTor\BGTools\{" + guid + "}");
             Assert.Equal("/bgt " + guid.ToString("B") + " /signin", commands[(int)NotificationResult.TakeAction]);
+        }
+
+        [Fact]
+        public void MainProgramMovesAndDeletesTheActionWindowsCloudItemsInTheCloud()
+        {
+            ICloudFolder folder = DriveFolder(out Picker account, out ICloudFolder root);
+            string dest = ToolMachine.NewFolder("moved");
+            Guid guid = Guid.NewGuid();
+            BGToolConfigData data = new BGToolConfigData();
+            Assert.True(Utils.LoadConfig(CloudFolderConfig(guid, account.PickerAuthId, folder.Id, root.Id, "<destfolder path=\"" + dest + "\"/>"), ref data));
+            // The main program reads the sign-in from Mono's registry files.
+            Registry.CurrentUser.OpenSubKey(Host.AuthRootKeyPath + "\\" + account.PickerAuthId).Flush();
+
+            // The action window's list names a selected cloud file's account in its folder entry.
+            foreach (ICloudFile file in folder.List().Result)
+            {
+                Folder selected = new Folder { name = "\\tool folder", spid = Host.GoogleDriveId, aid = account.PickerAuthId, iid = folder.Id, pid = root.Id };
+                selected.AddFile(new FileItem(file.Name, "\\tool folder\\" + file.Name, file.FileSize, null, null, file.Id, folder.Id));
+                ItemList items = new ItemList();
+                items.AddFolder(selected);
+                WzBGTCommand cmd = file.Name == "notes.txt" ? WzBGTCommand.Move | WzBGTCommand.Recycle | WzBGTCommand.MoveOutOfSandbox : WzBGTCommand.Delete;
+                Utils.StartProcessInfoAndWaiting(Utils.GetQuavoTorExecutePath(), Utils.CreateWzBGTCommand(guid, Utils.CreateJsonTempFileWithFileList(items), "", "", cmd));
+            }
+
+            Assert.Empty(folder.List().Result);
+            Assert.Equal(new[] { Path.Combine(dest, "notes.txt") }, Directory.GetFiles(dest));
+            Assert.Equal("content of notes.txt", File.ReadAllText(Path.Combine(dest, "notes.txt")));
         }
     }
 }

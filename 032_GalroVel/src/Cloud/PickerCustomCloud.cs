@@ -69,9 +69,13 @@ namespace GalroVel
             return string.IsNullOrEmpty(id) ? service.GetKnownFolder(KnownFolderKey.Root) : Task.FromResult(service.GetFolderById(id));
         }
 
+        /// <summary>
+        /// A cloud exception of the core made from its cause alone (a server that can't be reached)
+        /// has only the default text; its base exception, the cause, tells the user what failed.
+        /// </summary>
         private bool Fail(AggregateException e)
         {
-            _lastError = e.InnerException?.Message ?? e.Message;
+            _lastError = (e.InnerException ?? e).GetBaseException().Message;
             return false;
         }
 

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using CloudStoragePicker;
 using GalroVel;
 
 namespace QuavoTorMain
@@ -25,8 +26,8 @@ namespace QuavoTorMain
         public long SpaceSaved { get; private set; }
 
         /// <summary>
-        /// Applies the command to every listed file (folders with spid 0 only mark a root) and
-        /// returns the number of files it failed on.
+        /// Applies the command to every listed file (folders with spid 0 only mark a root; those
+        /// of a cloud account act in the cloud) and returns the number of files it failed on.
         /// </summary>
         public int Run(WzBGTCommand cmd, ItemList items)
         {
@@ -40,7 +41,7 @@ namespace QuavoTorMain
                     bool ok;
                     try
                     {
-                        ok = Apply(cmd, path, item, zipped);
+                        ok = Utils.IsLocal((Utils.PickerId)folder.spid) ? Apply(cmd, path, item, zipped) : ApplyInCloud(cmd, folder, item, path, zipped);
                     }
                     catch (Exception)
                     {
@@ -95,6 +96,67 @@ namespace QuavoTorMain
                 return Remove(cmd, path, length);
             }
             return false;
+        }
+
+        /// <summary>
+        /// A cloud item (its folder names the account by spid and aid, the item by iid): delete,
+        /// recycle and wipe delete it in the cloud; move, organize and zip act on a download of it
+        /// (PickerCustomCloud's) as on a local file, a zip's archive being the one in the item's
+        /// cloud folder (downloaded, added to and sent back), and then delete it there. Schedules
+        /// are not kept for cloud items.
+        /// </summary>
+        private bool ApplyInCloud(WzBGTCommand cmd, Folder folder, FileItem item, string path, List<string> zipped)
+        {
+            ICustomCloud cloud = Utils.GetWzBGTcustomcloud(folder.spid, folder.aid);
+            if (!cloud.IsAuthorized2())
+            {
+                return false;
+            }
+            Picker picker = PickerManager.Instance.GetPicker(folder.spid, folder.aid);
+            picker.Login().Wait();
+            string name = Path.GetFileName(path);
+            string id = (string)typeof(FileItem).GetProperty("iid", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(item);
+            long length = (long)typeof(FileItem).GetField("length", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(item);
+            if ((cmd & (WzBGTCommand.Organize | WzBGTCommand.Add | WzBGTCommand.AddAndEncrypt | WzBGTCommand.Move)) != 0)
+            {
+                string temp = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+                try
+                {
+                    var archive = (cmd & WzBGTCommand.Add) == 0 ? null : picker.Service.GetFolderById(folder.iid).List().Result.OfType<CloudStorageService.ICloudFile>().FirstOrDefault(e => e.Name == ArchiveName(cmd));
+                    CloudItemList download = new CloudItemList();
+                    download.AddCloudItem(new CloudItem { ItemId = id, Name = name, Length = length });
+                    if (archive != null)
+                    {
+                        download.AddCloudItem(new CloudItem { ItemId = archive.Id, Name = archive.Name, Length = archive.FileSize });
+                    }
+                    // The download is removed as a plain file: recycle and wipe are the cloud item's.
+                    if (!cloud.DownloadCloudItemSilent(download, temp) || !Apply(cmd & ~(WzBGTCommand.Recycle | WzBGTCommand.Wipe), Path.Combine(temp, name), item, zipped))
+                    {
+                        return false;
+                    }
+                    if ((cmd & WzBGTCommand.Add) != 0)
+                    {
+                        string zip = Path.Combine(temp, ArchiveName(cmd));
+                        UploadList upload = new UploadList(picker);
+                        upload.Add(archive == null ? new UploadItem(zip, ArchiveName(cmd), folder.iid, string.Empty) : new UpdateItem(zip, archive, UploadItemStatus.Update));
+                        PickerManager.Instance.Upload(IntPtr.Zero, null, null, PickerDownloadAndUploadFlags.FLAG_NONE, upload);
+                    }
+                }
+                finally
+                {
+                    Directory.Delete(temp, true);
+                }
+            }
+            else if ((cmd & (WzBGTCommand.Delete | WzBGTCommand.Recycle | WzBGTCommand.Wipe)) != 0)
+            {
+                SpaceSaved += length;
+            }
+            else
+            {
+                return false;
+            }
+            picker.Service.GetFileById(id, name).Delete().Wait();
+            return true;
         }
 
         /// <summary>
@@ -160,12 +222,20 @@ namespace QuavoTorMain
         }
 
         /// <summary>
-        /// Adds the file to the tool's archive in the file's folder: .zip, or .zipx for CType_BM.
+        /// The tool's archive: .zip, or .zipx for CType_BM.
+        /// </summary>
+        private string ArchiveName(WzBGTCommand cmd)
+        {
+            string name = string.IsNullOrEmpty(_config.ToolDisplayName) ? "Files" : _config.ToolDisplayName;
+            return name + ((cmd & WzBGTCommand.CType_BM) != 0 ? ".zipx" : ".zip");
+        }
+
+        /// <summary>
+        /// Adds the file to the tool's archive in the file's folder.
         /// </summary>
         private bool AddToZip(WzBGTCommand cmd, string path)
         {
-            string name = string.IsNullOrEmpty(_config.ToolDisplayName) ? "Files" : _config.ToolDisplayName;
-            string zip = Path.Combine(Path.GetDirectoryName(path), name + ((cmd & WzBGTCommand.CType_BM) != 0 ? ".zipx" : ".zip"));
+            string zip = Path.Combine(Path.GetDirectoryName(path), ArchiveName(cmd));
             using (ZipArchive archive = ZipFile.Open(zip, File.Exists(zip) ? ZipArchiveMode.Update : ZipArchiveMode.Create))
             {
                 archive.CreateEntryFromFile(path, Path.GetFileName(path));
