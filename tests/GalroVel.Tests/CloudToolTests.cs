@@ -10,6 +10,7 @@ using CloudPickerHostExample;
 using CloudStoragePicker;
 using CloudStorageService;
 using GalroVel.Model;
+using Microsoft.Win32;
 using SecureStringOperations;
 using StandIns.GoogleDrive;
 using Xunit;
@@ -59,9 +60,9 @@ namespace GalroVel.Tests
                 "\" nickName=\"work\" path=\"\\tool folder\"/>";
         }
 
-        private static string CloudFolderConfig(Guid guid, string authId, string itemId, string parentId)
+        private static string CloudFolderConfig(Guid guid, string authId, string itemId, string parentId, string more = "")
         {
-            return ToolMachine.WriteConfig(guid, "CustomCloud", "Cleaner", CloudFolder(authId, itemId, parentId));
+            return ToolMachine.WriteConfig(guid, "CustomCloud", "Cleaner", CloudFolder(authId, itemId, parentId) + more);
         }
 
         /// <summary>
@@ -81,11 +82,18 @@ namespace GalroVel.Tests
             return folder;
         }
 
+        /// <summary>
+        /// A signed-in Drive account's "tool folder" with notes.txt and report.doc in it.
+        /// </summary>
+        private static ICloudFolder DriveFolder(out Picker account, out ICloudFolder root)
+        {
+            return DriveFolder(out account, out root, new[] { "notes.txt", "report.doc" }.Select(name => (name, Encoding.UTF8.GetBytes("content of " + name))).ToArray());
+        }
+
         [Fact]
         public void CloudFolderToolListsTheDriveFolderAndDownloadsAListedFile()
         {
-            ICloudFolder folder = DriveFolder(out Picker account, out ICloudFolder root,
-                new[] { "notes.txt", "report.doc" }.Select(name => (name, Encoding.UTF8.GetBytes("content of " + name))).ToArray());
+            ICloudFolder folder = DriveFolder(out Picker account, out ICloudFolder root);
             Guid guid = Guid.NewGuid();
 
             GalroVelEx tool = ToolRunTests.RunTool(CloudFolderConfig(guid, account.PickerAuthId, folder.Id, root.Id), f => new GalroVelFileCleaner(f));
@@ -137,6 +145,33 @@ namespace GalroVel.Tests
             Assert.Empty(tool.CurrentFolder.Entries);
             string[] commands = RegeditOperation.GetCommandLine(@"Software\QuavoTor Computing\QuavoTor\BGTools\{" + guid + "}");
             Assert.Equal("/bgt " + guid.ToString("B") + " /signin", commands[(int)NotificationResult.TakeAction]);
+        }
+
+        [Fact]
+        public void MainProgramMovesAndDeletesTheActionWindowsCloudItemsInTheCloud()
+        {
+            ICloudFolder folder = DriveFolder(out Picker account, out ICloudFolder root);
+            string dest = ToolMachine.NewFolder("moved");
+            Guid guid = Guid.NewGuid();
+            BGToolConfigData data = new BGToolConfigData();
+            Assert.True(Utils.LoadConfig(CloudFolderConfig(guid, account.PickerAuthId, folder.Id, root.Id, "<destfolder path=\"" + dest + "\"/>"), ref data));
+            // The main program reads the sign-in from Mono's registry files.
+            Registry.CurrentUser.OpenSubKey(Host.AuthRootKeyPath + "\\" + account.PickerAuthId).Flush();
+
+            // The action window's list names a selected cloud file's account in its folder entry.
+            foreach (ICloudFile file in folder.List().Result)
+            {
+                Folder selected = new Folder { name = "\\tool folder", spid = Host.GoogleDriveId, aid = account.PickerAuthId, iid = folder.Id, pid = root.Id };
+                selected.AddFile(new FileItem(file.Name, "\\tool folder\\" + file.Name, file.FileSize, null, null, file.Id, folder.Id));
+                ItemList items = new ItemList();
+                items.AddFolder(selected);
+                WzBGTCommand cmd = file.Name == "notes.txt" ? WzBGTCommand.Move | WzBGTCommand.Recycle | WzBGTCommand.MoveOutOfSandbox : WzBGTCommand.Delete;
+                Utils.StartProcessInfoAndWaiting(Utils.GetQuavoTorExecutePath(), Utils.CreateWzBGTCommand(guid, Utils.CreateJsonTempFileWithFileList(items), "", "", cmd));
+            }
+
+            Assert.Empty(folder.List().Result);
+            Assert.Equal(new[] { Path.Combine(dest, "notes.txt") }, Directory.GetFiles(dest));
+            Assert.Equal("content of notes.txt", File.ReadAllText(Path.Combine(dest, "notes.txt")));
         }
     }
 }
