@@ -54,6 +54,13 @@ namespace StandIns.GoogleDrive
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
+        /// <summary>Run on its own: prints the base address and serves until stdin ends.</summary>
+        public static void Main()
+        {
+            Console.WriteLine(new DriveStandIn().BaseAddress);
+            while (Console.In.ReadLine() != null) { }
+        }
+
         /// <summary>Forget every access token, as when they run out.</summary>
         public void ExpireAccessTokens() { lock (this) _accessTokens.Clear(); }
 
