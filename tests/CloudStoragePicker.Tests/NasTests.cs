@@ -213,11 +213,19 @@ namespace CloudStoragePicker.Tests
             Assert.IsType<CloudFileNotFoundException>(Assert.Throws<AggregateException>(() => TestHost.Wait(folder.Delete())).InnerException);
         }
 
+        /// <summary>
+        /// The pane's root of the two-device account opens (its folder has nothing to load) and
+        /// lists the devices; the panes' upload goes into a device and into a folder of it.
+        /// </summary>
         [Fact]
-        public void PaneUpload_IntoADevice()
+        public void PaneRoot_PaneUpload_IntoADeviceAndItsFolder()
         {
             var picker = SignedIn();
-            TestHost.PaneUpload(picker, DeviceFolder(picker.Service, 1));
+            var root = picker.CreateRootFolder(null, null, string.Empty, new IconImages());
+            TestHost.Wait(root.Load());
+            var device = TestHost.Wait(((ICloudFolder)root.Entry).List()).OfType<ICloudFolder>().OrderBy(f => f.Name).ElementAt(1);
+            TestHost.PaneUpload(picker, device);
+            TestHost.PaneUpload(picker, TestHost.Wait(device.CreateFolder("up" + Guid.NewGuid().ToString("N").Substring(0, 8), CancellationToken.None)));
         }
     }
 }

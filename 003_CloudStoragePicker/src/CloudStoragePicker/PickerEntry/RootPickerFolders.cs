@@ -99,9 +99,13 @@ namespace CloudStoragePicker.PickerEntry
 
         public override bool Loaded { get { return _entry != null && _entry.Loaded; } }
 
+        /// <summary>
+        /// Loads the account's top folder; one the service hands over loaded (NAS's multi-device
+        /// root, which has nothing to fetch) is not loaded again.
+        /// </summary>
         public override Task Load()
         {
-            return Task.Factory.StartNewTCS(tcs => GetFolder().ContinueWithTCS(tcs, folder => folder.Load().TransferToTCS(tcs)));
+            return Task.Factory.StartNewTCS(tcs => GetFolder().ContinueWithTCS(tcs, folder => (folder.Loaded ? Task.Factory.CompletedTask() : folder.Load()).TransferToTCS(tcs)));
         }
 
         protected override Task<ICloudFolder> GetFolder()

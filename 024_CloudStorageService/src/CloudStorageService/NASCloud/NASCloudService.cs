@@ -243,6 +243,8 @@ namespace CloudStorageService.NASCloud
 				{
 					NASCloudAPI.GetItemInfo(this, device.netWork.proxyURL, itemId).ContinueWithTCSTask(tcs, task =>
 					{
+						// A device that doesn't know the id leaves the answer to the others.
+						TaskExtension.HandOn(tcs);
 						if (TaskStatus.RanToCompletion == task.Status)
 						{
 							// A device owns the item only when it knows the id and reports the
