@@ -68,20 +68,10 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
         }
 
         /// <summary>
-        /// Lists the providers and checks again the ones shared to last time.
+        /// Lists the host's IM providers that no policy turned off and checks again the ones shared
+        /// to last time.
         /// </summary>
-        public virtual void InitIMServiceSource()
-        {
-            ListIMServices();
-            string defaults = PickerRegeditOperationForWPF.GetWpfDefaultShareService(DefaultServicesValue) ?? string.Empty;
-            foreach (var service in IMServices.Where(s => defaults.Split('|').Contains(s.Name)).ToList())
-                CheckService(service, true);
-        }
-
-        /// <summary>
-        /// Lists the host's IM providers that no policy turned off.
-        /// </summary>
-        protected void ListIMServices()
+        public void InitIMServiceSource()
         {
             IMServices.Clear();
             if (_ntfMgr == null || !_ntfMgr.CatchIMProviders() || !_ntfMgr.EnumProvidersReset())
@@ -89,6 +79,9 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
             while (_ntfMgr.EnumProvider())
                 if (!PickerRegeditOperationForWPF.IsNotificationProviderDisable(_ntfMgr.GetName()))
                     IMServices.Add(new InstantMessaginService(_ntfMgr.GetName(), _ntfMgr.GetShortDescriptoin(), _ntfMgr.GetIcon(), _ntfMgr.GetID()));
+            string defaults = PickerRegeditOperationForWPF.GetWpfDefaultShareService(DefaultServicesValue) ?? string.Empty;
+            foreach (var service in IMServices.Where(s => defaults.Split('|').Contains(s.Name)).ToList())
+                CheckService(service, true);
         }
 
         public void ChangeServiceCheckBoxAction(CheckBox checkBox, ListBox contactListBox)
