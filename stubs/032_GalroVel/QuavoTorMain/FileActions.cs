@@ -35,7 +35,7 @@ namespace QuavoTorMain
             List<string> zipped = new List<string>();
             foreach (Folder folder in items.folders.Where(f => f.spid != 0))
             {
-                foreach (FileItem item in (FileItem[])typeof(Folder).GetProperty("items", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(folder))
+                foreach (FileItem item in Internal<FileItem[]>(folder, "items"))
                 {
                     string path = ItemPath(folder, item);
                     bool ok;
@@ -115,8 +115,8 @@ namespace QuavoTorMain
             Picker picker = PickerManager.Instance.GetPicker(folder.spid, folder.aid);
             picker.Login().Wait();
             string name = Path.GetFileName(path);
-            string id = (string)typeof(FileItem).GetProperty("iid", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(item);
-            long length = (long)typeof(FileItem).GetField("length", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(item);
+            string id = Internal<string>(item, "iid");
+            long length = Internal<long>(item, "length");
             if ((cmd & (WzBGTCommand.Organize | WzBGTCommand.Add | WzBGTCommand.AddAndEncrypt | WzBGTCommand.Move)) != 0)
             {
                 string temp = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
@@ -280,15 +280,23 @@ namespace QuavoTorMain
         // FileItem's members and Folder.items are internal to GalroVel; the JSON names are its contract.
         private static string ItemPath(Folder folder, FileItem item)
         {
-            string path = (string)typeof(FileItem).GetField("path", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(item);
-            string name = (string)typeof(FileItem).GetField("name", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(item);
+            string path = Internal<string>(item, "path");
+            string name = Internal<string>(item, "name");
             return string.IsNullOrEmpty(path) ? Path.Combine(folder.name, name) : path;
         }
 
         private static DateTime? GetCreated(FileItem item)
         {
-            DateTime? created = (DateTime?)typeof(FileItem).GetProperty("created", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(item);
+            DateTime? created = Internal<DateTime?>(item, "created");
             return created.HasValue && created.Value > DateTime.MinValue.AddDays(1) ? created : null;
+        }
+
+        // Reads the internal field or property of that name.
+        private static T Internal<T>(object owner, string name)
+        {
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            System.Reflection.FieldInfo field = owner.GetType().GetField(name, flags);
+            return (T)(field != null ? field.GetValue(owner) : owner.GetType().GetProperty(name, flags).GetValue(owner));
         }
 
         private static void SetResult(FileItem item, bool ok)
