@@ -53,10 +53,13 @@ namespace CloudStoragePickerPaneUI
 
     /// <summary>
     /// A version's file-pane context: the shared one (WpfFileRootContextBase) with the version's
-    /// host callback and the view its cloud page's list starts in (the version's ViewPropertyName).
+    /// host callback and the view its cloud page's list starts in (the version's ViewPropertyName);
+    /// V215-V230 panes set LoadingProgress while they load their places.
     /// </summary>
     public class WpfFileRootContextBase<TCallback, TViewProperty> : WpfFileRootContextBase
     {
+        private bool _loadingProgress;
+
         protected WpfFileRootContextBase(IntPtr owner, TCallback callback)
             : base(owner)
         {
@@ -66,5 +69,24 @@ namespace CloudStoragePickerPaneUI
         public TCallback Callback { get; private set; }
 
         public TViewProperty ViewPropertyName { get; set; }
+
+        /// <summary>
+        /// Whether the pane is still loading its places; OnLoadingComplete is raised when it ends.
+        /// </summary>
+        public bool LoadingProgress
+        {
+            get { return _loadingProgress; }
+            set
+            {
+                if (_loadingProgress == value)
+                    return;
+                _loadingProgress = value;
+                var handler = OnLoadingComplete;
+                if (!value && handler != null)
+                    handler();
+            }
+        }
+
+        public event Action OnLoadingComplete;
     }
 }

@@ -21,8 +21,6 @@ namespace CloudStoragePicker.V215.WPFUI
     /// </summary>
     public class WpfFileRootContext<TCallback> : CloudStoragePickerPaneUI.WpfFileRootContextBase<TCallback, ViewPropertyName>
     {
-        private bool _loadingProgress;
-
         public WpfFileRootContext(IntPtr owner, TCallback callback)
             : base(owner, callback)
         {
@@ -38,24 +36,5 @@ namespace CloudStoragePicker.V215.WPFUI
         public bool IsAscendingSort { get; set; }
 
         public TableViewColumnsPropertyName ColumnsPropertyName { get; set; }
-
-        /// <summary>
-        /// Whether the pane is still loading its places; OnLoadingComplete is raised when it ends.
-        /// </summary>
-        public bool LoadingProgress
-        {
-            get { return _loadingProgress; }
-            set
-            {
-                if (_loadingProgress == value)
-                    return;
-                _loadingProgress = value;
-                var handler = OnLoadingComplete;
-                if (!value && handler != null)
-                    handler();
-            }
-        }
-
-        public event Action OnLoadingComplete;
     }
 }

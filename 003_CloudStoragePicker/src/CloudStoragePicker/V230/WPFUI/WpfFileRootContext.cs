@@ -5,13 +5,12 @@ namespace CloudStoragePicker.V230.WPFUI
 {
     /// <summary>
     /// What the file pane's pages share: besides the shared part (the host's window, the places,
-    /// the pane's state, the host's callbacks, the list's view), the loading of the places and the
+    /// the pane's state, the host's callbacks, the list's view, the loading of the places), the
     /// list settings (sort, columns, the date column shown). V225's context is the same over V225's
     /// callback.
     /// </summary>
     public class WpfFileRootContext<TCallback> : CloudStoragePickerPaneUI.WpfFileRootContextBase<TCallback, ViewPropertyName>
     {
-        private bool _loadingProgress;
         private readonly Dictionary<string, string> _previewItemCache = new Dictionary<string, string>(); // entry id: the local copy a preview saved
 
         public WpfFileRootContext(IntPtr owner, TCallback callback)
@@ -35,25 +34,6 @@ namespace CloudStoragePicker.V230.WPFUI
         /// The date the list shows and sorts by Time on (modified, created or taken).
         /// </summary>
         public TableViewColumnsPropertyName DefaultColumnsDatePropertyName { get; set; }
-
-        /// <summary>
-        /// Whether the pane is still loading its places; OnLoadingComplete is raised when it ends.
-        /// </summary>
-        public bool LoadingProgress
-        {
-            get { return _loadingProgress; }
-            set
-            {
-                if (_loadingProgress == value)
-                    return;
-                _loadingProgress = value;
-                var handler = OnLoadingComplete;
-                if (!value && handler != null)
-                    handler();
-            }
-        }
-
-        public event Action OnLoadingComplete;
 
         /// <summary>
         /// Keeps the local copy a preview saved: under the entry's id when it replaced the entry
