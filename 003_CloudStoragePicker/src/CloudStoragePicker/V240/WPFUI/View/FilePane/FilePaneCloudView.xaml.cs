@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using CloudStoragePicker.V240.WPFUI.Commands.FilePane;
 using CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls;
 using CloudStoragePicker.V240.WPFUI.Model;
 using CloudStoragePicker.V240.WPFUI.ViewModel.FilePane;
@@ -13,12 +14,14 @@ namespace CloudStoragePicker.V240.WPFUI.View.FilePane
     /// <summary>
     /// A folder page of the file pane: the breadcrumb bar and search, the folder tree, and the file
     /// list with its context menu and drag and drop. Once shown, it goes to the folder it was made
-    /// for (folderTask: the folder, listed or to list) and selects selectItems there.
+    /// for (folderTask: the folder, listed or to list) and selects selectItems there. The list's and
+    /// tree's input (FilePaneCloudPageInput) goes to the page's view models.
     /// </summary>
-    public partial class FilePaneCloudView : ViewBase
+    public partial class FilePaneCloudView : ViewBase, IFilePaneCloudPage
     {
         private readonly FilePaneCloudViewModel _viewModel;
         private readonly CloudDragDropListBoxHelper _dragDrop;
+        private readonly System.Func<object, bool> _isCurrentFolderRow;
         private Task<WpfCloudFolder> _folderTask;
 
         internal FilePaneCloudView(FilePaneView filePaneView, FilePaneViewModel filePaneViewModel, Picker picker, Task<WpfCloudFolder> folderTask, string[] selectItems)
@@ -43,7 +46,9 @@ namespace CloudStoragePicker.V240.WPFUI.View.FilePane
             NavigateListBox.Init(_dragDrop);
             filesSortListBox.Init(filePaneView, this, filePaneViewModel.RootContext.Callback, _viewModel.RefreshAction(), _viewModel.DeleteAction(),
                 _viewModel.MoveDeleteAction, folder => AddRecentFolder(filePaneViewModel.RootContext.Callback, folder));
-            filesSortListBox.SelectionChanged += (sender, e) => _viewModel.ListViewModel.FilesSortListBoxSelectionChanged();
+            // The hook sets the tree's test of the current folder's row; it stays the tree view model's (InitCloudTreeViewModel).
+            _isCurrentFolderRow = FilesTreeView.IsCurrentFolder;
+            FilePaneCloudPageInput.Hook(this, filesSortListBox, FilesTreeView);
             Loaded += FilePaneCloudView_Loaded;
         }
 
@@ -93,11 +98,58 @@ namespace CloudStoragePicker.V240.WPFUI.View.FilePane
             return element == null ? null : element.DataContext as T;
         }
 
-        private void FilesSortListBox_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        void IFilePaneCloudPage.ListSelectionChanged()
         {
-            var entry = DataUnder<WpfCloudEntry>(e);
+            _viewModel.ListViewModel.FilesSortListBoxSelectionChanged();
+        }
+
+        /// <summary>
+        /// A double click on the list opens the entry under the pointer.
+        /// </summary>
+        void IFilePaneCloudPage.OpenSelection()
+        {
+            var element = Mouse.DirectlyOver as FrameworkElement;
+            var entry = element == null ? null : element.DataContext as WpfCloudEntry;
             if (entry != null && entry != _viewModel.CurrentFolder)
                 _viewModel.ListViewModel.DoubleClickCloudItem(entry);
+        }
+
+        /// <summary>
+        /// Enter (keep) or Escape on a name box: a tree row's goes to the tree's view model, a list
+        /// row's to the menu's EditReturnCommand or EditEscapeCommand (a new folder or file is
+        /// made, an entry renamed, or the name dropped).
+        /// </summary>
+        void IFilePaneCloudPage.EndRename(TextBox editNameTextBox, bool keep)
+        {
+            FilePaneContextMenuCommandModel commands = _viewModel.ContextMenuViewModel.ViewModelCommands;
+            if (editNameTextBox.DataContext is WpfTreeEntry && keep)
+                _viewModel.TreeViewModel.EditTextBoxReturnExecuteAction(editNameTextBox.DataContext);
+            else if (editNameTextBox.DataContext is WpfTreeEntry)
+                _viewModel.TreeViewModel.EditTextBoxEscapeExecuteAction(editNameTextBox);
+            else
+                (keep ? commands.EditReturnCommand : commands.EditEscapeCommand).Execute(editNameTextBox);
+        }
+
+        /// <summary>
+        /// A double click or Enter on the tree opens the selected row's folder.
+        /// </summary>
+        void IFilePaneCloudPage.OpenTreeRow(TreeViewItem item)
+        {
+            if (item != null)
+                _viewModel.TreeViewModel.EnterExecuteActionWithTreeView(item);
+        }
+
+        bool IFilePaneCloudPage.IsCurrentFolderRow(object treeRow)
+        {
+            return _isCurrentFolderRow(treeRow);
+        }
+
+        /// <summary>
+        /// This version's host pastes a shortcut through its message
+        /// (ID_FILEPANE_PASTE_SHORTCUT_FROM_CLIPBOARD), not through the list's Ctrl+V.
+        /// </summary>
+        void IFilePaneCloudPage.PasteShortcut()
+        {
         }
 
         private void FilesSortListBox_ContextMenuOpening(object sender, ContextMenuEventArgs e)
@@ -109,9 +161,9 @@ namespace CloudStoragePicker.V240.WPFUI.View.FilePane
         /// <summary>
         /// Drops on the list go into the folder row dropped on, else into the folder shown.
         /// </summary>
-        private WpfCloudEntry DropTarget(DragEventArgs e)
+        private WpfCloudEntry DropTarget(object row)
         {
-            var entry = DataUnder<WpfCloudEntry>(e);
+            var entry = row as WpfCloudEntry;
             return entry is WpfCloudFolder || entry is WpfCloudFile ? entry : _viewModel.CurrentFolder;
         }
 
@@ -120,9 +172,9 @@ namespace CloudStoragePicker.V240.WPFUI.View.FilePane
             _dragDrop.All_DragEnter(sender, e);
         }
 
-        private void FilesSortListBox_DragOver(object sender, DragEventArgs e)
+        void IFilePaneCloudPage.DragOver(object row, DragEventArgs e)
         {
-            _dragDrop.SetDragOverEffects(DropTarget(e), e);
+            _dragDrop.SetDragOverEffects(DropTarget(row), e);
         }
 
         private void FilesSortListBox_DragLeave(object sender, DragEventArgs e)
@@ -130,14 +182,14 @@ namespace CloudStoragePicker.V240.WPFUI.View.FilePane
             _dragDrop.All_DragLeave(sender, e);
         }
 
-        private void FilesSortListBox_Drop(object sender, DragEventArgs e)
+        void IFilePaneCloudPage.Drop(object row, DragEventArgs e)
         {
-            _dragDrop.HandleDrop(DropTarget(e), e);
+            _dragDrop.HandleDrop(DropTarget(row), e);
         }
 
-        private void FilesTreeView_Expanded(object sender, RoutedEventArgs e)
+        void IFilePaneCloudPage.ExpandTreeRow(object treeRow)
         {
-            var row = (e.OriginalSource as TreeViewItem)?.DataContext as WpfTreeEntry;
+            var row = treeRow as WpfTreeEntry;
             if (row != null)
                 _viewModel.TreeViewModel.ExpandTreeViewItemExecuteAction(row.InnerUIObject, null);
         }

@@ -207,11 +207,17 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
                 RenameEntry(row.InnerUIObject as WpfCloudEntry, box, parent);
         }
 
+        /// <summary>
+        /// Drops the name typed in the row's text box: the row's folder keeps its name.
+        /// </summary>
         public void EditTextBoxEscapeExecuteAction(TextBox editNameTextBox)
         {
             var row = editNameTextBox.DataContext as WpfTreeEntry;
+            var folder = row == null ? null : row.InnerUIObject as WpfCloudEntry;
             if (row != null)
                 row.IsEditingNameMode = false;
+            if (folder != null)
+                folder.Name = folder.Entry.Name;
             EditManager.Stop();
         }
 
