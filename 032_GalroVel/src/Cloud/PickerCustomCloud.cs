@@ -170,8 +170,9 @@ namespace GalroVel
                 }
                 MemoryStream target = new MemoryStream();
                 Download(service, itemId, name, offset, length, target, CancellationToken.None, null).Wait();
-                Marshal.Copy(target.GetBuffer(), 0, buffer, (int)target.Length);
-                return target.Length;
+                int read = (int)Math.Min(target.Length, length);
+                Marshal.Copy(target.GetBuffer(), 0, buffer, read);
+                return read;
             }
             catch (AggregateException e)
             {
@@ -286,7 +287,7 @@ namespace GalroVel
             ICloudFileDownloadUpload download = file as ICloudFileDownloadUpload;
             return download != null
                 ? download.Download(offset, length, target, cancel, progress)
-                : ((ICloudFileReadWrite)file).ReadStream(CloudPicker::CloudStorageService.Utils.DownloadAction(target, cancel, progress), offset, length, cancel);
+                : ((ICloudFileReadWrite)file).ReadStream(CloudPicker::CloudStorageService.Utils.DownloadAction(target, cancel, progress, length), offset, length, cancel);
         }
     }
 }
