@@ -16,48 +16,6 @@ using Xunit;
 namespace CloudStoragePicker.Tests
 {
     /// <summary>
-    /// Debian's vsftpd on a free loopback port with a config of its own (installed when missing;
-    /// the tests run as root), and a local user that signs in with a password; the user's home is
-    /// the FTP root.
-    /// </summary>
-    public class VsftpdFixture : IDisposable
-    {
-        public const string User = "cloudftptest";
-        public const string Password = "Ftp-Test-Pass1";
-        public readonly int Port = TestHost.FreePort();
-        public readonly string Home = "/home/" + User;
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "cloudpicker-vsftpd-" + Guid.NewGuid().ToString("N"));
-        readonly Process _vsftpd;
-
-        public VsftpdFixture()
-        {
-            TestHost.Start();
-            if (!File.Exists("/usr/sbin/vsftpd"))
-            {
-                SshdFixture.Run("/usr/bin/apt-get", "update -qq");
-                SshdFixture.Run("/usr/bin/apt-get", "install -y -qq vsftpd");
-            }
-            Directory.CreateDirectory(_dir);
-            Directory.CreateDirectory("/var/run/vsftpd/empty");
-            SshdFixture.EnsureLocalUser(User, Password);
-            File.WriteAllText(_dir + "/vsftpd.conf",
-                "listen=YES\nlisten_ipv6=NO\nlisten_address=127.0.0.1\nlisten_port=" + Port + "\nbackground=NO\n" +
-                "anonymous_enable=NO\nlocal_enable=YES\nwrite_enable=YES\nlocal_umask=022\npam_service_name=vsftpd\n" +
-                "chroot_local_user=YES\nallow_writeable_chroot=YES\nsecure_chroot_dir=/var/run/vsftpd/empty\n" +
-                "seccomp_sandbox=NO\nisolate=NO\nisolate_network=NO\npasv_enable=YES\npasv_address=127.0.0.1\n" +
-                "xferlog_enable=NO\nvsftpd_log_file=" + _dir + "/log\n");
-            _vsftpd = Process.Start(new ProcessStartInfo("/usr/sbin/vsftpd", _dir + "/vsftpd.conf") { UseShellExecute = false });
-            SshdFixture.WaitForPort(Port, "vsftpd");
-        }
-
-        public void Dispose()
-        {
-            try { _vsftpd.Kill(); } catch { }
-            try { Directory.Delete(_dir, true); } catch { }
-        }
-    }
-
-    /// <summary>
     /// The FTP jobs through the host → picker (FTPPickerCreator) → service path, against vsftpd;
     /// sign-in runs through the FTP login form.
     /// </summary>
@@ -68,6 +26,7 @@ namespace CloudStoragePicker.Tests
 
         public FtpJobsTests(VsftpdFixture ftp)
         {
+            TestHost.Start();
             _ftp = ftp;
         }
 

@@ -106,7 +106,7 @@ namespace CloudStoragePicker.Tests
             try
             {
                 var start = new ProcessStartInfo("mono", "\"" + new Uri(typeof(Host).Assembly.CodeBase).LocalPath + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
-                start.EnvironmentVariables["NASCLOUD_BASE_URL"] = "http://127.0.0.1:" + TestHost.FreePort();
+                start.EnvironmentVariables["NASCLOUD_BASE_URL"] = "http://127.0.0.1:" + SshdFixture.FreePort();
                 using (var host = Process.Start(start))
                 {
                     string listed = host.StandardOutput.ReadToEnd();

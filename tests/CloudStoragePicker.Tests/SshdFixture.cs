@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
@@ -15,7 +16,7 @@ namespace CloudStoragePicker.Tests
     {
         public const string User = "cloudsftptest";
         public const string Password = "Sftp-Test-Pass1";
-        public readonly int Port = TestHost.FreePort();
+        public readonly int Port = FreePort();
         public readonly string Home = "/home/" + User;
         readonly string _dir = Path.Combine(Path.GetTempPath(), "cloudpicker-sshd-" + Guid.NewGuid().ToString("N"));
         readonly Process _sshd;
@@ -37,7 +38,6 @@ namespace CloudStoragePicker.Tests
 
         public SshdFixture()
         {
-            TestHost.Start();
             Directory.CreateDirectory(_dir);
             Directory.CreateDirectory("/run/sshd");
             EnsureLocalUser(User, Password);
@@ -48,6 +48,15 @@ namespace CloudStoragePicker.Tests
                 "PermitRootLogin no\nStrictModes no\nAllowUsers " + User + "\nSubsystem sftp internal-sftp\n");
             _sshd = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", "-D -e -f " + _dir + "/sshd_config") { UseShellExecute = false });
             WaitForPort(Port, "sshd");
+        }
+
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         /// <summary>A local user with this password, created when absent (the tests run as root).</summary>
@@ -79,6 +88,47 @@ namespace CloudStoragePicker.Tests
         public void Dispose()
         {
             try { _sshd.Kill(); } catch { }
+            try { Directory.Delete(_dir, true); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// Debian's vsftpd on a free loopback port with a config of its own (installed when missing;
+    /// the tests run as root), and a local user that signs in with a password; the user's home is
+    /// the FTP root.
+    /// </summary>
+    public class VsftpdFixture : IDisposable
+    {
+        public const string User = "cloudftptest";
+        public const string Password = "Ftp-Test-Pass1";
+        public readonly int Port = SshdFixture.FreePort();
+        public readonly string Home = "/home/" + User;
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "cloudpicker-vsftpd-" + Guid.NewGuid().ToString("N"));
+        readonly Process _vsftpd;
+
+        public VsftpdFixture()
+        {
+            if (!File.Exists("/usr/sbin/vsftpd"))
+            {
+                SshdFixture.Run("/usr/bin/apt-get", "update -qq");
+                SshdFixture.Run("/usr/bin/apt-get", "install -y -qq vsftpd");
+            }
+            Directory.CreateDirectory(_dir);
+            Directory.CreateDirectory("/var/run/vsftpd/empty");
+            SshdFixture.EnsureLocalUser(User, Password);
+            File.WriteAllText(_dir + "/vsftpd.conf",
+                "listen=YES\nlisten_ipv6=NO\nlisten_address=127.0.0.1\nlisten_port=" + Port + "\nbackground=NO\n" +
+                "anonymous_enable=NO\nlocal_enable=YES\nwrite_enable=YES\nlocal_umask=022\npam_service_name=vsftpd\n" +
+                "chroot_local_user=YES\nallow_writeable_chroot=YES\nsecure_chroot_dir=/var/run/vsftpd/empty\n" +
+                "seccomp_sandbox=NO\nisolate=NO\nisolate_network=NO\npasv_enable=YES\npasv_address=127.0.0.1\n" +
+                "xferlog_enable=NO\nvsftpd_log_file=" + _dir + "/log\n");
+            _vsftpd = Process.Start(new ProcessStartInfo("/usr/sbin/vsftpd", _dir + "/vsftpd.conf") { UseShellExecute = false });
+            SshdFixture.WaitForPort(Port, "vsftpd");
+        }
+
+        public void Dispose()
+        {
+            try { _vsftpd.Kill(); } catch { }
             try { Directory.Delete(_dir, true); } catch { }
         }
     }

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using CloudPickerHostExample;
@@ -85,15 +83,6 @@ namespace CloudStoragePicker.Tests
             File.WriteAllText(script, "#!/bin/sh\nexec mono \"" + new Uri(typeof(Host).Assembly.CodeBase).LocalPath + "\" browse \"$1\"\n");
             Environment.SetEnvironmentVariable("PATH", dir + ":" + Environment.GetEnvironmentVariable("PATH"));
             Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
-        }
-
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         /// <summary>
