@@ -54,7 +54,8 @@ namespace CloudStoragePickerPaneUI
     /// <summary>
     /// A version's file-pane context: the shared one (WpfFileRootContextBase) with the version's
     /// host callback and the view its cloud page's list starts in (the version's ViewPropertyName);
-    /// V215-V230 panes set LoadingProgress while they load their places.
+    /// V215-V230 panes check their saved cloud tabs after OnLoadingComplete while LoadingProgress is
+    /// true; nothing here sets it, so it stays false and they check them at once.
     /// </summary>
     public class WpfFileRootContextBase<TCallback, TViewProperty> : WpfFileRootContextBase
     {

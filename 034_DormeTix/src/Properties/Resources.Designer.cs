@@ -102,7 +102,7 @@ namespace DormeTix.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Downloading QuavoTor update package {0}[{1}%].
+        ///   Ищет локализованную строку, похожую на Downloading QuavoTor update package {0}..
         /// </summary>
         internal static string DOWNLOADING_PACKAGE {
             get {

@@ -25,7 +25,7 @@ namespace CloudStoragePicker.Properties
         internal static string WARNING_FILE_PANE_SHORTCUT_CREATE_FAIL { get { return "The shortcut could not be created here. Create it on the Desktop instead?"; } }
         internal static string WARNING_FILE_PANE_SHORTCUT_INVALID_PATH { get { return "A shortcut cannot be created in this location."; } }
         internal static string WARNING_NO_IM_CONTACTLIST_SELECTED { get { return "Select at least one contact."; } }
-        internal static string WARNING_NO_IM_SERVICE_MESSAGE { get { return "No instant messaging service is available."; } }
+        internal static string WARNING_NO_IM_SERVICE_MESSAGE { get { return "Please enter a message to share."; } }
         internal static string WARNING_NO_IM_SERVICE_SELECTED { get { return "Select an instant messaging service."; } }
         internal static string WARNING_NO_MATCHES_FOUND { get { return "No matches were found."; } }
         internal static string WARNING_TOOLONG_SHARE_MESSAGE { get { return "The message is too long for this service."; } }
