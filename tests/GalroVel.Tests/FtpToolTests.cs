@@ -48,7 +48,7 @@ namespace GalroVel.Tests
             GalroVelEx tool = ToolRunTests.RunTool(config, f => new GalroVelDeduplicator(f));
 
             Assert.Equal(2, tool.CurrentFolder.GetContainFileCount(true));
-            Directory.Delete(Path.Combine("/home", VsftpdFixture.User, folder.Id), true);
+            Directory.Delete(Path.Combine(_ftp.Home, folder.Id), true);
         }
     }
 }
