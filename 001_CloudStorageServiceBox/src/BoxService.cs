@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -45,18 +46,27 @@ namespace CloudStorageService.Box
             {
                 BoxAPI.GetTrashedItems(this).ContinueWithTCS(tcs, delegate (FileCollection FileCollection)
                 {
+                    var tasks = new List<Task>();
                     foreach (var item in FileCollection.files)
                     {
                         // Only entries typed "file" or "folder" are acted on; any other type is
                         // skipped.
                         if (item.type == "file")
-                            BoxAPI.TrashFile(item.id, this);
+                            tasks.Add(BoxAPI.TrashFile(item.id, this));
                         else if (item.type == "folder")
-                            BoxAPI.TrashFolder(item.id, this);
+                            tasks.Add(BoxAPI.TrashFolder(item.id, this));
                     }
 
-                    // The result is set once every item has been handed to the per-item calls.
-                    tcs.SetResult();
+                    // The result is set once every per-item call has completed; any failure is passed on.
+                    if (tasks.Count == 0)
+                    {
+                        tcs.SetResult();
+                        return;
+                    }
+                    Task.Factory.ContinueWhenAll(tasks.ToArray(), ts => Task.WaitAll(ts)).ContinueWithTCS(tcs, delegate ()
+                    {
+                        tcs.SetResult();
+                    });
                 });
             });
         }
