@@ -467,7 +467,15 @@ namespace CloudStoragePicker.V215.WPFUI
 
         protected virtual void DoScroll(Point touchCurrentPos, StylusEventArgs e)
         {
-            base.OnStylusSystemGesture((StylusSystemGestureEventArgs)e);
+            StylusSystemGestureEventArgs gestureArgs = e as StylusSystemGestureEventArgs;
+            if (gestureArgs != null)
+            {
+                base.OnStylusSystemGesture(gestureArgs);
+            }
+            else
+            {
+                base.OnStylusMove(e);
+            }
         }
 
         protected virtual FilePaneViewModelBase PageViewModel
