@@ -86,6 +86,7 @@ namespace CloudStoragePicker.V215.WPFUI.Model
                 if (pickerauthIdArray.Length == 2 && pickerauthIdArray[1].Contains("@"))
                 {
                     _userAccountInfo = pickerauthIdArray[1];
+                    Notify("UserAccountInfo");
                 }
             }
             else
