@@ -409,7 +409,7 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
             }
             
             // Unticking an account whose contacts were never fetched needs no work here. The task
-            // is still completed, through the empty body.
+            // is still completed, in the else branch below.
             if (isAdd)
             {
                 //Select the provider.
@@ -451,6 +451,10 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
                         task.TransferToTCS(tcs);
                     }
                 },CancellationToken.None,  TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
+            }
+            else
+            {
+                tcs.TrySetResult();
             }
         }
 
@@ -966,9 +970,8 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
         {
             foreach (IMFriend f in Contacts)
             {
-                // Counts selected friends of every service, including hidden ones from unticked
-                // accounts.
-                if (f.Selected)
+                // Counts selected friends of ticked services only, as the share grouping does.
+                if (f.Selected && IMServices.Any(s => s.IsChecked && s.Name == f.ServiceName))
                 {
                     return true;
                 }
