@@ -465,19 +465,31 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
             pickerAuthId = string.Empty;
             authNickName = string.Empty;
 
+            if (fileInfo == null)
+            {
+                return false;
+            }
+
             if (fileInfo.Contains("{35ec3dcb-22e0-4fad-b941-06e0f37873fe}"))
             {
                 string[] seperatedInfo = fileInfo.Split(new string[] { "{35ec3dcb-22e0-4fad-b941-06e0f37873fe}" }, StringSplitOptions.None);
 
                 if (seperatedInfo.Length == 8)
                 {
-                    pickerCreatorId = Convert.ToInt32(seperatedInfo[0]);
+                    if (!int.TryParse(seperatedInfo[0], out pickerCreatorId))
+                    {
+                        return false;
+                    }
                     pickerAuthId = seperatedInfo[1];
                     authNickName = seperatedInfo[2];
                     // Contained-file names are stored colon-separated and shown comma-separated,
                     // for example "a.txt:b.txt" becomes "a.txt, b.txt".
                     containsFiles = seperatedInfo[3].Replace(":", ", ");
-                    int legacyPickerType = Convert.ToInt32(seperatedInfo[4]);
+                    int legacyPickerType;
+                    if (!int.TryParse(seperatedInfo[4], out legacyPickerType))
+                    {
+                        return false;
+                    }
                     fileName = seperatedInfo[6];
                     fileID = seperatedInfo[7];
                     // The size field is "zipped:unzipped", for example "1200:5000" gives a zipped
@@ -485,9 +497,7 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
                     string[] fileSize = seperatedInfo[5].Split(':');
                     if (fileSize.Length == 2)
                     {
-                        zipedSize = Convert.ToInt64(fileSize[0]);
-                        unZipedSize = Convert.ToInt64(fileSize[1]);
-                        return true;
+                        return long.TryParse(fileSize[0], out zipedSize) && long.TryParse(fileSize[1], out unZipedSize);
                     }
                 }
             }
@@ -498,17 +508,22 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
 
                 if (seperatedInfo.Length == 6)
                 {
-                    pickerCreatorId = Convert.ToInt32(seperatedInfo[0]);
+                    if (!int.TryParse(seperatedInfo[0], out pickerCreatorId))
+                    {
+                        return false;
+                    }
                     containsFiles = seperatedInfo[1].Replace(":", ", ");
-                    int legacyPickerType = Convert.ToInt32(seperatedInfo[2]);
+                    int legacyPickerType;
+                    if (!int.TryParse(seperatedInfo[2], out legacyPickerType))
+                    {
+                        return false;
+                    }
                     fileName = seperatedInfo[4];
                     fileID = seperatedInfo[5];
                     string[] fileSize = seperatedInfo[3].Split(':');
                     if (fileSize.Length == 2)
                     {
-                        zipedSize = Convert.ToInt64(fileSize[0]);
-                        unZipedSize = Convert.ToInt64(fileSize[1]);
-                        return true;
+                        return long.TryParse(fileSize[0], out zipedSize) && long.TryParse(fileSize[1], out unZipedSize);
                     }
                 }
             }
@@ -894,8 +909,15 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
                 {
                     // Each entry is loaded before its id is compared, so this can block on every
                     // entry until one matches.
-                    item.WaitLoadEntry();
-                    if (item.Entry.Id == entry.Id)
+                    try
+                    {
+                        item.WaitLoadEntry();
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+                    if (item.Entry != null && item.Entry.Id == entry.Id)
                     {
                         return item;
                     }
@@ -1175,6 +1197,7 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
             // The layout is updated before the names are recomputed so the scroll area reflects
             // the hidden root.
             ScrollAroundListBox.UpdateLayout();
+            this.ShowOrHideAddButton();
             this.GetAddCloudNames();
         }
 
