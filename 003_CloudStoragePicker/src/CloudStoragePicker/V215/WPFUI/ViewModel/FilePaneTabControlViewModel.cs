@@ -492,19 +492,20 @@ namespace CloudStoragePicker.V215.WPFUI.ViewModel
                 // If nothing is loading, this completes at once. Otherwise it completes on the
                 // first OnLoadingComplete and detaches itself. The action is declared as null
                 // first so the lambda can refer to itself.
-                if (!_filePaneViewModel.RootContext.LoadingProgress)
+                int done = 0;
+                Action action = null;
+                action = () =>
                 {
-                    tcs.SetResult();
-                }
-                else
-                {
-                    Action action = null;
-                    action = () =>
+                    _filePaneViewModel.RootContext.OnLoadingComplete -= action;
+                    if (Interlocked.Exchange(ref done, 1) == 0)
                     {
                         tcs.SetResult();
-                        _filePaneViewModel.RootContext.OnLoadingComplete -= action;
-                    };
-                    _filePaneViewModel.RootContext.OnLoadingComplete += action;
+                    }
+                };
+                _filePaneViewModel.RootContext.OnLoadingComplete += action;
+                if (!_filePaneViewModel.RootContext.LoadingProgress)
+                {
+                    action();
                 }
             });
         }
