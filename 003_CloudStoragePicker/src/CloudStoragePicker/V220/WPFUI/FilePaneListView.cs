@@ -660,9 +660,17 @@ namespace CloudStoragePicker.V220.WPFUI
         /// <param name="e">Event Args</param>
         protected virtual void DoScroll(Point touchCurrentPos, StylusEventArgs e)
         {
-            // The cast throws an InvalidCastException unless the caller passes
-            // StylusSystemGestureEventArgs.
-            base.OnStylusSystemGesture((StylusSystemGestureEventArgs)e);
+            // Gesture arguments go to the base gesture handling; plain move arguments go to the
+            // base move handling.
+            StylusSystemGestureEventArgs gestureArgs = e as StylusSystemGestureEventArgs;
+            if (gestureArgs != null)
+            {
+                base.OnStylusSystemGesture(gestureArgs);
+            }
+            else
+            {
+                base.OnStylusMove(e);
+            }
         }
 
         /// <summary>
