@@ -383,6 +383,10 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
                         TaskContinuationOptions.None,
                         TaskScheduler.FromCurrentSynchronizationContext());
                 }
+                else
+                {
+                    tcs.TrySetResult();
+                }
             }
         }
 
@@ -799,7 +803,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         {
             foreach (var item in Contacts)
             {
-                if (item.Selected)
+                if (item.Selected && IMServices.Any(s => s.IsChecked && s.Name == item.ServiceName))
                     return true;
             }
             return false;
