@@ -122,6 +122,13 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
                                 || parent.ItemContainerGenerator.Status != System.Windows.Controls.Primitives.GeneratorStatus.NotStarted)
                             {
                                 parent.ItemContainerGenerator.StatusChanged += handler;
+                                if (parent.ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated
+                                    || parent.ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.Error)
+                                    parent.Dispatcher.BeginInvoke(new Action(() =>
+                                    {
+                                        if (!tcs.Task.IsCompleted)
+                                            handler(parent.ItemContainerGenerator, EventArgs.Empty);
+                                    }));
                                 return;
                             }
                         }
@@ -208,7 +215,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
                                 var result = VisualTreeHelperUtils.FindVisualChildWithBFS<TreeViewItem>(item,
                           o => o.DataContext == target);  // 自定义条件判断
                                 item.IsExpanded = true;
-                                tcs.SetResult(result);  // 返回找到的 TreeViewItem
+                                tcs.TrySetResult(result);  // 返回找到的 TreeViewItem
                             }
                         };
                         return await tcs.Task;
@@ -217,6 +224,8 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
                     if (((WpfCloudFolder)SelectedItemChain[step]).ChildFolders.Count > 0)
                         item.IsExpanded = true;
                     item = (TreeViewItem)item.ItemContainerGenerator.ContainerFromIndex(childIndex);
+                    if (item == null)
+                        return null;
 
                 }
                 return VisualTreeHelperUtils.FindVisualChildWithBFS<TreeViewItem>(item, o => o.DataContext == target);
