@@ -422,6 +422,9 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
             pickerAuthId = String.Empty;
             authNickName = String.Empty;
 
+			if (fileInfo == null)
+				return false;
+
 			if (fileInfo.Contains("{35ec3dcb-22e0-4fad-b941-06e0f37873fe}"))
 			{
 				string[] headers = fileInfo.Split(
@@ -429,11 +432,14 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
                         StringSplitOptions.None);
 				if (headers.Length == 8)
 				{
-					pickerCreatorId = Convert.ToInt32(headers[0]);
+					if (!int.TryParse(headers[0], out pickerCreatorId))
+						return false;
 					pickerAuthId = headers[1];
 					authNickName = headers[2];
 					containsFiles = headers[3].Replace(":", ", ");
-					int access = Convert.ToInt32(headers[4]);
+					int access;
+					if (!int.TryParse(headers[4], out access))
+						return false;
 					fileName = headers[6];
 					fileID = headers[7];
 
@@ -441,9 +447,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
 					String[] type = headers[5].Split(':');
 					if (type.Length == 2)
 					{
-						zipedSize = Convert.ToInt64(type[0]);
-						unZipedSize = Convert.ToInt64(type[1]);
-                        return true;
+						return long.TryParse(type[0], out zipedSize) && long.TryParse(type[1], out unZipedSize);
 					}
 				}
 			}
@@ -452,18 +456,19 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
 				String[] headers = fileInfo.Split('|');
 				if (headers.Length == 6)
 				{
-					pickerCreatorId = Convert.ToInt32(headers[0]);
+					if (!int.TryParse(headers[0], out pickerCreatorId))
+						return false;
 					containsFiles = headers[1].Replace(":", ", ");
-					int access = Convert.ToInt32(headers[2]);
+					int access;
+					if (!int.TryParse(headers[2], out access))
+						return false;
 					fileName = headers[4];
 					fileID = headers[5];
 
 					String[] type = headers[3].Split(':');
 					if (type.Length == 2)
 					{
-						zipedSize = Convert.ToInt64(type[0]);
-						unZipedSize = Convert.ToInt64(type[1]);
-                        return true;
+						return long.TryParse(type[0], out zipedSize) && long.TryParse(type[1], out unZipedSize);
 					}
 				}				
 			}
@@ -826,8 +831,15 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
             {
                 foreach (WpfRecentEntry recentEntry in RecentEntries)
                 {
-                    recentEntry.WaitLoadEntry();
-                    if (recentEntry.Entry.Id == entry.Id)
+                    try
+                    {
+                        recentEntry.WaitLoadEntry();
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+                    if (recentEntry.Entry != null && recentEntry.Entry.Id == entry.Id)
                         return recentEntry;
                 }
             }
@@ -1068,9 +1080,10 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
 
 
             // The layout is refreshed right away so the scroll area reflects the removed row
-            // before the names are rebuilt. The add button flag is not recomputed here.
+            // before the add button flag and the names are rebuilt.
             ScrollAroundListBox.UpdateLayout();
             
+            ShowOrHideAddButton();
             GetAddCloudNames();
         }
 
