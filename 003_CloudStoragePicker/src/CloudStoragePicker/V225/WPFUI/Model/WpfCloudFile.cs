@@ -14,7 +14,7 @@ namespace CloudStoragePicker.V225.WPFUI.Model
         private long _size;
 
         /// <summary>
-        /// The base entry is not set until OnLoad, so support checks and icon reads before the file
+        /// The base entry is not set until OnLoad, so icon reads before the file
         /// has loaded see a null entry.
         /// </summary>
         public WpfCloudFile(IPickerFile pickerFile, CancellationToken cancellationToken = default(CancellationToken))
@@ -63,11 +63,11 @@ namespace CloudStoragePicker.V225.WPFUI.Model
 
         public override bool SupportMove
         {
-            get { return _entry.SupportMove; }
+            get { return _pickerFile.SupportMove; }
         }
         public override bool SupportCopy
         {
-            get { return _entry.SupportCopy; }
+            get { return _pickerFile.SupportCopy; }
         }
 
         public override bool SupportOpenWith
