@@ -173,9 +173,9 @@ namespace CloudStoragePicker.V225.WPFUI.Model
         {
             string oldItemId = wpfRenamedEventArgs.OldEntryId;
             WpfCloudEntry newEntry = wpfRenamedEventArgs.NewEntry;
-            // A loaded tab matches on its current folder. An unloaded tab matches on the folder id
-            // in its stored data.
-            if ((IsLoaded && ((oldItemId == TabItemFolder?.ID) || (TabItemFolder == newEntry))) || (!IsLoaded && (oldItemId == StoredTabData?.folderId)))
+            // A loaded tab matches on its current folder. An unloaded tab matches on the folder it
+            // was last given, else on the folder id in its stored data.
+            if ((IsLoaded && ((oldItemId == TabItemFolder?.ID) || (TabItemFolder == newEntry))) || (!IsLoaded && (oldItemId == (TabItemFolder?.ID ?? StoredTabData?.folderId))))
             {
                 UpdateTabItem(newEntry);
             }
