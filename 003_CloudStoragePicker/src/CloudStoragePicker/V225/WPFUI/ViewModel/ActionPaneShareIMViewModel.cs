@@ -209,9 +209,9 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
                 DependencyObject listBoxItem = ContactListBox.ItemContainerGenerator.ContainerFromIndex(0);
                 // The first container may not exist yet, for example when the list is empty. In
                 // that case nothing changes.
-                imFriend = ContactListBox.ItemContainerGenerator.ItemFromContainer(listBoxItem) as IMFriend;
-
                 if (listBoxItem == null) return;
+
+                imFriend = ContactListBox.ItemContainerGenerator.ItemFromContainer(listBoxItem) as IMFriend;
 
                 if (imFriend != null)
                 {
@@ -314,6 +314,10 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
                             task.TransferToTCS(tcs);
                         }
                     }, CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
+                }
+                else
+                {
+                    tcs.TrySetResult();
                 }
             }
         }
@@ -714,7 +718,7 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
         {
             foreach (var imFriend in Contacts)
             {
-                if (imFriend.Selected)
+                if (imFriend.Selected && IMServices.Any(s => s.IsChecked && s.Name == imFriend.ServiceName))
                 {
                     return true;
                 }
