@@ -98,6 +98,10 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
                                         filterList = PickerManager.Filter(downloadList, includes, excludes, false);
                                         tcs.TrySetResult(filterList);
                                 }
+                                else
+                                {
+                                        tcs.TrySetResult(filterList);
+                                }
                         });
                 }
 
@@ -203,7 +207,7 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
                                                 }
                                         }
                                 }
-                        });
+                        }, TaskScheduler.FromCurrentSynchronizationContext());
                 }
 
                 private Task InitFolderContextTask()
