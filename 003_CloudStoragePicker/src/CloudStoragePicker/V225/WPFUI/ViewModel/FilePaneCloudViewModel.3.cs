@@ -452,13 +452,14 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
         /// <summary>
         /// Searches the tree containers under parent for the one whose Tag is target. The search
         /// branches on the parent's DataContext text and on process bitness. Any exception is
-        /// logged and the task is left uncompleted.
+        /// logged and the task completes with null.
         /// </summary>
         private Task<System.Windows.Controls.TreeViewItem> GetItemAfterLayOut(System.Windows.Controls.ItemsControl parent, WpfTreeEntry target)
         {
             return TaskFactoryExtension.StartNewTCS<System.Windows.Controls.TreeViewItem>(Task<System.Windows.Controls.TreeViewItem>.Factory, (tcs) =>
                 {
                     System.Windows.Controls.TreeViewItem find = null;
+                    bool backUpEntrySearched = false;
                     try
                     {
                         // Only the DataContext text decides which branch runs. A null DataContext
@@ -510,8 +511,9 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
                                              for (int i = 0; i < FilesTreeView.Items.Count; i++)
                                              {
                                                  System.Windows.Controls.TreeViewItem item1 = FilesTreeView.Items.GetItemAt(i) as System.Windows.Controls.TreeViewItem;
-                                                 if (WpfDataManager.Instance.GetBackUpEntry(target) == (WpfTreeEntry)item1.Tag)
+                                                 if (!backUpEntrySearched && WpfDataManager.Instance.GetBackUpEntry(target) == (WpfTreeEntry)item1.Tag)
                                                  {
+                                                     backUpEntrySearched = true;
                                                      find = item1;
                                                      pre(find);
                                                  }
@@ -557,8 +559,9 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
                                                 for (int i = 0; i < FilesTreeView.Items.Count; i++)
                                                 {
                                                     System.Windows.Controls.TreeViewItem item1 = FilesTreeView.Items.GetItemAt(i) as System.Windows.Controls.TreeViewItem;
-                                                    if (WpfDataManager.Instance.GetBackUpEntry(target) == (WpfTreeEntry)item1.Tag)
+                                                    if (!backUpEntrySearched && WpfDataManager.Instance.GetBackUpEntry(target) == (WpfTreeEntry)item1.Tag)
                                                     {
+                                                        backUpEntrySearched = true;
                                                         find = item1;
                                                         preRecursion(find);
                                                     }
@@ -612,6 +615,7 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
                     catch (System.Exception ex)
                     {
                         LogHelper.LogException("FileEntrt", ex);
+                        tcs.TrySetResult(null);
                     }
                 });
         }
