@@ -684,8 +684,15 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
             {
                 foreach (var item in RecentEntries)
                 {
-                    item.WaitLoadEntry();
-                    if (item.Entry.Id == entry.Id)
+                    try
+                    {
+                        item.WaitLoadEntry();
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+                    if (item.Entry != null && item.Entry.Id == entry.Id)
                     {
                         return item;
                     }
@@ -988,6 +995,7 @@ namespace CloudStoragePicker.V225.WPFUI.ViewModel
             }
             // Force to update the scroll bar height.
             ScrollAroundListBox.UpdateLayout();
+            ShowOrHideAddButton();
             GetAddCloudNames();
         }
 
