@@ -236,6 +236,8 @@ namespace CloudStoragePicker.V230.WPFUI
             {
                 if (preCollapsedIndex == -1 && postCollapsedIndex == -1)
                 {
+                    if (count < 3)
+                        return;
                     maxWidthIndex = count / 2;
                     if (ellipseIndex != -1 && maxWidthIndex == ellipseIndex)
                     {
