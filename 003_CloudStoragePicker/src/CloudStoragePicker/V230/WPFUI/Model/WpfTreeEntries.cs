@@ -143,7 +143,7 @@ namespace CloudStoragePicker.V230.WPFUI.Model
             }
 
             // Nothing was removed and the counts agree, so both lists already match item for item.
-            if (sameAs && count == collection.Count)
+            if (sameAs && count == collection.Count && !replaceAll)
                 return;
 
             count = this.Count;
