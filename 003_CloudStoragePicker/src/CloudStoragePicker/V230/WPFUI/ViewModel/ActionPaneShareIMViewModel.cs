@@ -324,6 +324,10 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
                         }
                     }, CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
             }
+            else
+            {
+                tcs.TrySetResult();
+            }
         }
 
         private void AddContactList(List<string> friendStr, ListBox concactListBox, InstantMessaginService instantMessageService)
@@ -720,7 +724,7 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
         {
             foreach (IMFriend friend in Contacts)
             {
-                if (friend.Selected)
+                if (friend.Selected && IMServices.Any(s => s.IsChecked && s.Name == friend.ServiceName))
                     return true;
             }
 
