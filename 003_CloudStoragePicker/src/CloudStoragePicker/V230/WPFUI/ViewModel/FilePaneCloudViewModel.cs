@@ -286,9 +286,8 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
 
         Task DeleteMoveFiles(string[] includeFiles, string[] excludeFiles)
         {
-            // The returned task completes only once the filtered entries have been moved to the
-            // recycle bin. If the filter leaves nothing, or the filter task never finishes, this
-            // task is never completed here.
+            // The returned task completes once the filtered entries have been moved to the
+            // recycle bin, or at once when the filter leaves nothing.
             return Task.Factory.StartNewTCS<VoidTaskResult>(tcs =>
             {
                 var list = FilesSortListBox.CreateDownloadListForSelectedEntries();
@@ -305,6 +304,10 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
                             SetSelectedStatusforEntries(false);
                             tcs.TrySetResult();
                         });
+                    }
+                    else
+                    {
+                        tcs.TrySetResult();
                     }
                 });
             });
@@ -344,8 +347,6 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
             {
                 DownloadList downLoadList = null, filterList = null;
 
-                // With an empty list, tcs is never completed, so whatever is waiting on this task
-                // keeps waiting.
                 if (list.Count > 0)
                 {
                     var item1 = list[0];
@@ -400,6 +401,10 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
                         filterList = PickerManager.Filter(tempList, includes, excludes, false);
                         tcs.TrySetResult(filterList);
                     }
+                }
+                else
+                {
+                    tcs.TrySetResult(list);
                 }
             });
         }
@@ -498,7 +503,7 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
                             });
                         }
                     }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         Task InitFolderContextTask()
