@@ -845,8 +845,15 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
             {
                 foreach (WpfRecentEntry wpfRecentEntry in RecentEntries)
                 {
-                    wpfRecentEntry.WaitLoadEntry();
-                    if (wpfRecentEntry.Entry.Id == entry.Id)
+                    try
+                    {
+                        wpfRecentEntry.WaitLoadEntry();
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+                    if (wpfRecentEntry.Entry != null && wpfRecentEntry.Entry.Id == entry.Id)
                     {
                         return wpfRecentEntry;
                     }
@@ -941,7 +948,12 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
                 return;
             }
 
-            if (IsRecentEntryExist(recentEntry) && CheckSelectedZipFileIsOpened(recentEntry))
+            if (IsRecentEntryExist(recentEntry) == false)
+            {
+                return;
+            }
+
+            if (CheckSelectedZipFileIsOpened(recentEntry))
             {
                 FlatMessageWindows.DisplayWarningMessage(RootContext.Owner, CloudStoragePickerPaneUI.Properties.Resources.WARNING_FILE_PANE_NOT_DELETE_OPENED_FILE);
                 return;
@@ -1116,6 +1128,7 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
                 DummyWpfRootPickerEntry.SetShowOnFilePane(rootPickerEntry.PickerEntry.GetPickerCreatorId(), false);
             }
             ScrollAroundListBox.UpdateLayout();
+            ShowOrHideAddButton();
         }
 
         public void CloudEditNicknameExecuteAction(WpfRootPickerEntry rootPickerEntry)
