@@ -133,7 +133,7 @@ namespace CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls
                 else if (dataObject.GetDataPresent(DataFormats.FileDrop))
                 {
                     // Drag & Drop from explorer, needs to sync the changes from local to cloud.
-                    e.Effects = targetFolder.Picker.Type == (PickerType)LocationType.LocalFolder ? toCloudDrag(targetFolder, dataObject, e) : toLocalDrag(targetFolder, dataObject, e);
+                    e.Effects = targetFolder.Picker.Type == (PickerType)LocationType.LocalFolder ? toLocalDrag(targetFolder, dataObject, e) : toCloudDrag(targetFolder, dataObject, e);
                 }
             }
             else
@@ -292,7 +292,7 @@ namespace CloudStoragePicker.V240.WPFUI.Controls.FilePaneCloudControls
         /// </summary>
         private DragDropEffects DragOverEffectsZipFileDrop(WpfCloudFile zipFile, IDataObject dataObject, DragEventArgs e)
         {
-            if (WpfDragDropHelper.IsInprocessData((ComIDataObject)dataObject))
+            if (WpfDragDropHelper.IsInprocessData((ComIDataObject)dataObject) && WpfDragDropHelper.GetDragSource((ComIDataObject)dataObject) != null)
             {
                 IWPFDragSource sourceObject = WpfDragDropHelper.GetDragSource((ComIDataObject)dataObject);
                 if (sourceObject == null)
