@@ -326,8 +326,6 @@ namespace CloudStoragePicker.V240.WPFUI.Model
                 Action<IPickerEntry[], TaskCompletionSource<IPickerEntry[]>, bool, CancellationToken> action = null;
                 // Cleared at once so old results do not stay visible while the search starts.
                 Entries.Clear();
-                // Without the Win7 feature the returned task completes at once. The later TrySet
-                // calls in the continuation are then ignored, but the lists are still filled.
                 if (UIFeature.Win7Feature)
                 {
                     // Build GUI in order received
@@ -379,10 +377,6 @@ namespace CloudStoragePicker.V240.WPFUI.Model
                         // not held up.
                         tcs1.TrySetResult(pickerEntries);
                     });
-                }
-                else
-                {
-                    tcs.TrySetResult();
                 }
                 // This does not touch ListEntries, so SearchCurrentFolder keeps filtering the last
                 // listing and not the search results.
@@ -441,9 +435,7 @@ namespace CloudStoragePicker.V240.WPFUI.Model
                             // even when streaming happened.
                             Entries.Clear();
                             Entries = cloudEntries.Result;
-                        // SetResult throws if tcs is already completed, as it is when the Win7
-                        // path was skipped at the start.
-                        tcs.SetResult();
+                        tcs.TrySetResult();
                     }
                 });
             });
@@ -711,9 +703,8 @@ namespace CloudStoragePicker.V240.WPFUI.Model
                 if (_hasDriveQuota != value)
                 {
                     _hasDriveQuota = value;
-                    // The name passed to Notify differs from the property name. Bindings must use
-                    // "HasQuota", "FreeQuota", "TotalQuota" and "FreeQuotaPercent".
-                    Notify("HasQuota");
+                    // The name passed to Notify matches the property name.
+                    Notify("HasDriveQuota");
                 }
             }
         }
@@ -729,7 +720,7 @@ namespace CloudStoragePicker.V240.WPFUI.Model
                 if (_freeDriveQuota != value)
                 {
                     _freeDriveQuota = value;
-                    Notify("FreeQuota");
+                    Notify("FreeDriveQuota");
                 }
             }
         }
@@ -745,7 +736,7 @@ namespace CloudStoragePicker.V240.WPFUI.Model
                 if (_totalDriveQuota != value)
                 {
                     _totalDriveQuota = value;
-                    Notify("TotalQuota");
+                    Notify("TotalDriveQuota");
                 }
             }
         }
@@ -761,7 +752,7 @@ namespace CloudStoragePicker.V240.WPFUI.Model
                 if (_freeDriveQuotaPercent != value)
                 {
                     _freeDriveQuotaPercent = value;
-                    Notify("FreeQuotaPercent");
+                    Notify("FreeDriveQuotaPercent");
                 }
             }
         }
@@ -918,13 +909,12 @@ namespace CloudStoragePicker.V240.WPFUI.Model
                     TotalDriveQuota = _pickerFolder.QuotaTotal.HasValue ? _pickerFolder.QuotaTotal.Value : long.MaxValue;
                     // Percent of the quota in use, not free: 1 - free/total, rounded to a whole
                     // number. With free 250 and total 1000 this gives 75. With no total reported,
-                    // TotalDriveQuota is long.MaxValue, so the ratio is close to 1 and the result
-                    // is 0.
-                    FreeDriveQuotaPercent = (int)Math.Round((((double)(1 - ((double)this.FreeDriveQuota / (double)this.TotalDriveQuota)))) * 100, 0);
+                    // the result is 0.
+                    FreeDriveQuotaPercent = _pickerFolder.QuotaTotal.HasValue ? (int)Math.Round((((double)(1 - ((double)this.FreeDriveQuota / (double)this.TotalDriveQuota)))) * 100, 0) : 0;
                     // A small but nonzero usage that rounds to 0 is raised to 1, so some usage
-                    // still shows. With free 999 of 1000 it gives 0, then 1. It stays 0 only when
-                    // free equals total.
-                    if ((this.FreeDriveQuotaPercent == 0) && (this.FreeDriveQuota != this.TotalDriveQuota))
+                    // still shows. With free 999 of 1000 it gives 0, then 1. It stays 0 when
+                    // free equals total or no total is reported.
+                    if ((this.FreeDriveQuotaPercent == 0) && _pickerFolder.QuotaTotal.HasValue && (this.FreeDriveQuota != this.TotalDriveQuota))
                     {
                         this.FreeDriveQuotaPercent += 1;
                     }
