@@ -227,8 +227,9 @@ namespace CloudStoragePicker.V240.WPFUI.Model
          {
             if (_isPinned != value)
             {
-               // Raises no notification, so bound views do not refresh when this changes.
+               // Raises a notification so bound views refresh when this changes.
                _isPinned = value;
+               Notify("IsPinned");
             }
          }
       }
@@ -381,8 +382,8 @@ namespace CloudStoragePicker.V240.WPFUI.Model
 					_entry = Picker.ServiceInternal.GetFileById(_fileID, _fullName);
 					if( false == _entry.Loaded)
 					{
-						// Exceptions from loading are dropped, so waiting on _afterLoad never
-						// throws from them.
+						// Exceptions from loading are marked as seen; waiting on _afterLoad still
+						// throws them.
 						_afterLoad = _entry.Load().IgnoreExceptions();
 					}
 				}
