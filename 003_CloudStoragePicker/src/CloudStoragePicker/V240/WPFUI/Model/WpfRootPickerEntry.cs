@@ -174,10 +174,10 @@ namespace CloudStoragePicker.V240.WPFUI.Model
         [Obfuscation(Exclude = true)]
         public virtual bool IsShowOnFilePane {
             get {
-                if (PickerType != PickerType.MultiSearch) {
+                if (PickerType != PickerType.MultiSearch && PickerType != PickerType.ExternalCloud) {
                     return true;
                 }
-                // Only MultiSearch entries read the registry flag; every other type always shows.
+                // Only MultiSearch and cloud entries read the registry flag; other types always show.
                 return PickerRegeditOperationForWPF.GetShowOnFilePane(_rootPickerFolder.Picker.RegKey);
             }
             set {
