@@ -54,9 +54,9 @@ namespace CloudStoragePicker.V240.WPFUI.Model
                 }
             }
 
-            // Nothing was removed and the counts agree, so every item already matches in order and
-            // the insert pass would change nothing.
-            if (heads && _this_count == collection.Count)
+            // Nothing was removed and the counts agree, so every item already matches in order and,
+            // when matched entries are not refreshed, the insert pass would change nothing.
+            if (heads && _this_count == collection.Count && !replaceAll)
             {
                 return;
             }
