@@ -245,6 +245,11 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
                 }
             }
 
+            if (item == null)
+            {
+                return;
+            }
+
             // The selected folder id is passed on, so the target folder opens with that item
             // selected.
             var toComeback = new[] { item.NavigateSrcEntryId };
