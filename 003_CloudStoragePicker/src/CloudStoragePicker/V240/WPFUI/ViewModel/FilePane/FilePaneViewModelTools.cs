@@ -113,9 +113,9 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
                 {
                     artificials.Add(renameEntry);
                     renameEntries.Remove(renameEntry);
-                    // This break, and the ones at 168, ends the whole scan at the first rejected
-                    // entry, so at most one entry is returned per call.
-                    break;
+                    // This continue, and the one for invalid names, moves on to the next earlier
+                    // entry once the current one is rejected.
+                    continue;
                 }
 
                 //Determine whether the name is invalid or reserved.
@@ -124,7 +124,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
                 {
                     artificials.Add(renameEntry);
                     renameEntries.Remove(renameEntry);
-                    break;
+                    continue;
                 }
                 // A rename clashes when another entry already has the requested name, ignoring
                 // case.
@@ -132,7 +132,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
                 {
                     if (renameEntry.CloudEntry != entry)
                     {
-                        if (!string.Equals(entry.Entry.Name, renameEntry.InputName, StringComparison.OrdinalIgnoreCase))
+                        if (!string.Equals(entry.Entry == null ? entry.Name : entry.Entry.Name, renameEntry.InputName, StringComparison.OrdinalIgnoreCase))
                         {
                             continue;
                         }
