@@ -242,6 +242,7 @@ namespace CloudStoragePicker.V240.WPFUI {
                 VirtualSharedFilesFolder sharedFilesFolder = CreateSharedFilesPickerFolders();
                 _rootFolders.Add(new SharedFilesRootPickerEntry(sharedFilesFolder));
                 PickerEntryParser.WpfParser.AddParser(sharedFilesFolder);
+                RefreshTreeViewRoot(_rootFolders);
             }
         }
 
@@ -424,8 +425,8 @@ namespace CloudStoragePicker.V240.WPFUI {
 
         public IList<WpfTreeEntry> FindPath(UIObject entry) {
             IList<WpfTreeEntry> path = new List<WpfTreeEntry>();
-            // Any object that is not a WpfCloudEntry is passed on as null.
-            FindEntry(entry as WpfCloudEntry, path);
+            // Any UI object is searched as it is; non-cloud objects match by ID alone.
+            FindEntry(entry, path);
             return path;
         }
 
