@@ -512,8 +512,12 @@ namespace CloudStoragePicker.V240.WPFUI
 
         protected virtual void DoScroll(Point touchCurrentPos, StylusEventArgs e)
         {
-            // This cast only succeeds when the stylus event really is a system gesture event.
-            base.OnStylusSystemGesture((StylusSystemGestureEventArgs)e);
+            // System gesture events go to the gesture handler; plain stylus moves go to the move handler.
+            var gestureArgs = e as StylusSystemGestureEventArgs;
+            if (gestureArgs != null)
+                base.OnStylusSystemGesture(gestureArgs);
+            else
+                base.OnStylusMove(e);
         }
 
         #region File Pane ViewModel
