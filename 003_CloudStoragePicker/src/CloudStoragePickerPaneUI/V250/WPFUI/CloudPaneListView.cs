@@ -291,14 +291,14 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
                         }
 
                         // Search results missing on disk use the nearest ancestor whose system
-                        // path exists as a file as their parent path; if there is none, the parent
+                        // path exists as a folder as their parent path; if there is none, the parent
                         // path stays empty.
                         if (rootfolder.IsSearchFolder && !System.IO.File.Exists(targetPath) && !System.IO.Directory.Exists(targetPath))
                         {
                             var parentPath = String.Empty;
                             for (var ancestor = item.Entry.Parent; ancestor != null; ancestor = ancestor.Parent)
                             {
-                                if (System.IO.File.Exists(ancestor.SystemPath))
+                                if (System.IO.Directory.Exists(ancestor.SystemPath))
                                 {
                                     parentPath = ancestor.SystemPath;
                                     break;
