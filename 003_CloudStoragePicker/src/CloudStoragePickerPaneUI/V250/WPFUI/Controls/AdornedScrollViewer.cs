@@ -137,7 +137,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
                         {
                             return bottomChild - (bottomView - topView) + bottomMaskHeight;
                         }
-                        return 0.0;
+                        return topView;
                     }
                     return topView;
                 }
@@ -341,10 +341,10 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
 
         private bool IsBottomControlCovered()
         {
-            // True whenever extent and viewport heights differ. Only an exact match returns false.
+            // True only when the content is taller than the viewport.
             if (ExtentHeight < ViewportHeight)
             {
-                return true;
+                return false;
             }
             else
             {
