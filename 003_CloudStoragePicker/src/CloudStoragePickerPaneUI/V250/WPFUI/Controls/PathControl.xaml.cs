@@ -22,7 +22,8 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
     public partial class PathControl : UserControl, INotifyPropertyChanged
     {
         public static readonly DependencyProperty PathProperty =
-            DependencyProperty.Register("Path", typeof(string), typeof(PathControl));
+            DependencyProperty.Register("Path", typeof(string), typeof(PathControl),
+                new PropertyMetadata(null, DataSourceChangedCallback));
 
         public static readonly DependencyProperty TextWidthProperty =
             DependencyProperty.Register("TextWidth", typeof(double), typeof(PathControl));
