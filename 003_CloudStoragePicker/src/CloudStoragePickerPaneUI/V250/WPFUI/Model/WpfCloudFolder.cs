@@ -380,12 +380,6 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
                         tcs1.TrySetResult(pickerEntries);
                     });
                 }
-                else
-                {
-                    // Without streaming, the returned task completes right away and the results
-                    // arrive later through the continuation.
-                    tcs.TrySetResult();
-                }
         #pragma warning disable 612
                 _pickerFolder.SearchFiles(searchName, searchOptions, enumFolderCallback, cancellationToken).ContinueWith(new Func<Task<IPickerEntry[]>, UIObjects>(task =>
         #pragma warning restore 612
@@ -704,7 +698,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
                 if (_hasDriveQuota != value)
                 {
                     _hasDriveQuota = value;
-                    Notify("HasQuota");
+                    Notify("HasDriveQuota");
                 }
             }
         }
@@ -717,7 +711,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
                 if (_freeDriveQuota != value)
                 {
                     _freeDriveQuota = value;
-                    Notify("FreeQuota");
+                    Notify("FreeDriveQuota");
                 }
             }
         }
@@ -730,7 +724,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
                 if (_totalDriveQuota != value)
                 {
                     _totalDriveQuota = value;
-                    Notify("TotalQuota");
+                    Notify("TotalDriveQuota");
                 }
             }
         }
@@ -743,7 +737,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
                 if (_freeDriveQuotaPercent != value)
                 {
                     _freeDriveQuotaPercent = value;
-                    Notify("FreeQuotaPercent");
+                    Notify("FreeDriveQuotaPercent");
                 }
             }
         }
