@@ -196,11 +196,11 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
                 return;
             }
 
-            // PasswordBox does not bind its content, so the typed password is copied into Password
-            // only while the box is visible.
+            // PasswordBox does not bind its content, so the typed password is copied into Password,
+            // Base64-encoded, only while the box is visible.
             if (_view.ContentPasswordBox.IsVisible)
             {
-                 Password = _view.ContentPasswordBox.Password;
+                 Password = EncodeBase64(_view.ContentPasswordBox.Password);
             }
 
             // A failed check has already warned the user and reopened the selection, so the panel
