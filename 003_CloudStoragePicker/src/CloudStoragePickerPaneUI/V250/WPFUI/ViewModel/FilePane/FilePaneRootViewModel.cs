@@ -1015,8 +1015,15 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
                 {
                     //The layers structure maybe become pickerauthId/fileid/childFolders,
                     //wpfEntry.Entry = null is not to show PropertyDialog Preview image
-                    wpfEntry.WaitLoadEntry();
-                    if (wpfEntry.Entry.Id == entry.Id)
+                    try
+                    {
+                        wpfEntry.WaitLoadEntry();
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+                    if (wpfEntry.Entry != null && wpfEntry.Entry.Id == entry.Id)
                     {
                         return wpfEntry;
                     }
@@ -1354,6 +1361,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
             }
 
             ScrollAroundListBox.UpdateLayout();
+            ShowOrHideAddButton();
         }
 
         public void CloudEditNicknameExecuteAction(WpfRootPickerEntry rootPickerEntry)
