@@ -224,8 +224,8 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
             {
                 if (item.InnerUIObject is SharedFilesRootPickerEntry)
                 {
-                    // The shared-files node is taken out of the tree view here, but a new one is
-                    // only added to _rootFolders below.
+                    // The shared-files node is taken out of the tree view here; when a new one is
+                    // built below, the tree view roots are refreshed from _rootFolders.
                     TreeViewEntires.Remove(item);
                     break;
                 }
@@ -253,6 +253,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
                 var sharedFilesFolder = CreateSharedFilesPickerFolders();
                 _rootFolders.Add(new SharedFilesRootPickerEntry(sharedFilesFolder));
                 WpfParser.AddParser(sharedFilesFolder);
+                RefreshTreeViewRoot(_rootFolders);
             }
         }
 
@@ -498,9 +499,8 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI
         public IList<WpfTreeEntry> FindPath(UIObject entry)
         {
             List<WpfTreeEntry> path = new List<WpfTreeEntry>();
-            // A non-cloud entry becomes null after the cast and FindEntry then reads its ID, so
-            // callers must pass a WpfCloudEntry.
-            FindEntry(entry as WpfCloudEntry, path);
+            // A non-cloud entry is matched by its ID alone.
+            FindEntry(entry, path);
             return path;
         }
 
