@@ -296,13 +296,13 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
                         }
 
                         // A search result missing on disk is downloaded into the path of its
-                        // nearest parent that exists as a file, or into no folder if none does.
+                        // nearest parent that exists as a folder, or into no folder if none does.
                         if (folder.IsSearchFolder && !System.IO.File.Exists(systemPath) && !System.IO.Directory.Exists(systemPath))
                         {
                             string parentFullPath = string.Empty;
                             for (var parent = entry.Entry.Parent; parent != null; parent = parent.Parent)
                             {
-                                if (System.IO.File.Exists(parent.SystemPath))
+                                if (System.IO.Directory.Exists(parent.SystemPath))
                                 {
                                     parentFullPath = parent.SystemPath;
                                     break;
