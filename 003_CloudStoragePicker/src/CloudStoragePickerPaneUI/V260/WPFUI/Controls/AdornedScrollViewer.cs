@@ -64,7 +64,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
                 }
                 else
                 {
-                    return 0;
+                    return topView;
                 }
             }
 
@@ -282,7 +282,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
         private bool IsBottomControlCovered()
         {
             if (ExtentHeight < ViewportHeight)
-                return true;
+                return false;
             return (ExtentHeight > ViewportHeight);
         }
 
