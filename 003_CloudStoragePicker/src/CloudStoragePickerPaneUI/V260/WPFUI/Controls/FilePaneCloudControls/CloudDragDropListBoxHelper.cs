@@ -352,7 +352,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls.FilePaneCloudControls
         private DragDropEffects DragOverEffectsZipFileDrop(WpfCloudFile zipFile, IDataObject dataObject, DragEventArgs e)
         {
             // Cloud to Cloud for zip file, handle it especially
-            if (WpfDragDropHelper.IsInprocessData((ComDataObject)dataObject))
+            if (WpfDragDropHelper.IsInprocessData((ComDataObject)dataObject) && WpfDragDropHelper.GetDragSource((ComDataObject)dataObject) != null)
             {
                 IWPFDragSource svc = WpfDragDropHelper.GetDragSource((ComDataObject)dataObject);
 
