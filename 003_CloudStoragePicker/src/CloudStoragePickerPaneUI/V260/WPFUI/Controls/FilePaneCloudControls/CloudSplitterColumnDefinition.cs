@@ -12,16 +12,17 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls.FilePaneCloudControls
         public CloudSplitterColumnDefinition()
         {
             CollapsedWidth = new GridLength(0);
-            // Records every width change made while expanded, including splitter drags, so the
-            // column reopens at the last expanded width.
-            DependencyPropertyDescriptor.FromProperty(ColumnDefinition.WidthProperty, typeof(ColumnDefinition)).AddValueChanged(this,
-            delegate
+        }
+
+        // Records every width change made while expanded, including splitter drags, so the
+        // column reopens at the last expanded width.
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == ColumnDefinition.WidthProperty && IsExpanded)
             {
-                if (IsExpanded)
-                {
-                    ExpandedWidth = Width;
-                }
-            });
+                ExpandedWidth = Width;
+            }
         }
 
         /// <summary>
