@@ -97,12 +97,13 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls {
             } else {
                 // Pins this tab at the minimum and removes it from both sums, so the ratio is
                 // recomputed for the remaining tabs.
+                var pinnedWidth = Math.Max(uiElements[index].DesiredSize.Width, TabItemMinWidth);
                 uiElements[index].Measure(new Size(TabItemMinWidth, tabItemHeight));
                 if ((++index) < uiElements.Count) {
                     AdjusTabItemsWidthWithRatio(
                         uiElements,
                         leftWidth - TabItemMinWidth,
-                        totalWidth - Math.Max(uiElements[index - 1].DesiredSize.Width, TabItemMinWidth),
+                        totalWidth - pinnedWidth,
                         tabItemHeight,
                         index);
                 }
