@@ -28,12 +28,12 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
         /// <param name="inputText"></param>
         /// <returns></returns>
         private bool IsTextAllowed(String inputText) {
-            // Char.IsDigit accepts any Unicode decimal digit, so full-width digits pass too. Empty
+            // Only the ASCII digits '0' to '9' pass, so full-width digits are rejected. Empty
             // text returns true.
             foreach (char c in inputText.ToCharArray())
             { // 入力されたテキスト文字列を文字に分解し、
               //     半角数字かどうか検証する。
-                if (Char.IsDigit(c) == false) return false; // false:非半角数字の文字を検出
+                if (c < '0' || c > '9') return false; // false:非半角数字の文字を検出
             }
             return true; // true:半角数字のみ
         }
