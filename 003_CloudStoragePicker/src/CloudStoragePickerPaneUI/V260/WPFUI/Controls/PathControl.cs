@@ -23,7 +23,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
 
         public static readonly DependencyProperty PathProperty =
             DependencyProperty.Register("Path", typeof(string),
-            typeof(PathControl));
+            typeof(PathControl), new PropertyMetadata(null, DataSourceChangedCallback));
         public string Path
         {
             get
