@@ -959,8 +959,15 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane
             {
                 foreach (WpfRecentEntry recent in RecentEntries)
                 {
-                    recent.WaitLoadEntry();
-                    if (recent.Entry.Id == entry.Id)
+                    try
+                    {
+                        recent.WaitLoadEntry();
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+                    if (recent.Entry != null && recent.Entry.Id == entry.Id)
                     {
                         return recent;
                     }
@@ -1327,6 +1334,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.ViewModel.FilePane
             // The layout is refreshed at once so the hidden entry disappears before the next focus
             // move.
             ScrollAroundListBox.UpdateLayout();
+            ShowOrHideAddButton();
         }
 
         public void CloudEditNicknameExecuteAction(WpfRootPickerEntry rootPickerEntry)
