@@ -401,7 +401,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
 		{
 			// The shared-files root is removed from the tree, from the cache and from the parser,
 			// and is then recreated only if the setting still asks for it. The recreated root is
-			// added to the cache only.
+			// added to the cache and to the tree.
 			foreach (var entry in this.TreeViewEntires)
 			{
 				if (entry.InnerUIObject is SharedFilesRootPickerEntry)
@@ -432,7 +432,9 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
 			if (PickerRegeditOperationForWPF.IsShowSharedFiles())
 			{
 				var sharedFiles = CreateSharedFilesPickerFolders();
-				_rootFolders.Add(new SharedFilesRootPickerEntry(sharedFiles));
+				var sharedFilesRoot = new SharedFilesRootPickerEntry(sharedFiles);
+				_rootFolders.Add(sharedFilesRoot);
+				this.TreeViewEntires.Add(new WpfTreeEntry(sharedFilesRoot));
 				WpfParser.AddParser(sharedFiles);
 			}
 		}
@@ -738,8 +740,8 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
 		public IList<WpfTreeEntry> FindPath(UIObject entry)
 		{
 			var path = new List<WpfTreeEntry>();
-			// If entry is not a WpfCloudEntry, the cast passes null.
-			FindEntry(entry as WpfCloudEntry, path);
+			// Any UIObject is searched, not only cloud entries.
+			FindEntry(entry, path);
 			return path;
 		}
 
