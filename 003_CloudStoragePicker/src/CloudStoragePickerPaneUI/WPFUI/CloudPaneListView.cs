@@ -322,7 +322,7 @@ namespace CloudStoragePickerPaneUI.WPFUI
                         }
 
                         // For a search hit not on disk, the nearest ancestor whose SystemPath
-                        // passes File.Exists is passed as the partner folder, or an empty string
+                        // exists as a directory is passed as the partner folder, or an empty string
                         // if none does.
                         if (folder.IsSearchFolder == true && !File.Exists(entryDownloadPath) && !Directory.Exists(entryDownloadPath))
                         {
@@ -330,7 +330,7 @@ namespace CloudStoragePickerPaneUI.WPFUI
 
                             for (IPickerFolder pickerFolder = selectedItem.Entry.Parent; pickerFolder != null; pickerFolder = pickerFolder.Parent)
                             {
-                                if (!File.Exists(pickerFolder.SystemPath))
+                                if (!Directory.Exists(pickerFolder.SystemPath))
                                 {
                                     continue;
                                 }
