@@ -175,7 +175,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Controls
 
                 }
 
-                return 0;
+                return topView;
             }
 
             return topView;
@@ -359,6 +359,9 @@ namespace CloudStoragePickerPaneUI.WPFUI.Controls
 
         private void AdornedScrollViewer_Loaded(object sender, RoutedEventArgs e)
         {
+            _notifier.ModeChanged -= ScrollBarModeChanged;
+            _notifier.ModeChanged += ScrollBarModeChanged;
+
             var presenter = (ScrollContentPresenter)this.GetTemplateChild("PART_ScrollContentPresenter");
             // The adorner is created only once, on the first Load where the template part exists;
             // later reloads reuse it.
@@ -479,11 +482,10 @@ namespace CloudStoragePickerPaneUI.WPFUI.Controls
 
         private bool IsBottomControlCovered()
         {
-            // This returns true whenever the extent and viewport heights differ, and false only
-            // when they are equal.
+            // This returns true only when the content is taller than the viewport.
             if (this.ExtentHeight < this.ViewportHeight)
             {
-                return true;
+                return false;
             }
 
             if (this.ExtentHeight > this.ViewportHeight)
