@@ -64,7 +64,8 @@ namespace CloudStoragePickerPaneUI.WPFUI.Controls
             DependencyProperty.Register(
                 nameof(Path),
                 typeof(string),
-                typeof(PathControl)
+                typeof(PathControl),
+                new PropertyMetadata(null, DataSourceChangedCallback)
             );
 
         public static readonly DependencyProperty TextWidthProperty =
