@@ -385,7 +385,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
                                                 this.ListEntries.Add(item);
                                             }
                                         }
-                                        tcs.SetResult();
+                                        tcs.TrySetResult();
                                     }
 
                                     WpfDataManager.Instance.UpdateEntry(this);
@@ -582,10 +582,6 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
                             }
                             tcsLocal.TrySetResult(pickerEntries);
                         });
-                    }
-                    else
-                    {
-                        tcs.TrySetResult();
                     }
 
                     //Specific processing when the current node is under the shared virtual root node.
@@ -1113,10 +1109,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
                 if (_hasDriveQuota != value)
                 {
                     _hasDriveQuota = value;
-                    // The notification names differ from the property names ("HasQuota",
-                    // "FreeQuota", "TotalQuota", "FreeQuotaPercent"). Bindings that react to them
-                    // must use these strings.
-                    this.Notify("HasQuota");
+                    this.Notify("HasDriveQuota");
                 }
             }
         }
@@ -1131,7 +1124,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
                 if (_freeDriveQuota != value)
                 {
                     _freeDriveQuota = value;
-                    this.Notify("FreeQuota");
+                    this.Notify("FreeDriveQuota");
                 }
             }
         }
@@ -1146,7 +1139,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
                 if (_totalDriveQuota != value)
                 {
                     _totalDriveQuota = value;
-                    this.Notify("TotalQuota");
+                    this.Notify("TotalDriveQuota");
                 }
             }
         }
@@ -1161,7 +1154,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
                 if (_freeDriveQuotaPercent != value)
                 {
                     _freeDriveQuotaPercent = value;
-                    this.Notify("FreeQuotaPercent");
+                    this.Notify("FreeDriveQuotaPercent");
                 }
             }
         }
