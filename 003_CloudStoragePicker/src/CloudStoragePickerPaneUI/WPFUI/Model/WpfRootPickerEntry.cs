@@ -82,6 +82,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
                 if (splits.Length == 2 && splits[1].Contains("@"))
                 {
                     _userAccountInfo = splits[1];
+                    Notify("UserAccountInfo");
                 }
             }
             else
