@@ -237,6 +237,11 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             }
 
             // When no crumb has keyboard focus, clickedEntry stays null.
+            if (clickedEntry == null)
+            {
+                return;
+            }
+
             var selectItems = new string[] { clickedEntry.NavigateSrcEntryId };
             WpfNavigator.NavigateToFolder(clickedEntry.NavigateTargetFolder, null, selectItems, FolderListActionEnum.GotoFolder);
         }
