@@ -305,7 +305,9 @@ namespace CloudStoragePickerPaneUI.WPFUI
             if (CloudStoragePicker.PickerRegeditOperationForWPF.IsShowSharedFiles())
             {
                 var sharedFile = CreateSharedFilesPickerFolders();
-                _rootFolders.Add(new Model.SharedFilesRootPickerEntry(sharedFile));
+                var sharedEntry = new Model.SharedFilesRootPickerEntry(sharedFile);
+                _rootFolders.Add(sharedEntry);
+                TreeViewEntires.Add(new Model.WpfTreeEntry(sharedEntry));
                 CloudStoragePicker.PickerEntryParser.WpfParser.AddParser(sharedFile);
             }
         }
@@ -575,12 +577,12 @@ namespace CloudStoragePickerPaneUI.WPFUI
 
         /// <summary>
         /// Returns an empty list when the entry is not in the tree. A UIObject that is not a
-        /// WpfCloudEntry reaches the search as null.
+        /// WpfCloudEntry is matched by its id alone.
         /// </summary>
         public System.Collections.Generic.IList<Model.WpfTreeEntry> FindPath(UIObject entry)
         {
             System.Collections.Generic.List<Model.WpfTreeEntry> path = new System.Collections.Generic.List<Model.WpfTreeEntry>();
-            FindEntry(entry as Model.WpfCloudEntry, path);
+            FindEntry(entry, path);
             return path;
         }
 
