@@ -227,7 +227,7 @@ namespace SbkupStub
          
          
          /// <summary>
-         /// The /clean path is read from the last argument, not from the matching one, and the 6
+         /// The /clean path is read from the matching argument, and the 6
          /// skipped characters are the switch itself; surrounding quotes and colons are trimmed.
          /// Deletion failures are ignored.
          /// </summary>
@@ -242,8 +242,8 @@ namespace SbkupStub
             {
                 if (arg.ToLower().Contains("/clean"))
                 {
-                    index = args[length - 1].ToLower().IndexOf("/clean");
-                    var clearPath = args[length - 1].Substring(index+6).Trim('\"', ':');
+                    index = arg.ToLower().IndexOf("/clean");
+                    var clearPath = arg.Substring(index+6).Trim('\"', ':');
                     
                     try
                     {
