@@ -66,10 +66,10 @@ namespace SbkupStub
         public static int CompareVersion(this string lVersion, string rVersion)
         {
             double left = 0; double right = 0;
-            if (!double.TryParse(lVersion, out left))
+            if (!double.TryParse(lVersion, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out left))
                 return -1;
             
-            if(!double.TryParse(rVersion, out right))
+            if(!double.TryParse(rVersion, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out right))
                 return -1;
 
             if (left < right)
