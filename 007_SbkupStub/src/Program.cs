@@ -266,6 +266,7 @@ namespace SbkupStub
                             {
                                 needUpdate = true;
                                 CommonUtil.DisplayErrorMessage(CommonUtil.QuavoTorHandle, errorMsg);
+                                RunLocalBinFile(args);
                                 return;
                             }
                             else
@@ -340,6 +341,8 @@ namespace SbkupStub
                 downloadFail = false;
                 new Thread(new ThreadStart(delegate ()
                 {
+                    try
+                    {
                     foreach (Package package in componentInfo.packages)
                     {
                         if (package.packageName.ToLower().Contains("aspose"))
@@ -438,6 +441,15 @@ namespace SbkupStub
                             }
                             break;
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        downloadFail = true;
+                        progressDialog.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(delegate ()
+                        {
+                            CommonUtil.DisplayErrorMessage(CommonUtil.QuavoTorHandle, string.Format("HRESULT: {0}. {1}", Marshal.GetHRForException(ex), ex.Message));
+                        }));
                     }
 
                     if (!downloadFail)
