@@ -222,7 +222,7 @@ namespace SbkupStub.WPFUI
             // ShowDialog blocks until the window closes, so the downloader must already be
             // started. Its status events reach the UI through Dispatcher.Invoke while the modal
             // loop runs.
-            return this.DialogResult;
+            return this._downloadSuccess ? true : this.DialogResult;
         }
 
         /// <summary>
