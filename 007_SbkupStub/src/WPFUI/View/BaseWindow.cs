@@ -21,6 +21,7 @@ namespace SbkupStub.WPFUI.View
             // target and method undoes it. Without this, SystemEvents would keep the closed window
             // alive and keep calling it.
             SystemEvents.UserPreferenceChanging -= new UserPreferenceChangingEventHandler(this.UserPreferenceChanging);
+            base.OnClosed(e);
         }
 
         /// <summary>
