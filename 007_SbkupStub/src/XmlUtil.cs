@@ -111,10 +111,15 @@ namespace SbkupStub
         public static void GetComponents(XmlNode node, List<Component> components)
         {
             XmlNodeList xnClients = node.ChildNodes;
-            // Every child node becomes a Component whatever its name. Names outside the four known
+            // Every child element becomes a Component whatever its name. Names outside the four known
             // ones get ComponentID.UnKnown.
             for (int i = 0; i < xnClients.Count; i++)
             {
+                if (xnClients[i].NodeType != XmlNodeType.Element)
+                {
+                    continue;
+                }
+
                 Component component = new Component();
 
                 string name = xnClients[i].Name.ToLower();
@@ -254,6 +259,11 @@ namespace SbkupStub
 
             for (int i = 0; i < xnClients.Count; i++)
             {
+                if (xnClients[i].NodeType != XmlNodeType.Element)
+                {
+                    continue;
+                }
+
                 Package package = new Package();
                 package.packageName = xnClients[i].Name;
                 package.isAppletPackage = CommonUtil.CheckAppletName(xnClients[i].Name);
