@@ -113,6 +113,7 @@ namespace IXVOTIA.ConvertUtil
                         {
                             var pngOptions = new Aspose.PSD.ImageOptions.PngOptions();
                             this.psdImage.Save(memory, pngOptions);
+                            memory.Position = 0;
                             var image = Aspose.Imaging.Image.Load(memory);
 
                             Aspose.Imaging.ImageOptions.WebPOptions webpOption = new Aspose.Imaging.ImageOptions.WebPOptions();
@@ -128,6 +129,7 @@ namespace IXVOTIA.ConvertUtil
                         {
                             var pngOptions = new Aspose.PSD.ImageOptions.PngOptions();
                             this.psdImage.Save(memory, pngOptions);
+                            memory.Position = 0;
                             var image = Aspose.Imaging.Image.Load(memory);
 
                             // The SVG page size is taken from the source document, so the output
