@@ -148,9 +148,8 @@ namespace MiraTia.Utils
         /// <param name="e">Event args.</param>
         private void fileConverter_DoWork(object sender, DoWorkEventArgs e)
         { 
-            // Runs on the UI thread through Invoke while the worker waits. There is no return, so
-            // an InitialConvert also falls through to the per-file loop in the final else, using
-            // the target files.
+            // Runs on the UI thread through Invoke while the worker waits. The else chain below
+            // keeps an InitialConvert out of the per-file loop.
             if(convertType == ConvertType.InitialConvert)
             {
                 Invoke(new Action(() =>
@@ -164,7 +163,7 @@ namespace MiraTia.Utils
                     }));
             }
 
-            if(convertType == ConvertType.PostConvert)
+            else if(convertType == ConvertType.PostConvert)
             {
                 int count = files.Length;
                 // Unlike the other native calls, this runs directly on the worker thread, and
