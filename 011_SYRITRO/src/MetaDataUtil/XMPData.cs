@@ -364,18 +364,22 @@ namespace SYRITRO.MetaDataUtil
                 return;
             XmpSchemes src = xmpEditSrc.Schemes;
             XmpSchemes dst = xmpEditDst.Schemes;
-            // Each Reset helper reads DublinCore, Pdf, Photoshop and XmpBasic without a null
-            // check, so both wrappers need every scheme present.
+            // Each Reset helper reads its scheme without a null check, so it runs only when
+            // both wrappers have that scheme.
             if (src == null || dst == null)
                 return;
             //DublinCore
-            ResetXmpDCData(src, dst, options.XmpDCData);
+            if (src.DublinCore != null && dst.DublinCore != null)
+                ResetXmpDCData(src, dst, options.XmpDCData);
             //Pdf
-            ResetXmpPDFData(src, dst, options.XmpPDFData);
+            if (src.Pdf != null && dst.Pdf != null)
+                ResetXmpPDFData(src, dst, options.XmpPDFData);
             //Photoshop
-            ResetXmpPSData(src, dst, options.XmpPSData);
+            if (src.Photoshop != null && dst.Photoshop != null)
+                ResetXmpPSData(src, dst, options.XmpPSData);
             //XmpBasic
-            ResetXmpXBData(src, dst, options.XmpXBData);
+            if (src.XmpBasic != null && dst.XmpBasic != null)
+                ResetXmpXBData(src, dst, options.XmpXBData);
         }
 
         /// <summary>
@@ -554,9 +558,11 @@ namespace SYRITRO.MetaDataUtil
                             break;
                         case XMPPSENUM.DateCreated:
                             {
-                                // The date is not copied from the source; the destination gets
-                                // DateTime.MinValue instead.
-                                schemesDst.Photoshop.DateCreated = DateTime.MinValue;
+                                // The date is copied from the source when the source has one.
+                                if (schemesSrc.Photoshop.DateCreated != null)
+                                {
+                                    schemesDst.Photoshop.DateCreated = schemesSrc.Photoshop.DateCreated;
+                                }
                             }
                             break;
                         case XMPPSENUM.Headline:
@@ -638,9 +644,12 @@ namespace SYRITRO.MetaDataUtil
                             break;
                         case XMPXBENUM.CreateDate:
                             {
-                                // The date properties in this scheme are set to DateTime.MinValue
-                                // rather than copied from the source.
-                                schemesDst.XmpBasic.CreateDate = DateTime.MinValue;
+                                // The date properties in this scheme are copied from the source
+                                // when the source has them.
+                                if (schemesSrc.XmpBasic.CreateDate != null)
+                                {
+                                    schemesDst.XmpBasic.CreateDate = schemesSrc.XmpBasic.CreateDate;
+                                }
                             }
                             break;
                         case XMPXBENUM.CreatorTool:
@@ -661,12 +670,18 @@ namespace SYRITRO.MetaDataUtil
                             break;
                         case XMPXBENUM.MetadataDate:
                             {
-                                schemesDst.XmpBasic.MetadataDate = DateTime.MinValue;
+                                if (schemesSrc.XmpBasic.MetadataDate != null)
+                                {
+                                    schemesDst.XmpBasic.MetadataDate = schemesSrc.XmpBasic.MetadataDate;
+                                }
                             }
                             break;
                         case XMPXBENUM.ModifyDate:
                             {
-                                schemesDst.XmpBasic.ModifyDate = DateTime.MinValue;
+                                if (schemesSrc.XmpBasic.ModifyDate != null)
+                                {
+                                    schemesDst.XmpBasic.ModifyDate = schemesSrc.XmpBasic.ModifyDate;
+                                }
                             }
                             break;
                         case XMPXBENUM.Nickname:
