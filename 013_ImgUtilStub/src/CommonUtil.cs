@@ -75,7 +75,7 @@ namespace ImgUtilStub
         public static bool CheckAppletName(string name)
         {
             return ((name.ToLower().Equals(nameof(ComponentID.PdfUtil).ToLower())) ||
-                    (name.ToLower(CultureInfo.InvariantCulture).Equals(nameof(ComponentID.ImgUtil).ToLower())) ||
+                    (name.ToLower(CultureInfo.InvariantCulture).Equals(nameof(ComponentID.ImgUtil).ToLower(CultureInfo.InvariantCulture))) ||
                     (name.ToLower().Equals(nameof(ComponentID.Sbkup).ToLower())));
         }
 
@@ -207,8 +207,8 @@ namespace ImgUtilStub
             {
                 if (arg.ToLower().Contains("/clean"))
                 {
-                    int index = args[argsNumber - 1].ToLower().IndexOf("/clean");
-                    string dirPath = args[argsNumber - 1].Substring(index + 6).Trim('"', ':');
+                    int index = arg.ToLower().IndexOf("/clean");
+                    string dirPath = arg.Substring(index + 6).Trim('"', ':');
 
                     try
                     {
