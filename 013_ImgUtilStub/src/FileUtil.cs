@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Security.AccessControl;
 using System.Linq;
+using System.Globalization;
 
 namespace ImgUtilStub
 {
@@ -53,11 +54,11 @@ namespace ImgUtilStub
         {
             double l = 0, r = 0;
 
-            if (!Double.TryParse(lVersion, out l))
+            if (!Double.TryParse(lVersion, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out l))
             {
                 return -1;
             }
-            if (!Double.TryParse(rVersion, out r))
+            if (!Double.TryParse(rVersion, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out r))
             {
                 return -1;
             }
