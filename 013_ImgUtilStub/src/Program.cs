@@ -293,6 +293,7 @@ namespace ImgUtilStub
                             {
                                 isFailed = true;
                                 CommonUtil.DisplayErrorMessage(CommonUtil.QuavoTorHandle, errMsg);
+                                RunLocalBinFile(args);
                                 return;
                             }
 
@@ -383,6 +384,8 @@ namespace ImgUtilStub
                     var downloadFail = false;
                     new Thread(new ThreadStart(delegate
                     {
+                        try
+                        {
                         foreach (Package package in compInfo.packages)
                         {
                             downloadUrl = CommonUtil.GetDownloadPackageUrl(compInfo.pkgBasePath, package);
@@ -515,6 +518,16 @@ namespace ImgUtilStub
                                 }
                                 break;
                             }
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            downloadFail = true;
+                            progressDialog.Dispatcher.Invoke(new Action(() =>
+                            {
+                                CommonUtil.DisplayErrorMessage(CommonUtil.QuavoTorHandle,
+                                    string.Format("HRESULT: {0}. {1}", Marshal.GetHRForException(ex), ex.Message));
+                            }));
                         }
 
                         if (!downloadFail)
