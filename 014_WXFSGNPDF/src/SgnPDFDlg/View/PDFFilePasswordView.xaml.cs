@@ -99,6 +99,7 @@ namespace WXFSGNPDF.SgnPDFDlg.View
             catch (Exception)
             {
                 this.DialogResult = false;
+                return;
             }
             (this.DataContext as PDFFilePasswordViewModel).PassWord = pass;
             this.DialogResult = true;
