@@ -169,7 +169,7 @@ namespace WXFSGNPDF
                 errorNum = ErrorNum.INITERROR;
                 this.transResult = false;
             }
-            // A rejected or skipped file leaves transResult as it was, which starts as true.
+            // A rejected or skipped file leaves transResult true.
             // IsFileSkiped tells the two cases apart.
             return transResult;
         }
@@ -191,6 +191,7 @@ namespace WXFSGNPDF
             {
                 isSkipSignedFile = false;
                 verificationChecked = false;
+                transResult = true;
 
                 if (!convert.CheckSourceFile(param as TransParam,ref _taskDialogChoice, ref verificationChecked))
                 {
