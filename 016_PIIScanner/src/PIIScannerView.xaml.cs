@@ -997,8 +997,8 @@ namespace PIIScanner
 				PipeServer.Read(isDeleteSucceed, 0, 10);
                 // Same reply format as the read-only check: a nonzero integer in at most five
                 // UTF-16 characters means the delete succeeded. Any exception other than
-                // ObjectDisposedException also returns true, so a failed exchange is reported as
-                // success.
+                // ObjectDisposedException also returns false, so a failed exchange is reported as
+                // failure.
                 flag = !(int.Parse(Encoding.Unicode.GetString(isDeleteSucceed)) == 0);
             }
             catch (ObjectDisposedException)
@@ -1008,7 +1008,7 @@ namespace PIIScanner
             }
             catch
             {
-                flag = true;
+                flag = false;
             }
 
             return flag;
