@@ -151,9 +151,9 @@ namespace PIIScanner.WPFUI.ViewModel
                         ScheduledScanList.Add(scanItem);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    ScheduledScanList.Clear();
+                    HandleException(ex);
                 }
             }
 
