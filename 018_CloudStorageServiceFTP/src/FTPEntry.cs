@@ -136,19 +136,17 @@ namespace CloudStorageService.FTP
             {
                 string parentId;
                 string fileName;
-                var parent = this.Parent;
-                if (parent != null)
-                {
-                    parentId = parent.Id;
-                    fileName = _id.Substring(_id.LastIndexOf('/') + 1);
-                }
-                else
+                var trimmedId = _id.TrimEnd('/');
+                if (trimmedId.Length == 0)
                 {
                     //root item
-                    parentId = string.Empty;
-                    // The root case only arises for the empty id, so fileName is empty here.
-                    fileName = this._id;
+                    this.OnLoad(_name, _modified_date, 0);
+                    tcs.TrySetResult();
+                    return;
                 }
+                var index = trimmedId.LastIndexOf('/');
+                parentId = index == -1 ? string.Empty : trimmedId.Substring(0, index);
+                fileName = trimmedId.Substring(index + 1);
                 bool isFileExists = false;
 
                 FTPAPI.ListDetails(parentId, _service).ContinueWithTCS(tcs, list =>
@@ -158,10 +156,8 @@ namespace CloudStorageService.FTP
                         var name = fi.Name;
                         var size = fi.Size;
                         var modifiedDate = fi.ModifiedDate;
-                        // An empty fileName matches the first listed item, so loading the root
-                        // takes its details from whatever the listing returns first, and fails
-                        // when the listing is empty.
-                        if ((string.IsNullOrEmpty(fileName) == true) || (fileName == name))
+                        // Only an item whose listed name equals fileName is taken.
+                        if (fileName == name)
                         {
                             isFileExists = true;
                             this.OnLoad(name, modifiedDate, size);
