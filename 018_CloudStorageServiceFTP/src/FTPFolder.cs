@@ -179,10 +179,16 @@ namespace CloudStorageService.FTP
                      // directly.
                      if (copyTasks.Count > 0)
                      {
-                        // Runs once every child copy has finished; their outcomes are not examined
-                        // here.
+                        // Runs once every child copy has finished; the first failed child fails
+                        // the whole copy.
                         Task.Factory.ContinueWhenAll(copyTasks.ToArray(), tasks =>
                         {
+                           var failed = Array.Find(tasks, t => t.IsFaulted);
+                           if (failed != null)
+                           {
+                              tcs.TrySetException(failed.Exception.InnerExceptions);
+                              return;
+                           }
                            tcs.TrySetResult(new FTPFolder(destFolderId + "/" + this.Name, _service));
                         }, CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
                      }
@@ -250,6 +256,12 @@ namespace CloudStorageService.FTP
                      {
                         Task.Factory.ContinueWhenAll(copyTasks.ToArray(), tasks =>
                         {
+                           var failed = Array.Find(tasks, t => t.IsFaulted);
+                           if (failed != null)
+                           {
+                              tcs.TrySetException(failed.Exception.InnerExceptions);
+                              return;
+                           }
                            tcs.TrySetResult(new FTPFolder(destFolderId + "/" + name, _service));
                         }, CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
                      }
