@@ -9,6 +9,7 @@ using System.Drawing;
 using CloudStorageService.OAuth2;
 using CloudStoragePicker;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace CloudStorageService.GoogleDrive {
     /// <summary>
@@ -490,11 +491,14 @@ namespace CloudStorageService.GoogleDrive {
                                 // The rateLimitExceeded test must come before the generic
                                 // "Exceeded" test, since that substring also matches rate-limit
                                 // reasons. Only the first entry in errors is examined.
-                                if (task.Result.error.errors[0].reason.IndexOf("rateLimitExceeded", StringComparison.OrdinalIgnoreCase) >= 0) {
-                                    tcs.TrySetException(new CloudRateLimitException(task.Result.error.message, 1, webException));
+                                var err = (task.Status == TaskStatus.RanToCompletion && task.Result != null) ? task.Result.error : null;
+                                var first = (err != null && err.errors != null) ? err.errors.FirstOrDefault() : null;
+                                string reason = first != null ? first.reason : null;
+                                if (reason != null && reason.IndexOf("rateLimitExceeded", StringComparison.OrdinalIgnoreCase) >= 0) {
+                                    tcs.TrySetException(new CloudRateLimitException(err.message, 1, webException));
                                 }
-                                else if (task.Result.error.errors[0].reason.IndexOf("Exceeded", StringComparison.OrdinalIgnoreCase) >= 0) {
-                                    tcs.TrySetException(new CloudNoEnoughSpaceException(task.Result.error.message));
+                                else if (reason != null && reason.IndexOf("Exceeded", StringComparison.OrdinalIgnoreCase) >= 0) {
+                                    tcs.TrySetException(new CloudNoEnoughSpaceException(err.message));
                                 }
                                 else {
                                     tcs.TrySetException(HandleExceptionResponseStatus(code, webException));
