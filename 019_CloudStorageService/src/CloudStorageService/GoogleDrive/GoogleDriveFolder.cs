@@ -27,9 +27,8 @@ namespace CloudStorageService.GoogleDrive
 
                 if (_parentFolder != null)
                 {
-                    // Any folder with a parent loses MkFile here, though CreateFile and
-                    // CreateFileWriteStream do not check it.
-                    capability = base.Capability | EntryCapability.MkFolder;
+                    // Any folder with a parent adds MkFolder and MkFile to the base capabilities.
+                    capability = base.Capability | EntryCapability.MkFolder | EntryCapability.MkFile;
                 }
                 return capability;
             }
@@ -284,12 +283,13 @@ namespace CloudStorageService.GoogleDrive
                         {
                             if (locationTask.Exception?.InnerException is CloudRateLimitException)
                             {
-                                // There is no cancel callback here, unlike the other retry paths,
-                                // so a cancellation during the wait is not reported through this
-                                // source.
                                 Utils.DelayExecute((locationTask.Exception.InnerException as CloudRateLimitException).DelaySeconds * 1000, cancellationToken, () =>
                                 {
                                     CreateFileWriteStreamTcs(tcs, name, length, writeAction, cancellationToken);
+                                },
+                                () =>
+                                {
+                                    tcs.TrySetCanceled();
                                 });
                             }
                             else
