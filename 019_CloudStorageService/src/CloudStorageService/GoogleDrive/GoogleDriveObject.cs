@@ -194,8 +194,8 @@ namespace CloudStorageService.GoogleDrive
             };
             _exportDocumentType = new Dictionary<string, string>()
             {
-                { "MicrosoftWord", "doc"},
-                { "MicrosoftExcel", "xls"},
+                { "MicrosoftWord", "docx"},
+                { "MicrosoftExcel", "xlsx"},
                 { "PowerPoint", "pptx"},
                 { "OpenDocument", "odt"},
                 { "OpenOfficeSpreadsheet", "ods"},
@@ -235,7 +235,7 @@ namespace CloudStorageService.GoogleDrive
 
         /// <summary>
         /// Extension of the first export format. For example, a spreadsheet maps to MicrosoftExcel
-        /// and so to "xls". An unlisted type leaves exportTypes null, and the index below throws.
+        /// and so to "xlsx". An unlisted type leaves exportTypes null, and the index below throws.
         /// </summary>
         public string GetDocumentType(string mineType)
         {
