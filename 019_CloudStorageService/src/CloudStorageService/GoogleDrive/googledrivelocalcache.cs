@@ -149,6 +149,10 @@ namespace CloudStorageService.GoogleDrive
         private static string FetchLocalPath(List<string> fileIds, GoogleDriveEntry googleEntry, string snapshotDB, string localSyncRootPath)
         {
             bool isFile = googleEntry is GoogleDriveFile;
+            if (fileIds.Count == 0)
+            {
+                return null;
+            }
             using (SQLiteConnection conn = new SQLiteConnection(String.Format("Data Source={0};Version=3;", snapshotDB)))
             {
                 conn.Open();
