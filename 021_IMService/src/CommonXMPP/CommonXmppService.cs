@@ -125,10 +125,10 @@ namespace IMService.CommonXMPP
                 {
                     switch (task.Status)
                     {
-                        // Cancellation is turned into a throw inside the continuation and never
-                        // set on tcs, so this path does not complete the returned task.
+                        // Cancellation of the test connection cancels the returned task.
                         case TaskStatus.Canceled:
-                            throw new TaskCanceledException(task);
+                            tcs.TrySetCanceled();
+                            break;
                         case TaskStatus.Faulted:
                             tcs.SetException(task.Exception);
                             break;
@@ -139,7 +139,7 @@ namespace IMService.CommonXMPP
                             tcs.TrySetResult(refreshToken);
                             break;
                     }
-                }, cancellationToken);
+                }, CancellationToken.None);
             });
         }
 
