@@ -51,7 +51,7 @@ namespace IMService.Facebook
                                         // milliseconds. Taking 60 off ends validity a minute
                                         // early, e.g. expires 3600 gives an end of start +
                                         // 3,540,000 ms.
-                                        _tokenValidEnd = _tokenValidStart + (auth2Token.expires - 60) * 1000;
+                                        _tokenValidEnd = _tokenValidStart + (int)Math.Min((auth2Token.expires - 60) * 1000L, int.MaxValue);
 
                                         tcs.TrySetResult();
                                         break;
@@ -101,7 +101,7 @@ namespace IMService.Facebook
                             _accessToken = auth2Token.accessToken;
 
                             _tokenValidStart = Environment.TickCount;
-                            _tokenValidEnd = _tokenValidStart + (auth2Token.expires - 60) * 1000;
+                            _tokenValidEnd = _tokenValidStart + (int)Math.Min((auth2Token.expires - 60) * 1000L, int.MaxValue);
 
                             tcs.SetResult();
                         }, TaskExceptionHandler.HandleRefreshtokenRequestException);
@@ -132,7 +132,7 @@ namespace IMService.Facebook
                         _accessToken = auth2Token.accessToken;
 
                         _tokenValidStart = Environment.TickCount;
-                        _tokenValidEnd = _tokenValidStart + (auth2Token.expires - 60) * 1000;
+                        _tokenValidEnd = _tokenValidStart + (int)Math.Min((auth2Token.expires - 60) * 1000L, int.MaxValue);
 
                         tcs.TrySetResult();
                     }, TaskExceptionHandler.HandleRefreshtokenRequestException);
