@@ -118,7 +118,7 @@ namespace IMService.GoogleChat
                     // The message is escaped with JavaScriptStringEncode so quotes and newlines
                     // can't break out of the JSON string. The doubled braces become literal braces
                     // in string.Format.
-                    string body = string.Format("{{'text': '{0}'}}", HttpUtility.JavaScriptStringEncode(message));
+                    string body = string.Format("{{\"text\": \"{0}\"}}", HttpUtility.JavaScriptStringEncode(message));
                     req.SetStringBody(body)
                        .ContinueWithExceptionHandlerTCS(tcs, () =>
                        {
