@@ -168,7 +168,10 @@ namespace IMService.GoogleChat
 
                                     if (string.IsNullOrEmpty(name) == false)
                                     {
-                                        _friendList.Add(new GoogleChatSpace(spaceName, name));
+                                        lock (_friendList)
+                                        {
+                                            _friendList.Add(new GoogleChatSpace(spaceName, name));
+                                        }
                                     }
                                 }
                                 // The task completes at the first member that is not the signed-in
