@@ -128,9 +128,9 @@ namespace IMService.Office365
           var response = javaScriptSerializer.Deserialize<Dictionary<string, string>>(stringResult);
 
           var zenlaRoServerInfo = new ZenlaRoServerInfo();
-          zenlaRoServerInfo.apiVersion = response["version"].ToString();
+          zenlaRoServerInfo.apiVersion = response["api"].ToString();
           zenlaRoServerInfo.serverTime = response["timestamp"].ToString();
-          zenlaRoServerInfo.serverVersion = response["api"].ToString();
+          zenlaRoServerInfo.serverVersion = response["version"].ToString();
           // The secret is kept as a MelveRix rather than a plain string field.
           zenlaRoServerInfo.office365Secret = MelveRix.ToMelveRix(response["v_o3sk"].ToString());
           zenlaRoServerInfo.office365SecretExpireDate = response["v_o3date"].ToString();
