@@ -129,12 +129,47 @@ namespace IMService.Proxy
             _stream.Write(packet, 0, packetLength);
 
             // Only the version and reply code are checked; the rest of the reply, such as the
-            // bound address, is not read here.
+            // bound address, is read and discarded.
             _stream.Read(packet, 0, 2);
 
             if (packet[0] != 0x05 || packet[1] != 0x00)
             {
                 throw new TcpProxyException();
+            }
+
+            // '|Reserved|AddressType|BoundAddress|BoundPort|'
+            var reply = new byte[258];
+            ReadFully(reply, 2);
+            int addressLength;
+            switch (reply[1])
+            {
+                case 0x01:
+                    addressLength = 4;
+                    break;
+                case 0x04:
+                    addressLength = 16;
+                    break;
+                case 0x03:
+                    ReadFully(reply, 1);
+                    addressLength = reply[0];
+                    break;
+                default:
+                    throw new TcpProxyException();
+            }
+            ReadFully(reply, addressLength + 2);
+        }
+
+        private void ReadFully(byte[] buffer, int count)
+        {
+            var offset = 0;
+            while (offset < count)
+            {
+                var read = _stream.Read(buffer, offset, count - offset);
+                if (read <= 0)
+                {
+                    throw new TcpProxyException();
+                }
+                offset += read;
             }
         }
     }
