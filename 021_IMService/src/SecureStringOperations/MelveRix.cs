@@ -123,6 +123,7 @@ namespace SecureStringOperations
         {
             IntPtr pdel = IntPtr.Zero;
             IntPtr pstr = IntPtr.Zero;
+            int pstrBytes = 0;
             try
             {
                 pdel = Marshal.SecureStringToBSTR(delimiter._secString);
@@ -131,10 +132,11 @@ namespace SecureStringOperations
                 {
                     totalSize += token._secString.Length;
                 }
-                // For an empty array this goes negative and the allocation size becomes wrong.
-                totalSize += (tokens.Length - 1) * delimiter._secString.Length;
+                // An empty array adds no delimiter.
+                totalSize += Math.Max(tokens.Length - 1, 0) * delimiter._secString.Length;
                 // One extra UTF-16 slot holds the terminating zero written after the loop.
                 pstr = Marshal.AllocHGlobal((totalSize + 1) * 2);
+                pstrBytes = (totalSize + 1) * 2;
 
                 int counter = 0;
                 foreach (MelveRix token in tokens)
@@ -151,8 +153,11 @@ namespace SecureStringOperations
                     if (counter < totalSize && !delimiter.IsEmpty)
                     {
                         IntPtr pdelegate = Marshal.SecureStringToBSTR(delimiter._secString);
-                        Marshal.WriteInt16(pstr, counter * 2, Marshal.ReadInt16(pdelegate, 0));
-                        counter++;
+                        for (int d = 0; d < delimiter._secString.Length; d++)
+                        {
+                            Marshal.WriteInt16(pstr, counter * 2, Marshal.ReadInt16(pdelegate, d * 2));
+                            counter++;
+                        }
                         Marshal.ZeroFreeBSTR(pdelegate);
                     }
                 }
@@ -179,6 +184,7 @@ namespace SecureStringOperations
                 // free
                 if (pstr != IntPtr.Zero)
                 {
+                    Marshal.Copy(new byte[pstrBytes], 0, pstr, pstrBytes);
                     Marshal.FreeHGlobal(pstr);
                 }
             }
