@@ -150,6 +150,12 @@ namespace SecureStringOperations
 
             for (int i = offset; i < utf8Bytes.Length; i++)
             {
+                // Inside a string, a backslash escapes the next byte, so an escaped quote does not end it.
+                if (utf8Bytes[i] == '\\' && quotePos.Count == 1)
+                {
+                    i++;
+                    continue;
+                }
                 if (utf8Bytes[i] == '\"')
                 {
                     quotePos.Add(i);
