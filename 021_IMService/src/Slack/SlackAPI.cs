@@ -172,7 +172,7 @@ namespace IMService.Slack
         {
             // https://api.slack.com/docs/formatting
             // < ->&lt;&gt;
-            string str = HttpUtility.HtmlEncode(s);
+            string str = s?.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
             return str;
         }
 
