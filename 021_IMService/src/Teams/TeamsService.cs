@@ -9,6 +9,8 @@ namespace IMService.Teams
         #region Properties
 
         public List<IFriend> FriendList { get; private set; }
+
+        private readonly object friendListLock = new object();
         #endregion
 
         #region Constructor
@@ -128,7 +130,10 @@ namespace IMService.Teams
                                 }
                                 else
                                 {
-                                    FriendList.Add(new TeamsChat(chat.id, chat.topic));
+                                    lock (friendListLock)
+                                    {
+                                        FriendList.Add(new TeamsChat(chat.id, chat.topic));
+                                    }
                                 }
                             }
                         }
@@ -184,7 +189,10 @@ namespace IMService.Teams
                                             // is appended, so "A,B," becomes "A,B".
                                             lineMemberList = lineMemberList.Trim(',');
 
-                                            FriendList.Add(new TeamsChat(getMemberResult.Key, lineMemberList));
+                                            lock (friendListLock)
+                                            {
+                                                FriendList.Add(new TeamsChat(getMemberResult.Key, lineMemberList));
+                                            }
                                         }
                                     }
                                 }
@@ -261,7 +269,10 @@ namespace IMService.Teams
 
                                         // The parsed team id must match a team id collected above,
                                         // or the name lookup throws.
-                                        FriendList.Add(new TeamsChannel(teamId, channel.id, teamIdNameDic[teamId], channel.displayName));
+                                        lock (friendListLock)
+                                        {
+                                            FriendList.Add(new TeamsChannel(teamId, channel.id, teamIdNameDic[teamId], channel.displayName));
+                                        }
                                     }
                                 }
                             }
