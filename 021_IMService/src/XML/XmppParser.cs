@@ -30,7 +30,7 @@ namespace IMService.XML
         void ParseInternal()
         {
             // Only text through the last complete tag is processed; the rest stays buffered.
-            int indexEndTag = _buffer.IndexOf('>');
+            int indexEndTag = IndexOfTagEnd(_buffer);
 
             while (indexEndTag >= 0)
             {
@@ -56,8 +56,38 @@ namespace IMService.XML
                     _elementRoot = null;
                     _unclosedElement = null;
                 }
-                indexEndTag = _buffer.IndexOf('>');
+                indexEndTag = IndexOfTagEnd(_buffer);
             }
+        }
+
+        private static int IndexOfTagEnd(StringBuilder builder)
+        {
+            int begin = builder.IndexOf('<');
+            if (begin < 0)
+            {
+                return -1;
+            }
+            char quote = '\0';
+            for (int i = begin + 1; i < builder.Length; i++)
+            {
+                char c = builder[i];
+                if (quote != '\0')
+                {
+                    if (c == quote)
+                    {
+                        quote = '\0';
+                    }
+                }
+                else if ((c == '"' || c == '\'') && builder[i - 1] == '=')
+                {
+                    quote = c;
+                }
+                else if (c == '>')
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         Element ParseXml(string xml)
