@@ -70,6 +70,10 @@ namespace IMService.XMPP
                     string iq = element.Attributes["id"];
                     if (_bindIqID == iq)
                     {
+                        if (element.Attributes["type"] != "result")
+                        {
+                            throw new XMPPConnectionException();
+                        }
                         // Expects the layout iq > bind > jid; any other shape throws an index
                         // error.
                         _jid = new JID(element.Children[0].Children[0].Value);
