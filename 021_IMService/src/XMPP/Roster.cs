@@ -40,7 +40,7 @@ namespace IMService.XMPP
             if (element.Name == "iq")
             {
                 // The first child of the reply is taken as the query holding the items.
-                if (element.Attributes["id"] == _rosterIqID)
+                if (element.Attributes["id"] == _rosterIqID && element.Attributes["type"] != "error")
                 {
                     ReadRoster(element.Children[0]);
                     _tcs.TrySetResult();
@@ -55,6 +55,12 @@ namespace IMService.XMPP
                         {
                             throw new XMPPConnectionException();
                         }
+                    }
+                    // An ignored error to the roster request ends the stage with no contacts.
+                    if (element.Attributes["id"] == _rosterIqID)
+                    {
+                        _friendList = new List<IFriend>();
+                        _tcs.TrySetResult();
                     }
                 }
                 return;
