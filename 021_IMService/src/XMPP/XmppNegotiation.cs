@@ -81,6 +81,8 @@ namespace IMService.XMPP
         protected void ReadCircle()
         {
             byte[] receiveData = new byte[READ_BUFFERSIZE];
+            Decoder decoder = Encoding.UTF8.GetDecoder();
+            char[] receiveChars = new char[Encoding.UTF8.GetMaxCharCount(READ_BUFFERSIZE)];
             // It reads until OnParseElement completes _tcs. Leftover bytes that arrive after
             // completion stay in this stage's parser, and the next stage does not see them.
             while (!_tcs.Task.IsCompleted)
@@ -97,7 +99,8 @@ namespace IMService.XMPP
                 {
                     throw new XMPPConnectionException();
                 }
-                string readStr = Encoding.UTF8.GetString(receiveData, 0, readLength);
+                int charLength = decoder.GetChars(receiveData, 0, readLength, receiveChars, 0);
+                string readStr = new string(receiveChars, 0, charLength);
                 _parser.Parse(readStr);
             }
         }
