@@ -380,7 +380,9 @@ namespace CloudStorageService.LocalPortableDevice
             var selectedContentType = WPDEnumerators.ContentType.Document;
             try
             {
-                selectedContentType = ExtToContentTypes.FirstOrDefault(type => type.Value.FirstOrDefault(ext => ext == fileExt) == fileExt).Key;
+                var matched = ExtToContentTypes.FirstOrDefault(type => type.Value.FirstOrDefault(ext => ext == fileExt) == fileExt);
+                if (matched.Value != null)
+                    selectedContentType = matched.Key;
 			}
             catch { }
             return ConvertGuid(selectedContentType);
