@@ -418,11 +418,11 @@ namespace CloudStorageService.NASCloud {
                                         tcs.TrySetResult();
                                     }
                                     else {
-                                        // Here the "done" request is re-sent after 3000 ms, but
-                                        // its result is not connected to tcs. The upload task only
-                                        // ends if cancellation fires during the delay.
+                                        // Here the "done" request is re-sent after 3000 ms, and
+                                        // its result completes tcs. The upload task also ends if
+                                        // cancellation fires during the delay.
                                         Utils.DelayExecute(3000, cancellation, () => {
-                                            ResumableUploadcomplete(service, proxyURL, context.itemId, cancellation);
+                                            ResumableUploadcomplete(service, proxyURL, context.itemId, cancellation).ContinueWithTCS(tcs, res2 => tcs.TrySetResult());
                                         }, () => {
                                             tcs.TrySetCanceled();
                                         });
@@ -437,6 +437,7 @@ namespace CloudStorageService.NASCloud {
                             // A part that completes without 204 is retried from the same offset
                             // after 3000 ms. The recursion reuses the same tcs and context, so a
                             // later success still completes the original task.
+                            stream.Seek(-range, SeekOrigin.Current);
                             Utils.DelayExecute(3000, cancellation, () => {
                                 ResumableUploadTcs(tcs, service, proxyURL, context, stream, progress, cancellation);
                             }, () => {
@@ -603,7 +604,7 @@ namespace CloudStorageService.NASCloud {
             // Backslashes are escaped first, so the escapes added afterwards for quotes are not
             // doubled. The parent id, mime type and hidden values are inserted without escaping.
             var body = new StringBuilder("{\"name\":\"")
-                .Append(name.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\""))
+                .Append(name.Replace("\\", "\\\\").Replace("'", "\\u0027").Replace("\"", "\\\""))
                 .Append('"');
             body.Append(", \"parentID\":\"").Append(parentId).Append('"');
             // An empty mime type leaves the field out entirely. The resumable creation path relies
