@@ -49,12 +49,15 @@ namespace CloudStorageService.NASCloud
                     NASCloudAPI.GetItemInfo(_service, device.netWork.proxyURL, "root", cancellationToken)
                     .ContinueWithTCS(tcs: tcs, (item) =>
                     {
-                        devicesFolders.Add(new NASCloudDeviceFolder(item, this, device, _service));
-                        // A failed request for any one device leaves the count short, so the
-                        // result comes from that device's error instead.
-                        if (devicesFolders.Count == _service.Devices.Length)
+                        lock (devicesFolders)
                         {
-                            tcs.TrySetResult(devicesFolders.ToArray());
+                            devicesFolders.Add(new NASCloudDeviceFolder(item, this, device, _service));
+                            // A failed request for any one device leaves the count short, so the
+                            // result comes from that device's error instead.
+                            if (devicesFolders.Count == _service.Devices.Length)
+                            {
+                                tcs.TrySetResult(devicesFolders.ToArray());
+                            }
                         }
                     });
 
