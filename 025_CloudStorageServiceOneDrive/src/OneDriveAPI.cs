@@ -119,7 +119,7 @@ namespace CloudStorageService.OneDrive {
         public static Task<Children> Search(string id, string searchName, SearchOptions searchOptions, OAuth2Service oauth, string skiptoken, CancellationToken cancellationToken = default(CancellationToken)) {
             // The query is percent-escaped inside the OData function call. A null or empty id
             // searches from the root.
-            string url = BaseURL + GetProperUrl(string.IsNullOrEmpty(id) ? "root" : id) + "/search(q='" + Uri.EscapeDataString(searchName) + "')";
+            string url = BaseURL + GetProperUrl(string.IsNullOrEmpty(id) ? "root" : id) + "/search(q='" + Uri.EscapeDataString(searchName.Replace("'", "''")) + "')";
             if (!string.IsNullOrEmpty(skiptoken)) {
                 url += "?$skiptoken=" + skiptoken;
             }
@@ -131,7 +131,7 @@ namespace CloudStorageService.OneDrive {
 
         public static Task<Children> SearchForAllFiles(string searchName, SearchOptions searchOptions, OAuth2Service oauth, string skiptoken, CancellationToken cancellationToken = default(CancellationToken)) {
             // Searches the whole drive rather than one folder.
-            string url = BaseURL + "/drive/search(q='" + Uri.EscapeDataString(searchName) + "')";
+            string url = BaseURL + "/drive/search(q='" + Uri.EscapeDataString(searchName.Replace("'", "''")) + "')";
             if (!string.IsNullOrEmpty(skiptoken)) {
                 url += "?$skiptoken=" + skiptoken;
             }
@@ -245,8 +245,8 @@ namespace CloudStorageService.OneDrive {
                                 using (Stream stream = res.GetResponseStream()) {
                                     var status = StatusSerializer.ReadObject(stream) as Status;
                                     // If the body does not deserialize, or its status is neither
-                                    // completed, inProgress nor notStarted, nothing sets the
-                                    // result here.
+                                    // completed, inProgress nor notStarted, the copy ends with
+                                    // an unknown cloud error.
                                     if (status != null) {
                                         // Once the copy is completed, the new item is fetched by
                                         // its resourceId. That fetch blocks this continuation
@@ -259,6 +259,12 @@ namespace CloudStorageService.OneDrive {
                                                 CheckCopyState(tcs, url, oauth, cancellationToken);
                                             }, () => { tcs.TrySetCanceled(); });
                                         }
+                                        else {
+                                            tcs.TrySetException(new CloudUnknownException(null));
+                                        }
+                                    }
+                                    else {
+                                        tcs.TrySetException(new CloudUnknownException(null));
                                     }
                                 }
                                 return;
@@ -577,7 +583,7 @@ namespace CloudStorageService.OneDrive {
         /// doubled again.
         /// </summary>
         private static string EscapeJsonString(string s) {
-            return s.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"");
+            return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
         #region Helper
