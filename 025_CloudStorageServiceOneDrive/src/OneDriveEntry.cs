@@ -303,15 +303,15 @@ namespace CloudStorageService.OneDrive
         }
 
         /// <summary>
-        /// A null or empty name keeps the current one. This overload sends the full _id, not
-        /// ItemId, so composite ids reach the API unstripped.
+        /// A null or empty name keeps the current one. Like the other overloads, this one sends
+        /// ItemId, so composite ids are stripped before reaching the API.
         /// </summary>
         public virtual Task<ICloudEntry> Move(ICloudFolder folder, string name)
         {
             name = string.IsNullOrEmpty(name) ? this.Name : name;
             return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>
             {
-                OneDriveAPI.Move(name, _id, folder.Id, _oauth)
+                OneDriveAPI.Move(name, ItemId, folder.Id, _oauth)
                     .ContinueWithTCS(tcs, item =>
                     {
                         _loaded = false;
@@ -321,7 +321,7 @@ namespace CloudStorageService.OneDrive
         }
 
         /// <summary>
-        /// As with the named move, the full _id is sent. The folder type check runs after the name
+        /// As with the named move, ItemId is sent. The folder type check runs after the name
         /// default, so an unsupported folder still throws synchronously.
         /// </summary>
         public virtual Task<ICloudEntry> Copy(ICloudFolder folder, string name)
@@ -334,7 +334,7 @@ namespace CloudStorageService.OneDrive
 
             return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>
             {
-                OneDriveAPI.Copy(_id, name, folder.Id, _oauth)
+                OneDriveAPI.Copy(ItemId, name, folder.Id, _oauth)
                         .ContinueWithTCS(tcs, item =>
                         {
                             tcs.SetResult(CreateOneDriveEntry(item, (OneDriveFolder)folder, _oauth));
