@@ -98,7 +98,7 @@ namespace CloudStorageService.OneDrive
             {
                 // When remoteItem is present, its parentReference must be non-null.
                 string driveId = (file.remoteItem != null) ? file.remoteItem.parentReference.driveId : file.parentReference.driveId;
-                _id = driveId + ":" + file.id + "<" + Utils.CLDID_SHAREDITEM;
+                _id = driveId + ":" + ((file.remoteItem != null) ? file.remoteItem.id : file.id) + "<" + Utils.CLDID_SHAREDITEM;
 
                 if (_parentFolder == null)
                 {
