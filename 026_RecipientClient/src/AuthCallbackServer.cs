@@ -50,6 +50,7 @@ namespace RecipientClient
                     break;
                 } catch (HttpListenerException)
                 {
+                    _localPort = 0;
                     continue;
                 }
             }
