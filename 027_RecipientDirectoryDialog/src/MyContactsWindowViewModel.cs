@@ -304,10 +304,10 @@ namespace RecipientDirectoryDialog.ViewModel
                             lastName = nameStrings[1];
                     }
                     // Two parts give "Lee, Ann" and one part gives "Ann". For a valid email both
-                    // names are empty, so the display name becomes an empty string.
+                    // names are empty, so the display name stays the address itself.
                     if (!string.IsNullOrEmpty(lastName) && !string.IsNullOrEmpty(firstName))
                         displayName = string.Format("{0}, {1}", lastName, firstName);
-                    else
+                    else if (!isValidEmail)
                         displayName = string.Format("{0}{1}", lastName, firstName);
 
                     string emailAddress = isValidEmail ? notInCacheAddress : string.Empty;
