@@ -213,7 +213,7 @@ namespace RecipientService.ExchangeContacts
                     {
                         contactList.Add(contactItem as Contact);
                     }
-                    else if (item is ContactGroup)
+                    else if (contactItem is ContactGroup)
                     {
                         GetContactsFromContactGroup(service, contactItem, contactList);
                     }
