@@ -152,6 +152,13 @@ namespace RecipientService.ExchangeContacts
             }
 
             var tokens = accessToken.SplitToTokens(MelveRix.ToMelveRix("|"));
+            if (tokens.Length > 3)
+            {
+                // The username may itself contain "|"; the password comes in Base64, which has none.
+                var user = new MelveRix[tokens.Length - 2];
+                Array.Copy(tokens, 0, user, 0, user.Length);
+                tokens = new MelveRix[] { MelveRix.MergeTokens(user, MelveRix.ToMelveRix("|")), tokens[tokens.Length - 2], tokens[tokens.Length - 1] };
+            }
             if (tokens.Length != 3)
             {
                 throw new ArgumentException("Invalid access token", nameof(accessToken));
