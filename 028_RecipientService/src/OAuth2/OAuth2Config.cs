@@ -77,7 +77,7 @@ namespace RecipientService.OAuth2
                 sb.Append(scope);
                 sb.Append(' ');
             }
-            this.scope = sb.ToString(0, sb.Length - 1);
+            this.scope = sb.ToString(0, Math.Max(0, sb.Length - 1));
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace RecipientService.OAuth2
                 sb.Append(scope);
                 sb.Append(' ');
             }
-            this.scope = sb.ToString(0, sb.Length - 1);
+            this.scope = sb.ToString(0, Math.Max(0, sb.Length - 1));
         }
 
         /// <summary>
