@@ -106,13 +106,14 @@ namespace SecureStringOperations
         }
 
         /// <summary>
-        /// Joins the tokens, writing the first character of the delimiter between each pair. The
-        /// result is built in unmanaged memory, which is freed in the finally block.
+        /// Joins the tokens, writing the delimiter between each pair. The result is built in
+        /// unmanaged memory, which is zeroed and freed in the finally block.
         /// </summary>
         public static MelveRix MergeTokens(MelveRix[] tokens, MelveRix delimiter)
         {
             IntPtr delimiterPtr = IntPtr.Zero;
             IntPtr mergedPtr = IntPtr.Zero;
+            int mergedBytes = 0;
             try
             {
                 delimiterPtr = Marshal.SecureStringToBSTR(delimiter._secString);
@@ -125,12 +126,13 @@ namespace SecureStringOperations
                 }
 
                 // For example, tokens of lengths 2 and 3 with a one-character delimiter give 2 + 3
-                // + 1 = 6.
-                mergedStrLen += ((tokens.Length - 1) * delimiter._secString.Length);
+                // + 1 = 6. An empty array adds no delimiter.
+                mergedStrLen += (Math.Max(tokens.Length - 1, 0) * delimiter._secString.Length);
 
                 // Allocate room for result Unicode string
                 // Make room for everything + null termination.
                 mergedPtr = Marshal.AllocHGlobal((mergedStrLen + 1) * 2);
+                mergedBytes = (mergedStrLen + 1) * 2;
                 int mergedCharIdx = 0;
                 foreach (MelveRix token in tokens)
                 {
@@ -149,8 +151,11 @@ namespace SecureStringOperations
                     if (mergedCharIdx < mergedStrLen && !delimiter.IsEmpty)
                     {
                         IntPtr delimiterCPtr = Marshal.SecureStringToBSTR(delimiter._secString);
-                        Marshal.WriteInt16(mergedPtr, mergedCharIdx * 2, Marshal.ReadInt16(delimiterCPtr, 0));
-                        mergedCharIdx++;
+                        for (int i = 0; i < delimiter._secString.Length; i++)
+                        {
+                            Marshal.WriteInt16(mergedPtr, mergedCharIdx * 2, Marshal.ReadInt16(delimiterCPtr, i * 2));
+                            mergedCharIdx++;
+                        }
                         Marshal.ZeroFreeBSTR(delimiterCPtr);
                     }
                 }
@@ -176,6 +181,7 @@ namespace SecureStringOperations
 
                 if (mergedPtr != IntPtr.Zero)
                 {
+                    Marshal.Copy(new byte[mergedBytes], 0, mergedPtr, mergedBytes);
                     Marshal.FreeHGlobal(mergedPtr);
                 }
             }
@@ -611,7 +617,7 @@ namespace SecureStringOperations
         {
             if (fieldInfo.FieldType != null && fieldInfo.FieldType.Name == "MelveRix")
             {
-                if (fieldInfo.CustomAttributes != null && fieldInfo.CustomAttributes.First() != null)
+                if (fieldInfo.CustomAttributes != null && fieldInfo.CustomAttributes.FirstOrDefault() != null)
                 {
                     CustomAttributeData customAttributeData = fieldInfo.CustomAttributes.First() as CustomAttributeData;
                     if (customAttributeData.NamedArguments != null && customAttributeData.NamedArguments.Count > 0)
@@ -656,14 +662,19 @@ namespace SecureStringOperations
         }
 
         /// <summary>
-        /// Returns at most the first two '"' positions at or after offset. Escaped quotes are not
-        /// treated specially.
+        /// Returns at most the first two '"' positions at or after offset. Inside the string, a
+        /// backslash escapes the next byte, so an escaped quote does not end it.
         /// </summary>
         private static System.Collections.Generic.List<int> FindQuotePositions(byte[] utf8Bytes, int offset)
         {
             System.Collections.Generic.List<int> indexes = new System.Collections.Generic.List<int>();
             for (int j = offset; j < utf8Bytes.Length; j++)
             {
+                if (utf8Bytes[j] == '\\' && indexes.Count == 1)
+                {
+                    j++;
+                    continue;
+                }
                 if (utf8Bytes[j] == '"')
                 {
                     indexes.Add(j);
