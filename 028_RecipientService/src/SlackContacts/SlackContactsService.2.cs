@@ -26,6 +26,10 @@ namespace RecipientService.SlackContacts
                     // size.
                     for (var i = 0; i < contacts.members.Length; i++)
                     {
+                        if (contacts.members[i].deleted == true)
+                        {
+                            continue;
+                        }
                         var entryList = SlackContactsGenerator.GenerateContactEntries(contacts.members[i]);
                         allEntryList.AddRange(entryList.ToArray());
                     }
