@@ -38,9 +38,9 @@ namespace RecipientService.YahooContacts
             string[] vCardLines = vCard.Split(new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries);
             EMAILS = new List<string>();
 
-            foreach (var line in vCardLines)
+            foreach (var rawLine in vCardLines)
             {
-                line.TrimEnd(new char[] { ';' });
+                string line = rawLine.TrimEnd(new char[] { ';' });
 
                 if (line.StartsWith("FN:", System.StringComparison.OrdinalIgnoreCase))
                 {
@@ -50,18 +50,18 @@ namespace RecipientService.YahooContacts
                 {
                     if (line.Contains("PREF"))
                     {
-                        EMAILS.Add(line.Substring(line.IndexOf("PREF:") + 5));
+                        EMAILS.Add(line.Substring(line.IndexOf(':') + 1));
                     }
                     else if (line.Contains("INTERNET"))
                     {
-                        EMAILS.Add(line.Substring(line.IndexOf("INTERNET:") + 9));
+                        EMAILS.Add(line.Substring(line.IndexOf(':') + 1));
                     }
                     else if (line.Contains("X400"))
                     {
-                        EMAILS.Add(line.Substring(line.IndexOf("X400:") + 5));
+                        EMAILS.Add(line.Substring(line.IndexOf(':') + 1));
                     }
                 }
-                else if (line.StartsWith("TEL:", System.StringComparison.OrdinalIgnoreCase))
+                else if (line.StartsWith("TEL:", System.StringComparison.OrdinalIgnoreCase) || line.StartsWith("TEL;", System.StringComparison.OrdinalIgnoreCase))
                 {
                     string[] tels = line.Split(new char[] { ':' });
                     if (line.Length > 1)
