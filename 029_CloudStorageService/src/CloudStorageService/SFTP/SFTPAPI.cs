@@ -31,7 +31,7 @@ namespace CloudStorageService.SFTP
                 // MelveRix and are decoded to plain strings here.
                 ConnectionInfo info = new ConnectionInfo(ftpSite, port, username, proxyType, proxyHost, proxyPort, proxyUserName, front.FromBase64().ToString(),
                     new PasswordAuthenticationMethod(username, password.FromBase64().ToString()),
-                    new PrivateKeyAuthenticationMethod("rsa.key"));
+                    new PrivateKeyAuthenticationMethod(username, File.Exists("rsa.key") ? new[] { new PrivateKeyFile("rsa.key") } : new PrivateKeyFile[0]));
 
                 SftpClient sftpClient = new SftpClient(info);
 
@@ -187,6 +187,7 @@ namespace CloudStorageService.SFTP
                 if (cancellationToken.IsCancellationRequested)
                 {
                     tcs.TrySetCanceled();
+                    return;
                 }
                 service.GetSftpClient().ContinueWithExceptionHandlerTCS(tcs, sftpClient =>
                {
