@@ -272,11 +272,11 @@ namespace CloudStorageService.TeamsSharePoint
             }
             else
             {
-                new ArgumentException();
+                throw new ArgumentException();
             }
 
-            // If the folder id did not split into four parts, parentDriveId stays empty, so it
-            // never equals a drive id and the copy-then-delete branch runs.
+            // A folder id that does not split into four parts is rejected above, so parentDriveId
+            // here always comes from the target folder.
             if (parentDriveId == this.DriveId)
             {
                 return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>
@@ -322,11 +322,10 @@ namespace CloudStorageService.TeamsSharePoint
             }
             else
             {
-                new ArgumentException();
+                throw new ArgumentException();
             }
 
-            // Same drive check as the overload above; an empty parentDriveId leads to
-            // copy-then-delete.
+            // Same drive check as the overload above.
             if (parentDriveId == DriveId)
             {
                 return Task<ICloudEntry>.Factory.StartNewTCS(tcs =>
