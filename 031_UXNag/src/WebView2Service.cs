@@ -23,9 +23,9 @@ namespace UXNag
         public static Dictionary<WebView2, string> WebViewPages = new Dictionary<WebView2, string>();
 
         /// <summary>
-        /// Save target resource url in order to update source after initialized.
+        /// Target resource url of each control, applied once its core is initialized.
         /// </summary>
-        private static string _sourceUrl;
+        private static Dictionary<WebView2, string> _sourceUrls = new Dictionary<WebView2, string>();
 
         /// <summary>
         /// Webview2 environment
@@ -39,12 +39,13 @@ namespace UXNag
             WebView2 webView2 = sender as WebView2;
             if (webView2 != null && e.IsSuccess)
             {
-                if (!string.IsNullOrEmpty(_sourceUrl))
+                string sourceUrl;
+                if (_sourceUrls.TryGetValue(webView2, out sourceUrl) && !string.IsNullOrEmpty(sourceUrl))
                 {
                     // Source is assigned only after the core is ready. The URL is then cleared so
                     // that it is applied once.
-                    webView2.Source = new Uri(_sourceUrl);
-                    _sourceUrl = null;
+                    webView2.Source = new Uri(sourceUrl);
+                    _sourceUrls.Remove(webView2);
                 }
 
                 if (webView2.CoreWebView2 != null)
@@ -61,10 +62,10 @@ namespace UXNag
 
         private static void WebView2_ProcessFailed(object sender, CoreWebView2ProcessFailedEventArgs e)
         {
-            WebView2 webView2 = sender as WebView2;
-            if (webView2 != null)
+            System.Windows.Threading.Dispatcher dispatcher = Application.Current?.Dispatcher;
+            if (sender is CoreWebView2 && dispatcher != null)
             {
-                webView2.Dispatcher.InvokeAsync(new Action(() =>
+                dispatcher.InvokeAsync(new Action(() =>
                 {
                     StringBuilder sb = new StringBuilder();
                     sb.AppendLine($"Process kind: {e.ProcessFailedKind}");
@@ -101,7 +102,7 @@ namespace UXNag
 
             // This must be set before EnsureCoreWebView2Async, because the completion handler
             // reads it to navigate.
-            _sourceUrl = url;
+            _sourceUrls[webView2] = url;
             webView2.CoreWebView2InitializationCompleted += WebView2_CoreWebView2InitializationCompleted;
 
             // One environment is created once and shared by every control. Its user data folder is
