@@ -148,9 +148,9 @@ namespace GalroVel.CommonUtils
             if (a == null || b == null)
                 return 0;
 
-            // Grouping applies only when the left item is not Ignored. Group order follows the
+            // Grouping applies only when neither item is Ignored. Group order follows the
             // Size direction flag, so reversing a Size sort also flips the group order.
-            if (_isGroupByIndex && !a.Ignored)
+            if (_isGroupByIndex && !a.Ignored && !b.Ignored)
             {
                 //compare group index first
                 if (a.GroupIndex > b.GroupIndex)
@@ -260,8 +260,10 @@ namespace GalroVel.CommonUtils
 
             if (a.FullPath.CompareTo(b.FullPath) > 0)
                 return -1;
-            else
+            else if (a.FullPath.CompareTo(b.FullPath) < 0)
                 return 1;
+            else
+                return 0;
         }
 
         int IComparer<IBGTEntry>.Compare(IBGTEntry x, IBGTEntry y)
@@ -309,7 +311,7 @@ namespace GalroVel.CommonUtils
                 }
             }
 
-            int order = DateTime.Compare(a.LastAccessDate.Value, b.LastAccessDate.Value);
+            int order = Nullable.Compare(a.LastAccessDate, b.LastAccessDate);
             if (order != 0)
                 return order;
 
