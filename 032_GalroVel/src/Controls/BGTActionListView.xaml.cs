@@ -44,8 +44,8 @@ namespace GalroVel.Controls
         }
 
         /// <summary>
-        /// Runs each time the DataContext changes to an ActionListViewViewModel. Group styles,
-        /// group descriptions and event handlers are added again on every run.
+        /// Runs each time the DataContext changes to an ActionListViewViewModel. Event handlers
+        /// and the cloud view's group style are added again on every run.
         /// </summary>
         private void Init()
         {
@@ -79,12 +79,14 @@ namespace GalroVel.Controls
             {
                 View = FindResource("DeduperView") as ViewBase;
                 GroupStyle groupStyle = FindResource("DeduperViewGroupStyle") as GroupStyle;
-                GroupStyle.Add(groupStyle);
+                if (!GroupStyle.Contains(groupStyle))
+                    GroupStyle.Add(groupStyle);
                 // Items are grouped by GroupIndex so each duplicate set shows as one group.
                 // Sorting is applied within and across groups by the custom comparer.
                 CollectionView cv = CollectionViewSource.GetDefaultView(Items) as CollectionView;
                 PropertyGroupDescription groupDescription = new PropertyGroupDescription("GroupIndex");
-                cv.GroupDescriptions.Add(groupDescription);
+                if (!cv.GroupDescriptions.OfType<PropertyGroupDescription>().Any(g => g.PropertyName == "GroupIndex"))
+                    cv.GroupDescriptions.Add(groupDescription);
                 // Multiple mode lets a click toggle a file without Ctrl, so several files of a
                 // group can be marked.
                 SelectionMode = SelectionMode.Multiple;
