@@ -109,6 +109,7 @@ namespace GalroVel.DAL
                     catch (Exception)
                     {
                         tran.Rollback();
+                        throw;
                     }
 
                 }
