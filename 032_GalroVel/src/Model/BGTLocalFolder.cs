@@ -235,7 +235,7 @@ namespace GalroVel.Model
                         {
                             // 마지막으로 탐색 했던 엔트리 이후의 항목들만 탐색
                             var strPath = strFileList[i];
-                            if (strPath.StartsWith(FullPath)) // 폴더에 해당하는 파일만 체크
+                            if (strPath.StartsWith(FullPath) && (strPath.Length == FullPath.Length || FullPath.EndsWith(@"\") || FullPath.EndsWith("/") || strPath[FullPath.Length] == Path.DirectorySeparatorChar || strPath[FullPath.Length] == Path.AltDirectorySeparatorChar)) // 폴더에 해당하는 파일만 체크
                             {
                                 // Paths that are directories or no longer exist are skipped but
                                 // still counted in lastIndex.
