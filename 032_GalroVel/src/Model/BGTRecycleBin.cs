@@ -33,12 +33,13 @@ namespace GalroVel.Model
 
 		/// <summary>
 		/// Groups bin items by the directory part of their parsing name, with one BGTLocalFolder
-		/// per distinct directory. _folders is kept across calls, so listing again appends new
-		/// entries to folders that already exist.
+		/// per distinct directory. _folders is rebuilt on each call and replaced once listing
+		/// completes.
 		/// </summary>
 		private BGTEntries ListInternal()
 		{
 			BGTEntries entries = new BGTEntries();
+			var folders = new List<BaseBGTFolder>();
 			var recycleBinPidl = Win32.GetPidlFromFolderID(IntPtr.Zero, Win32.CSIDL.CSIDL_BITBUCKET);
 			IShellFolder desktopFolder;
 			Win32.SHGetDesktopFolder(out desktopFolder);
@@ -65,7 +66,7 @@ namespace GalroVel.Model
 					var fullPath = Path.GetDirectoryName(parseName);
 					// The match uses an ordinal, case-sensitive string comparison, so paths that
 					// differ only in case become separate folders.
-					var existingFolder = _folders.Find(f => f.FullPath.Equals(fullPath));
+					var existingFolder = folders.Find(f => f.FullPath.Equals(fullPath));
 					if (null != existingFolder)
 					{
 						BGTRBinFile iitem = new BGTRBinFile(existingFolder, display, parseName, normalDisplay, bitem);
@@ -78,7 +79,7 @@ namespace GalroVel.Model
 						BGTRBinFile iitem = new BGTRBinFile(folder, display, parseName, normalDisplay, bitem);
 						folder.Entries.Add(iitem);
 						entries.Add(iitem);
-						_folders.Add(folder);
+						folders.Add(folder);
 					}
 					// Each child PIDL from Next is owned by the caller and is freed after its item
 					// is built.
@@ -86,6 +87,7 @@ namespace GalroVel.Model
 				}
 			}
 
+			_folders = folders;
 			return entries;
 		}
 
