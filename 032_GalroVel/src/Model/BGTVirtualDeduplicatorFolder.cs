@@ -158,7 +158,7 @@ namespace GalroVel.Model
                         Length = fileStream.Length;
 
                         //从下一个块开始
-                        long position = StartReadPoint * BLOCKSIZE + BLOCKSIZE;
+                        long position = (long)StartReadPoint * BLOCKSIZE + BLOCKSIZE;
 
                         if (position <= 0)
                         {
@@ -223,14 +223,15 @@ namespace GalroVel.Model
                 block = new byte[BLOCKSIZE];
                 try
                 {
-                    // If the read throws, the block is zeroed and reported as a full read, so an
-                    // unreadable block compares equal to any other zeroed block of the same
-                    // length.
+                    // If the read throws, the block is dropped and the file is flagged as failed,
+                    // so it is skipped by later passes and never matched.
                     LastReadCount = Reader.Read(block, 0, (int)readByteCount);
                 }
                 catch(Exception ex)
                 {
                     Array.Clear(block, 0, block.Length);
+                    block = null;
+                    IsFileDownloadFailed = true;
                     LastReadCount = (int)readByteCount;
                 }
                 // Reading the last partial block still returns -1, so two files both ending at
@@ -589,6 +590,11 @@ namespace GalroVel.Model
                 {
                     if (temp != minLength)
                     {
+                        foreach (var f in group.Files)
+                        {
+                            f.ReleaseReader();
+                        }
+                        group.Files.Clear();
                         return;
                     }
                 }
@@ -658,7 +664,7 @@ namespace GalroVel.Model
                             {
                                 if (group.Files[i].IsFileReadFinish == false)
                                 {
-                                    if (group.Files[i].Length < (blockIndex * BLOCKSIZE))
+                                    if (group.Files[i].Length < ((long)blockIndex * BLOCKSIZE))
                                     {
                                         group.Files[i].IsFileReadFinish = true;
                                     }
@@ -666,7 +672,7 @@ namespace GalroVel.Model
 
                                 // A block is downloaded only when the file does not already hold
                                 // it, because each cloud download replaces the previous temp file.
-                                if (group.Files[i].IsFileDownloadFailed == false && group.Files[i].IsFileReadFinish == false && blockIndex * BLOCKSIZE < bgtFile.Size)
+                                if (group.Files[i].IsFileDownloadFailed == false && group.Files[i].IsFileReadFinish == false && (long)blockIndex * BLOCKSIZE < bgtFile.Size)
                                 {
                                     //读取块内容
                                     if (group.Files[i].StartReadPoint != blockIndex)
@@ -678,13 +684,13 @@ namespace GalroVel.Model
                                 }
 
                                 //剩余文件不够下个块
-                                if (blockIndex * BLOCKSIZE + BLOCKSIZE >= bgtFile.Size) // read to end
+                                if ((long)blockIndex * BLOCKSIZE + BLOCKSIZE >= bgtFile.Size) // read to end
                                 {
                                     group.Files[i].IsFileReadFinish = true;
                                 }
 
                                 //剩余文件不够当前块
-                                if (group.Files[i].Length < blockIndex*BLOCKSIZE + BLOCKSIZE)
+                                if (group.Files[i].Length < (long)blockIndex*BLOCKSIZE + BLOCKSIZE)
                                 {
                                     group.Files[i].IsFileReadFinish = true;
                                 }
@@ -714,13 +720,13 @@ namespace GalroVel.Model
                                         {
                                             if (group.Files[match_file_index].IsFileReadFinish == false)
                                             {
-                                                if (group.Files[match_file_index].Length < (blockIndex * BLOCKSIZE))
+                                                if (group.Files[match_file_index].Length < ((long)blockIndex * BLOCKSIZE))
                                                 {
                                                     group.Files[match_file_index].IsFileReadFinish = true;
                                                 }
                                             }
 
-                                            if (group.Files[match_file_index].IsFileDownloadFailed == false && group.Files[match_file_index].IsFileReadFinish == false && blockIndex * BLOCKSIZE < bgtFile.Size)
+                                            if (group.Files[match_file_index].IsFileDownloadFailed == false && group.Files[match_file_index].IsFileReadFinish == false && (long)blockIndex * BLOCKSIZE < bgtFile.Size)
                                             {
                                                 //读取块内容
                                                 if (group.Files[match_file_index].StartReadPoint != blockIndex)
@@ -732,12 +738,12 @@ namespace GalroVel.Model
                                             }
                                            
                                             //剩余数据不足一个块
-                                            if (blockIndex * BLOCKSIZE + BLOCKSIZE >= bgtFile.Size) // read to end
+                                            if ((long)blockIndex * BLOCKSIZE + BLOCKSIZE >= bgtFile.Size) // read to end
                                             {
                                                 group.Files[match_file_index].IsFileReadFinish = true;
                                             }
 
-                                            if (group.Files[match_file_index].Length < blockIndex * BLOCKSIZE + BLOCKSIZE)
+                                            if (group.Files[match_file_index].Length < (long)blockIndex * BLOCKSIZE + BLOCKSIZE)
                                             {
                                                 group.Files[match_file_index].IsFileReadFinish = true;
                                             }
@@ -757,8 +763,8 @@ namespace GalroVel.Model
                                         // blockIndex 1 leaves 189280 bytes to compare.
                                         if (fistFileCurrBlockValue == -1 && currFileBlockVal == -1)
                                         {
-                                            int residueFirstFileLen = (int)(group.Files[i].Length - blockIndex * BLOCKSIZE);
-                                            int residueCurrFileLen = (int)(group.Files[match_file_index].Length - blockIndex * BLOCKSIZE);
+                                            int residueFirstFileLen = (int)(group.Files[i].Length - (long)blockIndex * BLOCKSIZE);
+                                            int residueCurrFileLen = (int)(group.Files[match_file_index].Length - (long)blockIndex * BLOCKSIZE);
 
                                             //剩余长度小于0
                                             if (residueFirstFileLen < 0 || residueCurrFileLen < 0)
@@ -1241,7 +1247,7 @@ namespace GalroVel.Model
             NativeMethods.WzCloudItem4 wzCloudItem4 = bgtCloudFolder.GetWzCloudItem(cloudItem, bgtFile.LastAccessDate ?? default(DateTime),
                                                                          bgtFile.LastAccessDate ?? default(DateTime));
 
-            if (NativeMethods.DownloadItemsRangeFromCloud(customCloud.GetCloudProvider(), new IntPtr(), ref wzCloudItem4, TempPath, readStartIndex * BLOCKSIZE, BLOCKSIZE, 0L))
+            if (NativeMethods.DownloadItemsRangeFromCloud(customCloud.GetCloudProvider(), new IntPtr(), ref wzCloudItem4, TempPath, (long)readStartIndex * BLOCKSIZE, BLOCKSIZE, 0L))
             {
                 String physicalPath = Path.Combine(TempPath, file.Filename);
 
