@@ -245,7 +245,7 @@ namespace GalroVel.Model
                         if (bgtFolder.Spid != folderList[j].Spid) continue;
                         else if (bgtFolder is BGTCloudFolder && folderList[j] is BGTCloudFolder && (bgtFolder as BGTCloudFolder).AuthId != (folderList[j] as BGTCloudFolder).AuthId) continue;
                         else if (bgtFolder.FullPath.Split(new char[] { '\\' }).Length <= folderList[j].FullPath.Split(new char[] { '\\' }).Length) continue;
-                        else if (bgtFolder.FullPath.StartsWith(folderList[j].FullPath, System.StringComparison.OrdinalIgnoreCase))
+                        else if (bgtFolder.FullPath.StartsWith(folderList[j].FullPath.TrimEnd('\\') + "\\", System.StringComparison.OrdinalIgnoreCase))
                         {
                             // After removing item i, i is stepped back and the inner loop stops,
                             // so the item that moved into slot i is checked next.
