@@ -12,6 +12,7 @@ namespace GalroVel.View
         protected override void OnClosed(EventArgs e)
         {
             SystemEvents.UserPreferenceChanging -= UserPreferenceChanging;
+            base.OnClosed(e);
         }
 
         /// <summary>
