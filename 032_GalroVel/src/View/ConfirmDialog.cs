@@ -105,11 +105,11 @@ namespace GalroVel.View
 
             if (isWipe)
             {
-                RegeditOperation.SetNoPromptOnWipe(confirmDialog.ApplyToAll);
+                RegeditOperation.SetNoPromptOnWipe(confirmDialog.ApplyToAll && dialogResult == DialogResult.OK);
             }
             else
             {
-                RegeditOperation.SetNoPromptOnDelete(confirmDialog.ApplyToAll);
+                RegeditOperation.SetNoPromptOnDelete(confirmDialog.ApplyToAll && dialogResult == DialogResult.OK);
             }
 
             return dialogResult == DialogResult.OK;
