@@ -216,11 +216,8 @@ namespace GalroVel.ViewModel
                 // returned task already sees an unlocked page.
                 action.Invoke().ContinueWithTCSTaskInContext(tcs, task =>
                 {
-                    if (!task.IsFaulted)
-                    {
-                        LockPage(false);
-                        task.TransferToTCS(tcs);
-                    }
+                    LockPage(false);
+                    task.TransferToTCS(tcs);
                 });
             }
             catch (Exception e)
@@ -525,7 +522,7 @@ namespace GalroVel.ViewModel
                                 for (var id = 0; id < fileItems.Length; id++)
                                 {
                                     var file = fileItems[id];
-                                    var item = arrayList.Find(fileItem => (fileItem as BGTCloudFile).Id == file.iid);
+                                    var item = arrayList.Find(fileItem => fileItem is BGTCloudFile cloudEntry && cloudEntry.Id == file.iid);
                                     arrayList.Remove(item);
                                 }
                             }
