@@ -302,10 +302,9 @@ namespace GalroVel.ViewModel
                 }
                 else
                 {
-                    // The state is saved only when leaving ScheduleDelete, not Move. Because of
-                    // that, RFCCBChecked may hold a value from an earlier switch when Move is
-                    // chosen again.
-                    if (BGTViewModels.RadioButtonActionsViewModel.PreviousfileCleaningAction == WzBGTCommand.ScheduleDelete && !ListViewNavigator.IsCloudFolder)
+                    // The state is saved when leaving Move, so RFCCBChecked holds the
+                    // user's choice when Move is chosen again.
+                    if (BGTViewModels.RadioButtonActionsViewModel.PreviousfileCleaningAction == WzBGTCommand.Move && !ListViewNavigator.IsCloudFolder)
                     {
                         RFCCBChecked = _replaceShortcutsCheckBoxViewModel.IsChecked;
                     }
