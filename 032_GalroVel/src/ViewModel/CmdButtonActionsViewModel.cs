@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
@@ -11,6 +12,7 @@ namespace GalroVel.ViewModel
     public class CmdButtonActionsViewModel : ControlBaseModel
     {
         private ObservableCollection<CmdBaseViewModel> _cmdButtonsViewModels;
+        private readonly HashSet<CmdBaseViewModel> _hiddenByDefinition = new HashSet<CmdBaseViewModel>();
 
         public CmdButtonActionsViewModel(DlgControlsGroup dlgControlsGroup, int rowIndex, ListViewNavigator listViewNavigator, IBGTViewModels bGTViewModels)
             : base(rowIndex, 0, listViewNavigator, bGTViewModels)
@@ -46,8 +48,8 @@ namespace GalroVel.ViewModel
 
         /// <summary>
         /// Only the resume button belongs to the ignored-files view, and every other button belongs
-        /// to the normal view. This overwrites the visibility attribute from the dialog definition,
-        /// so a button hidden by the definition becomes visible when the normal view is restored.
+        /// to the normal view. A button hidden by the visibility attribute of the dialog definition
+        /// stays hidden in the normal view.
         /// </summary>
         private void OnShowIgnoredFilesOnlyChanged()
         {
@@ -59,7 +61,7 @@ namespace GalroVel.ViewModel
                 }
                 else
                 {
-                    cmdBaseViewModel.IsVisibility = !BGTViewModels.FilesVisibilityViewModel.ShowIgnoredFilesOnly;
+                    cmdBaseViewModel.IsVisibility = !_hiddenByDefinition.Contains(cmdBaseViewModel) && !BGTViewModels.FilesVisibilityViewModel.ShowIgnoredFilesOnly;
                 }
             }
         }
@@ -79,6 +81,7 @@ namespace GalroVel.ViewModel
 
                 // Buttons are added in the order of the dialog definition. Ids that are not listed
                 // are skipped, and a repeated id adds a second button.
+                int countBefore = CmdButtonsViewModels.Count;
                 switch (dlgControl.elementId)
                 {
                     case "CSFCMD":
@@ -195,6 +198,11 @@ namespace GalroVel.ViewModel
                         break;
                     default:
                         break;
+                }
+
+                if (!visibility && CmdButtonsViewModels.Count > countBefore)
+                {
+                    _hiddenByDefinition.Add(CmdButtonsViewModels[CmdButtonsViewModels.Count - 1]);
                 }
             }
         }
