@@ -116,6 +116,8 @@ namespace GalroVel.ViewModel
                 return;
             }
 
+            string reservedId = null;
+
             try
             {
                 var entry = selections[0];
@@ -147,11 +149,12 @@ namespace GalroVel.ViewModel
 
                         // Reserve the key while we download.
                         _previewCache.Add(fileEntry.Id, null);
+                        reservedId = fileEntry.Id;
 
                         CloudItemList download;
 
 
-                        download = Utils.BGTEntryListToCloudItemList(selections.ToList());
+                        download = Utils.BGTEntryListToCloudItemList(selections.Take(1).ToList());
 
                         // Fetch the item for preview
                         ICustomCloud cloud = Utils.GetWzBGTcustomcloud(((BGTCloudFile)entry).PickerId, ((BGTCloudFile)entry).AuthId);
@@ -205,7 +208,14 @@ namespace GalroVel.ViewModel
                 }
 
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                string reserved;
+                if (reservedId != null && _previewCache.TryGetValue(reservedId, out reserved) && reserved == null)
+                {
+                    _previewCache.Remove(reservedId);
+                }
+            }
         }
 
         public void Close()
