@@ -68,7 +68,12 @@ namespace DormeTix
                 int index = cmdline.IndexOf(argv[0]);
                 // Leading spaces and the closing quote of a quoted executable path are stripped.
                 // For example, "C:\a b\x.exe" /update gives /update.
-                return cmdline.Substring(index + argv[0].Length).TrimStart(' ', '"');
+                string rest = cmdline.Substring(index + argv[0].Length);
+                if (index > 0 && cmdline[index - 1] == '"' && rest.StartsWith("\""))
+                {
+                    rest = rest.Substring(1);
+                }
+                return rest.TrimStart(' ');
             }
             return string.Empty;
         }
