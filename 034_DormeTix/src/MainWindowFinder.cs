@@ -21,7 +21,7 @@ namespace DormeTix
         /// </summary>
         public List<IntPtr> FindMainWindow(string className, string windowTitle)
         {
-            this.className = className.ToLower();
+            this.className = className?.ToLower();
             this.windowTitle = windowTitle;
             NativeMethods.EnumThreadWindowsCallback callBackPtr = new NativeMethods.EnumThreadWindowsCallback(EnumWindowsCallback);
             NativeMethods.EnumWindows(callBackPtr, IntPtr.Zero);
