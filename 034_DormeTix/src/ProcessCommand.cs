@@ -450,7 +450,7 @@ namespace DormeTix
                 errorMsg = Resources.UNINSTALL_FAILED;
                 return false;
             }
-            if (installError != InstallErrorHandle.NoError)
+            if ((installError != InstallErrorHandle.NoError) && (installError != InstallErrorHandle.Reboot))
             {
 
                 errorMsg = string.IsNullOrEmpty(_installErrorMsg) ? Resources.INSTALL_FAILED : (Resources.INSTALL_FAILED.TrimEnd('.') + ": " + _installErrorMsg);
@@ -479,10 +479,18 @@ namespace DormeTix
                 {
                     string folder = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), CommonUtil.GetAppName()),DipusFolderName);
                     string fileName = FileUtil.GetDownloadFileNameFromUrl(CommonUtil.GetAppdownloadUrl());
+                    if (!HttpUtil.CheckHashForDownloadedFile(CommonUtil.GetAppdownloadUrl(), Path.Combine(folder, fileName)))
+                    {
+                        return string.Empty;
+                    }
                     XmlUtil.LoadAppXml(Path.Combine(folder, fileName), ref _appInfo);
 
                     Component component = _appInfo.components.Find(x => x.id == CommonUtil.CurrentComponent);
                     fileName = FileUtil.GetDownloadFileNameFromUrl(CommonUtil.GetCheckComponentUpdateUrl(_appInfo, component));
+                    if (!HttpUtil.CheckHashForDownloadedFile(CommonUtil.GetCheckComponentUpdateUrl(_appInfo, component), Path.Combine(folder, fileName)))
+                    {
+                        return string.Empty;
+                    }
                     XmlUtil.LoadXml(Path.Combine(folder, fileName), ref _componentInfo);
                     return CommonUtil.GetDownloadPackageUrl(_componentInfo.pkgBasePath, _componentInfo.packages[0]);
                 }
@@ -527,6 +535,7 @@ namespace DormeTix
         {
             InstallErrorHandle result = InstallErrorHandle.NoError;
             NativeMethods.MsiInstallUIHandler installHandle = null;
+            NativeMethods.MsiInstallUIHandler progressHandler = MsiProgressHandler;
             NativeMethods.INSTALLUILEVEL internalUI = NativeMethods.INSTALLUILEVEL.INSTALLUILEVEL_DEFAULT;
             try
             {
@@ -535,7 +544,7 @@ namespace DormeTix
 
                 NativeMethods.MsiEnableLog(NativeMethods.INSTALLOGMODE.INSTALLLOGMODE_VERBOSE, log, 0);
                 internalUI = NativeMethods.MsiSetInternalUI(NativeMethods.INSTALLUILEVEL.INSTALLUILEVEL_NONE, IntPtr.Zero);
-                installHandle = NativeMethods.MsiSetExternalUI(MsiProgressHandler, NativeMethods.INSTALLOGMODE.INSTALLLOGMODE_FATALEXIT | NativeMethods.INSTALLOGMODE.INSTALLLOGMODE_ERROR | NativeMethods.INSTALLOGMODE.INSTALLLOGMODE_WARNING | NativeMethods.INSTALLOGMODE.INSTALLLOGMODE_USER, IntPtr.Zero);  // set progress
+                installHandle = NativeMethods.MsiSetExternalUI(progressHandler, NativeMethods.INSTALLOGMODE.INSTALLLOGMODE_FATALEXIT | NativeMethods.INSTALLOGMODE.INSTALLLOGMODE_ERROR | NativeMethods.INSTALLOGMODE.INSTALLLOGMODE_WARNING | NativeMethods.INSTALLOGMODE.INSTALLLOGMODE_USER, IntPtr.Zero);  // set progress
 
                 //run the installation
                 string msiProperty = String.Empty;
@@ -551,6 +560,7 @@ namespace DormeTix
             {
                 NativeMethods.MsiSetInternalUI(internalUI, IntPtr.Zero);
                 NativeMethods.MsiSetExternalUI(installHandle, NativeMethods.INSTALLOGMODE.INSTALLLOGMODE_NONE, IntPtr.Zero);
+                GC.KeepAlive(progressHandler);
             }
 
             return result;
