@@ -169,8 +169,9 @@ namespace DormeTix.WPFUI
             // 显示窗口
             this.ShowDialog();
 
-            // Null if the window closed without DialogResult being set.
-            return DialogResult;
+            // True once the download has completed; otherwise null if the window closed without
+            // DialogResult being set.
+            return _downloadSuccess ? true : DialogResult;
         }
 
 
