@@ -21,7 +21,7 @@ namespace DormeTix.WPFUI
 
             // WPF rejects an Owner that has not been shown yet, so an unloaded main window falls
             // back to screen centring.
-            if (Application.Current.MainWindow.IsLoaded)
+            if (Application.Current != null && Application.Current.MainWindow != null && Application.Current.MainWindow.IsLoaded)
             {
 
                 Owner = System.Windows.Application.Current.MainWindow;
