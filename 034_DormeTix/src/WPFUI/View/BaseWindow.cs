@@ -12,6 +12,7 @@ namespace DormeTix.WPFUI.View
             // Delegate removal matches target and method, so a new delegate instance removes the
             // one added in Loaded.
             Microsoft.Win32.SystemEvents.UserPreferenceChanging -= new UserPreferenceChangingEventHandler(UserPreferenceChanging);
+            base.OnClosed(e);
         }
 
         protected void UserPreferenceChanging(object sender, Microsoft.Win32.UserPreferenceChangingEventArgs e)
