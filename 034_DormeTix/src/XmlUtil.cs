@@ -121,8 +121,7 @@ namespace DormeTix
 
 		/// <summary>
 		/// Adds one Component for every child node, including comment and text nodes, which get
-		/// UnKnown. Only the "url" attribute is kept. Attributes is null for text nodes, which then
-		/// throws.
+		/// UnKnown. Only the "url" attribute is kept. Nodes without attributes get no url.
 		/// </summary>
 		public static void GetComponents(XmlNode node, List<Component> components)
 		{
@@ -154,7 +153,7 @@ namespace DormeTix
 						break;
 				}
 
-				int acount = nodeList[i].Attributes.Count;
+				int acount = nodeList[i].Attributes?.Count ?? 0;
 				for (int a = 0; a < acount; a++)
 				{
 					string value = nodeList[i].Attributes[a].InnerText;
@@ -249,7 +248,7 @@ namespace DormeTix
 		}
 
 		/// <summary>
-		/// Adds one Package per child node, named after the element.
+		/// Adds one Package per child element, named after the element.
 		/// </summary>
 		public static void GetPackages(XmlNode node, List<Package> packages)
 		{
@@ -257,6 +256,10 @@ namespace DormeTix
 			int count = nodeList.Count;
 			for (int i = 0; i < count; i++)
 			{
+				if (nodeList[i].NodeType != XmlNodeType.Element)
+				{
+					continue;
+				}
 				Package package = new Package();
 				package.packageName = nodeList[i].Name;
 				package.isAppletPackage = CommonUtil.CheckAppletName(nodeList[i].Name);
