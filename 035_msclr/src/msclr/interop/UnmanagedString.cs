@@ -44,6 +44,7 @@ namespace msclr.interop
 			if (_ip != IntPtr.Zero)
 			{
 				Marshal.FreeHGlobal(_ip);
+				_ip = IntPtr.Zero;
 			}
 			GC.KeepAlive(this);
 		}
