@@ -10,6 +10,7 @@ using CloudStorageService.ZenlaRo;
 using CloudStorageService.GoogleDrive;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Threading;
 using CloudStorageService.OneDrive;
 using ExternalManager;
@@ -404,7 +405,7 @@ namespace CloudStorageService.ZenlaRo
 
             // Truncated to the minute, so the same inputs within one server minute give the same
             // key, and the key changes when the minute does.
-            string timestamp = Convert.ToDateTime(serverTime).ToString("yyyy-MM-dd-HH:mm");
+            string timestamp = Convert.ToDateTime(serverTime, CultureInfo.InvariantCulture).ToString("yyyy-MM-dd-HH:mm", CultureInfo.InvariantCulture);
             var tokenSrc = (_src + SrcId + pwd + timestamp).ToMelveRix();
             // A copy is passed, so the field itself is never the array handed to the conversion.
             var tokenSecret = MelveRix.CharArrayToMelveRix((char[])ZenlaRoSecret.Clone());
