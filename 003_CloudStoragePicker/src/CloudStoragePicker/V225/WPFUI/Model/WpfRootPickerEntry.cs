@@ -98,6 +98,7 @@ namespace CloudStoragePicker.V225.WPFUI.Model
                     if (items[1].Contains("@"))
                     {
                         _userAccountInfo = items[1];
+                        Notify("UserAccountInfo");
                     }
                 }
             }
