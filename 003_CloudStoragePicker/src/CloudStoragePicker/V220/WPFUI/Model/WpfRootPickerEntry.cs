@@ -50,6 +50,7 @@ namespace CloudStoragePicker.V220.WPFUI.Model
                 if (account_auth_pair.Length == 2 && account_auth_pair[1].Contains("@"))
                 {
                     _userAccountInfo = account_auth_pair[1];
+                    Notify("UserAccountInfo");
                 }
             }
             else
