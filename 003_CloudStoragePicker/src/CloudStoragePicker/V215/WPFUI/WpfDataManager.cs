@@ -223,7 +223,8 @@ namespace CloudStoragePicker.V215.WPFUI
         public IList<WpfTreeEntry> FindPath(UIObject entry)
         {
             var path = new List<WpfTreeEntry>();
-            FindEntry(entry as WpfCloudEntry, path);
+            if (entry is WpfCloudEntry)
+                FindEntry(entry, path);
             // Empty when the entry is not in the tree.
             return path;
         }
@@ -242,6 +243,8 @@ namespace CloudStoragePicker.V215.WPFUI
 
             //Update the treeview data
             WpfTreeEntry parent = Instance.FindEntry(parentEntry);
+            if (parent == null)
+                return;
             WpfTreeEntry newTreeEntry = Instance.FindEntry(newEntry);
 
             // Raises Remove then Add for the same entry without changing the collection, so bound
