@@ -160,7 +160,7 @@ namespace CloudStoragePicker.V215.WPFUI.Controls
 			_dragOverDt.Tick += delegate(Object sender1, EventArgs e1)
 			{
                 this.filePaneTab.SelectedItem = tabItem;
-				_dragOverDt.Stop();
+				((DispatcherTimer)sender1).Stop();
 			};
 			_dragOverDt.Start();
 			e.Handled = true;
