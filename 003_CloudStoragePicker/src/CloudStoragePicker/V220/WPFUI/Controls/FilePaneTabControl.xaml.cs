@@ -148,7 +148,7 @@ namespace CloudStoragePicker.V220.WPFUI.Controls
             _dragOverDt.Tick += (object sender1, System.EventArgs e1) =>
             {
                 this.filePaneTab.SelectedItem = tabItem;
-                _dragOverDt.Stop();
+                ((DispatcherTimer)sender1).Stop();
             };
 
             _dragOverDt.Start();
