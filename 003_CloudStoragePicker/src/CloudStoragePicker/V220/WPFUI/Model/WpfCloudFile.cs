@@ -67,9 +67,9 @@ namespace CloudStoragePicker.V220.WPFUI.Model
             this.InvalidateIcon();
         }
 
-        public override bool SupportMove => _entry.SupportMove;
+        public override bool SupportMove => _entry?.SupportMove ?? false;
 
-        public override bool SupportCopy => _entry.SupportCopy;
+        public override bool SupportCopy => _entry?.SupportCopy ?? false;
 
         public override bool SupportOpenWith => true;
 
