@@ -156,9 +156,9 @@ namespace CloudStoragePicker.V215.WPFUI.Model
             var oldEntryId = wpfRenamedEventArgs.OldEntryId;
             var newEntry = wpfRenamedEventArgs.NewEntry;
             // A loaded tab matches on the old id or on the same entry object; an unloaded one
-            // matches on the saved folder id.
+            // matches on the folder it was last given, else on the saved folder id.
             if ((IsLoaded && ((oldEntryId == TabItemFolder?.ID) || TabItemFolder == newEntry))
-                || (!IsLoaded && oldEntryId == StoredTabData?.folderId))
+                || (!IsLoaded && oldEntryId == (TabItemFolder?.ID ?? StoredTabData?.folderId)))
             {
                 UpdateTabItem(newEntry);
             }
