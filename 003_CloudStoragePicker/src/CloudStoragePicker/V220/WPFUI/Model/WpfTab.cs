@@ -179,9 +179,9 @@ namespace CloudStoragePicker.V220.WPFUI.Model
             var wpfEntry = wpfRenamedEventArgs.NewEntry;
 
             // Loaded tabs match on the current folder's id or on the entry reference. Unloaded
-            // tabs match only on the stored folder id.
+            // tabs match on the folder they were last given, else on the stored folder id.
             if (( IsLoaded && (targetFolderID == TabItemFolder?.ID || TabItemFolder == wpfEntry))
-                || (!IsLoaded && targetFolderID == StoredTabData?.folderId))
+                || (!IsLoaded && targetFolderID == (TabItemFolder?.ID ?? StoredTabData?.folderId)))
             {
                 UpdateTabItem(wpfEntry);
             }
