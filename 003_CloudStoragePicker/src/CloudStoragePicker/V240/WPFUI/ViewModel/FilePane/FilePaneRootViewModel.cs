@@ -877,8 +877,15 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
                 {
                     // WaitLoadEntry blocks until each entry is loaded, so this search can stall on
                     // slow entries.
-                    recentEntry.WaitLoadEntry();
-                    if ((recentEntry.Entry as ICloudEntry).Id == entry.Id)
+                    try
+                    {
+                        recentEntry.WaitLoadEntry();
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+                    if (recentEntry.Entry != null && (recentEntry.Entry as ICloudEntry).Id == entry.Id)
                     {
                         return recentEntry;
                     }
@@ -970,9 +977,12 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
             {
                 return;
             }
-            // An archive that is currently open cannot be deleted. The check runs only after the
-            // existence test passes.
-            if (IsRecentEntryExist(recentEntry) && CheckSelectedZipFileIsOpened(recentEntry))
+            if (!IsRecentEntryExist(recentEntry))
+            {
+                return;
+            }
+            // An archive that is currently open cannot be deleted.
+            if (CheckSelectedZipFileIsOpened(recentEntry))
             {
                 FlatMessageWindows.DisplayWarningMessage(RootContext.Owner, CloudStoragePickerPaneUI.Properties.Resources.WARNING_FILE_PANE_NOT_DELETE_OPENED_FILE);
                 return;
@@ -1175,6 +1185,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
 
             // Layout is updated so the list height reflects the hidden entry at once.
             this.ScrollAroundListBox.UpdateLayout();
+            ShowOrHideAddButton();
         }
         public void CloudEditNicknameExecuteAction(WpfRootPickerEntry rootPickerEntry)
         {
