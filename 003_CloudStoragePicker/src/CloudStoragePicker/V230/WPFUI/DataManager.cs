@@ -424,7 +424,7 @@ namespace CloudStoragePicker.V230.WPFUI
         public IList<WpfTreeEntry> FindPath(CloudStoragePicker.V230.WPFUI.Model.UIObject entry)
         {
             List<WpfTreeEntry> path = new List<WpfTreeEntry>();
-            FindEntry(entry as WpfCloudEntry, path);
+            FindEntry(entry, path);
             return path;
         }
 
