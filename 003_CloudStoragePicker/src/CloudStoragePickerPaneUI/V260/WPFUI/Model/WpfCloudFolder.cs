@@ -361,11 +361,9 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Model
                                             }
                                         }
 
-                                        // SetResult (not TrySetResult) throws if tcs is already
-                                        // completed. This can happen when a second account
-                                        // finishes in this branch, so later accounts rely on this
-                                        // continuation's own error handling.
-                                        tcs.SetResult();
+                                        // A second account finishing here finds tcs already
+                                        // completed, so TrySetResult is used.
+                                        tcs.TrySetResult();
                                     }
 
                                     WpfDataManager.Instance.UpdateEntry(this);
@@ -575,13 +573,6 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Model
 
                             tcs1.TrySetResult(pickerEntries);
                         });
-                }
-                else
-                {
-                    // Without the Win7 feature, tcs completes right away. The search still runs,
-                    // and its results arrive later through Entries and ListEntries, not through
-                    // the returned task.
-                    tcs.TrySetResult();
                 }
 
                 {
@@ -1068,25 +1059,25 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Model
         public Boolean HasDriveQuota
         {
             get { return _hasDriveQuota; }
-            set { if (_hasDriveQuota != value) { _hasDriveQuota = value; Notify("HasQuota"); } }
+            set { if (_hasDriveQuota != value) { _hasDriveQuota = value; Notify("HasDriveQuota"); } }
         }
 
         public Int64 FreeDriveQuota
         {
             get { return _freeDriveQuota; }
-            set { if (_freeDriveQuota != value) { _freeDriveQuota = value; Notify("FreeQuota"); } }
+            set { if (_freeDriveQuota != value) { _freeDriveQuota = value; Notify("FreeDriveQuota"); } }
         }
 
         public Int64 TotalDriveQuota
         {
             get { return _totalDriveQuota; }
-            set { if (_totalDriveQuota != value) { _totalDriveQuota = value; Notify("TotalQuota"); } }
+            set { if (_totalDriveQuota != value) { _totalDriveQuota = value; Notify("TotalDriveQuota"); } }
         }
 
         public Int32 FreeDriveQuotaPercent
         {
             get { return _freeDriveQuotaPercent; }
-            set { if (_freeDriveQuotaPercent != value) { _freeDriveQuotaPercent = value; Notify("FreeQuotaPercent"); } }
+            set { if (_freeDriveQuotaPercent != value) { _freeDriveQuotaPercent = value; Notify("FreeDriveQuotaPercent"); } }
         }
 
         public bool IsNotModifiedFile
