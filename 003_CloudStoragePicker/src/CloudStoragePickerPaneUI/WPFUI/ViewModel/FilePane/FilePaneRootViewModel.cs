@@ -1054,8 +1054,8 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
         }
 
         /// <summary>
-        /// This blocks on each entry's load in turn, and an entry whose Entry stays null would
-        /// throw. Only the displayed entries are searched, not AllRecentEntries.
+        /// This blocks on each entry's load in turn; an entry that cannot be loaded is skipped.
+        /// Only the displayed entries are searched, not AllRecentEntries.
         /// </summary>
         private WpfRecentEntry GetRecentEntryFormICloudEntry(ICloudEntry entry)
         {
@@ -1063,8 +1063,15 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             {
                 foreach (WpfRecentEntry recentEntry in RecentEntries)
                 {
-                    recentEntry.WaitLoadEntry();
-                    if (recentEntry.Entry.Id == entry.Id)
+                    try
+                    {
+                        recentEntry.WaitLoadEntry();
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+                    if (recentEntry.Entry != null && recentEntry.Entry.Id == entry.Id)
                     {
                         return recentEntry;
                     }
@@ -1451,6 +1458,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             }
 
             ScrollAroundListBox.UpdateLayout();
+            ShowOrHideAddButton();
         }
 
         public void CloudEditNicknameExecuteAction(WpfRootPickerEntry rootPickerEntry)
