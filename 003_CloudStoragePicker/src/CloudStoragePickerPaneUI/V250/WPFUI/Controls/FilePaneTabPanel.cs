@@ -106,11 +106,12 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
             }
             else
             {
+                double pinnedWidth = Math.Max(uiElements[index].DesiredSize.Width, TabItemMinWidth);
                 uiElements[index].Measure(new Size(TabItemMinWidth, tabItemHeight));
                 index++;
                 if (index < uiElements.Count)
                 {
-                    AdjusTabItemsWidthWithRatio(uiElements, leftWidth - TabItemMinWidth, totalWidth - Math.Max(uiElements[index - 1].DesiredSize.Width, TabItemMinWidth), tabItemHeight, index);
+                    AdjusTabItemsWidthWithRatio(uiElements, leftWidth - TabItemMinWidth, totalWidth - pinnedWidth, tabItemHeight, index);
                 }
             }
         }
