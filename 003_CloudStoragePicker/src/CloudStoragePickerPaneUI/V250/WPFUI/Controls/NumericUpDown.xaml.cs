@@ -29,7 +29,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
             var newText = inputText.ToCharArray();
             foreach (var charKey in newText)
             {
-                if (!char.IsDigit(charKey))
+                if (charKey < '0' || charKey > '9')
                     return false;
             }
 
