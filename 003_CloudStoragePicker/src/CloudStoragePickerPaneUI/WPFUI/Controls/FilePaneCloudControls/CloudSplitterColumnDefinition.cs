@@ -13,14 +13,16 @@ namespace CloudStoragePickerPaneUI.WPFUI.Controls.FilePaneCloudControls
         public CloudSplitterColumnDefinition()
         {
             CollapsedWidth = new GridLength( 0 );
-            // listen for width changes
-            DependencyPropertyDescriptor.FromProperty( WidthProperty, typeof( ColumnDefinition ) ).AddValueChanged( this, ( sender, args ) =>
-            {
-                // Collapsed widths are not recorded, so expanding again restores the last width
-                // the column had while expanded.
-                if( IsExpanded )
-                    ExpandedWidth = Width;
-            } );
+        }
+
+        // listen for width changes
+        protected override void OnPropertyChanged( DependencyPropertyChangedEventArgs e )
+        {
+            base.OnPropertyChanged( e );
+            // Collapsed widths are not recorded, so expanding again restores the last width
+            // the column had while expanded.
+            if( e.Property == WidthProperty && IsExpanded )
+                ExpandedWidth = Width;
         }
 
         private bool _isExpanded;
