@@ -63,18 +63,18 @@ namespace DormeTix
 
         /// <summary>
         /// Compares both strings as single doubles, so "1.10" equals "1.1" and "1.9" is greater
-        /// than "1.10". An unparsable value on either side returns -1. Parsing uses the current
+        /// than "1.10". An unparsable value on either side returns -1. Parsing uses the invariant
         /// culture.
         /// </summary>
         public static int CompareVersion(this string lVersion, string rVersion)
         {
             double left = 0.0f;
             double right = 0.0f;
-            if (!double.TryParse(lVersion, out left))
+            if (!double.TryParse(lVersion, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out left))
             {
                 return -1;
             }
-            if (!double.TryParse(rVersion, out right))
+            if (!double.TryParse(rVersion, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out right))
             {
                 return -1;
             }
