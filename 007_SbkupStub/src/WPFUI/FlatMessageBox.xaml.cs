@@ -17,8 +17,8 @@ namespace SbkupStub.WPFUI
         {
             this.InitializeComponent();
             // WPF rejects an Owner that has never been shown, so the main window becomes owner
-            // only once loaded. This needs Application.Current and its MainWindow to exist.
-            if(Application.Current.MainWindow.IsLoaded)
+            // only once loaded.
+            if(Application.Current != null && Application.Current.MainWindow != null && Application.Current.MainWindow.IsLoaded)
             {
                 this.Owner = Application.Current.MainWindow;
                 this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
