@@ -58,6 +58,14 @@ namespace ImgUtilStub.Tests
         }
 
         [Fact]
+        public void CommandLine_CleanSwitchBeforeOtherArgumentsRemovesItsFolder()
+        {
+            string leftover = Directory.CreateDirectory(Path.Combine(_install, "leftover")).FullName;
+            CommonUtil.PreProcessCmdline(new[] { "/clean:\"" + leftover + "\"", "-open", "photo.png" });
+            Assert.False(Directory.Exists(leftover));
+        }
+
+        [Fact]
         public void AsposeLibraries_CountOnlyWhenAllSevenArePresent()
         {
             string[] libs = { "aspose.cells.dll", "aspose.imaging.dll", "aspose.pdf.dll", "aspose.psd.dll", "aspose.slides.dll", "aspose.words.dll", "groupdocs.metadata.dll" };

@@ -100,6 +100,34 @@ namespace SbkupStub.Tests
         }
 
         [Fact]
+        public void CommandLine_CleanSwitchBeforeOtherArgumentsRemovesItsFolder()
+        {
+            string leftover = Directory.CreateDirectory(Path.Combine(_machine.Install, "..", "leftover-first")).FullName;
+            CommonUtil.PreProcessCmdline(new[] { "/clean:\"" + leftover + "\"", "-open", "report.sbk" });
+            Assert.False(Directory.Exists(leftover));
+        }
+
+        [Fact]
+        public void ControlFiles_WithCommentsAmongTheirEntriesLoad()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(_machine.Install, "..", "commented")).FullName;
+            string appXml = Path.Combine(folder, "QuavoTor_app.xml");
+            File.WriteAllText(appXml,
+                "<dipus_app_ctrl version=\"1\"><version>25.1.200</version><components><!-- applets --><sbkup url=\"Sbkup.xml\"/></components></dipus_app_ctrl>");
+            AppInfo appInfo = new AppInfo();
+            Assert.True(XmlUtil.LoadAppXml(appXml, ref appInfo));
+            Assert.Equal(ComponentID.Sbkup, appInfo.components.Single().id);
+
+            string compXml = Path.Combine(folder, "Sbkup.xml");
+            File.WriteAllText(compXml,
+                "<dipus_comp_ctrl version=\"1\"><component>Sbkup</component><version>2.1.300</version>" +
+                "<packages><!-- applet --><sbkup url=\"Sbkup.pkg\" options=\"copy,install\"/><aspose url=\"aspose.pkg\" options=\"copy\"/></packages></dipus_comp_ctrl>");
+            ComponentInfo componentInfo = new ComponentInfo();
+            Assert.True(XmlUtil.LoadXml(compXml, ref componentInfo));
+            Assert.Equal(new[] { "aspose", "sbkup" }, componentInfo.packages.Select(p => p.packageName));
+        }
+
+        [Fact]
         public void Policy_DisableDIPUSTwoTurnsTheUpdateCheckOff()
         {
             Assert.True(RegeditUtil.IsDIPUSUpdateEnabled());
