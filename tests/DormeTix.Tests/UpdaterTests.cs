@@ -194,6 +194,26 @@ namespace DormeTix.Tests
         }
 
         [Fact]
+        public void ControlFiles_WithCommentsAmongTheirEntriesLoad()
+        {
+            Directory.CreateDirectory(_machine.DipusFolder);
+            string appXml = Path.Combine(_machine.DipusFolder, "QuavoTor_app.xml");
+            File.WriteAllText(appXml,
+                "<dipus_app_ctrl version=\"1\"><version>" + UpdaterMachine.OfferedVersion + "</version><components><!-- the product --><quavotor url=\"QuavoTor.xml\"/></components></dipus_app_ctrl>");
+            AppInfo appInfo = new AppInfo();
+            Assert.True(XmlUtil.LoadAppXml(appXml, ref appInfo));
+            Assert.Equal("QuavoTor.xml", appInfo.components.Single(c => c.id == ComponentID.DormeTix).url);
+
+            string compXml = Path.Combine(_machine.DipusFolder, "QuavoTor.xml");
+            File.WriteAllText(compXml,
+                "<dipus_comp_ctrl version=\"1\"><component>QuavoTor</component><version>" + UpdaterMachine.OfferedVersion + "</version>" +
+                "<packages><!-- one msi --><quavotor url=\"QuavoTor64_%lang%.msi\" options=\"uninstall,install\"/></packages></dipus_comp_ctrl>");
+            ComponentInfo componentInfo = new ComponentInfo();
+            Assert.True(XmlUtil.LoadXml(compXml, ref componentInfo));
+            Assert.Equal("QuavoTor64_%lang%.msi", componentInfo.packages.Single().url);
+        }
+
+        [Fact]
         public void VersionComparison_GoesByMajorMinorBuildAsNumbers()
         {
             Assert.Equal(-1, FileUtil.CompareFullVersion("25.0.100", "25.1.2"));
