@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using GalroVel.DAL;
+using GalroVel.Model;
 using GalroVel.Model.DalModel;
 using Microsoft.Win32;
 using Xunit;
@@ -159,6 +160,30 @@ namespace GalroVel.Tests
             GalroVelEx tool = RunTool(config, f => new GalroVelDeduplicator(f));
 
             Assert.Equal(2, tool.CurrentFolder.GetContainFileCount(true));
+        }
+
+        [Fact]
+        public void DuplicateFinderDoesNotGroupAFileThatGrewAfterTheScan()
+        {
+            string a = ToolMachine.NewFolder("grewa");
+            string b = ToolMachine.NewFolder("grewb");
+            ToolMachine.MakeFile(a, "log.txt", "same content");
+            string growing = ToolMachine.MakeFile(b, "log copy.txt", "same content");
+            string config = ToolMachine.WriteConfig(Guid.NewGuid(), "Deduper", "Deduplicator",
+                "<folder path=\"" + a + "\"/><folder path=\"" + b + "\"/>");
+            BGToolConfigData data = new BGToolConfigData();
+            Assert.True(Utils.LoadConfig(config, ref data));
+            GalroVelEx tool = new GalroVelDeduplicator(data.BgtFileName);
+            Assert.True(tool.Init());
+            tool.SetConfigData(data);
+
+            tool.CurrentFolder.List(BGTListRule.preseved, data, new List<string>());
+            // Still being written: longer than a block by the time the contents are compared.
+            File.AppendAllText(growing, new string('x', BGTVirtualDeduplicatorFolder.BLOCKSIZE));
+            ItemList items = new ItemList();
+            tool.CurrentFolder.GetFileListEx(ref items);
+
+            Assert.Equal(0, tool.CurrentFolder.GetContainFileCount(true));
         }
 
         [Fact]
