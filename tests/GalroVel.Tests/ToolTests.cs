@@ -211,6 +211,30 @@ namespace GalroVel.Tests
         }
 
         [Fact]
+        public void ActionWindowListsAFoldersFilesWithoutThoseOfASiblingWithALongerName()
+        {
+            string downloads = ToolMachine.NewFolder("downloads");
+            string old = ToolMachine.MakeFile(downloads, "setup.exe", "old", accessedDaysAgo: 45);
+            string sibling = Directory.CreateDirectory(downloads + "-old").FullName;
+            ToolMachine.MakeFile(sibling, "archive.zip", "old", accessedDaysAgo: 45);
+            ItemList items = new ItemList();
+            foreach (string folder in new[] { downloads, sibling })
+            {
+                Folder listed = new Folder { name = folder, spid = 30 };
+                foreach (string file in Directory.GetFiles(folder))
+                {
+                    listed.AddFile(new FileItem(Path.GetFileName(file), file));
+                }
+                items.AddFolder(listed);
+            }
+            BGTLocalFolder local = BGTLocalFolder.CreateInstance(downloads, true, false);
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+
+            Assert.Equal(1, local.LoadChildEntries(items, 0, new BGToolConfigData { ToolType = BGToolType.Downloads }).Result);
+            Assert.Equal(new[] { old }, local.Entries.Select(e => e.FullPath));
+        }
+
+        [Fact]
         public void ConfigIsReadWithItsIidPropertiesAndFoundAgainByGuid()
         {
             Guid guid = Guid.NewGuid();
