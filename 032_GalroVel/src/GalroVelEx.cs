@@ -364,7 +364,7 @@ namespace GalroVel
             items.notificationJsonData.detail = notificationData.Detail;
             items.notificationJsonData.summary = notificationData.Summary;
             items.notificationJsonData.toolType = GetID();
-            items.notificationJsonData.time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            items.notificationJsonData.time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             items.notificationJsonData.fileNumber = (int)_currentFolder.GetContainFileCount(true);
             // Ignored files are the total minus the selected count, e.g. 12 files in the folder
             // with 9 selected gives 3 ignored.
