@@ -210,7 +210,7 @@ namespace CloudStorageService.TeamsSharePoint
             string[] splited = _parentFolder.Id.Split('<');
             if (splited.Length != 4)/* parentFolder should've been set by previous task */
             {
-                new ArgumentException();        
+                throw new ArgumentException();        
             }
 
             TeamsSharePointAPI.CreateUploadSession(DriveId, splited[2], Name, _service, cancellationToken)
