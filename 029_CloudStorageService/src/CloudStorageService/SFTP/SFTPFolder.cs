@@ -268,10 +268,16 @@ namespace CloudStorageService.SFTP
                             // resolves straight away.
                             if (copyTasks.Count > 0)
                             {
-                                // Fires once every child copy has finished, whatever each one's
-                                // outcome.
+                                // Fires once every child copy has finished; the first failed child
+                                // fails the whole copy.
                                 Task.Factory.ContinueWhenAll(copyTasks.ToArray(), tasks =>
                                 {
+                                    var failed = Array.Find(tasks, t => t.IsFaulted);
+                                    if (failed != null)
+                                    {
+                                        tcs.TrySetException(failed.Exception.InnerExceptions);
+                                        return;
+                                    }
                                     tcs.TrySetResult(new SFTPFolder(ChildId(destFolderId, this.Name), this._service));
                                 },
                                 CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
@@ -360,6 +366,12 @@ namespace CloudStorageService.SFTP
                             {
                                 Task.Factory.ContinueWhenAll(copyTasks.ToArray(), tasks =>
                                 {
+                                    var failed = Array.Find(tasks, t => t.IsFaulted);
+                                    if (failed != null)
+                                    {
+                                        tcs.TrySetException(failed.Exception.InnerExceptions);
+                                        return;
+                                    }
                                     tcs.TrySetResult(new SFTPFolder(ChildId(destFolderId, name), this._service));
                                 },
                                 CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
