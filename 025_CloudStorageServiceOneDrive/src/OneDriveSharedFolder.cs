@@ -74,7 +74,7 @@ namespace CloudStorageService.OneDrive
                 string driveid = file.remoteItem != null ? file.remoteItem.parentReference.driveId : file.parentReference.driveId;
                 // Non-personal ids carry their drive, e.g. "d1" and "x7" give "d1:x7" followed by
                 // the marker.
-                _id = driveid + ":" + file.id + "<" + Utils.CLDID_SHAREDITEM;
+                _id = driveid + ":" + ((file.remoteItem != null) ? file.remoteItem.id : file.id) + "<" + Utils.CLDID_SHAREDITEM;
 
                 if (_parentFolder == null)
                 {
