@@ -128,6 +128,23 @@ namespace CloudStoragePicker.Tests
             TestHost.Wait(folder.Delete());
             Assert.False(Directory.Exists(Path.Combine(_ftp.Home, name)));
         }
+
+        [Fact]
+        public void Load_RootAndAFolderIdEndingInASlash_KeepTheirOwnNames()
+        {
+            var service = SignedIn();
+            string name = "load" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root)).CreateFolder(name, CancellationToken.None));
+            File.WriteAllText(Path.Combine(_ftp.Home, name, "a.txt"), "a");
+
+            var slashEnded = service.GetFolderById(name + "/");
+            TestHost.Wait(slashEnded.Load());
+            Assert.Equal(name, slashEnded.Name);
+            var root = service.GetFolderById(string.Empty);
+            TestHost.Wait(root.Load());
+            Assert.Equal("FTP", root.Name);
+            TestHost.Wait(folder.Delete());
+        }
     }
 }
 
