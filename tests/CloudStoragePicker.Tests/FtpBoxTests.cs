@@ -145,6 +145,22 @@ namespace CloudStoragePicker.Tests
             Assert.Equal("FTP", root.Name);
             TestHost.Wait(folder.Delete());
         }
+
+        [Fact]
+        public void FolderCopy_AChildThatCannotBeRead_FailsTheCopy()
+        {
+            var root = TestHost.Wait(SignedIn().GetKnownFolder(KnownFolderKey.Root));
+            string name = "copy" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(root.CreateFolder(name, CancellationToken.None));
+            var source = TestHost.Wait(folder.CreateFolder("source", CancellationToken.None));
+            var target = TestHost.Wait(folder.CreateFolder("target", CancellationToken.None));
+            string locked = Path.Combine(_ftp.Home, name, "source", "locked.txt");
+            File.WriteAllText(locked, "locked");
+            SshdFixture.Run("/bin/chmod", "000 " + locked);
+
+            Assert.Throws<AggregateException>(() => TestHost.Wait(source.Copy(target)));
+            TestHost.Wait(folder.Delete());
+        }
     }
 }
 

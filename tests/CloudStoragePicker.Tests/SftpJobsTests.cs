@@ -108,6 +108,22 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void FolderCopy_AChildThatCannotBeRead_FailsTheCopy()
+        {
+            var home = Home(SignedIn());
+            string name = "copy" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(home.CreateFolder(name, CancellationToken.None));
+            var source = TestHost.Wait(folder.CreateFolder("source", CancellationToken.None));
+            var target = TestHost.Wait(folder.CreateFolder("target", CancellationToken.None));
+            string locked = Path.Combine(_sshd.Home, name, "source", "locked.txt");
+            File.WriteAllText(locked, "locked");
+            SshdFixture.Run("/bin/chmod", "000 " + locked);
+
+            Assert.Throws<AggregateException>(() => TestHost.Wait(source.Copy(target)));
+            TestHost.Wait(folder.Delete());
+        }
+
+        [Fact]
         public void RootCreatesFolderInHome_MoveCopyFileThroughThePickerManager()
         {
             var picker = SignedIn();
