@@ -112,11 +112,12 @@ namespace CloudStoragePicker.V215.WPFUI.Controls
 				return;
 			}
 
+			Double pinnedWidth = Math.Max(uiElements[index].DesiredSize.Width, TabItemMinWidth);
 			uiElements[index].Measure(new Size(TabItemMinWidth, tabItemHeight));
 			if ((++index) < uiElements.Count)
 			{
 				AdjusTabItemsWidthWithRatio(uiElements, leftWidth - TabItemMinWidth, 
-					totalWidth - Math.Max(uiElements[index-1].DesiredSize.Width, TabItemMinWidth), tabItemHeight, index);
+					totalWidth - pinnedWidth, tabItemHeight, index);
 			}
 		}
 
