@@ -109,11 +109,12 @@ namespace CloudStoragePicker.V220.WPFUI.Controls
                 return;
             }
 
+            var pinnedWidth = Math.Max(uiElements[index].DesiredSize.Width, TabItemMinWidth);
             uiElements[index].Measure(new Size(TabItemMinWidth, tabItemHeight));
 
             if ((++index) < uiElements.Count)
             {
-                this.AdjusTabItemsWidthWithRatio(uiElements, leftWidth - TabItemMinWidth, totalWidth - (Math.Max(uiElements[index - 1].DesiredSize.Width, TabItemMinWidth)), tabItemHeight, index);
+                this.AdjusTabItemsWidthWithRatio(uiElements, leftWidth - TabItemMinWidth, totalWidth - pinnedWidth, tabItemHeight, index);
             }
         }
 
