@@ -98,11 +98,12 @@ namespace CloudStoragePicker.V240.WPFUI.Controls
             }
             else
             {
+                var pinnedWidth = System.Math.Max(uiElements[index].DesiredSize.Width, TabItemMinWidth);
                 uiElements[index].Measure(new Size(TabItemMinWidth, tabItemHeight));
                 index++;
                 if (index < uiElements.Count)
                 {
-                    AdjusTabItemsWidthWithRatio(uiElements, leftWidth - TabItemMinWidth, totalWidth - System.Math.Max(uiElements[index - 1].DesiredSize.Width, TabItemMinWidth), tabItemHeight, index);
+                    AdjusTabItemsWidthWithRatio(uiElements, leftWidth - TabItemMinWidth, totalWidth - pinnedWidth, tabItemHeight, index);
                 }
             }
         }
