@@ -30,7 +30,7 @@ namespace CloudStoragePicker.V230.WPFUI.Controls
             // space.
             foreach (char ch in inputText.ToCharArray())
             {
-                if (!Char.IsDigit(ch))
+                if (ch < '0' || ch > '9')
                     return false;
             }
             return true;
