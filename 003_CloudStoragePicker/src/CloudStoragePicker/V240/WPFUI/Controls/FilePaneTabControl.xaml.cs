@@ -186,7 +186,7 @@ namespace CloudStoragePicker.V240.WPFUI.Controls
                 filePaneTab.SelectedItem = expectTabItem;
                 // One-shot: selects once and stops, unlike the scroll-button timers, which keep
                 // firing until DragLeave.
-                _dragOverDt.Stop();
+                ((DispatcherTimer)sender1).Stop();
             };
             _dragOverDt.Start();
             #endregion
