@@ -195,7 +195,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
             _dragOverDt.Tick += new EventHandler(delegate (object sender1, EventArgs e1)
             {
                 filePaneTab.SelectedItem = tabItem;
-                _dragOverDt.Stop();
+                ((DispatcherTimer)sender1).Stop();
             });
 
             _dragOverDt.Start();
