@@ -162,7 +162,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
             _dragOverDt.Tick += (sender1, e1) =>
             {
                 filePaneTab.SelectedItem = tabItem;
-                _dragOverDt.Stop();
+                ((DispatcherTimer)sender1).Stop();
             };
             _dragOverDt.Start();
             e.Handled = true;
