@@ -179,7 +179,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Controls
             {
                 this.filePaneTab.SelectedItem = tabItem;
                 // Selecting is a one-shot action, unlike the arrow timers, which keep scrolling.
-                _dragOverDt.Stop();
+                ((DispatcherTimer)sender1).Stop();
             };
             _dragOverDt.Start();
             e.Handled = true;
