@@ -129,9 +129,9 @@ namespace CloudStoragePicker.V240.WPFUI.Model
             return !_isDateTakenLoaded && ImageHelper.IsImageFile(Entry.FullPath) && (Entry.Picker.Type != PickerType.DriveApi || Entry.Entry is ICloudFileImageDateTaken);
         }
 
-        public override bool SupportMove => _entry.SupportMove;
+        public override bool SupportMove => _pickerFile.SupportMove;
 
-        public override bool SupportCopy => _entry.SupportCopy;
+        public override bool SupportCopy => _pickerFile.SupportCopy;
 
         public override bool SupportOpenWith => true;
 
