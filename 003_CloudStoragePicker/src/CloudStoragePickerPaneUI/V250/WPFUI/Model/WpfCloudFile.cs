@@ -151,12 +151,12 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
 
         public override bool SupportMove
         {
-            get { return _entry.SupportMove; }
+            get { return _pickerFile.SupportMove; }
         }
 
         public override bool SupportCopy
         {
-            get { return _entry.SupportCopy; }
+            get { return _pickerFile.SupportCopy; }
         }
 
         public override bool SupportOpenWith
