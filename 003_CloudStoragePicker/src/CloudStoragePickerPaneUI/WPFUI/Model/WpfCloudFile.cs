@@ -140,9 +140,9 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
             return false;
         }
 
-        public override bool SupportMove => _entry.SupportMove;
+        public override bool SupportMove => _pickerFile.SupportMove;
 
-        public override bool SupportCopy => _entry.SupportCopy;
+        public override bool SupportCopy => _pickerFile.SupportCopy;
 
         public override bool SupportOpenWith => true;
 
