@@ -168,14 +168,14 @@ namespace CloudStoragePicker.V230.WPFUI.Model
 
         /// <summary>
         /// A loaded tab matches on its current folder's id or on the new entry itself. A tab that
-        /// is not loaded matches only on the stored folder id.
+        /// is not loaded matches on the folder it was last given, else on the stored folder id.
         /// </summary>
         private void WpfTabItem_OnRenamed(WpfRenamedEventArgs wpfRenamedEventArgs)
         {
             var oldEntryId = wpfRenamedEventArgs.OldEntryId;
             var newEntry = wpfRenamedEventArgs.NewEntry;
             if ((IsLoaded && (oldEntryId == TabItemFolder?.ID || TabItemFolder == newEntry)) || 
-                (!IsLoaded && oldEntryId == StoredTabData?.folderId))
+                (!IsLoaded && oldEntryId == (TabItemFolder?.ID ?? StoredTabData?.folderId)))
             {
                 UpdateTabItem(newEntry);
             }
