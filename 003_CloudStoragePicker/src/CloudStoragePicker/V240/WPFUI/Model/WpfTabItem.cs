@@ -147,9 +147,9 @@ namespace CloudStoragePicker.V240.WPFUI.Model
             var newEntry = wpfRenamedEventArgs.NewEntry;
 
             // A loaded tab matches on its folder's ID or its instance. An unloaded tab matches on
-            // the stored folder id.
+            // the folder it was last given, else on the stored folder id.
             if (((IsLoaded && (oldEntryId == TabItemFolder?.ID || TabItemFolder == newEntry))) 
-                || (!IsLoaded && (oldEntryId == StoredTabData?.folderId)))
+                || (!IsLoaded && (oldEntryId == (TabItemFolder?.ID ?? StoredTabData?.folderId))))
             {
                 UpdateTabItem(newEntry);
             }
