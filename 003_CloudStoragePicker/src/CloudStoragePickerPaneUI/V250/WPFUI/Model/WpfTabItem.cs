@@ -169,9 +169,9 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
             string oldEntryId = wpfRenamedEventArgs.OldEntryId;
             WpfCloudEntry newEntry = wpfRenamedEventArgs.NewEntry;
             // Loaded tabs match by current folder id or the same entry object; unloaded tabs match
-            // the stored folder id.
+            // the folder they were last given, else the stored folder id.
             if ((IsLoaded && (oldEntryId == TabItemFolder?.ID || TabItemFolder == newEntry))
-                || (!IsLoaded && oldEntryId == StoredTabData?.folderId))
+                || (!IsLoaded && oldEntryId == (TabItemFolder?.ID ?? StoredTabData?.folderId)))
             {
                 UpdateTabItem(newEntry);
             }
