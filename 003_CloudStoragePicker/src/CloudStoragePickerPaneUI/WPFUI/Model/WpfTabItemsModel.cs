@@ -156,9 +156,9 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
             var oldEntryId = wpfRenamedEventArgs.OldEntryId;
             var wpfEntry = wpfRenamedEventArgs.NewEntry;
             // Loaded tabs match by the old ID or by being the same object already; unloaded tabs
-            // only have the stored folder ID to compare.
+            // compare the folder they were last given, else the stored folder ID.
             if ((IsLoaded && (oldEntryId == TabItemFolder?.ID || ReferenceEquals(TabItemFolder, wpfEntry)))
-                 || (!IsLoaded && oldEntryId == StoredTabData?.folderId))
+                 || (!IsLoaded && oldEntryId == (TabItemFolder?.ID ?? StoredTabData?.folderId)))
             {
                 UpdateTabItem(wpfEntry);
             }
