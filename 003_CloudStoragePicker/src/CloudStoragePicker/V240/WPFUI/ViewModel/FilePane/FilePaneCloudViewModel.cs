@@ -1352,8 +1352,6 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
                 {
                     WpfCloudEntry[] deleteCloudEntries = GenerateFilteredWpfEntry(list);
 
-                    // When the filter leaves nothing, tcs is never completed and the returned task
-                    // stays pending.
                     if (Enumerable.Count(deleteCloudEntries) != 0)
                     {
                         _wpfNavigator.MoveToRecycleBin(deleteCloudEntries, this.CurrentFolder, false)
@@ -1362,6 +1360,10 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
                             ContextMenuViewModel.SetSelectedStatusforEntries(false);
                             tcs.TrySetResult();
                         }); // Unselect all items.
+                    }
+                    else
+                    {
+                        tcs.TrySetResult();
                     }
                 });
             });
@@ -1391,8 +1393,6 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
 
         private Task<DownloadList> FilterDeleteEntry(DownloadList list, string[] includes, string[] excludes)
         {
-            // With an empty list the task is never completed. A caller that awaits it, such as
-            // DeleteMoveFiles, then never continues.
             return Task<DownloadList>.Factory.StartNewTCS((tcs) =>
             {
                 if (list.Count > 0)
@@ -1446,6 +1446,10 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
                         var downloadList = PickerManager.Filter(new DownloadList(itemArray), includes, excludes, false);
                         tcs.TrySetResult(downloadList);
                     }
+                }
+                else
+                {
+                    tcs.TrySetResult(list);
                 }
             });
         }
