@@ -391,7 +391,11 @@ namespace CloudStoragePickerPaneUI
 
         protected virtual void DoScroll(Point touchCurrentPos, StylusEventArgs e)
         {
-            base.OnStylusSystemGesture((StylusSystemGestureEventArgs)e);
+            var gestureArgs = e as StylusSystemGestureEventArgs;
+            if (gestureArgs != null)
+                base.OnStylusSystemGesture(gestureArgs);
+            else
+                base.OnStylusMove(e);
         }
 
         protected virtual ScrollViewer ScrollViewer
