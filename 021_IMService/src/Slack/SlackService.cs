@@ -42,6 +42,10 @@ namespace IMService.Slack
                     {
                         foreach (SlackUserInfo member in contacts.members)
                         {
+                            if (member.deleted)
+                            {
+                                continue;
+                            }
                             _friendList.Add(new SlackFriend(member.id, member.profile.first_name, member.profile.last_name));
                         }
                     }
