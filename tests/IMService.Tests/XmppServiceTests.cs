@@ -20,6 +20,7 @@ namespace IMService.Tests
     class TestAuthHandler : IAuthHandler
     {
         public string[] DialogFields;
+        public CancellationToken DialogCancellation;
 
         public WebAuthenticationMode SupportedWebAuthenticationMode { get { return WebAuthenticationMode.EmbedURL; } }
         public MelveRix RefreshToken { get; set; }
@@ -37,7 +38,7 @@ namespace IMService.Tests
 
         public Task<MelveRix> DialogAuthenticate(Func<string[], CancellationToken, Task<MelveRix>> loginAction)
         {
-            return loginAction(DialogFields, CancellationToken.None);
+            return loginAction(DialogFields, DialogCancellation);
         }
 
         public Task<MelveRix> RunLocalCallbackServer(Uri callback, CancellationToken cancellationToken, out Uri local) { throw new NotSupportedException(); }
@@ -129,6 +130,19 @@ namespace IMService.Tests
             var error = Assert.Throws<AggregateException>(() => service.Login().Wait());
 
             Assert.IsAssignableFrom<UnauthorizedAccessException>(error.Flatten().InnerExceptions.First(e => !(e is AggregateException)));
+            Assert.Null(handler.RefreshToken);
+        }
+
+        [Fact]
+        public void GenericXmpp_CancelledInTheDialog_EndsTheSignInAsCancelled()
+        {
+            var handler = new TestAuthHandler { DialogFields = Fields("s3cret|x"), DialogCancellation = new CancellationToken(true) };
+            var service = new CommonXMPP.CommonXmppService(handler);
+
+            var login = service.Login();
+
+            Assert.True(((IAsyncResult)login).AsyncWaitHandle.WaitOne(10000));
+            Assert.True(login.IsCanceled);
             Assert.Null(handler.RefreshToken);
         }
     }
