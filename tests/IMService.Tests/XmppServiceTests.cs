@@ -145,5 +145,18 @@ namespace IMService.Tests
             Assert.True(login.IsCanceled);
             Assert.Null(handler.RefreshToken);
         }
+
+        [Fact]
+        public void Parser_KeepsAGreaterThanSignInTextAndAttributeValues()
+        {
+            XML.Element stanza = null;
+            var parser = new XML.XmppParser(element => stanza = element);
+
+            parser.Parse("<message from='dave@chat.example/desk' type='chat'><body>a > b</body>");
+            parser.Parse("<subject note='x>y'/></message>");
+
+            Assert.Equal("a > b", stanza.Children[0].Value);
+            Assert.Equal("x>y", stanza.Children[1].Attributes["note"]);
+        }
     }
 }
