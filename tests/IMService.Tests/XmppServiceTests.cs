@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using IMService;
@@ -147,6 +149,22 @@ namespace IMService.Tests
         }
 
         [Fact]
+        public void GenericXmpp_SignsInOverTlsThroughASocks5Proxy()
+        {
+            _xmpp.DirectTls = true;
+            var fields = Fields("s3cret|x");
+            fields[6] = "1";
+            fields[7] = "2";
+            fields[8] = "127.0.0.1";
+            fields[9] = StartSocks5Proxy().ToString();
+            var handler = new TestAuthHandler { DialogFields = fields };
+
+            new CommonXMPP.CommonXmppService(handler).Login().Wait();
+
+            Assert.NotNull(handler.RefreshToken);
+        }
+
+        [Fact]
         public void Parser_KeepsAGreaterThanSignInTextAndAttributeValues()
         {
             XML.Element stanza = null;
@@ -157,6 +175,44 @@ namespace IMService.Tests
 
             Assert.Equal("a > b", stanza.Children[0].Value);
             Assert.Equal("x>y", stanza.Children[1].Attributes["note"]);
+        }
+
+        /// <summary>
+        /// A SOCKS5 proxy without authentication for one connection: it connects to the host and
+        /// port asked for, answers with a bound IPv4 address and relays both ways.
+        /// </summary>
+        static int StartSocks5Proxy()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                var client = listener.AcceptTcpClient().GetStream();
+                listener.Stop();
+                var buffer = new byte[262];
+                ReadFully(client, buffer, 2);
+                ReadFully(client, buffer, buffer[1]);
+                client.Write(new byte[] { 5, 0 }, 0, 2);
+                ReadFully(client, buffer, 5);
+                int length = buffer[4];
+                ReadFully(client, buffer, length + 2);
+                var server = new TcpClient(Encoding.ASCII.GetString(buffer, 0, length), buffer[length] << 8 | buffer[length + 1]).GetStream();
+                client.Write(new byte[] { 5, 0, 0, 1, 127, 0, 0, 1, 0, 0 }, 0, 10);
+                Task.Run(() => server.CopyTo(client));
+                client.CopyTo(server);
+            });
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        static void ReadFully(Stream stream, byte[] buffer, int count)
+        {
+            for (int offset = 0; offset < count; )
+            {
+                int read = stream.Read(buffer, offset, count - offset);
+                if (read == 0)
+                    throw new EndOfStreamException();
+                offset += read;
+            }
         }
     }
 }
