@@ -70,5 +70,16 @@ namespace RecipientService.Tests
             Assert.Equal(new[] { "ann@acme.com", "bob@globex.com" }, entries.Select(e => e.EmailItem.email).OrderBy(e => e));
             Assert.Equal("owner@example.org", service.GetAccountInfo().Result.email);
         }
+
+        [Fact]
+        public void Yahoo_KeepsThePhoneOfATelLineWithParameters()
+        {
+            var handler = new TestAuthHandler { SecureRefreshToken = MelveRix.ToMelveRix(_fixture.Server.IssueRefreshToken()) };
+            var service = YahooContacts.ServiceFactory.Create(handler, true);
+
+            var entries = service.GetRecipientList().Result;
+
+            Assert.Equal(new[] { "555-1", "555-2" }, entries.Select(e => e.PhoneItem.number).OrderBy(n => n));
+        }
     }
 }
