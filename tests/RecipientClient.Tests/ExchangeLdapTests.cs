@@ -56,6 +56,21 @@ namespace RecipientClient.Tests
         }
 
         [Fact]
+        public void Exchange_AddressWithABarListsContactsWithTheStoredSignIn()
+        {
+            _ews.Mailbox = "own|er@contoso.test";
+            _ews.Folders[0].Contacts.Add(new EwsContact { Id = "c1", GivenName = "Ann", Surname = "Lee", Emails = new[] { "ann@acme.com" } });
+            var client = ExchangeContacts.ClientFactory.Create(Key("Exchange"), Key("Global"), 5, "Exchange");
+
+            string profile = null;
+            var dialog = AnswerSignIn(_ews.Mailbox, _ews.Password, "");
+            Assert.True(OnUiThread(() => client.Login(IntPtr.Zero, ref profile)));
+            Assert.Null(dialog.Result);
+
+            Assert.Equal(new[] { "ann@acme.com" }, client.GetRecipientList(profile).Select(e => e.EmailItem.email));
+        }
+
+        [Fact]
         public void Exchange_WrongPasswordIsToldInTheDialogAndNothingIsStored()
         {
             var client = ExchangeContacts.ClientFactory.Create(Key("Exchange"), Key("Global"), 5, "Exchange");
