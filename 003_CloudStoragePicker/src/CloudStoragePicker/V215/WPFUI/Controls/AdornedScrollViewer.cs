@@ -416,11 +416,10 @@ namespace CloudStoragePicker.V215.WPFUI.Controls
         //judge whether the extent height differs from the viewport height
         private bool IsBottomControlCovered()
         {
-            // True whenever extent and viewport heights differ, so the fades are skipped only when
-            // the content exactly fills the view.
+            // True only when the content is taller than the view, so the fades are skipped when it fits.
             if (this.ExtentHeight < this.ViewportHeight)
 			{
-				return true;
+				return false;
 			}
 
 			if (this.ExtentHeight > this.ViewportHeight)
