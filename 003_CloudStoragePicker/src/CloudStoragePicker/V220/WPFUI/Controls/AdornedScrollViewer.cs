@@ -367,7 +367,7 @@ namespace CloudStoragePicker.V220.WPFUI.Controls
         {
             if (this.ExtentHeight < this.ViewportHeight)
             {
-                return true;
+                return false;
             }
 
             return this.ExtentHeight > this.ViewportHeight;
