@@ -289,10 +289,10 @@ namespace CloudStoragePicker.V225.WPFUI.Controls
 
         private bool IsBottomControlCovered()
         {
-            // Returns false only when content and viewport heights are equal.
+            // Returns true only when the content is taller than the viewport.
             if (this.ExtentHeight < this.ViewportHeight)
             {
-                return true;
+                return false;
             }
             if (this.ExtentHeight > this.ViewportHeight)
             {
