@@ -400,7 +400,7 @@ namespace CloudStoragePicker.V230.WPFUI.Controls
         {
             if (this.ExtentHeight < this.ViewportHeight)
             {
-                return true;
+                return false;
             }
             if (this.ExtentHeight > this.ViewportHeight)
             {
