@@ -926,7 +926,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
 
         #endregion
 
-        #region The tree walk of FilePaneCloudViewModel.3.cs
+        #region The tree walk of FilePaneCloudViewModel.TreeWalk.cs
 
         private CloudTreeViewControl FolderTreeView
         {
