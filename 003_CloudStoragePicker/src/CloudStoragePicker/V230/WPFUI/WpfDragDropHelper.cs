@@ -705,9 +705,8 @@ namespace CloudStoragePicker.V230.WPFUI
                         {
                             // The HGLOBAL holds a pointer-sized GCHandle value, so ReadIntPtr
                             // reads 8 bytes in a 64-bit process and 4 bytes in a 32-bit one.
-                            // Freeing the handle right after reading Target means it resolves only
-                            // once per drag. A later read of the same data object gets an already
-                            // freed handle, which the catch below turns into null.
+                            // Each read of the data object gets a new handle, so this one is
+                            // freed right after reading Target.
                             GCHandle gchandle = GCHandle.FromIntPtr(Marshal.ReadIntPtr(pdwEffect));
                             var ret = gchandle.Target;
                             gchandle.Free();
