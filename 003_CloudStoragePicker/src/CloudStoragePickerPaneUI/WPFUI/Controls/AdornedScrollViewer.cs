@@ -133,12 +133,12 @@ namespace CloudStoragePickerPaneUI.WPFUI.Controls
             double maskVisibleTop = topView + topMaskHeight;
             double maskVisibleBottom = bottomView - bottomMaskHeight;
 
-            bool off1 = (UIUtils.LessThan(topChild, maskVisibleTop) && UIUtils.LessThan(bottomChild, maskVisibleBottom));
-            bool off2 = (UIUtils.GreaterThan(bottomChild, maskVisibleBottom) && UIUtils.GreaterThan(topChild, maskVisibleTop));
-            // off3 means the child is taller than the area left between the masks.
-            bool off3 = (bottomChild - topChild) > (maskVisibleBottom - maskVisibleTop);
+            bool above = (UIUtils.LessThan(topChild, maskVisibleTop) && UIUtils.LessThan(bottomChild, maskVisibleBottom));
+            bool below = (UIUtils.GreaterThan(bottomChild, maskVisibleBottom) && UIUtils.GreaterThan(topChild, maskVisibleTop));
+            // tooBig means the child is taller than the area left between the masks.
+            bool tooBig = (bottomChild - topChild) > (maskVisibleBottom - maskVisibleTop);
 
-            if (off1 && !off3)
+            if (above && !tooBig)
             {
                 // Only short items are scrolled up so their top sits just below the top mask;
                 // taller ones keep the current offset.
@@ -149,7 +149,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Controls
 
                 return topView;
             }
-            else if (off2 && off3)
+            else if (below && tooBig)
             {
                 /*when child is over screen size, make the first line of child is in scrolled view
                  * only happen when roll up,because over screen size child will display below mask of displayscreen*/
@@ -160,11 +160,11 @@ namespace CloudStoragePickerPaneUI.WPFUI.Controls
 
                 return topView;
             }
-            else if (off1)
+            else if (above)
             {
                 return topView;
             }
-            else if (off2)
+            else if (below)
             {
                 //want to see full bottomItem which is over display-screen and height  < MaxSingleHeight
                 if (bottomChild > maskVisibleBottom && (bottomChild - topChild) <= MaxSingleHeight)

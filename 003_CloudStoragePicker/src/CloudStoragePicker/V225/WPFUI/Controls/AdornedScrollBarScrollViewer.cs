@@ -90,16 +90,16 @@ namespace CloudStoragePicker.V225.WPFUI.Controls
         {
             double realTopView = topView + topMaskHeight;
             double realBottomView = bottomView - bottomMaskHeight;
-            bool flag = UIUtils.LessThan(topChild, realTopView) && UIUtils.LessThan(bottomChild, realBottomView);
-            bool flag2 = UIUtils.GreaterThan(bottomChild, realBottomView) && UIUtils.GreaterThan(topChild, realTopView);
+            bool above = UIUtils.LessThan(topChild, realTopView) && UIUtils.LessThan(bottomChild, realBottomView);
+            bool below = UIUtils.GreaterThan(bottomChild, realBottomView) && UIUtils.GreaterThan(topChild, realTopView);
             // True when the child is taller than the space from the top mask's edge to the view
             // bottom; then its top edge is kept in view.
-            bool flag3 = (bottomChild - topChild) > bottomView - realTopView;
-            if ((flag && !flag3) || (flag2 && flag3))
+            bool tooBig = (bottomChild - topChild) > bottomView - realTopView;
+            if ((above && !tooBig) || (below && tooBig))
             {
                 return topChild - topMaskHeight;
             }
-            if (flag || flag2)
+            if (above || below)
             {
                 return bottomChild - (bottomView - topView) + bottomMaskHeight;
             }
@@ -111,25 +111,25 @@ namespace CloudStoragePicker.V225.WPFUI.Controls
             //indexScrollingMode
             viewport = new Rect(HorizontalOffset, VerticalOffset, ViewportWidth < 0 ? 0 : ViewportWidth, ViewportHeight - 1 < 0 ? 0 : ViewportHeight - 1);//宽度误差，顶部和底部
             var stackPanel = (VirtualizingStackPanel)visual;
-            FilePaneListViewItem co = child as FilePaneListViewItem ?? child.FindAncestor<FilePaneListViewItem>();
-            FilePaneListView listView = co.FindAncestor<FilePaneListView>();
-            int index = listView.Items.IndexOf(co.DataContext);
+            FilePaneListViewItem item = child as FilePaneListViewItem ?? child.FindAncestor<FilePaneListViewItem>();
+            FilePaneListView listView = item.FindAncestor<FilePaneListView>();
+            int index = listView.Items.IndexOf(item.DataContext);
             double verticalOffset = viewport.Top;
-            UIElement element = co;
+            UIElement element = item;
 
 
             // Mask heights are turned into whole item counts, using this item's height for every
             // row.
-            int mh = (int)((this._filePanelAdorner.TopMaskRect.Bottom - this._filePanelAdorner.TopMaskRect.Top) / element.RenderSize.Height);
-            int mh2 = (int)((this._filePanelAdorner.BottomMaskRect.Bottom - this._filePanelAdorner.BottomMaskRect.Top) / element.RenderSize.Height);
+            int topMaskRows = (int)((this._filePanelAdorner.TopMaskRect.Bottom - this._filePanelAdorner.TopMaskRect.Top) / element.RenderSize.Height);
+            int bottomMaskRows = (int)((this._filePanelAdorner.BottomMaskRect.Bottom - this._filePanelAdorner.BottomMaskRect.Top) / element.RenderSize.Height);
 
-            if (index < viewport.Top + mh)
+            if (index < viewport.Top + topMaskRows)
             {
-                verticalOffset = (index - mh);
+                verticalOffset = (index - topMaskRows);
             }
-            if (index > viewport.Bottom - mh2)
+            if (index > viewport.Bottom - bottomMaskRows)
             {
-                verticalOffset = (index - (viewport.Bottom - viewport.Top) + mh2);
+                verticalOffset = (index - (viewport.Bottom - viewport.Top) + bottomMaskRows);
             }
 
             stackPanel.SetVerticalOffset(verticalOffset);

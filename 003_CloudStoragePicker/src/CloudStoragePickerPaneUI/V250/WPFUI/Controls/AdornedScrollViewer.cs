@@ -47,8 +47,8 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
                 {
                     return;
                 }
-                Rect rect = e.TargetRect;
-                if (rect.IsEmpty)
+                Rect targetRect = e.TargetRect;
+                if (targetRect.IsEmpty)
                 {
                     UIElement uiElement = visual as UIElement;
                     if (uiElement != null)
@@ -59,33 +59,33 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
                         {
                             return;
                         }
-                        rect = new Rect(uiElement.RenderSize);
+                        targetRect = new Rect(uiElement.RenderSize);
                     }
                     else
                     {
                         // default(Rect) is a zero-size rect at the origin, not Rect.Empty, so it
                         // still passes MakeMaskVisible's empty check.
-                        rect = default(Rect);
+                        targetRect = default(Rect);
                     }
                 }
-                Rect rect2;
+                Rect visibleRect;
                 // This is an exact type match, so subclasses of these panels use their own
                 // MakeVisible.
                 if (scrollInfo.GetType() == typeof(ScrollContentPresenter) || scrollInfo.GetType() == typeof(VirtualizingStackPanel))
                 {
-                    rect2 = scrollViewer.MakeMaskVisible(visual, rect);
+                    visibleRect = scrollViewer.MakeMaskVisible(visual, targetRect);
                 }
                 else
                 {
-                    rect2 = scrollInfo.MakeVisible(visual, rect);
+                    visibleRect = scrollInfo.MakeVisible(visual, targetRect);
                 }
-                if (!rect2.IsEmpty)
+                if (!visibleRect.IsEmpty)
                 {
                     // The result is relative to the scrolling panel. It is converted to this
                     // viewer's space before being passed up to outer scrollers.
-                    rect2 = (scrollInfo as Visual).TransformToAncestor(scrollViewer).TransformBounds(rect2);
+                    visibleRect = (scrollInfo as Visual).TransformToAncestor(scrollViewer).TransformBounds(visibleRect);
                 }
-                scrollViewer.BringIntoView(rect2);
+                scrollViewer.BringIntoView(visibleRect);
                 e.Handled = true;
             }
         }
@@ -102,10 +102,10 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
             // puts the usable bottom at 436-96 = 340.
             double mainTopView = topView + topMaskHeight;
             double mainBottomView = bottomView - bottomMaskHeight;
-            bool flag = UIUtils.LessThan(topChild, mainTopView) && UIUtils.LessThan(bottomChild, mainBottomView);
-            bool flag2 = UIUtils.GreaterThan(bottomChild, mainBottomView) && UIUtils.GreaterThan(topChild, mainTopView);
-            bool isGreater = bottomChild - topChild > mainBottomView - mainTopView;
-            if (flag && !isGreater)
+            bool above = UIUtils.LessThan(topChild, mainTopView) && UIUtils.LessThan(bottomChild, mainBottomView);
+            bool below = UIUtils.GreaterThan(bottomChild, mainBottomView) && UIUtils.GreaterThan(topChild, mainTopView);
+            bool tooBig = bottomChild - topChild > mainBottomView - mainTopView;
+            if (above && !tooBig)
             {
                 if (topChild <= mainTopView && bottomChild - topChild <= AdornedScrollViewer.MaxSingleHeight)
                 {
@@ -115,7 +115,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
             }
             else
             {
-                if (flag2 && isGreater)
+                if (below && tooBig)
                 {
                     // A zero top mask (the horizontal call, or a cleared top mask) resets an
                     // oversized child to offset 0. Otherwise the offset stays.
@@ -125,13 +125,13 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
                     }
                     return topView;
                 }
-                else if (flag)
+                else if (above)
                 {
                     return topView;
                 }
                 else
                 {
-                    if (flag2)
+                    if (below)
                     {
                         if (bottomChild > mainBottomView && bottomChild - topChild <= AdornedScrollViewer.MaxSingleHeight)
                         {
@@ -191,16 +191,16 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
             rectangle.X += viewport.X;
             rectangle.Y += viewport.Y;
 
-            double num = ComputeScrollOffsetWithMinimalScroll(viewport.Left, viewport.Right, rectangle.Left, rectangle.Right, 0, 0);
+            double offsetX = ComputeScrollOffsetWithMinimalScroll(viewport.Left, viewport.Right, rectangle.Left, rectangle.Right, 0, 0);
             double topMaskHeight = (_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top);
             double bottomMaskHeight = (_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top);
-            double num2 = ComputeScrollOffsetWithMinimalScroll(viewport.Top, viewport.Bottom, rectangle.Top, rectangle.Bottom, topMaskHeight, bottomMaskHeight);
+            double offsetY = ComputeScrollOffsetWithMinimalScroll(viewport.Top, viewport.Bottom, rectangle.Top, rectangle.Bottom, topMaskHeight, bottomMaskHeight);
 
-            scrollContentPresenter.SetHorizontalOffset(num);
-            scrollContentPresenter.SetVerticalOffset(num2);
+            scrollContentPresenter.SetHorizontalOffset(offsetX);
+            scrollContentPresenter.SetVerticalOffset(offsetY);
 
-            viewport.X = num;
-            viewport.Y = num2;
+            viewport.X = offsetX;
+            viewport.Y = offsetY;
         }
 
         /// <summary>

@@ -24,24 +24,24 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
         {
             // The visible band excludes both masks: with topView 100, bottomView 400 and 96-pixel
             // masks, a child must lie between 196 and 304 to count as clear.
-            double num1 = topView + topMaskHeight;
-            double num2 = bottomView - bottomMaskHeight;
+            double topOffsetView = topView + topMaskHeight;
+            double bottomOffsetView = bottomView - bottomMaskHeight;
 
-            bool fFullyVisible = UIUtils.LessThan(topChild, num1) && UIUtils.LessThan(bottomChild, num2);
-            bool fTooLarge = UIUtils.GreaterThan(bottomChild, num2) && UIUtils.GreaterThan(topChild, num1);
-            bool fDoesntFit = ((bottomChild - topChild) > (num2 - num1));
+            bool above = UIUtils.LessThan(topChild, topOffsetView) && UIUtils.LessThan(bottomChild, bottomOffsetView);
+            bool below = UIUtils.GreaterThan(bottomChild, bottomOffsetView) && UIUtils.GreaterThan(topChild, topOffsetView);
+            bool tooBig = ((bottomChild - topChild) > (bottomOffsetView - topOffsetView));
 
             // A child that fits the clear band: a row of at most MaxSingleHeight whose top sits
             // under the top mask is scrolled so its top meets the mask edge; otherwise the offset
             // is kept.
-            if (fFullyVisible && !fDoesntFit)
+            if (above && !tooBig)
             {
-                if ((topChild <= num1) && ((bottomChild - topChild) <= MaxSingleHeight))
+                if ((topChild <= topOffsetView) && ((bottomChild - topChild) <= MaxSingleHeight))
                     return topChild - topMaskHeight;
 
                 return topView;
             }
-            else if (fTooLarge & fDoesntFit)
+            else if (below & tooBig)
             {
                 // Zero mask height is how the horizontal call arrives, so a child too wide for the
                 // viewport snaps back to the left edge.
@@ -50,15 +50,15 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
                 else
                     return topView;
             }
-            else if (fFullyVisible)
+            else if (above)
             {
                 return topView;
             }
-            else if (fTooLarge)
+            else if (below)
             {
                 // A short row hidden under the bottom mask is scrolled so its bottom lands just
                 // above the mask: bottomChild 450, view height 300 and mask 96 give offset 246.
-                if ((bottomChild > num2) && ((bottomChild - topChild) <= MaxSingleHeight))
+                if ((bottomChild > bottomOffsetView) && ((bottomChild - topChild) <= MaxSingleHeight))
                 {
                     return ((bottomChild - (bottomView - topView)) + bottomMaskHeight);
                 }
@@ -88,17 +88,17 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
             UIElement ui = filePaneListViewItem as UIElement;
             // With item scrolling the offset counts items, so mask heights are turned into whole
             // rows: a 96-pixel mask over 30-pixel rows covers 3 rows.
-            int h = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / ui.RenderSize.Height);
-            int bh = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / ui.RenderSize.Height);
+            int topMaskRows = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / ui.RenderSize.Height);
+            int bottomMaskRows = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / ui.RenderSize.Height);
             // An item inside the top masked rows is scrolled to sit just below them; an item
             // inside the bottom masked rows is scrolled to sit just above them.
-            if (itemsHostIndexOfItem < viewport.Top + h)
+            if (itemsHostIndexOfItem < viewport.Top + topMaskRows)
             {
-                newValue = itemsHostIndexOfItem - h;
+                newValue = itemsHostIndexOfItem - topMaskRows;
             }
-            if (itemsHostIndexOfItem > (viewport.Bottom - bh))
+            if (itemsHostIndexOfItem > (viewport.Bottom - bottomMaskRows))
             {
-                newValue = itemsHostIndexOfItem - (viewport.Bottom - viewport.Top) + bh;
+                newValue = itemsHostIndexOfItem - (viewport.Bottom - viewport.Top) + bottomMaskRows;
             }
             itemsHost.SetVerticalOffset(newValue);
             // The viewport is updated to the new offset so the caller can clip the target
@@ -308,44 +308,44 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
                     return;
                 }
 
-                Rect empty1 = e.TargetRect;
-                if (empty1.IsEmpty)
+                Rect targetRect = e.TargetRect;
+                if (targetRect.IsEmpty)
                 {
-                    UIElement element1 = visual as UIElement;
-                    if (element1 != null)
+                    UIElement uiElement = visual as UIElement;
+                    if (uiElement != null)
                     {
                         // Without a valid measure the RenderSize is not reliable, so the request
                         // is left for the stock handling.
-                        if (!element1.IsMeasureValid)
+                        if (!uiElement.IsMeasureValid)
                         {
                             return;
                         }
-                        empty1 = new Rect(element1.RenderSize);
+                        targetRect = new Rect(uiElement.RenderSize);
                     }
                     else
                     {
-                        empty1 = new Rect();
+                        targetRect = new Rect();
                     }
                 }
 
-                Rect empty = Rect.Empty;
+                Rect visibleRect = Rect.Empty;
                 // Only the two stock host types get mask-aware scrolling; any other IScrollInfo
                 // scrolls through its own MakeVisible.
                 if (scrollInfo.GetType() == typeof(ScrollContentPresenter) || scrollInfo.GetType() == typeof(VirtualizingStackPanel))
                 {
-                    empty = adornedScrollViewer.MakeMaskVisible(visual, empty1);
+                    visibleRect = adornedScrollViewer.MakeMaskVisible(visual, targetRect);
                 }
                 else
                 {
-                    empty = scrollInfo.MakeVisible(visual, empty1);
+                    visibleRect = scrollInfo.MakeVisible(visual, targetRect);
                 }
-                if (!empty.IsEmpty)
+                if (!visibleRect.IsEmpty)
                 {
-                    empty = (scrollInfo as Visual).TransformToAncestor(adornedScrollViewer).TransformBounds(empty);
+                    visibleRect = (scrollInfo as Visual).TransformToAncestor(adornedScrollViewer).TransformBounds(visibleRect);
                 }
                 // Marking the event handled stops the stock handler scrolling the item again and
                 // ignoring the masks.
-                adornedScrollViewer.BringIntoView(empty);
+                adornedScrollViewer.BringIntoView(visibleRect);
                 e.Handled = true;
             }
         }
