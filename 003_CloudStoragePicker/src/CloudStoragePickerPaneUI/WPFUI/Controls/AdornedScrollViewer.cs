@@ -204,12 +204,11 @@ namespace CloudStoragePickerPaneUI.WPFUI.Controls
 
             double offset = viewport.Top;
         
-            var uiElement = container as UIElement;
             // Mask height divided by the container's rendered height gives how many whole items it
             // covers; with a 96 mask and 32-high items that is 3. A zero item height makes this
             // divide by zero.
-            int topMaskItemCount = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / uiElement.RenderSize.Height);
-            int bottomMaskItemCount = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / uiElement.RenderSize.Height);
+            int topMaskItemCount = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / container.RenderSize.Height);
+            int bottomMaskItemCount = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / container.RenderSize.Height);
       
             //if show top hide 
             if (index < viewport.Top + topMaskItemCount)

@@ -174,13 +174,12 @@ namespace CloudStoragePicker.V215.WPFUI.Controls
             var index = container.Items.IndexOf(item.DataContext);
 
             double newOffset = viewport.Top;
-            UIElement uiElement = item as UIElement;
 
             // Mask heights are turned into whole item counts by the row's render height, e.g. 48
             // px over 30 px rows gives 1 item; a zero-height row gives a division by zero before
             // the cast.
-            var topMaskItems = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / uiElement.RenderSize.Height);
-            var bottomMaskItems = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / uiElement.RenderSize.Height);
+            var topMaskItems = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / item.RenderSize.Height);
+            var bottomMaskItems = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / item.RenderSize.Height);
 
             //scroll to current mask top position
             if (index < viewport.Top + topMaskItems)

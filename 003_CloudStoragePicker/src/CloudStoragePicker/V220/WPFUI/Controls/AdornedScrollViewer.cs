@@ -166,9 +166,8 @@ namespace CloudStoragePicker.V220.WPFUI.Controls
 
             double verticalOffset = viewport.Top;
 
-            UIElement fileItemElement = fileItem;
-            int topRows = (int)((this._filePanelAdorner.TopMaskRect.Bottom - this._filePanelAdorner.TopMaskRect.Top) / fileItemElement.RenderSize.Height);
-            int bottomRows = (int)((this._filePanelAdorner.BottomMaskRect.Bottom - this._filePanelAdorner.BottomMaskRect.Top) / fileItemElement.RenderSize.Height);
+            int topRows = (int)((this._filePanelAdorner.TopMaskRect.Bottom - this._filePanelAdorner.TopMaskRect.Top) / fileItem.RenderSize.Height);
+            int bottomRows = (int)((this._filePanelAdorner.BottomMaskRect.Bottom - this._filePanelAdorner.BottomMaskRect.Top) / fileItem.RenderSize.Height);
 
             if (index < viewport.Top + topRows)
             {

@@ -115,13 +115,12 @@ namespace CloudStoragePicker.V225.WPFUI.Controls
             FilePaneListView listView = item.FindAncestor<FilePaneListView>();
             int index = listView.Items.IndexOf(item.DataContext);
             double verticalOffset = viewport.Top;
-            UIElement element = item;
 
 
             // Mask heights are turned into whole item counts, using this item's height for every
             // row.
-            int topMaskRows = (int)((this._filePanelAdorner.TopMaskRect.Bottom - this._filePanelAdorner.TopMaskRect.Top) / element.RenderSize.Height);
-            int bottomMaskRows = (int)((this._filePanelAdorner.BottomMaskRect.Bottom - this._filePanelAdorner.BottomMaskRect.Top) / element.RenderSize.Height);
+            int topMaskRows = (int)((this._filePanelAdorner.TopMaskRect.Bottom - this._filePanelAdorner.TopMaskRect.Top) / item.RenderSize.Height);
+            int bottomMaskRows = (int)((this._filePanelAdorner.BottomMaskRect.Bottom - this._filePanelAdorner.BottomMaskRect.Top) / item.RenderSize.Height);
 
             if (index < viewport.Top + topMaskRows)
             {

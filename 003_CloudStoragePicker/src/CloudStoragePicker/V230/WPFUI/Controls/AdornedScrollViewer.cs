@@ -196,13 +196,12 @@ namespace CloudStoragePicker.V230.WPFUI.Controls
             int index = VisualTreeHelperUtils.FindAncestor<FilePaneListView>(file).Items.IndexOf(file.DataContext);
 
             double scrollOffset = viewport.Top;
-            UIElement childElem = file;
 
             // Uses the rendered height of the item being scrolled to as the height of every row.
             // For example, a 96-pixel mask with 32-pixel rows covers 3 items, and a 40-pixel row
             // gives 2 after truncation.
-            int topMaskIndex = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / childElem.RenderSize.Height);
-            int bottomMaskIndex = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / childElem.RenderSize.Height);
+            int topMaskIndex = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / file.RenderSize.Height);
+            int bottomMaskIndex = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / file.RenderSize.Height);
 
             if (index < viewport.Top + topMaskIndex)
             {

@@ -156,11 +156,10 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Controls
             var index = listView.Items.IndexOf(childItem.DataContext);
 
             var targetOffset = viewport.Top;
-            var uiElement = (UIElement) childItem;
             // Mask heights become whole rows, e.g. a 48 px top mask over 32 px rows is 1 row, and
             // a 96 px bottom mask is 3 rows.
-            var topRow = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / uiElement.RenderSize.Height);
-            var bottomRow = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / uiElement.RenderSize.Height);
+            var topRow = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / childItem.RenderSize.Height);
+            var bottomRow = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / childItem.RenderSize.Height);
 
             if (index < viewport.Top + topRow)
             {

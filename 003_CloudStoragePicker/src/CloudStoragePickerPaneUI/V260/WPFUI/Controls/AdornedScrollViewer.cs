@@ -85,11 +85,10 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Controls
             FilePaneListView filePaneListView = VisualTreeHelperUtils.FindAncestor<FilePaneListView>(filePaneListViewItem);
             int itemsHostIndexOfItem = filePaneListView.Items.IndexOf(filePaneListViewItem.DataContext);
             double newValue = viewport.Top;
-            UIElement ui = filePaneListViewItem as UIElement;
             // With item scrolling the offset counts items, so mask heights are turned into whole
             // rows: a 96-pixel mask over 30-pixel rows covers 3 rows.
-            int topMaskRows = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / ui.RenderSize.Height);
-            int bottomMaskRows = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / ui.RenderSize.Height);
+            int topMaskRows = (int)((_filePanelAdorner.TopMaskRect.Bottom - _filePanelAdorner.TopMaskRect.Top) / filePaneListViewItem.RenderSize.Height);
+            int bottomMaskRows = (int)((_filePanelAdorner.BottomMaskRect.Bottom - _filePanelAdorner.BottomMaskRect.Top) / filePaneListViewItem.RenderSize.Height);
             // An item inside the top masked rows is scrolled to sit just below them; an item
             // inside the bottom masked rows is scrolled to sit just above them.
             if (itemsHostIndexOfItem < viewport.Top + topMaskRows)
