@@ -536,13 +536,13 @@ namespace CloudStoragePickerPaneUI.WPFUI
         {
             if (node.InnerUIObject.ID == entry.ID)
             {
-                Model.WpfCloudEntry node2 = node.InnerUIObject as Model.WpfCloudEntry;
+                Model.WpfCloudEntry nodeEntry = node.InnerUIObject as Model.WpfCloudEntry;
                 // The entry ids match, so compare the two paths. A match is accepted without a
                 // path check when either side is not a cloud entry or when the searched entry
                 // comes from a local picker; otherwise the full paths must be equal, ignoring
                 // case.
-                Model.WpfCloudEntry entry2 = entry as Model.WpfCloudEntry;
-                if (node2 == null || entry2 == null || entry2.Picker.Type == CloudStoragePicker.PickerType.Local || string.Equals(node2.FullPath, entry2.FullPath, System.StringComparison.OrdinalIgnoreCase))
+                Model.WpfCloudEntry seekEntry = entry as Model.WpfCloudEntry;
+                if (nodeEntry == null || seekEntry == null || seekEntry.Picker.Type == CloudStoragePicker.PickerType.Local || string.Equals(nodeEntry.FullPath, seekEntry.FullPath, System.StringComparison.OrdinalIgnoreCase))
                 {
                     if (path != null)
                     {
@@ -610,14 +610,14 @@ namespace CloudStoragePickerPaneUI.WPFUI
                 Instance.UpdateEntry(parentEntry);
             }
 
-            Model.WpfTreeEntry entry2 = Instance.FindEntry(newEntry);
+            Model.WpfTreeEntry newTreeEntry = Instance.FindEntry(newEntry);
 
             // A Remove followed by an Add is raised for the same tree entry so that bound views
             // re-render the renamed item. The collection itself stays the same.
-            var vm1 = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, entry2);
-            foundEntry.Entries.TriggerOnCollectionChanged(vm1);
-            var vm = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, entry2);
-            foundEntry.Entries.TriggerOnCollectionChanged(vm);
+            var removeArgs = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, newTreeEntry);
+            foundEntry.Entries.TriggerOnCollectionChanged(removeArgs);
+            var addArgs = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newTreeEntry);
+            foundEntry.Entries.TriggerOnCollectionChanged(addArgs);
         }
 
         private void TreeView_OnDeletedHandler(WpfDeletedEventArgs wpfDeletedEventArgs)

@@ -361,13 +361,13 @@ namespace CloudStoragePicker.V215.WPFUI.Commands
             // Only a two-element array is handled. Any other length is ignored without error.
             if (objs.Length == 2)
             {
-                Button button = objs[0] as Button;
-                Button button1 = objs[1] as Button;
+                Button collapsedButton = objs[0] as Button;
+                Button expandButton = objs[1] as Button;
                 // Both elements must be Buttons, in this order. If either is not, the view model
                 // is never called.
-                if (button != null && button1 != null)
+                if (collapsedButton != null && expandButton != null)
                 {
-                    (_viewModel as FilePaneCloudViewModel).ExpandPaneExecuteAction(button, button1);
+                    (_viewModel as FilePaneCloudViewModel).ExpandPaneExecuteAction(collapsedButton, expandButton);
                 }
             }
         }

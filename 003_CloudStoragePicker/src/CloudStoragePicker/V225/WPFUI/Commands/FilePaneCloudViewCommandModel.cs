@@ -297,11 +297,11 @@ namespace CloudStoragePicker.V225.WPFUI.Commands
             Object[] parameterArray = (Object[])parameter;
             if (parameterArray.Length == 2)
             {
-                Button btn1 = parameterArray[0] as Button;
-                Button btn2 = parameterArray[1] as Button;
-                if (btn1 != null && btn2 != null)
+                Button expandButton = parameterArray[0] as Button;
+                Button restoreButton = parameterArray[1] as Button;
+                if (expandButton != null && restoreButton != null)
                 {
-                    (_viewModel as FilePaneCloudViewModel).ExpandPaneExecuteAction(btn1, btn2);
+                    (_viewModel as FilePaneCloudViewModel).ExpandPaneExecuteAction(expandButton, restoreButton);
                 }
             }
         }

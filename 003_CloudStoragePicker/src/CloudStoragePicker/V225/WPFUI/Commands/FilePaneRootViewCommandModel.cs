@@ -572,14 +572,14 @@ namespace CloudStoragePicker.V225.WPFUI.Commands
         /// </summary>
         private void ExecuteExpandPane(object parameter)
         {
-            object[] objArray = (object[])parameter;
-            if (objArray.Length == 2)
+            object[] parameters = (object[])parameter;
+            if (parameters.Length == 2)
             {
-                DragHilightButton btn = objArray[0] as DragHilightButton;
-                Button btn2 = objArray[1] as Button;
-                if (btn != null && btn2 != null)
+                DragHilightButton collapsedButton = parameters[0] as DragHilightButton;
+                Button expandButton = parameters[1] as Button;
+                if (collapsedButton != null && expandButton != null)
                 {
-                    (_viewModel as FilePaneRootViewModel).ExpandFilePaneExecuteAction(btn, btn2);
+                    (_viewModel as FilePaneRootViewModel).ExpandFilePaneExecuteAction(collapsedButton, expandButton);
                 }
             }
         }

@@ -1284,9 +1284,9 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.ActionPane
         /// </returns>
         private bool CheckWinStoreCertificateExists()
         {
-            StoreName[] array = (StoreName[])Enum.GetValues(typeof(StoreName));
+            StoreName[] storeNames = (StoreName[])Enum.GetValues(typeof(StoreName));
 
-            foreach (StoreName name in array)
+            foreach (StoreName name in storeNames)
             {
                 // Only the StoreName enum member whose name equals _certStoreName is searched, in
                 // the CurrentUser location. Other names never match.

@@ -97,13 +97,13 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI.Commands.FilePane
         /// </summary>
         private void ExecuteExpandPane(object parameter)
         {
-            object[] array = (object[])parameter;
+            object[] parameters = (object[])parameter;
             // The array must hold exactly two Buttons, thumbnail first and icon second. Any other
             // length or element type makes the call do nothing.
-            if (array.Length == 2)
+            if (parameters.Length == 2)
             {
-                Button thumbnailButton = array[0] as Button;
-                Button iconButton = array[1] as Button;
+                Button thumbnailButton = parameters[0] as Button;
+                Button iconButton = parameters[1] as Button;
                 if (thumbnailButton != null && iconButton != null)
                 {
                     _viewModel.ExpandPaneExecuteAction(thumbnailButton, iconButton);
