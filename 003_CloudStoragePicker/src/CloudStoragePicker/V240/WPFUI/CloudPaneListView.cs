@@ -421,7 +421,7 @@ namespace CloudStoragePicker.V240.WPFUI
                 {
                     // sometimes flic fire lates twice
                     // treat it as a tap
-                    // set _isHandled to false to fix bug 73244
+                    // set _isHandled to false
                     e.Handled = true;
                     _isHandled = false;
                     return;
@@ -456,7 +456,7 @@ namespace CloudStoragePicker.V240.WPFUI
                 {
                     // sometimes drag fire lates twice
                     // treat it as a tap
-                    // set _isHandled to false to fix bug 73244
+                    // set _isHandled to false
                     e.Handled = true;
                     _isHandled = false;
                     return;

@@ -1880,7 +1880,7 @@ namespace CloudStoragePicker.V240.WPFUI.ViewModel.FilePane
 
         private bool CanDropToTargetFolder(DownloadList downloadList, WpfCloudFolder targetFolder)
         {
-            // bug 40708: not supporting adding non-zipped folder to CloudApp's zipped folder
+            // not supporting adding non-zipped folder to CloudApp's zipped folder
             if (targetFolder.Picker.PickerCreatorId == (int)PickerId.pidCloudApp)
             {
                 // CloudApp targets accept only .zip and .zipx entries. A single other entry, or

@@ -1190,7 +1190,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.ViewModel.FilePane
 
         public void LoginAndOpenCloudExecuteAction(WpfRootPickerEntry rootPickerEntry)
         {
-            //check if stylusExandMode, to fix TE-03936, FileViewer_MouseUp_14317 issue.
+            //check if stylusExandMode
             if (StylusExandMode)
             {
                 StylusExandMode = false;
