@@ -131,7 +131,7 @@ namespace CloudStoragePickerPaneUI.V260.WPFUI
 
 				if (IsShowFrequentFolder())
 				{
-					//#41468 頻繁に使用するフォルダー
+					//頻繁に使用するフォルダー
 					var folders = CreateFrequentPickerFolders();
 					_rootFolders.Add(new WpfRootPickerEntry(folders));
 					WpfParser.AddParser(folders);
