@@ -168,7 +168,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.Model
             NativeMethods.SHFILEINFO psfi;
             // The flags are combined into one SHGetFileInfo call that fills the display name, type
             // name and icon handle in psfi.
-            NativeMethods.SHGetFileInfo(path, 0, out psfi, Marshal.SizeOf(typeof(NativeMethods.SHFILEINFO)), 1024 | 0x200 | 0x100 | 16);
+            NativeMethods.SHGetFileInfo(path, 0, out psfi, Marshal.SizeOf(typeof(NativeMethods.SHFILEINFO)), NativeMethods.SHGFI_TYPENAME | NativeMethods.SHGFI_DISPLAYNAME | NativeMethods.SHGFI_ICON | NativeMethods.SHGFI_USEFILEATTRIBUTES);
             displayName = psfi.displayName;
             typeName = psfi.typeName;
             icon = psfi.icon;

@@ -96,7 +96,7 @@ namespace CloudStoragePicker.V225.WPFUI.Model
             NativeMethods.SHFILEINFO shinfo;
             // The flags value selects which fields SHGetFileInfo fills; the caller receives the
             // icon handle in the out parameter.
-            NativeMethods.SHGetFileInfo(path, 0, out shinfo, Marshal.SizeOf(typeof(NativeMethods.SHFILEINFO)), 0x710);
+            NativeMethods.SHGetFileInfo(path, 0, out shinfo, Marshal.SizeOf(typeof(NativeMethods.SHFILEINFO)), NativeMethods.SHGFI_TYPENAME | NativeMethods.SHGFI_DISPLAYNAME | NativeMethods.SHGFI_ICON | NativeMethods.SHGFI_USEFILEATTRIBUTES);
             displayName = shinfo.displayName;
             typeName = shinfo.typeName;
             icon = shinfo.icon;

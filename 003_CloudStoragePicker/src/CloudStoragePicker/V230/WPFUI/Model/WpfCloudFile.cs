@@ -64,7 +64,7 @@ namespace CloudStoragePicker.V230.WPFUI.Model
         public static void GetFileInfo(string path, out string displayName, out string typeName, out IntPtr icon)
         {
             NativeMethods.SHFILEINFO shinfo;
-            NativeMethods.SHGetFileInfo(path, 0, out shinfo, Marshal.SizeOf(typeof(NativeMethods.SHFILEINFO)), 0x710);
+            NativeMethods.SHGetFileInfo(path, 0, out shinfo, Marshal.SizeOf(typeof(NativeMethods.SHFILEINFO)), NativeMethods.SHGFI_TYPENAME | NativeMethods.SHGFI_DISPLAYNAME | NativeMethods.SHGFI_ICON | NativeMethods.SHGFI_USEFILEATTRIBUTES);
             displayName = shinfo.displayName;
             typeName = shinfo.typeName;
             icon = shinfo.icon;

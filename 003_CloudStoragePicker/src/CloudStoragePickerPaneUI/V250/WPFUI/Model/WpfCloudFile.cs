@@ -182,7 +182,7 @@ namespace CloudStoragePickerPaneUI.V250.WPFUI.Model
             NativeMethods.SHFILEINFO shfi;
             // The flags request display name, type name, icon and large icon; the returned icon
             // handle belongs to the caller.
-            NativeMethods.SHGetFileInfo(path, 0, out shfi, Marshal.SizeOf(typeof(NativeMethods.SHFILEINFO)), 0x0000 | 0x0100 | 0x0200 | 0x0400 | 0x0010);
+            NativeMethods.SHGetFileInfo(path, 0, out shfi, Marshal.SizeOf(typeof(NativeMethods.SHFILEINFO)), NativeMethods.SHGFI_LARGEICON | NativeMethods.SHGFI_ICON | NativeMethods.SHGFI_DISPLAYNAME | NativeMethods.SHGFI_TYPENAME | NativeMethods.SHGFI_USEFILEATTRIBUTES);
             displayName = shfi.displayName;
             typeName = shfi.typeName;
             icon = shfi.icon;
