@@ -297,7 +297,7 @@ namespace CloudStorageService.CloudMe
                 default:
                     // SupportedFolders reports None, yet Root and Trash are accepted; every other
                     // key throws synchronously rather than returning a faulted task.
-                    throw new System.ArgumentOutOfRangeException("key", (object)key, "Not supported KnownFolderKey");
+                    throw new System.ArgumentOutOfRangeException("key", key, "Not supported KnownFolderKey");
             }
         }
 

@@ -674,7 +674,7 @@ namespace CloudStoragePicker.V220.WPFUI.ViewModel
         {
             if (this.PropertyChanged != null)
             {
-                this.PropertyChanged((object)this, new PropertyChangedEventArgs(propertyName));
+                this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
             

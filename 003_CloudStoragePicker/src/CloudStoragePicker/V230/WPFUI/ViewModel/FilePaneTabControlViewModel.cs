@@ -227,7 +227,7 @@ namespace CloudStoragePicker.V230.WPFUI.ViewModel
             }
             if (entry != null)
             {
-                _filePaneViewModel.NavigateToFilePaneCloudView(entry.Picker, (IPickerFolder)(object)entry.PickerEntry);
+                _filePaneViewModel.NavigateToFilePaneCloudView(entry.Picker, (IPickerFolder)entry.PickerEntry);
             }
             else
             {

@@ -116,7 +116,7 @@ namespace CloudStoragePickerPaneUI.WPFUI.ViewModel.FilePane
             if (wpfFolder.PickerFolder is FakePickerFolder)
             {
                 var parentFolder = NavigateEntries[NavigateEntries.Count - 1].NavigateTargetFolder;
-                BasePickerFolder newParentFolder = (BasePickerFolder)(object)parentFolder.Entry;
+                BasePickerFolder newParentFolder = (BasePickerFolder)parentFolder.Entry;
                 wpfFolder = new WpfCloudFolder(newParentFolder.CreateChildPickerFolder(wpfFolder.Entry.Entry as ICloudFolder));
             }
 
