@@ -54,33 +54,13 @@ internal class PickerCallbackV215 : IWpfCallback
 
 	public virtual unsafe void OnFilePaneMaximizeButton([MarshalAs(UnmanagedType.U1)] bool expand)
 	{
-		int num;
-		if (!expand)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		int num2 = num;
-		Module1.a(this.windowHandle, 273U, 9942U, num2);
+		Module1.a(this.windowHandle, 273U, 9942U, expand ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
 	public virtual unsafe void OnFilePaneDivideWidth([MarshalAs(UnmanagedType.U1)] bool divide)
 	{
-		int num;
-		if (!divide)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		int num2 = num;
-		Module1.a(this.windowHandle, 273U, 9946U, num2);
+		Module1.a(this.windowHandle, 273U, 9946U, divide ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -92,17 +72,7 @@ internal class PickerCallbackV215 : IWpfCallback
 
 	public virtual unsafe void OnActionButtonStateChange(ActionPaneButtonID id, [MarshalAs(UnmanagedType.U1)] bool state)
 	{
-		int num;
-		if (!state)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		int num2 = num;
-		Module1.a(this.windowHandle, 273U, 9971U, (ushort)id << 16 | (ushort)num2);
+		Module1.a(this.windowHandle, 273U, 9971U, (ushort)id << 16 | (ushort)(state ? 1 : 0));
 		GC.KeepAlive(this);
 	}
 
@@ -237,29 +207,9 @@ internal class PickerCallbackV215 : IWpfCallback
 
 	public virtual unsafe void OnSetContextView([MarshalAs(UnmanagedType.U1)] bool isExpand, [MarshalAs(UnmanagedType.U1)] bool disableManageFilePanel)
 	{
-		int num;
-		if (!isExpand)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		int num2 = num;
-		int num3;
-		if (!disableManageFilePanel)
-		{
-			num3 = 0;
-		}
-		else
-		{
-			num3 = 1;
-		}
-		int num4 = num3;
 		// The disable flag goes in the high word and the expand flag in the low word. For example,
 		// expand true with disable false gives 0x00000001.
-		Module1.a(this.windowHandle, 273U, 9978U, (ushort)num4 << 16 | (ushort)num2);
+		Module1.a(this.windowHandle, 273U, 9978U, (ushort)(disableManageFilePanel ? 1 : 0) << 16 | (ushort)(isExpand ? 1 : 0));
 		GC.KeepAlive(this);
 	}
 
@@ -280,17 +230,7 @@ internal class PickerCallbackV215 : IWpfCallback
 
 	public virtual unsafe void OnActionLockQuavoTor([MarshalAs(UnmanagedType.U1)] bool isLock)
 	{
-		int num;
-		if (!isLock)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		int num2 = num;
-		Module1.a(this.windowHandle, 273U, 9966U, num2);
+		Module1.a(this.windowHandle, 273U, 9966U, isLock ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -302,33 +242,13 @@ internal class PickerCallbackV215 : IWpfCallback
 
 	public virtual unsafe void OnUndoExecute([MarshalAs(UnmanagedType.U1)] bool canUndo)
 	{
-		int num;
-		if (!canUndo)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		int num2 = num;
-		Module1.a(this.windowHandle, 273U, 12002U, num2);
+		Module1.a(this.windowHandle, 273U, 12002U, canUndo ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
 	public virtual unsafe void OnActionPreviewButton([MarshalAs(UnmanagedType.U1)] bool expand)
 	{
-		int num;
-		if (!expand)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		int num2 = num;
-		Module1.a(this.windowHandle, 273U, 12098U, num2);
+		Module1.a(this.windowHandle, 273U, 12098U, expand ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -389,17 +309,7 @@ internal class PickerCallbackV215 : IWpfCallback
 
 	public virtual unsafe void OnActionPanePreviewSelectChange([MarshalAs(UnmanagedType.U1)] bool next)
 	{
-		int num;
-		if (!next)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		int num2 = num;
-		Module1.b(this.windowHandle, 273U, 12039U, num2);
+		Module1.b(this.windowHandle, 273U, 12039U, next ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -454,17 +364,7 @@ internal class PickerCallbackV215 : IWpfCallback
 
 	public virtual unsafe void ReplaceFilesWithZippedFiles([MarshalAs(UnmanagedType.U1)] bool isReplaceZipsWithFileContent)
 	{
-		int num;
-		if (!isReplaceZipsWithFileContent)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		int num2 = num;
-		Module1.a(this.windowHandle, 273U, 12045U, num2);
+		Module1.a(this.windowHandle, 273U, 12045U, isReplaceZipsWithFileContent ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 

@@ -126,17 +126,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
     /// </summary>
     public virtual unsafe void SetOptionOne([MarshalAs(UnmanagedType.U1)] bool fEnable)
     {
-        int value;
-        if (!fEnable)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        int lParam = value;
-        _ivt->OnCallback(273u, 9942u, lParam);
+        _ivt->OnCallback(273u, 9942u, fEnable ? 1 : 0);
         GC.KeepAlive(this);
     }
 
@@ -154,17 +144,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
 
     public virtual unsafe void SetOptionFour([MarshalAs(UnmanagedType.U1)] bool fEnable)
     {
-        int value;
-        if (!fEnable)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        int lParam = value;
-        _ivt->OnCallback(273u, 9946u, lParam);
+        _ivt->OnCallback(273u, 9946u, fEnable ? 1 : 0);
         GC.KeepAlive(this);
     }
 
@@ -249,17 +229,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual unsafe bool SetActionPaneButtonState(CloudStoragePickerPaneUI.V260.WPFUI.ActionPaneButtonID buttonId, [MarshalAs(UnmanagedType.U1)] bool visible)
     {
-        int num;
-        if (!visible)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-        int lParam = num;
-        bool result = _ivt->OnCallback(273u, 9973u, (ushort)(int)buttonId << 16 | (ushort)lParam) == 1;
+        bool result = _ivt->OnCallback(273u, 9973u, (ushort)(int)buttonId << 16 | (ushort)(visible ? 1 : 0)) == 1;
         GC.KeepAlive(this);
         return (byte)(result ? 1u : 0u) != 0;
     }
@@ -310,47 +280,17 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
 
     public virtual unsafe void SetManageFilePanelStatus([MarshalAs(UnmanagedType.U1)] bool visible, CloudStoragePickerPaneUI.V260.WPFUI.ManageFilePanelStatus status)
     {
-        int num;
-        if (!visible)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-        int lParam = num;
         // The status goes in the high word and the visible flag in the low word. For example,
         // status 2 shown gives 0x00020001.
-        _ivt->OnCallback(273u, 9978u, (ushort)(int)status << 16 | (ushort)lParam);
+        _ivt->OnCallback(273u, 9978u, (ushort)(int)status << 16 | (ushort)(visible ? 1 : 0));
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetDualFlags([MarshalAs(UnmanagedType.U1)] bool fCurrIfMarked, [MarshalAs(UnmanagedType.U1)] bool fSkipNoNews)
     {
-        int num;
-        if (!fCurrIfMarked)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-        int num2 = num;
-        int lParam;
-        if (!fSkipNoNews)
-        {
-            lParam = 0;
-        }
-        else
-        {
-            lParam = 1;
-        }
-        int num3 = lParam;
         // fSkipNoNews goes in the high word and fCurrIfMarked in the low word, which is the
         // reverse of the parameter order. Both set gives 0x00010001.
-        _ivt->OnCallback(273u, 9980u, (ushort)num3 << 16 | (ushort)num2);
+        _ivt->OnCallback(273u, 9980u, (ushort)(fSkipNoNews ? 1 : 0) << 16 | (ushort)(fCurrIfMarked ? 1 : 0));
         GC.KeepAlive(this);
     }
 
@@ -384,17 +324,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
 
     public virtual unsafe void SetOptionQw([MarshalAs(UnmanagedType.U1)] bool fDownload)
     {
-        int num;
-        if (!fDownload)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-        int lParam = num;
-        _ivt->OnCallback(273u, 9966u, lParam);
+        _ivt->OnCallback(273u, 9966u, fDownload ? 1 : 0);
         GC.KeepAlive(this);
     }
 
@@ -418,49 +348,19 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
 
     public virtual unsafe void SetOptionZero([MarshalAs(UnmanagedType.U1)] bool isSmallSize)
     {
-        int num;
-        if (!isSmallSize)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-        int lParam = num;
-        _ivt->OnCallback(273u, 12002u, lParam);
+        _ivt->OnCallback(273u, 12002u, isSmallSize ? 1 : 0);
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetOptionQ1([MarshalAs(UnmanagedType.U1)] bool show)
     {
-        int num;
-        if (!show)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-        int lParam = num;
-        _ivt->OnCallback(273u, 12098u, lParam);
+        _ivt->OnCallback(273u, 12098u, show ? 1 : 0);
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetOptionQ2([MarshalAs(UnmanagedType.U1)] bool visible)
     {
-        int num;
-        if (!visible)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-        int lParam = num;
-        _ivt->OnCallback(273u, 12110u, lParam);
+        _ivt->OnCallback(273u, 12110u, visible ? 1 : 0);
         GC.KeepAlive(this);
     }
 
@@ -676,17 +576,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
 
     public virtual unsafe void SetFlagRq([MarshalAs(UnmanagedType.U1)] bool fGoTo)
     {
-        int num;
-        if (!fGoTo)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-        int lParam = num;
-        _ivt->OnCallback(273u, 12045u, lParam);
+        _ivt->OnCallback(273u, 12045u, fGoTo ? 1 : 0);
         GC.KeepAlive(this);
     }
 
@@ -700,18 +590,8 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
 
     public virtual unsafe void SetFlagRs([MarshalAs(UnmanagedType.U1)] bool fShow)
     {
-        int num;
-        if (!fShow)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-        int value = num;
         // The (ushort) cast keeps the value in the low 16 bits, and 0 or 1 passes unchanged.
-        _ivt->OnCallback(273u, 12140u, (int)(ushort)value);
+        _ivt->OnCallback(273u, 12140u, (int)(ushort)(fShow ? 1 : 0));
         GC.KeepAlive(this);
     }
 
@@ -732,17 +612,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
 
     public virtual unsafe void SetFlagRv([MarshalAs(UnmanagedType.U1)] bool fShow)
     {
-        int num;
-        if (!fShow)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-        int lParam = num;
-        _ivt->OnCallback(273u, 12114u, lParam);
+        _ivt->OnCallback(273u, 12114u, fShow ? 1 : 0);
         GC.KeepAlive(this);
     }
 
@@ -983,33 +853,13 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
 
     public virtual unsafe void SetFlagR8([MarshalAs(UnmanagedType.U1)] bool isSearchActive)
     {
-        int value;
-        if (!isSearchActive)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        int lParam = value;
-        _ivt->OnCallback(273u, 13110u, lParam);
+        _ivt->OnCallback(273u, 13110u, isSearchActive ? 1 : 0);
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetFlagR9([MarshalAs(UnmanagedType.U1)] bool isManualSelect)
     {
-        int value;
-        if (!isManualSelect)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        int lParam = value;
-        _ivt->OnCallback(273u, 13111u, lParam);
+        _ivt->OnCallback(273u, 13111u, isManualSelect ? 1 : 0);
         GC.KeepAlive(this);
     }
 
@@ -1060,33 +910,13 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
 
     public virtual unsafe void SetFlagSc([MarshalAs(UnmanagedType.U1)] bool fShow)
     {
-        int value;
-        if (!fShow)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        int wParam = value;
-        _ivt->OnCallback(273u, 0x3374u, (int)(ushort)wParam);
+        _ivt->OnCallback(273u, 0x3374u, (int)(ushort)(fShow ? 1 : 0));
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetFlagSd([MarshalAs(UnmanagedType.U1)] bool fEnable)
     {
-        int value;
-        if (!fEnable)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        int wParam = value;
-        _ivt->OnCallback(273u, 0x3377u, (int)(ushort)wParam);
+        _ivt->OnCallback(273u, 0x3377u, (int)(ushort)(fEnable ? 1 : 0));
         GC.KeepAlive(this);
     }
 
@@ -1098,17 +928,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
 
     public virtual unsafe void SetFlagSf([MarshalAs(UnmanagedType.U1)] bool enable)
     {
-        int value;
-        if (!enable)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        int wParam = value;
-        _ivt->OnCallback(273u, 0x3379u, (int)(ushort)wParam);
+        _ivt->OnCallback(273u, 0x3379u, (int)(ushort)(enable ? 1 : 0));
         GC.KeepAlive(this);
     }
 }
