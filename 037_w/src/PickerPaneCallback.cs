@@ -24,17 +24,7 @@ internal class PickerPaneCallback : IWpfCallback
 	{
 		// Bools are sent as exactly 0 or 1 so the receiver can compare against 1 rather than any
 		// nonzero value.
-		int flagValue;
-		if (!enabled)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 9942uL, lParam);
+		Module1.a(hostWindow, 273u, 9942uL, enabled ? 1 : 0);
 		// Keeps this object reachable until the native call has returned, so it cannot be
 		// collected while the call is still running.
 		GC.KeepAlive(this);
@@ -54,17 +44,7 @@ internal class PickerPaneCallback : IWpfCallback
 
 	public virtual unsafe void SetMultiSelect([MarshalAs(UnmanagedType.U1)] bool enabled)
 	{
-		int flagValue;
-		if (!enabled)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 9946uL, lParam);
+		Module1.a(hostWindow, 273u, 9946uL, enabled ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -145,19 +125,9 @@ internal class PickerPaneCallback : IWpfCallback
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool TrySetActionButton(ActionPaneButtonID buttonId, [MarshalAs(UnmanagedType.U1)] bool isChecked)
 	{
-		int flagValue;
-		if (!isChecked)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int checkedValue = flagValue;
 		// Same command code as ClickActionButton, but the low 16 bits carry the checked flag, so
 		// button 2 checked gives 0x00020001. Only a reply of exactly 1 counts as success.
-		bool result = (Module1.a(hostWindow, 273u, 9973uL, (uint)((ushort)buttonId << 16) | (uint)(ushort)checkedValue) == 1) ? true : false;
+		bool result = (Module1.a(hostWindow, 273u, 9973uL, (uint)((ushort)buttonId << 16) | (uint)(ushort)(isChecked ? 1 : 0)) == 1) ? true : false;
 		GC.KeepAlive(this);
 		return result;
 	}
@@ -204,47 +174,16 @@ internal class PickerPaneCallback : IWpfCallback
 
 	public virtual unsafe void SetManageFileStatus([MarshalAs(UnmanagedType.U1)] bool enabled, ManageFilePanelStatus status)
 	{
-		int flagValue;
-		if (!enabled)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int enabledValue = flagValue;
 		// The status goes in the high 16 bits and the enabled flag in the low 16 bits.
-		Module1.a(hostWindow, 273u, 9978uL, (uint)((ushort)status << 16) | (uint)(ushort)enabledValue);
+		Module1.a(hostWindow, 273u, 9978uL, (uint)((ushort)status << 16) | (uint)(ushort)(enabled ? 1 : 0));
 		GC.KeepAlive(this);
 	}
 
 	public virtual unsafe void SetTwoFlags([MarshalAs(UnmanagedType.U1)] bool first, [MarshalAs(UnmanagedType.U1)] bool second)
 	{
-		int firstFlag;
-		if (!first)
-		{
-			firstFlag = 0;
-		}
-		else
-		{
-			firstFlag = 1;
-		}
-		int secondValue;
-		int firstValue = firstFlag;
-		int secondFlag;
-		if (!second)
-		{
-			secondFlag = 0;
-		}
-		else
-		{
-			secondFlag = 1;
-		}
-		secondValue = secondFlag;
 		// The second flag goes in the high 16 bits and the first in the low 16 bits; first=true,
 		// second=false gives 0x00000001.
-		Module1.a(hostWindow, 273u, 9980uL, (uint)((ushort)secondValue << 16) | (uint)(ushort)firstValue);
+		Module1.a(hostWindow, 273u, 9980uL, (uint)((ushort)(second ? 1 : 0) << 16) | (uint)(ushort)(first ? 1 : 0));
 		GC.KeepAlive(this);
 	}
 
@@ -258,17 +197,7 @@ internal class PickerPaneCallback : IWpfCallback
 
 	public virtual unsafe void SetSortAscending([MarshalAs(UnmanagedType.U1)] bool ascending)
 	{
-		int flagValue;
-		if (!ascending)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 9966uL, lParam);
+		Module1.a(hostWindow, 273u, 9966uL, ascending ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -292,49 +221,19 @@ internal class PickerPaneCallback : IWpfCallback
 
 	public virtual unsafe void SetShowHidden([MarshalAs(UnmanagedType.U1)] bool show)
 	{
-		int flagValue;
-		if (!show)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 12002uL, lParam);
+		Module1.a(hostWindow, 273u, 12002uL, show ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
 	public virtual unsafe void SetCompactMode([MarshalAs(UnmanagedType.U1)] bool compact)
 	{
-		int flagValue;
-		if (!compact)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 12098uL, lParam);
+		Module1.a(hostWindow, 273u, 12098uL, compact ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
 	public virtual unsafe void SetReadOnly([MarshalAs(UnmanagedType.U1)] bool readOnly)
 	{
-		int flagValue;
-		if (!readOnly)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 12110uL, lParam);
+		Module1.a(hostWindow, 273u, 12110uL, readOnly ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -486,17 +385,7 @@ internal class PickerPaneCallback : IWpfCallback
 
 	public virtual unsafe void SetWrap([MarshalAs(UnmanagedType.U1)] bool wrap)
 	{
-		int flagValue;
-		if (!wrap)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 12045uL, lParam);
+		Module1.a(hostWindow, 273u, 12045uL, wrap ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -510,18 +399,8 @@ internal class PickerPaneCallback : IWpfCallback
 
 	public virtual unsafe void SetDirty([MarshalAs(UnmanagedType.U1)] bool dirty)
 	{
-		int flagValue;
-		if (!dirty)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
 		// The flag is cast to ushort first, but 0 and 1 give the same value either way.
-		Module1.a(hostWindow, 273u, 12140uL, (uint)(ushort)lParam);
+		Module1.a(hostWindow, 273u, 12140uL, (uint)(ushort)(dirty ? 1 : 0));
 		GC.KeepAlive(this);
 	}
 
@@ -539,17 +418,7 @@ internal class PickerPaneCallback : IWpfCallback
 
 	public virtual unsafe void SetLoading([MarshalAs(UnmanagedType.U1)] bool loading)
 	{
-		int flagValue;
-		if (!loading)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 12114uL, lParam);
+		Module1.a(hostWindow, 273u, 12114uL, loading ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -611,65 +480,25 @@ internal class PickerPaneCallback : IWpfCallback
 
 	public virtual unsafe void SetPreviewVisible([MarshalAs(UnmanagedType.U1)] bool visible)
 	{
-		int flagValue;
-		if (!visible)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 13110uL, lParam);
+		Module1.a(hostWindow, 273u, 13110uL, visible ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
 	public virtual unsafe void SetStatusBarVisible([MarshalAs(UnmanagedType.U1)] bool visible)
 	{
-		int flagValue;
-		if (!visible)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 13111uL, lParam);
+		Module1.a(hostWindow, 273u, 13111uL, visible ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
 	public virtual unsafe void SetToolbarVisible([MarshalAs(UnmanagedType.U1)] bool visible)
 	{
-		int flagValue;
-		if (!visible)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 13172uL, (uint)(ushort)lParam);
+		Module1.a(hostWindow, 273u, 13172uL, (uint)(ushort)(visible ? 1 : 0));
 		GC.KeepAlive(this);
 	}
 
 	public virtual unsafe void SetNavPaneVisible([MarshalAs(UnmanagedType.U1)] bool visible)
 	{
-		int flagValue;
-		if (!visible)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 13175uL, (uint)(ushort)lParam);
+		Module1.a(hostWindow, 273u, 13175uL, (uint)(ushort)(visible ? 1 : 0));
 		GC.KeepAlive(this);
 	}
 
@@ -681,17 +510,7 @@ internal class PickerPaneCallback : IWpfCallback
 
 	public virtual unsafe void SetAutoHide([MarshalAs(UnmanagedType.U1)] bool autoHide)
 	{
-		int flagValue;
-		if (!autoHide)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.a(hostWindow, 273u, 13177uL, (uint)(ushort)lParam);
+		Module1.a(hostWindow, 273u, 13177uL, (uint)(ushort)(autoHide ? 1 : 0));
 		GC.KeepAlive(this);
 	}
 

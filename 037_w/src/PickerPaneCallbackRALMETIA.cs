@@ -55,33 +55,13 @@ internal class PickerPaneCallbackRALMETIA : IWpfCallback
 
 	public virtual unsafe void SetFilterEnabled([MarshalAs(UnmanagedType.U1)] bool enabled)
 	{
-		int flagValue;
-		if (!enabled)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.c(hostWindow, 273u, 9942uL, lParam);
+		Module1.c(hostWindow, 273u, 9942uL, enabled ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
 	public virtual unsafe void SetMultiSelect([MarshalAs(UnmanagedType.U1)] bool enabled)
 	{
-		int flagValue;
-		if (!enabled)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.c(hostWindow, 273u, 9946uL, lParam);
+		Module1.c(hostWindow, 273u, 9946uL, enabled ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -93,19 +73,9 @@ internal class PickerPaneCallbackRALMETIA : IWpfCallback
 
 	public virtual unsafe void SetActionButtonChecked(ActionPaneButtonID buttonId, [MarshalAs(UnmanagedType.U1)] bool isChecked)
 	{
-		int flagValue;
-		if (!isChecked)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int checkedValue = flagValue;
 		// Uses command code 9971, with the button id in the high 16 bits and the checked flag in
 		// the low 16 bits.
-		Module1.c(hostWindow, 273u, 9971uL, (uint)((ushort)buttonId << 16) | (uint)(ushort)checkedValue);
+		Module1.c(hostWindow, 273u, 9971uL, (uint)((ushort)buttonId << 16) | (uint)(ushort)(isChecked ? 1 : 0));
 		GC.KeepAlive(this);
 	}
 
@@ -226,30 +196,9 @@ internal class PickerPaneCallbackRALMETIA : IWpfCallback
 
 	public virtual unsafe void SetTwoFlags([MarshalAs(UnmanagedType.U1)] bool first, [MarshalAs(UnmanagedType.U1)] bool second)
 	{
-		int firstFlag;
-		if (!first)
-		{
-			firstFlag = 0;
-		}
-		else
-		{
-			firstFlag = 1;
-		}
-		int secondValue;
-		int firstValue = firstFlag;
-		int secondFlag;
-		if (!second)
-		{
-			secondFlag = 0;
-		}
-		else
-		{
-			secondFlag = 1;
-		}
-		secondValue = secondFlag;
 		// Uses command code 9978 here, the same code that PickerPaneCallback.SetManageFileStatus
 		// uses, not the 9980 of that class's SetTwoFlags.
-		Module1.c(hostWindow, 273u, 9978uL, (uint)((ushort)secondValue << 16) | (uint)(ushort)firstValue);
+		Module1.c(hostWindow, 273u, 9978uL, (uint)((ushort)(second ? 1 : 0) << 16) | (uint)(ushort)(first ? 1 : 0));
 		GC.KeepAlive(this);
 	}
 
@@ -271,17 +220,7 @@ internal class PickerPaneCallbackRALMETIA : IWpfCallback
 
 	public virtual unsafe void SetSortAscending([MarshalAs(UnmanagedType.U1)] bool ascending)
 	{
-		int flagValue;
-		if (!ascending)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.c(hostWindow, 273u, 9966uL, lParam);
+		Module1.c(hostWindow, 273u, 9966uL, ascending ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -293,33 +232,13 @@ internal class PickerPaneCallbackRALMETIA : IWpfCallback
 
 	public virtual unsafe void SetShowHidden([MarshalAs(UnmanagedType.U1)] bool show)
 	{
-		int flagValue;
-		if (!show)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.c(hostWindow, 273u, 12002uL, lParam);
+		Module1.c(hostWindow, 273u, 12002uL, show ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
 	public virtual unsafe void SetCompactMode([MarshalAs(UnmanagedType.U1)] bool compact)
 	{
-		int flagValue;
-		if (!compact)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
-		Module1.c(hostWindow, 273u, 12098uL, lParam);
+		Module1.c(hostWindow, 273u, 12098uL, compact ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -374,19 +293,9 @@ internal class PickerPaneCallbackRALMETIA : IWpfCallback
 
 	public virtual unsafe void SetSortColumn([MarshalAs(UnmanagedType.U1)] bool enabled)
 	{
-		int flagValue;
-		if (!enabled)
-		{
-			flagValue = 0;
-		}
-		else
-		{
-			flagValue = 1;
-		}
-		int lParam = flagValue;
 		// Same command code as PickerPaneCallback.SetSortColumn, but the value is 0 or 1 instead
 		// of a column number.
-		Module1.b(hostWindow, 273u, 12039uL, lParam);
+		Module1.b(hostWindow, 273u, 12039uL, enabled ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 

@@ -15,19 +15,9 @@ internal class WpfCallbackV225 : IWpfCallback
     }
     virtual public unsafe void SetDisplayFlag (bool enabled)
     {
-        int value;
-
-        if (!enabled)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
         // The flag is sent as 0 or 1 in the last argument. No other value reaches the host from
         // this method.
-        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)9942, ((long)value));
+        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)9942, ((long)(enabled ? 1 : 0)));
         // Keeps this instance reachable until the native call has returned, so it cannot be
         // finalized partway through a call that uses its stored handle.
         GC.KeepAlive (this);
@@ -39,17 +29,7 @@ internal class WpfCallbackV225 : IWpfCallback
     }
     virtual public unsafe void SetVisibleFlag (bool enabled)
     {
-        int value;
-
-        if (!enabled)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)9946, ((long)value));
+        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)9946, ((long)(enabled ? 1 : 0)));
         GC.KeepAlive (this);
     }
     virtual public unsafe void SetNumericState (int state)
@@ -59,20 +39,10 @@ internal class WpfCallbackV225 : IWpfCallback
     }
     virtual public unsafe void SetButtonEnabled (ActionPaneButtonID button, bool enabled)
     {
-        int flag;
-
-        if (!enabled)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
         // The button ID goes in the high 16 bits and the flag in the low 16 bits. For example,
         // button 5 enabled gives 5 << 16 | 1 = 327681. IDs above 65535 lose their upper bits in
         // the ushort cast.
-        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)9971, ((long)(uint)((ushort)((int)button)) << (int)(uint)(16) | ((long)(uint)((ushort)(flag)))));
+        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)9971, ((long)(uint)((ushort)((int)button)) << (int)(uint)(16) | ((long)(uint)((ushort)(enabled ? 1 : 0)))));
         GC.KeepAlive (this);
     }
     virtual public unsafe void SetPreviewData (PreviewData data)
@@ -226,17 +196,7 @@ internal class WpfCallbackV225 : IWpfCallback
     }
     virtual public unsafe void SetExpanded (bool expanded)
     {
-        int value;
-
-        if (!expanded)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)9966, ((long)value));
+        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)9966, ((long)(expanded ? 1 : 0)));
         GC.KeepAlive (this);
     }
     virtual public unsafe void ApplyChanges ()
@@ -251,47 +211,17 @@ internal class WpfCallbackV225 : IWpfCallback
     }
     virtual public unsafe void SetLocked (bool locked)
     {
-        int value;
-
-        if (!locked)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)12002, ((long)value));
+        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)12002, ((long)(locked ? 1 : 0)));
         GC.KeepAlive (this);
     }
     virtual public unsafe void SetSortAscending (bool ascending)
     {
-        int value;
-
-        if (!ascending)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)12098, ((long)value));
+        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)12098, ((long)(ascending ? 1 : 0)));
         GC.KeepAlive (this);
     }
     virtual public unsafe void SetMultiSelect (bool multiSelect)
     {
-        int value;
-
-        if (!multiSelect)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)12110, ((long)value));
+        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)12110, ((long)(multiSelect ? 1 : 0)));
         GC.KeepAlive (this);
     }
     virtual public unsafe void SetPageSize (int size)
@@ -338,19 +268,9 @@ internal class WpfCallbackV225 : IWpfCallback
     }
     virtual public unsafe void SetAutoSave (bool autoSave)
     {
-        int value;
-
-        if (!autoSave)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
         // Sent through Module1.b rather than Module1.a, as are Commit and Rollback. Keep that
         // choice if the call is moved.
-        Module1.b ((NativeHandle*)this.handle, (uint)273, (ulong)12039, ((long)value));
+        Module1.b ((NativeHandle*)this.handle, (uint)273, (ulong)12039, ((long)(autoSave ? 1 : 0)));
         GC.KeepAlive (this);
     }
     virtual public unsafe void ClearSelection ()
@@ -416,17 +336,7 @@ internal class WpfCallbackV225 : IWpfCallback
     }
     virtual public unsafe void SetCollapsed (bool collapsed)
     {
-        int value;
-
-        if (!collapsed)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)12045, ((long)value));
+        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)12045, ((long)(collapsed ? 1 : 0)));
         GC.KeepAlive (this);
     }
     virtual public unsafe bool IsCollapsed ()
@@ -439,18 +349,8 @@ internal class WpfCallbackV225 : IWpfCallback
     }
     virtual public unsafe void SetWrapText (bool wrap)
     {
-        int value;
-
-        if (!wrap)
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
         // The ushort cast does not change a 0 or 1 value.
-        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)12140, ((long)(uint)((ushort)(value))));
+        Module1.a ((NativeHandle*)this.handle, (uint)273, (ulong)12140, ((long)(uint)((ushort)(wrap ? 1 : 0))));
         GC.KeepAlive (this);
     }
     virtual public unsafe void Commit ()

@@ -47,34 +47,14 @@ internal class WpfCallbackRALMETIA : IWpfCallback
 
 	public unsafe virtual void OnFilePaneMaximizeButton([MarshalAs(UnmanagedType.U1)] bool expand)
 	{
-		int num;
-		if (expand)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		int num2 = num;
 		// The flag travels in lParam as 1 or 0, not in wParam.
-		MyImportMethods.SendMessage(parent_, 273u, 9942uL, num2);
+		MyImportMethods.SendMessage(parent_, 273u, 9942uL, expand ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
 	public unsafe virtual void OnFilePaneDivideWidth([MarshalAs(UnmanagedType.U1)] bool divide)
 	{
-		int num;
-		if (divide)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		int num2 = num;
-		MyImportMethods.SendMessage(parent_, 273u, 9946uL, num2);
+		MyImportMethods.SendMessage(parent_, 273u, 9946uL, divide ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -86,19 +66,9 @@ internal class WpfCallbackRALMETIA : IWpfCallback
 
 	public unsafe virtual void OnActionButtonStateChange(ActionPaneButtonID id, [MarshalAs(UnmanagedType.U1)] bool state)
 	{
-		int num;
-		if (state)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		int num2 = num;
 		// Packs the button id into the high word and the 0/1 state into the low word. For example,
 		// id 5 with state true gives 0x00050001.
-		MyImportMethods.SendMessage(parent_, 273u, 9971uL, (uint)((int)(ushort)id << 16) | (uint)(num2 & 0xFFFF));
+		MyImportMethods.SendMessage(parent_, 273u, 9971uL, (uint)((int)(ushort)id << 16) | (uint)((state ? 1 : 0) & 0xFFFF));
 		GC.KeepAlive(this);
 	}
 
@@ -233,29 +203,9 @@ internal class WpfCallbackRALMETIA : IWpfCallback
 
 	public unsafe virtual void OnSetContextView([MarshalAs(UnmanagedType.U1)] bool isExpand, [MarshalAs(UnmanagedType.U1)] bool disableManageFilePanel)
 	{
-		int num;
-		if (isExpand)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		int num2 = num;
-		int num3;
-		if (disableManageFilePanel)
-		{
-			num3 = 1;
-		}
-		else
-		{
-			num3 = 0;
-		}
-		num = num3;
 		// The high word carries disableManageFilePanel and the low word carries isExpand. For
 		// example, isExpand true with disableManageFilePanel false gives 0x00000001.
-		MyImportMethods.SendMessage(parent_, 273u, 9978uL, (uint)((int)(ushort)num << 16) | (uint)(num2 & 0xFFFF));
+		MyImportMethods.SendMessage(parent_, 273u, 9978uL, (uint)((int)(ushort)(disableManageFilePanel ? 1 : 0) << 16) | (uint)((isExpand ? 1 : 0) & 0xFFFF));
 		GC.KeepAlive(this);
 	}
 
@@ -277,17 +227,7 @@ internal class WpfCallbackRALMETIA : IWpfCallback
 
 	public unsafe virtual void OnActionLockQuavoTor([MarshalAs(UnmanagedType.U1)] bool isLock)
 	{
-		int num;
-		if (isLock)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		int num2 = num;
-		MyImportMethods.SendMessage(parent_, 273u, 9966uL, num2);
+		MyImportMethods.SendMessage(parent_, 273u, 9966uL, isLock ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -299,33 +239,13 @@ internal class WpfCallbackRALMETIA : IWpfCallback
 
 	public unsafe virtual void OnUndoExecute([MarshalAs(UnmanagedType.U1)] bool canUndo)
 	{
-		int num;
-		if (canUndo)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		int num2 = num;
-		MyImportMethods.SendMessage(parent_, 273u, 12002uL, num2);
+		MyImportMethods.SendMessage(parent_, 273u, 12002uL, canUndo ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
 	public unsafe virtual void OnActionPreviewButton([MarshalAs(UnmanagedType.U1)] bool expand)
 	{
-		int num;
-		if (expand)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		int num2 = num;
-		MyImportMethods.SendMessage(parent_, 273u, 12098uL, num2);
+		MyImportMethods.SendMessage(parent_, 273u, 12098uL, expand ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
@@ -382,19 +302,9 @@ internal class WpfCallbackRALMETIA : IWpfCallback
 
 	public unsafe virtual void OnActionPanePreviewSelectChange([MarshalAs(UnmanagedType.U1)] bool next)
 	{
-		int num;
-		if (next)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		int num2 = num;
 		// This is the only event posted rather than sent. It returns before the parent handles it,
 		// so the caller cannot depend on the preview having changed yet.
-		MyImportMethods.PostMessageW(parent_, 273u, 12039uL, num2);
+		MyImportMethods.PostMessageW(parent_, 273u, 12039uL, next ? 1 : 0);
 		GC.KeepAlive(this);
 	}
 
