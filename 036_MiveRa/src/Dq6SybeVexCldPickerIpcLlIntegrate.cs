@@ -96,19 +96,9 @@ class NativeWpfCallback : IWpfCallback
     /// </summary>
     public void SetFlagA(bool clear)
     {
-        int flag;
-        if (!clear)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 9942u, value);
+            Module1.a(hwnd, 273u, 9942u, clear ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
@@ -122,19 +112,9 @@ class NativeWpfCallback : IWpfCallback
     }
     public void SetFlagC(bool disable)
     {
-        int flag;
-        if (!disable)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 9946u, value);
+            Module1.a(hwnd, 273u, 9946u, disable ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
@@ -152,21 +132,11 @@ class NativeWpfCallback : IWpfCallback
     /// </summary>
     public void SetButtonFlag(ActionPaneButtonID buttonStatusId, bool data)
     {
-        int flag;
-        if (!data)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        int value = flag;
         unsafe
         {
             // Only the low 16 bits of each part survive. An id above 65535 would lose its upper
             // bits.
-            Module1.a(hwnd, 273u, 9971u, (ushort)buttonStatusId << 16 | (ushort)value);
+            Module1.a(hwnd, 273u, 9971u, (ushort)buttonStatusId << 16 | (ushort)(data ? 1 : 0));
             GC.KeepAlive(this);
         }
     }
@@ -345,29 +315,9 @@ class NativeWpfCallback : IWpfCallback
     /// </summary>
     public void SetDualFlags(bool hideOpenCompleteButton, bool hideSelectCompleteButton)
     {
-        int firstFlag;
-        if (!hideOpenCompleteButton)
-        {
-            firstFlag = 0;
-        }
-        else
-        {
-            firstFlag = 1;
-        }
-        var first = firstFlag;
-        int secondFlag;
-        if (!hideSelectCompleteButton)
-        {
-            secondFlag = 0;
-        }
-        else
-        {
-            secondFlag = 1;
-        }
-        var second = secondFlag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 9978u, (ushort)second << 16 | (ushort)first);
+            Module1.a(hwnd, 273u, 9978u, (ushort)(hideSelectCompleteButton ? 1 : 0) << 16 | (ushort)(hideOpenCompleteButton ? 1 : 0));
             GC.KeepAlive(this);
         }
     }
@@ -400,19 +350,9 @@ class NativeWpfCallback : IWpfCallback
     }
     public void SetSortDescending(bool displayStatus)
     {
-        int flag;
-        if (!displayStatus)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 9966u, value);
+            Module1.a(hwnd, 273u, 9966u, displayStatus ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
@@ -434,55 +374,25 @@ class NativeWpfCallback : IWpfCallback
     }
     public void SetAutoSave(bool state)
     {
-        int flag;
-        if (!state)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 12002u, value);
+            Module1.a(hwnd, 273u, 12002u, state ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
     public void SetMultiSelect(bool state)
     {
-        int flag;
-        if (!state)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 12098u, value);
+            Module1.a(hwnd, 273u, 12098u, state ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
     public void SetReadOnly(bool state)
     {
-        int flag;
-        if (!state)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 12110u, value);
+            Module1.a(hwnd, 273u, 12110u, state ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
@@ -556,19 +466,9 @@ class NativeWpfCallback : IWpfCallback
     }
     public void SetModified(bool clearAll)
     {
-        int flag;
-        if (!clearAll)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 12089u, value);
+            Module1.a(hwnd, 273u, 12089u, clearAll ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
@@ -726,19 +626,9 @@ class NativeWpfCallback : IWpfCallback
     }
     public void SetConfirmOnExit(bool state)
     {
-        int flag;
-        if (!state)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 12045u, value);
+            Module1.a(hwnd, 273u, 12045u, state ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
@@ -753,19 +643,9 @@ class NativeWpfCallback : IWpfCallback
     }
     public void SetWrap(bool state)
     {
-        int flag;
-        if (!state)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 12140u, value);
+            Module1.a(hwnd, 273u, 12140u, state ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
@@ -787,19 +667,9 @@ class NativeWpfCallback : IWpfCallback
     }
     public void SetVisible(bool state)
     {
-        int flag;
-        if (!state)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 12114u, value);
+            Module1.a(hwnd, 273u, 12114u, state ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
@@ -996,37 +866,17 @@ class NativeWpfCallback : IWpfCallback
     }
     public void SetHighlight(bool state)
     {
-        int flag;
-        if (!state)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 13110u, value);
+            Module1.a(hwnd, 273u, 13110u, state ? 1 : 0);
             GC.KeepAlive(this);
         }
     }
     public void SetCompact(bool state)
     {
-        int flag;
-        if (!state)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        var value = flag;
         unsafe
         {
-            Module1.a(hwnd, 273u, 13111u, value);
+            Module1.a(hwnd, 273u, 13111u, state ? 1 : 0);
             GC.KeepAlive(this);
         }
     }

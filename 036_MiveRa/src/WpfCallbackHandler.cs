@@ -127,16 +127,7 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe void SetOption9942([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        NativeMethods.SendMessage(this.windowHandle, 273, 9942, value);
+        NativeMethods.SendMessage(this.windowHandle, 273, 9942, enabled ? 1 : 0);
         GC.KeepAlive(this);
     }
     
@@ -149,16 +140,7 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe void SetOptionFlag([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        NativeMethods.SendMessage(this.windowHandle, 273, 9946, value);
+        NativeMethods.SendMessage(this.windowHandle, 273, 9946, enabled ? 1 : 0);
         GC.KeepAlive(this);
     }
     
@@ -171,18 +153,9 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe void SetActionButtonState(ActionPaneButtonID buttonId, [MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
         // The high word holds the button id and the low word holds the state. For example, button
         // 3 enabled gives 3 * 65536 | 1 = 196609.
-        NativeMethods.SendMessage(this.windowHandle, 273, 9971, ((((ushort)buttonId) << 16) | ((ushort)value)));
+        NativeMethods.SendMessage(this.windowHandle, 273, 9971, ((((ushort)buttonId) << 16) | ((ushort)(enabled ? 1 : 0))));
         GC.KeepAlive(this);
     }
     
@@ -254,16 +227,7 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe bool TrySetActionButtonState(ActionPaneButtonID buttonId, [MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        int result = NativeMethods.SendMessage(this.windowHandle, 273, 9973, ((((ushort)buttonId) << 16) | ((ushort)value)));
+        int result = NativeMethods.SendMessage(this.windowHandle, 273, 9973, ((((ushort)buttonId) << 16) | ((ushort)(enabled ? 1 : 0))));
         GC.KeepAlive(this);
         // For this command a reply of 1 means success, the opposite of the 0 used by the Try menu
         // call.
@@ -327,17 +291,8 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe void SetManageFilePanelStatus([MarshalAsAttribute(UnmanagedType.U1)]
     bool visible, ManageFilePanelStatus status)
     {
-        int value;
-        if ((visible == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
         // The status goes in the high word and the visibility flag in the low word.
-        NativeMethods.SendMessage(this.windowHandle, 273, 9978, ((((ushort)status) << 16) | ((ushort)value)));
+        NativeMethods.SendMessage(this.windowHandle, 273, 9978, ((((ushort)status) << 16) | ((ushort)(visible ? 1 : 0))));
         GC.KeepAlive(this);
     }
     
@@ -345,27 +300,9 @@ internal class WpfCallbackHandler : IWpfCallback
     bool firstFlag, [MarshalAsAttribute(UnmanagedType.U1)]
     bool secondFlag)
     {
-        int firstValue;
-        if ((firstFlag == false))
-        {
-            firstValue = 0;
-        }
-        else
-        {
-            firstValue = 1;
-        }
-        int secondValue;
-        if ((secondFlag == false))
-        {
-            secondValue = 0;
-        }
-        else
-        {
-            secondValue = 1;
-        }
         // The second flag goes in the high word and the first flag in the low word, which is the
         // reverse of the parameter order.
-        NativeMethods.SendMessage(this.windowHandle, 273, 9980, ((((ushort)secondValue) << 16) | ((ushort)firstValue)));
+        NativeMethods.SendMessage(this.windowHandle, 273, 9980, ((((ushort)(secondFlag ? 1 : 0)) << 16) | ((ushort)(firstFlag ? 1 : 0))));
         GC.KeepAlive(this);
     }
     
@@ -399,16 +336,7 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe void SetSelectionMode([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        NativeMethods.SendMessage(this.windowHandle, 273, 9966, value);
+        NativeMethods.SendMessage(this.windowHandle, 273, 9966, enabled ? 1 : 0);
         GC.KeepAlive(this);
     }
     
@@ -427,48 +355,21 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe void SetSortOrder([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        NativeMethods.SendMessage(this.windowHandle, 273, 12002, value);
+        NativeMethods.SendMessage(this.windowHandle, 273, 12002, enabled ? 1 : 0);
         GC.KeepAlive(this);
     }
     
     public virtual unsafe void SetFilterEnabled([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        NativeMethods.SendMessage(this.windowHandle, 273, 12098, value);
+        NativeMethods.SendMessage(this.windowHandle, 273, 12098, enabled ? 1 : 0);
         GC.KeepAlive(this);
     }
     
     public virtual unsafe void SetViewMode([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        NativeMethods.SendMessage(this.windowHandle, 273, 12110, value);
+        NativeMethods.SendMessage(this.windowHandle, 273, 12110, enabled ? 1 : 0);
         GC.KeepAlive(this);
     }
     
@@ -679,16 +580,7 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe void SetDownloadAutoStart([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        NativeMethods.SendMessage(this.windowHandle, 273, 12045, value);
+        NativeMethods.SendMessage(this.windowHandle, 273, 12045, enabled ? 1 : 0);
         GC.KeepAlive(this);
     }
     
@@ -703,17 +595,8 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe void SetUploadEnabled([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
         // The ushort cast keeps the value at 0 or 1, the same as sending the plain value.
-        NativeMethods.SendMessage(this.windowHandle, 273, 12140, ((int)(((ushort)value))));
+        NativeMethods.SendMessage(this.windowHandle, 273, 12140, ((int)(((ushort)(enabled ? 1 : 0)))));
         GC.KeepAlive(this);
     }
     
@@ -733,16 +616,7 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe void SetUploadOverwrite([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        NativeMethods.SendMessage(this.windowHandle, 273, 12114, value);
+        NativeMethods.SendMessage(this.windowHandle, 273, 12114, enabled ? 1 : 0);
         GC.KeepAlive(this);
     }
     
@@ -980,32 +854,14 @@ internal class WpfCallbackHandler : IWpfCallback
     public virtual unsafe void SetCompactLayout([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        NativeMethods.SendMessage(this.windowHandle, 273, 13110, value);
+        NativeMethods.SendMessage(this.windowHandle, 273, 13110, enabled ? 1 : 0);
         GC.KeepAlive(this);
     }
     
     public virtual unsafe void SetDarkTheme([MarshalAsAttribute(UnmanagedType.U1)]
     bool enabled)
     {
-        int value;
-        if ((enabled == false))
-        {
-            value = 0;
-        }
-        else
-        {
-            value = 1;
-        }
-        NativeMethods.SendMessage(this.windowHandle, 273, 13111, value);
+        NativeMethods.SendMessage(this.windowHandle, 273, 13111, enabled ? 1 : 0);
         GC.KeepAlive(this);
     }
     
