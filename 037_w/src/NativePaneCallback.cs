@@ -21,17 +21,7 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetShowPreview([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 9942, (long)value);
+        Module1.a(this._handle, 273, 9942, (long)(enabled ? 1 : 0));
         // Keeps this object reachable until the native call has returned, so it cannot be
         // collected while _handle is still in use.
         GC.KeepAlive(this);
@@ -51,17 +41,7 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetPaneVisible([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 9946, (long)value);
+        Module1.a(this._handle, 273, 9946, (long)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
@@ -146,22 +126,12 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual unsafe bool TrySetActionButtonState(CloudStoragePickerPaneUI.V260.WPFUI.ActionPaneButtonID button, [MarshalAs(UnmanagedType.U1)]bool state)
     {
-        int flag;
-        if (state != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
         long result;
 
         // Same command code as PressActionButton, but the state flag fills the low word. Button 3
         // with state true gives 0x30001. The host answers 1 for success, and any other value maps
         // to false.
-        result = Module1.a(this._handle, 273, 9973, (uint)((ushort)(int)button << 16) | (ushort)value);
+        result = Module1.a(this._handle, 273, 9973, (uint)((ushort)(int)button << 16) | (ushort)(state ? 1 : 0));
         GC.KeepAlive(this);
         return result == 1;
     }
@@ -210,47 +180,17 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetManageFilePanelStatus([MarshalAs(UnmanagedType.U1)]bool enabled, CloudStoragePickerPaneUI.V260.WPFUI.ManageFilePanelStatus status)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
         // The status goes in the high word and the enabled flag in the low word. Status 2 with
         // enabled true gives 0x20001.
-        Module1.a(this._handle, 273, 9978, (uint)((ushort)(int)status << 16) | (ushort)value);
+        Module1.a(this._handle, 273, 9978, (uint)((ushort)(int)status << 16) | (ushort)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetManageFileFlags([MarshalAs(UnmanagedType.U1)]bool lowFlag, [MarshalAs(UnmanagedType.U1)]bool highFlag)
     {
-        int lowNum;
-        if (lowFlag != false)
-        {
-            lowNum = 1;
-        }
-        else
-        {
-            lowNum = 0;
-        }
-        int low = lowNum;
-        int highNum;
-        if (highFlag != false)
-        {
-            highNum = 1;
-        }
-        else
-        {
-            highNum = 0;
-        }
-        int high = highNum;
         // highFlag becomes bit 16 and lowFlag becomes bit 0. Both true gives 0x10001, and only
         // lowFlag gives 0x1.
-        Module1.a(this._handle, 273, 9980, (uint)((ushort)high << 16) | (ushort)low);
+        Module1.a(this._handle, 273, 9980, (uint)((ushort)(highFlag ? 1 : 0) << 16) | (ushort)(lowFlag ? 1 : 0));
         GC.KeepAlive(this);
     }
 
@@ -268,17 +208,7 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetSearchVisible([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 9966, (long)value);
+        Module1.a(this._handle, 273, 9966, (long)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
@@ -302,49 +232,19 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetSortAscending([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 12002, (long)value);
+        Module1.a(this._handle, 273, 12002, (long)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetGroupByType([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 12098, (long)value);
+        Module1.a(this._handle, 273, 12098, (long)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetIncludeHidden([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 12110, (long)value);
+        Module1.a(this._handle, 273, 12110, (long)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
@@ -409,17 +309,7 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetNavigationEnabled([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 12089, (uint)value);
+        Module1.a(this._handle, 273, 12089, (uint)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
@@ -525,17 +415,7 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetShowHiddenFiles([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 12045, (long)value);
+        Module1.a(this._handle, 273, 12045, (long)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
@@ -551,19 +431,9 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetConfirmOnDelete([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
         // Casting the 0/1 flag to ushort and then uint gives the same value as a plain cast. The
         // command still carries only the flag in its low word.
-        Module1.a(this._handle, 273, 12140, (uint)((ushort)value));
+        Module1.a(this._handle, 273, 12140, (uint)((ushort)(enabled ? 1 : 0)));
         GC.KeepAlive(this);
     }
 
@@ -581,17 +451,7 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetAutoSave([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 12114, (long)value);
+        Module1.a(this._handle, 273, 12114, (long)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
@@ -655,65 +515,25 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetToolbarVisible([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 13110, (long)value);
+        Module1.a(this._handle, 273, 13110, (long)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetStatusBarVisible([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 13111, (long)value);
+        Module1.a(this._handle, 273, 13111, (long)(enabled ? 1 : 0));
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetCompactMode([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 13172, (uint)((ushort)value));
+        Module1.a(this._handle, 273, 13172, (uint)((ushort)(enabled ? 1 : 0)));
         GC.KeepAlive(this);
     }
 
     public virtual unsafe void SetDarkTheme([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 13175, (uint)((ushort)value));
+        Module1.a(this._handle, 273, 13175, (uint)((ushort)(enabled ? 1 : 0)));
         GC.KeepAlive(this);
     }
 
@@ -725,17 +545,7 @@ unsafe class NativePaneCallback : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCallba
 
     public virtual unsafe void SetHighContrast([MarshalAs(UnmanagedType.U1)]bool enabled)
     {
-        int flag;
-        if (enabled != false)
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        int value = flag;
-        Module1.a(this._handle, 273, 13177, (uint)((ushort)value));
+        Module1.a(this._handle, 273, 13177, (uint)((ushort)(enabled ? 1 : 0)));
         GC.KeepAlive(this);
     }
 }
