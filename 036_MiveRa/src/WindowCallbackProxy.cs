@@ -117,7 +117,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
         // false.
         int num = _ivt->OnCallback(273u, (uint)(ushort)(int)op << 16 | 9941u, (int)dl_u);
         GC.KeepAlive(this);
-        return (byte)((num == 0) ? 1 : 0) != 0;
+        return num == 0;
     }
 
     /// <summary>
@@ -231,7 +231,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
     {
         bool result = _ivt->OnCallback(273u, 9973u, (ushort)(int)buttonId << 16 | (ushort)(visible ? 1 : 0)) == 1;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     /// <summary>
@@ -257,7 +257,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
         // false.
         bool result = _ivt->OnCallback(273u, 9956u, 0) == 1;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     public virtual unsafe void TriggerActionQo()
@@ -299,7 +299,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
     {
         bool result = _ivt->OnCallback(273u, 9969u, zFPath) == 1;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     /// <summary>
@@ -415,7 +415,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
     {
         bool result = _ivt->OnCallback(273u, 12091u, 0) == 1;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     public virtual unsafe void SetFlagRa([MarshalAs(UnmanagedType.U1)] bool fShow)
@@ -474,7 +474,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
         // For the IsReady methods, a reply of 0 means ready.
         bool result = _ivt->OnCallback(273u, 12107u, 0) == 0;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     public virtual unsafe void TriggerActionRi()
@@ -565,7 +565,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
     {
         bool result = _ivt->OnCallback(273u, 12122u, 0) == 0;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     public virtual unsafe void TriggerActionRp()
@@ -585,7 +585,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
     {
         bool result = _ivt->OnCallback(273u, 12050u, 0) == 0;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     public virtual unsafe void SetFlagRs([MarshalAs(UnmanagedType.U1)] bool fShow)
@@ -666,7 +666,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
         // CanRenameDownloadItem and CanMoveDownloadItem follow the same rule.
         bool result = _ivt->OnCallback(273u, 12051u, (int)dl_u) == 0;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -711,7 +711,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
         Win32.Interop.FillHandleBlock((HandleBlock*)ptr, dl);
         bool result = _ivt->OnCallback(273u, 12123u, (int)dl_u) == 0;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -756,7 +756,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
         Win32.Interop.FillHandleBlock((HandleBlock*)ptr, dl);
         bool result = _ivt->OnCallback(273u, 12124u, (int)dl_u) == 0;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     public virtual unsafe void SetOptionR0(int hResultError)
@@ -770,7 +770,7 @@ internal class WindowCallbackProxy : CloudStoragePickerPaneUI.V260.WPFUI.IWpfCal
     {
         bool result = _ivt->OnCallback(273u, 12109u, 0) == 0;
         GC.KeepAlive(this);
-        return (byte)(result ? 1u : 0u) != 0;
+        return result;
     }
 
     public virtual unsafe void TriggerActionR2()

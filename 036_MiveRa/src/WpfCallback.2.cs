@@ -172,7 +172,7 @@ internal class WpfCallback : IWpfCallback {
         gch.Target = list;
 
         // The host signals success with 0, so any nonzero reply becomes false.
-        return User32.SendMessage(parent_, WM_SINK_PANECMD, ((uint)(ushort)operation << 16) | SPID_BUTT_FILE_QCK, p) == 0 ? true : false;
+        return User32.SendMessage(parent_, WM_SINK_PANECMD, ((uint)(ushort)operation << 16) | SPID_BUTT_FILE_QCK, p) == 0;
     }
 
     public virtual unsafe void OnFilePaneMaximizeButton(bool expand)

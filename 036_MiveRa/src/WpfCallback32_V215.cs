@@ -280,7 +280,7 @@ internal partial class WpfCallbackV215 : IWpfCallback
     public virtual unsafe Boolean OnOptionButtonClick(ActionPaneButtonID id)
     {
         UInt32 res = (UInt32)NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_ACTION_BUTTON_CLICKED, (void*)((UInt32)id << 16));
-        return res == 1 ? true : false;
+        return res == 1;
     }
 
     public virtual unsafe void OnActionEncryptionMethodChange(ActionPaneButtonID id, Int32 state)
@@ -316,7 +316,7 @@ internal partial class WpfCallbackV215 : IWpfCallback
     public virtual unsafe Boolean OnCreateDownloadList()
     {
         // Only a result of exactly 1 means success.
-        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_CREATE_DOWNLIST, (void*)0) == 1 ? true : false;
+        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_CREATE_DOWNLIST, (void*)0) == 1;
     }
 
     public virtual unsafe void OnPaneUpdateRibbonCloudStates()
@@ -348,7 +348,7 @@ internal partial class WpfCallbackV215 : IWpfCallback
     public virtual unsafe Boolean OnPaneCheckNotificationRestrictions(Int32 lparam)
     {
         // Only a result of exactly 1 is treated as true.
-        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_CHECK_NOTIFICATION_RESTRICTIONS, (void*)lparam) == 1 ? true : false;
+        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_CHECK_NOTIFICATION_RESTRICTIONS, (void*)lparam) == 1;
     }
 
     /// <summary>
@@ -425,7 +425,7 @@ internal partial class WpfCallbackV215 : IWpfCallback
     {
         // Only a result of exactly 1 is treated as valid.
         int res = NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_VALIDATE_QUAVOTOR_VERSION_FOR_PREVIEW, (void*)0);
-        return res == 1 ? true : false;
+        return res == 1;
     }
 
     public virtual unsafe void SetScrollbarShowOrHidden(Boolean isShow)
@@ -491,7 +491,7 @@ internal partial class WpfCallbackV215 : IWpfCallback
     {
         // Here success is a result of 0, the opposite of the other Boolean replies in this class,
         // which require 1.
-        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_SHOW_SHARED_FILES_DIALOG, (void*)0) == 0 ? true : false;
+        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_SHOW_SHARED_FILES_DIALOG, (void*)0) == 0;
     }
 
     #endregion

@@ -158,7 +158,7 @@ internal partial class WpfCallbackV220 : IWpfCallback
     {
         // Only a reply of exactly 1 is treated as true.
         UInt32 res = (UInt32)NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_ACTION_BUTTON_CLICKED, (void*)((UInt32)id << 16));
-        return res == 1 ? true : false;
+        return res == 1;
     }
 
     public virtual unsafe void OnActionEncryptionMethodChange(ActionPaneButtonID id, Int32 state)
@@ -187,7 +187,7 @@ internal partial class WpfCallbackV220 : IWpfCallback
 
     public virtual unsafe Boolean OnCreateDownloadList()
     {
-        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_CREATE_DOWNLIST, (void*)0) == 1 ? true : false;
+        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_CREATE_DOWNLIST, (void*)0) == 1;
     }
 
     public virtual unsafe void OnPaneUpdateRibbonCloudStates()
@@ -217,7 +217,7 @@ internal partial class WpfCallbackV220 : IWpfCallback
 
     public virtual unsafe Boolean OnPaneCheckNotificationRestrictions(Int32 lparam)
     {
-        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_CHECK_NOTIFICATION_RESTRICTIONS, (void*)lparam) == 1 ? true : false;
+        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_CHECK_NOTIFICATION_RESTRICTIONS, (void*)lparam) == 1;
     }
 
     /// <summary>
@@ -302,7 +302,7 @@ internal partial class WpfCallbackV220 : IWpfCallback
     public virtual unsafe Boolean ValidateQuavoTorVersionForPreview()
     {
         int res = NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_VALIDATE_QUAVOTOR_VERSION_FOR_PREVIEW, (void*)0);
-        return res == 1 ? true : false;
+        return res == 1;
     }
 
     public virtual unsafe void SetScrollbarShowOrHidden(Boolean isShow)
@@ -365,7 +365,7 @@ internal partial class WpfCallbackV220 : IWpfCallback
     public virtual unsafe Boolean ShowSharedFilesDialog()
     {
         // A result of 0 means true here, unlike the other Boolean replies.
-        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_SHOW_SHARED_FILES_DIALOG, (void*)0) == 0 ? true : false;
+        return NativeMethods.SendMessageW(parent_.ToPointer(), NativeMethods.WM_COMMAND, (UInt32)PickerCommandID.CPMSG_SHOW_SHARED_FILES_DIALOG, (void*)0) == 0;
     }
 
     public virtual unsafe void SetZipPaneUnzipToFolder(Boolean isShowUnzipToFolder)

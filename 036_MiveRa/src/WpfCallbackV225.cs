@@ -203,7 +203,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     public unsafe virtual bool OnOptionButtonClick(CloudStoragePicker.V225.WPFUI.ActionPaneButtonID id)
     {
         // Only a reply of exactly 1 counts as true.
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufAction_ButtonClick, (int)((uint)(int)id << 16)) == 1 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufAction_ButtonClick, (int)((uint)(int)id << 16)) == 1;
     }
     public unsafe virtual void OnActionEncryptionMethodChange(CloudStoragePicker.V225.WPFUI.ActionPaneButtonID id, int state)
     {
@@ -227,7 +227,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool OnCreateDownloadList()
     {
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CreateDownloadList, 0) == 1 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CreateDownloadList, 0) == 1;
     }
     public unsafe virtual void OnPaneUpdateRibbonCloudStates()
     {
@@ -250,7 +250,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool OnPaneCheckNotificationRestrictions(int lparam)
     {
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CheckNotificationRestrictions, lparam) == 1 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CheckNotificationRestrictions, lparam) == 1;
     }
     /// <summary>
     /// This sends nothing. It only attaches list to a download-list structure the host owns.
@@ -329,7 +329,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool ValidateQuavoTorVersionForPreview()
     {
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPreview_ValidateQuavoTorVersionForPreview, 0) == 1 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPreview_ValidateQuavoTorVersionForPreview, 0) == 1;
     }
     public unsafe virtual void SetScrollbarShowOrHidden(bool isShow)
     {
@@ -356,7 +356,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     public unsafe virtual bool CheckShareWindowsCharmsSupport()
     {
         // Here a reply of 0 means supported. This differs from the "== 1" checks used elsewhere.
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CheckShareWindowsCharmsSupport, 0) == 0 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_CheckShareWindowsCharmsSupport, 0) == 0;
     }
     public unsafe virtual void ShareCloudLinkToEmail()
     {
@@ -398,7 +398,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool IsScheduleDeletionSupport()
     {
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_IsScheduleDeletionSupport, 0) == 0 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_IsScheduleDeletionSupport, 0) == 0;
     }
     public unsafe virtual void OnAccountChanges()
     {
@@ -410,7 +410,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
     }
     public unsafe virtual bool ShowSharedFilesDialog()
     {
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPreview_ShowSharedFilesDialog, 0) == 0 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPreview_ShowSharedFilesDialog, 0) == 0;
     }
     public unsafe virtual void SetZipPaneUnzipToFolder(bool isShowUnzipToFolder)
     {
@@ -436,7 +436,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
 
         // A zero reply maps to true, which is the opposite of the "== 1" convention used by the
         // other boolean queries.
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_IsDeletionScheduleEntry, wxfdownloadLst) == 0 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_IsDeletionScheduleEntry, wxfdownloadLst) == 0;
     }
     public unsafe virtual bool RemoveDeletionScheduleEntry(DownloadList list)
     {
@@ -449,7 +449,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
         dataHLst.Target = list;
 
         // As with IsDeletionScheduleEntry, a host reply of 0 means success.
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_RemoveDeletionScheduleEntry, wxfdownloadLst) == 0 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_RemoveDeletionScheduleEntry, wxfdownloadLst) == 0;
     }
     public unsafe virtual bool UpdateDeletionScheduleEntry(DownloadList list)
     {
@@ -462,7 +462,7 @@ internal partial class WpfCallbackV225 : CloudStoragePicker.V225.WPFUI.IWpfCallb
         dataHLst.Target = list;
 
         // A host reply of 0 is reported as true.
-        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_UpdateDeletionScheduleEntry, wxfdownloadLst) == 0 ? true : false;
+        return SendMessageW(parent_, WM_COMMAND, (uint)ActionCategotyType.MaufPane_UpdateDeletionScheduleEntry, wxfdownloadLst) == 0;
     }
 
     public unsafe virtual void SetManageFilesOptions(int opts)
