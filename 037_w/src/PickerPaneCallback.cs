@@ -127,7 +127,7 @@ internal class PickerPaneCallback : IWpfCallback
 	{
 		// Same command code as ClickActionButton, but the low 16 bits carry the checked flag, so
 		// button 2 checked gives 0x00020001. Only a reply of exactly 1 counts as success.
-		bool result = (Module1.a(hostWindow, 273u, 9973uL, (uint)((ushort)buttonId << 16) | (uint)(ushort)(isChecked ? 1 : 0)) == 1) ? true : false;
+		bool result = Module1.a(hostWindow, 273u, 9973uL, (uint)((ushort)buttonId << 16) | (uint)(ushort)(isChecked ? 1 : 0)) == 1;
 		GC.KeepAlive(this);
 		return result;
 	}
@@ -149,7 +149,7 @@ internal class PickerPaneCallback : IWpfCallback
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool IsBusy()
 	{
-		bool result = (Module1.a(hostWindow, 273u, 9956uL, 0L) == 1) ? true : false;
+		bool result = Module1.a(hostWindow, 273u, 9956uL, 0L) == 1;
 		GC.KeepAlive(this);
 		return result;
 	}
@@ -190,7 +190,7 @@ internal class PickerPaneCallback : IWpfCallback
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool HasItem(int itemId)
 	{
-		bool result = (Module1.a(hostWindow, 273u, 9969uL, (uint)itemId) == 1) ? true : false;
+		bool result = Module1.a(hostWindow, 273u, 9969uL, (uint)itemId) == 1;
 		GC.KeepAlive(this);
 		return result;
 	}
@@ -287,7 +287,7 @@ internal class PickerPaneCallback : IWpfCallback
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool IsExpanded()
 	{
-		bool result = (Module1.a(hostWindow, 273u, 12091uL, 0L) == 1) ? true : false;
+		bool result = Module1.a(hostWindow, 273u, 12091uL, 0L) == 1;
 		GC.KeepAlive(this);
 		return result;
 	}
@@ -372,7 +372,7 @@ internal class PickerPaneCallback : IWpfCallback
 	{
 		// Returns true when the reply is 0, the reverse of the == 1 checks elsewhere; HasSelection
 		// and CanPaste follow the same rule.
-		bool result = (Module1.a(hostWindow, 273u, 12122uL, 0L) == 0) ? true : false;
+		bool result = Module1.a(hostWindow, 273u, 12122uL, 0L) == 0;
 		GC.KeepAlive(this);
 		return result;
 	}
@@ -392,7 +392,7 @@ internal class PickerPaneCallback : IWpfCallback
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool CanPaste()
 	{
-		bool result = (Module1.a(hostWindow, 273u, 12050uL, 0L) == 0) ? true : false;
+		bool result = Module1.a(hostWindow, 273u, 12050uL, 0L) == 0;
 		GC.KeepAlive(this);
 		return result;
 	}
@@ -437,7 +437,7 @@ internal class PickerPaneCallback : IWpfCallback
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool HasSelection()
 	{
-		bool result = (Module1.a(hostWindow, 273u, 12109uL, 0L) == 0) ? true : false;
+		bool result = Module1.a(hostWindow, 273u, 12109uL, 0L) == 0;
 		GC.KeepAlive(this);
 		return result;
 	}

@@ -137,7 +137,7 @@ internal class PickerPaneCallbackRALMETIA : IWpfCallback
 	public virtual unsafe bool IsActionButtonPressed(ActionPaneButtonID buttonId)
 	{
 		// Sends the same value as ClickActionButton, and treats a reply of exactly 1 as pressed.
-		bool result = (Module1.c(hostWindow, 273u, 9973uL, (uint)((ushort)buttonId << 16)) == 1) ? true : false;
+		bool result = Module1.c(hostWindow, 273u, 9973uL, (uint)((ushort)buttonId << 16)) == 1;
 		GC.KeepAlive(this);
 		return result;
 	}
@@ -171,7 +171,7 @@ internal class PickerPaneCallbackRALMETIA : IWpfCallback
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool IsBusy()
 	{
-		bool result = (Module1.c(hostWindow, 273u, 9956uL, 0L) == 1) ? true : false;
+		bool result = Module1.c(hostWindow, 273u, 9956uL, 0L) == 1;
 		GC.KeepAlive(this);
 		return result;
 	}
@@ -205,7 +205,7 @@ internal class PickerPaneCallbackRALMETIA : IWpfCallback
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool HasItem(int itemId)
 	{
-		bool result = (Module1.c(hostWindow, 273u, 9969uL, (uint)itemId) == 1) ? true : false;
+		bool result = Module1.c(hostWindow, 273u, 9969uL, (uint)itemId) == 1;
 		GC.KeepAlive(this);
 		return result;
 	}
@@ -280,7 +280,7 @@ internal class PickerPaneCallbackRALMETIA : IWpfCallback
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool IsExpanded()
 	{
-		bool result = (Module1.c(hostWindow, 273u, 12091uL, 0L) == 1) ? true : false;
+		bool result = Module1.c(hostWindow, 273u, 12091uL, 0L) == 1;
 		GC.KeepAlive(this);
 		return result;
 	}

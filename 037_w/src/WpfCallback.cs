@@ -117,7 +117,7 @@ internal class WpfCallback : IWpfCallback
         // Example: id 3 with true gives 0x00030001. Only a reply of exactly 1 counts as true.
         bool ret_ = Module1.SendMessageW(parent_, 273, 9973uL, (long)(uint)((ushort)(int)id << 16) | (long)(uint)(ushort)shareFromFilePane_) == 1;
         GC.KeepAlive(this);
-        return (byte)(ret_ ? 1 : 0) != 0;
+        return ret_;
     }
     public virtual unsafe void OnPaneTabStops(int wparam, int lparam)
     {
@@ -136,7 +136,7 @@ internal class WpfCallback : IWpfCallback
     {
         bool ret_ = Module1.SendMessageW(parent_, 273, 9956uL, 0L) == 1;
         GC.KeepAlive(this);
-        return (byte)(ret_ ? 1 : 0) != 0;
+        return ret_;
     }
     public virtual unsafe void OnPaneUpdateRibbonCloudStates()
     {
@@ -175,7 +175,7 @@ internal class WpfCallback : IWpfCallback
     {
         bool ret_ = Module1.SendMessageW(parent_, 273, 9969uL, (uint)lparam) == 1;
         GC.KeepAlive(this);
-        return (byte)(ret_ ? 1 : 0) != 0;
+        return ret_;
     }
     public virtual unsafe void OnActionLockQuavoTor([MarshalAs(UnmanagedType.U1)] bool isLock)
     {
@@ -271,7 +271,7 @@ internal class WpfCallback : IWpfCallback
     {
         bool ret_ = Module1.SendMessageW(parent_, 273, 12091uL, 0L) == 1;
         GC.KeepAlive(this);
-        return (byte)(ret_ ? 1 : 0) != 0;
+        return ret_;
     }
     public virtual unsafe void SetScrollbarShowOrHidden([MarshalAs(UnmanagedType.U1)] bool isShow)
     {
@@ -345,7 +345,7 @@ internal class WpfCallback : IWpfCallback
         // supported.
         bool ret_ = Module1.SendMessageW(parent_, 273, 12122uL, 0L) == 0;
         GC.KeepAlive(this);
-        return (byte)(ret_ ? 1 : 0) != 0;
+        return ret_;
     }
     public virtual unsafe void OnAccountChanges()
     {
@@ -364,7 +364,7 @@ internal class WpfCallback : IWpfCallback
         // A reply of 0 is reported as true; every non-zero reply gives false.
         bool ret_ = Module1.SendMessageW(parent_, 273, 12050uL, 0L) == 0;
         GC.KeepAlive(this);
-        return (byte)(ret_ ? 1 : 0) != 0;
+        return ret_;
     }
     public virtual unsafe void SetZipPaneUnzipToFolder([MarshalAs(UnmanagedType.U1)] bool isShowUnzipToFolder)
     {
@@ -406,7 +406,7 @@ internal class WpfCallback : IWpfCallback
         // True only when the host replies 0; any other reply is read as not canceled.
         bool ret_ = Module1.SendMessageW(parent_, 273, 12109uL, 0L) == 0;
         GC.KeepAlive(this);
-        return (byte)(ret_ ? 1 : 0) != 0;
+        return ret_;
     }
     public virtual unsafe void OnSlideshowButtonPressed()
     {

@@ -436,14 +436,14 @@ internal partial class WpfNotificationManager : CloudStoragePickerPaneUI.WPFUI.I
         // Selects which list the enumeration and selection calls below work on. It returns false
         // when that list is empty.
         _catchNotificationType = NotificationProviderType.WzNotificationProviderType_SocialMedia;
-        return (byte)((_numberOfSMProvider > 0) ? 1 : 0) != 0;
+        return _numberOfSMProvider > 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool CatchIMProviders()
     {
         _catchNotificationType = NotificationProviderType.WzNotificationProviderType_InstantMessaging;
-        return (byte)((_numberOfIMProvider > 0) ? 1 : 0) != 0;
+        return _numberOfIMProvider > 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -464,13 +464,13 @@ internal partial class WpfNotificationManager : CloudStoragePickerPaneUI.WPFUI.I
         {
             num2 = _selectedIndex + 1;
             _selectedIndex = num2;
-            return (byte)((num2 < _numberOfSMProvider) ? 1 : 0) != 0;
+            return num2 < _numberOfSMProvider;
         }
         if (_catchNotificationType == NotificationProviderType.WzNotificationProviderType_InstantMessaging)
         {
             num = _selectedIndex + 1;
             _selectedIndex = num;
-            return (byte)((num < _numberOfIMProvider) ? 1 : 0) != 0;
+            return num < _numberOfIMProvider;
         }
         return false;
     }
@@ -611,14 +611,14 @@ internal partial class WpfNotificationManagerRALMETIA : IWpfNotificationManager
 	public virtual bool CatchSocialMediaProviders()
 	{
 		_catchNotificationType = NotificationProviderType.WzNotificationProviderType_SocialMedia;
-		return (byte)((_numberOfSMProvider > 0) ? 1 : 0) != 0;
+		return _numberOfSMProvider > 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual bool CatchIMProviders()
 	{
 		_catchNotificationType = NotificationProviderType.WzNotificationProviderType_InstantMessaging;
-		return (byte)((_numberOfIMProvider > 0) ? 1 : 0) != 0;
+		return _numberOfIMProvider > 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -642,13 +642,13 @@ internal partial class WpfNotificationManagerRALMETIA : IWpfNotificationManager
 		{
 			num2 = _selectedIndex + 1;
 			_selectedIndex = num2;
-			return (byte)((num2 < _numberOfSMProvider) ? 1 : 0) != 0;
+			return num2 < _numberOfSMProvider;
 		}
 		if (_catchNotificationType == NotificationProviderType.WzNotificationProviderType_InstantMessaging)
 		{
 			num = _selectedIndex + 1;
 			_selectedIndex = num;
-			return (byte)((num < _numberOfIMProvider) ? 1 : 0) != 0;
+			return num < _numberOfIMProvider;
 		}
 		return false;
 	}
@@ -793,14 +793,14 @@ internal partial class WpfNotificationManagerV215 : CloudStoragePicker.V215.WPFU
     public virtual bool CatchSocialMediaProviders()
     {
         _catchNotificationType = DrateNex.NotificationProviderType.WzNotificationProviderType_SocialMedia;
-        return (byte)((_numberOfSMProvider > 0) ? 1 : 0) != 0;
+        return _numberOfSMProvider > 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool CatchIMProviders()
     {
         _catchNotificationType = DrateNex.NotificationProviderType.WzNotificationProviderType_InstantMessaging;
-        return (byte)((_numberOfIMProvider > 0) ? 1 : 0) != 0;
+        return _numberOfIMProvider > 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -824,13 +824,13 @@ internal partial class WpfNotificationManagerV215 : CloudStoragePicker.V215.WPFU
         {
             num2 = _selectedIndex + 1;
             _selectedIndex = num2;
-            return (byte)((num2 < _numberOfSMProvider) ? 1 : 0) != 0;
+            return num2 < _numberOfSMProvider;
         }
         if (_catchNotificationType == DrateNex.NotificationProviderType.WzNotificationProviderType_InstantMessaging)
         {
             num = _selectedIndex + 1;
             _selectedIndex = num;
-            return (byte)((num < _numberOfIMProvider) ? 1 : 0) != 0;
+            return num < _numberOfIMProvider;
         }
         return false;
     }

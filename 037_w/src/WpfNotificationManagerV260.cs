@@ -77,7 +77,7 @@ internal unsafe partial class WpfNotificationManagerV260 : IWpfNotificationManag
     {
         _catchNotificationType = NotificationProviderType.SocialMedia;
 
-        return (_numberOfSMProvider > 0) ? true : false;
+        return _numberOfSMProvider > 0;
     }
 
     //IM provider
@@ -85,7 +85,7 @@ internal unsafe partial class WpfNotificationManagerV260 : IWpfNotificationManag
     {
         _catchNotificationType = NotificationProviderType.IM;
 
-        return (_numberOfIMProvider > 0) ? true : false;
+        return _numberOfIMProvider > 0;
     }
 
     //the methods are for picking provider
@@ -107,9 +107,9 @@ internal unsafe partial class WpfNotificationManagerV260 : IWpfNotificationManag
         case NotificationProviderType.SocialMedia:
             // Pre-increments, so after EnumProvidersReset the first call selects index 0; with 3
             // providers it returns true three times, then false with _selectedIndex left at 3.
-            return (++_selectedIndex < _numberOfSMProvider) ? true : false;
+            return ++_selectedIndex < _numberOfSMProvider;
         case NotificationProviderType.IM:
-            return (++_selectedIndex < _numberOfIMProvider) ? true : false;
+            return ++_selectedIndex < _numberOfIMProvider;
         default:
             return false;
         }
@@ -154,7 +154,7 @@ internal unsafe partial class WpfNotificationManagerV260 : IWpfNotificationManag
     private bool NeedSmartShare()
     {
         // Smart share is used only when it is supported and not explicitly skipped.
-        return (!_skipSmartShare && IsSupportSmartShare()) ? true : false;
+        return !_skipSmartShare && IsSupportSmartShare();
     }
 
     private IntPtr GetSelectedproviderFromList(int index)
