@@ -55,10 +55,10 @@ namespace SbkupStub
         public static string GetAppName()
         {
             string configFilepath = Path.Combine(RegeditUtil.GetInstallFolder(), "dipus.xml");
-            DipusConfig obj = new DipusConfig();
-            if (XmlUtil.LoadConfig(configFilepath, ref obj))
+            DipusConfig config = new DipusConfig();
+            if (XmlUtil.LoadConfig(configFilepath, ref config))
             {
-                return obj.parent;
+                return config.parent;
             }
 
             return String.Empty;
@@ -117,9 +117,9 @@ namespace SbkupStub
         public static string GetAppdownloadUrl()
         {
             string configFilepath = Path.Combine(RegeditUtil.GetInstallFolder(), "dipus.xml");
-            DipusConfig obj = new DipusConfig();
-            XmlUtil.LoadConfig(configFilepath, ref obj);
-            return "Https://"+ obj.appPath;
+            DipusConfig config = new DipusConfig();
+            XmlUtil.LoadConfig(configFilepath, ref config);
+            return "Https://"+ config.appPath;
         }
 
         /// <summary>
@@ -131,11 +131,11 @@ namespace SbkupStub
             string basePath = appInfo.compBasePath;
             
             string configFilepath = Path.Combine(RegeditUtil.GetInstallFolder(), "dipus.xml");
-            DipusConfig obj = new DipusConfig();
-            XmlUtil.LoadConfig(configFilepath, ref obj);
+            DipusConfig config = new DipusConfig();
+            XmlUtil.LoadConfig(configFilepath, ref config);
 
-            if (!string.IsNullOrEmpty(obj.compBasePath))
-                basePath = obj.compBasePath;
+            if (!string.IsNullOrEmpty(config.compBasePath))
+                basePath = config.compBasePath;
             
             return string.Format("Https://{0}/{1}", basePath, comp.url);
         }
@@ -149,11 +149,11 @@ namespace SbkupStub
         {
             
             string configFilepath = Path.Combine(RegeditUtil.GetInstallFolder(), "dipus.xml");
-            DipusConfig obj = new DipusConfig();
-            XmlUtil.LoadConfig(configFilepath, ref obj);
+            DipusConfig config = new DipusConfig();
+            XmlUtil.LoadConfig(configFilepath, ref config);
 
-            if (!string.IsNullOrEmpty(obj.pkgBasePath))
-                pkgBasePath = obj.pkgBasePath;
+            if (!string.IsNullOrEmpty(config.pkgBasePath))
+                pkgBasePath = config.pkgBasePath;
 
             if (package.isAppletPackage)
             {

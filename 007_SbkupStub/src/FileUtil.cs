@@ -184,9 +184,9 @@ namespace SbkupStub
             int index =  Path.GetFileNameWithoutExtension(filename).IndexOf('.'); 
             string noNameVersion = Path.GetFileNameWithoutExtension(filename).Substring(index+1);
             string buildNum = noNameVersion.Substring(noNameVersion.LastIndexOf('.')+1);
-            int num = 0;
-            int.TryParse(buildNum, out num);
-            return num;
+            int buildNumber = 0;
+            int.TryParse(buildNum, out buildNumber);
+            return buildNumber;
         }
         
 
