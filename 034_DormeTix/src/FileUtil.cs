@@ -190,8 +190,8 @@ namespace DormeTix
         public static string GetVersionFromConfigFileName(string filename)
         {
             int index = Path.GetFileNameWithoutExtension(filename).IndexOf('.');
-            string tmp = Path.GetFileNameWithoutExtension(filename).Substring(index + 1);
-            return tmp.Substring(0, tmp.LastIndexOf('.'));           
+            string noNameVersion = Path.GetFileNameWithoutExtension(filename).Substring(index + 1);
+            return noNameVersion.Substring(0, noNameVersion.LastIndexOf('.'));           
         }
 
         /// <summary>
@@ -200,11 +200,11 @@ namespace DormeTix
         public static int GetBuildNumFromConfigFileName(string filename)
         {
             int index = Path.GetFileNameWithoutExtension(filename).IndexOf('.');
-            string tmp = Path.GetFileNameWithoutExtension(filename).Substring(index + 1);
-            string strnum = tmp.Substring(tmp.LastIndexOf('.') + 1);
-            int num = 0;
-            int.TryParse(strnum, out num);
-            return num;
+            string noNameVersion = Path.GetFileNameWithoutExtension(filename).Substring(index + 1);
+            string buildNum = noNameVersion.Substring(noNameVersion.LastIndexOf('.') + 1);
+            int buildNumber = 0;
+            int.TryParse(buildNum, out buildNumber);
+            return buildNumber;
         }
 
         /// <summary>
