@@ -310,9 +310,8 @@ namespace MiraTia.API
 /// </summary>
 internal static bool SaveAsZipDlg(IntPtr hwnd, string initFolder, string defaultName, NativeMethods.StoreStringHandle pfn, ref Encryption encryptMethod, ref Compression compression, ref ConversionFlag conversionFlag, NativeMethods.CheckDefaultValueCallBack checkDefaultValueCB)
 {
-            bool flag = NativeMethods.Is32Bit();
             bool result;
-            if (flag)
+            if (NativeMethods.Is32Bit())
             {
                 result = NativeMethods.SaveAsZipDlg32(hwnd, initFolder, defaultName, pfn, ref encryptMethod, ref compression, ref conversionFlag, checkDefaultValueCB);
             }
