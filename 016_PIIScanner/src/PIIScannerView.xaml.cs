@@ -332,11 +332,11 @@ namespace PIIScanner
 
                 if (e.Data.GetDataPresent(System.Windows.DataFormats.FileDrop))
                 {
-                    string[] array = e.Data.GetData(System.Windows.DataFormats.FileDrop) as string[];
+                    string[] files = e.Data.GetData(System.Windows.DataFormats.FileDrop) as string[];
                     WpfDragDropHelper.SetDropDescription(e.Data, WpfDragDropHelper.DropImageType.Copy, Properties.Resources.LABLE_SCAN, string.Empty);
-                    if (array != null)
+                    if (files != null)
                     {
-                        if ((array.Length >= 1))
+                        if ((files.Length >= 1))
                         {
                             e.Effects = DragDropEffects.Copy;
                             SetWpfDragDropEffect(e);
@@ -945,7 +945,7 @@ namespace PIIScanner
         #region pipe communication with quavotor
         public bool CheckCurrentArchiveIsReadOnly()
         {
-            bool flag = false;
+            bool readOnly = false;
 
             try
             {
@@ -962,26 +962,26 @@ namespace PIIScanner
                 // to a nonzero integer means read-only, and a parse or pipe failure also reports
                 // read-only, so the caller treats the archive as unwritable whenever the host
                 // cannot be asked.
-                flag = !(int.Parse(Encoding.Unicode.GetString(isReadOnly)) == 0);
+                readOnly = !(int.Parse(Encoding.Unicode.GetString(isReadOnly)) == 0);
             }
             catch (ObjectDisposedException)
             {
                 // A disposed pipe means the host connection is gone, so the window closes and the
                 // check reports not read-only.
                 this.Close();
-                flag = false;
+                readOnly = false;
             }
             catch
             {
-                flag = true;
+                readOnly = true;
             }
 
-            return flag;
+            return readOnly;
         }
 
         public bool RemoveFileFromArchive(string fileName)
         {
-            bool flag = false;
+            bool removed = false;
             
             try
             {
@@ -999,19 +999,19 @@ namespace PIIScanner
                 // UTF-16 characters means the delete succeeded. Any exception other than
                 // ObjectDisposedException also returns false, so a failed exchange is reported as
                 // failure.
-                flag = !(int.Parse(Encoding.Unicode.GetString(isDeleteSucceed)) == 0);
+                removed = !(int.Parse(Encoding.Unicode.GetString(isDeleteSucceed)) == 0);
             }
             catch (ObjectDisposedException)
             {
                 this.Close();
-                flag = false;
+                removed = false;
             }
             catch
             {
-                flag = false;
+                removed = false;
             }
 
-            return flag;
+            return removed;
         }
         #endregion
 

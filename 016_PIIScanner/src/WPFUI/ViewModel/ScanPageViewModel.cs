@@ -305,7 +305,7 @@ namespace PIIScanner.WPFUI.ViewModel
         {
             // ToList takes a snapshot first, so removing from QuickScanList below does not modify
             // a collection that is still being enumerated.
-            List<ScheduledScanItem> scheduleItems = ScheduledScanList.Where(item1 => resultItems.Any(item2 => item2.Name == item1.Name)).ToList();
+            List<ScheduledScanItem> scheduleItems = ScheduledScanList.Where(scan => resultItems.Any(result => result.Name == scan.Name)).ToList();
             if (scheduleItems != null && scheduleItems.Count > 0)
             {
                 foreach (var item in scheduleItems)
@@ -315,7 +315,7 @@ namespace PIIScanner.WPFUI.ViewModel
                 }
             }
 
-            List<ScanItem> quickList = QuickScanList.Where(item1 => resultItems.Any(item2 => item2.Name == item1.Name)).ToList();
+            List<ScanItem> quickList = QuickScanList.Where(scan => resultItems.Any(result => result.Name == scan.Name)).ToList();
             if (quickList != null && quickList.Count > 0)
             {
                 foreach (var item in quickList)
