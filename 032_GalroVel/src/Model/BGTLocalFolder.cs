@@ -110,9 +110,8 @@ namespace GalroVel.Model
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            var ex2 = ex.InnerException;
                         }
                     }
                 }
@@ -263,9 +262,8 @@ namespace GalroVel.Model
                                 break;
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            var ex2 = ex.InnerException;
                         }
                     }
 

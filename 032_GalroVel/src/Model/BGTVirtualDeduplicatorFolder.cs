@@ -351,9 +351,8 @@ namespace GalroVel.Model
                                 continue;
                             }
                         }
-                        catch(System.IO.IOException ex)
+                        catch(System.IO.IOException)
                         {
-                            Exception ex1 = ex.InnerException;
                             continue;
                         }
                     }
@@ -529,9 +528,8 @@ namespace GalroVel.Model
                     {
                         System.IO.Directory.Delete(Path.GetDirectoryName(physicalPath), true);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        Exception ex1 = ex.InnerException;
                     }
                 }
             }
@@ -551,9 +549,8 @@ namespace GalroVel.Model
                     {
                         System.IO.Directory.Delete(Path.GetDirectoryName(file.PhysicalPath), true);
                     }
-                    catch(Exception ex)
+                    catch(Exception)
                     {
-                        Exception ex1 = ex.InnerException;
                     }
                 }
                 file.ReleaseReader();
@@ -1262,9 +1259,8 @@ namespace GalroVel.Model
                         return;
                         }
                     }
-                    catch (System.IO.IOException ex)
+                    catch (System.IO.IOException)
                     {
-                    Exception ex1 = ex.InnerException;
                     // On an IO error the new temp folder is left behind and the file keeps its old
                     // reader.
                     return;
@@ -1281,9 +1277,8 @@ namespace GalroVel.Model
                     {
                         System.IO.Directory.Delete(Path.GetDirectoryName(file.PhysicalPath), true);
                     }
-                    catch (DirectoryNotFoundException ex)
+                    catch (DirectoryNotFoundException)
                     {
-                        Exception ex1 = ex.InnerException;
                     }
 
                 }
@@ -1306,9 +1301,8 @@ namespace GalroVel.Model
                         file.IsFileDownloadFailed = true;
                     }
                 }
-                catch(Exception ex)
+                catch(Exception)
                 {
-                    Exception ex1 = ex.InnerException;
                 }
             }
         }
