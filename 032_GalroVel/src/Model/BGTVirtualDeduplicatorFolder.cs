@@ -579,13 +579,13 @@ namespace GalroVel.Model
             for (int i = 0; i < group.Files.Count; i++)
             {
                 // 读取文件开头的部分，读取的长度是固定常量
-                int temp = group.Files[i].Read(0);
+                int length = group.Files[i].Read(0);
                 // A length of -1 means the file fits in one block; every file in the group must
                 // give the same value to go on.
-                if (i == 0) minLength = temp;
+                if (i == 0) minLength = length;
                 else
                 {
-                    if (temp != minLength)
+                    if (length != minLength)
                     {
                         foreach (var f in group.Files)
                         {

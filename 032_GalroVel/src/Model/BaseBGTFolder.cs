@@ -463,10 +463,10 @@ namespace GalroVel.Model
         protected static string GetName(string path)
         {
             path = path.TrimEnd(new char[] { '\\' });
-            int num = path.LastIndexOf('\\');
-            if (num != -1)
+            int lastSeparator = path.LastIndexOf('\\');
+            if (lastSeparator != -1)
             {
-                return path.Substring(num + 1);
+                return path.Substring(lastSeparator + 1);
             }
             return path;
         }

@@ -502,15 +502,15 @@ namespace GalroVel.ViewModel
             // the window.
             BGTActionWindow.MainWindow.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
             {
-                IBGTEntry[] array = ListViewModel.GetSelectedEntries();
+                IBGTEntry[] entries = ListViewModel.GetSelectedEntries();
                 if (File.Exists(fileListPath))
                 {
                     // For moves and Organizer runs, the helper writes per-item results back into
-                    // the JSON. Items whose result is false are taken out of array, so they stay
+                    // the JSON. Items whose result is false are taken out of entries, so they stay
                     // listed.
                     if ((cmd & WzBGTCommand.Move) == WzBGTCommand.Move || _listViewNavigator.GalroVelInfo.GetBGToolType() == BGToolType.Organizer)
                     {
-                        var arrayList = array.ToList();
+                        var entryList = entries.ToList();
                         var itemList = Utils.AnalysisJson(fileListPath);
                         if (itemList != null && itemList.folders != null && itemList.folders.Length != 0)
                         {
@@ -522,12 +522,12 @@ namespace GalroVel.ViewModel
                                 for (var id = 0; id < fileItems.Length; id++)
                                 {
                                     var file = fileItems[id];
-                                    var item = arrayList.Find(fileItem => fileItem is BGTCloudFile cloudEntry && cloudEntry.Id == file.iid);
-                                    arrayList.Remove(item);
+                                    var item = entryList.Find(fileItem => fileItem is BGTCloudFile cloudEntry && cloudEntry.Id == file.iid);
+                                    entryList.Remove(item);
                                 }
                             }
                         }
-                        array = arrayList.ToArray();
+                        entries = entryList.ToArray();
                     }
                 }
                 if (File.Exists(fileListPath))
@@ -537,17 +537,17 @@ namespace GalroVel.ViewModel
                 // For local and recycle-bin files, entries whose file still exists on disk are
                 // kept in the list. Scheduled deletes skip this, because the files are expected to
                 // remain until later.
-                if (RadioButtonActionsViewModel?.FileCleaningAction != WzBGTCommand.ScheduleDelete && array.Length != 0)
+                if (RadioButtonActionsViewModel?.FileCleaningAction != WzBGTCommand.ScheduleDelete && entries.Length != 0)
                 {
-                    if (array[0] is BGTLocalFile || array[0] is BGTRBinFile)
+                    if (entries[0] is BGTLocalFile || entries[0] is BGTRBinFile)
                     {
-                        array = array.Where(m => !File.Exists(m.FullPath)).ToArray();
+                        entries = entries.Where(m => !File.Exists(m.FullPath)).ToArray();
                     }
                 }
                 // ProcessedFileNumber grows by the number of entries actually removed, not by the
                 // number selected.
-                _listViewNavigator.GalroVelInfo.CurrentFolder.LastAccessedEntries.Remove(array);
-                ProcessedFileNumber += array.Length;
+                _listViewNavigator.GalroVelInfo.CurrentFolder.LastAccessedEntries.Remove(entries);
+                ProcessedFileNumber += entries.Length;
                 CountFilesNumber();
 
                 // These tool types remove entries straight from Entries. The others rebuild
@@ -555,7 +555,7 @@ namespace GalroVel.ViewModel
                 if (_listViewNavigator.GalroVelInfo.GetBGToolType() == BGToolType.RecycleBin || _listViewNavigator.GalroVelInfo.GetBGToolType() == BGToolType.Temporary
                     || _listViewNavigator.GalroVelInfo.GetBGToolType() == BGToolType.ZenlaRoFolder)
                 {
-                    _listViewNavigator.GalroVelInfo.CurrentFolder.Entries.Remove(array);
+                    _listViewNavigator.GalroVelInfo.CurrentFolder.Entries.Remove(entries);
                 }
                 else
                 {
