@@ -62,18 +62,18 @@ namespace CloudStorageService.LocalPortableDevice
                 {
                     ushort[] pName = new ushort[pNameLength];
                     _service.PortableManager.GetDeviceFriendlyName(LocalPortableDeviceEntry.InternalDeviceId(_id), pName, ref pNameLength);
-                    string str = string.Empty;
+                    string friendlyName = string.Empty;
                     // Zero characters, including the terminator, are dropped so the name holds no
                     // embedded nulls.
                     foreach (var c in pName)
                     {
                         if (c != 0)
                         {
-                            str += Convert.ToChar(c);
+                            friendlyName += Convert.ToChar(c);
                         }
                     }
 
-                    _name = str;
+                    _name = friendlyName;
                 }
 
                 // Fallback order is friendly name, then original file name, then plain name; each
