@@ -235,21 +235,21 @@ namespace MiraTia.API
         {
             String langCode;
 
-            String bit1;
+            String processBits;
             if (NativeMethods.Is32Bit())
-                bit1 = "32";
+                processBits = "32";
             else
-                bit1 = "64";
+                processBits = "64";
 
-            String bit2;
+            String osBits;
             if (Misc.Is64BitOperatingSystem())
-                bit2 = "64";
+                osBits = "64";
             else
-                bit2 = "32";
+                osBits = "32";
 
             Misc.GetLanguageCode(out langCode);
             Process.Start(String.Format("http://www.vendor.example/wzgate.cgi?prod={0}&vid={1}&lang={2}&url=kb.vendor.example/kb/&wzbits={3}&osbits={4}",
-                                        prod, vid, langCode, bit1, bit2));
+                                        prod, vid, langCode, processBits, osBits));
         }
 
         /// <summary>
