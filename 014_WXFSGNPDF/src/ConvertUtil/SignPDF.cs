@@ -265,14 +265,13 @@ namespace WXFSGNPDF.ConvertUtil
                     var collections = store.Certificates.Find(X509FindType.FindByIssuerDistinguishedName, param.CertIssuer, false);
                     foreach (X509Certificate2 certificate in collections)
                     {
-                        X509Certificate2 cert2 = (X509Certificate2)certificate;
                         // An empty serial number accepts the first certificate from the issuer.
                         // Otherwise the match is an exact string comparison.
-                        if (!string.IsNullOrEmpty(param.CertSerialNumber) && cert2.SerialNumber != param.CertSerialNumber)
+                        if (!string.IsNullOrEmpty(param.CertSerialNumber) && certificate.SerialNumber != param.CertSerialNumber)
                         {
                             continue;
                         }
-                        Aspose.Pdf.Forms.ExternalSignature signature = new Aspose.Pdf.Forms.ExternalSignature(cert2);
+                        Aspose.Pdf.Forms.ExternalSignature signature = new Aspose.Pdf.Forms.ExternalSignature(certificate);
                         System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, Convert.ToInt32(doc.Pages[1].PageInfo.Width), SignPDF.INDEX_OFFSET);
                         using (PdfFileSignature fileSignature = new PdfFileSignature(doc))
                         {
@@ -389,17 +388,17 @@ namespace WXFSGNPDF.ConvertUtil
                 }
 
                 List<TASKDIALOG_BUTTON> flexButtons = new List<TASKDIALOG_BUTTON>();
-                TASKDIALOG_BUTTON f1 = new TASKDIALOG_BUTTON();
+                TASKDIALOG_BUTTON signButton = new TASKDIALOG_BUTTON();
                 // Button ids 100 and 101 are matched in the switch below. INDEX_OFFSET is also the
                 // signature box height, so changing it changes both.
-                f1.id = INDEX_OFFSET;
-                f1.text = Properties.Resource.TASK_DIALOG_SIGN_NEW_CERTIFICATE;
-                flexButtons.Add(f1);
+                signButton.id = INDEX_OFFSET;
+                signButton.text = Properties.Resource.TASK_DIALOG_SIGN_NEW_CERTIFICATE;
+                flexButtons.Add(signButton);
 
-                TASKDIALOG_BUTTON f2 = new TASKDIALOG_BUTTON();
-                f2.id = 101;
-                f2.text = Properties.Resource.TASK_DIALOG_SKIP;
-                flexButtons.Add(f2);
+                TASKDIALOG_BUTTON skipButton = new TASKDIALOG_BUTTON();
+                skipButton.id = 101;
+                skipButton.text = Properties.Resource.TASK_DIALOG_SKIP;
+                flexButtons.Add(skipButton);
 
                 string fileName = Path.GetFileNameWithoutExtension(param.OutputFile);
                 // Names longer than 10 characters are cut to 10 plus "...". ".pdf" is appended
