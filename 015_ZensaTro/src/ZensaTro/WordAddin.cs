@@ -80,54 +80,54 @@ namespace ZensaTro
 
       public override void SaveCopyAs(string filename)
       {
-        Word.Documents docs1 = wordApp.Documents;
+        Word.Documents documents = wordApp.Documents;
         try
         {
-          Word._Document doc1;
+          Word._Document savedCopy;
           // A new document is rebuilt into a hidden blank copy by comparison, which must first be
           // saved so Compare can address it by its full name.
           if (IsNew)
           {
-            Word._Document doc2 = docs1.Add(Visible: false);
+            Word._Document blankCopy = documents.Add(Visible: false);
             try
             {
-              doc2.SaveAs(filename, this.currentDoc.SaveFormat, AddToRecentFiles: false);
+              blankCopy.SaveAs(filename, this.currentDoc.SaveFormat, AddToRecentFiles: false);
               // Called through reflection with positional arguments, so their order must follow
               // Compare's parameter list.
               this.currentDoc.GetType().InvokeMember("Compare",
                 System.Reflection.BindingFlags.InvokeMethod,
                 null,
                 this.currentDoc,
-                new Object[] { doc2.FullName, Type.Missing, 0, true, true, false, Type.Missing, Type.Missing }
+                new Object[] { blankCopy.FullName, Type.Missing, 0, true, true, false, Type.Missing, Type.Missing }
               );
-              doc2.RejectAllRevisions();
+              blankCopy.RejectAllRevisions();
               // Saves again after the revisions are rejected, overwriting the first save.
-              doc2.SaveAs(filename, this.currentDoc.SaveFormat, AddToRecentFiles: false);
-              doc2.Close(Word.WdSaveOptions.wdDoNotSaveChanges);
+              blankCopy.SaveAs(filename, this.currentDoc.SaveFormat, AddToRecentFiles: false);
+              blankCopy.Close(Word.WdSaveOptions.wdDoNotSaveChanges);
             }
             finally
             {
-              Marshal.ReleaseComObject(doc2);
+              Marshal.ReleaseComObject(blankCopy);
             }
             return;
           }
           // A hidden document based on the saved file is written out, so the open document itself
           // is never saved under the new name.
-          doc1 = docs1.Add(this.currentDoc.FullName, Visible: false);
+          savedCopy = documents.Add(this.currentDoc.FullName, Visible: false);
           try
           {
-            doc1.SaveAs(filename, this.currentDoc.SaveFormat, AddToRecentFiles: false);
-            doc1.Close(Word.WdSaveOptions.wdDoNotSaveChanges);
+            savedCopy.SaveAs(filename, this.currentDoc.SaveFormat, AddToRecentFiles: false);
+            savedCopy.Close(Word.WdSaveOptions.wdDoNotSaveChanges);
           }
           finally
           {
-            Marshal.ReleaseComObject(doc1);
+            Marshal.ReleaseComObject(savedCopy);
           }
         }
         finally
         {
           // Every COM object taken here is released in finally blocks, even when a save throws.
-          Marshal.ReleaseComObject(docs1);
+          Marshal.ReleaseComObject(documents);
         }
       }
 
