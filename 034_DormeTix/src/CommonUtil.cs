@@ -431,15 +431,15 @@ namespace DormeTix
         {
             if (hwnd != IntPtr.Zero)
             {
-                IntPtr last1 = NativeMethods.GetLastActivePopup(hwnd);
-                if (last1 != hwnd)
+                IntPtr popup = NativeMethods.GetLastActivePopup(hwnd);
+                if (popup != hwnd)
                 {
-                    NativeMethods.SendMessageTimeout(last1, (int)WM_CLOSE, IntPtr.Zero, IntPtr.Zero, (int)SMTO_BLOCK, 500, IntPtr.Zero);
+                    NativeMethods.SendMessageTimeout(popup, (int)WM_CLOSE, IntPtr.Zero, IntPtr.Zero, (int)SMTO_BLOCK, 500, IntPtr.Zero);
                     System.Threading.Thread.Sleep(1000);
                 }
 
-                IntPtr last2 = NativeMethods.GetLastActivePopup(hwnd);
-                if (hwnd == last1 || hwnd == last2 || !NativeMethods.IsWindowVisible(last2))
+                IntPtr popupAfterClose = NativeMethods.GetLastActivePopup(hwnd);
+                if (hwnd == popup || hwnd == popupAfterClose || !NativeMethods.IsWindowVisible(popupAfterClose))
                 {
                     uint procID;
                     NativeMethods.GetWindowThreadProcessId(hwnd, out procID);
