@@ -176,8 +176,8 @@ namespace LordeZa
         {
             // ManualReset named event shared across processes; opening it by name lets the setup
             // program stop this helper.
-            EventWaitHandle event2 = new EventWaitHandle(false, EventResetMode.ManualReset, QuavoTorSetupEvent);
-            event2.WaitOne();
+            EventWaitHandle setupEvent = new EventWaitHandle(false, EventResetMode.ManualReset, QuavoTorSetupEvent);
+            setupEvent.WaitOne();
             ExitEventWaitHandle.Set();
         }
     }
