@@ -243,10 +243,10 @@ namespace CloudStorageService.OneDrive
                             // shared. If either id has no '!', the item counts as owned.
                             if (onedriveService.RootId.IndexOf('!') != -1 && file.id.IndexOf('!') != -1)
                             {
-                                string driveIdPart1 = onedriveService.RootId.Substring(0, onedriveService.RootId.IndexOf('!'));
-                                string driveIdPart2 = file.id.Substring(0, file.id.IndexOf('!'));
+                                string rootDriveId = onedriveService.RootId.Substring(0, onedriveService.RootId.IndexOf('!'));
+                                string itemDriveId = file.id.Substring(0, file.id.IndexOf('!'));
 
-                                isShared = !driveIdPart1.Equals(driveIdPart2, StringComparison.OrdinalIgnoreCase);
+                                isShared = !rootDriveId.Equals(itemDriveId, StringComparison.OrdinalIgnoreCase);
                             }
                         }
                         else

@@ -125,9 +125,9 @@ namespace CloudStorageService.OneDrive
                         // case. If either Id lacks '!', the item is skipped.
                         if ((service.RootId.IndexOf('!') != -1) && (file.id.IndexOf('!') != -1))
                         {
-                            string sub1 = service.RootId.Substring(0, service.RootId.IndexOf('!'));
-                            string sub2 = file.id.Substring(0, file.id.IndexOf('!'));
-                            match = !sub1.Equals(sub2, StringComparison.OrdinalIgnoreCase);
+                            string rootDriveId = service.RootId.Substring(0, service.RootId.IndexOf('!'));
+                            string itemDriveId = file.id.Substring(0, file.id.IndexOf('!'));
+                            match = !rootDriveId.Equals(itemDriveId, StringComparison.OrdinalIgnoreCase);
                         }
                     }
                     else
