@@ -537,9 +537,9 @@ namespace CloudStorageService.ZenlaRo
         {
             return Task<Uri>.Factory.StartNewTCS(tcs =>
             {
-                var array = authId.Split('|');
-                PickerId id = (PickerId)Convert.ToInt32(array[0]);
-                string userId = array[1];
+                var authParts = authId.Split('|');
+                PickerId id = (PickerId)Convert.ToInt32(authParts[0]);
+                string userId = authParts[1];
 
                 ZenlaRoAPI.TrackingShared(this, Src, uri, id, userId, fileId, createdTime, modifiedTime, name, size, appName, typeName).CompleteWithTCS(tcs);
             });
