@@ -387,7 +387,7 @@ namespace GalroVel.ViewModel
                                             jsonFolder = new Folder()
                                             {
                                                 name = selFile.Parent.FullPath,
-                                                spid = 30
+                                                spid = (int)Utils.PickerId.Local
                                             };
                                             itemList.AddFolder(jsonFolder);
                                         }
@@ -465,7 +465,7 @@ namespace GalroVel.ViewModel
                                 folder2 = new Folder()
                                 {
                                     name = directoryName,
-                                    spid = ((selectedItem is BGTLocalFolder) ? 30 : (selectedItem as BGTCloudFolder).Spid)
+                                    spid = ((selectedItem is BGTLocalFolder) ? (int)Utils.PickerId.Local : (selectedItem as BGTCloudFolder).Spid)
                                 };
                                 folder2.AddFile(new FileItem(Path.GetFileName(text), text, 0, null, null));
                                 itemList.AddFolder(folder2);
