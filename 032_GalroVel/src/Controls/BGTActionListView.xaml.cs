@@ -105,11 +105,11 @@ namespace GalroVel.Controls
             if (CollectionViewSource.GetDefaultView(ItemsSource) is ListCollectionView view)
                 view.CustomSort = _bGTEntryComparer;
 
-            ActionListViewViewModel viewModel2 = DataContext as ActionListViewViewModel;
-            if (viewModel2 != null)
+            ActionListViewViewModel listViewModel = DataContext as ActionListViewViewModel;
+            if (listViewModel != null)
             {
-                viewModel2.ActionListView = this;
-                viewModel2.ListViewNavigator.GalroVelInfo.CurrentFolder.Entries.CollectionChanged += BgtActionListView_SourceUpdated;
+                listViewModel.ActionListView = this;
+                listViewModel.ListViewNavigator.GalroVelInfo.CurrentFolder.Entries.CollectionChanged += BgtActionListView_SourceUpdated;
             }
         }
 

@@ -357,11 +357,11 @@ namespace GalroVel.Model
                         }
                     }
 
-                    var bgtFile1 = new File(entry as BaseBGTFile);
+                    var file = new File(entry as BaseBGTFile);
                     // Dictionary.Add throws on a duplicate path, so the same file reached through
                     // two root folders would stop the scan.
-                    _pathToBGTFileDics.Add(bgtFile1.FullPath, entry as BaseBGTFile);
-                    _files.Add(bgtFile1);
+                    _pathToBGTFileDics.Add(file.FullPath, entry as BaseBGTFile);
+                    _files.Add(file);
                 }
                 else if (entry is BaseBGTFolder && Recurse == true)
                 {

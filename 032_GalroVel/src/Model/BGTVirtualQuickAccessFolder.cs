@@ -149,8 +149,8 @@ namespace GalroVel.Model
                     }
                     else
                     {
-                        ICustomCloud wzBGTcustomcloudSpid4 = Utils.GetWzBGTcustomcloud(folder.spid, folder.aid);
-                        BGTCloudFolder bGTCloudFolder = new BGTCloudFolder(this, folder.aid, folder.iid, folder.pid, folder.spid, Recurse, BaseBGTFolder.GetName(folderName), folderName, wzBGTcustomcloudSpid4.GetNickName(), wzBGTcustomcloudSpid4.GetNickName(), BGTFolderType.Normal, IsScanZip);
+                        ICustomCloud customCloud = Utils.GetWzBGTcustomcloud(folder.spid, folder.aid);
+                        BGTCloudFolder bGTCloudFolder = new BGTCloudFolder(this, folder.aid, folder.iid, folder.pid, folder.spid, Recurse, BaseBGTFolder.GetName(folderName), folderName, customCloud.GetNickName(), customCloud.GetNickName(), BGTFolderType.Normal, IsScanZip);
                         bgtFolders.Add(bGTCloudFolder);
                     }
 

@@ -459,20 +459,20 @@ namespace GalroVel.ViewModel
                         if (text.StartsWith((selectedItem as BaseBGTFolder).FullPath) && File.Exists(text))
                         {
                             string directoryName = Path.GetDirectoryName(text);
-                            Folder folder2 = itemList.folders.ToList().Find(f => f.name.Equals(directoryName, StringComparison.OrdinalIgnoreCase) && f.spid != 0);
-                            if (folder2 == null)
+                            Folder directoryFolder = itemList.folders.ToList().Find(f => f.name.Equals(directoryName, StringComparison.OrdinalIgnoreCase) && f.spid != 0);
+                            if (directoryFolder == null)
                             {
-                                folder2 = new Folder()
+                                directoryFolder = new Folder()
                                 {
                                     name = directoryName,
                                     spid = ((selectedItem is BGTLocalFolder) ? (int)Utils.PickerId.Local : (selectedItem as BGTCloudFolder).Spid)
                                 };
-                                folder2.AddFile(new FileItem(Path.GetFileName(text), text, 0, null, null));
-                                itemList.AddFolder(folder2);
+                                directoryFolder.AddFile(new FileItem(Path.GetFileName(text), text, 0, null, null));
+                                itemList.AddFolder(directoryFolder);
                             }
                             else
                             {
-                                folder2.AddFile(new FileItem(Path.GetFileName(text), text, 0, null, null));
+                                directoryFolder.AddFile(new FileItem(Path.GetFileName(text), text, 0, null, null));
                             }
 
                         }
@@ -1373,16 +1373,16 @@ namespace GalroVel.ViewModel
             if (_listViewNavigator.GalroVelInfo.GetBGToolType() == BGToolType.Deduper
                     || _listViewNavigator.GalroVelInfo.GetBGToolType() == BGToolType.CannedDeduper)
             {
-                var filesCount2 = ListViewNavigator.EntriesCount();
-                var totalSize2 = ListViewNavigator.EntriesSize();
+                var entriesCount = ListViewNavigator.EntriesCount();
+                var entriesSize = ListViewNavigator.EntriesSize();
                 ShowFiles = string.Empty;
                 if (GetShowFilesLastAccessed())
                 {
-                    ShowFilesHeader = string.Format(Properties.Resources.SHOWING_DUPLICATES_OCCUPYING, filesCount2, Utils.FormatBytes(totalSize2));
+                    ShowFilesHeader = string.Format(Properties.Resources.SHOWING_DUPLICATES_OCCUPYING, entriesCount, Utils.FormatBytes(entriesSize));
                 }
                 else
                 {
-                    ShowFilesHeader = string.Format(Properties.Resources.SHOWING_DUPLICATES_IGNORED, filesCount2);
+                    ShowFilesHeader = string.Format(Properties.Resources.SHOWING_DUPLICATES_IGNORED, entriesCount);
                 }
             }
             else
