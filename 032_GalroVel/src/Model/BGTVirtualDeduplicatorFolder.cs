@@ -357,10 +357,10 @@ namespace GalroVel.Model
                         }
                     }
 
-                    var file = new File(entry as BaseBGTFile);
+                    var file = new File(bgtFile);
                     // Dictionary.Add throws on a duplicate path, so the same file reached through
                     // two root folders would stop the scan.
-                    _pathToBGTFileDics.Add(file.FullPath, entry as BaseBGTFile);
+                    _pathToBGTFileDics.Add(file.FullPath, bgtFile);
                     _files.Add(file);
                 }
                 else if (entry is BaseBGTFolder && Recurse == true)
