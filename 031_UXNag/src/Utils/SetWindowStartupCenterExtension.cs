@@ -68,29 +68,29 @@ namespace UXNag.Utils
             window.Top = parentLocation.Y + (((parentSize.Y) - window.ActualHeight) / 2);
 
             System.Drawing.Rectangle workingArea = Screen.FromHandle(owner).WorkingArea;
-            System.Windows.Point screenResolutionWorkingArea = updatedTransformMatrix.Transform(new System.Windows.Point(workingArea.Left, workingArea.Top));
-            System.Windows.Point screenResolutionWorkingArea2 = updatedTransformMatrix.Transform(new System.Windows.Point(workingArea.Right, workingArea.Bottom));
+            System.Windows.Point workingAreaTopLeft = updatedTransformMatrix.Transform(new System.Windows.Point(workingArea.Left, workingArea.Top));
+            System.Windows.Point workingAreaBottomRight = updatedTransformMatrix.Transform(new System.Windows.Point(workingArea.Right, workingArea.Bottom));
 
             // Right and bottom edges are clamped first, then left and top, so a window larger than
             // the working area ends pinned to the top-left corner.
-            if ((window.Left + window.ActualWidth) > screenResolutionWorkingArea2.X)
+            if ((window.Left + window.ActualWidth) > workingAreaBottomRight.X)
             {
-                window.Left = screenResolutionWorkingArea2.X - window.ActualWidth;
+                window.Left = workingAreaBottomRight.X - window.ActualWidth;
             }
 
-            if ((window.Top + window.ActualHeight) > screenResolutionWorkingArea2.Y)
+            if ((window.Top + window.ActualHeight) > workingAreaBottomRight.Y)
             {
-                window.Top = screenResolutionWorkingArea2.Y - window.ActualHeight;
+                window.Top = workingAreaBottomRight.Y - window.ActualHeight;
             }
 
-            if (window.Left < screenResolutionWorkingArea.X)
+            if (window.Left < workingAreaTopLeft.X)
             {
-                window.Left = screenResolutionWorkingArea.X;
+                window.Left = workingAreaTopLeft.X;
             }
 
-            if (window.Top < screenResolutionWorkingArea.Y)
+            if (window.Top < workingAreaTopLeft.Y)
             {
-                window.Top = screenResolutionWorkingArea.Y;
+                window.Top = workingAreaTopLeft.Y;
             }
         }
     }
