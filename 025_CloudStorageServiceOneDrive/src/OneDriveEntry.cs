@@ -231,7 +231,7 @@ namespace CloudStorageService.OneDrive
                 if (_parentFolder == null
                     || _parentFolder.ItemId != file.parentReference.id)
                 {
-                    _parentFolder = new OneDriveFolder(file.parentReference.id, (string)null, (OneDriveFolder)null, _oauth);
+                    _parentFolder = new OneDriveFolder(file.parentReference.id, null, null, _oauth);
                 }
             }
         }

@@ -65,7 +65,7 @@ namespace CloudStorageService.OneDrive
                     else
                     {
                         string parentId = file.parentReference.id;
-                        _parentFolder = new OneDriveSharedFolder(parentId + "<" + Utils.CLDID_SHAREDITEM, (string)null, (OneDriveFolder)null, _oauth);
+                        _parentFolder = new OneDriveSharedFolder(parentId + "<" + Utils.CLDID_SHAREDITEM, null, null, _oauth);
                     }
                 }
             }
@@ -85,7 +85,7 @@ namespace CloudStorageService.OneDrive
                     else
                     {
                         string parentid = file.parentReference.driveId + ":" + file.parentReference.id;
-                        var parentFolder = new OneDriveSharedFolder(parentid + "<" + Utils.CLDID_SHAREDITEM, (string)null, (OneDriveFolder)null, _oauth);
+                        var parentFolder = new OneDriveSharedFolder(parentid + "<" + Utils.CLDID_SHAREDITEM, null, null, _oauth);
                         // Blocks until the parent has loaded, so _parentFolder is set before
                         // SetParentFolder returns.
                         parentFolder.Load().ContinueWith((task) =>
