@@ -253,7 +253,7 @@ namespace CloudStorageService.GoogleDrive
             {
                 if ((file.parents == null ? 0 : file.parents.Length) > 0)
                 {
-                    _parentFolder = new GoogleDriveFolder(file.parents[0], null, (GoogleDriveFolder)null, _oauth);
+                    _parentFolder = new GoogleDriveFolder(file.parents[0], null, null, _oauth);
                 }
             }
         }
