@@ -93,7 +93,7 @@ namespace CloudStoragePicker.Tests
         {
             var data = new[] { System.Text.Encoding.UTF8.GetBytes("pane upload"), new byte[70000] };
             new Random(3).NextBytes(data[1]);
-            var names = new[] { "p" + Guid.NewGuid().ToString("N") + ".txt", "q" + Guid.NewGuid().ToString("N") + ".bin" };
+            var names = new[] { "p" + Guid.NewGuid().ToString("N") + "-pane.txt", "q" + Guid.NewGuid().ToString("N") + "-pane.bin" };
             var list = new UploadList(picker);
             for (int i = 0; i < 2; i++)
             {
