@@ -181,16 +181,10 @@ namespace CloudStorageService.FTP
                      {
                         // Runs once every child copy has finished; the first failed child fails
                         // the whole copy.
-                        Task.Factory.ContinueWhenAll(copyTasks.ToArray(), tasks =>
+                        Task.Factory.ContinueWhenAllTCS(copyTasks.ToArray(), tcs, () =>
                         {
-                           var failed = Array.Find(tasks, t => t.IsFaulted);
-                           if (failed != null)
-                           {
-                              tcs.TrySetException(failed.Exception.InnerExceptions);
-                              return;
-                           }
                            tcs.TrySetResult(new FTPFolder(destFolderId + "/" + this.Name, _service));
-                        }, CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
+                        });
                      }
                      else
                      {
@@ -254,16 +248,10 @@ namespace CloudStorageService.FTP
                      }
                      if (copyTasks.Count > 0)
                      {
-                        Task.Factory.ContinueWhenAll(copyTasks.ToArray(), tasks =>
+                        Task.Factory.ContinueWhenAllTCS(copyTasks.ToArray(), tcs, () =>
                         {
-                           var failed = Array.Find(tasks, t => t.IsFaulted);
-                           if (failed != null)
-                           {
-                              tcs.TrySetException(failed.Exception.InnerExceptions);
-                              return;
-                           }
                            tcs.TrySetResult(new FTPFolder(destFolderId + "/" + name, _service));
-                        }, CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
+                        });
                      }
                      else
                      {

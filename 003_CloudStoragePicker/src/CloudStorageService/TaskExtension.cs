@@ -142,6 +142,21 @@ namespace CloudStorageService
                 CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
         }
 
+        /// <summary>
+        /// When all tasks end, action runs, unless one of them faulted: then the first fault ends tcs.
+        /// </summary>
+        public static void ContinueWhenAllTCS<T>(this TaskFactory factory, Task[] tasks, TaskCompletionSource<T> tcs, Action action)
+        {
+            factory.ContinueWhenAllTCSTask(tasks, tcs, all =>
+            {
+                var failed = Array.Find(all, t => t.IsFaulted);
+                if (failed != null)
+                    tcs.TrySetException(failed.Exception.InnerExceptions);
+                else
+                    action();
+            });
+        }
+
         internal static void RunTCSAction<T>(TaskCompletionSource<T> tcs, Action action)
         {
             try

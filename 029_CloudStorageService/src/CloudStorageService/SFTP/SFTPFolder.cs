@@ -270,17 +270,10 @@ namespace CloudStorageService.SFTP
                             {
                                 // Fires once every child copy has finished; the first failed child
                                 // fails the whole copy.
-                                Task.Factory.ContinueWhenAll(copyTasks.ToArray(), tasks =>
+                                Task.Factory.ContinueWhenAllTCS(copyTasks.ToArray(), tcs, () =>
                                 {
-                                    var failed = Array.Find(tasks, t => t.IsFaulted);
-                                    if (failed != null)
-                                    {
-                                        tcs.TrySetException(failed.Exception.InnerExceptions);
-                                        return;
-                                    }
                                     tcs.TrySetResult(new SFTPFolder(ChildId(destFolderId, this.Name), this._service));
-                                },
-                                CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
+                                });
                             }
                             else
                             {
@@ -364,17 +357,10 @@ namespace CloudStorageService.SFTP
                             }
                             if (copyTasks.Count > 0)
                             {
-                                Task.Factory.ContinueWhenAll(copyTasks.ToArray(), tasks =>
+                                Task.Factory.ContinueWhenAllTCS(copyTasks.ToArray(), tcs, () =>
                                 {
-                                    var failed = Array.Find(tasks, t => t.IsFaulted);
-                                    if (failed != null)
-                                    {
-                                        tcs.TrySetException(failed.Exception.InnerExceptions);
-                                        return;
-                                    }
                                     tcs.TrySetResult(new SFTPFolder(ChildId(destFolderId, name), this._service));
-                                },
-                                CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
+                                });
                             }
                             else
                             {
