@@ -204,6 +204,10 @@ namespace CloudStorageService.OneDrive
                     itemTask = OneDriveAPI.CameraRoll(this);
                     break;
 
+                case KnownFolderKey.Music:
+                    itemTask = OneDriveAPI.MyMusic(this);
+                    break;
+
                 default:
                     throw new ArgumentOutOfRangeException(nameof(key), key, @"Not supported KnownFolderKey");
             }

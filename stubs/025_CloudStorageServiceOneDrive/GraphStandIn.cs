@@ -1,5 +1,6 @@
-// Stands in for Microsoft Graph (v1.0: the user's drive, drive items, search, upload sessions, copy
-// monitors, sharing links, joined teams, channels and their files folders, group drives and sites)
+// Stands in for Microsoft Graph (v1.0: the user's drive, drive items, special folders, search, upload
+// sessions, copy monitors, sharing links, joined teams, channels and their files folders, group drives
+// and sites)
 // and the Microsoft sign-in endpoints (authorize and token, v2.0 and v1) that 025's OneDriveAPI /
 // OneDriveOAuth2 and 030's TeamsSharePointAPI / TeamsSharePointOAuth2 call. It listens on
 // 127.0.0.1, keeps the files it is given in memory and answers from them; the services reach it
@@ -268,6 +269,10 @@ namespace StandIns.Graph
                 current = Find(_roots[driveId]);
             else if (target.StartsWith("items/"))
                 current = Find(target.Substring("items/".Length));
+            else if (target.StartsWith("special/"))
+                // As Graph, a special folder is a folder of the root, made when first asked for.
+                current = Children(Find(_roots[driveId])).FirstOrDefault(i => i.folder && i.name == target.Substring("special/".Length))
+                    ?? NewItem(driveId, _roots[driveId], target.Substring("special/".Length), true);
             else
                 current = null;
             if (current == null || current.driveId != driveId) { Error(ctx, 404, "itemNotFound", "Item not found"); return; }

@@ -149,6 +149,13 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void OneDrive_MusicKnownFolder()
+        {
+            var music = TestHost.Wait(OneDrive().GetKnownFolder(KnownFolderKey.Music));
+            Assert.Equal("music", music.Name);
+        }
+
+        [Fact]
         public void OneDrive_UploadGoesInParts_SameNameRefused_LocalCopyFound()
         {
             var service = OneDrive();
