@@ -137,6 +137,23 @@ namespace CloudStoragePicker.Tests
             Assert.IsType<CloudFileNotFoundException>(Assert.Throws<AggregateException>(() => TestHost.Wait(folder.Load())).InnerException);
         }
 
+        ICloudFile NewFileIn(ICloudFolder folder)
+        {
+            var data = Encoding.UTF8.GetBytes("by id");
+            return TestHost.Wait(((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream("a.txt", data.Length,
+                (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None));
+        }
+
+        [Fact]
+        public void Move_EntryFromIdAlone()
+        {
+            var service = SignedIn().Service;
+            var folder = TestHost.Wait(TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root)).CreateFolder("job" + Guid.NewGuid().ToString("N").Substring(0, 8), CancellationToken.None));
+            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
+            TestHost.Wait(service.GetFileById(NewFileIn(folder).Id).Move(other));
+            Assert.Contains(TestHost.Wait(other.List()), e => e.Name == "a.txt");
+        }
+
         [Fact]
         public void Upload_OverQuota_FailsWithNoEnoughSpace()
         {

@@ -279,13 +279,17 @@ namespace CloudStorageService.GoogleDrive
         public Task<ICloudEntry> Move(ICloudFolder folder)
         {
             return Task<ICloudEntry>.Factory.StartNewTCS<ICloudEntry>(tcs =>
+            {
+                if (!_loaded)
+                    Load().Wait();
                 GoogleDriveAPI.Move(_file, null, folder.Id, _oauth).ContinueWithTCS(tcs, file =>
                 {
                     // The destination must be a GoogleDriveFolder; any other ICloudFolder makes
                     // this cast throw InvalidCastException.
                     _parentFolder = (GoogleDriveFolder)folder;
                     tcs.SetResult(CreateGoogleDriveEntry(file, _parentFolder, _oauth));
-                })
+                });
+            }
             );
         }
 
