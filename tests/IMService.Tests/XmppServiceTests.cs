@@ -55,6 +55,7 @@ namespace IMService.Tests
         readonly XmppStandIn _xmpp;
         readonly string _trusted;
         readonly string _certificateDir = Path.Combine(Path.GetTempPath(), "imxmpp-" + Guid.NewGuid().ToString("N"));
+        string _password = "s3cret|x";
 
         public XmppServiceTests()
         {
@@ -62,7 +63,7 @@ namespace IMService.Tests
             var certificate = XmppStandIn.CreateCertificate(_certificateDir, out pem);
             _trusted = XmppStandIn.TrustForCurrentUser(pem);
             _xmpp = new XmppStandIn("chat.example", certificate, (mechanism, user, secret) =>
-                mechanism == "PLAIN" && user == "carol" && secret == "s3cret|x" ? user
+                mechanism == "PLAIN" && user == "carol" && secret == _password ? user
                 : mechanism == "X-FACEBOOK-PLATFORM" && _http.IsValidAccessToken("facebook", secret) ? "-" + _http.Me["facebook"].Id : null);
             _xmpp.Roster.Add(Tuple.Create("dave@chat.example", "Dave"));
             _http.Me["facebook"] = new Person { Id = "4242", Name = "Fay Book", Email = "fay@fb.example" };
@@ -133,6 +134,17 @@ namespace IMService.Tests
 
             Assert.IsAssignableFrom<UnauthorizedAccessException>(error.Flatten().InnerExceptions.First(e => !(e is AggregateException)));
             Assert.Null(handler.RefreshToken);
+        }
+
+        [Fact]
+        public void GenericXmpp_SignsInWithAPasswordThatAlsoReadsAsBase64()
+        {
+            _password = "abcd1234";
+            var handler = new TestAuthHandler { DialogFields = Fields("abcd1234") };
+
+            new CommonXMPP.CommonXmppService(handler).Login().Wait();
+
+            Assert.NotNull(handler.RefreshToken);
         }
 
         [Fact]

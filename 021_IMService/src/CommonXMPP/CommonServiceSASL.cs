@@ -79,15 +79,8 @@ namespace IMService.CommonXMPP
             plain.Append('\0');
             plain.Append(this._username);
             plain.Append('\0');
-            // A stored password may be held Base64 encoded. If it does not decode, it is used as
-            // it stands. Note that a plain password which happens to be valid Base64 is decoded
-            // too.
+            // The password is kept as the user typed it and goes in as it stands.
             try
-            {
-                byte[] pwdBuffer = Convert.FromBase64String(this._password.ToString());
-                plain.Append(System.Text.UTF8Encoding.UTF8.GetString(pwdBuffer));
-            }
-            catch
             {
                 plain.Append(this._password.ToString());
             }
