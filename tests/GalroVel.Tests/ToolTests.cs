@@ -235,6 +235,31 @@ namespace GalroVel.Tests
         }
 
         [Fact]
+        public void NextFolderLoadsItsFilesAfterAFolderWhoseFilesAreAllIgnored()
+        {
+            string system = ToolMachine.NewFolder("system");
+            string ignored = ToolMachine.MakeFile(system, "ignored.tmp", "old");
+            string temp = ToolMachine.NewFolder("temp");
+            string old = ToolMachine.MakeFile(temp, "old.tmp", "old");
+            new LocalIgnoredFileDAL().BatchInsert(new List<IIgnoredFile> { new LocalIgnoredFile { Hash = HashUtils.ComputeSha256Hash(ignored), FullPath = ignored, LastAccessDate = DateTime.Now } });
+            ItemList items = new ItemList();
+            foreach (string file in new[] { ignored, old })
+            {
+                Folder listed = new Folder { name = Path.GetDirectoryName(file), spid = 30 };
+                listed.AddFile(new FileItem(Path.GetFileName(file), file));
+                items.AddFolder(listed);
+            }
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            var config = new BGToolConfigData { ToolType = BGToolType.Temporary };
+
+            int next = BGTLocalFolder.CreateInstance(system, true, false).LoadChildEntries(items, 0, config).Result;
+            BGTLocalFolder second = BGTLocalFolder.CreateInstance(temp, true, false);
+
+            Assert.Equal(2, second.LoadChildEntries(items, next, config).Result);
+            Assert.Equal(new[] { old }, second.Entries.Select(e => e.FullPath));
+        }
+
+        [Fact]
         public void ConfigIsReadWithItsIidPropertiesAndFoundAgainByGuid()
         {
             Guid guid = Guid.NewGuid();

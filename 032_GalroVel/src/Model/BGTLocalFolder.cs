@@ -267,9 +267,9 @@ namespace GalroVel.Model
                         }
                     }
 
-                    // If only ignored files were found, startIndex is returned as though nothing
-                    // was read.
-                    return (entries.Count > 0) ? lastIndex : startIndex;
+                    // Ignored, skipped and listed paths alike are read, so the next folder starts
+                    // after them.
+                    return lastIndex;
                 }
                 else
                 {
