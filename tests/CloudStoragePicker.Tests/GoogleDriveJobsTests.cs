@@ -155,6 +155,16 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void MoveWithName_EntryFromIdAlone()
+        {
+            var service = SignedIn().Service;
+            var folder = TestHost.Wait(TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root)).CreateFolder("job" + Guid.NewGuid().ToString("N").Substring(0, 8), CancellationToken.None));
+            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
+            TestHost.Wait(service.GetFileById(NewFileIn(folder).Id).Move(other, "c.txt"));
+            Assert.Contains(TestHost.Wait(other.List()), e => e.Name == "c.txt");
+        }
+
+        [Fact]
         public void Upload_OverQuota_FailsWithNoEnoughSpace()
         {
             var service = SignedIn().Service;

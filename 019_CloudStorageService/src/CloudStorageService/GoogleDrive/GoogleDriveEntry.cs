@@ -310,11 +310,15 @@ namespace CloudStorageService.GoogleDrive
         public Task<ICloudEntry> Move(ICloudFolder folder, string name)
         {
             return Task<ICloudEntry>.Factory.StartNewTCS<ICloudEntry>(tcs =>
+            {
+                if (!_loaded)
+                    Load().Wait();
                 GoogleDriveAPI.Move(_file, name, folder.Id, _oauth).ContinueWithTCS(tcs, file =>
                 {
                     _parentFolder = (GoogleDriveFolder)folder;
                     tcs.SetResult(CreateGoogleDriveEntry(file, _parentFolder, _oauth));
-                })
+                });
+            }
             );
         }
 
