@@ -177,6 +177,22 @@ namespace IMService.Tests
         }
 
         [Fact]
+        public void GenericXmpp_SignsInThroughASocks5ProxyWhosePasswordAlsoReadsAsBase64()
+        {
+            var fields = Fields("s3cret|x");
+            fields[7] = "2";
+            fields[8] = "127.0.0.1";
+            fields[9] = StartSocks5Proxy("pat:abcd1234").ToString();
+            fields[10] = "pat";
+            fields[11] = "abcd1234";
+            var handler = new TestAuthHandler { DialogFields = fields };
+
+            new CommonXMPP.CommonXmppService(handler).Login().Wait();
+
+            Assert.NotNull(handler.RefreshToken);
+        }
+
+        [Fact]
         public void Parser_KeepsAGreaterThanSignInTextAndAttributeValues()
         {
             XML.Element stanza = null;
@@ -191,9 +207,10 @@ namespace IMService.Tests
 
         /// <summary>
         /// A SOCKS5 proxy without authentication for one connection: it connects to the host and
-        /// port asked for, answers with a bound IPv4 address and relays both ways.
+        /// port asked for, answers with a bound IPv4 address and relays both ways. Given a login
+        /// ("user:password"), it asks for one and refuses any other.
         /// </summary>
-        static int StartSocks5Proxy()
+        static int StartSocks5Proxy(string login = null)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -204,7 +221,20 @@ namespace IMService.Tests
                 var buffer = new byte[262];
                 ReadFully(client, buffer, 2);
                 ReadFully(client, buffer, buffer[1]);
-                client.Write(new byte[] { 5, 0 }, 0, 2);
+                client.Write(new byte[] { 5, (byte)(login == null ? 0 : 2) }, 0, 2);
+                if (login != null)
+                {
+                    ReadFully(client, buffer, 2);
+                    int userLength = buffer[1];
+                    ReadFully(client, buffer, userLength + 1);
+                    string user = Encoding.ASCII.GetString(buffer, 0, userLength);
+                    int passwordLength = buffer[userLength];
+                    ReadFully(client, buffer, passwordLength);
+                    bool accepted = user + ":" + Encoding.ASCII.GetString(buffer, 0, passwordLength) == login;
+                    client.Write(new byte[] { 1, (byte)(accepted ? 0 : 1) }, 0, 2);
+                    if (!accepted)
+                        return;
+                }
                 ReadFully(client, buffer, 5);
                 int length = buffer[4];
                 ReadFully(client, buffer, length + 2);

@@ -83,22 +83,11 @@ namespace IMService.Proxy
             Encoding.ASCII.GetBytes(_proxyConfig.Username, 0, _proxyConfig.Username.Length, packet, 2);
             var offset = 2 + _proxyConfig.Username.Length;
 
-            try
-            {
-                // The password is first treated as Base64 of UTF-8 text. If it doesn't decode, the
-                // raw stored string is sent instead.
-                var pwd = Encoding.UTF8.GetString(Convert.FromBase64String(_proxyConfig.Password));
-                packet[offset] = (byte)pwd.Length;
-                Encoding.ASCII.GetBytes(pwd, 0, pwd.Length, packet, offset + 1);
-                _stream.Write(packet, 0, offset + 1 + pwd.Length);
-            }
-            catch
-            {
-                packet[offset] = (byte)_proxyConfig.Password.Length;
-                Encoding.ASCII.GetBytes(_proxyConfig.Password, 0, _proxyConfig.Password.Length, packet, offset + 1);
+            // The password is sent as the user typed it.
+            packet[offset] = (byte)_proxyConfig.Password.Length;
+            Encoding.ASCII.GetBytes(_proxyConfig.Password, 0, _proxyConfig.Password.Length, packet, offset + 1);
 
-                _stream.Write(packet, 0, offset + 1 + _proxyConfig.Password.Length);
-            }
+            _stream.Write(packet, 0, offset + 1 + _proxyConfig.Password.Length);
 
             _stream.Read(packet, 0, 2);
             // A status of 0x00 is the only result treated as successful login.

@@ -2,7 +2,7 @@ namespace IMService.Proxy
 {
     /// <summary>
     /// This is a mutable value type, so a copy doesn't share changes with the original. The
-    /// Password is either Base64 of UTF-8 text or plain text, as the SOCKS5 login shows.
+    /// Password is plain text, as the user typed it.
     /// </summary>
     public struct TcpProxyConfig
     {
