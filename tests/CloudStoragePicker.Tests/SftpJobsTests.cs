@@ -124,6 +124,22 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void FolderDelete_WithASymbolicLink_RemovesTheLinkNotItsTarget()
+        {
+            var home = Home(SignedIn());
+            string name = "link" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(home.CreateFolder(name, CancellationToken.None));
+            string target = Path.Combine(_sshd.Home, name + ".txt");
+            File.WriteAllText(target, "target");
+            SshdFixture.Run("/bin/ln", "-s " + target + " " + Path.Combine(_sshd.Home, name, "link.txt"));
+
+            TestHost.Wait(folder.Delete());
+            Assert.False(Directory.Exists(Path.Combine(_sshd.Home, name)));
+            Assert.True(File.Exists(target));
+            File.Delete(target);
+        }
+
+        [Fact]
         public void RootCreatesFolderInHome_MoveCopyFileThroughThePickerManager()
         {
             var picker = SignedIn();

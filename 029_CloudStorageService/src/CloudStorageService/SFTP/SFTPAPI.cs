@@ -102,8 +102,9 @@ namespace CloudStorageService.SFTP
                             // up the tree.
                             if (item.Name  != "." && item.Name != ".." )
                             {
-                                // Only regular files and directories are reported, so symbolic
-                                // links and other special entries never appear in the picker.
+                                // Only regular files and directories are reported. The library
+                                // counts a symbolic link as a regular file too, so links are
+                                // listed as files.
                                 if (item.IsRegularFile || item.IsDirectory)
                                 {
                                     results.Add(new SFTPFileInfo(item));
@@ -193,7 +194,11 @@ namespace CloudStorageService.SFTP
                {
                    // Directory removal is recursive: the folder's children are listed first, files
                    // are deleted and subfolders removed in parallel, and the folder itself is
-                   // deleted only after all of them complete.
+                   // deleted only after all of them complete. Links go first, each removed as
+                   // itself: a delete by its path would remove the file it points to instead.
+                   foreach (var link in sftpClient.ListDirectory(folderId))
+                       if (link.IsSymbolicLink)
+                           link.Delete();
                    SFTPAPI.ListDetails(folderId, service, default(CancellationToken)).ContinueWithTCS(tcs, detailsList =>
                    {
                        var taskList = new List<Task>();
