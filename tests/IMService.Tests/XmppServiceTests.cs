@@ -192,6 +192,19 @@ namespace IMService.Tests
             Assert.NotNull(handler.RefreshToken);
         }
 
+        /// <summary>
+        /// The stand-in refuses a token it never issued with ok false and a success status.
+        /// </summary>
+        [Fact]
+        public void Slack_PostTheServiceRefuses_FailsTheSend()
+        {
+            Environment.SetEnvironmentVariable("IMSERVICE_SLACK_BASE", _http.BaseAddress);
+            var service = (Slack.SlackService)IMServiceFactory.SlackService(new TestAuthHandler { RefreshToken = MelveRix.ToMelveRix("not-issued") });
+            service.Login().Wait();
+
+            Assert.Throws<AggregateException>(() => Slack.SlackAPI.SendMessage(service, "DU2", "hi").Wait());
+        }
+
         [Fact]
         public void Parser_KeepsAGreaterThanSignInTextAndAttributeValues()
         {

@@ -107,12 +107,17 @@ namespace IMService.Slack
                         // "Bearer ".
                         req.Headers[HttpRequestHeader.Authorization] = "Bearer " + service.AccessToken?.ToString();
                         // The body must be fully written before the response is requested, so the
-                        // response read is chained after SetStringBody. The parsed reply is
-                        // discarded, and the cast lets it complete the non-generic tcs.
+                        // response read is chained after SetStringBody. A refusal comes with a
+                        // success status and ok false, and fails the task with its error code.
                         req.SetStringBody(body).ContinueWithExceptionHandlerTCS(tcs, () =>
                         {
-                            ((Task)req.GetJsonResponse<PostMessageResponse>(SlackAPI.PostMessageResponseSerializer))
-                                .CompleteWithExceptionHandlerTCS(tcs, HandleException);
+                            req.GetJsonResponse<PostMessageResponse>(SlackAPI.PostMessageResponseSerializer)
+                                .ContinueWithExceptionHandlerTCS(tcs, response =>
+                                {
+                                    if (!response.ok)
+                                        throw new CloudUnknownException(response.error, response.error, null);
+                                    tcs.TrySetResult();
+                                }, HandleException);
                         }, HandleException);
                     }, HandleException);
             });

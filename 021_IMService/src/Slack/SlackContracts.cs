@@ -167,6 +167,9 @@ namespace IMService.Slack
         // The channel the message was sent to.
         [DataMember(Name = "channel")]
         public string channel;
+        // The reason of a refusal, which comes with ok false.
+        [DataMember(Name = "error")]
+        public string error;
     }
 
     /// <summary>
