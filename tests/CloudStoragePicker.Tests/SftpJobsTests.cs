@@ -140,6 +140,21 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void FolderDelete_TheServerRefuses_FailsTheTask()
+        {
+            var home = Home(SignedIn());
+            string name = "kept" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(home.CreateFolder(name, CancellationToken.None));
+            var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
+            SshdFixture.Run("/bin/chmod", "555 " + Path.Combine(_sshd.Home, name));
+
+            Assert.Throws<AggregateException>(() => TestHost.Wait(sub.Delete()));
+            Assert.True(Directory.Exists(Path.Combine(_sshd.Home, name, "sub")));
+            SshdFixture.Run("/bin/chmod", "755 " + Path.Combine(_sshd.Home, name));
+            TestHost.Wait(folder.Delete());
+        }
+
+        [Fact]
         public void RootCreatesFolderInHome_MoveCopyFileThroughThePickerManager()
         {
             var picker = SignedIn();

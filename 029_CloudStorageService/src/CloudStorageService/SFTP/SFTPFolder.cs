@@ -163,11 +163,12 @@ namespace CloudStorageService.SFTP
         public override Task Delete(CancellationToken cancellationToken = default(CancellationToken))
         {
             // The continuation runs whether or not the removal succeeded, so _loaded is cleared in
-            // every case.
+            // every case; the removal's own outcome is then handed on.
             return SFTPAPI.RemoveDirectory(this._id, this._service, cancellationToken).ContinueWith(task =>
             {
                 this._loaded = false;
-            });
+                return task;
+            }).Unwrap();
         }
 
         /// <summary>
