@@ -155,6 +155,22 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void FileDelete_TheServerRefuses_FailsTheTask()
+        {
+            var home = Home(SignedIn());
+            string name = "kept" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var folder = TestHost.Wait(home.CreateFolder(name, CancellationToken.None));
+            File.WriteAllText(Path.Combine(_sshd.Home, name, "kept.txt"), "kept");
+            var file = TestHost.Wait(folder.List()).Single(e => e.Name == "kept.txt");
+            SshdFixture.Run("/bin/chmod", "555 " + Path.Combine(_sshd.Home, name));
+
+            Assert.Throws<AggregateException>(() => TestHost.Wait(file.Delete()));
+            Assert.True(File.Exists(Path.Combine(_sshd.Home, name, "kept.txt")));
+            SshdFixture.Run("/bin/chmod", "755 " + Path.Combine(_sshd.Home, name));
+            TestHost.Wait(folder.Delete());
+        }
+
+        [Fact]
         public void RootCreatesFolderInHome_MoveCopyFileThroughThePickerManager()
         {
             var picker = SignedIn();

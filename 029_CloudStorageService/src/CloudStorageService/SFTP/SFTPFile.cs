@@ -85,11 +85,12 @@ namespace CloudStorageService.SFTP
         public override Task Delete(CancellationToken cancellationToken = default(CancellationToken))
         {
             // ContinueWith with no options runs after success, fault or cancellation alike, so
-            // _loaded is cleared whatever the delete's outcome.
+            // _loaded is cleared whatever the delete's outcome; that outcome is then handed on.
             return SFTPAPI.DeleteFile(this._id, this._service, cancellationToken).ContinueWith(task =>
             {
                 this._loaded = false;
-            });
+                return task;
+            }).Unwrap();
         }
 
         /// <summary>
