@@ -206,6 +206,15 @@ namespace IMService.Tests
         }
 
         [Fact]
+        public void Slack_ContactsTheServiceRefuses_FailTheConnect()
+        {
+            Environment.SetEnvironmentVariable("IMSERVICE_SLACK_BASE", _http.BaseAddress);
+            var service = IMServiceFactory.SlackService(new TestAuthHandler { RefreshToken = MelveRix.ToMelveRix("not-issued") });
+
+            Assert.Throws<AggregateException>(() => service.Connect().Wait());
+        }
+
+        [Fact]
         public void Parser_KeepsAGreaterThanSignInTextAndAttributeValues()
         {
             XML.Element stanza = null;

@@ -160,7 +160,12 @@ namespace IMService.Slack
 
                 var request = CreateHttpWebRequest(ContactsURL, oauth.AccessToken, parameters, requestMethod: "GET");
                 request.GetJsonResponse<ContactsList>(SlackAPI.ContactsListSerializer)
-                    .CompleteWithExceptionHandlerTCS(tcs, HandleException);
+                    .ContinueWithExceptionHandlerTCS(tcs, contacts =>
+                    {
+                        if (!contacts.ok)
+                            throw new CloudUnknownException(contacts.error, contacts.error, null);
+                        tcs.TrySetResult(contacts);
+                    }, HandleException);
             });
         }
 

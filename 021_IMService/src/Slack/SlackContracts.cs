@@ -49,6 +49,9 @@ namespace IMService.Slack
         public bool ok;
         [DataMember(Name = "members")]
         public SlackUserInfo[] members;
+        // The reason of a refusal, which comes with ok false.
+        [DataMember(Name = "error")]
+        public string error;
     }
 
     // Response for users.info https://api.slack.com/methods/users.info
