@@ -171,6 +171,12 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void GetDomain_IsTheHostSignedInTo()
+        {
+            Assert.Equal("127.0.0.1", ((IEDPService)SignedIn().Service).GetDomain(null));
+        }
+
+        [Fact]
         public void RootCreatesFolderInHome_MoveCopyFileThroughThePickerManager()
         {
             var picker = SignedIn();

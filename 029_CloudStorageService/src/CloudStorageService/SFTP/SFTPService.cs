@@ -332,12 +332,12 @@ namespace CloudStorageService.SFTP
         }
 
         /// <summary>
-        /// _ftpSite must be an absolute URI; the Uri constructor throws on a bare host name.
+        /// _ftpSite is the host name the client connects to, so it is the domain as it is.
         /// </summary>
         public string GetDomain(ICloudEntry cloudEntry)
         {
             if (!string.IsNullOrEmpty(_ftpSite))
-                return new Uri(_ftpSite).Host;
+                return _ftpSite;
             else
                 return string.Empty;
         }
