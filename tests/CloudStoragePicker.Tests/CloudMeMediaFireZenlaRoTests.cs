@@ -197,6 +197,12 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
+        public void CloudMe_TrashKnownFolderRefused()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => TestHost.Wait(CloudMe().Service.GetKnownFolder(KnownFolderKey.Trash)));
+        }
+
+        [Fact]
         public void CloudMe_FullQuota_ReportsNoSpaceAndRefusesUpload_SameFolderNameRefused()
         {
             var service = CloudMe().Service;

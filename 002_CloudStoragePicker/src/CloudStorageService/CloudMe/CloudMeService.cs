@@ -285,8 +285,6 @@ namespace CloudStorageService.CloudMe
             switch (key)
             {
                 case KnownFolderKey.Root:
-                // Trash has no folder of its own here and resolves to the root folder.
-                case KnownFolderKey.Trash:
                     return Task<ICloudFolder>.Factory.StartNewTCS((Action<TaskCompletionSource<ICloudFolder>>)(tcs =>
                     {
                         GetRootFolderId().ContinueWithTCS(tcs, rootId =>
@@ -294,9 +292,11 @@ namespace CloudStorageService.CloudMe
                             tcs.TrySetResult(new CloudMeFolder(rootId, "Cloud Drive", null, this));
                         });
                     }));
+                // Trash has no folder of its own here, so it is refused as the unsupported keys are.
+                case KnownFolderKey.Trash:
                 default:
-                    // SupportedFolders reports None, yet Root and Trash are accepted; every other
-                    // key throws synchronously rather than returning a faulted task.
+                    // SupportedFolders reports None, yet Root is accepted; every other key throws
+                    // synchronously rather than returning a faulted task.
                     throw new System.ArgumentOutOfRangeException("key", key, "Not supported KnownFolderKey");
             }
         }
