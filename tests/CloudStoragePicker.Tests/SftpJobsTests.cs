@@ -140,31 +140,19 @@ namespace CloudStoragePicker.Tests
         }
 
         [Fact]
-        public void FolderDelete_TheServerRefuses_FailsTheTask()
+        public void FileAndFolderDelete_TheServerRefuses_FailTheTask()
         {
             var home = Home(SignedIn());
             string name = "kept" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var folder = TestHost.Wait(home.CreateFolder(name, CancellationToken.None));
             var sub = TestHost.Wait(folder.CreateFolder("sub", CancellationToken.None));
-            SshdFixture.Run("/bin/chmod", "555 " + Path.Combine(_sshd.Home, name));
-
-            Assert.Throws<AggregateException>(() => TestHost.Wait(sub.Delete()));
-            Assert.True(Directory.Exists(Path.Combine(_sshd.Home, name, "sub")));
-            SshdFixture.Run("/bin/chmod", "755 " + Path.Combine(_sshd.Home, name));
-            TestHost.Wait(folder.Delete());
-        }
-
-        [Fact]
-        public void FileDelete_TheServerRefuses_FailsTheTask()
-        {
-            var home = Home(SignedIn());
-            string name = "kept" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var folder = TestHost.Wait(home.CreateFolder(name, CancellationToken.None));
             File.WriteAllText(Path.Combine(_sshd.Home, name, "kept.txt"), "kept");
             var file = TestHost.Wait(folder.List()).Single(e => e.Name == "kept.txt");
             SshdFixture.Run("/bin/chmod", "555 " + Path.Combine(_sshd.Home, name));
 
+            Assert.Throws<AggregateException>(() => TestHost.Wait(sub.Delete()));
             Assert.Throws<AggregateException>(() => TestHost.Wait(file.Delete()));
+            Assert.True(Directory.Exists(Path.Combine(_sshd.Home, name, "sub")));
             Assert.True(File.Exists(Path.Combine(_sshd.Home, name, "kept.txt")));
             SshdFixture.Run("/bin/chmod", "755 " + Path.Combine(_sshd.Home, name));
             TestHost.Wait(folder.Delete());
