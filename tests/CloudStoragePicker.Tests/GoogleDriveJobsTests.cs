@@ -137,31 +137,22 @@ namespace CloudStoragePicker.Tests
             Assert.IsType<CloudFileNotFoundException>(Assert.Throws<AggregateException>(() => TestHost.Wait(folder.Load())).InnerException);
         }
 
-        ICloudFile NewFileIn(ICloudFolder folder)
+        [Fact]
+        public void Move_EntryFromIdAlone_WithAndWithoutANewName()
         {
+            var service = SignedIn().Service;
+            var folder = TestHost.Wait(TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root)).CreateFolder("job" + Guid.NewGuid().ToString("N").Substring(0, 8), CancellationToken.None));
+            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
             var data = Encoding.UTF8.GetBytes("by id");
-            return TestHost.Wait(((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream("a.txt", data.Length,
-                (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None));
-        }
+            Func<string, string> newFileId = name => TestHost.Wait(((ICloudFolderCreateFileWrite)folder).CreateFileWriteStream(name, data.Length,
+                (length, stream) => stream.WriteAsync(data, 0, data.Length), CancellationToken.None)).Id;
 
-        [Fact]
-        public void Move_EntryFromIdAlone()
-        {
-            var service = SignedIn().Service;
-            var folder = TestHost.Wait(TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root)).CreateFolder("job" + Guid.NewGuid().ToString("N").Substring(0, 8), CancellationToken.None));
-            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
-            TestHost.Wait(service.GetFileById(NewFileIn(folder).Id).Move(other));
-            Assert.Contains(TestHost.Wait(other.List()), e => e.Name == "a.txt");
-        }
+            TestHost.Wait(service.GetFileById(newFileId("a.txt")).Move(other));
+            TestHost.Wait(service.GetFileById(newFileId("b.txt")).Move(other, "c.txt"));
 
-        [Fact]
-        public void MoveWithName_EntryFromIdAlone()
-        {
-            var service = SignedIn().Service;
-            var folder = TestHost.Wait(TestHost.Wait(service.GetKnownFolder(KnownFolderKey.Root)).CreateFolder("job" + Guid.NewGuid().ToString("N").Substring(0, 8), CancellationToken.None));
-            var other = TestHost.Wait(folder.CreateFolder("other", CancellationToken.None));
-            TestHost.Wait(service.GetFileById(NewFileIn(folder).Id).Move(other, "c.txt"));
-            Assert.Contains(TestHost.Wait(other.List()), e => e.Name == "c.txt");
+            var names = TestHost.Wait(other.List()).Select(e => e.Name).ToList();
+            Assert.Contains("a.txt", names);
+            Assert.Contains("c.txt", names);
         }
 
         [Fact]

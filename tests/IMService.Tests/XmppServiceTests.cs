@@ -137,17 +137,6 @@ namespace IMService.Tests
         }
 
         [Fact]
-        public void GenericXmpp_SignsInWithAPasswordThatAlsoReadsAsBase64()
-        {
-            _password = "abcd1234";
-            var handler = new TestAuthHandler { DialogFields = Fields("abcd1234") };
-
-            new CommonXMPP.CommonXmppService(handler).Login().Wait();
-
-            Assert.NotNull(handler.RefreshToken);
-        }
-
-        [Fact]
         public void GenericXmpp_CancelledInTheDialog_EndsTheSignInAsCancelled()
         {
             var handler = new TestAuthHandler { DialogFields = Fields("s3cret|x"), DialogCancellation = new CancellationToken(true) };
@@ -177,9 +166,10 @@ namespace IMService.Tests
         }
 
         [Fact]
-        public void GenericXmpp_SignsInThroughASocks5ProxyWhosePasswordAlsoReadsAsBase64()
+        public void GenericXmpp_SignsInThroughASocks5Proxy_WithPasswordsThatAlsoReadAsBase64()
         {
-            var fields = Fields("s3cret|x");
+            _password = "abcd1234";
+            var fields = Fields("abcd1234");
             fields[7] = "2";
             fields[8] = "127.0.0.1";
             fields[9] = StartSocks5Proxy("pat:abcd1234").ToString();
@@ -196,21 +186,13 @@ namespace IMService.Tests
         /// The stand-in refuses a token it never issued with ok false and a success status.
         /// </summary>
         [Fact]
-        public void Slack_PostTheServiceRefuses_FailsTheSend()
+        public void Slack_RequestsTheServiceRefuses_FailThePostAndTheConnect()
         {
             Environment.SetEnvironmentVariable("IMSERVICE_SLACK_BASE", _http.BaseAddress);
             var service = (Slack.SlackService)IMServiceFactory.SlackService(new TestAuthHandler { RefreshToken = MelveRix.ToMelveRix("not-issued") });
             service.Login().Wait();
 
             Assert.Throws<AggregateException>(() => Slack.SlackAPI.SendMessage(service, "DU2", "hi").Wait());
-        }
-
-        [Fact]
-        public void Slack_ContactsTheServiceRefuses_FailTheConnect()
-        {
-            Environment.SetEnvironmentVariable("IMSERVICE_SLACK_BASE", _http.BaseAddress);
-            var service = IMServiceFactory.SlackService(new TestAuthHandler { RefreshToken = MelveRix.ToMelveRix("not-issued") });
-
             Assert.Throws<AggregateException>(() => service.Connect().Wait());
         }
 
