@@ -152,6 +152,15 @@ namespace CloudStoragePicker.Tests
             var byId = again.GetFolderById(office.Id, office.Name);
             Assert.Equal(office.Id, byId.Id);
             Assert.Equal(TestHost.Wait(((ICloudFolder)office).List()).Select(e => e.Id), TestHost.Wait(byId.List()).Select(e => e.Id));
+
+            // A file by id on a new picker's service is found on its own device, either device.
+            foreach (ICloudFolder device in devices)
+            {
+                var file = TestHost.Wait(((ICloudFolderCreateFileUpload)device).CreateFileUpload("byid" + Guid.NewGuid().ToString("N").Substring(0, 8), new MemoryStream(new byte[] { 1 }), CancellationToken.None, p => { }));
+                var fileById = PickerManager.Instance.GetPicker(Host.NasCloudId, picker.PickerAuthId).Service.GetFileById(file.Id, file.Name);
+                TestHost.Wait(fileById.Load());
+                Assert.Equal(file.Id, fileById.Id);
+            }
         }
 
         [Fact]
